@@ -1,0 +1,796 @@
+using System;
+
+namespace Clouds
+{
+    public partial class SecureTCP : ConnectorInterfaces.IConnector
+    {
+        /// <summary>
+        /// Fills node1 to node8 for one syslog line from a Cohesity device, and node9 with its
+        /// severity. The Item* fields choose which key feeds each node. Any exception ends parsing
+        /// silently, so nodes set before the failure keep their values and the rest stay empty.
+        /// </summary>
+        public void ParseJsonOutPutMessageForCohesityDevice(string message, string Message)
+        {
+            try
+            {
+                // Clear every node first so values from the previous message never carry over when
+                // a key is missing from this one.
+                node1 = "";
+                node2 = "";
+                node3 = "";
+                node4 = "";
+                node5 = "";
+                node6 = "";
+                node7 = "";
+                node8 = "";
+                node9 = "";
+
+                string jsonobjects = "";
+                string descobjects = "";
+                string clusterobjects = "";
+                string audittype = "";
+                bool Isrfc5424 = false;
+                string rfc5545time = "";
+                // Empty entries are dropped, so repeated spaces do not shift the token positions
+                // used below.
+                string[] words = message.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                string hostname;
+
+                // This block only succeeds for a header of the form "[<PRI>]Mon day time host".
+                // Any exception here, from a missing '>', too few tokens or an unparsable date,
+                // falls through to the catch with Isrfc5424 left false.
+                try
+                {
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+                    if (words[0].Contains("<"))// RFC5424 Severity calculation
+                    {
+                        // For "<134>Mar", pos1 is 4, a becomes "134" and words[0] becomes "Mar".
+                        // Without a '>', pos1 is -1 and Substring throws, which selects the
+                        // fallback hostname.
+                        int pos1 = words[0].IndexOf('>', 0);
+                        string a = words[0].Substring(0, pos1);
+                        a = a.Remove(0, 1);
+                        node9 = GetSeverity(int.Parse(a));
+                        words[0] = words[0].Substring(pos1 + 1);
+                    }
+                    else
+                    {
+                        // A line with no priority prefix gets "Medium" as its default severity.
+                        node9 = "Medium";
+                    }
+                    
+                    string rfc5545Check = words[0] + " " + words[1];
+                    if (rfc5545Check.Contains("\""))
+                    {
+                        rfc5545Check = rfc5545Check.Replace("\"", "");
+                    }
+                    // The parsed value is never used. The call only acts as a check that the first
+                    // two tokens form a date such as "Mar 5"; if they do not, it throws into the
+                    // catch.
+                    DateTime dateTime = DateTime.Parse(rfc5545Check);
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+                    // Month names come from the current culture, while the title-casing uses
+                    // en-US. When the two differ, IndexOf returns -1 and the month becomes 0,
+                    // written as "00".
+                    string[] monthList = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    System.Globalization.TextInfo ti = new System.Globalization.CultureInfo("en-US", false).TextInfo;
+                    string rfc5545Month = ti.ToTitleCase(words[0].ToLower());
+                    int rfc5545Monthint = Array.IndexOf(monthList, rfc5545Month) + 1;
+                    // The "0#" format pads to two digits, so 3 becomes "03". The day in words[1]
+                    // is not padded.
+                    string rfc5545Monthstr = rfc5545Monthint.ToString("0#");
+                    // With year 2024, tokens "Mar", "5" and "10:22:01" give "2024-03-5 10:22:01".
+                    rfc5545time = year + "-" + rfc5545Monthstr + "-" + words[1] + " " + words[2];
+                    Isrfc5424 = true;
+                    // The host follows month, day and time, so it is the fourth token.
+                    hostname = words[3];
+                }
+                catch (Exception)
+                {
+                    // Fallback for headers that are not in this form: the host is taken as the
+                    // second token.
+                    hostname = words[1];
+                }
+
+                // Quotes are removed from the whole message only after the header tokens have been
+                // taken, so the token positions above are unaffected.
+                if (message.Contains("\""))
+                {
+                    message = message.Replace("\"", "");
+                }
+
+                if (message.Contains("filesystem_audit: {"))
+                {
+                    string EndSelector = "filesystem_audit: {";
+                    int pos = message.IndexOf(EndSelector, 0) + EndSelector.Length;
+                    // The block ends at the first '}' after the opening brace, and the brace
+                    // itself is excluded. A nested brace would therefore cut the content short.
+                    int secEndSelectorPos = message.IndexOf("}", pos + 1);
+                    jsonobjects = message.Substring(pos, (secEndSelectorPos) - (pos));
+                    if (jsonobjects.Contains("\""))
+                    {
+                        jsonobjects = jsonobjects.Replace("\"", "");
+                    }
+                    jsonobjects = jsonobjects.Trim();
+                    audittype = "filesystem_audit";
+                }
+
+                // This is checked after filesystem_audit, so when both markers appear, the cluster
+                // block and its type win.
+                if (message.Contains("cluster_audit: {"))
+                {
+                    string EndSelector = "cluster_audit: {";
+                    int pos = message.IndexOf(EndSelector, 0) + EndSelector.Length;
+                    int secEndSelectorPos = message.IndexOf("}", pos + 1);
+                    jsonobjects = message.Substring(pos, (secEndSelectorPos) - (pos));
+                    audittype = "cluster_audit";
+                    if (jsonobjects.Contains("\""))
+                    {
+                        jsonobjects = jsonobjects.Replace("\"", "");
+                    }
+                    jsonobjects = jsonobjects.Trim();
+                }
+
+                if (message.Contains("Description :"))
+                {
+                    string EndSelector = "Description :";
+                    int pos = message.IndexOf(EndSelector, 0) + EndSelector.Length;
+                    // The description runs up to the next comma. With no comma, IndexOf gives -1,
+                    // the length goes negative, Substring throws, and parsing of the whole message
+                    // stops.
+                    int secEndSelectorPos = message.IndexOf("," , pos + 1);
+                    descobjects = message.Substring(pos, (secEndSelectorPos) - (pos));
+                    if (descobjects.Contains("\""))
+                    {
+                        descobjects = descobjects.Replace("\"", "");
+                    }
+                    descobjects = descobjects.Trim();
+                }
+
+                if (message.Contains("ClusterInfo :"))
+                {
+                    string EndSelector = "ClusterInfo :";
+                    int pos = message.IndexOf(EndSelector, 0) + EndSelector.Length;
+                    // ClusterInfo runs to the end of the message, and every '}' is then removed
+                    // from it.
+                    clusterobjects = message.Substring(pos, (message.Length) - (pos));
+                    if (clusterobjects.Contains("\""))
+                    {
+                        clusterobjects = clusterobjects.Replace("\"", "");
+                    }
+                    if (clusterobjects.Contains("}"))
+                    {
+                        clusterobjects = clusterobjects.Replace("}", "");
+                    }
+                    clusterobjects =  clusterobjects.Trim();
+
+                }
+
+                string delimiter = " ";
+                // Each value is read as the token two places after its key, so the layout must be
+                // key, then one separator token, then value. When a key occurs in the message but
+                // not as a whole token, IndexOf gives -1 and index 1 is read instead.
+                string[] substrings = jsonobjects.Split(new string[] { delimiter, Seperator }, StringSplitOptions.RemoveEmptyEntries);
+                if (ItemInWho != "N/A")
+                {
+                    if (message.Contains(ItemInWho))
+                    {
+                        int griffith = Array.IndexOf(substrings, ItemInWho);
+                        node1 = substrings[griffith + 2];
+                        
+                    }
+                    // These fixed names replace any token lookup. Because they are checked after
+                    // it, they take priority over it.
+                    if(ItemInWho =="processname")
+                    {
+                        node1 = audittype;
+                    }
+                    if (ItemInWho == "Description")
+                    {
+                        node1 = descobjects;
+                    }
+
+                    if (ItemInWho == "ClusterInfo")
+                    {
+                        node1 = clusterobjects;
+                    }
+                    if (ItemInWho == "hostname")
+                    {
+                        node1 = hostname;
+                    }
+                    if (node1.Contains("\""))
+                    {
+                        node1 = node1.Replace("\"", "");
+                    }
+                }
+                if (IteminWhen != "N/A")
+                {
+                    // "Timestamp" first takes the first token. This is overwritten below when the
+                    // key is found as a token or when the RFC header parsed.
+                    if (IteminWhen == "Timestamp")
+                    {
+                        node2 = substrings[0];                        
+                    }
+                    if (message.Contains(IteminWhen))
+                    {
+                        int griffith2 = Array.IndexOf(substrings, IteminWhen);
+                        node2 = substrings[griffith2 + 2];                       
+                    }
+                    // When the header parsed, its rebuilt time always replaces whatever value was
+                    // found in the body.
+                    if (Isrfc5424) // Set time to rfc5424
+                    {
+                        node2 = rfc5545time;
+                    }
+
+                    if (node2.Contains("\""))
+                    {
+                        node2 = node2.Replace("\"", "");
+                    }
+                    // This repeats the severity step for messages whose header did not parse. It
+                    // only applies when IteminWhen is configured.
+                    if (!Isrfc5424) // message send from rfc3164
+                    {
+                        if (words[0].Contains("<"))// RFC5424 Severity calculation
+                        {
+                            if (words[0].Contains("\""))
+                            {
+                                words[0] = words[0].Replace("\"", "");
+                            }
+                            int pos1 = words[0].IndexOf('>', 0);
+                            string a1 = words[0].Substring(0, pos1);
+                            a1 = a1.Remove(0, 1);
+                            node9 = GetSeverity(int.Parse(a1));
+                            words[0] = words[0].Substring(pos1 + 1);
+                        }
+                        else
+                        {
+                            node9 = "Medium";
+                        }
+                    }
+                    Isrfc5424 = false;
+
+                }
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        int griffith3 = Array.IndexOf(substrings, IteminWhat);
+                        node3 = substrings[griffith3 + 2];
+                        if (node3.Contains("\""))
+                        {
+                            node3 = node3.Replace("\"", "");
+                        }
+                    }
+
+
+
+                    if (IteminWhat == "processname")
+                    {
+                        node3 = audittype;
+                    }
+                    if (IteminWhat == "Description")
+                    {
+                        node3 = descobjects;
+                    }
+                    if (IteminWhat == "ClusterInfo")
+                    {
+                        node3 = clusterobjects;
+                    }
+                    if (IteminWhat == "hostname")
+                    {
+                        node3 = hostname;
+                    }
+                    // This uses Contains rather than equality, so any name that includes this text
+                    // selects the raw message. Only trailing CR and LF characters are removed from
+                    // it.
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        // Message is the unmodified input, which still has its quotes, unlike
+                        // message.
+                        node3 = Message;                        
+                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());                       
+                    }  
+                }
+
+                if (IteminWhere != "N/A")
+                {
+                    if (message.Contains(IteminWhere))
+                    {
+                        int griffith4 = Array.IndexOf(substrings, IteminWhere);
+                        node4 = substrings[griffith4 + 2];                       
+                    }
+                    if (IteminWhere == "processname")
+                    {
+                        node4 = audittype;
+                    }
+                    if(IteminWhere == "Description")
+                    {
+                        node4 = descobjects;
+                    }
+
+                    if (IteminWhere == "ClusterInfo")
+                    {
+                        node4 = clusterobjects;
+                    }
+                    if (IteminWhere == "hostname")
+                    {
+                        node4 = hostname;
+                    }
+
+                    if (node4.Contains("\""))
+                    {
+                        node4 = node4.Replace("\"", "");
+                    }
+
+                }
+                if (IteminFrom != "N/A")
+                {
+                    if (message.Contains(IteminFrom))
+                    {
+                        int griffith6 = Array.IndexOf(substrings, IteminFrom);
+                        node5 = substrings[griffith6 + 2];
+                    }
+                    if (IteminFrom == "processname")
+                    {
+                        node5 = audittype;
+                    }
+                    if (IteminFrom == "Description")
+                    {
+                        node5 = descobjects;
+                    }
+
+                    if (IteminFrom == "ClusterInfo")
+                    {
+                        node5 = clusterobjects;
+                    }
+                    if (IteminFrom == "hostname")
+                    {
+                        node5 = hostname;
+                    }
+                    if (node5.Contains("\""))
+                    {
+                        node5 = node5.Replace("\"", "");
+                    }
+                }
+                if (IteminOperation != "N/A")
+                {
+                    if (message.Contains(IteminOperation))
+                    {
+                        int griffith7 = Array.IndexOf(substrings, IteminOperation);
+                        node6 = substrings[griffith7 + 2];
+                    }
+                    if (IteminOperation == "processname")
+                    {
+                        node6 = audittype;
+                    }
+                    if (IteminOperation == "Description")
+                    {
+                        node6 = descobjects;
+                    }
+
+                    if (IteminOperation == "ClusterInfo")
+                    {
+                        node6 = clusterobjects;
+                    }
+                    if (IteminOperation == "hostname")
+                    {
+                        node6 = hostname;
+                    }
+                    if (node6.Contains("\""))
+                    {
+                        node6 = node6.Replace("\"", "");
+                    }
+                }
+                if (IteminObjectName != "N/A")
+                {
+                    if (message.Contains(IteminObjectName))
+                    {
+                        int griffith8 = Array.IndexOf(substrings, IteminObjectName);
+                        node7 = substrings[griffith8 + 2];
+                    }
+                    if (IteminObjectName == "processname")
+                    {
+                        node7 = audittype;
+                    }
+                    if (IteminObjectName == "Description")
+                    {
+                        node7 = descobjects;
+                    }
+
+                    if (IteminObjectName == "ClusterInfo")
+                    {
+                        node7 = clusterobjects;
+                    }
+                    if (IteminObjectName == "hostname")
+                    {
+                        node7 = hostname;
+                    }
+                    if (node7.Contains("\""))
+                    {
+                        node7 = node7.Replace("\"", "");
+                    }
+                }
+                if (ItmeinObjectType != "N/A")
+                {
+                    if (message.Contains(ItmeinObjectType))
+                    {
+                        int griffith9 = Array.IndexOf(substrings, ItmeinObjectType);
+                        node8 = substrings[griffith9 + 2];
+                    }
+                    if (ItmeinObjectType == "processname")
+                    {
+                        node8 = audittype;
+                    }
+                    if (ItmeinObjectType == "Description")
+                    {
+                        node8 = descobjects;
+                    }
+
+                    if (ItmeinObjectType == "ClusterInfo")
+                    {
+                        node8 = clusterobjects;
+                    }
+                    if (ItmeinObjectType == "hostname")
+                    {
+                        node8 = hostname;
+                    }
+                    if (node8.Contains("\""))
+                    {
+                        node8 = node8.Replace("\"", "");
+                    }
+                }
+
+            }
+            catch (Exception)
+            {
+               
+            }
+        }
+
+        /// <summary>
+        /// Same flow as the Cohesity parser, but the fields are read from the text after "[Log
+        /// ID]", and keys are bracketed labels instead of separate tokens.
+        /// </summary>
+        public void ParseJsonOutPutMessageForEndpointProtectorDevice(string message, string Message)
+        {
+            try
+            {
+                node1 = "";
+                node2 = "";
+                node3 = "";
+                node4 = "";
+                node5 = "";
+                node6 = "";
+                node7 = "";
+                node8 = "";
+                node9 = "";
+
+                string jsonobjects="";
+                bool Isrfc5424 = false;
+                string rfc5545time="";
+                string[] words = message.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                string hostname;
+
+                try
+                {
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+                    if (words[0].Contains("<"))// RFC5424 Severity calculation
+                    {
+                        int pos1 = words[0].IndexOf('>', 0);
+                        string a = words[0].Substring(0, pos1);
+                        a = a.Remove(0, 1);
+                        node9 = GetSeverity(int.Parse(a));
+                        words[0] = words[0].Substring(pos1 + 1);
+                    }
+                    else
+                    {
+                        node9 = "Medium";
+                    }
+
+                    string rfc5545Check = words[0] + " " + words[1];
+                    if (rfc5545Check.Contains("\""))
+                    {
+                        rfc5545Check = rfc5545Check.Replace("\"", "");
+                    }
+                    DateTime dateTime = DateTime.Parse(rfc5545Check);
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+                    string[] monthList = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    System.Globalization.TextInfo ti = new System.Globalization.CultureInfo("en-US", false).TextInfo;
+                    string rfc5545Month = ti.ToTitleCase(words[0].ToLower());
+                    int rfc5545Monthint = Array.IndexOf(monthList, rfc5545Month) + 1;
+                    string rfc5545Monthstr = rfc5545Monthint.ToString("0#");
+                    rfc5545time = year + "-" + rfc5545Monthstr + "-" + words[1] + " " + words[2];
+                    Isrfc5424 = true;
+                    hostname = words[3];
+                }
+                catch (Exception)
+                {
+                    hostname = words[1];
+                }
+
+
+
+                // Quotes are stripped after the header tokens are taken, which keeps words
+                // unchanged.
+                if (message.Contains("\""))
+                {
+                    message = message.Replace("\"", "");
+                }
+                if (message.Contains("[Log ID]"))
+                {
+                    string EndSelector = "[Log ID]";
+                    int pos = message.IndexOf(EndSelector, 0) + EndSelector.Length;
+                    // Everything after "[Log ID]" up to the end of the message is treated as the
+                    // field list.
+                    jsonobjects = message.Substring(pos, (message.Length) - (pos));
+                    if (jsonobjects.Contains("\""))
+                    {
+                        jsonobjects = jsonobjects.Replace("\"", "");
+                    }
+                    jsonobjects = jsonobjects.Trim();
+                }
+
+                // Splitting is by Seperator only, so each piece holds a whole "[Key] value" pair,
+                // spaces included.
+                string[] substrings = jsonobjects.Split(new string[] {Seperator}, StringSplitOptions.RemoveEmptyEntries);
+                if (ItemInWho != "N/A")
+                {
+                    if (message.Contains(ItemInWho))
+                    {
+                        // This rewrites the field itself, so the bracketed form persists for later
+                        // messages. The "[" check prevents wrapping it twice.
+                        if (!ItemInWho.Contains("["))
+                        {
+                            ItemInWho = "[" + ItemInWho + "]";
+                        }
+                        // The first piece containing the label is used, and the value is the rest
+                        // of that piece. For example, "[User] bob" gives "bob". If no piece
+                        // matches, the index is -1, indexing throws, and parsing stops.
+                        int griffith = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWho));
+                        int pos1 = substrings[griffith].IndexOf(ItemInWho, 0);
+                        string temp = substrings[griffith].Substring(pos1 + ItemInWho.Length);
+                        temp = temp.Trim();
+                        node1 = temp;
+                    }
+                    // This runs after any bracketing above, so it matches only when the field was
+                    // left as plain "hostname".
+                    if (ItemInWho == "hostname")
+                    {
+                        node1 = hostname;
+                    }
+                    if (node1.Contains("\""))
+                    {
+                        node1 = node1.Replace("\"", "");
+                    }
+                }
+                if (IteminWhen != "N/A")
+                {
+                    if (IteminWhen == "Timestamp")
+                    {
+                        node2 = substrings[0];
+                    }
+                    // Unlike the other fields here, When is looked up as a whole token two places
+                    // after its key, using the same rule as the Cohesity parser.
+                    if (message.Contains(IteminWhen))
+                    {
+                        int griffith2 = Array.IndexOf(substrings, IteminWhen);
+                        node2 = substrings[griffith2 + 2];
+                    }
+                    // A parsed header time always overrides the value found in the body.
+                    if (Isrfc5424) // Set time to rfc5424
+                    {
+                        node2 = rfc5545time;
+                    }
+
+                    if (node2.Contains("\""))
+                    {
+                        node2 = node2.Replace("\"", "");
+                    }
+                    // Severity is recomputed only for headers that did not parse, and only when
+                    // IteminWhen is configured.
+                    if (!Isrfc5424) // message send from rfc3164
+                    {
+                        if (words[0].Contains("<"))// RFC5424 Severity calculation
+                        {
+                            if (words[0].Contains("\""))
+                            {
+                                words[0] = words[0].Replace("\"", "");
+                            }
+                            int pos1 = words[0].IndexOf('>', 0);
+                            string a1 = words[0].Substring(0, pos1);
+                            a1 = a1.Remove(0, 1);
+                            node9 = GetSeverity(int.Parse(a1));
+                            words[0] = words[0].Substring(pos1 + 1);
+                        }
+                        else
+                        {
+                            node9 = "Medium";
+                        }
+                    }
+                    Isrfc5424 = false;
+
+                }
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        // The field is rewritten to its bracketed form and persists, as with
+                        // ItemInWho.
+                        if (!IteminWhat.Contains("["))
+                        {
+                            IteminWhat = "[" + IteminWhat + "]";
+                        }
+                        int griffith3 = Array.FindIndex(substrings, 0, element => element.Contains(IteminWhat));
+                        int pos1 = substrings[griffith3].IndexOf(IteminWhat, 0);
+                        string temp = substrings[griffith3].Substring(pos1 + IteminWhat.Length);
+                        temp = temp.Trim();
+                        node3 = temp;
+                        if (node3.Contains("\""))
+                        {
+                            node3 = node3.Replace("\"", "");
+                        }
+                    }
+
+
+
+                    if (IteminWhat == "hostname")
+                    {
+                        node3 = hostname;
+                    }
+                    // Contains selects the raw, quote-preserving message for any name that
+                    // includes this text. Trailing newline characters are trimmed.
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        node3 = Message;
+                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    }
+                }
+
+                if (IteminWhere != "N/A")
+                {
+                    if (message.Contains(IteminWhere))
+                    {
+                        // The bracketed form is stored back into the field, which affects every
+                        // later message.
+                        if (!IteminWhere.Contains("["))
+                        {
+                            IteminWhere = "[" + IteminWhere + "]";
+                        }
+                        int griffith4 = Array.FindIndex(substrings, 0, element => element.Contains(IteminWhere));
+                        int pos1 = substrings[griffith4].IndexOf(IteminWhere, 0);
+                        string temp = substrings[griffith4].Substring(pos1 + IteminWhere.Length);
+                        temp = temp.Trim();
+                        node4 = temp;
+                    }
+                    if (IteminWhere == "hostname")
+                    {
+                        node4 = hostname;
+                    }
+
+                    if (node4.Contains("\""))
+                    {
+                        node4 = node4.Replace("\"", "");
+                    }
+
+                }
+                if (IteminFrom != "N/A")
+                {
+                    if (message.Contains(IteminFrom))
+                    {
+                        if (!IteminFrom.Contains("["))
+                        {
+                            IteminFrom = "[" + IteminFrom + "]";
+                        }
+                        // This follows the same rules as the other bracketed lookups: first
+                        // matching piece, remaining text trimmed, and an exception if no piece
+                        // matches.
+                        int griffith6 = Array.FindIndex(substrings, 0, element => element.Contains(IteminFrom));
+                        int pos1 = substrings[griffith6].IndexOf(IteminFrom, 0);
+                        string temp = substrings[griffith6].Substring(pos1 + IteminFrom.Length);
+                        temp = temp.Trim();
+                        node5 = temp;
+                    }
+                    if (IteminFrom == "hostname")
+                    {
+                        node5 = hostname;
+                    }
+                    if (node5.Contains("\""))
+                    {
+                        node5 = node5.Replace("\"", "");
+                    }
+                }
+                if (IteminOperation != "N/A")
+                {
+                    if (message.Contains(IteminOperation))
+                    {
+                        // The stored field keeps the brackets added here.
+                        if (!IteminOperation.Contains("["))
+                        {
+                            IteminOperation = "[" + IteminOperation + "]";
+                        }
+                        int griffith7 = Array.FindIndex(substrings, 0, element => element.Contains(IteminOperation));
+                        int pos1 = substrings[griffith7].IndexOf(IteminOperation, 0);
+                        string temp = substrings[griffith7].Substring(pos1 + IteminOperation.Length);
+                        temp = temp.Trim();
+                        node6 = temp;
+                    }
+                    if (IteminOperation == "hostname")
+                    {
+                        node6 = hostname;
+                    }
+                    if (node6.Contains("\""))
+                    {
+                        node6 = node6.Replace("\"", "");
+                    }
+                }
+                if (IteminObjectName != "N/A")
+                {
+                    if (message.Contains(IteminObjectName))
+                    {
+                        // The stored field keeps the brackets added here.
+                        if (!IteminObjectName.Contains("["))
+                        {
+                            IteminObjectName = "[" + IteminObjectName + "]";
+                        }
+                        int griffith8 = Array.FindIndex(substrings, 0, element => element.Contains(IteminObjectName));
+                        int pos1 = substrings[griffith8].IndexOf(IteminObjectName, 0);
+                        string temp = substrings[griffith8].Substring(pos1 + IteminObjectName.Length);
+                        temp = temp.Trim();
+                        node7 = temp;
+                    }
+                    if (IteminObjectName == "hostname")
+                    {
+                        node7 = hostname;
+                    }
+                    if (node7.Contains("\""))
+                    {
+                        node7 = node7.Replace("\"", "");
+                    }
+                }
+                if (ItmeinObjectType != "N/A")
+                {
+                    if (message.Contains(ItmeinObjectType))
+                    {
+                        // The stored field keeps the brackets added here.
+                        if (!ItmeinObjectType.Contains("["))
+                        {
+                            ItmeinObjectType = "[" + ItmeinObjectType + "]";
+                        }
+                        int griffith9 = Array.FindIndex(substrings, 0, element => element.Contains(ItmeinObjectType));
+                        int pos1 = substrings[griffith9].IndexOf(ItmeinObjectType, 0);
+                        string temp = substrings[griffith9].Substring(pos1 + ItmeinObjectType.Length);
+                        temp = temp.Trim();
+                        node8 = temp;
+                    }
+                    if (ItmeinObjectType == "hostname")
+                    {
+                        node8 = hostname;
+                    }
+                    if (node8.Contains("\""))
+                    {
+                        node8 = node8.Replace("\"", "");
+                    }
+                }
+
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+    }
+}

@@ -1,0 +1,451 @@
+using ConnectorInterfaces;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+
+namespace Clouds
+{
+    public partial class SecureTCP : IConnector
+    {
+        public const Int32 nLimitRecords = 1000;
+        public const Int32 nLimitFiles = 1000;
+        private System.String strstartTime;
+        private bool m_bContinueAudit;
+        private Int32 m_iJSONFileCount;
+        private System.String lAuthenticationString;
+        private System.String lEndPointName;
+        private System.String lLogPath;
+        private System.String lRequestType;
+        private System.String m_TempFolderPath;
+        public System.String AuthenticationString { get; set; }
+        public System.String ComponentName { get; set; }
+        private String CloudComponentName;
+        public System.String ErrorString { get; set; }
+        public System.String RefreshToken { get; set; }
+        public System.String EndPointName { get; set; }
+        public System.String LogPath { get; set; }
+        public System.String RequestType { get; set; }
+        public System.String HeaderName { get; set; }
+        public System.String HeaderKeyValue { get; set; }
+        public System.String ParameterName { get; set; }
+        public System.String ParameterKeyValue { get; set; }
+        public event Action<String> StopNotification;
+        String OutFolderPath;
+        String OutPutFolderPath;
+        String MessageType;
+        String PortNumber;
+        String CertificatePath;
+        String CertificatePassword;
+        String Seperator;
+        List<String> ObjNames;
+        System.Net.Sockets.UdpClient receivingUdpClient;
+        String receivedMessage;
+        String strSysLogMessage;
+        String SyslogFolderPath;
+        String ItemInWho, IteminWhen, IteminWhat, IteminWhere, IteminFrom, IteminOperation, IteminObjectName, ItmeinObjectType;
+        String node1, node2, node3, node4, node5, node6, node7, node8, node9;
+        List<String> AllColumnListItems;
+        String year;
+        Chilkat.Socket listenSocket;
+        public System.Boolean StartAudit(System.String outFolderPath)
+        {
+            this.ErrorString = "Error: Unknown";
+            // Drops the last 7 characters of the output path to get the parent folder, so a
+            // 20-character path keeps its first 13. The timestamp file, DeviceName.dat and
+            // UserDetails.txt are all read from that folder.
+            String str1 = outFolderPath.Substring(0, outFolderPath.Length - 7);
+            str1 = str1 + "ConnectorTimeStamp.txt";
+            OutFolderPath = outFolderPath;
+            OutPutFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
+            MessageType = EndPointName;
+
+
+            // Each value is wrapped in a tag, and the offset is the opening tag's length:
+            // "<PortNumber>" is 12 characters, so "<PortNumber>6514</PortNumber>" yields "6514".
+            // If the closing tag is missing, IndexOf returns -1, the length goes negative and
+            // Substring throws here, before any try block.
+            PortNumber = AuthenticationString.Substring(12, (AuthenticationString.IndexOf("</PortNumber>")) - 12);
+            // 17 is the length of "<CertificatePath>".
+            CertificatePath = LogPath.Substring(17, (LogPath.IndexOf("</CertificatePath>")) - 17);
+            // 10 is the length of "<Password>".
+            CertificatePassword = RequestType.Substring(10, (RequestType.IndexOf("</Password>")) - 10);
+            // 11 is the length of "<Seperator>". This separator later splits labels from values in
+            // each message.
+            Seperator = HeaderName.Substring(11, (HeaderName.IndexOf("</Seperator>")) - 11);
+
+            try
+            {
+                Boolean timestampflag = false;
+                if (File.Exists(str1))
+                {
+                    strstartTime = File.ReadAllText(str1);
+                    strstartTime.Trim();
+                    DateTime dtstartTime;
+
+                    if (DateTime.TryParse(strstartTime, out dtstartTime))
+                    {
+                        // A stored timestamp is normalised to UTC in the same
+                        // "yyyy-MM-ddTHH:mm:ssZ" form as the one written below.
+                        strstartTime = dtstartTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
+                        timestampflag = true;
+                    }
+                }
+                else if (!File.Exists(str1) || timestampflag == false)
+                {
+                    strstartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
+                    File.WriteAllText(str1, strstartTime);
+                }
+
+                // This check runs after AuthenticationString has already been sliced above.
+                if (AuthenticationString == "")
+                {
+                    this.ErrorString = "Error: Got Null Authentication String";
+                    string TimeStamp1 = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                    string Message1 = "Data Collection failed on : " + TimeStamp1 + ".\n" + " Reason : Null Authentication String Encountered in Connector Section";
+                    WriteStatusintoRegistry(this.ComponentName, CloudComponentName, "AG_COMM", ComponentName, Message1);
+
+                    // DeleteFlag.txt is a marker left in the temp folder. It is written at most
+                    // once, because an existing flag is kept.
+                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                    {
+                        string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
+                        if (!System.IO.File.Exists(strPath))
+                        {
+                            System.IO.File.AppendAllText(strPath, "Delete");
+                        }
+                    }
+
+                    StopNotification(ComponentName);
+                    return false;
+                }
+
+                // This must run before any message is parsed. ParseJsonOutPutMessage indexes
+                // AllColumnListItems[0..2] and compares against the mapped item labels.
+                GetAllColumnList();
+
+                DateTime dt = DateTime.Now;
+                year = dt.Year.ToString();
+
+                try
+                {
+                    Chilkat.Rest rest = new Chilkat.Rest();
+
+                    Chilkat.Global glob = new Chilkat.Global();
+                    bool success = glob.UnlockBundle("YOUR_CHILKAT_UNLOCK_CODE");
+                    if (success != true)
+                    {
+                        this.ErrorString = "Error: Chilkat Licensing Error";
+                        string TimeStamp2 = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string Message2 = "Data Collection failed on : " + TimeStamp2 + ".\n" + " Reason : Rest Dependent Component Licensing Error";
+                        WriteStatusintoRegistry(this.ComponentName, CloudComponentName, "AG_COMM", ComponentName, Message2);
+
+                        if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                        {
+                            string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
+                            if (!System.IO.File.Exists(strPath))
+                            {
+                                System.IO.File.AppendAllText(strPath, "Delete");
+                            }
+                        }
+
+                        StopNotification(ComponentName);
+                        return false;
+                    }
+                    Chilkat.CertStore cs = new Chilkat.CertStore();
+                    success = cs.LoadPfxFile(this.CertificatePath, CertificatePassword);
+
+                    if (success != true)
+                    {
+                        this.ErrorString = "Certificate Password is incorrect.";
+                        string TimeStamp3 = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string Message3 = "Data Collection failed on : " + TimeStamp3 + ".\n" + " Reason :" + ErrorString;
+                        WriteStatusintoRegistry(this.ComponentName, CloudComponentName, "AG_COMM", ComponentName, Message3);
+
+                        if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                        {
+                            string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
+                            if (!System.IO.File.Exists(strPath))
+                            {
+                                System.IO.File.AppendAllText(strPath, "Delete");
+                            }
+                        }
+
+                        StopNotification(ComponentName);
+                        return false;
+                    }
+
+                    Chilkat.Socket listenSocket = new Chilkat.Socket();
+
+                    Int32 port = Convert.ToInt32(PortNumber);
+                    // Binds the configured port with a backlog of 25 pending connections.
+                    success = listenSocket.BindAndListen(port, 25);
+                    if (success != true)
+                    {
+                        return false;
+                    }
+                    while (true)
+                    {
+                        // Waits up to 20000 ms. A null result means no client arrived in that
+                        // time, and the loop simply waits again.
+                        Chilkat.Socket connectedSocket = listenSocket.AcceptNextConnection(20000);
+                        if (connectedSocket != null)
+                        {
+                            // Each accepted connection gets a temp folder name built from the
+                            // current tick count. The field is shared, so it always holds the name
+                            // from the most recent connection.
+                            m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+                            // Each connection is handled on its own thread, which lets the accept
+                            // loop return to listening straight away.
+                            System.Threading.Thread t1 = new System.Threading.Thread(Processsocket);
+                            t1.Start(connectedSocket);
+                        }
+                    }
+
+                }
+                catch (Exception e2)
+                {
+                    this.ErrorString = e2.ToString();
+                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                    {
+                        string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
+                        if (!System.IO.File.Exists(strPath))
+                        {
+                            System.IO.File.AppendAllText(strPath, "Delete");
+                        }
+                    }
+                    return false;
+                }
+            }
+            catch (Exception ex1)
+            {
+
+            }
+
+            return true;
+        }
+        public Boolean StopAudit()
+        {
+            m_bContinueAudit = false;
+            return true;
+        }
+        public void ParseJsonOutPutMessage(System.String message, System.String Message)
+        {
+            // The node fields are shared per instance. They are cleared on every call so that no
+            // values carry over from a previous message.
+            node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+            try
+            {
+                if (MessageType == "With Column")
+                {
+                    // Splits into at most 4 pieces, so the first three space-separated tokens (the
+                    // syslog date and time parts) are separated and the rest stays whole. For
+                    // example, "Jan 5 10:00:00 rest of line" gives "Jan", "5", "10:00:00" and
+                    // "rest of line".
+                    string[] Splitteditems = message.Split(new[] { ' ' }, 4);
+                    if (Splitteditems.Length == 4)
+                    {
+                        message = Splitteditems[3];
+                    }
+                    // Puts the first three column names in front of the date tokens, joined by the
+                    // separator. This lets the date fields be found by label, the same way as
+                    // every other field.
+                    string datetime = AllColumnListItems[0].ToString() + Seperator + Splitteditems[0] + " " + AllColumnListItems[1].ToString() + Seperator + Splitteditems[1] + " " + AllColumnListItems[2].ToString() + Seperator + Splitteditems[2] + " ";
+                    message = datetime + " " + message;
+                }
+
+                string FilePath = OutPutFolderPath + "\\DeviceName.dat";
+                string TempFilePath1 = OutPutFolderPath + "\\DeviceName_temp1.txt";
+                // The device file is copied to a temporary file and read from there, and the copy
+                // is deleted afterwards. A missing DeviceName.dat makes Copy throw, and the whole
+                // parse stops.
+                System.IO.File.Copy(FilePath, TempFilePath1, true);
+                string deviceName = "";
+                if (File.Exists(TempFilePath1))
+                {
+                    string[] arrLine = File.ReadAllLines(TempFilePath1);
+                    deviceName = arrLine[0];
+                    // NUL characters are removed so the name can match the exact device string
+                    // tested below.
+                    deviceName = deviceName.Replace("\0", "");
+                }
+                if (File.Exists(TempFilePath1))
+                {
+                    File.Delete(TempFilePath1);
+                }
+                string splitter = "";
+                if (MessageType == "With Column")
+                {
+                    splitter = " ";
+                }
+                else
+                {
+                    splitter = "*";
+                }
+                string[] messagedata = { splitter, Seperator };
+                // Splits on both the splitter and the separator with empty entries removed, so
+                // each label is followed by its value. With separator "=", "user=bob op=OPEN"
+                // becomes user, bob, op, OPEN, and the label "user" yields "bob".
+                string[] words = message.Split(messagedata, StringSplitOptions.RemoveEmptyEntries);
+                // The value "N/A" means this column is not mapped, and its node stays empty.
+                if (ItemInWho != "N/A")
+                {
+                    if (message.Contains(ItemInWho))
+                    {
+                        int index = Array.IndexOf(words, ItemInWho);
+                        node1 = words[index + 1];
+                    }
+                    if (deviceName == "Dell EMC Isilon")
+                    {
+                        string Domain = "";
+                        string UserDetailsPath = OutPutFolderPath + "\\UserDetails.txt";
+                        if (File.Exists(UserDetailsPath))
+                        {
+                            foreach (var lstLines in File.ReadAllLines(UserDetailsPath))
+                            {
+                                string ss2 = lstLines;
+                                ss2 = ss2.Replace("\0", "");
+                                // Each matching line holds the domain between the first ':' and
+                                // the following ','. For example, "bob:CORP,x" gives "CORP".
+                                // Matching is by substring, so a later matching line overwrites an
+                                // earlier one.
+                                if (ss2.Contains(node1))
+                                {
+                                    string line = ss2;
+                                    Domain = line.Substring(line.IndexOf(":") + 1);
+                                    Domain = Domain.Substring(0, Domain.IndexOf(","));
+                                }
+                            }
+                        }
+                        // If no domain was found, the user details file is regenerated through
+                        // UDP.GetUserInfo and searched once more.
+                        if (Domain == "")
+                        {
+                            UDP o1 = new UDP();
+                            o1.GetUserInfo(OutPutFolderPath);
+                            if (File.Exists(UserDetailsPath))
+                            {
+                                foreach (var lstLines in File.ReadAllLines(UserDetailsPath))
+                                {
+                                    string ss2 = lstLines;
+                                    ss2 = ss2.Replace("\0", "");
+                                    if (ss2.Contains(node1))
+                                    {
+                                        string line = ss2;
+                                        Domain = line.Substring(line.IndexOf(":") + 1);
+                                        Domain = Domain.Substring(0, Domain.IndexOf(","));
+                                    }
+                                }
+                            }
+                        }
+                        // For this device the who column reports the domain instead of the user
+                        // name. It is empty if neither lookup found a match.
+                        node1 = Domain;
+                    }
+                }
+                if (IteminWhen != "N/A")
+                {
+                    if (message.Contains(IteminWhen))
+                    {
+                        int index = Array.IndexOf(words, IteminWhen);
+                        node2 = words[index + 1];
+                    }
+                    else
+                    {
+                        // If the when label is absent, the first token is taken as the time.
+                        node2 = words[0];
+                    }
+                    // A leading syslog priority such as "<134>Jan" is removed. The number 134 is
+                    // passed to GetSeverity to fill node9, and node2 becomes "Jan". A non-numeric
+                    // value inside the brackets makes int.Parse throw.
+                    if (node2.Contains("<"))
+                    {
+                        int stringcut = node2.IndexOf('>', 0);
+                        string ss = node2.Substring(0, stringcut);
+                        ss = ss.Remove(0, 1);
+                        node9 = GetSeverity(int.Parse(ss));
+                        node2 = node2.Remove(0, stringcut + 1);
+                    }
+                }
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        int index = Array.IndexOf(words, IteminWhat);
+                        node3 = words[index + 1];
+                    }
+                    // The label CompleteSysLogMessage sends the whole raw Message to the what
+                    // column. This replaces any token-based value.
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        node3 = Message;
+                    }
+                }
+                if (IteminWhere != "N/A")
+                {
+                    if (message.Contains(IteminWhere))
+                    {
+                        int index = Array.IndexOf(words, IteminWhere);
+                        node4 = words[index + 1];
+                    }
+                }
+                if (IteminFrom != "N/A")
+                {
+                    if (message.Contains(IteminFrom))
+                    {
+                        int index = Array.IndexOf(words, IteminFrom);
+                        node5 = words[index + 1];
+                    }
+                }
+                if (IteminOperation != "N/A")
+                {
+                    if (message.Contains(IteminOperation))
+                    {
+                        int index = Array.IndexOf(words, IteminOperation);
+                        node6 = words[index + 1];
+                    }
+                    if (deviceName == "Dell EMC Isilon")
+                    {
+                        // For this device, an OPEN on a message that also mentions CREATED is
+                        // reported as CREATED.
+                        if (node6 == "OPEN" && message.Contains("CREATED"))
+                        {
+                            node6 = "CREATED";
+                        }
+                    }
+                }
+                if (IteminObjectName != "N/A")
+                {
+                    if (message.Contains(IteminObjectName))
+                    {
+                        int index = Array.IndexOf(words, IteminObjectName);
+                        node7 = words[index + 1];
+                    }
+                }
+                if (ItmeinObjectType != "N/A")
+                {
+                    if (message.Contains(ItmeinObjectType))
+                    {
+                        int index = Array.IndexOf(words, ItmeinObjectType);
+                        node8 = words[index + 1];
+                    }
+                    if (deviceName == "Dell EMC Isilon")
+                    {
+                        // For this device, any message containing "DIR" is given the object type
+                        // "Folder", whatever token was found.
+                        if (message.Contains("DIR"))
+                        {
+                            node8 = "Folder";
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+    }
+}

@@ -1,0 +1,387 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using System.IO;
+using Microsoft.Win32;
+using Chilkat;
+using ConnectorInterfaces;
+
+namespace Clouds
+{
+    public partial class TCP : IConnector
+    {
+        public void ParseLogsFiles()
+        {
+            string FinalMessageToBeWritten = "";
+            JsonObject jsonObject = new JsonObject();
+
+            // "With Column" lines are parsed directly. "Without Column" lines first get column
+            // names added by ParseJsonOutputMessageWithColumnName.
+            if (MessageType == "With Column")
+            {
+
+                string AllLogFilesFolderpath = OutPutFolderPath + "Logs";
+                foreach (string FilePath in Directory.EnumerateFiles(AllLogFilesFolderpath, "*.txt"))
+                {
+                    string[] AllLines = File.ReadAllLines(FilePath);
+
+                    foreach (string Message in AllLines)
+                    {
+                        ParseJsonOutPutMessage(Message, Message);
+                        FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                        jsonObject.Load(FinalMessageToBeWritten);
+                        jsonObject.EmitCompact = false;
+                        // A new tick-named folder is built for every event. The write below relies
+                        // on the catch to create that folder when it does not exist yet.
+                        m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+                        string tempfilepath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                        string path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                        try
+                        {
+                            System.IO.File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
+                        }
+                        catch (Exception e)
+                        {
+                            m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                            {
+                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                            }
+                            // The counter is reset when it is a multiple of 1000, so the file
+                            // index restarts in each new folder.
+                            if (m_iJSONFileCount % 1000 == 0)
+                            {
+                                m_iJSONFileCount = 0;
+                            }
+                            tempfilepath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                            path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                            System.IO.File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
+                        }
+
+                        try
+                        {
+                            // The event is written as .txt first and then renamed to .json, so a
+                            // collector watching for .json files never sees a partly written file.
+                            // A failed rename is ignored and leaves the .txt file behind.
+                            if (!(File.Exists(path)))
+                            {
+                                File.Move(tempfilepath, path);
+                            }
+                        }
+                        catch (Exception)
+                        {
+
+                        }
+
+                        m_iJSONFileCount++;
+                        // When the counter reaches 999, a DeleteFlag.txt marker is added to the
+                        // current folder.
+                        if (m_iJSONFileCount == 999)
+                        {
+
+                            string Flagpath = m_TempFolderPath + "\\DeleteFlag.txt";
+                            System.IO.File.AppendAllText(Flagpath, "Delete");
+                        }
+                        {
+                            DateTime myDateTime = DateTime.Now;
+
+                            string format = myDateTime.ToString("MM/dd/yyyy HH:mm:ss");
+                            string Text_Collection_Success = "Data Collection Successful on : " + format;
+                            // The collection status and timestamp are written after every event,
+                            // not once per file.
+                            WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, Text_Collection_Success);
+                            WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", format);
+                        }
+
+                    }
+                    // The source log file is deleted only after all its lines have been processed.
+                    // An exception before this point leaves the file in place to be read again.
+                    System.IO.File.Delete(FilePath);
+                }
+            }
+            else if (MessageType == "Without Column")
+            {
+                string AllLogFilesFolderpath = OutPutFolderPath + "Logs";
+                foreach (string FilePath in Directory.EnumerateFiles(AllLogFilesFolderpath, "*.txt"))
+                {
+                    string[] AllLines = File.ReadAllLines(FilePath);
+
+                    foreach (string Message in AllLines)
+                    {
+                        string MessageWithColumnHeader = ParseJsonOutputMessageWithColumnName(Message);
+                        // An empty result means the column names could not be added. The fields
+                        // are then not re-parsed, and the values from the previous line are
+                        // written again.
+                        if (MessageWithColumnHeader != "")
+                        {
+                            ParseJsonOutPutMessage(MessageWithColumnHeader, Message);
+                        }
+                        FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                        jsonObject.Load(FinalMessageToBeWritten);
+                        jsonObject.EmitCompact = false;
+                        // This branch writes into the existing m_TempFolderPath and does not
+                        // create a new folder.
+                        string tempfilepath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                        string path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                        System.IO.File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
+                        try
+                        {
+                            if (!(File.Exists(path)))
+                            {
+                                File.Move(tempfilepath, path);
+                            }
+                        }
+                        catch (Exception)
+                        {
+
+                        }
+
+
+                        m_iJSONFileCount++;
+                        if (m_iJSONFileCount == 999)
+                        {
+
+                            string Flagpath = m_TempFolderPath + "\\DeleteFlag.txt";
+                            System.IO.File.AppendAllText(Flagpath, "Delete");
+                        }
+                        
+                        string format = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string Text_Collection_Success = "Data Collection Successful on : " + format;
+                        WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, Text_Collection_Success);
+                        WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", format);
+                    }
+                    System.IO.File.Delete(FilePath);
+                }
+
+            }
+        }
+    
+        public void ParseJsonOutPutMessage(string message, string Message)
+        {
+            // All nine fields are cleared first, so a field that is not found in this line stays
+            // empty and no value carries over from the previous line.
+            node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+            try
+            {
+                if (MessageType == "With Column")
+                {
+                    // A limit of 4 keeps the rest of the line in the fourth part. The first three
+                    // space-separated tokens are then relabelled with the first three configured
+                    // column names so they can be found by label like the rest.
+                    string[] readText = message.Split(new string[] { " " }, 4, StringSplitOptions.None);
+                    if (readText.Length == 4)
+                    {
+                        message = readText[3];
+                    }
+                    var Seg = AllColumnListItems[0] + Seperator + readText[0] + " " + AllColumnListItems[1] + Seperator + readText[1] + " " + AllColumnListItems[2] + Seperator + readText[2] + " ";
+                    message = Seg + " " + message;
+                }
+                string temp_device = OutPutFolderPath + "\\DeviceName.dat";
+                string temp_device1 = OutPutFolderPath + "\\DeviceName_temp1.txt";
+                // The device name is read from a copy of the file, and the copy is deleted
+                // afterwards. Only the first line is used, with NUL characters removed.
+                File.Copy(temp_device, temp_device1, true);
+                String device_name = "";
+                if (File.Exists(temp_device1))
+                {
+                    String[] Tempdevicename = System.IO.File.ReadAllLines(temp_device1);
+                    device_name = Tempdevicename[0];
+                    device_name = device_name.Replace("\0", "");
+                }
+                if (File.Exists(temp_device1))
+                {
+                    File.Delete(temp_device1);
+                }
+                string[] message1;
+                String Seperator2 = "";
+                if (MessageType == "With Column")
+                {
+                    Seperator2 = " ";
+                }
+                else
+                {
+                    Seperator2 = "*";
+                }
+                // Tokens are split on both the configured separator and a space or asterisk,
+                // depending on the message type. Empty entries are dropped, so runs of separators
+                // do not create blank tokens.
+                string[] SeperatorSplitter = { Seperator2, Seperator };
+                message1 = message.Split(SeperatorSplitter, StringSplitOptions.RemoveEmptyEntries);
+
+                if (ItemInWho != "N/A")
+                {
+                    if (message.Contains(ItemInWho))
+                    {
+                        // Array.IndexOf needs a split token equal to the label, while Contains
+                        // only needs the label somewhere in the text. The value is taken as the
+                        // token right after the label.
+                        int index = Array.IndexOf(message1, ItemInWho);
+                        node1 = message1[index + 1];
+
+                    }
+                    // For this one storage product, the raw who-token is replaced by a service
+                    // user name found in UserDetails.txt. The lookup takes the text between the
+                    // first ':' and the next ','.
+                    if (device_name == "Dell EMC Isilon")
+                    {
+
+                        string serviceuser = "";
+                        string Temppath = OutPutFolderPath + "\\UserDetails.txt";
+
+                        if (File.Exists(Temppath))
+                        {
+                            string[] temoCompleteMessage = System.IO.File.ReadAllLines(Temppath);
+                            foreach (string newstring in temoCompleteMessage)
+                            {
+                                string tempMessage1 = newstring;
+                                tempMessage1 = tempMessage1.Replace("\0", "");
+
+                                if (tempMessage1.Contains(node1))
+                                {
+                                    string FinalRequiredMessage = tempMessage1;
+                                    serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
+                                    serviceuser = serviceuser.Substring(0, serviceuser.IndexOf(","));
+                                }
+                            }
+                        }
+                        // If no match is found, user details are fetched again into the same file
+                        // and the search is repeated once. When both searches fail, node1 ends up
+                        // empty.
+                        if (serviceuser == "")
+                        {
+                            Clouds.UDP userDetails = new UDP();
+                            userDetails.GetUserInfo(OutPutFolderPath);
+                            if (File.Exists(Temppath))
+                            {
+                                string[] temoCompleteMessage = System.IO.File.ReadAllLines(Temppath);
+                                foreach (string newstring in temoCompleteMessage)
+                                {
+                                    string tempMessage1 = newstring;
+                                    tempMessage1 = tempMessage1.Replace("\0", "");
+
+                                    if (tempMessage1.Contains(node1))
+                                    {
+                                        string FinalRequiredMessage = tempMessage1;
+                                        serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
+                                        serviceuser = serviceuser.Substring(0, serviceuser.IndexOf(","));
+                                    }
+                                }
+                            }
+                        }
+                        node1 = serviceuser;
+
+                    }
+                }
+                if (IteminWhen != "N/A")
+                {
+                    if (message.Contains(IteminWhen))
+                    {
+                        int index = Array.IndexOf(message1, IteminWhen);
+                        node2 = message1[index + 1];
+
+                    }
+                    else
+                    {
+                        // With no when-label present, the first token is used as the timestamp.
+                        node2 = message1[0];
+                    }
+
+                    // A leading "<n>" prefix is a syslog priority. For example, "<14>Jan" gives
+                    // severity from GetSeverity(14) and leaves "Jan" as the time.
+                    if (node2.Contains("<"))
+                    {
+                        int IsLessthanpresent = node2.IndexOf('>', 0);
+                        string sub = node2.Substring(0, IsLessthanpresent);
+                        sub = sub.Remove(0, 1);
+                        node9 = GetSeverity(Int32.Parse(sub));
+                        node2 = node2.Remove(0, IsLessthanpresent + 1);
+                    }
+                }
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        int index = Array.IndexOf(message1, IteminWhat);
+                        node3 = message1[index + 1];
+
+                    }
+                    // When the what-item is CompleteSysLogMessage, the unmodified original line is
+                    // stored as the what-value instead of a single token, with trailing newline
+                    // characters trimmed.
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        node3 = Message;
+                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    }
+                }
+
+                if (IteminWhere != "N/A")
+                {
+                    if (message.Contains(IteminWhere))
+                    {
+                        int index = Array.IndexOf(message1, IteminWhere);
+                        node4 = message1[index + 1];
+                    }
+                }
+                if (IteminFrom != "N/A")
+                {
+                    if (message.Contains(IteminFrom))
+                    {
+                        int index = Array.IndexOf(message1, IteminFrom);
+                        node5 = message1[index + 1];
+                    }
+                }
+
+                if (IteminOperation != "N/A")
+                {
+                    if (message.Contains(IteminOperation))
+                    {
+                        int index = Array.IndexOf(message1, IteminOperation);
+                        node6 = message1[index + 1];
+                    }
+                    if (device_name == "Dell EMC Isilon")
+                    {
+                        // An OPEN operation on a line that also mentions CREATED is reported as
+                        // CREATED.
+                        if (node6 == "OPEN" && message.Contains("CREATED"))
+                        {
+                            node6 = "CREATED";
+
+                        }
+                    }
+                }
+
+                if (IteminObjectName != "N/A")
+                {
+                    if (message.Contains(IteminObjectName))
+                    {
+                        int index = Array.IndexOf(message1, IteminObjectName);
+                        node7 = message1[index + 1];
+                    }
+                }
+                if (ItmeinObjectType != "N/A")
+                {
+                    if (message.Contains(ItmeinObjectType))
+                    {
+                        int index = Array.IndexOf(message1, ItmeinObjectType);
+                        node8 = message1[index + 1];
+                    }
+                    if (device_name == "Dell EMC Isilon")
+                    {
+                        // Any line containing DIR is reported with the object type Folder.
+                        if (message.Contains("DIR"))
+                        {
+                            node8 = "Folder";
+
+                        }
+                    }
+                }
+
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}

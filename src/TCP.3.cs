@@ -1,0 +1,683 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using ConnectorInterfaces;
+using Chilkat;
+using System.Xml;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using Formatting = Newtonsoft.Json.Formatting;
+
+namespace Clouds
+{
+    public partial class TCP : IConnector
+    {
+        /// <summary>
+        /// Builds one audit record from a raw syslog line. Each field is written as "label=value"
+        /// followed by "*", and labels come from AllColumnListItems by position, so that list needs
+        /// at least 11 entries for the vmware path. An empty string means the line was skipped or
+        /// the device type could not be read.
+        /// </summary>
+        public string ParseJsonOutputMessageWithColumnName(string message)
+        {
+            // The device type is read from a copy of DeviceName.dat, not from the file itself. The
+            // copy is deleted again after the read.
+            string FileToCopy = OutPutFolderPath + "\\DeviceName.dat";
+            string NewCopy = OutPutFolderPath + "\\DeviceName_temp.txt";
+            string DeviceName = "";
+
+            try
+            {
+                // The last argument lets an old temp copy be overwritten.
+                System.IO.File.Copy(FileToCopy, NewCopy, true);
+                if (System.IO.File.Exists(NewCopy))
+                {
+                    string[] txttext = System.IO.File.ReadAllLines(NewCopy);
+                    // Only the first line of the file counts. Any NUL characters are stripped so
+                    // that the comparisons with "vmware" and "Dell EMC Isilon" can match.
+                    DeviceName = txttext[0];
+                    DeviceName = DeviceName.Replace("\0", "");
+                }
+            }
+            catch (Exception ex)
+            {
+
+                // If the file is missing, empty or locked, the whole message is dropped, and the
+                // temp copy is not deleted on this path.
+                return "";
+            }
+            if (System.IO.File.Exists(NewCopy))
+            {
+                File.Delete(NewCopy);
+            }
+
+            string lastItem = "";
+            string parse_Columns_By_Seperator = "";
+            try
+            {
+                // The comparison is exact and case-sensitive, so any other spelling falls through
+                // to the generic separator parser below.
+                if (DeviceName == "vmware")
+                {
+                    if (message.Contains(" Event "))
+                    {
+                        string[] lines = Regex.Split(message, Environment.NewLine);
+                        // Trailing CR/LF characters are removed so that the last space-separated
+                        // token, used below as the object type or name, has no newline attached.
+                        message = message.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        string[] message_line = Regex.Split(message, Environment.NewLine);
+                        if (message.Contains(" Event "))
+                        {
+                            // Only these three markers go to the inline parser. Other vmware
+                            // events that contain " vpxd " are handed to
+                            // ParseJsonOutPutMessageForvmwareDevice further down.
+                            if (message.Contains(" user=") || message.Contains(" logged ") || message.Contains(" unreachable"))
+                            {
+                                int itakeindexevent1 = message.IndexOf("Event");
+                                int it11 = message.IndexOf(' ', message.IndexOf(' ') + 1);
+                                // The split is capped at 10 parts, so Columns[9] keeps the rest of
+                                // the line intact. Columns[0..2] and [4], [6], [7] are fixed
+                                // header positions, and a line with fewer than 9 tokens throws and
+                                // returns "".
+                                string[] Columns = message.Split(new[] { " " }, 10, StringSplitOptions.RemoveEmptyEntries);
+                                string CloumnsName = Columns[8].Replace("]", "");
+                                string itakeIndex2 = message.Substring(itakeindexevent1);
+                                int index = itakeIndex2.IndexOf(":");
+                                string itakeIndex = itakeIndex2.Substring(index + 2);
+                                string[] Columns_values = itakeIndex.Split(new[] { " " }, StringSplitOptions.None);
+                                if (CloumnsName == "Event" && itakeIndex.Contains("logged in "))
+                                {
+                                    CloumnsName = Columns_values[1];
+                                    int index1 = CloumnsName.IndexOf("@");
+                                    CloumnsName = CloumnsName.Substring(0, index1);
+                                    CloumnsName = AllColumnListItems[6] + "=" + CloumnsName;
+                                }
+
+                                // The header fields come first in a fixed order. Columns[6] and
+                                // Columns[7] are appended without labels, and the CloumnsName
+                                // entry ends the header.
+                                parse_Columns_By_Seperator = AllColumnListItems[0] + "=" + Columns[0] + "*" + AllColumnListItems[1]
+                                    + "=" + Columns[1] + "*" + AllColumnListItems[2] + "=" + Columns[2] + "*" + AllColumnListItems[3] + "="
+                                    + Columns[4] + "*" + Columns[6] + "*" + Columns[7] + "*" + CloumnsName + "*";
+
+                                // The branches are checked in order and the first match wins. A
+                                // body that contains both "starting" and "logged in" is treated as
+                                // a power event.
+                                if (itakeIndex.Contains("stopping") || itakeIndex.Contains("starting") || itakeIndex.Contains("suspended") || itakeIndex.Contains("resumed"))
+                                {
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + Columns_values[Columns_values.Length - 1] + "*";
+
+                                    // IndexOf("on") finds the first "on" anywhere, including
+                                    // inside words such as "configuration". The text before it
+                                    // becomes the operation.
+                                    int it4 = itakeIndex.IndexOf("on");
+                                    string itemAction = itakeIndex.Substring(0, it4);
+                                    itemAction = itemAction.Trim();
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction + "*";
+
+                                    int x3 = itakeIndex.IndexOf("on") + "on".Length;
+                                    int x4 = itakeIndex.IndexOf(" in ");
+                                    // The host name sits between the first "on" and " in ". If "
+                                    // in " is missing, the length is negative and Substring
+                                    // throws.
+                                    string devicehostname = itakeIndex.Substring(x3, x4 - x3);
+                                    devicehostname = devicehostname.Trim();
+                                    if (devicehostname.Contains("host "))
+                                    {
+                                        // This removes only the leading "host" keyword. The
+                                        // surrounding Trim calls drop the spaces on each side.
+                                        devicehostname = devicehostname.Remove(0, "host".Length);
+                                    }
+                                    devicehostname = devicehostname.Trim();
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + devicehostname + "*";
+
+                                    // Object name and type are taken from fixed positions counted
+                                    // from the end of the body (3rd and last from the end). This
+                                    // relies on the body ending in "... in <name> <x> <type>".
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 3] + "*";
+                                }
+                                else if (itakeIndex.Contains(" logged out ") || itakeIndex.Contains("logged in"))
+                                {
+                                    if (itakeIndex.Contains(" logged out "))
+                                    {
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=logged out" + "*";
+                                    }
+                                    if (itakeIndex.Contains(" logged in "))
+                                    {
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=logged in" + "*";
+                                    }
+
+
+                                    // The first two words of the body are kept as the operation,
+                                    // for example "User root@...".
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + Columns_values[0] + " " + Columns_values[1] + "*";
+                                }
+
+                                else if (itakeIndex.Contains(" reboot "))
+                                {
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=reboot" + "*";
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + Columns_values[4] + "*";
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + Columns_values[Columns_values.Length - 3] + "*";
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 1] + "*";
+                                }
+                                else if (itakeIndex.Contains(" shut down "))
+                                {
+                                    // Power-off failures have a different sentence layout, so
+                                    // their fields are cut out by keywords rather than taken from
+                                    // fixed positions.
+                                    if (itakeIndex.Contains(" Failed to power off the virtual machine"))
+                                    {
+
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=shut down" + "*";
+
+                                        int y1 = itakeIndex.IndexOf("cannot");
+                                        string itemAction_actionresults = itakeIndex.Substring(0, y1);
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
+
+                                        // IndexOf("the") matches the first occurrence, including
+                                        // inside other words. The object name is the text from
+                                        // there up to " on ".
+                                        int x66 = itakeIndex.IndexOf("the") + "the".Length;
+                                        int x14 = itakeIndex.IndexOf(" on ");
+                                        string itemAction_objectname = itakeIndex.Substring(x66, x14 - x66);
+                                        itemAction_objectname = itemAction_objectname.Trim();
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + itemAction_objectname + "*";
+
+                                        int x15 = itakeIndex.IndexOf("on") + "on".Length;
+                                        int x16 = itakeIndex.IndexOf(" in ");
+                                        string itemAction_objecttype = itakeIndex.Substring(x15, x16 - x15);
+                                        itemAction_objecttype = itemAction_objecttype.Trim();
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + itemAction_objecttype + "*";
+
+                                    }
+                                    else
+                                    {
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=shut down" + "*";
+
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + Columns_values[0] + " " + Columns_values[1] + "*";
+
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + Columns_values[Columns_values.Length - 3] + "*";
+
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 1] + "*";
+                                    }
+
+
+
+                                }
+                                else if (itakeIndex.Contains("Reconfigured"))
+                                {
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=Reconfigured" + "*";
+
+                                    int x22 = itakeIndex.IndexOf("Reconfigured") + "Reconfigured".Length;
+                                    int x8 = itakeIndex.IndexOf(" on ");
+                                    // The text between "Reconfigured" and " on " is kept with its
+                                    // surrounding spaces, because it is not trimmed.
+                                    string itemAction_actionresults = itakeIndex.Substring(x22, x8 - x22);
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + Columns_values[Columns_values.Length - 3] + "*";
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 1] + "*";
+
+
+
+                                }
+
+                                else if (itakeIndex.Contains("Renamed"))
+                                {
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=Renamed" + "*";
+
+                                    int x57 = itakeIndex.IndexOf("Renamed") + "Renamed".Length;
+                                    int x17 = itakeIndex.IndexOf(" from ");
+                                    string itemAction_actionresults = itakeIndex.Substring(x57, x17 - x57);
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
+
+                                    // IndexOf("to") matches the first "to" anywhere in the body,
+                                    // which may come before " in ". If it does, the length is
+                                    // negative and Substring throws.
+                                    int x18 = itakeIndex.IndexOf("to") + "to".Length;
+                                    int x19 = itakeIndex.IndexOf(" in ");
+                                    string itemAction_objecttype = itakeIndex.Substring(x18, x19 - x18);
+                                    itemAction_objecttype = itemAction_objecttype.Trim();
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + itemAction_objecttype + "*";
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 1] + "*";
+
+                                }
+                                else if (itakeIndex.Contains(" reset"))
+                                {
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=reset" + "*";
+
+                                    int x23 = itakeIndex.IndexOf("on");
+                                    string itemAction = itakeIndex.Substring(0, x23);
+                                    itemAction = itemAction.Trim();
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction + "*";
+
+                                    // Reset lines carry the name and type 5th and 3rd from the
+                                    // end, not 3rd and last like the other branches.
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + Columns_values[Columns_values.Length - 5] + "*";
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 3] + "*";
+                                }
+
+
+                                else if (itakeIndex.Contains(" unreachable"))
+                                {
+                                    // The remote logging target is the third word of the body. The
+                                    // object type is written as an empty value.
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=Remote logging" + "*";
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + Columns_values[2] + "*";
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=unreachable" + "*" + AllColumnListItems[10] + "=" + "*";
+                                }
+
+                                else if (itakeIndex.Contains("Permission"))
+                                {
+                                    // The text before the first "for" becomes the operation, and
+                                    // the text from there to " on " becomes the object name. The
+                                    // object type is fixed to "role".
+                                    int x22 = itakeIndex.IndexOf("for");
+                                    string itemAction = itakeIndex.Substring(0, x22);
+                                    itemAction = itemAction.Trim();
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
+
+
+                                    int x26 = itakeIndex.IndexOf("for") + "for".Length;
+                                    int x28 = itakeIndex.IndexOf(" on ");
+                                    string itemAction_objectname = itakeIndex.Substring(x26, x28 - x26);
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
+
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=role" + "*" + AllColumnListItems[10] + "= " + "*";
+                                }
+
+                                else if (itakeIndex.Contains("Account"))
+                                {
+                                    // The word after "was" and before " on " is the operation, for
+                                    // example "created" in "Account bob was created on host".
+                                    int x22 = itakeIndex.IndexOf("was") + "was".Length;
+                                    int x24 = itakeIndex.IndexOf(" on ");
+                                    string itemAction = itakeIndex.Substring(x22, x24 - x22);
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
+
+
+                                    x22 = itakeIndex.IndexOf("Account") + "Account".Length;
+                                    x24 = itakeIndex.IndexOf(" was ");
+                                    string itemAction_objectname = itakeIndex.Substring(x22, x24 - x22);
+                                    itemAction_objectname = itemAction_objectname.Trim();
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=Account" + "*" + AllColumnListItems[10] + "=" + " " + "*";
+                                }
+
+                                else if (itakeIndex.Contains("Password "))
+                                {
+                                    // The text between "was" and " for " is prefixed with
+                                    // "Password " to form the operation. The account name is read
+                                    // from after the lowercase word "account".
+                                    int x22 = itakeIndex.IndexOf("was") + "was".Length;
+                                    int x24 = itakeIndex.IndexOf(" for ");
+                                    string itemAction = itakeIndex.Substring(x22, x24 - x22);
+                                    itemAction = "Password " + itemAction;
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
+
+
+                                    x22 = itakeIndex.IndexOf("account") + "account".Length;
+                                    x24 = itakeIndex.IndexOf(" on ");
+                                    string itemAction_objectname = itakeIndex.Substring(x22, x24 - x22);
+                                    itemAction_objectname = itemAction_objectname.Trim();
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=User" + "*" + AllColumnListItems[10] + "=" + " " + "*";
+                                }
+
+                                else if (itakeIndex.Contains("enabled"))
+                                {
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=enabled" + "*";
+
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + Columns_values[0] + "*";
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + " " + "*" + AllColumnListItems[10] + "=" + " " + "*";
+                                }
+
+                                else if (itakeIndex.Contains("Firewall"))
+                                {
+                                    string firewall = "";
+                                    string input = itakeIndex;
+                                    // The pattern is non-greedy and matches single-quoted text.
+                                    // When there are several quoted parts, only the last one is
+                                    // kept.
+                                    Regex regex = new Regex(@"\'.*?\'");
+                                    MatchCollection m = regex.Matches(input);
+                                    foreach (var M in m)
+                                    {
+                                        firewall = M.ToString();
+                                    }
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + firewall + "*";
+
+
+                                    int x22 = itakeIndex.IndexOf(" set ");
+                                    // The end of the setting text is the first occurrence of the
+                                    // last word, which can appear earlier in the body. If it does,
+                                    // Substring throws and the partial header is returned.
+                                    int x24 = itakeIndex.IndexOf(Columns_values[Columns_values.Length - 1]);
+                                    string itemAction_actionresults = itakeIndex.Substring(x22, x24 - x22);
+                                    itemAction_actionresults = itemAction_actionresults.Trim();
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
+
+
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + "Firewall configuration" + "*" + AllColumnListItems[10] + "=" + " " + "*";
+                                }
+
+                                else
+                                {
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + Columns_values[0] + "*";
+
+                                    // "Creating" events return an empty string so they are not
+                                    // recorded, presumably because a matching "Created" line
+                                    // carries the result. That is an inference, not something the
+                                    // code shows.
+                                    if (Columns_values[0] == "Creating")
+                                    {
+                                        parse_Columns_By_Seperator = "";
+                                        return parse_Columns_By_Seperator;
+                                    }
+
+                                    if (Columns_values[0] == "Created")
+                                    {
+                                        int d3 = itakeIndex.IndexOf("Created") + "Created".Length;
+                                        int d4 = itakeIndex.IndexOf(" on ");
+                                        // The text between "Created" and " on " becomes the action
+                                        // result, untrimmed.
+                                        string itemActionResults = itakeIndex.Substring(d3, d4 - d3);
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemActionResults + "*";
+                                    }
+                                    else
+                                    {
+                                        parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "= " + "*";
+                                    }
+                                    parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + " " + "*" + AllColumnListItems[10] + "=" + " " + "*";
+
+
+                                }
+                                return parse_Columns_By_Seperator;
+
+
+                            }
+                        }
+                        // Events without the inline markers are only handled when they come from
+                        // vpxd. All other events yield "".
+                        if (message.Contains(" Event ") && message.Contains(" vpxd "))
+                        {
+                            parse_Columns_By_Seperator = ParseJsonOutPutMessageForvmwareDevice(message, message);
+                        }
+                        else
+                        {
+                            return "";
+                        }
+
+                    }
+                    else
+                    {
+                        return "";
+                    }
+
+                }
+
+
+                else
+                {
+                    string[] seperators = { " " };
+                    // For non-vmware devices, the first three space-separated tokens are the
+                    // header fields, and the fourth part keeps the rest of the line unsplit. A
+                    // message with fewer than three tokens throws and returns whatever was built
+                    // so far, which may be "".
+                    string[] ipeach_by_sep = message.Split(seperators, 4, StringSplitOptions.None);
+                    parse_Columns_By_Seperator = AllColumnListItems[0] + Seperator + ipeach_by_sep[0] + "*" + AllColumnListItems[1] + Seperator + ipeach_by_sep[1] + "*" + AllColumnListItems[2] + Seperator + ipeach_by_sep[2] + "*";
+                    foreach (var ipeach in ipeach_by_sep)
+                    {
+                        // Any part that contains Seperator is split further, and its pieces are
+                        // labelled starting from AllColumnListItems[3].
+                        if (ipeach.Contains(Seperator))
+                        {
+                            int countlista = AllColumnListItems.Count;
+                            string[] col = ipeach.Split(new[] { Seperator }, StringSplitOptions.None);
+                            lastItem = "";
+                            int countTemp = 3;
+
+                            for (int i = 0; i < col.Length; i++)
+                            {
+                                lastItem = AllColumnListItems[countTemp + i];
+
+                                if (DeviceName == "Dell EMC Isilon")
+                                {
+                                    // For "Dell EMC Isilon", an all-digit value at position 8 or
+                                    // 11 is dropped and the label index is moved back, so later
+                                    // values keep their labels. An empty piece also counts as
+                                    // all-digit and is dropped the same way.
+                                    if (((i == 8) && ((col[i]).All(char.IsDigit) == true)))
+                                    {
+                                        countTemp--;
+                                    }
+                                    else if (((i == 11) && ((col[i]).All(char.IsDigit) == true)))
+                                    { countTemp--; }
+                                    else
+                                    { parse_Columns_By_Seperator = parse_Columns_By_Seperator + lastItem + Seperator + col[i] + "*"; }
+
+                                }
+                                else
+                                { parse_Columns_By_Seperator = parse_Columns_By_Seperator + lastItem + Seperator + col[i] + "*"; }
+
+                            }
+                        }
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any failure returns the fields built up to that point, so the caller can receive
+                // a truncated record.
+                return parse_Columns_By_Seperator;
+            }
+
+            return parse_Columns_By_Seperator;
+        }
+        /// <summary>
+        /// Fills node1..node9 (who, when, what, where, from, operation, object name, object type,
+        /// severity) from a key=value syslog line. Each configured key name is looked up as a
+        /// token, and the token that follows it is used as the value. "N/A" turns a field off.
+        /// </summary>
+        public void ParseJsonOutPutMessageForFortiNetDevice(string message, string Message)
+        {
+            try
+            {
+                // Every field is reset first so that values from the previous message are never
+                // carried over when a key is absent.
+                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                string msg = "";
+                string user = "";
+                if (message.Contains("msg="))
+                {
+                    string stringToStartAt = "msg=";
+                    int startIndex = message.IndexOf(stringToStartAt, 0) + stringToStartAt.Length;
+                    // The value runs from after "msg=" to the next double quote, and the search
+                    // starts one character later so the opening quote is skipped. For example,
+                    // msg="a b" gives "a b" once the quotes are removed.
+                    int endIndex = message.IndexOf("\"", startIndex + 1);
+                    msg = message.Substring(startIndex, endIndex - startIndex);
+                    if (msg.Contains("\""))
+                    {
+                        msg = msg.Replace("\"", "");
+                    }
+                }
+                if (message.Contains("user="))
+                {
+                    string stringToStartAt = "user=";
+                    int startIndex = message.IndexOf(stringToStartAt, 0) + stringToStartAt.Length;
+                    int endIndex = message.IndexOf("\"", startIndex + 1);
+                    user = message.Substring(startIndex, endIndex - startIndex);
+                    if (user.Contains("\""))
+                    {
+                        user = user.Replace("\"", "");
+                    }
+                }
+                // Quotes are removed before tokenising, so a quoted value is split into words.
+                // That is why msg and user keep the full values read above.
+                if (message.Contains("\""))
+                {
+                    message = message.Replace("\"", "");
+                }
+                string[] seperators = { " ", Seperator };
+                string[] mess = message.Split(seperators, StringSplitOptions.RemoveEmptyEntries);
+                int ind;
+                if ((ItemInWho != "N/A") && (message.Contains(ItemInWho)))
+                {
+                    // The key has to be a token of its own for this lookup. If message.Contains
+                    // matches only inside a longer token, IndexOf returns -1 and mess[0] is used
+                    // as the value.
+                    ind = Array.IndexOf(mess, ItemInWho);
+                    node1 = mess[ind + 1];
+                    if (ItemInWho == "msg")
+                    {
+                        node1 = msg;
+                    }
+                    if (ItemInWho == "user")
+                    {
+                        node1 = user;
+                    }
+                }
+                if (IteminWhen != "N/A")
+                {
+                    if (IteminWhen == "datetime")
+                    {
+                        // For "datetime", the date and time are taken from tokens 1 and 3, which
+                        // skips token 2.
+                        node2 = mess[1] + " " + mess[3];
+                    }
+                    else
+                    {
+                        int index2 = Array.IndexOf(mess, IteminWhen);
+                        node2 = mess[index2 + 1];
+                    }
+                    if (mess[0].Contains("<"))
+                    {
+                        // A leading "<n>" priority is converted into severity text. The number
+                        // between "<" and ">" must parse as an int, or the exception leaves the
+                        // remaining fields empty. Severity is only set when a "when" field is
+                        // configured.
+                        int index88 = mess[0].IndexOf('>', 0);
+                        string sub = mess[0].Substring(0, index88);
+                        sub = sub.Remove(0, 1);
+
+                        node9 = GetSeverity(int.Parse(sub));
+                    }
+                    else
+                    {
+                        node9 = "Medium";
+                    }
+                }
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        int ind3 = Array.IndexOf(mess, IteminWhat);
+                        node3 = mess[ind3 + 1];
+                        if (IteminWhat == "msg")
+                        {
+                            node3 = msg;
+                        }
+                        if (IteminWhat == "user")
+                        {
+                            node3 = user;
+                        }
+                    }
+                    // "CompleteSysLogMessage" stores the whole original line, without trailing
+                    // newlines, in place of a single token.
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        node3 = Message;
+                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    }
+                }
+                if ((IteminWhere != "N/A") && (message.Contains(IteminWhere)))
+                {
+                    int ind4 = Array.IndexOf(mess, IteminWhere);
+                    node4 = mess[ind4 + 1];
+                    if (IteminWhere == "msg")
+                    {
+                        node4 = msg;
+                    }
+                    if (IteminWhere == "user")
+                    {
+                        node4 = user;
+                    }
+                }
+                if ((IteminFrom != "N/A") && (message.Contains(IteminFrom)))
+                {
+                    int ind5 = Array.IndexOf(mess, IteminFrom);
+                    node5 = mess[ind5 + 1];
+                    if (IteminFrom == "msg")
+                    {
+                        node5 = msg;
+                    }
+                    if (IteminFrom == "user")
+                    {
+                        node5 = user;
+                    }
+                }
+                if ((IteminOperation != "N/A") && (message.Contains(IteminOperation)))
+                {
+                    int ind6 = Array.IndexOf(mess, IteminOperation);
+                    node6 = mess[ind6 + 1];
+                    if (IteminOperation == "msg")
+                    {
+                        node6 = msg;
+                    }
+                    if (IteminOperation == "user")
+                    {
+                        node6 = user;
+                    }
+                }
+                if ((IteminObjectName != "N/A") && (message.Contains(IteminObjectName)))
+                {
+                    int ind7 = Array.IndexOf(mess, IteminObjectName);
+                    node7 = mess[ind7 + 1];
+                    if (IteminObjectName == "msg")
+                    {
+                        node7 = msg;
+                    }
+                    if (IteminObjectName == "user")
+                    {
+                        node7 = user;
+                    }
+                }
+                if ((ItmeinObjectType != "N/A") && (message.Contains(ItmeinObjectType)))
+                {
+                    int ind8 = Array.IndexOf(mess, ItmeinObjectType);
+                    node8 = mess[ind8 + 1];
+                    if (ItmeinObjectType == "msg")
+                    {
+                        node8 = msg;
+                    }
+                    if (ItmeinObjectType == "user")
+                    {
+                        node8 = user;
+                    }
+                }
+
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+    }
+
+}

@@ -1,0 +1,748 @@
+using ConnectorInterfaces;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace Clouds
+{
+    public partial class TCP : IConnector
+    {
+        public void ParseJsonOutPutMessageForCohesityDevice(string message, string Message)
+        {
+            try
+            {
+                // Every field is cleared first so nothing carries over from the previous line.
+                // Because the outer catch swallows any error, a line that fails midway keeps
+                // whatever fields were set before the failure.
+                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                string json = "";
+                string jsonDescription = "";
+                string jsonClusterInfo = "";
+                string processName = "";
+                string hostName = "";
+                bool isDateTimeAvailable = false;
+                string dateTime = "";
+                string[] words = message.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                try
+                {
+
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+
+                    // A syslog priority prefix such as "<13>Oct" gives substr "13" and
+                    // GetSeverity(13). words[0] is then cut down to "Oct" so the date parse below
+                    // sees a plain month.
+                    if (words[0].Contains("<"))
+                    {
+
+                        int wordIndex = words[0].IndexOf('>', 0);
+                        string substr = words[0].Substring(0, wordIndex);
+                        substr = substr.Remove(0, 1);
+                        node9 = GetSeverity(int.Parse(substr));
+                        words[0] = words[0].Substring(wordIndex + 1);
+                    }
+                    else
+                    {
+                        // Without a priority prefix the severity falls back to Medium.
+                        node9 = "Medium";
+                    }
+                    string dt = words[0] + " " + words[1];
+                    if (dt.Contains("\""))
+                    {
+                        dt = dt.Replace("\"", "");
+                    }
+                    // Parse throws when the first two tokens do not read as a date. That sends
+                    // control to the catch below, where the hostname comes from words[1] and no
+                    // header timestamp is used.
+                    DateTime d = DateTime.Parse(dt);
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+                    // Month names come from the current culture while title casing uses en-US.
+                    // "OCT" becomes "Oct", which under an English culture is index 9, so j is 10
+                    // and month is "10". A name that is not found gives index -1, so j is 0 and
+                    // month is "00".
+                    string[] monthNameArray = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    TextInfo ti = new CultureInfo("en-US", false).TextInfo;
+                    string str = ti.ToTitleCase(words[0].ToLower());
+                    int j = Array.IndexOf(monthNameArray, str) + 1;
+                    string month = j.ToString("0#");
+                    // The syslog header has no year, so the year field supplies it. The day and
+                    // time are copied as written: "Oct 5 10:00:00" becomes year + "-10-5
+                    // 10:00:00", and the day is not zero-padded.
+                    dateTime = year + "-" + month + "-" + words[1] + " " + words[2];
+                    isDateTimeAvailable = true;
+                    // With a header, the hostname is the fourth space-separated token.
+                    hostName = words[3];
+                }
+                catch (Exception) { hostName = words[1]; }
+                // Quotes are removed from the whole line before the markers are searched, so
+                // quoted and unquoted payloads match alike.
+                if (message.Contains("\""))
+                {
+                    message = message.Replace("\"", "");
+                }
+                if (message.Contains("filesystem_audit: {"))
+                {
+                    string subString = "filesystem_audit: {";
+                    // The payload runs from just after the opening brace to the first "}" that
+                    // follows. Nested braces cut it short. With no closing brace, IndexOf returns
+                    // -1, Substring throws, and parsing stops silently.
+                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    int indexOfY = message.IndexOf("}", indexOfX + 1);
+                    json = message.Substring(indexOfX, indexOfY - indexOfX);
+                    if (json.Contains("\""))
+                    {
+                        json = json.Replace("\"", "");
+                    }
+                    json = json.Trim();
+                    processName = "filesystem_audit";
+                }
+                // This check runs after the filesystem_audit one, so if both markers are present,
+                // json and processName come from cluster_audit.
+                if (message.Contains("cluster_audit: {"))
+                {
+                    string subString = "cluster_audit: {";
+                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    int indexOfY = message.IndexOf("}", indexOfX + 1);
+                    json = message.Substring(indexOfX, indexOfY - indexOfX);
+                    processName = "cluster_audit";
+                    if (json.Contains("\""))
+                    {
+                        json = json.Replace("\"", "");
+                    }
+                    json = json.Trim();
+                }
+                if (message.Contains("Description :"))
+                {
+                    string subString = "Description :";
+                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    // The description stops at the first comma after the label. With no later
+                    // comma, Substring throws and the rest of the line is not mapped.
+                    int indexOfY = message.IndexOf(",", indexOfX + 1);
+                    jsonDescription = message.Substring(indexOfX, indexOfY - indexOfX);
+                    if (jsonDescription.Contains("\""))
+                    {
+                        jsonDescription = jsonDescription.Replace("\"", "");
+                    }
+                    jsonDescription = jsonDescription.Trim();
+                }
+                if (message.Contains("ClusterInfo :"))
+                {
+                    string subString = "ClusterInfo :";
+                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    // ClusterInfo takes everything to the end of the line, with every "}" removed
+                    // rather than only the closing one.
+                    jsonClusterInfo = message.Substring(indexOfX, message.Length - indexOfX);
+                    if (jsonClusterInfo.Contains("\""))
+                    {
+                        jsonClusterInfo = jsonClusterInfo.Replace("\"", "");
+                    }
+                    if (jsonClusterInfo.Contains("}"))
+                    {
+                        jsonClusterInfo = jsonClusterInfo.Replace("}", "");
+                    }
+                    jsonClusterInfo = jsonClusterInfo.Trim();
+                }
+
+                // Tokens are split on spaces and on the configured Seperator. Each lookup below
+                // takes the value two tokens after the key, so one token is assumed to sit between
+                // a key and its value.
+                string[] words2 = json.Split(new string[] { " ", Seperator }, StringSplitOptions.RemoveEmptyEntries);
+
+                if (ItemInWho != "N/A")
+                {
+                    // The presence test is a substring match on the whole line, but IndexOf needs
+                    // an exact token. If the key only appears inside a longer token, index is -1
+                    // and words2[1] is taken. If the key is too close to the end, the index runs
+                    // past the array and the outer catch ends parsing.
+                    if (message.Contains(ItemInWho))
+                    {
+                        int index = Array.IndexOf(words2, ItemInWho);
+                        node1 = words2[index + 2];
+                    }
+                    // The keywords processname, Description, ClusterInfo and hostname come after
+                    // the token lookup, so they override it with the values extracted above.
+                    if (ItemInWho == "processname")
+                    {
+                        node1 = processName;
+                    }
+                    if (ItemInWho == "Description")
+                    {
+                        node1 = jsonDescription;
+                    }
+                    if (ItemInWho == "ClusterInfo")
+                    {
+                        node1 = jsonClusterInfo;
+                    }
+                    if (ItemInWho == "hostname")
+                    {
+                        node1 = hostName;
+                    }
+                    if (node1.Contains("\""))
+                    {
+                        node1 = node1.Replace("\"", "");
+                    }
+
+                }
+                // Precedence for When, lowest to highest: the first payload token for "Timestamp",
+                // then the key lookup, then the syslog header time whenever one was parsed.
+                if (IteminWhen != "N/A")
+                {
+                    if (IteminWhen == "Timestamp")
+                    {
+                        node2 = words2[0];
+
+                    }
+                    if (message.Contains(IteminWhen))
+                    {
+                        int index = Array.IndexOf(words2, IteminWhen);
+                        node2 = words2[index + 2];
+                    }
+                    if (isDateTimeAvailable)
+                    {
+                        node2 = dateTime;
+                    }
+                    if (node2.Contains("\""))
+                    {
+                        node2 = node2.Replace("\"", "");
+                    }
+                    // With no usable header date, severity is derived again from the first token's
+                    // priority prefix, or set to Medium.
+                    if (!isDateTimeAvailable)
+                    {
+                        if (words[0].Contains("<"))
+                        {
+                            if (words[0].Contains("\""))
+                            {
+                                words[0] = words[0].Replace("\"", "");
+                            }
+                            int wordIndex = words[0].IndexOf('>', 0);
+                            string substr = words[0].Substring(0, wordIndex);
+                            substr = substr.Remove(0, 1);
+                            node9 = GetSeverity(int.Parse(substr));
+                            words[0] = words[0].Substring(wordIndex + 1);
+                        }
+                        else
+                        {
+                            node9 = "Medium";
+                        }
+                    }
+                    // The flag is cleared so the date state from this line is not read again.
+                    isDateTimeAvailable = false;
+                }
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        int index = Array.IndexOf(words2, IteminWhat);
+                        node3 = words2[index + 2];
+                        if (node3.Contains("\""))
+                        {
+                            node3 = node3.Replace("\"", "");
+                        }
+                    }
+                    if (IteminWhat == "processname")
+                    {
+                        node3 = processName;
+                    }
+                    if (IteminWhat == "Description")
+                    {
+                        node3 = jsonDescription;
+                    }
+                    if (IteminWhat == "ClusterInfo")
+                    {
+                        node3 = jsonClusterInfo;
+                    }
+                    if (IteminWhat == "hostname")
+                    {
+                        node3 = hostName;
+                    }
+                    // Any When setting containing CompleteSysLogMessage stores the raw line
+                    // instead. TrimEnd removes any trailing CR and LF characters in any order.
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        node3 = Message;
+                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    }
+                }
+
+                if (IteminWhere != "N/A")
+                {
+                    if (message.Contains(IteminWhere))
+                    {
+                        int index = Array.IndexOf(words2, IteminWhere);
+                        node4 = words2[index + 2];
+                    }
+                    if (IteminWhere == "processname")
+                    {
+                        node4 = processName;
+                    }
+                    if (IteminWhere == "Description")
+                    {
+                        node4 = jsonDescription;
+                    }
+                    if (IteminWhere == "ClusterInfo")
+                    {
+                        node4 = jsonClusterInfo;
+                    }
+                    if (IteminWhere == "hostname")
+                    {
+                        node4 = hostName;
+                    }
+                    if (node4.Contains("\""))
+                    {
+                        node4 = node4.Replace("\"", "");
+                    }
+                }
+
+                if (IteminFrom != "N/A")
+                {
+                    if (message.Contains(IteminFrom))
+                    {
+                        int index = Array.IndexOf(words2, IteminFrom);
+                        node5 = words2[index + 2];
+                    }
+                    if (IteminFrom == "processname")
+                    {
+                        node5 = processName;
+                    }
+                    if (IteminFrom == "Description")
+                    {
+                        node5 = jsonDescription;
+                    }
+                    if (IteminFrom == "ClusterInfo")
+                    {
+                        node5 = jsonClusterInfo;
+                    }
+                    if (IteminFrom == "hostname")
+                    {
+                        node5 = hostName;
+                    }
+                    if (node5.Contains("\""))
+                    {
+                        node5 = node5.Replace("\"", "");
+                    }
+                }
+
+                if (IteminOperation != "N/A")
+                {
+                    if (message.Contains(IteminOperation))
+                    {
+                        int index = Array.IndexOf(words2, IteminOperation);
+                        node6 = words2[index + 2];
+                    }
+                    if (IteminOperation == "processname")
+                    {
+                        node6 = processName;
+                    }
+                    if (IteminOperation == "Description")
+                    {
+                        node6 = jsonDescription;
+                    }
+                    if (IteminOperation == "ClusterInfo")
+                    {
+                        node6 = jsonClusterInfo;
+                    }
+                    if (IteminOperation == "hostname")
+                    {
+                        node6 = hostName;
+                    }
+                    if (node6.Contains("\""))
+                    {
+                        node6 = node6.Replace("\"", "");
+                    }
+                }
+                if (IteminObjectName != "N/A")
+                {
+                    if (message.Contains(IteminObjectName))
+                    {
+                        int index = Array.IndexOf(words2, IteminObjectName);
+                        node7 = words2[index + 2];
+                    }
+                    if (IteminObjectName == "processname")
+                    {
+                        node7 = processName;
+                    }
+                    if (IteminObjectName == "Description")
+                    {
+                        node7 = jsonDescription;
+                    }
+                    if (IteminObjectName == "ClusterInfo")
+                    {
+                        node7 = jsonClusterInfo;
+                    }
+                    if (IteminObjectName == "hostname")
+                    {
+                        node7 = hostName;
+                    }
+                    if (node7.Contains("\""))
+                    {
+                        node7 = node7.Replace("\"", "");
+                    }
+                }
+                if (ItmeinObjectType != "N/A")
+                {
+                    if (message.Contains(ItmeinObjectType))
+                    {
+                        int index = Array.IndexOf(words2, ItmeinObjectType);
+                        node8 = words2[index + 2];
+                    }
+                    if (ItmeinObjectType == "processname")
+                    {
+                        node8 = processName;
+                    }
+                    if (ItmeinObjectType == "Description")
+                    {
+                        node8 = jsonDescription;
+                    }
+                    if (ItmeinObjectType == "ClusterInfo")
+                    {
+                        node8 = jsonClusterInfo;
+                    }
+                    if (ItmeinObjectType == "hostname")
+                    {
+                        node8 = hostName;
+                    }
+                    if (node8.Contains("\""))
+                    {
+                        node8 = node8.Replace("\"", "");
+                    }
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+        /// <summary>
+        /// Maps one device-control syslog line into node1..node9. Values are read from "[Key]
+        /// value" segments that follow the "[Log ID]" marker.
+        /// </summary>
+        public void ParseJsonOutPutMessageForEndpointProtectorDevice(string message, string Message)
+        {
+            try
+            {
+                // Every field is cleared first, and any failure below is swallowed by the outer
+                // catch, which leaves the fields filled so far.
+                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                string json = "";
+                string date = "";
+                bool isDateTimeAvailable = false;
+                string dateTime = "";
+                string[] words = message.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                try
+                {
+
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+
+                    // The same priority handling as the backup-cluster parser: "<13>Oct" gives
+                    // GetSeverity(13) and the token becomes "Oct". With no prefix the severity is
+                    // Medium.
+                    if (words[0].Contains("<"))
+                    {
+
+                        int wordIndex = words[0].IndexOf('>', 0);
+                        string substr = words[0].Substring(0, wordIndex);
+                        substr = substr.Remove(0, 1);
+                        node9 = GetSeverity(int.Parse(substr));
+                        words[0] = words[0].Substring(wordIndex + 1);
+                    }
+                    else
+                    {
+                        node9 = "Medium";
+                    }
+                    string dt = words[0] + " " + words[1];
+                    if (dt.Contains("\""))
+                    {
+                        dt = dt.Replace("\"", "");
+                    }
+                    // Parse throws when the first two tokens do not form a date, and the catch
+                    // then takes words[1] instead.
+                    DateTime d = DateTime.Parse(dt);
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+                    string[] monthNameArray = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    TextInfo ti = new CultureInfo("en-US", false).TextInfo;
+                    string str = ti.ToTitleCase(words[0].ToLower());
+                    // A month name not found in the current culture's abbreviations gives "00".
+                    // For example, "Oct" in an English culture gives "10".
+                    int j = Array.IndexOf(monthNameArray, str) + 1;
+                    string month = j.ToString("0#");
+                    dateTime = year + "-" + month + "-" + words[1] + " " + words[2];
+                    isDateTimeAvailable = true;
+                    // Despite its name, date holds the fourth header token, which the hostname
+                    // keyword returns below.
+                    date = words[3];
+                }
+                catch (Exception) { date = words[1] ; }
+                if (message.Contains("\""))
+                {
+                    message = message.Replace("\"", "");
+                }
+                if (message.Contains("[Log ID]"))
+                {
+                    string subString = "[Log ID]";
+                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    // The payload is everything after "[Log ID]" to the end of the line. Without
+                    // the marker json stays empty, and every bracket lookup below fails into the
+                    // outer catch.
+                    json = message.Substring(indexOfX, message.Length - indexOfX);
+                    if (json.Contains("\""))
+                    {
+                        json = json.Replace("\"", "");
+                    }
+                    json = json.Trim();
+                }
+                // The split is on Seperator only, so each segment keeps its inner spaces, for
+                // example "[User] alice smith".
+                string[] words2 = json.Split(new string[] { Seperator }, StringSplitOptions.RemoveEmptyEntries);
+
+                if (ItemInWho != "N/A")
+                {
+                    if (message.Contains(ItemInWho))
+                    {
+                        // The key is wrapped in brackets in the setting itself, so the change
+                        // persists for later lines. From then on, the presence test above looks
+                        // for the bracketed form.
+                        if (!ItemInWho.Contains("["))
+                        {
+                            ItemInWho = "[" + ItemInWho+ "]";
+                        }
+                        // The value is whatever follows the bracketed key in the first segment
+                        // that contains it. "[User] alice" gives "alice". If no segment matches,
+                        // index is -1 and the access throws into the outer catch.
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInWho));
+                        int subStringIndex = words2[index].IndexOf(ItemInWho, 0);
+                        string substring = words2[index].Substring(subStringIndex + ItemInWho.Length);
+                        substring = substring.Trim();
+                        node1 = substring;
+                    }
+                    // The hostname keyword replaces any lookup result with the header token.
+                    if (ItemInWho == "hostname")
+                    {
+                        node1 = date;
+                    }
+                    if (node1.Contains("\""))
+                    {
+                        node1 = node1.Replace("\"", "");
+                    }
+
+                }
+                if (IteminWhen != "N/A")
+                {
+                    if (IteminWhen == "Timestamp")
+                    {
+                        node2 = words2[0];
+
+                    }
+                    // Unlike the other fields, When uses the exact-token lookup two positions
+                    // after the key, like the backup-cluster parser.
+                    if (message.Contains(IteminWhen))
+                    {
+                        int index = Array.IndexOf(words2, IteminWhen);
+                        node2 = words2[index + 2];
+                    }
+                    // A parsed header time overrides both the Timestamp token and the key lookup.
+                    if (isDateTimeAvailable)
+                    {
+                        node2 = dateTime;
+                    }
+                    if (node2.Contains("\""))
+                    {
+                        node2 = node2.Replace("\"", "");
+                    }
+                    // With no usable header date, severity is derived again from the first token,
+                    // or set to Medium.
+                    if (!isDateTimeAvailable)
+                    {
+                        if (words[0].Contains("<"))
+                        {
+                            if (words[0].Contains("\""))
+                            {
+                                words[0] = words[0].Replace("\"", "");
+                            }
+                            int wordIndex = words[0].IndexOf('>', 0);
+                            string substr = words[0].Substring(0, wordIndex);
+                            substr = substr.Remove(0, 1);
+                            node9 = GetSeverity(int.Parse(substr));
+                            words[0] = words[0].Substring(wordIndex + 1);
+                        }
+                        else
+                        {
+                            node9 = "Medium";
+                        }
+                    }
+                    // The flag is cleared so this line's date state is not reused.
+                    isDateTimeAvailable = false;
+                }
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        if (!IteminWhat.Contains("["))
+                        {
+                            IteminWhat = "[" + IteminWhat + "]";
+                        }
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminWhat));
+                        int subStringIndex = words2[index].IndexOf(IteminWhat, 0);
+
+                        string substring = words2[index].Substring(subStringIndex + IteminWhat.Length);
+                        substring = substring.Trim();
+                        node3 = substring;
+                        if (node3.Contains("\""))
+                        {
+                            node3 = node3.Replace("\"", "");
+                        }
+                    }
+                    if (IteminWhat == "hostname")
+                    {
+                        node3 = date;
+                    }
+                    // The raw line goes in unchanged apart from trailing CR and LF characters.
+                    // This check comes last, so it overrides both the bracket lookup and hostname.
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        node3 = Message;
+                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    }
+                }
+
+                if (IteminWhere != "N/A")
+                {
+                    if (message.Contains(IteminWhere))
+                    {
+                        // The bracket wrapping and first-segment lookup follow the same rules as
+                        // Who. The same applies to From, Operation, Object Name and Object Type
+                        // below.
+                        if (!IteminWhere.Contains("["))
+                        {
+                            IteminWhere = "[" + IteminWhere + "]";
+                        }
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminWhere));
+                        int subStringIndex = words2[index].IndexOf(IteminWhere, 0);
+
+                        string substring = words2[index].Substring(subStringIndex + IteminWhere.Length);
+                        substring = substring.Trim();
+                        node4 = substring;
+                    }
+                    if (IteminWhere == "hostname")
+                    {
+                        node4 = date;
+                    }
+                    if (node4.Contains("\""))
+                    {
+                        node4 = node4.Replace("\"", "");
+                    }
+                }
+
+                if (IteminFrom != "N/A")
+                {
+                    if (message.Contains(IteminFrom))
+                    {
+                        if (!IteminFrom.Contains("["))
+                        {
+                            IteminFrom = "[" + IteminFrom + "]";
+                        }
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminFrom));
+                        int subStringIndex = words2[index].IndexOf(IteminFrom, 0);
+                        string substring = words2[index].Substring(subStringIndex + IteminFrom.Length);
+                        substring = substring.Trim();
+                        node5 = substring;
+                    }
+                    if (IteminFrom == "hostname")
+                    {
+                        node5 = date;
+                    }
+                    if (node5.Contains("\""))
+                    {
+                        node5 = node5.Replace("\"", "");
+                    }
+                }
+
+                if (IteminOperation != "N/A")
+                {
+                    if (message.Contains(IteminOperation))
+                    {
+                        if (!IteminOperation.Contains("["))
+                        {
+                            IteminOperation = "[" + IteminOperation + "]";
+                        }
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminOperation));
+                        int subStringIndex = words2[index].IndexOf(IteminOperation, 0);
+                        string substring = words2[index].Substring(subStringIndex + IteminOperation.Length);
+                        substring = substring.Trim();
+                        node6 = substring;
+                    }
+                    if (IteminOperation == "hostname")
+                    {
+                        node6 = date;
+                    }
+                    if (node6.Contains("\""))
+                    {
+                        node6 = node6.Replace("\"", "");
+                    }
+                }
+                if (IteminObjectName != "N/A")
+                {
+                    if (message.Contains(IteminObjectName))
+                    {
+                        if (!IteminObjectName.Contains("["))
+                        {
+                            IteminObjectName = "[" + IteminObjectName + "]";
+                        }
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminObjectName));
+                        int subStringIndex = words2[index].IndexOf(IteminObjectName, 0);
+                        string substring = words2[index].Substring(subStringIndex + IteminObjectName.Length);
+                        substring = substring.Trim();
+                        node7 = substring;
+                    }
+                    if (IteminObjectName == "hostname")
+                    {
+                        node7 = date;
+                    }
+                    if (node7.Contains("\""))
+                    {
+                        node7 = node7.Replace("\"", "");
+                    }
+                }
+                if (ItmeinObjectType != "N/A")
+                {
+                    if (message.Contains(ItmeinObjectType))
+                    {
+                        if (!ItmeinObjectType.Contains("["))
+                        {
+                            ItmeinObjectType = "[" + ItmeinObjectType + "]";
+                        }
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItmeinObjectType));
+                        int subStringIndex = words2[index].IndexOf(ItmeinObjectType, 0);
+                        string substring = words2[index].Substring(subStringIndex + ItmeinObjectType.Length);
+                        substring = substring.Trim();
+                        node8 = substring;
+                    }
+                    if (ItmeinObjectType == "hostname")
+                    {
+                        node8 = date;
+                    }
+                    if (node8.Contains("\""))
+                    {
+                        node8 = node8.Replace("\"", "");
+                    }
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+    }
+}

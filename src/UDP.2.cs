@@ -1,0 +1,1041 @@
+using ConnectorInterfaces;
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+namespace Clouds
+{
+    public partial class UDP : IConnector
+    {
+
+        #region QNAP Turbo NAS
+
+        /// <summary>
+        /// Reads the saved syslog file for one device, drops lines that match the filter list, and
+        /// writes each kept line as its own numbered event file in m_TempFolderPath. It only runs
+        /// when MessageType is "With Column" and DeviceName is exactly "QNAP Turbo NAS". Any other
+        /// value leaves the input file in place.
+        /// </summary>
+        private void UDPReceiverForQNAPTurboNAS(string DeviceName)
+        {
+            string temp = "";
+            string[] arrValues = new string[10];
+            try
+            {
+                GetSelectedColumnValues();
+                if (MessageType == "With Column")
+                {
+                    temp = "";
+                    arrValues = new string[10];
+                    if (DeviceName == "QNAP Turbo NAS")
+                    {
+                        //Read filter items 
+                        string strFilterPath = OutPutFolderPath + "\\LogFilter.dat";
+                        string strTempFilterPath = OutPutFolderPath + "\\LogFilter_temp.txt";
+
+                        // File.Copy throws if LogFilter.dat does not exist. The outer catch then
+                        // writes the delete flag and calls ao, and the input file is not deleted,
+                        // so it is read again on the next run. The lines are read from the copy,
+                        // not the original.
+                        System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
+                        if (System.IO.File.Exists(strTempFilterPath))
+                        {
+                            string[] strArr = System.IO.File.ReadAllLines(strTempFilterPath);
+                            // The array is resized to the number of filter lines. A blank filter
+                            // line leaves an empty entry, which containsWords skips, so it never
+                            // matches every message.
+                            Array.Resize(ref arrValues, strArr.Length);
+                            for (int i = 0; i < strArr.Length; i++)
+                            {
+                                string line = strArr[i];
+                                line = line.Trim();
+                                line = line.Replace("\0", "");
+                                // The @ here has no effect on a variable. The entry keeps the
+                                // trimmed line with its NUL characters removed.
+                                arrValues[i] = @line;
+                            }
+                        }
+                        //delete temp filter file 
+                        if (System.IO.File.Exists(strTempFilterPath))
+                            System.IO.File.Delete(strTempFilterPath);
+
+                        // The input file name is fixed and is appended straight onto
+                        // OutPutFolderPath with no backslash. That path must therefore end in a
+                        // separator, unlike the paths built with "\\".
+                        string strPath = OutPutFolderPath + "Sysazo-2020-05-18.txt";
+                        if (System.IO.File.Exists(strPath))
+                        {
+                            string[] lines = System.IO.File.ReadAllLines(strPath);
+                            {
+                                foreach (string line in lines)
+                                {
+
+                                    string strOutput = line;
+                                    if (strOutput.Contains("\0"))
+                                    {
+                                        strOutput = strOutput.Replace("\0", "");
+                                    }
+                                    //Don't Process message if it already contains items which defined into quarantine item file 
+                                    if (strOutput != "")
+                                    {
+                                        // A line that contains any filter entry as a substring is
+                                        // skipped, and temp is cleared so no file is written for
+                                        // it. An empty line leaves temp unchanged, so the event
+                                        // from the previous line is written again.
+                                        if (!containsWords(strOutput, arrValues))
+                                        {
+                                            // The line is passed as both arguments. The parser
+                                            // fills node1 to node9, which
+                                            // WriteColumnNameWithValues reads below.
+                                            ParseJsonOutPutMessageForQNAPTurboNASDevice(strOutput, strOutput);
+                                            temp = strOutput;
+                                        }
+                                        else
+                                            temp = "";
+                                    }
+                                    // This catch is per line. A failure on one line is swallowed
+                                    // and the loop moves on to the next line.
+                                    try
+                                    {
+
+
+                                        if (temp != "")
+                                        {
+                                            string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            //Fix For Security Issue
+                                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                            {
+                                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                            }
+                                            // The counter goes back to 0 each time it reaches a
+                                            // multiple of 1000. Together with the ticks in the
+                                            // name, this keeps file names within a small counter
+                                            // range.
+                                            if (m_iJSONFileCount % 1000 == 0)
+                                                m_iJSONFileCount = 0;
+
+                                            if (!string.IsNullOrEmpty(strOutput))
+                                            {
+                                                Chilkat.JsonObject json3 = new Chilkat.JsonObject();
+                                                // The parsed JSON object is not used afterwards. The
+                                                // file content is the raw messages string.
+                                                json3.Load(messages);
+                                                json3.EmitCompact = false;
+                                                // DateTime.Now is read separately for the .txt and
+                                                // the .json path, so the two tick values can differ
+                                                // by a tick. The names are linked only through the
+                                                // Move below, never by recomputing them.
+                                                string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                try
+                                                {
+                                                    // The event is written first as .txt and renamed to
+                                                    // .json afterwards. A reader that looks only for
+                                                    // .json files never sees a half-written event.
+                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                }
+                                                catch (Exception)
+                                                {
+                                                    // Error handling: switch to a new temp folder
+                                                    m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+
+                                                    //Fix For Security Issue
+                                                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                    {
+                                                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                    }
+                                                    if (m_iJSONFileCount % 1000 == 0)
+                                                        m_iJSONFileCount = 0;
+
+                                                    txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                    txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                    // This retry has no catch of its own. If it fails,
+                                                    // the per-line catch swallows it and the event is
+                                                    // lost.
+                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                }
+                                                try
+                                                {
+                                                    // If the target .json already exists, or the Move
+                                                    // throws, the event stays as a .txt file. The
+                                                    // counter still advances.
+                                                    if (!System.IO.File.Exists(txtFilePath))
+                                                    {
+                                                        // May throw "The process cannot access the file" at following line
+                                                        System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                                    }
+                                                }
+                                                catch (Exception)
+                                                { }
+
+                                                // The counter goes up once per event file attempted,
+                                                // including ones that stayed as .txt.
+                                                m_iJSONFileCount++;
+
+                                                // Depending on number of files service can parse data while processing the ZIP/TEMP files like process the data before processing the TEMP files or run the Service in INTERACT mode
+                                                if (m_iJSONFileCount == 999)
+                                                {
+                                                    // At 999 files the folder is flagged as ready for
+                                                    // pickup. Writing continues into the same folder,
+                                                    // and AppendAllText adds another "Delete" to the
+                                                    // flag if it is already there.
+                                                    string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                }
+                                                string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                                string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
+                                                // Status is written to the registry after every
+                                                // event, not once per batch. The AG_COMM entry gets
+                                                // the readable message and DP_DB gets only the
+                                                // timestamp in MM/dd/yyyy HH:mm:ss format.
+                                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, messageAdditionalInfo);
+                                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", messageToWriteInRegistry);
+                                            }
+                                        }
+                                        //Process all messages without sleeping thread for receive other remaning UDP messages
+                                        if (m_TempFolderPath != "")
+                                        {
+                                            //Fix For Security Issue
+                                            if (System.IO.Directory.Exists(m_TempFolderPath))
+                                            {
+                                                // The flag is written after every line, even
+                                                // filtered ones, once the folder exists. Each folder
+                                                // is therefore marked for pickup as soon as it holds
+                                                // data.
+                                                string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                                                if (!System.IO.File.Exists(strDeleteFlagFile))
+                                                {
+                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                }
+                                            }
+                                        }
+
+                                    }
+                                    catch (Exception ex)
+                                    {
+
+                                    }
+
+                                }
+                            }
+                        }
+                        // The input file is deleted once all lines are done, even if some lines
+                        // failed. A failure before this point, in the outer catch, leaves the file
+                        // in place.
+                        if (System.IO.File.Exists(strPath))
+                        {
+                            System.IO.File.Delete(strPath);
+                        }
+                    }
+
+                }
+
+            }
+            catch (Exception ex)
+            {
+                //To notify an error message 
+                if (m_TempFolderPath != "")
+                {
+                    //Fix For Security Issue
+                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    {
+                        string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        {
+                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                        }
+                    }
+                }
+                // After the flag is written, ao is called with ComponentName as the error
+                // notification for this component.
+                ao(ComponentName);
+            }
+        }
+
+        #endregion QNAP Turbo NAS
+
+        #region Cohesity
+
+        /// <summary>
+        /// This follows the same flow as the QNAP method, but for DeviceName "Cohesity". It reads
+        /// CohesitySyslog.txt and parses with the Cohesity parser. The filter, file naming, flag
+        /// and registry rules are the same.
+        /// </summary>
+        private void UDPReceiverForCohesity(string DeviceName)
+        {
+            string temp = "";
+            string[] arrValues = new string[10];
+            try
+            {
+                GetSelectedColumnValues();
+                if (MessageType == "With Column")
+                {
+                    temp = "";
+                    arrValues = new string[10];
+                    if (DeviceName == "Cohesity")
+                    {
+                        //Read filter items 
+                        string strFilterPath = OutPutFolderPath + "\\LogFilter.dat";
+                        string strTempFilterPath = OutPutFolderPath + "\\LogFilter_temp.txt";
+
+                        // A missing LogFilter.dat throws here. The outer catch then runs and
+                        // CohesitySyslog.txt is kept for the next run.
+                        System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
+                        if (System.IO.File.Exists(strTempFilterPath))
+                        {
+                            string[] strArr = System.IO.File.ReadAllLines(strTempFilterPath);
+                            Array.Resize(ref arrValues, strArr.Length);
+                            for (int i = 0; i < strArr.Length; i++)
+                            {
+                                string line = strArr[i];
+                                line = line.Trim();
+                                line = line.Replace("\0", "");
+                                arrValues[i] = @line;
+                            }
+                        }
+                        //delete temp filter file 
+                        if (System.IO.File.Exists(strTempFilterPath))
+                            System.IO.File.Delete(strTempFilterPath);
+
+                        // The file name is appended without a separator, so OutPutFolderPath must
+                        // end in one.
+                        string strPath = OutPutFolderPath + "CohesitySyslog.txt";
+                        if (System.IO.File.Exists(strPath))
+                        {
+                            string[] lines = System.IO.File.ReadAllLines(strPath);
+                            {
+                                foreach (string line in lines)
+                                {
+
+                                    string strOutput = line;
+                                    if (strOutput.Contains("\0"))
+                                    {
+                                        strOutput = strOutput.Replace("\0", "");
+                                    }
+                                    //Don't Process message if it already contains items which defined into quarantine item file 
+                                    if (strOutput != "")
+                                    {
+                                        // A matching filter entry clears temp. An empty line keeps
+                                        // the last value, so the previous event is written again.
+                                        if (!containsWords(strOutput, arrValues))
+                                        {
+                                            ParseJsonOutPutMessageForCohesityDevice(strOutput, strOutput);
+                                            temp = strOutput;
+                                        }
+                                        else
+                                            temp = "";
+                                    }
+                                    try
+                                    {
+
+
+                                        if (temp != "")
+                                        {
+                                            string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            //Fix For Security Issue
+                                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                            {
+                                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                            }
+                                            if (m_iJSONFileCount % 1000 == 0)
+                                                m_iJSONFileCount = 0;
+
+                                            if (!string.IsNullOrEmpty(strOutput))
+                                            {
+                                                Chilkat.JsonObject json3 = new Chilkat.JsonObject();
+                                                json3.Load(messages);
+                                                json3.EmitCompact = false;
+                                                string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                try
+                                                {
+                                                    // The event is written as .txt and then renamed to
+                                                    // .json, so consumers never pick up a partial file.
+                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                }
+                                                catch (Exception)
+                                                {
+                                                    // Error handling: switch to a new temp folder
+                                                    m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+
+                                                    //Fix For Security Issue
+                                                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                    {
+                                                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                    }
+                                                    if (m_iJSONFileCount % 1000 == 0)
+                                                        m_iJSONFileCount = 0;
+
+                                                    txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                    txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                }
+                                                try
+                                                {
+                                                    if (!System.IO.File.Exists(txtFilePath))
+                                                    {
+                                                        // May throw "The process cannot access the file" at following line
+                                                        System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                                    }
+                                                }
+                                                catch (Exception)
+                                                { }
+
+                                                m_iJSONFileCount++;
+
+                                                // Depending on number of files service can parse data while processing the ZIP/TEMP files like process the data before processing the TEMP files or run the Service in INTERACT mode
+                                                if (m_iJSONFileCount == 999)
+                                                {
+                                                    string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                }
+                                                string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                                string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
+                                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, messageAdditionalInfo);
+                                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", messageToWriteInRegistry);
+                                            }
+                                        }
+                                        //Process all messages without sleeping thread for receive other remaning UDP messages
+                                        if (m_TempFolderPath != "")
+                                        {
+                                            //Fix For Security Issue
+                                            if (System.IO.Directory.Exists(m_TempFolderPath))
+                                            {
+                                                string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                                                if (!System.IO.File.Exists(strDeleteFlagFile))
+                                                {
+                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                }
+                                            }
+                                        }
+
+                                    }
+                                    catch (Exception ex)
+                                    {
+
+                                    }
+
+                                }
+                            }
+                        }
+                        // Deleting here means each Cohesity line is handled once, unless an
+                        // exception reaches the outer catch first.
+                        if (System.IO.File.Exists(strPath))
+                        {
+                            System.IO.File.Delete(strPath);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                //To notify an error message 
+                if (m_TempFolderPath != "")
+                {
+                    //Fix For Security Issue
+                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    {
+                        string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        {
+                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                        }
+                    }
+                }
+                ao(ComponentName);
+            }
+        }
+
+        #endregion Cohesity
+
+        #region Endpoint Protector
+
+        /// <summary>
+        /// This follows the same flow as the QNAP method, but for DeviceName "Endpoint Protector".
+        /// It uses a fixed dated input file name and the Endpoint Protector parser.
+        /// </summary>
+        private void UDPReceiverForEndpointProtector(string DeviceName)
+        {
+            string temp = "";
+            string[] arrValues = new string[10];
+            try
+            {
+                GetSelectedColumnValues();
+                if (MessageType == "With Column")
+                {
+                    temp = "";
+                    arrValues = new string[10];
+                    if (DeviceName == "Endpoint Protector")
+                    {
+                        //Read filter items 
+                        string strFilterPath = OutPutFolderPath + "\\LogFilter.dat";
+                        string strTempFilterPath = OutPutFolderPath + "\\LogFilter_temp.txt";
+
+                        // LogFilter.dat is required. If it is missing, nothing is parsed and the
+                        // input file remains.
+                        System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
+                        if (System.IO.File.Exists(strTempFilterPath))
+                        {
+                            string[] strArr = System.IO.File.ReadAllLines(strTempFilterPath);
+                            Array.Resize(ref arrValues, strArr.Length);
+                            for (int i = 0; i < strArr.Length; i++)
+                            {
+                                string line = strArr[i];
+                                line = line.Trim();
+                                line = line.Replace("\0", "");
+                                arrValues[i] = @line;
+                            }
+                        }
+                        //delete temp filter file 
+                        if (System.IO.File.Exists(strTempFilterPath))
+                            System.IO.File.Delete(strTempFilterPath);
+
+                        // The name is joined to OutPutFolderPath with no "\\", so the folder path
+                        // must end in a separator.
+                        string strPath = OutPutFolderPath + "Sysazo-2020-06-01.txt";
+                        if (System.IO.File.Exists(strPath))
+                        {
+                            string[] lines = System.IO.File.ReadAllLines(strPath);
+                            {
+                                foreach (string line in lines)
+                                {
+
+                                    string strOutput = line;
+                                    if (strOutput.Contains("\0"))
+                                    {
+                                        strOutput = strOutput.Replace("\0", "");
+                                    }
+                                    //Don't Process message if it already contains items which defined into quarantine item file 
+                                    if (strOutput != "")
+                                    {
+                                        // A filtered line clears temp, so no event is written for
+                                        // it.
+                                        if (!containsWords(strOutput, arrValues))
+                                        {
+                                            ParseJsonOutPutMessageForEndpointProtectorDevice(strOutput, strOutput);
+                                            temp = strOutput;
+                                        }
+                                        else
+                                            temp = "";
+                                    }
+                                    try
+                                    {
+
+
+                                        if (temp != "")
+                                        {
+                                            string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            //Fix For Security Issue
+                                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                            {
+                                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                            }
+                                            if (m_iJSONFileCount % 1000 == 0)
+                                                m_iJSONFileCount = 0;
+
+                                            if (!string.IsNullOrEmpty(strOutput))
+                                            {
+                                                Chilkat.JsonObject json3 = new Chilkat.JsonObject();
+                                                json3.Load(messages);
+                                                json3.EmitCompact = false;
+                                                string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                try
+                                                {
+                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                }
+                                                catch (Exception)
+                                                {
+                                                    // Error handling: switch to a new temp folder
+                                                    m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+
+                                                    //Fix For Security Issue
+                                                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                    {
+                                                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                    }
+                                                    if (m_iJSONFileCount % 1000 == 0)
+                                                        m_iJSONFileCount = 0;
+
+                                                    txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                    txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                }
+                                                try
+                                                {
+                                                    if (!System.IO.File.Exists(txtFilePath))
+                                                    {
+                                                        // May throw "The process cannot access the file" at following line
+                                                        System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                                    }
+                                                }
+                                                catch (Exception)
+                                                { }
+
+                                                m_iJSONFileCount++;
+
+                                                // Depending on number of files service can parse data while processing the ZIP/TEMP files like process the data before processing the TEMP files or run the Service in INTERACT mode
+                                                if (m_iJSONFileCount == 999)
+                                                {
+                                                    string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                }
+                                                string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                                string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
+                                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, messageAdditionalInfo);
+                                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", messageToWriteInRegistry);
+                                            }
+                                        }
+                                        //Process all messages without sleeping thread for receive other remaning UDP messages
+                                        if (m_TempFolderPath != "")
+                                        {
+                                            //Fix For Security Issue
+                                            if (System.IO.Directory.Exists(m_TempFolderPath))
+                                            {
+                                                string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                                                if (!System.IO.File.Exists(strDeleteFlagFile))
+                                                {
+                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                }
+                                            }
+                                        }
+
+                                    }
+                                    catch (Exception ex)
+                                    {
+
+                                    }
+
+                                }
+                            }
+                        }
+                        // The input file is removed after the loop, whatever the outcome for each
+                        // line.
+                        if (System.IO.File.Exists(strPath))
+                        {
+                            System.IO.File.Delete(strPath);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                //To notify an error message 
+                if (m_TempFolderPath != "")
+                {
+                    //Fix For Security Issue
+                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    {
+                        string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        {
+                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                        }
+                    }
+                }
+                ao(ComponentName);
+            }
+        }
+
+        #endregion
+
+        #region Generic Methods
+
+        /// <summary>
+        /// Method for checking items which presents into input string
+        /// </summary>
+        /// <param name="inputstring"></param>
+        /// <param name="items"></param>
+        /// <returns></returns>
+        public static bool containsWords(string inputstring, string[] items)
+        {
+            // This returns true on the first non-empty item that appears in the input as a
+            // case-sensitive, ordinal substring. An empty items array returns false. A null
+            // inputstring throws only when a non-empty item exists.
+            bool blnReturn = false;
+
+            foreach (string item in items)
+            {
+                if (string.IsNullOrEmpty(item))
+                    continue;
+                if (inputstring.Contains(item))
+                {
+                    blnReturn = true;
+                    break;
+                }
+            }
+            return blnReturn;
+        }
+
+        /// <summary>
+        /// Serialize received output here, as JSON format is accepted as an input
+        /// </summary>
+        /// <param name="OutPut"></param>
+        public void ProcessIncomingMessages(string OutPut)
+        {
+            string temp = "";
+            try
+            {
+                GetSelectedColumnValues();
+                if (MessageType == "With Column")
+                {
+                    // In "With Column" mode temp stays empty, so the write block below is skipped.
+                    // Only the flag and BeginReceive run for this message.
+                    ParseJsonOutPutMessage(OutPut, OutPut);
+                }
+                if (MessageType == "Without Column")
+                {
+                    temp = ParseJsonOutputMessageWithColumnName(OutPut);
+                    // An empty result from ParseJsonOutputMessageWithColumnName means nothing is
+                    // written for this message.
+                    if (temp != "")
+                    {
+                        ParseJsonOutPutMessage(temp, OutPut);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                if (m_TempFolderPath != "")
+                {
+                    //Fix For Security Issue
+                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    {
+                        string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        {
+                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                        }
+                    }
+                }
+                ao(ComponentName);
+                // Returning here skips BeginReceive, so no further datagrams are received through
+                // this path after a parse failure.
+                return;
+            }
+            //Fetch column header into seperate method
+            try
+            {
+                // The messages string is built from node1 to node9 as set by the last parse.
+                string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                if (temp != "")
+                {
+                    //Fix For Security Issue
+                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                    {
+                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                    }
+                    if (m_iJSONFileCount % 1000 == 0)
+                        m_iJSONFileCount = 0;
+
+                    if (!string.IsNullOrEmpty(OutPut))
+                    {
+                        Chilkat.JsonObject json3 = new Chilkat.JsonObject();
+                        json3.Load(messages);
+                        json3.EmitCompact = false;
+                        string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                        string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                        try
+                        {
+                            // The event is written as .txt, then renamed to .json below.
+                            System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                        }
+                        catch (Exception ex)
+                        {
+                            // Error handling: switch to a new temp folder
+                            m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+
+                            //Fix For Security Issue
+                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                            {
+                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                            }
+                            if (m_iJSONFileCount % 1000 == 0)
+                                m_iJSONFileCount = 0;
+
+                            txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                            txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                            System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                        }
+                        try
+                        {
+                            if (!System.IO.File.Exists(txtFilePath))
+                            {
+                                // May throw "The process cannot access the file" at following line
+                                System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                            }
+                        }
+                        catch (Exception ex)
+                        { }
+
+                        m_iJSONFileCount++;
+
+                        // Depending on number of files service can parse data while processing the ZIP/TEMP files like process the data before processing the TEMP files or run the Service in INTERACT mode
+                        if (m_iJSONFileCount == 999)
+                        {
+                            string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                        }
+                        string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
+                        WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, messageAdditionalInfo);
+                        WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", messageToWriteInRegistry);
+                    }
+                }
+                //Process all messages without sleeping thread for receive other remaning UDP messages
+                if (m_TempFolderPath != "")
+                {
+                    //Fix For Security Issue
+                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    {
+                        string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        {
+                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                        }
+                    }
+                }
+                // BeginReceive is called on success only. If anything above it throws, the empty
+                // catch swallows the error and the receive loop stops.
+                udp.BeginReceive(new AsyncCallback(UDPReciver), null);
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Parse input JSON message
+        /// </summary>
+        /// <param name="message"></param>
+        /// <param name="Message"></param>
+        public void ParseJsonOutPutMessage(string message, string Message)
+        {
+            // Fills node1 to node9 from a syslog line. Values are found by splitting the line and
+            // taking the token that follows each configured label. Every failure is swallowed, so
+            // whatever nodes were already set remain.
+            try
+            {                
+                // All nodes are cleared first so values from the previous message never carry
+                // over.
+                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                if (MessageType == "With Column")
+                {
+                    // The line is split into at most 4 parts. The first three space-separated
+                    // tokens are relabelled with the first three column names and Seperator, and
+                    // the rest is kept as is. For example, "a b c rest" becomes "C0=a C1=b C2=c
+                    // rest" when Seperator is "=". A line with fewer than three spaces throws on
+                    // rs1[2].
+                    string[] rs1 = message.Split(new char[] { ' ' }, 4);
+                    if (rs1.Length == 4)
+                    {
+                        message = (rs1[3]);
+                    }
+                    string text1 = AllColumnListItems[0] + Seperator + rs1[0] + " " + AllColumnListItems[1] + Seperator + rs1[1] + " " + AllColumnListItems[2] + Seperator + rs1[2] + " ";
+                    message = text1 + " " + message;
+                }
+                //Get device name 
+                string strDeviceNameFilePath = OutPutFolderPath + "\\DeviceName.dat";
+                string strDeviceNameTempFilePath = OutPutFolderPath + "\\DeviceName_temp1.txt";
+                // DeviceName.dat must exist, or the copy throws and all nodes stay empty. Only its
+                // first line is used, and an empty file throws.
+                System.IO.File.Copy(strDeviceNameFilePath, strDeviceNameTempFilePath, true);
+                string strDeviceName = "";
+                if (System.IO.File.Exists(strDeviceNameTempFilePath))
+                {
+                    string[] strArr = System.IO.File.ReadAllLines(strDeviceNameTempFilePath);
+                    strDeviceName = strArr[0];
+                    strDeviceName = strDeviceName.Replace("\0", "");
+                }
+
+                //delete temp Device Name Temp file 
+                if (System.IO.File.Exists(strDeviceNameTempFilePath))
+                    System.IO.File.Delete(strDeviceNameTempFilePath);
+
+                string strSpace = "";
+                if (MessageType == "With Column")
+                {
+                    strSpace = " ";
+                }
+                else { strSpace = "*"; }
+                string[] input = new string[] { strSpace, Seperator };
+                string[] digits = message.Split(input, StringSplitOptions.RemoveEmptyEntries);
+                if (ItemInWho != "N/A")
+                {
+                    if (message.Contains(ItemInWho))
+                    {
+                        // message.Contains can succeed on a substring while the exact token is
+                        // absent. IndexOf then returns -1, and index + 1 reads digits[0]. A label
+                        // that is the last token throws.
+                        int index = Array.IndexOf(digits, ItemInWho);
+                        node1 = digits[index + 1];
+                    }
+                    if (strDeviceName == "Dell EMC Isilon")
+                    {
+                        string strUserName = "";
+                        //Get user info from user details file 
+                        string strPath1 = OutPutFolderPath + "\\UserDetails.txt";
+                        if (System.IO.File.Exists(strPath1))
+                        {
+                            string[] lns = System.IO.File.ReadAllLines(strPath1);
+                            {
+                                foreach (string ln in lns)
+                                {
+                                    string nstrUserInfo1 = ln;
+                                    nstrUserInfo1 = nstrUserInfo1.Replace("\0", "");
+                                    // Each line containing node1 sets the user name to the text
+                                    // between the first ":" and the next ",", and the last such
+                                    // line wins. A matching line with no "," after the ":" throws.
+                                    if (nstrUserInfo1.Contains(node1))
+                                    {
+                                        string str = nstrUserInfo1;
+                                        strUserName = str.Substring(str.IndexOf(":") + 1);
+                                        strUserName = strUserName.Substring(0, strUserName.IndexOf(","));
+                                    }
+                                }
+                            }
+                        }
+                        if (strUserName == "")
+                        {
+                            // When no match is found, GetUserInfo is called with OutPutFolderPath
+                            // and the lookup is repeated. If it still finds nothing, node1 ends up
+                            // empty.
+                            GetUserInfo(OutPutFolderPath);
+                            if (System.IO.File.Exists(strPath1))
+                            {
+                                string[] lns = System.IO.File.ReadAllLines(strPath1);
+                                {
+                                    foreach (string ln in lns)
+                                    {
+                                        string nstrUserInfo = ln;
+                                        nstrUserInfo = nstrUserInfo.Replace("\0", "");
+                                        if (nstrUserInfo.Contains(node1))
+                                        {
+                                            string str = nstrUserInfo;
+                                            strUserName = str.Substring(str.IndexOf(":") + 1);
+                                            strUserName = strUserName.Substring(0, strUserName.IndexOf(","));
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        node1 = strUserName;
+                    }
+                }
+
+                if (IteminWhen != "N/A")
+                {
+                    if (message.Contains(IteminWhen))
+                    {
+                        int index = Array.IndexOf(digits, IteminWhen);
+                        node2 = digits[index + 1];
+                    }
+                    else
+                        node2 = digits[0];
+
+                    if (node2.Contains("<"))
+                    {
+                        // A leading "<n>" priority is removed and mapped through GetSeverity into
+                        // node9. For example, "<134>Jan" gives Int32.Parse("134") and node2 "Jan".
+                        // A "<" with no ">" after it, or a value that is not a number, throws.
+                        int iStartIndex = node2.IndexOf('>', 0);
+                        string textToReplace = node2.Substring(0, iStartIndex);
+                        textToReplace = textToReplace.Remove(0, 1);
+                        node9 = GetSeverity(Int32.Parse(textToReplace));
+                        node2 = node2.Remove(0, iStartIndex + 1);
+                    }
+                }
+
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        int index = Array.IndexOf(digits, IteminWhat);
+                        node3 = digits[index + 1];
+                    }
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        // When the What label contains "CompleteSysLogMessage", the whole original
+                        // message is used, with trailing CR and LF removed.
+                        node3 = Message;
+                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    }
+                }
+
+                if (IteminWhere != "N/A")
+                {
+                    if (message.Contains(IteminWhere))
+                    {
+                        int index = Array.IndexOf(digits, IteminWhere);
+                        node4 = digits[index + 1];
+                    }
+                }
+
+
+                if (IteminFrom != "N/A")
+                {
+                    if (message.Contains(IteminFrom))
+                    {
+                        int index = Array.IndexOf(digits, IteminFrom);
+                        node5 = digits[index + 1];
+                    }
+                }
+
+                if (IteminOperation != "N/A")
+                {
+                    if (message.Contains(IteminOperation))
+                    {
+                        int index = Array.IndexOf(digits, IteminOperation);
+                        node6 = digits[index + 1];
+                    }
+                    //Based on customer requirement, need to get CREATED event instead of OPEN
+                    if (strDeviceName == "Dell EMC Isilon")
+                    {
+                        // For this device, an OPEN operation is reported as CREATED when the line
+                        // also contains "CREATED".
+                        if (node6 == "OPEN" && message.Contains("CREATED"))
+                        {
+                            node6 = "CREATED";
+                        }
+                    }
+
+                }
+
+                if (IteminObjectName != "N/A")
+                {
+                    if (message.Contains(IteminObjectName))
+                    {
+                        int index = Array.IndexOf(digits, IteminObjectName);
+                        node7 = digits[index + 1];
+                    }
+                }
+                if (ItmeinObjectType != "N/A")
+                {
+                    if (message.Contains(ItmeinObjectType))
+                    {
+                        int index = Array.IndexOf(digits, ItmeinObjectType);
+                        node8 = digits[index + 1];
+                    }
+
+                    //Based on customer requirement passing "Folder" as object type when Folder is accessed (DIR is not a proper object type)
+                    if (strDeviceName == "Dell EMC Isilon")
+                    {
+                        // Any "DIR" substring anywhere in the line sets the object type to
+                        // "Folder", even when it is not the object-type token.
+                        if (message.Contains("DIR"))
+                        {
+                            node8 = "Folder";
+                        }
+                    }
+                }
+            }
+            catch (Exception ex) { }
+        }
+
+
+
+        #endregion
+    }
+}

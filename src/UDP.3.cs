@@ -1,0 +1,694 @@
+using System;
+using System.Collections.Generic;
+using ConnectorInterfaces;
+using System.IO;
+using Microsoft.Win32;
+using System.Net.NetworkInformation;
+using System.Text.RegularExpressions;
+using System.Net.Sockets;
+using System.Linq;
+namespace Clouds
+{
+    public partial class UDP : IConnector
+    {
+        /// <summary>
+        /// Builds one record as "column=value*" pairs, using the device name from the settings file
+        /// to pick the parser. An empty string means the device name could not be read, the line
+        /// was skipped, or parsing failed.
+        /// </summary>
+        public string ParseJsonOutputMessageWithColumnName(string message)
+        { 
+            string SourceFilePath = OutPutFolderPath+ "\\DeviceName.dat";
+            string destFilePath = OutPutFolderPath + "\\DeviceName_temp.txt";
+            string devicename = "";
+                try
+                {
+                   
+                    // Reads a copy of the settings file, not the file itself. Any earlier temp
+                    // copy is overwritten.
+                    System.IO.File.Copy(SourceFilePath, destFilePath, true);
+                    if (System.IO.File.Exists(destFilePath))
+                    {
+                        string[] arrLine = System.IO.File.ReadAllLines(destFilePath);
+                        // Only the first line names the device. An empty file makes this index
+                        // throw, and the catch below then returns an empty result.
+                        devicename = arrLine[0];
+                        //to remove null character at the end of the string
+                        devicename = devicename.Replace("\0", "");
+                    }
+
+                }
+                catch (Exception ex )
+                {
+                    // Any failure while reading the device name drops the whole message.
+                    return "";
+                }
+
+                if (System.IO.File.Exists(destFilePath))
+            {
+                // The temp copy is removed on every call that gets this far, so the next call
+                // always copies the settings file again.
+                System.IO.File.Delete(destFilePath);
+            }
+
+
+            string former = "";
+            //vmware device type
+            if (devicename == "vmware")
+            {
+                try
+                {
+                    string[] split;
+                    if (message.Contains(" Event "))
+                    {
+                        split = Regex.Split(message, Environment.NewLine);
+                        message = message.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        // TrimEnd takes the newline as a set of characters, so any trailing run of
+                        // '\r' and '\n' is removed, not just one exact newline.
+                        split = Regex.Split(message, Environment.NewLine);
+                        if (message.Contains(" Event "))
+                        {
+                            // Only user, login and unreachable events are parsed field by field
+                            // here. Other " Event " lines fall through to the vpxd check below.
+                            if (message.Contains(" user=") || message.Contains(" logged ") || message.Contains(" unreachable"))
+                            {
+                                string[] seperator = new string[] { " " };
+                                string[] split2;
+                                int index2 = message.IndexOf("Event");
+                                int index3 = message.IndexOf(' ', message.IndexOf(' ') + 1);
+                                // The limit of 10 keeps the first nine space-separated tokens
+                                // apart and leaves the rest of the line in split2[9]. Fewer than
+                                // nine tokens makes split2[8] throw, and the message is then
+                                // dropped.
+                                split2 = message.Split(seperator, 10, StringSplitOptions.RemoveEmptyEntries);
+                                string type = split2[8].Replace("]", "");
+                                String afterEvent = message.Substring(index2);
+                               int afterindex2=afterEvent.IndexOf(":");
+                                // Starts two characters past the first ':' after "Event", which
+                                // skips the colon and the space after it. The result is the
+                                // free-text event description.
+                                String afterEventMessage = afterEvent.Substring(afterindex2+2);
+                                string[] split3 = afterEventMessage.Split(seperator, StringSplitOptions.None);
+                                if (type == "Event" && afterEventMessage.Contains("logged in "))
+                                {
+                                    type = split3[1];
+                                    int index4 = type.IndexOf("@");
+                                    type = type.Substring(0, index4);
+                                    type = AllColumnListItems[6] + "=" + type;
+                                }
+                                
+                                // split2[3] and split2[5] are left out, and split2[4] fills column
+                                // 3. split2[6], split2[7] and type are appended without a column
+                                // name, so they must already be in "name=value" form.
+                                former = AllColumnListItems[0] + "=" + split2[0]  + "*"+ AllColumnListItems[1] + "=" + split2[1] + "*" + AllColumnListItems[2] + "=" + split2[2] + "*" + AllColumnListItems[3] + "=" + split2[4] + "*" + split2[6] + "*" + split2[7] + "*" + type + "*";
+
+                                // The branches below are tried in order, and the first keyword
+                                // found wins. A description holding both "starting" and "logged
+                                // in" is treated as a power event. Reordering the branches changes
+                                // the output.
+                                if ((afterEventMessage.Contains("stopping")) || (afterEventMessage.Contains("starting")) || (afterEventMessage.Contains("suspended")) || (afterEventMessage.Contains("resumed")))
+                                {
+                                    // Column 7 takes the last word of the description as the
+                                    // action.
+                                    former = former + AllColumnListItems[7] + "="+ split3[split3.Length-1] + "*";
+                                 
+                                    // IndexOf("on") finds the first "on" anywhere, including
+                                    // inside a word, so the target name is the text before that
+                                    // point.
+                                    int index0 = afterEventMessage.IndexOf("on");
+                                    String afterevent1 = afterEventMessage.Substring(0, index0);
+                                    afterevent1 = afterevent1.Trim();
+
+                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+                                    int ind0 = afterEventMessage.IndexOf("on") + ("on").Length;
+                                    int ind1 = afterEventMessage.IndexOf(" in ");
+                                    // The host is the text between that "on" and " in ", with a
+                                    // leading "host" word removed. If " in " is missing, the
+                                    // length is negative and the message is dropped.
+                                    String afterevent2 = afterEventMessage.Substring(ind0, ind1 - ind0);
+                                    afterevent2 = afterevent2.Trim();
+                                    if (afterevent2.Contains("host "))
+                                    {
+                                        afterevent2 = afterevent2.Remove(0, "host".Length);
+                                    }
+                                    afterevent2 = afterevent2.Trim();
+                                    former = former + AllColumnListItems[9] + "=" + afterevent2 + "*";
+
+                                    // Counted from the end: the third-last word goes to column 10.
+                                    former = former + AllColumnListItems[10] + "=" + split3[split3.Length - 3] + "*";
+                                } //logged in (or) logged out
+                                else if ((afterEventMessage.Contains(" logged out ")) || (afterEventMessage.Contains("logged in")))
+                                {
+                                    // These two checks are separate. " logged in " needs a space
+                                    // after "in", while the branch condition does not, so "logged
+                                    // in" at the very end of the text produces no action column.
+                                    if (afterEventMessage.Contains(" logged out "))
+                                    {
+                                        former = former + AllColumnListItems[7] + "=logged out*";
+                                    }
+                                    if (afterEventMessage.Contains(" logged in "))
+                                    {
+                                        former = former + AllColumnListItems[7] + "=logged in*";
+                                    }
+
+                                    former = former + AllColumnListItems[8] + "=" + split3[0] + " " + split3[1] + "*";
+
+                                }//reboot
+                                else if ((afterEventMessage.Contains(" reboot ")))
+                                {
+                                    former = former + AllColumnListItems[7] + "=reboot*";
+
+
+                                    // Takes the fifth word as the target, so it relies on a fixed
+                                    // wording of reboot messages.
+                                    former = former + AllColumnListItems[8] + "=" + split3[4] + "*";
+
+
+                                    former = former + AllColumnListItems[9] + "=" + split3[split3.Length - 3] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
+
+
+                                } //shut down
+                                else if ((afterEventMessage.Contains(" shut down ")))
+                                {
+                                   if (afterEventMessage.Contains(" Failed to power off the virtual machine"))
+                                    {
+                                        former = former + AllColumnListItems[7] + "=shut down*";
+                                        // The target is everything before "cannot", and the host
+                                        // is between the first "the" and " on ".
+                                        int index1 = afterEventMessage.IndexOf("cannot");
+                                        String afterevent1 = afterEventMessage.Substring(0, index1);
+                                        former = former + AllColumnListItems[8] + "=" +afterevent1+ "*";
+                                        int ind1 = afterEventMessage.IndexOf("the")+("the").Length;
+                                        int ind2 = afterEventMessage.IndexOf(" on ");
+                                        String afterEvent1 = afterEventMessage.Substring(ind1, ind2 - ind1);
+                                        afterEvent1 = afterEvent1.Trim();
+                                        former = former + AllColumnListItems[9] + "=" + afterEvent1 + "*";
+
+                                        // This reuses the first "on" in the text, which may fall
+                                        // inside an earlier word rather than the " on " found
+                                        // above.
+                                        int ind0 = afterEventMessage.IndexOf("on") + ("on").Length;
+                                        int ind = afterEventMessage.IndexOf(" in ");
+                                        String afterEvent2 = afterEventMessage.Substring(ind0, ind - ind0);
+                                        afterEvent2 = afterEvent2.Trim();
+
+                                        former = former + AllColumnListItems[10] + "=" + afterEvent2 + "*";
+                                    }
+                                    else {
+                                        former = former + AllColumnListItems[7] + "=shut down*";
+
+
+                                        former = former + AllColumnListItems[8] + "=" + split3[0] + " " + split3[1] + "*";
+
+
+                                        former = former + AllColumnListItems[9] + "=" + split3[split3.Length - 3] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
+
+                                    }
+                                } //Reconfigure
+                                else if ((afterEventMessage.Contains("Reconfigured")))
+                                {
+                                    former = former + AllColumnListItems[7] + "=Reconfigured*";
+
+                                    // The target is the text between "Reconfigured" and " on ",
+                                    // leading space included.
+                                    int index0 = afterEventMessage.IndexOf("Reconfigured") + ("Reconfigured").Length;
+                                    int index1 = afterEventMessage.IndexOf(" on ");
+                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+
+
+                                    former = former + AllColumnListItems[9] + "=" + split3[split3.Length - 3] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
+
+                                }//Renamed
+                                else if ((afterEventMessage.Contains("Renamed")))
+                                {
+                                    former = former + AllColumnListItems[7] + "=Renamed*";
+
+                                    int index0 = afterEventMessage.IndexOf("Renamed") + ("Renamed").Length;
+                                    int index1 = afterEventMessage.IndexOf(" from ");
+                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+
+                                    // IndexOf("to") matches the first "to" anywhere, even inside a
+                                    // word like "Renamed ... Datastore".
+                                    index0 = afterEventMessage.IndexOf("to") + ("to").Length;
+                                    index1 = afterEventMessage.IndexOf(" in ");
+                                    String afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
+                                    afterevent2 = afterevent2.Trim();
+
+                                    former = former + AllColumnListItems[9] + "=" + afterevent2 + "*";
+
+                                    former = former + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
+
+                                }
+                                // For reset
+                                else if ((afterEventMessage.Contains(" reset")))
+                                {
+                                    former = former + AllColumnListItems[7] + "=reset*";
+                                    int index0 = afterEventMessage.IndexOf("on");
+                                    string afterevent1 =afterEventMessage.Substring(0, index0);
+                                    afterevent1 = afterevent1.Trim();
+                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+
+
+                                    // The reset layout puts the host fifth and the target third
+                                    // from the end.
+                                    former = former + AllColumnListItems[9] + "=" + split3[split3.Length - 5] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 3] + "*";
+
+                                }
+                                // For device unreachable
+                                else if ((afterEventMessage.Contains(" unreachable")))
+                                {
+
+                                    former = former + AllColumnListItems[7] + "=Remote logging*";
+
+
+                                    former = former + AllColumnListItems[8] + "=" + split3[2] + "*";
+
+
+                                    // Unreachable events get a fixed target and an empty column
+                                    // 10, so every branch still yields columns 7 to 10.
+                                    former = former + AllColumnListItems[9] + "=unreachable*" + AllColumnListItems[10] + "=*";
+
+                                }
+                                // For role permission
+                                else if ((afterEventMessage.Contains("Permission")))
+                                {
+
+                                    int index0 = afterEventMessage.IndexOf("for");
+                                    String afterevent1 = afterEventMessage.Substring(0, index0);
+                                    afterevent1 = afterevent1.Trim();
+                                    former = former + AllColumnListItems[7] + "=" + afterevent1 + "*";
+
+                                    int ind0 = afterEventMessage.IndexOf("for") + ("for").Length;
+                                    int ind1 = afterEventMessage.IndexOf(" on ");
+                                    String afterevent2 = afterEventMessage.Substring(ind0, ind1 - ind0);
+
+                                    former = former + AllColumnListItems[8] + "=" + afterevent2 + "*";
+
+
+                                    // Column 10 is a single space here, while the unreachable
+                                    // branch writes it empty.
+                                    former = former + AllColumnListItems[9] + "=role*" + AllColumnListItems[10] + "= *";
+
+                                }
+                                // For account
+                                else if ((afterEventMessage.Contains("Account ")))
+                                {
+
+                                    // The action is the text from "was" to " on ". The user is
+                                    // then taken from "Account" up to " was ".
+                                    int index0 = afterEventMessage.IndexOf("was") + ("was").Length;
+                                    int index1 = afterEventMessage.IndexOf(" on ");
+                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+
+                                    former = former + AllColumnListItems[7] + "=" + afterevent1 + "*";
+
+                                    index0 = afterEventMessage.IndexOf("Account") + ("Account").Length;
+                                    index1 = afterEventMessage.IndexOf(" was ");
+                                    String afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
+                                    afterevent2 = afterevent2.Trim();
+
+
+                                    former = former + AllColumnListItems[8] + "=" + afterevent2 + "*";
+
+                                    former = former + AllColumnListItems[9] + "=Account*" + AllColumnListItems[10] + "= *";
+
+                                }
+                                // For RESET PASSWORD
+                                else if ((afterEventMessage.Contains("Password ")))
+                                {
+
+                                    int index0 = afterEventMessage.IndexOf("was") + ("was").Length;
+                                    int index1 = afterEventMessage.IndexOf(" for ");
+                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                    // The "Password " prefix is added back because the slice
+                                    // starts after "was".
+                                    afterevent1 = "Password " + afterevent1;
+
+                                    former = former + AllColumnListItems[7] + "=" + afterevent1 + "*";
+
+                                    index0 = afterEventMessage.IndexOf("account") + ("account").Length;
+                                    index1 = afterEventMessage.IndexOf(" on ");
+                                    String afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
+                                    afterevent2 = afterevent2.Trim();
+
+                                    former = former + AllColumnListItems[8] + "=" + afterevent2 + "*";
+
+                                    former = former + AllColumnListItems[9] + "=User*" + AllColumnListItems[10] + "= *";
+
+                                }
+                                // For Audit logging
+                                else if ((afterEventMessage.Contains("enabled")))
+                                {
+                                    former = former + AllColumnListItems[7] + "=enabled*";
+                                    former = former + AllColumnListItems[8] + "=" + split3[0] + "*";
+
+
+                                    former = former + AllColumnListItems[9] + "= *" + AllColumnListItems[10] + "= *";
+
+                                }
+                                // For FIREWALL SETTINGS
+                                else if ((afterEventMessage.Contains("Firewall")))
+                                {
+                                    String a = "";
+                                    string str = afterEventMessage;
+                                    Regex rx = new Regex("'.*?'");
+
+                                    MatchCollection matches;
+                                    matches = rx.Matches(str);
+                                    // Only the last quoted text is kept when there are several.
+                                    foreach (var mat in matches)
+                                        a = mat.ToString();
+                                    former = former + AllColumnListItems[7] + "=" + a + "*";
+                                    int index0 = afterEventMessage.IndexOf(" set ");
+                                    // The setting runs from " set " up to the first place the
+                                    // final word occurs, so a final word that also appears earlier
+                                    // shortens it.
+                                    int index1 = afterEventMessage.IndexOf(split3[split3.Length - 1]);
+                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                    afterevent1 = afterevent1.Trim();
+
+
+                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+
+                                    former = former + AllColumnListItems[9] + "=Firewall configuration*" + AllColumnListItems[10] + "= *";
+
+                                }
+                                else
+                                {
+                                    former = former + AllColumnListItems[7] + "=" + split3[0] + "*";
+
+                                    // "Creating" events produce no record at all. The "Created"
+                                    // event is the one that gets recorded.
+                                    if (split3[0] == "Creating")
+                                    {
+                                        former = "";
+                                        return former;
+                                    }
+                                    else if (split3[0] == "Created")
+                                    {
+                                        int index0 = afterEventMessage.IndexOf("Created") + ("Created").Length;
+                                        int index1 = afterEventMessage.IndexOf(" on ");
+                                        String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+
+                                        former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+                                    }
+                                    else
+                                    {
+                                        former = former + AllColumnListItems[8] + "= *";
+
+                                    }
+                                    former = former + AllColumnListItems[9] + "= *" + AllColumnListItems[10] + "= *";
+
+                                }
+
+                                return former;
+                            }
+                        }
+
+                        // Lines that are not user, login or unreachable events are handed to the
+                        // vpxd parser. All other lines give an empty result.
+                        if (message.Contains(" Event ") && message.Contains(" vpxd "))
+                        {
+                             former = ParseJsonOutPutMessageForvmwareDevice(message, message);
+                        }
+                        
+                        else
+                        {
+                            return "";
+                        }
+
+
+                    }
+                    else
+                    {
+                        return "";
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    return "";
+                }
+            }
+            else
+            {
+                try {
+
+
+                    string[] seperator = new string[] { " " };
+                    // Limited to four parts: the first three words fill columns 0 to 2, and the
+                    // fourth part keeps the rest of the line intact.
+                    string[] split = message.Split(seperator, 4, StringSplitOptions.None);
+
+                    former = AllColumnListItems[0] + Seperator + split[0] + "*" + AllColumnListItems[1] + Seperator + split[1] + "*" + AllColumnListItems[2] + Seperator + split[2] + "*";
+                    foreach (var s in split)
+                    {
+                        // Only parts containing Seperator are split further. Their pieces are
+                        // mapped in order onto columns from 3 onward. More pieces than columns
+                        // makes the index throw.
+                        if (s.Contains(Seperator))
+                        {
+                            var FinalMessagescount = AllColumnListItems.Count;
+                            String[] seperator1 = new[] { Seperator };
+                            String[] split1;
+                            split1 = s.Split(seperator1, StringSplitOptions.None);
+
+
+                            String colname;
+                            // j is the column offset. Lowering it makes the later pieces fill the
+                            // column a skipped piece would have used.
+                            int j = 3;
+                            for (int i = 0; i < split1.Length; i++)
+                            {
+                                colname = AllColumnListItems[j+i];
+
+                                if (devicename == "Dell EMC Isilon")
+                                {
+                                    // For this device, purely numeric pieces at positions 8 and 11
+                                    // are dropped, and every later piece moves back one column.
+                                    // With one skip, piece 9 goes to column 3 + 9 - 1 = 11. An
+                                    // empty piece also counts as all digits.
+                                    if ((i == 8) && (split1[i].All(char.IsDigit)))
+                                    {
+                                        j--;
+                                    }
+                                    else if ((i == 11) && (split1[i].All(char.IsDigit)))
+                                    {
+                                        j--;
+                                    }
+                                    else
+                                    {
+                                        former = former + colname + Seperator + split1[i] + "*";
+                                    }
+                                }
+                                else
+                                {
+                                    former = former + colname + Seperator + split1[i] + "*";
+                                }
+                            }
+
+
+
+
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // On failure, the pairs built so far are returned, not an empty string.
+                    return former;
+                }
+
+            }
+
+            return former;
+        }
+        /// <summary>
+        /// Fills node1 to node9 (who, when, what, where, from, operation, object name, object type,
+        /// severity) from key/value tokens. A field whose configured key is "N/A" stays empty. An
+        /// exception leaves the nodes set before it and is not reported.
+        /// </summary>
+        public void ParseJsonOutPutMessageForFortiNetDevice(string message, string Message)
+        {
+            try
+            {
+                // Reset first, so values from the previous message never carry over.
+                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                String user1 = "";
+                String message1 = "";
+                if (message.Contains("msg="))
+                {
+                    string startString = "msg=";
+                    int startIndex = message.IndexOf(startString, 0) + startString.Length;
+                    // The search for the closing quote starts one past the value start, which
+                    // skips the opening quote. msg="login ok" yields the text `"login ok`, and the
+                    // quote is then removed, giving `login ok`.
+                    int endIndex = message.IndexOf("\"", startIndex + 1);
+                    message1 = message.Substring(startIndex, endIndex - startIndex);
+                    if (message1.Contains("\""))
+                    {
+                        message1 = message1.Replace("\"", "");
+                    }
+                }
+                if (message.Contains("user="))
+                {
+                    string startString = "user=";
+                    int startIndex = message.IndexOf(startString, 0) + startString.Length;
+                    int endIndex = message.IndexOf("\"", startIndex + 1);
+                    user1 = message.Substring(startIndex, endIndex - startIndex);
+                    if (user1.Contains("\""))
+                    {
+                        user1 = user1.Replace("\"", "");
+                    }
+                }
+                // Quotes are stripped only after msg and user were extracted, because those values
+                // may contain spaces and would be cut into pieces by the split below.
+                if (message.Contains("\""))
+                {
+                    message = message.Replace("\"", "");                    
+                }
+                string[] arr = new string[] { " ", Seperator};
+                // Keys and values become adjacent tokens, so a field's value is the token right
+                // after its key.
+                var a1 = message.Split(arr, StringSplitOptions.RemoveEmptyEntries);
+                if (ItemInWho != "N/A" && message.Contains(ItemInWho))
+                {
+                    int in1 = Array.IndexOf(a1, ItemInWho);
+                    node1 = a1[in1 + 1];
+                    // For msg and user, the full extracted value replaces the single token, which
+                    // may hold only the first word.
+                    if (ItemInWho == "msg")
+                    {
+                        node1 = message1;
+                    }
+                    
+                    else if (ItemInWho == "user")
+                    {
+                        node1 = user1;
+                    }
+                  
+                }
+                if (IteminWhen != "N/A")
+                {
+                    if (IteminWhen == "datetime")
+                    {
+                        // The date is the second and fourth tokens.
+                        node2 = a1[1] + " " + a1[3];
+                    }
+                    // The syslog priority is read from the leading "<n>". For "<134>date=..." the
+                    // number is 134. Severity is only set when a "when" key is configured.
+                    if (a1[0].Contains("<"))
+                    {
+                        int intIndex = a1[0].IndexOf('>', 0);
+                        string result = a1[0].Substring(0, intIndex);
+                        result = result.Remove(0, 1);
+
+                        node9 = GetSeverity(Int32.Parse(result));
+                    }
+                    else
+                    {
+                        node9 = "Medium";
+                    }
+                }
+                
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        int in2 = Array.IndexOf(a1, IteminWhat);
+                        node3 = a1[in2 + 1];
+                        if (IteminWhat == "msg")
+                        {
+                            node3 = message1;
+                        }
+                       
+                       else if (IteminWhat == "user")
+                        {
+                            node3 = user1;
+                        }
+                    }
+                    // This is checked after the key lookup, so it overrides it. "what" then
+                    // becomes the whole original line, with trailing newline characters trimmed.
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        node3 = Message;
+                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+
+                    }
+                }
+                
+                if (IteminWhere != "N/A" && message.Contains(IteminWhere))
+                {
+                   int in3 = Array.IndexOf(a1, IteminWhere);                   
+                    node4 = a1[in3 + 1];                    
+                    if (IteminWhere == "msg")
+                    {
+                        node4 = message1;
+                    }
+                    else if (IteminWhere == "user")
+                    {
+                        node4 = user1;
+                    }
+                   
+                }
+                if (IteminFrom != "N/A" && message.Contains(IteminFrom))
+                {
+                    int in4 = Array.IndexOf(a1, IteminFrom);
+                    node5 = a1[in4 + 1];
+                    if (IteminFrom == "msg")
+                    {
+                        node5 = message1;
+                    }
+                     else if (IteminFrom == "user")
+                    {
+                        node5 = user1;
+                    }
+                }
+                if (IteminOperation != "N/A" && message.Contains(IteminOperation))
+                {
+                    int in5 = Array.IndexOf(a1, IteminOperation);
+                    node6 = a1[in5+1];
+                    if (IteminOperation == "msg")
+                    {
+                        node6 = message1;
+                    }
+                    else if (IteminOperation == "user")
+                    {
+                        node6 = user1;
+                    }
+                }
+                if (IteminObjectName != "N/A" && message.Contains(IteminObjectName))
+                {
+                    int in6 = Array.IndexOf(a1, IteminObjectName);
+                    node7 = a1[in6 + 1];
+                    if (IteminObjectName == "msg")
+                    {
+                        node7 = message1;
+                    }
+                    else if (IteminObjectName == "user")
+                    {
+                        node7 = user1;
+                    }
+                }
+                if (ItmeinObjectType != "N/A" && message.Contains(ItmeinObjectType))
+                {
+                    int in7 = Array.IndexOf(a1, ItmeinObjectType);
+                    node8 = a1[in7 + 1];
+                    if (ItmeinObjectType == "msg")
+                    {
+                        node8 = message1;
+                    }
+                    else if (ItmeinObjectType == "user")
+                    {
+                        node8 = user1;
+                    }
+                }
+               
+            }
+            catch (Exception ex) { }
+
+        }
+    }
+}

@@ -1,0 +1,719 @@
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Globalization;
+using System.Net.Sockets;
+using System.Linq;
+using ConnectorInterfaces;
+
+namespace Clouds
+{
+    public partial class UDP: IConnector
+    {
+        #region custom Functions
+        /// <summary>
+        /// Parses one syslog line from the backup cluster into node1..node9 (who, when, what,
+        /// where, from, operation, object name, object type, severity). "message" is parsed;
+        /// "Message" is the raw text used only for CompleteSysLogMessage. Any exception is
+        /// swallowed, so fields set before a failure keep their values and later ones stay "".
+        /// </summary>
+        public void ParseJsonOutPutMessageForCohesityDevice(string message, string Message)
+        {
+            try
+            {
+                // All outputs are reset first so a failed or partial parse never leaves values
+                // from the previous message.
+                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                string messageDetails = "";
+                string ClusterInformation = "";
+                string Statuscheck = "";
+                string ClusterName = "";
+                string HostName = "";
+                bool timestampmodified = false;
+                string modifiedTimestamp = "";
+                string[] words = message.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                // This block expects a header of the form "<PRI>Mon dd hh:mm:ss host ...". If any
+                // step throws, the header is treated as absent and HostName falls back to the
+                // second token.
+                try
+                {
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+                // Strips the "<PRI>" prefix and maps it to a severity, e.g. "<134>Mar" gives
+                // GetSeverity(134) and leaves "Mar" in words[0]. Without a prefix the severity
+                // defaults to "Medium".
+                if (words[0].Contains("<"))
+                {
+                    int s = words[0].IndexOf('>', 0);
+                    var res = words[0].Substring(0, s);
+                    res = res.Remove(0, 1);
+                    node9 = GetSeverity(int.Parse(res));
+                    words[0] = words[0].Substring(s + 1);
+                }
+                else
+                    node9 = "Medium";
+
+                // Used only as a validity check. If month and day do not parse, the catch runs and
+                // timestampmodified stays false.
+                String datetimestrin1 = words[0] + " " + words[1];
+                if (datetimestrin1.Contains("\""))
+                {
+                    datetimestrin1 = datetimestrin1.Replace("\"", "");
+                }
+                 DateTime dtDateTime = DateTime.Parse(datetimestrin1);
+                if (words[0].Contains("\""))
+                {
+                    words[0] = words[0].Replace("\"", "");
+                }
+                // The month lookup uses the current culture's abbreviations but title-cases with
+                // en-US. On a non-English culture the name may not match; IndexOf then returns -1
+                // and the month becomes "00".
+                string[] monthName = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
+                string myString = myTI.ToTitleCase(words[0].ToLower());
+                int number = Array.IndexOf(monthName, myString) + 1;
+                string month = number.ToString("0#");
+                // The syslog header has no year, so the configured year is prepended. For example,
+                // year 2023 with "Mar 5 10:01:02" gives "2023-03-5 10:01:02", since the day is not
+                // zero-padded.
+                modifiedTimestamp = year+ "-" + month + "-" + words[1] + " " + words[2];
+                timestampmodified = true;
+                HostName = words[3];
+                }
+                catch (Exception e)
+                {
+                    // Reached when the header parse fails, including an IndexOutOfRange from a
+                    // short message. words[1] may itself throw, and the outer catch then ends
+                    // parsing.
+                    HostName = words[1];
+                }
+            
+            // Quotes are removed from the whole message before the markers are searched, so the
+            // brace and colon markers match even in quoted JSON.
+            if (message.Contains('\"'))
+            {
+                message = message.Replace("\"", "");
+            }
+            if (message.Contains("filesystem_audit: {"))
+            {
+                String startString = "filesystem_audit: {";
+                int start = message.IndexOf(startString, 0) + startString.Length;
+                // Takes the text between the first "{" after the marker and the next "}". A nested
+                // object is cut at its first closing brace, and a missing "}" makes Substring
+                // throw.
+                int end = message.IndexOf("}", start + 1);
+                messageDetails = message.Substring(start, end - start);
+                if (messageDetails.Contains("\""))
+                {
+                    messageDetails = messageDetails.Replace("\"", "");
+                }
+                messageDetails = messageDetails.Trim();
+                ClusterName = "filesystem_audit";
+            }
+            // If both audit markers are present, cluster_audit is checked second and overwrites
+            // messageDetails and ClusterName.
+            if (message.Contains("cluster_audit: {"))
+            {
+                String startString = "cluster_audit: {";
+                int start = message.IndexOf(startString, 0) + startString.Length;
+                int end = message.IndexOf("}", start + 1);
+                messageDetails = message.Substring(start, end - start);
+                ClusterName = "cluster_audit";
+                if (messageDetails.Contains("\""))
+                {
+                    messageDetails = messageDetails.Replace("\"", "");
+                }
+                messageDetails = messageDetails.Trim();
+            }
+            if (message.Contains("Description :"))
+            {
+                String startString = "Description :";
+                int start = message.IndexOf(startString, 0) + startString.Length;
+                // Description ends at the next comma. If there is no comma after it, end is -1 and
+                // Substring throws, which aborts all remaining fields.
+                int end = message.IndexOf(",", start + 1);
+                Statuscheck = message.Substring(start, end - start);
+                if (Statuscheck.Contains("\""))
+                {
+                    Statuscheck= Statuscheck.Replace("\"", "");
+                }
+                Statuscheck= Statuscheck.Trim();
+
+            }
+            if (message.Contains("ClusterInfo :"))
+            {
+                String startString = "ClusterInfo :";
+                int start = message.IndexOf(startString, 0) + startString.Length;
+                // ClusterInfo runs to the end of the message with every "}" removed, so it must be
+                // the last item in the payload.
+                ClusterInformation = message.Substring(start, message.Length - start);
+                if (ClusterInformation.Contains("\""))
+                {
+                    ClusterInformation = ClusterInformation.Replace("\"", "");
+                }
+                if (ClusterInformation.Contains("}"))
+                {
+                    ClusterInformation = ClusterInformation.Replace("}", "");
+                }
+                ClusterInformation = ClusterInformation.Trim();
+            }
+            string space = " ";
+            // Tokens are split on spaces and on the configured Seperator. The field lookups below
+            // assume the pattern "key, separator token, value", taking the value at index of key +
+            // 2.
+            string[] split = messageDetails.Split(new[] { space, Seperator }, StringSplitOptions.RemoveEmptyEntries);
+                if (ItemInWho != "N/A")
+                {
+                    // This uses a substring test on the whole message but an exact token match in
+                    // split. If the key is found only inside another token, IndexOf returns -1 and
+                    // split[1] is taken instead.
+                    if (message.Contains(ItemInWho))
+                    {
+                        var x = Array.IndexOf(split, ItemInWho);
+                        node1 = split[x + 2];
+                    }
+                    // The pseudo-keys processname, Description, ClusterInfo and hostname are
+                    // checked after the generic lookup, so they override it.
+                    if (ItemInWho == "processname")
+                    {
+                        node1 = ClusterName;
+                    }
+                    if (ItemInWho == "Description")
+                    {
+                        node1 = Statuscheck;
+                    }
+                    if (ItemInWho == "ClusterInfo")
+                    {
+                        node1 = ClusterInformation;
+                    }
+                    if (ItemInWho == "hostname")
+                    {
+                        node1 = HostName;
+                    }
+                    if (node1.Contains("\""))
+                    {
+                        node1 = node1.Replace("\"", "");
+                    }
+
+                }
+                if (IteminWhen != "N/A")
+                {
+                    // "Timestamp" takes the first payload token. A key match found later in the
+                    // message, or a successful header timestamp, overrides it.
+                    if (IteminWhen == "Timestamp")
+                    {
+                        node2 = split[0];
+                    }
+                    if (message.Contains(IteminWhen))
+                    {
+                        var x = Array.IndexOf(split, IteminWhen);
+                        node2 = split[x + 2];
+                    }
+                    if (timestampmodified == true)
+                        node2 = modifiedTimestamp;
+                    if (node2.Contains("\""))
+                    {
+                        node2 = node2.Replace("\"", "");
+                    }
+                    // When the header timestamp failed, the severity is parsed again from
+                    // words[0]. In that case words[0] still holds the original first token,
+                    // because the earlier attempt may have thrown before stripping it.
+                    if(timestampmodified==false)
+                    {
+                        if (words[0].Contains("<"))
+                        {
+                        if (words[0].Contains("\""))
+                        {
+                            words[0] = words[0].Replace("\"", "");
+                        }
+                        int s = words[0].IndexOf('>', 0);
+                        var res = words[0].Substring(0, s);
+                        res = res.Remove(0, 1);
+                        node9 = GetSeverity(int.Parse(res));
+                        words[0] = words[0].Substring(s + 1);
+                    }
+                    else
+                        node9 = "Medium";
+                    }
+                    // This reset is local only; the flag is not read after this point.
+                    timestampmodified = false;
+                }
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                        var x = Array.IndexOf(split, IteminWhat);
+                        node3 = split[x + 2];
+                        if (node3.Contains("\""))
+                        {
+                            node3 = node3.Replace("\"", "");
+                        }
+                    }
+                    if (IteminWhat == "processname")
+                    {
+                        node3 = ClusterName;
+                    }
+                    if (IteminWhat == "Description")
+                    {
+                        node3 = Statuscheck;
+                    }
+                    if (IteminWhat == "ClusterInfo")
+                    {
+                        node3 = ClusterInformation;
+                    }
+                    if (IteminWhat == "hostname")
+                    {
+                        node3 = HostName;
+                    }
+                // Uses Contains rather than equality, so any key that includes this text outputs
+                // the raw message minus trailing newline characters. It overrides every other
+                // result for node3.
+                if (IteminWhat.Contains("CompleteSysLogMessage"))
+                {
+                    node3 = Message;
+                    node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    }
+                }
+                if (IteminWhere != "N/A")
+                {
+                    if (message.Contains(IteminWhere))
+                    {
+                        var x = Array.IndexOf(split, IteminWhere);
+                        node4 = split[x + 2];
+                    }
+                    if (IteminWhere == "processname")
+                    {
+                        node4 = ClusterName;
+                    }
+                    if (IteminWhere == "Description")
+                    {
+                        node4 = Statuscheck;
+                    }
+                    if (IteminWhere == "ClusterInfo")
+                    {
+                        node4 = ClusterInformation;
+                    }
+                    if (IteminWhere == "hostname")
+                    {
+                        node4 = HostName;
+                    }
+                    if (node4.Contains("\""))
+                    {
+                        node4 = node4.Replace("\"", "");
+                    }
+                }
+                if (IteminFrom != "N/A")
+                {
+                    if (message.Contains(IteminFrom))
+                    {
+                        var x = Array.IndexOf(split, IteminFrom);
+                        node5 = split[x + 2];
+                    }
+                    if (IteminFrom == "processname")
+                    {
+                        node5 = ClusterName;
+                    }
+                    if (IteminFrom == "Description")
+                    {
+                        node5 = Statuscheck;
+                    }
+                    if (IteminFrom == "ClusterInfo")
+                    {
+                        node5 = ClusterInformation;
+                    }
+                    if (IteminFrom == "hostname")
+                    {
+                        node5 = HostName;
+                    }
+                    if (node5.Contains("\""))
+                    {
+                        node5 = node5.Replace("\"", "");
+                    }
+                }
+                if (IteminOperation != "N/A")
+                {
+                    if (message.Contains(IteminOperation))
+                    {
+                        var x = Array.IndexOf(split, IteminOperation);
+                        node6 = split[x + 2];
+                    }
+                    if (IteminOperation == "processname")
+                    {
+                        node6 = ClusterName;
+                    }
+                    if (IteminOperation == "Description")
+                    {
+                        node6 = Statuscheck;
+                    }
+                    if (IteminOperation == "ClusterInfo")
+                    {
+                        node6 = ClusterInformation;
+                    }
+                    if (IteminOperation == "hostname")
+                    {
+                        node6 = HostName;
+                    }
+                    if (node6.Contains("\""))
+                    {
+                        node6 = node6.Replace("\"", "");
+                    }
+                }
+                if (IteminObjectName != "N/A")
+                {
+                    if (message.Contains(IteminObjectName))
+                    {
+                        var x = Array.IndexOf(split, IteminObjectName);
+                        node7 = split[x + 2];
+                    }
+                    if (IteminObjectName == "processname")
+                    {
+                        node7 = ClusterName;
+                    }
+                    if (IteminObjectName == "Description")
+                    {
+                        node7 = Statuscheck;
+                    }
+                    if (IteminObjectName == "ClusterInfo")
+                    {
+                        node7 = ClusterInformation;
+                    }
+                    if (IteminObjectName == "hostname")
+                    {
+                        node7 = HostName;
+                    }
+                    if (node7.Contains("\""))
+                    {
+                        node7 = node7.Replace("\"", "");
+                    }
+                }
+                if (ItmeinObjectType != "N/A")
+                {
+                    if (message.Contains(ItmeinObjectType))
+                    {
+                        var x = Array.IndexOf(split, ItmeinObjectType);
+                        node8 = split[x + 2];
+                    }
+                    if (ItmeinObjectType == "processname")
+                    {
+                        node8 = ClusterName;
+                    }
+                    if (ItmeinObjectType == "Description")
+                    {
+                        node8 = Statuscheck;
+                    }
+                    if (ItmeinObjectType == "ClusterInfo")
+                    {
+                        node8 = ClusterInformation;
+                    }
+                    if (ItmeinObjectType == "hostname")
+                    {
+                        node8 = HostName;
+                    }
+                    if (node8.Contains("\""))
+                    {
+                        node8 = node8.Replace("\"", "");
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+            }
+        }
+        /// <summary>
+        /// Same contract as the backup-cluster parser, but the payload follows "[Log ID]" and
+        /// consists of Seperator-delimited "[key] value" items. Exceptions are swallowed, so fields
+        /// reached before a failure keep their values.
+        /// </summary>
+        public void ParseJsonOutPutMessageForEndpointProtectorDevice(string message, string Message)
+        {
+            try
+            {
+                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                string timestamp = "";
+                string messageDetails = "";
+                bool timestampmodified = false;
+                string modifiedTimestamp = "";
+                string[] words = message.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                try
+                {
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+                    if (words[0].Contains("<"))
+                    {
+                        int s = words[0].IndexOf('>', 0);
+                        var res = words[0].Substring(0, s);
+                        res = res.Remove(0, 1);
+                        node9 = GetSeverity(int.Parse(res));
+                        words[0] = words[0].Substring(s + 1);
+                    }
+                    else
+                        node9 = "Medium";
+
+                    String datetimestrin1 = words[0] + " " + words[1];
+                    if (datetimestrin1.Contains("\""))
+                    {
+                        datetimestrin1 = datetimestrin1.Replace("\"", "");
+                    }
+                    DateTime dtDateTime = DateTime.Parse(datetimestrin1);
+                    if (words[0].Contains("\""))
+                    {
+                        words[0] = words[0].Replace("\"", "");
+                    }
+                    string[] monthName = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
+                    string myString = myTI.ToTitleCase(words[0].ToLower());
+                    int number = Array.IndexOf(monthName, myString) + 1;
+                    string month = number.ToString("0#");
+                    modifiedTimestamp = year + "-" + month + "-" + words[1] + " " + words[2];
+                    timestampmodified = true;
+                    // Despite its name, "timestamp" holds the host token (the fourth header word).
+                    // It is returned for the "hostname" pseudo-key.
+                    timestamp = words[3];
+                }
+                catch (Exception e)
+                {
+                    // Fallback when the header does not parse: the second token is taken as host.
+                    // If that token is missing, the outer catch stops the parse.
+                    timestamp = words[1];
+                }
+
+                if (message.Contains('\"'))
+                {
+                message = message.Replace("\"", "");
+            }
+                if (message.Contains("[Log ID]"))
+                {
+                    String startString = "[Log ID]";
+                    int start = message.IndexOf(startString, 0) + startString.Length;
+                    // Everything after the marker is the payload. Without "[Log ID]"
+                    // messageDetails stays "", split is empty, and any key lookup throws, ending
+                    // the parse.
+                    messageDetails = message.Substring(start, message.Length - start);
+                if (messageDetails.Contains("\""))
+                {
+                    messageDetails = messageDetails.Replace("\"", "");
+                }
+                messageDetails = messageDetails.Trim();
+                }
+
+                // Only Seperator splits here, not spaces, because values may contain spaces. Each
+                // element is expected to look like "[key] value".
+                string[] split = messageDetails.Split(new[] { Seperator }, StringSplitOptions.RemoveEmptyEntries);
+                if (ItemInWho != "N/A")
+                {
+                    if (message.Contains(ItemInWho))
+                    {
+                    // Bare configured keys are wrapped in brackets. This assignment changes the
+                    // shared setting, so later messages see the bracketed form; the Contains("[")
+                    // guard stops repeated wrapping.
+                    if(!ItemInWho.Contains("["))
+                        ItemInWho = "[" + ItemInWho + "]";
+                        // The first element containing "[key]" is used, and the value is the rest
+                        // of that element after the key. For example, "[User] bob " gives "bob".
+                        // If no element matches, x is -1 and split[-1] throws.
+                        var x = Array.FindIndex(split, element => element.Contains(ItemInWho));
+                        var index = split[x].IndexOf(ItemInWho,0);
+                        var result = split[x].Substring(index+ ItemInWho.Length);
+                        result = result.Trim();
+                        node1 = result;
+                    }
+                    // The check for the "hostname" pseudo-key comes after the lookup, so it
+                    // overrides it. Once the key has been rewritten to "[hostname]", this check no
+                    // longer matches.
+                    if (ItemInWho == "hostname")
+                    {
+                        node1 = timestamp;
+                    }
+                    if (node1.Contains("\""))
+                    {
+                        node1 = node1.Replace("\"", "");
+                    }
+
+                }
+                if (IteminWhen != "N/A")
+                {
+                    if (IteminWhen == "Timestamp")
+                    {
+                        node2 = split[0];
+                    }
+                    // Unlike the other fields, "when" still uses the exact-token key+2 rule from
+                    // the backup-cluster format. Here that rule seldom matches, and on a miss x is
+                    // -1, so split[1] is read.
+                    if (message.Contains(IteminWhen))
+                    {
+                        var x = Array.IndexOf(split, IteminWhen);
+                        node2 = split[x + 2];
+                    }
+                    if (timestampmodified == true)
+                        node2 = modifiedTimestamp;
+                    if (node2.Contains("\""))
+                    {
+                        node2 = node2.Replace("\"", "");
+                    }
+                    // Same severity re-parse as in the backup-cluster parser, for the case where
+                    // the header timestamp failed.
+                    if (timestampmodified == false)
+                    {
+                        if (words[0].Contains("<"))
+                        {
+                            if (words[0].Contains("\""))
+                            {
+                                words[0] = words[0].Replace("\"", "");
+                            }
+                            int s = words[0].IndexOf('>', 0);
+                            var res = words[0].Substring(0, s);
+                            res = res.Remove(0, 1);
+                            node9 = GetSeverity(int.Parse(res));
+                            words[0] = words[0].Substring(s + 1);
+                        }
+                        else
+                            node9 = "Medium";
+                    }
+                    timestampmodified = false;
+                }
+                if (IteminWhat != "N/A")
+                {
+                    if (message.Contains(IteminWhat))
+                    {
+                    if (!IteminWhat.Contains("["))
+                        IteminWhat = "[" + IteminWhat + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(IteminWhat));
+                    var index= split[x].IndexOf(IteminWhat,0);
+                    var result = split[x].Substring(index+ IteminWhat.Length);
+                        result = result.Trim();
+                        node3 = result;
+                        if (node3.Contains("\""))
+                        {
+                            node3 = node3.Replace("\"", "");
+                        }
+                    }
+                    if (IteminWhat == "hostname")
+                    {
+                        node3 = timestamp;
+                    }
+                    // Checked after the rewrite to "[key]". Contains still matches, so the raw
+                    // message overrides the parsed value.
+                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    {
+                        node3 = Message;
+                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    }
+                }
+                if (IteminWhere != "N/A")
+                {
+                    if (message.Contains(IteminWhere))
+                    {
+                    if (!IteminWhere.Contains("["))
+                        IteminWhere = "[" + IteminWhere + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(IteminWhere));
+                    var index= split[x].IndexOf(IteminWhere,0);
+                    var result = split[x].Substring(index+ IteminWhere.Length);
+                         result = result.Trim();
+                        node4 = result;
+                    }
+                    if (IteminWhere == "hostname")
+                    {
+                        node4 = timestamp;
+                    }
+                    if (node4.Contains("\""))
+                    {
+                        node4 = node4.Replace("\"", "");
+                    }
+                }
+                if (IteminFrom != "N/A")
+                {
+                    if (message.Contains(IteminFrom))
+                    {
+                    if (!IteminFrom.Contains("["))
+                        IteminFrom = "[" + IteminFrom + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(IteminFrom));
+                    var index= split[x].IndexOf(IteminFrom,0);
+                    var result = split[x].Substring(index + IteminFrom.Length);
+                    result = result.Trim();
+                        node5 = result;
+                    }
+                    if (IteminFrom == "hostname")
+                    {
+                        node5 = timestamp;
+                    }
+                    if (node5.Contains("\""))
+                    {
+                        node5 = node5.Replace("\"", "");
+                    }
+                }
+                if (IteminOperation != "N/A")
+                {
+                    if (message.Contains(IteminOperation))
+                    {
+                    if (!IteminOperation.Contains("["))
+                        IteminOperation = "[" + IteminOperation + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(IteminOperation));
+                    var index= split[x].IndexOf(IteminOperation,0);
+                     var result = split[x].Substring(index+ IteminOperation.Length);
+                        result = result.Trim();
+                        node6 = result;
+                    }
+                    if (IteminOperation == "hostname")
+                    {
+                        node6 = timestamp;
+                    }
+                    if (node6.Contains("\""))
+                    {
+                        node6 = node6.Replace("\"", "");
+                    }
+                }
+                if (IteminObjectName != "N/A")
+                {
+                    if (message.Contains(IteminObjectName))
+                    {
+                    if (!IteminObjectName.Contains("["))
+                        IteminObjectName = "[" + IteminObjectName + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(IteminObjectName));
+                    var index= split[x].IndexOf(IteminObjectName,0);
+                     var result = split[x].Substring(index+ IteminObjectName.Length);
+                        result = result.Trim();
+                        node7 = result;
+                    }
+                    if (IteminObjectName == "hostname")
+                    {
+                        node7 = timestamp;
+                    }
+                    if (node7.Contains("\""))
+                    {
+                        node7 = node7.Replace("\"", "");
+                    }
+                }
+                if (ItmeinObjectType != "N/A")
+                {
+                    if (message.Contains(ItmeinObjectType))
+                    {
+                    if (!ItmeinObjectType.Contains("["))
+                        ItmeinObjectType = "[" + ItmeinObjectType + "]";
+                        var x = Array.FindIndex(split, element => element.Contains(ItmeinObjectType));
+                        var index= split[x].IndexOf(ItmeinObjectType,0);
+                        var result = split[x].Substring(index+ ItmeinObjectType.Length);
+                        result = result.Trim();
+                        node8 = result;
+                    }
+                    if (ItmeinObjectType == "hostname")
+                    {
+                        node8 = timestamp;
+                    }
+                    if (node8.Contains("\""))
+                    {
+                        node8 = node8.Replace("\"", "");
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+            }
+        }
+        #endregion
+
+    }
+}
