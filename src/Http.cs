@@ -760,7 +760,7 @@ namespace Clouds
                 apiJSONObj.EmitCompact = false;
 
                 string output = HTTPResponse.BodyStr;
-                ReadDefaultXML parse = new ReadDefaultXML();
+                Type3 parse = new Type3();
                 if(parse.ValidateJSON(output))
                 {
                     UserListjson = parse.ParseJson(output);

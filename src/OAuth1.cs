@@ -821,7 +821,7 @@ namespace Clouds
                 jsonNext.Load(respPost.BodyStr);
                 jsonNext.EmitCompact = false;
                 string output = respPost.BodyStr;
-                ErrorHandlingClass err = new ErrorHandlingClass();
+                Type3 err = new Type3();
                 if (err.ValidateJSON(output))
                 {
                     UserListjson = err.ParseJson(output);

@@ -947,7 +947,7 @@ namespace Clouds
                     lcRest.AddQueryParam(lcParamHeaders[i], lcParamValues[i]);
                 }
                 string responseRequest = lcRest.FullRequestFormUrlEncoded(requestType, logPathString);
-                TypeValidator Validator = new TypeValidator();
+                Type3 Validator = new Type3();
                 // UserListjson is filled before the status checks, so callers get the body even
                 // when false is returned.
                 if (Validator.ValidateJSON(responseRequest))

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using ConnectorInterfaces.XMLUtilities;
 using System.Data;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -15,20 +15,9 @@ using Console = System.Console;
 
 namespace Clouds
 {
-    public class UDP : IConnector
+    public partial class UDP : IConnector
     {
-        private const int CONNECT_PROMPT = 16;
-        private int m_iJSONFileCount = 0;
-        string PortNumber;
-        string CertificatePath;
-        UdpClient receivingUdpClient;
-        string receivedMessage;
         string strSysLogMessage = "";
-        string SyslogFolderPath;
-        public string ErrorString { get; set; }
-        public string EndPointName { get; set; }
-        public string LogPath { get; set; }
-        public string RequestType { get; set; }
 
         public string CollectDelayedEvents(string authenticationString, string outFolderPath, string endPointString, string logPathString, string requestType, string headerKeyName, string headerkeyValue, string parameterKeyName, string parameterkeyValue)
         {

@@ -91,7 +91,6 @@ namespace Clouds
         List<string> ObjNames = new List<string>();
         UdpClient receivingUdpClient;
         private string receivedMessage;
-        private string strSysLogMessage;
         string SyslogFolderPath;
         string ItemInWho;
         string IteminWhen;
@@ -979,31 +978,6 @@ namespace Clouds
         [DllImport("Netapi32.dll", SetLastError = true)]
         static extern int NetApiBufferFree(
         IntPtr Buffer);
-        [StructLayout(LayoutKind.Sequential)]
-        public struct NETRESOURCE
-        {
-            public ResourceType dwScope;
-            public ResourceType dwType;
-            public ResourceDisplaytype dwDisplayType;
-            public int dwUsage;
-            public string lpLocalName;
-            public string lpRemoteName;
-            public string lpComment;
-            public string lpProvider;
-        }
-        public enum ResourceUsage
-        {
-            RESOURCEUSAGE_CONNECTABLE = 0x00000001,
-            RESOURCEUSAGE_CONTAINER = 0x00000002,
-            RESOURCEUSAGE_ATTACHED = 0x00000010,
-            RESOURCEUSAGE_ALL = (RESOURCEUSAGE_CONNECTABLE | RESOURCEUSAGE_CONTAINER | RESOURCEUSAGE_ATTACHED),
-        }
-        public enum ResourceType : int
-        {
-            RESOURCETYPE_ANY = 0x00000000, // All resources
-            RESOURCETYPE_DISK = 0x00000001, // Disk resources
-            RESOURCETYPE_PRINT = 0x00000002, // Print resources
-        }
         public enum ResourceDisplaytype : int
         {
             RESOURCEDISPLAYTYPE_GENERIC = 0x00000000,
