@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Clouds.Tests
 {
+    [Collection("Connectors")]
     public class FieldDiscoveryTests
     {
         [Fact]
