@@ -811,8 +811,13 @@ namespace Clouds
         }
         public bool StopAudit()
         {
-            // Clears the continue flag and always reports true.
+            // Clears the continue flag, closes the receiving client as UDPReciver's own catch
+            // does, which ends the receive chain, and always reports true.
             m_bContinueAudit = false;
+            if (udp != null)
+            {
+                udp.Close();
+            }
             return true;
         }
     }

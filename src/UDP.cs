@@ -40,7 +40,7 @@ namespace Clouds
         string lEndPointName;
         string lLogPath;
         string lRequestType;
-        string CloudComponentName;
+        string CloudComponentName = "Universal";
         
         public string AuthenticationString { get; set; }
         public string ComponentName { get; set; }
@@ -200,10 +200,9 @@ namespace Clouds
                 year = date.Year.ToString();
                 try
                 {
-                    // Each pass binds a new UdpClient to the same port. The second bind on a port
-                    // already in use throws a SocketException, which the empty catch swallows, so
-                    // in practice the loop runs once and the receive chain carries on
-                    // asynchronously.
+                    // The loop runs once: it binds a UdpClient to the port, starts the receive
+                    // chain, and breaks; the chain carries on asynchronously. A bind that fails
+                    // throws a SocketException, which the empty catch swallows.
                     while (true)
                     {
                         ErrorString = "Error: Unknown";
@@ -220,7 +219,7 @@ namespace Clouds
                         // Starts the asynchronous receive chain; UDPReciver re-arms it after
                         // handling each datagram.
                         udp.BeginReceive(new AsyncCallback(UDPReciver), null);
-
+                        break;
                     }
                 }
                 catch (Exception)
