@@ -989,7 +989,7 @@ namespace Clouds
                     var item = Newtonsoft.Json.Linq.JArray.Parse(jsonStr);
                     jsonStr = JsonConvert.SerializeObject(new
                     {
-                        Root = item
+                        Array = item
                     });
                 }
                 catch (Exception ex)

@@ -1377,7 +1377,7 @@ namespace Clouds
                 {
                     JsonConvert.DeserializeObject(jsonStr);
                     var json2 = JArray.Parse(jsonStr);
-                    jsonStr = JsonConvert.SerializeObject(new { Root = json2 });
+                    jsonStr = JsonConvert.SerializeObject(new { Array = json2 });
                 }
                 catch (Exception)
                 {

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System;
 using Clouds;
 using ConnectorInterfaces;
 using Xunit;
@@ -8,12 +8,22 @@ namespace Clouds.Tests
     [Collection("Connectors")]
     public class FieldDiscoveryTests
     {
-        [Fact]
-        public void NestedObjectGivesLeafPaths()
+        // Job 10 (issue 7): an object one level down and a top-level array give the same leaf paths.
+        [Theory]
+        [InlineData(typeof(BasicAuthentication))]
+        [InlineData(typeof(Http))]
+        [InlineData(typeof(OAuth1))]
+        [InlineData(typeof(OAuth2))]
+        [InlineData(typeof(Type1))]
+        [InlineData(typeof(Type2))]
+        [InlineData(typeof(Type3))]
+        public void NestedObjectAndTopLevelArrayGiveSameLeafPaths(Type type)
         {
-            IConnector connector = new BasicAuthentication();
-            List<string> fields = connector.GetNodeInformation("{\"event\":{\"id\":1,\"actor\":{\"email\":\"x\"}}}");
-            Assert.Equal(new[] { "id", "actor/email" }, fields);
+            string[] expected = { "id", "actor/email" };
+            IConnector forObject = (IConnector)Activator.CreateInstance(type);
+            Assert.Equal(expected, forObject.GetNodeInformation("{\"data\":{\"id\":1,\"actor\":{\"email\":\"x\"}}}"));
+            IConnector forArray = (IConnector)Activator.CreateInstance(type);
+            Assert.Equal(expected, forArray.GetNodeInformation("[{\"id\":1,\"actor\":{\"email\":\"x\"}}]"));
         }
     }
 }
