@@ -627,9 +627,8 @@ namespace Clouds
                     File.AppendAllText(strDeleteFlagFile, "Delete");
                     return strStatus;
                 }
-                // Here the credentials use AccessKey and SecretKey tags, not the UserID and
-                // Password tags used by StartAudit.
-                string[] delimiter = { "<AccessKey>", "</AccessKey>", "<SecretKey>", "</SecretKey>" };
+                // The credentials use the same UserID and Password tags as StartAudit.
+                string[] delimiter = { "<UserID>", "</UserID>", "<Password>", "</Password>" };
                 string[] token = authenticationString.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
 
                 if (token.Length == 2)
@@ -876,7 +875,7 @@ namespace Clouds
                 return false;
             }
             // RemoveEmptyEntries means an empty key or secret leaves fewer than two tokens.
-            string[] delimiter = { "<AccessKey>", "</AccessKey>", "<SecretKey>", "</SecretKey>" };
+            string[] delimiter = { "<UserID>", "</UserID>", "<Password>", "</Password>" };
             string[] token = authenticationString.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
 
             if (token.Length == 2)

@@ -25,17 +25,16 @@ namespace Clouds.Tests
         const string Token = "<AuthenticationToken>t</AuthenticationToken>";
         const string Vendor = "License failure, Please contact support@vendor.example.";
 
-        // Class, AuthenticationString, the authentication CollectDelayedEvents and
-        // ValidateAuthentication read (Type1 reads AccessKey/SecretKey there), licence message.
+        // Class, AuthenticationString, licence message.
         public static IEnumerable<object[]> Rest => new[]
         {
-            new object[] { typeof(BasicAuthentication), User, User, "License failure, Please contact support@sysazo.example." },
-            new object[] { typeof(Http), Token, Token, Vendor },
-            new object[] { typeof(OAuth1), "<ConsumerKey>k</ConsumerKey><ConsumerSecret>s</ConsumerSecret>", "<ConsumerKey>k</ConsumerKey><ConsumerSecret>s</ConsumerSecret>", Vendor },
-            new object[] { typeof(OAuth2), "<ClientID>i</ClientID><ClientSecretKey>s</ClientSecretKey>", "<ClientID>i</ClientID><ClientSecretKey>s</ClientSecretKey>", Vendor },
-            new object[] { typeof(Type1), User, "<AccessKey>u</AccessKey><SecretKey>p</SecretKey>", Vendor },
-            new object[] { typeof(Type2), Token, Token, Vendor },
-            new object[] { typeof(Type3), Token, Token, "License failure, Please contact sales@vendor.example." },
+            new object[] { typeof(BasicAuthentication), User, "License failure, Please contact support@sysazo.example." },
+            new object[] { typeof(Http), Token, Vendor },
+            new object[] { typeof(OAuth1), "<ConsumerKey>k</ConsumerKey><ConsumerSecret>s</ConsumerSecret>", Vendor },
+            new object[] { typeof(OAuth2), "<ClientID>i</ClientID><ClientSecretKey>s</ClientSecretKey>", Vendor },
+            new object[] { typeof(Type1), User, Vendor },
+            new object[] { typeof(Type2), Token, Vendor },
+            new object[] { typeof(Type3), Token, "License failure, Please contact sales@vendor.example." },
         };
 
         static IConnector Configure(Type type, string auth, string component)
@@ -57,7 +56,7 @@ namespace Clouds.Tests
         // Jobs 1-4: every REST job ends at its licence branch here.
         [Theory]
         [MemberData(nameof(Rest))]
-        public void JobsEndAtLicenceBranch(Type type, string auth, string callAuth, string licence)
+        public void JobsEndAtLicenceBranch(Type type, string auth, string licence)
         {
             string component = "RestTests" + type.Name;
             IConnector c = Configure(type, auth, component);
@@ -73,11 +72,11 @@ namespace Clouds.Tests
 
             // Type3 pings the endpoint it is given; the others ping google.com (this machine).
             string pinged = type == typeof(Type3) ? "127.0.0.1" : EndPoint;
-            Assert.Equal("Error: Chilkat Licensing Error", c.CollectDelayedEvents(callAuth, output, pinged, LogPath, RequestType, Headers, HeaderValues, Params, ParamValues));
+            Assert.Equal("Error: Chilkat Licensing Error", c.CollectDelayedEvents(auth, output, pinged, LogPath, RequestType, Headers, HeaderValues, Params, ParamValues));
             Assert.True(File.Exists(Path.Combine(Assert.Single(Directory.GetDirectories(output)), "DeleteFlag.txt")));
 
             string users;
-            Assert.False(c.ValidateAuthentication("127.0.0.1", callAuth, "/events", "POST", "a,b", "1,2", "", "", out users));
+            Assert.False(c.ValidateAuthentication("127.0.0.1", auth, "/events", "POST", "a,b", "1,2", "", "", out users));
             Assert.Equal(licence, c.ErrorString);
 
             Assert.Equal("", c.GetUsersDetail("127.0.0.1", Token));
