@@ -120,7 +120,7 @@ namespace Clouds
                                 foreach (string user in userSIDList)
                                 {
                                     File.AppendAllText(localfile, user, Encoding.Unicode);
-                                    File.AppendAllText(localfile, "\n");
+                                    File.AppendAllText(localfile, "\n", Encoding.Unicode);
                                 }
                             }
                             else
