@@ -22,7 +22,7 @@ namespace Clouds
         private System.String m_TempFolderPath;
         public System.String AuthenticationString { get; set; }
         public System.String ComponentName { get; set; }
-        private String CloudComponentName;
+        private String CloudComponentName = "Universal";
         public System.String ErrorString { get; set; }
         public System.String RefreshToken { get; set; }
         public System.String EndPointName { get; set; }
@@ -40,14 +40,14 @@ namespace Clouds
         String CertificatePath;
         String CertificatePassword;
         String Seperator;
-        List<String> ObjNames;
+        List<String> ObjNames = new List<String>();
         System.Net.Sockets.UdpClient receivingUdpClient;
         String receivedMessage;
         String strSysLogMessage;
         String SyslogFolderPath;
         String ItemInWho, IteminWhen, IteminWhat, IteminWhere, IteminFrom, IteminOperation, IteminObjectName, ItmeinObjectType;
         String node1, node2, node3, node4, node5, node6, node7, node8, node9;
-        List<String> AllColumnListItems;
+        List<String> AllColumnListItems = new List<String>();
         String year;
         Chilkat.Socket listenSocket;
         public System.Boolean StartAudit(System.String outFolderPath)
