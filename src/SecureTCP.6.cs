@@ -412,15 +412,15 @@ namespace Clouds
         }
 
         /// <summary>
-        /// This runs per connection on a worker thread and reads messages until an exception ends
-        /// the loop. Every exception is swallowed, so the thread ends silently.
+        /// This runs per connection on a worker thread and reads messages while the socket is
+        /// connected. Every exception is swallowed, so the thread ends silently.
         /// </summary>
         public void Processsocket(object data)
         {
             Chilkat.Socket connSocket = (Chilkat.Socket)data;
             try
             {
-                while (true)
+                while (connSocket.IsConnected)
                 {
                     string strMsg = connSocket.ReceiveString();
                     Thread.Sleep(100);
