@@ -516,6 +516,7 @@ namespace Clouds
                                         //Considering only event viewer for FortiNet
                                         if(item.Contains(" type=\"event\" ") && !strMsg.Contains("msg=\"Performance statistics:"))
                                             ParseJsonOutPutMessageForFortiNetDevice(item, item);
+                                        else continue;
                                     }
                                     else if (strDeviceName == "Sophos XG")
                                     {
@@ -530,7 +531,9 @@ namespace Clouds
                                             {
                                                 ParseJsonOutPutMessageForSophosXGDevice(item, item);
                                             }
+                                            else continue;
                                         }
+                                        else continue;
                                     }
                                     else if (strDeviceName == "Dell Sonicwall")
                                     {
@@ -539,6 +542,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForSonicwallDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else if (strDeviceName == "QNAP Turbo NAS")
                                     {
@@ -547,6 +551,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForQNAPTurboNASDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else if (strDeviceName == "Cohesity")
                                     {
@@ -555,6 +560,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForCohesityDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else if (strDeviceName == "Endpoint Protector")
                                     {
@@ -563,6 +569,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForEndpointProtectorDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else
                                     {

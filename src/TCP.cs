@@ -586,6 +586,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForFortiNetDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else if (devicename == "Sophos XG")
                                     {
@@ -593,6 +594,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForSophosXGDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else if (devicename == "Dell Sonicwall")
                                     {
@@ -600,6 +602,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForSonicwallDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else if (devicename == "QNAP Turbo NAS")
                                     {
@@ -607,6 +610,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForQNAPTurboNASDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else if (devicename == "Cohesity")
                                     {
@@ -614,6 +618,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForCohesityDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else if (devicename == "Endpoint Protector")
                                     {
@@ -621,6 +626,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessageForEndpointProtectorDevice(item, item);
                                         }
+                                        else continue;
                                     }
                                     else
                                     {
