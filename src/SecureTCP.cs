@@ -43,7 +43,7 @@ namespace Clouds
         List<String> ObjNames = new List<String>();
         System.Net.Sockets.UdpClient receivingUdpClient;
         String receivedMessage;
-        String strSysLogMessage;
+        String strSysLogMessage = "";
         String SyslogFolderPath;
         String ItemInWho, IteminWhen, IteminWhat, IteminWhere, IteminFrom, IteminOperation, IteminObjectName, ItmeinObjectType;
         String node1, node2, node3, node4, node5, node6, node7, node8, node9;
