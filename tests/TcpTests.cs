@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Clouds;
+using ConnectorInterfaces;
+using Xunit;
+
+namespace Clouds.Tests
+{
+    /// <summary>Jobs 6 and 7: TCP and SecureTCP collection, and the receive path behind the licence check.</summary>
+    [Collection("Connectors")]
+    public class TcpTests
+    {
+        const string EventLine = "<189>date=2026-12-13 time=10:00:00 devname=\"FGT60\" logid=\"0100032001\" type=\"event\" subtype=\"system\" user=\"admin\" msg=\"Administrator admin logged in\"";
+        const string TrafficLine = "<189>date=2026-12-13 time=10:00:01 devname=\"FGT60\" logid=\"0000000013\" type=\"traffic\" subtype=\"forward\" user=\"bob\" msg=\"traffic\"";
+
+        static IConnector NewConnector(Type type, string outFolder)
+        {
+            IConnector connector = (IConnector)Activator.CreateInstance(type);
+            connector.ComponentName = type.Name + "-" + Guid.NewGuid().ToString("N");
+            connector.AuthenticationString = "<PortNumber>" + Shared.FreePort() + "</PortNumber>";
+            connector.LogPath = "<CertificatePath>" + outFolder + "none.pfx</CertificatePath>";
+            connector.RequestType = "<Password>secret</Password>";
+            connector.HeaderName = "<Seperator>=</Seperator>";
+            connector.EndPointName = "With Column";
+            return connector;
+        }
+
+        [Theory]
+        [InlineData(typeof(TCP))]
+        [InlineData(typeof(SecureTCP))]
+        public void StartAuditEndsAtLicenceBranch(Type type)
+        {
+            string outFolder = Shared.NewOutputFolder();
+            IConnector connector = NewConnector(type, outFolder);
+            string notified = null;
+            connector.StopNotification += name => notified = name;
+
+            Assert.False(connector.StartAudit(outFolder));
+            Assert.Equal("Error: Chilkat Licensing Error", connector.ErrorString);
+            Assert.Contains("Rest Dependent Component Licensing Error", Shared.ReadStatus(connector.ComponentName, "Universal", "AG_COMM", connector.ComponentName));
+            Assert.Equal(connector.ComponentName, notified);
+        }
+
+        [Theory]
+        [InlineData(typeof(TCP))]
+        [InlineData(typeof(SecureTCP))]
+        public void ProcesssocketWritesTheEventLineOnceAndEndsOnClose(Type type)
+        {
+            string outFolder = Shared.NewOutputFolder();
+            string parent = Path.GetDirectoryName(Path.GetDirectoryName(outFolder));
+            File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), "FortiNet\n");
+            File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), new[] { "<Who>user</Who>", "<When>datetime</When>", "<What>msg</What>", "<Where>devname</Where>",
+                "<From>N/A</From>", "<Operation>N/A</Operation>", "<ObjectName>N/A</ObjectName>", "<ObjectType>N/A</ObjectType>" });
+            File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Month", "Day", "Time", "Host", "Process", "User", "Action", "Object", "Type", "Result", "Message" });
+            File.WriteAllText(Path.Combine(parent, "LogFilter.dat"), "Performance statistics\n");
+            IConnector connector = NewConnector(type, outFolder);
+            connector.StopNotification += name => { };
+            connector.StartAudit(outFolder);
+            string batch = DateTime.Now.Ticks.ToString();
+            type.GetField("m_TempFolderPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, outFolder + "\\" + batch);
+
+            Chilkat.Socket listener = new Chilkat.Socket();
+            int port = Shared.FreePort();
+            Assert.True(listener.BindAndListen(port, 1));
+            using (TcpClient client = new TcpClient("127.0.0.1", port))
+            {
+                byte[] lines = Encoding.UTF8.GetBytes(EventLine + "\r\n" + TrafficLine + "\r\n");
+                client.GetStream().Write(lines, 0, lines.Length);
+            }
+            Chilkat.Socket accepted = listener.AcceptNextConnection(5000);
+            listener.Close(100);
+            Thread worker = new Thread(connector is TCP ? (ParameterizedThreadStart)((TCP)connector).Processsocket : ((SecureTCP)connector).Processsocket);
+            worker.IsBackground = true;
+            worker.Start(accepted);
+
+            Assert.True(worker.Join(10000), "Processsocket did not return after the peer closed");
+            string[] files = Directory.GetFiles(Path.Combine(outFolder, batch), "Sysazo_*.json");
+            Assert.Single(files);
+            string record = File.ReadAllText(files[0]);
+            Assert.Contains("<Who>admin</Who>", record);
+            Assert.Contains("<When>2026-12-13 10:00:00</When>", record);
+            Assert.Contains("<What>Administrator admin logged in</What>", record);
+            Assert.Contains("<Where>FGT60</Where>", record);
+        }
+
+        [Fact]
+        public void SecureTcpFieldDiscoveryTakesNestedObjects()
+        {
+            IConnector connector = new SecureTCP();
+            string json = "{\"id\":1,\"actor\":{\"email\":\"x\"},\"name\":\"n\"}";
+            Assert.Equal(new[] { "id", "name" }, connector.GetFieldNames(json, "", false));
+            Assert.Null(connector.ErrorString);
+            Assert.Empty(connector.GetNodeInformation(json));
+        }
+    }
+}
