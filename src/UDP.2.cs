@@ -799,7 +799,7 @@ namespace Clouds
                 }
                 // BeginReceive is called on success only. If anything above it throws, the empty
                 // catch swallows the error and the receive loop stops.
-                udp.BeginReceive(new AsyncCallback(UDPReciver), null);
+                udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
             }
             catch (Exception ex)
             {

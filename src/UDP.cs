@@ -217,8 +217,8 @@ namespace Clouds
                         // + "\\637512345678901234", so each session gets its own folder.
                         m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                         // Starts the asynchronous receive chain; UDPReciver re-arms it after
-                        // handling each datagram.
-                        udp.BeginReceive(new AsyncCallback(UDPReciver), null);
+                        // handling each datagram. The client rides along as the state.
+                        udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
                         break;
                     }
                 }
@@ -266,6 +266,9 @@ namespace Clouds
             string strPlainText = "";
             string custToSplunkMessage = "";
             string strDeviceName = "";
+            // The client this receive belongs to: after StopAudit and a new StartAudit the static
+            // field holds the new client, which this callback must neither end nor close.
+            UdpClient udp = (UdpClient)res.AsyncState;
             try
             {
                 // Any port number is accepted here; EndReceive overwrites the endpoint with the
@@ -582,7 +585,7 @@ namespace Clouds
                 }
                 // Re-arms the receive only on success. Any exception before this point leaves the
                 // port without a pending receive.
-                udp.BeginReceive(new AsyncCallback(UDPReciver), null);
+                udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
             }
             catch (Exception ex)
             {

@@ -110,6 +110,23 @@ namespace Clouds.Tests
         }
 
         [Fact]
+        public void CollectionRestartsAfterStop()
+        {
+            // The stopped client's aborted receive must not end the client started after it,
+            // in another connector or in the same one.
+            Session old = new Session("With Column", "=");
+            Session s = new Session("With Column", "=");
+            Assert.True(old.Connector.StartAudit(old.Output));
+            old.Connector.StopAudit();
+            Assert.True(s.Connector.StartAudit(s.Output));
+            Assert.StartsWith("<Who>admin</Who>", s.Record("Dell Sonicwall", "usr|N/A|N/A|N/A|N/A|N/A|N/A|N/A", Sonicwall));
+            s.Connector.StopAudit();
+            Assert.True(s.Connector.StartAudit(s.Output));
+            Assert.StartsWith("<Who>admin</Who>", s.Record("Dell Sonicwall", "usr|N/A|N/A|N/A|N/A|N/A|N/A|N/A", Sonicwall));
+            s.Connector.StopAudit();
+        }
+
+        [Fact]
         public void SettingsCheckRecordsOneDatagram()
         {
             IConnector connector = new UDP();
