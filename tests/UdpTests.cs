@@ -225,6 +225,9 @@ namespace Clouds.Tests
                 Assert.Equal(Fields("admin", year + "-03-4 10:00:00", "Write", "NAS01", "10.0.0.5", "SAMBA", "Public/report.docx", "N/A", "Low"),
                     s.Record("QNAP Turbo NAS", "Users|datetime|Action|hostname|Source IP|Connection type|Accessed resources|N/A",
                         "<14>Mar  4 10:00:00 NAS01 qulogd[1234]: conn log: Users: admin, Source IP: 10.0.0.5, Computer name: pc01, Connection type: SAMBA, Accessed resources: Public/report.docx, Action: Write"));
+                // Any other device: the first three words take the first three column names.
+                Assert.Equal(Fields("admin", "Mar", "login", "4", "10.0.0.5", "", "N/A", "N/A", "Low"),
+                    s.Record("Generic", "user|Timestamp|action|Host|src|N/A|N/A|N/A", "<134>Mar 4 10:00:00 srv1 user=admin action=login src=10.0.0.5"));
             }
             finally
             {
@@ -250,7 +253,7 @@ namespace Clouds.Tests
                 s.Connector.StopAudit();
             }
 
-            // vmware lines carry no column names: the parser names them from AllCloumnList.txt.
+            // Without Column: the lines carry no column names; they come from AllCloumnList.txt.
             s = new Session("Without Column", "=");
             Assert.True(s.Connector.StartAudit(s.Output));
             try
@@ -259,6 +262,9 @@ namespace Clouds.Tests
                     s.Record("vmware", "user|Timestamp|Action|Host|Target|N/A|N/A|N/A",
                         "<166>2021-03-04T10:00:00.000Z esx01.local Hostd: info hostd[2099606] [Originator@6876 sub=Vimsvc.ha-eventmgr opID=esxui-1234 user=root] " +
                         "Event 123 : User root@10.0.0.5 logged in as VMware-client/6.5.0"));
+                // Any other device: after three words, the values between separators fill the columns from the fourth on.
+                Assert.Equal(Fields("admin", "Mar-4", "login", "10.0.0.5", "file.txt", "", "N/A", "N/A", "Low"),
+                    s.Record("Generic", "ProcessId|Timestamp|C4|C5|C6|N/A|N/A|N/A", "<134>Mar-4 10:00:00 srv1 admin=login=10.0.0.5=file.txt"));
             }
             finally
             {
