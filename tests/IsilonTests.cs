@@ -2,11 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Clouds;
-using ConnectorInterfaces;
 using Xunit;
 
 namespace Clouds.Tests
@@ -51,43 +47,16 @@ namespace Clouds.Tests
         [Fact]
         public void IsilonDatagramGetsTheUserNameForItsSid()
         {
-            string output = Shared.NewOutputFolder();
-            string parent = NewDeviceFolder(Directory.GetParent(output.TrimEnd('/')).FullName);
-            File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), "Dell EMC Isilon\n");
-            File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Host", "Date", "Time" });
-            File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), new[] { "<Who>user</Who>", "<When>N/A</When>", "<What>N/A</What>",
-                "<Where>N/A</Where>", "<From>N/A</From>", "<Operation>N/A</Operation>", "<ObjectName>N/A</ObjectName>", "<ObjectType>N/A</ObjectType>" });
-            int port = Shared.FreePort();
-            IConnector udp = new UDP
-            {
-                EndPointName = "With Column",
-                AuthenticationString = "<PortNumber>" + port + "</PortNumber>",
-                LogPath = "<CertificatePath></CertificatePath>",
-                RequestType = "<Password></Password>",
-                HeaderName = "<Seperator>=</Seperator>",
-                ComponentName = "IsilonTest"
-            };
-            udp.StopNotification += name => { };
-            Assert.True(udp.StartAudit(output));
+            UdpTests.Session s = new UdpTests.Session("With Column", "=");
+            NewDeviceFolder(s.Parent);
+            Assert.True(s.Connector.StartAudit(s.Output));
             try
             {
-                using (UdpClient client = new UdpClient())
-                {
-                    byte[] datagram = Encoding.ASCII.GetBytes("isilon 2026-12-13 12:00:00 user=S-1-22-1-0 op=OPEN");
-                    client.Send(datagram, datagram.Length, "127.0.0.1", port);
-                }
-                string json = null;
-                for (int i = 0; i < 100 && json == null; i++)
-                {
-                    Thread.Sleep(100);
-                    json = Directory.GetFiles(output, "*.json", SearchOption.AllDirectories).FirstOrDefault();
-                }
-                Assert.NotNull(json);
-                Assert.StartsWith("<Who>root</Who>\n", File.ReadAllText(json));
+                Assert.StartsWith("<Who>root</Who>\n", s.Record("Dell EMC Isilon", "user|N/A|N/A|N/A|N/A|N/A|N/A|N/A", "isilon 2026-12-13 12:00:00 user=S-1-22-1-0 op=OPEN"));
             }
             finally
             {
-                udp.StopAudit();
+                s.Connector.StopAudit();
             }
         }
     }

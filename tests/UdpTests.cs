@@ -17,7 +17,7 @@ namespace Clouds.Tests
         const string Sonicwall = "<134>id=firewall sn=0017C5AAAAAA time=\"2021-03-04 10:00:00\" fw=10.0.0.1 pri=6 msg=\"Administrator login allowed\" usr=admin src=10.0.0.5";
 
         /// <summary>A host-like session: device files in the parent of Output/, properties as the host sets them.</summary>
-        class Session
+        internal class Session
         {
             public readonly string Output = Shared.NewOutputFolder();
             public readonly string Parent;
