@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
@@ -45,16 +46,17 @@ namespace Clouds.Tests
             Assert.Equal(connector.ComponentName, notified);
         }
 
-        [Theory]
-        [InlineData(typeof(TCP))]
-        [InlineData(typeof(SecureTCP))]
-        public void ProcesssocketWritesTheEventLineOnceAndEndsOnClose(Type type)
+        /// <summary>
+        /// Sets the device files beside Output/, runs Processsocket on one loopback connection that sends the lines and
+        /// closes, and returns the records written, in order.
+        /// </summary>
+        internal static string[] Process(Type type, string device, string[] mapping, params string[] lines)
         {
             string outFolder = Shared.NewOutputFolder();
             string parent = Path.GetDirectoryName(Path.GetDirectoryName(outFolder));
-            File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), "FortiNet\n");
-            File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), new[] { "<Who>user</Who>", "<When>datetime</When>", "<What>msg</What>", "<Where>devname</Where>",
-                "<From>N/A</From>", "<Operation>N/A</Operation>", "<ObjectName>N/A</ObjectName>", "<ObjectType>N/A</ObjectType>" });
+            File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), device + "\n");
+            string[] tags = { "Who", "When", "What", "Where", "From", "Operation", "ObjectName", "ObjectType" };
+            File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), tags.Select((t, i) => "<" + t + ">" + mapping[i] + "</" + t + ">"));
             File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Month", "Day", "Time", "Host", "Process", "User", "Action", "Object", "Type", "Result", "Message" });
             File.WriteAllText(Path.Combine(parent, "LogFilter.dat"), "Performance statistics\n");
             IConnector connector = NewConnector(type, outFolder);
@@ -68,8 +70,8 @@ namespace Clouds.Tests
             Assert.True(listener.BindAndListen(port, 1));
             using (TcpClient client = new TcpClient("127.0.0.1", port))
             {
-                byte[] lines = Encoding.UTF8.GetBytes(EventLine + "\r\n" + TrafficLine + "\r\n");
-                client.GetStream().Write(lines, 0, lines.Length);
+                byte[] bytes = Encoding.UTF8.GetBytes(string.Concat(lines.Select(l => l + "\r\n")));
+                client.GetStream().Write(bytes, 0, bytes.Length);
             }
             Chilkat.Socket accepted = listener.AcceptNextConnection(5000);
             listener.Close(100);
@@ -78,9 +80,18 @@ namespace Clouds.Tests
             worker.Start(accepted);
 
             Assert.True(worker.Join(10000), "Processsocket did not return after the peer closed");
-            string[] files = Directory.GetFiles(Path.Combine(outFolder, batch), "Sysazo_*.json");
-            Assert.Single(files);
-            string record = File.ReadAllText(files[0]);
+            string folder = Path.Combine(outFolder, batch);
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, "Sysazo_*.json").OrderBy(f => f).Select(File.ReadAllText).ToArray() : new string[0];
+        }
+
+        static readonly string[] FortiMapping = { "user", "datetime", "msg", "devname", "N/A", "N/A", "N/A", "N/A" };
+
+        [Theory]
+        [InlineData(typeof(TCP))]
+        [InlineData(typeof(SecureTCP))]
+        public void ProcesssocketWritesTheEventLineOnceAndEndsOnClose(Type type)
+        {
+            string record = Assert.Single(Process(type, "FortiNet", FortiMapping, EventLine, TrafficLine));
             Assert.Contains("<Who>admin</Who>", record);
             Assert.Contains("<When>2026-12-13 10:00:00</When>", record);
             Assert.Contains("<What>Administrator admin logged in</What>", record);
