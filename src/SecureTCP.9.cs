@@ -56,10 +56,12 @@ namespace Clouds
                     {
                         sb.Append("Key " + sourceProperty.Key + " not found" + Environment.NewLine);
                     }
+                    else if (target.GetValue(sourceProperty.Key).Type != JTokenType.Array)
+                    {
+                        sb.Append("Key " + sourceProperty.Key + " is not an array in target" + Environment.NewLine);
+                    }
                     else
                     {
-                        // ToObject<JArray> throws if the target value under this key is not an
-                        // array; unlike the object branch there is no type check here.
                         sb.Append(CompareArrays(sourceProperty.Value.ToObject<JArray>(), target.GetValue(sourceProperty.Key).ToObject<JArray>(), sourceProperty.Key));
                     }
                 }
@@ -67,17 +69,14 @@ namespace Clouds
                 {
                     // for values ([JsonValue]) - compare the tokens
                     var s = sourceProperty.Value;
-                    // find token from root
-                    var t = target.SelectToken(sourceProperty.Key);
+                    // find the property of the same name
+                    var t = target.GetValue(sourceProperty.Key);
                     if (t == null)
                     {
                         sb.Append("Key " + sourceProperty.Key + " not found" + Environment.NewLine);
                     }
                     else if(!JToken.DeepEquals(s, t))
                     {
-                        // Target.Property is looked up by exact name while t came from
-                        // SelectToken, which parses the key as a path; keys with dots or brackets
-                        // can resolve differently.
                         sb.Append("Key " + sourceProperty.Key + ": " + sourceProperty.Value + " !=  " + target.Property(sourceProperty.Key).Value + Environment.NewLine);
                     }
                 }
@@ -97,7 +96,7 @@ namespace Clouds
             {
                 
                 var s = source[i];
-                if (s.Type == JTokenType.Object)
+                if (s.Type == JTokenType.Object && (i >= target.Count || target[i].Type == JTokenType.Object))
                 {
                     // A missing target element is compared as an empty object, so every key of the
                     // source element is then reported as not found.

@@ -46,6 +46,10 @@ namespace Clouds
                     {
                         sb.Append("Key " + property.Key + " not found" + Environment.NewLine);
                     }
+                    else if (target.GetValue(property.Key).Type != JTokenType.Array)
+                    {
+                        sb.Append("Key " + property.Key + " is not an array in target" + Environment.NewLine);
+                    }
                     else
                     {
                         // Only keys present in the source are checked; extra keys or extra array
@@ -56,10 +60,7 @@ namespace Clouds
                 else
                 {
                     var Source_Value = property.Value;
-                    // SelectToken treats the key as a JSON path, so a key containing dots or
-                    // brackets is looked up as a nested path rather than as a literal property
-                    // name.
-                    var Target_Value = target.SelectToken(property.Key);
+                    var Target_Value = target.GetValue(property.Key);
                     if (Target_Value == null)
                     {
                         sb.Append("Key " + property.Key + " not found" + Environment.NewLine);
@@ -79,7 +80,7 @@ namespace Clouds
             for (var index = 0; index < source.Count; index++)
             {
                 var item = source[index];
-                if (item.Type == JTokenType.Object)
+                if (item.Type == JTokenType.Object && (index >= target.Count || target[index].Type == JTokenType.Object))
                 {
                     // A source object with no counterpart index is compared against an empty
                     // object, so every one of its keys is reported as not found rather than the

@@ -1976,6 +1976,10 @@ namespace Clouds
                     {
                         builder.Append("Key " + item.Key + " not found" + Environment.NewLine);
                     }
+                    else if (target.GetValue(item.Key).Type != JTokenType.Array)
+                    {
+                        builder.Append("Key " + item.Key + " is not an array in target" + Environment.NewLine);
+                    }
                     else
                     {
                         builder.Append(CompareArrays(item.Value.ToObject<JArray>(), target.GetValue(item.Key).ToObject<JArray>(), item.Key));
@@ -1986,7 +1990,7 @@ namespace Clouds
                     // Don't use JValue.Equals as it might result in conversions e.g. homogenizing decimal and integer for JsonTextReader with parametrized FloatParseHandling
                     // via code JsonConvert.DeserializeObject<object>(json, new JsonSerializerSettings { FloatParseHandling = FloatParseHandling.Decimal });
                     JToken first = item.Value;
-                    JToken second = target.SelectToken(item.Key);
+                    JToken second = target.GetValue(item.Key);
 
                      if (second == null)
                     {
@@ -2009,7 +2013,7 @@ namespace Clouds
             {
                 JToken first = source[i];
 
-                if (first.Type == JTokenType.Object)
+                if (first.Type == JTokenType.Object && (i >= target.Count || target[i].Type == JTokenType.Object))
                 {
                     JToken second = i >= target.Count ? new JObject() : target[i];
                     builder.Append(CompareObjects(first.ToObject<JObject>(), second.ToObject<JObject>()));

@@ -264,6 +264,11 @@ namespace Clouds
                         _Res.Append("Key " + sourcePair.Key + " not found" + Environment.NewLine);
                         continue;
                     }
+                    if (target.GetValue(sourcePair.Key).Type != JTokenType.Array)
+                    {
+                        _Res.Append("Key " + sourcePair.Key + " is not an array in target" + Environment.NewLine);
+                        continue;
+                    }
 
                     _Res.Append(
                         CompareArrays(
@@ -274,7 +279,7 @@ namespace Clouds
                 else
                 {
                     var sourceValue = sourcePair.Value;
-                    var targetToken = target.SelectToken(sourcePair.Key);
+                    var targetToken = target.GetValue(sourcePair.Key);
                     if (targetToken == null)
                     {
                         _Res.Append("Key " + sourcePair.Key + " not found" + Environment.NewLine);
@@ -301,7 +306,7 @@ namespace Clouds
             for (int i = 0; i < source.Count; i++)
             {
                 var s = source[i];
-                if (s.Type == JTokenType.Object)
+                if (s.Type == JTokenType.Object && (i >= target.Count || target[i].Type == JTokenType.Object))
                 {
                     var t = (i >= target.Count ?
                                 new JObject() :

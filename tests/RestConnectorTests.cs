@@ -156,5 +156,21 @@ namespace Clouds.Tests
 
             Assert.Equal("s3cret-Pa55", Type3.DecryptString(Type3.EncryptString("s3cret-Pa55")));
         }
+
+        // Job 14: a value of another type is reported as a difference, and a key is a property name.
+        [Theory]
+        [InlineData(typeof(Type3))]
+        [InlineData(typeof(TCP))]
+        [InlineData(typeof(SecureTCP))]
+        [InlineData(typeof(UDP))]
+        public void CompareObjectsReportsTypeMismatches(Type type)
+        {
+            string nl = Environment.NewLine;
+            Func<string, string, string> compare = (source, target) =>
+                type.GetMethod("CompareObjects").Invoke(null, new object[] { JObject.Parse(source), JObject.Parse(target) }).ToString();
+            Assert.Equal("Key a is not an array in target" + nl, compare("{\"a\":[1]}", "{\"a\":1}"));
+            Assert.Equal("Key a[0]: " + JObject.Parse("{\"x\":1}") + " != 5" + nl, compare("{\"a\":[{\"x\":1}]}", "{\"a\":[5]}"));
+            Assert.Equal("Key a.b not found" + nl, compare("{\"a.b\":1}", "{\"a\":{\"b\":2}}"));
+        }
     }
 }
