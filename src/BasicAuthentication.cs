@@ -1148,9 +1148,7 @@ namespace Clouds
                     bool bContinue = true;
                     while (bContinue)
                     {
-                        // First on an object yields its first property, and First on a property
-                        // yields its value. This loop can therefore descend below the object that
-                        // was passed in before any names are read.
+                        // On a dynamic JObject, First reads a property named "First", so the loop stops at the object.
                         jsonData = jsonData.First ?? jsonData;
                         if (jsonData.GetType() == typeof(JObject) || jsonData.GetType() == typeof(JValue) || jsonData.GetType() == typeof(JArray) || jsonData == null)
                         {

@@ -1148,7 +1148,7 @@ namespace Clouds
                         dynObj = dynObj.First ?? dynObj;
 
                         // Descent stops at the first object, value or array. A top-level array
-                        // records nothing in this call.
+                        // stops at its first item.
                         if (dynObj.GetType() == typeof(JObject) || dynObj.GetType() == typeof(JValue) || dynObj.GetType() == typeof(JArray) || dynObj == null)
                             bSearch = false;
                     }
