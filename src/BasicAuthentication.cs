@@ -1480,7 +1480,6 @@ namespace Clouds
             {
                 subele23 = xmlFieldMapping.CreateElement("FieldsSource");
                 subele23.InnerText = "";
-                element2.AppendChild(subele23);
             }
 
             for (int k = 0; k < what4.Count; k++)
@@ -1590,11 +1589,10 @@ namespace Clouds
                 }
             }
 
-            // From is appended as a new element under FieldsMapping. SelectSingleNode returns the
-            // first From in document order, so a cleared From already in the template is reused
-            // ahead of this one.
+            // From is appended as a new element under FieldsMapping when the template has none;
+            // a cleared From already in the template is reused.
             element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
-            if (element1 != null)
+            if (element1 != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/From") == null)
             {
                 XmlElement subele1 = xmlFieldMapping.CreateElement("From");
                 subele1.InnerText = "";
@@ -1638,9 +1636,9 @@ namespace Clouds
                 subele3.AppendChild(subele31);
                 }
             }
-            // ObjectName and ObjectType follow the same append-then-select-first pattern as From.
+            // ObjectName and ObjectType follow the same append-when-missing pattern as From.
             element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
-            if (element1 != null)
+            if (element1 != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName") == null)
             {
                 XmlElement subele14 = xmlFieldMapping.CreateElement("ObjectName");
                 subele14.InnerText = "";
@@ -1687,7 +1685,7 @@ namespace Clouds
             }
 
             element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
-            if (element1 != null)
+            if (element1 != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType") == null)
             {
                 XmlElement subele14 = xmlFieldMapping.CreateElement("ObjectType");
                 subele14.InnerText = "";

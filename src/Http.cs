@@ -1369,7 +1369,6 @@ namespace Clouds
             {
                 XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
                 lthe_elsle.InnerText = "";
-                lincolumn.AppendChild(lthe_elsle);
             }
             for (int iIndex = 0; iIndex < whatlist.Count; iIndex++)
             {
@@ -1467,10 +1466,9 @@ namespace Clouds
                 }
             }
             // From, ObjectName and ObjectType are appended as new elements under FieldsMapping
-            // instead of reusing any existing ones. If the file already has these elements,
-            // SelectSingleNode picks the first one, which is the emptied original.
+            // only when the file does not have them yet; otherwise the emptied original is reused.
             lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
-            if (lnode != null)
+            if (lnode != null && Doc.SelectSingleNode("FieldsMapping/From") == null)
             {
                 XmlElement lElement = Doc.CreateElement("From");
                 lElement.InnerText = "";
@@ -1513,7 +1511,7 @@ namespace Clouds
                 }
             }
             lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
-            if (lnode != null)
+            if (lnode != null && Doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
             {
                 XmlElement lElement = Doc.CreateElement("ObjectName");
                 lElement.InnerText = "";
@@ -1556,7 +1554,7 @@ namespace Clouds
                 }
             }
             lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
-            if (lnode != null)
+            if (lnode != null && Doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
             {
                 XmlElement lElement = Doc.CreateElement("ObjectType");
                 lElement.InnerText = "";

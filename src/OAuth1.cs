@@ -1299,7 +1299,6 @@ namespace Clouds
                         {
                             XmlElement item = doc.CreateElement("FieldsSource");
                             item.InnerText = "";
-                            childroot.AppendChild(item);
                         }
                         {
                             for (int i = 0; i < list3.Count; i++)
@@ -1400,7 +1399,7 @@ namespace Clouds
                                         }
                                     }
                                     root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                    if (root1 != null)
+                                    if (root1 != null && doc.SelectSingleNode("FieldsMapping/From") == null)
                                     {
                                         XmlElement item = doc.CreateElement("From");
                                         item.InnerText = "";
@@ -1444,7 +1443,7 @@ namespace Clouds
                                             }
                                         }
                                         root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                        if (root1 != null)
+                                        if (root1 != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
                                         {
                                             XmlElement item = doc.CreateElement("ObjectName");
                                             item.InnerText = "";
@@ -1488,7 +1487,7 @@ namespace Clouds
                                                 }
                                             }
                                             root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                            if (root1 != null)
+                                            if (root1 != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
                                             {
                                                 XmlElement item = doc.CreateElement("ObjectType");
                                                 item.InnerText = "";

@@ -1570,9 +1570,6 @@ namespace Clouds
             {
                 var SodElement = doc.CreateElement("FieldsSource");
                 SodElement.InnerText = "";
-                // Unlike the other sections, What gets an extra empty FieldsSource nested inside
-                // its FieldsSource before the entries are added.
-                Sodroot.AppendChild(SodElement);
             }
 
 
@@ -1675,10 +1672,9 @@ namespace Clouds
             }
 
             // From, ObjectName and ObjectType elements are appended as new children of
-            // FieldsMapping. Since the old ones were only emptied, not removed, SelectSingleNode
-            // then finds the first, older, element.
+            // FieldsMapping when missing. Old ones were only emptied, and are reused.
             XmlElement from2 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-            if (from2 != null)
+            if (from2 != null && doc.SelectSingleNode("FieldsMapping/From") == null)
             {
                 XmlElement fromModule2 = doc.CreateElement("From");
                 fromModule2.InnerText = "";
@@ -1725,7 +1721,7 @@ namespace Clouds
             }
 
             XmlElement objectname = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-            if (objectname != null)
+            if (objectname != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
             {
                 var objectModule = doc.CreateElement("ObjectName");
                 objectModule.InnerText = "";
@@ -1773,7 +1769,7 @@ namespace Clouds
             }
 
             XmlElement domainname = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-            if (domainname != null)
+            if (domainname != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
             {
                 var domainModule = doc.CreateElement("ObjectType");
                 domainModule.InnerText = "";

@@ -320,7 +320,6 @@ namespace Clouds
                 {
                     XmlElement element = doc.CreateElement("FieldsSource");
                     element.InnerText = "";
-                    root5.AppendChild(element);
                 }
 
                 for (int i = 0; i < listWhat.Count; i++)
@@ -448,19 +447,16 @@ namespace Clouds
                 //From                
                 root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
                 // append a child node 
-                if (root1 != null)
+                if (root1 != null && doc.SelectSingleNode("FieldsMapping/From") == null)
                 {
-                    // This appends a new From element under FieldsMapping on every run, whether or
-                    // not one already exists. The select below returns the first From in document
-                    // order, so if Mapping.xml already had one, the entries go into that emptied
-                    // element and the newly appended one stays empty.
+                    // This appends a new From element under FieldsMapping only when none exists;
+                    // an emptied From that Mapping.xml already had is reused.
                     XmlElement element = doc.CreateElement("From");
                     element.InnerText = "";
                     root1.AppendChild(element);
                 }
 
-                // This selects the first From element, which may be an existing one rather than
-                // the one appended just above.
+                // This selects the first From element, the existing one or the one appended above.
                 root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/From");
                 // append a child node 
                 if (root1 != null)
@@ -510,11 +506,9 @@ namespace Clouds
                 //ObjectName                
                 root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
                 // append a child node 
-                if (root1 != null)
+                if (root1 != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
                 {
-                    // This has the same append-then-select-first pattern as From. Each run adds
-                    // another ObjectName element, and the entries are written under the first one
-                    // in document order.
+                    // This has the same append-when-missing pattern as From.
                     XmlElement element = doc.CreateElement("ObjectName");
                     element.InnerText = "";
                     root1.AppendChild(element);
@@ -569,11 +563,9 @@ namespace Clouds
                 //ObjectType                
                 root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
                 // append a child node 
-                if (root1 != null)
+                if (root1 != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
                 {
-                    // This has the same append-then-select-first pattern as From. Each run adds
-                    // another ObjectType element, and the entries are written under the first one
-                    // in document order.
+                    // This has the same append-when-missing pattern as From.
                     XmlElement element = doc.CreateElement("ObjectType");
                     element.InnerText = "";
                     root1.AppendChild(element);

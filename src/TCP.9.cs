@@ -321,7 +321,6 @@ namespace Clouds
                 {
                     XmlNode valueChildNode = document.CreateElement("FieldsSource");
                     valueChildNode.InnerText = "";
-                    itemChildNode2.AppendChild(valueChildNode);
                 }
 
                 for (int i = 0; i < lstWhat.Count; i++)
@@ -438,19 +437,17 @@ namespace Clouds
 
             #region From
                 // Unlike the five categories above, From, ObjectName and ObjectType get a new
-                // category element appended to the end of FieldsMapping instead of reusing an
-                // existing one.
+                // category element appended to the end of FieldsMapping when there is none yet.
                 XmlElement itemNode5 = (XmlElement)document.SelectSingleNode("FieldsMapping");
-                if (itemNode5 != null)
+                if (itemNode5 != null && document.SelectSingleNode("FieldsMapping/From") == null)
                 {
                     XmlNode valueNode = document.CreateElement("From");
                     valueNode.InnerText = "";
                     itemNode5.AppendChild(valueNode);
                 }
 
-                // SelectSingleNode returns the first From in document order. If Mapping.xml
-                // already had a From, that earlier, cleared element receives the FieldsSource, and
-                // the newly appended From stays empty.
+                // SelectSingleNode returns the first From in document order: the one appended
+                // above, or the cleared From that Mapping.xml already had.
                 XmlElement itemChildNode5 = (XmlElement)document.SelectSingleNode("FieldsMapping/From");
                 if (itemChildNode5 != null)
                 {
@@ -501,7 +498,7 @@ namespace Clouds
                 // ObjectName is appended under FieldsMapping the same way as From, with the same
                 // first-match lookups that follow.
                 XmlElement itemNode6 = (XmlElement)document.SelectSingleNode("FieldsMapping");
-                if (itemNode6 != null)
+                if (itemNode6 != null && document.SelectSingleNode("FieldsMapping/ObjectName") == null)
                 {
                     XmlNode valueNode = document.CreateElement("ObjectName");
                     valueNode.InnerText = "";
@@ -555,7 +552,7 @@ namespace Clouds
                 #region ObjectType
                 // ObjectType is appended under FieldsMapping the same way as From.
                 XmlElement itemNode7 = (XmlElement)document.SelectSingleNode("FieldsMapping");
-                if (itemNode7 != null)
+                if (itemNode7 != null && document.SelectSingleNode("FieldsMapping/ObjectType") == null)
                 {
                     XmlNode valueNode = document.CreateElement("ObjectType");
                     valueNode.InnerText = "";

@@ -1592,9 +1592,6 @@ namespace Clouds
             {
                 XmlElement FieldsSourceElementFirstBegin = doc.CreateElement("FieldsSource");
                 FieldsSourceElementFirstBegin.InnerText = "";
-                // Only in the What section, an extra empty FieldsSource is nested inside the
-                // FieldsSource before the entries are added.
-                node.AppendChild(FieldsSourceElementFirstBegin);
             }
 
             for (int i = 0; i < lstWhat.Count; i++)
@@ -1705,11 +1702,11 @@ namespace Clouds
                 }
             }
 
-            // From, ObjectName and ObjectType are appended under the root every time. The lookup
+            // From, ObjectName and ObjectType are appended under the root when missing. The lookup
             // that follows returns the first element of that name, which is the old emptied one
             // when it already existed.
             singleNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-            if (singleNode != null)
+            if (singleNode != null && doc.SelectSingleNode("FieldsMapping/From") == null)
             {
                 XmlElement FromEle = doc.CreateElement("From");
                 FromEle.InnerText = "";
@@ -1757,7 +1754,7 @@ namespace Clouds
             }
 
             singleNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-            if (singleNode != null)
+            if (singleNode != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
             {
                 XmlElement FromEle = doc.CreateElement("ObjectName");
                 FromEle.InnerText = "";
@@ -1806,7 +1803,7 @@ namespace Clouds
             }
 
             singleNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-            if (singleNode != null)
+            if (singleNode != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
             {
                 XmlElement FromEle = doc.CreateElement("ObjectType");
                 FromEle.InnerText = "";

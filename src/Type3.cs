@@ -1686,7 +1686,6 @@ namespace Clouds
                 {
                     XmlElement root2A = doc.CreateElement("FieldsSource");
                     root2A.InnerText = "";
-                    nodeFromSource.AppendChild(root2A);
                 }
                 for (int i = 0; i < What.Count; i++)
                 {
@@ -1803,7 +1802,7 @@ namespace Clouds
 
                 //From  Node Process Start
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                if (nodeFromSource != null)
+                if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/From") == null)
                 {
 
                     XmlElement ObjectNameFrom = doc.CreateElement("From");
@@ -1850,7 +1849,7 @@ namespace Clouds
                     }
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                if (nodeFromSource != null)
+                if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
                 {
 
                     XmlElement ObjectNameFrom = doc.CreateElement("ObjectName");
@@ -1898,7 +1897,7 @@ namespace Clouds
                 }
 
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                if (nodeFromSource != null)
+                if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
                 {
 
                     XmlElement ObjectNameFrom = doc.CreateElement("ObjectType");

@@ -308,10 +308,6 @@ namespace Clouds {
                                                 if (FieldsSource_Element3 != null) {
                                                     XmlElement FieldSource_Element = xmldoc.CreateElement("FieldsSource");
                                                     FieldSource_Element.InnerText = string.Empty;
-                                                    // This inner FieldsSource is appended before the
-                                                    // loop, so under What it comes ahead of all
-                                                    // FieldSource children.
-                                                    FieldsSource_Element3.AppendChild(FieldSource_Element);
                                                 }
                                                 {
                                                     // One FieldSource is added per What entry, with
@@ -421,18 +417,17 @@ namespace Clouds {
 
                                                                     XmlElement FromParent_Element = (XmlElement)xmldoc.SelectSingleNode("FieldsMapping");
                                                                     {
-                                                                        // Each run appends another From element to
-                                                                        // FieldsMapping.
-                                                                        if (FromParent_Element != null) {
+                                                                        // A From element is appended to FieldsMapping
+                                                                        // when it has none yet.
+                                                                        if (FromParent_Element != null && xmldoc.SelectSingleNode("FieldsMapping" + "/" + "From") == null) {
                                                                             XmlElement FromNew_Element = xmldoc.CreateElement("From");
                                                                             FromNew_Element.InnerText = string.Empty;
                                                                             FromParent_Element.AppendChild(FromNew_Element);
                                                                         }
                                                                     }
                                                                     // SelectSingleNode returns the first From in
-                                                                    // document order. If Mapping.xml already had a From,
-                                                                    // that cleared element is the one filled below, and
-                                                                    // the one appended just above stays empty.
+                                                                    // document order: the cleared From that Mapping.xml
+                                                                    // already had, or the one appended just above.
                                                                     XmlElement From_Element = (XmlElement)xmldoc.SelectSingleNode("FieldsMapping" + "/" + "From");
                                                                     {
                                                                         if (From_Element != null) {
@@ -473,7 +468,7 @@ namespace Clouds {
 
                                                                             XmlElement ObjectNameParent_Element = (XmlElement)xmldoc.SelectSingleNode("FieldsMapping");
                                                                             {
-                                                                                if (ObjectNameParent_Element != null) {
+                                                                                if (ObjectNameParent_Element != null && xmldoc.SelectSingleNode("FieldsMapping" + "/" + "ObjectName") == null) {
                                                                                     XmlElement ObjectNameNew_Element = xmldoc.CreateElement("ObjectName");
                                                                                     ObjectNameNew_Element.InnerText = string.Empty;
                                                                                     ObjectNameParent_Element.AppendChild(ObjectNameNew_Element);
@@ -521,7 +516,7 @@ namespace Clouds {
 
                                                                                     XmlElement ObjectTypeParent_Element = (XmlElement)xmldoc.SelectSingleNode("FieldsMapping");
                                                                                     {
-                                                                                        if (ObjectTypeParent_Element != null) {
+                                                                                        if (ObjectTypeParent_Element != null && xmldoc.SelectSingleNode("FieldsMapping" + "/" + "ObjectType") == null) {
                                                                                             XmlElement ObjectTypeNew_Element = xmldoc.CreateElement("ObjectType");
                                                                                             ObjectTypeNew_Element.InnerText = string.Empty;
                                                                                             ObjectTypeParent_Element.AppendChild(ObjectTypeNew_Element);
