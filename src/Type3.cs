@@ -1686,7 +1686,6 @@ namespace Clouds
                 {
                     XmlElement root2A = doc.CreateElement("FieldsSource");
                     root2A.InnerText = "";
-                    nodeFromSource.AppendChild(root2A);
                 }
                 for (int i = 0; i < What.Count; i++)
                 {
@@ -1803,7 +1802,7 @@ namespace Clouds
 
                 //From  Node Process Start
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                if (nodeFromSource != null)
+                if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/From") == null)
                 {
 
                     XmlElement ObjectNameFrom = doc.CreateElement("From");
@@ -1850,7 +1849,7 @@ namespace Clouds
                     }
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                if (nodeFromSource != null)
+                if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
                 {
 
                     XmlElement ObjectNameFrom = doc.CreateElement("ObjectName");
@@ -1898,7 +1897,7 @@ namespace Clouds
                 }
 
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                if (nodeFromSource != null)
+                if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
                 {
 
                     XmlElement ObjectNameFrom = doc.CreateElement("ObjectType");
@@ -1976,6 +1975,10 @@ namespace Clouds
                     {
                         builder.Append("Key " + item.Key + " not found" + Environment.NewLine);
                     }
+                    else if (target.GetValue(item.Key).Type != JTokenType.Array)
+                    {
+                        builder.Append("Key " + item.Key + " is not an array in target" + Environment.NewLine);
+                    }
                     else
                     {
                         builder.Append(CompareArrays(item.Value.ToObject<JArray>(), target.GetValue(item.Key).ToObject<JArray>(), item.Key));
@@ -1986,7 +1989,7 @@ namespace Clouds
                     // Don't use JValue.Equals as it might result in conversions e.g. homogenizing decimal and integer for JsonTextReader with parametrized FloatParseHandling
                     // via code JsonConvert.DeserializeObject<object>(json, new JsonSerializerSettings { FloatParseHandling = FloatParseHandling.Decimal });
                     JToken first = item.Value;
-                    JToken second = target.SelectToken(item.Key);
+                    JToken second = target.GetValue(item.Key);
 
                      if (second == null)
                     {
@@ -2009,7 +2012,7 @@ namespace Clouds
             {
                 JToken first = source[i];
 
-                if (first.Type == JTokenType.Object)
+                if (first.Type == JTokenType.Object && (i >= target.Count || target[i].Type == JTokenType.Object))
                 {
                     JToken second = i >= target.Count ? new JObject() : target[i];
                     builder.Append(CompareObjects(first.ToObject<JObject>(), second.ToObject<JObject>()));
