@@ -219,7 +219,7 @@ namespace Clouds
                                 OAuth1.ConsumerKey = ConsumerKey;
                                 OAuth1.ConsumerSecret = ConsumerSecret;
                                 OAuth1.SignatureMethod = "HMAC-SHA256";
-                                OAuth1.OauthUrl = "http://" + EndPointName + LogPath;
+                                OAuth1.OauthUrl = "https://" + EndPointName + LogPath;
                                 for (int i = 0; i < strParamSplit.Length; i++)
                                 {
                                     OAuth1.AddParam(strParamSplit[i], strParamKeyValueSplit[i]);
@@ -243,8 +243,8 @@ namespace Clouds
                                 ErrorString = "Please provide a valid input.";
                                 return bSuccess;
                             }
-                            bool bTls = false;
-                            int port = 80;
+                            bool bTls = true;
+                            int port = 443;
                             bool bAutoReconnect2 = true;
                             string[] strEndPointSplit;
                             string strTemp = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
@@ -603,7 +603,7 @@ namespace Clouds
                             OAuth1.ConsumerKey = ConsumerKey;
                             OAuth1.ConsumerSecret = ConsumerSecret;
                             OAuth1.SignatureMethod = "HMAC-SHA256";
-                            OAuth1.OauthUrl = "http://" + endPointString + logPathString;
+                            OAuth1.OauthUrl = "https://" + endPointString + logPathString;
                             for (int i = 0; i < strParamSplit.Length; i++)
                             {
                                 OAuth1.AddParam(strParamSplit[i], strParamKeyValueSplit[i]);
@@ -627,8 +627,8 @@ namespace Clouds
                             ErrorString = "Please provide a valid input.";
                             return ErrorString;
                         }
-                        bool bTls = false;
-                        int port = 80;
+                        bool bTls = true;
+                        int port = 443;
                         bool bAutoReconnect2 = true;
                         success = rest.Connect(endPointString, port, bTls, bAutoReconnect2);
                         if (!success)
@@ -784,8 +784,8 @@ namespace Clouds
             Chilkat.Rest rest = new Chilkat.Rest();
             try
             {
-                bool bTls = false;
-                int port = 80;
+                bool bTls = true;
+                int port = 443;
                 string strTemp = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
