@@ -165,9 +165,15 @@ namespace Clouds
                                 restHttp.SetRequestHeader(HeaderNameArr[iIndex], arrHeaderValue[iIndex]);
                             }
 
+                            // The body is {"limit":1000,"time":{"start_time":"<strstartTime>"}}, so
+                            // each page asks for events from the last timestamp seen.
+                            jsonparam.AppendInt("limit", nLimitRecords);
+                            jsonparam.AddObjectAt(-1, "time");
+                            jsonparam.ObjectAt(jsonparam.Size - 1).AddStringAt(-1, "start_time", strstartTime);
+
                             // lLogPath is passed as the URL of the request, and lRequestType is
                             // the HTTP verb.
-                            HttpResponse lHTTPResponse = restHttp.QuickRequest(lRequestType, lLogPath);
+                            HttpResponse lHTTPResponse = restHttp.PText(lRequestType, lLogPath, jsonparam.Emit(), "utf-8", "application/json", false, false);
 
                             JsonObject lJSONResponse = new JsonObject();
 

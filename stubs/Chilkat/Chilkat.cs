@@ -612,7 +612,14 @@ namespace Chilkat
             return Send("POST", url, new byte[0]);
         }
 
-        private HttpResponse Send(string verb, string url, byte[] body)
+        /// <summary>Sends textData as the body of a request with any verb; md5 and gzip are not offered here.</summary>
+        public HttpResponse PText(string verb, string url, string textData, string charset, string contentType, bool md5, bool gzip)
+        {
+            if (md5 || gzip) throw new NotSupportedException("PText: md5 and gzip are not offered by this stand-in");
+            return Send(verb, url, Encoding.GetEncoding(charset).GetBytes(textData), contentType);
+        }
+
+        private HttpResponse Send(string verb, string url, byte[] body, string contentType = "application/x-www-form-urlencoded")
         {
             try
             {
@@ -634,7 +641,7 @@ namespace Chilkat
                     oauth.GenNonce(16);
                     request.Headers["Authorization"] = oauth.AuthorizationHeader(verb, request.RequestUri);
                 }
-                string text = HttpRequestSender.Send(request, body, "application/x-www-form-urlencoded", out int statusCode, out string error);
+                string text = HttpRequestSender.Send(request, body, contentType, out int statusCode, out string error);
                 return new HttpResponse { BodyStr = text, StatusCode = statusCode };
             }
             catch (Exception)
