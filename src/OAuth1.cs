@@ -295,7 +295,7 @@ namespace Clouds
                             {
                                 rest.AddHeader(strHeaderSplit[i], strHeaderKeyValueSplit[i]);
                             }
-                            string resp = rest.FullRequestNoBody(RequestType, LogPath);
+                            string resp = rest.FullRequestString(RequestType, LogPath, jsonrest.Emit());
                             if (resp == null)
                             {
                                 ErrorString = "Error: Null JSON Output Encountered";
@@ -656,7 +656,7 @@ namespace Clouds
                         {
                             rest.AddQueryParam(strParamSplit[i], strParamKeyValueSplit[i]);
                         }
-                        string resp = rest.FullRequestNoBody(requestType, logPathString);
+                        string resp = rest.FullRequestString(requestType, logPathString, jsonrest.Emit());
                         if (resp == null)
                         {
                             strErrorString = "Error: Null JSON Output Encountered";
