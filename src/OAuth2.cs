@@ -269,9 +269,8 @@ namespace Clouds
                                 return false;
                             }
 
-                            // This JSON body (limit and start_time) is built but never attached to
-                            // the request below; the request sends only the configured headers and
-                            // query parameters.
+                            // This JSON body (limit and start_time) is sent with the request below,
+                            // together with the configured headers and query parameters.
                             JsonObject json = new JsonObject();
                             
                             json.AppendInt("limit", nLimitRecords);
@@ -315,7 +314,7 @@ namespace Clouds
                             }
 
 
-                            string responseRequest = lcRest.FullRequestFormUrlEncoded(lRequestType, lLogPath);
+                            string responseRequest = lcRest.FullRequestString(lRequestType, lLogPath, json.Emit());
 
                             if (responseRequest == null)
                             {
@@ -733,7 +732,7 @@ namespace Clouds
                             lcRest.AddQueryParam(lcParamHeaders[i], lcParamValues[i]);
                         }
 
-                        string responseRequest = lcRest.FullRequestFormUrlEncoded(lsRequestType, lsLogPath);
+                        string responseRequest = lcRest.FullRequestString(lsRequestType, lsLogPath, lcjson.Emit());
 
                         if (responseRequest == null)
                         {
