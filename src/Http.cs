@@ -560,17 +560,16 @@ namespace Clouds
                             File.AppendAllText(DelFileName, "Delete");
                             return ErrorString;
                         }
-                        var httpResponse = restHttp.QuickRequest(lRequestType, lLogPath);
-
                         JsonObject apiJSONObj = new JsonObject();
 
-                        // These limit and time fields are overwritten by the Load call below. What
-                        // gets emitted is the response body, not the fields added here.
+                        // These limit and time fields are sent as the request body; the Load call
+                        // below then replaces them with the response, which is what gets emitted.
                         apiJSONObj.AppendInt("limit", nLimitRecords);
                         apiJSONObj.AddObjectAt(-1, "time");
                         Chilkat.JsonObject apiTime = apiJSONObj.ObjectAt(apiJSONObj.Size - 1);
                         apiTime.AddStringAt(-1, "start_time", time1);
                         apiTime.AddStringAt(-1, "end_time", time2);
+                        var httpResponse = restHttp.PText(lRequestType, lLogPath, apiJSONObj.Emit(), "utf-8", "application/json", false, false);
                         apiJSONObj.Load(httpResponse.BodyStr);
                         apiJSONObj.EmitCompact = false;
                         var v = apiJSONObj.Emit();
@@ -640,8 +639,8 @@ namespace Clouds
                                 if (lQuotesIndex != -1)
                                 {
 
-                                    // On later pages only time1 is advanced, and it is not sent
-                                    // with the next request.
+                                    // On later pages time1 is advanced and sent with the next
+                                    // request.
                                     time1 = v.Remove(lQuotesIndex);
                                 }
                             }
