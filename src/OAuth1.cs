@@ -815,7 +815,7 @@ namespace Clouds
                 http.OAuthCallback = "http://localhost";
                 http.Accept = "application/json";
                 Chilkat.HttpRequest reqPost = new Chilkat.HttpRequest();
-                Chilkat.HttpResponse respPost = http.PostUrlEncoded(logPathString, reqPost);
+                Chilkat.HttpResponse respPost = http.PostUrlEncoded("https://" + endPointString + ":" + port + logPathString, reqPost);
                 Chilkat.JsonObject jsonNext = new Chilkat.JsonObject();
                 jsonNext.AppendInt("limit", 1);
                 jsonNext.Load(respPost.BodyStr);
