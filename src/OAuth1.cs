@@ -247,6 +247,7 @@ namespace Clouds
                             int port = 443;
                             bool bAutoReconnect2 = true;
                             string[] strEndPointSplit;
+                            string strHost = EndPointName;
                             string strTemp = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
                             if (EndPointName.Contains(":"))
                             {
@@ -254,14 +255,14 @@ namespace Clouds
                                 strEndPointSplit = EndPointName.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
                                 if (strEndPointSplit.Length == 2)
                                 {
-                                    EndPointName = strEndPointSplit[0];
+                                    strHost = strEndPointSplit[0];
                                     if (strEndPointSplit[1] == strTemp)
                                     {
                                         port = Convert.ToInt32(strEndPointSplit[1]);
                                     }
                                 }
                             }
-                            success = rest.Connect(EndPointName, port, bTls, bAutoReconnect2);
+                            success = rest.Connect(strHost, port, bTls, bAutoReconnect2);
                             if (!success)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -630,7 +631,22 @@ namespace Clouds
                         bool bTls = true;
                         int port = 443;
                         bool bAutoReconnect2 = true;
-                        success = rest.Connect(endPointString, port, bTls, bAutoReconnect2);
+                        string strHost = endPointString;
+                        string strTemp = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                        if (endPointString.Contains(":"))
+                        {
+                            stringSeparators = new string[] { ":" };
+                            var strEndPointSplit = endPointString.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
+                            if (strEndPointSplit.Length == 2)
+                            {
+                                strHost = strEndPointSplit[0];
+                                if (strEndPointSplit[1] == strTemp)
+                                {
+                                    port = Convert.ToInt32(strEndPointSplit[1]);
+                                }
+                            }
+                        }
+                        success = rest.Connect(strHost, port, bTls, bAutoReconnect2);
                         if (!success)
                         {
                             strErrorString = "Error: Unable to Connect to API endpoint";
