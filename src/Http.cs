@@ -482,12 +482,11 @@ namespace Clouds
                     return strReturn;
                 }
 
-                // These checks read the EndPointName, LogPath and RequestType properties, not the
-                // parameters passed in. When a value is missing, the method still returns
-                // "Success", with the reason only in ErrorString.
-                if (authenticationString == "" || EndPointName == "" || LogPath == "" || RequestType == "")
+                // These checks read the parameters passed in. When a value is missing, the reason
+                // is set in ErrorString and returned.
+                if (authenticationString == "" || endPointString == "" || logPathString == "" || requestType == "")
                 {
-                    if (EndPointName == "")
+                    if (endPointString == "")
                     {
                         ErrorString = "Error: Got Null EndPoint String";
                     }
@@ -495,23 +494,23 @@ namespace Clouds
                     {
                         ErrorString = "Error: Got Null Authentication String";
                     }
-                    if (LogPath == "")
+                    if (logPathString == "")
                     {
                         ErrorString = "Error: Got Null LogPath String";
                     }
-                    if (RequestType == "")
+                    if (requestType == "")
                     {
                         ErrorString = "Error: Got Null Http Request String";
                     }
                     File.AppendAllText(DelFileName, "Delete");
-                    return strReturn;
+                    return ErrorString;
                 }
 
                 //disassembling the authentication string
                 string lAuthenticationString = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
-                string lEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
-                string lLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
-                string lRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
+                string lEndPointName = endPointString.Substring(10, endPointString.IndexOf("</EndPoint>") - 10);
+                string lLogPath = logPathString.Substring(9, logPathString.IndexOf("</LogPath>") - 9);
+                string lRequestType = requestType.Substring(13, requestType.IndexOf("</RequestType>") - 13);
 
                 try
                 {
@@ -550,10 +549,26 @@ namespace Clouds
                         bool NeedSSLStax = true;
                         int y = 443;
                         bool IsSSL = true;
-                        // The connection is made to endPointString on port 443 with TLS. Its
+                        // The port is taken from "host:port" as in ValidateAuthentication;
+                        // otherwise 443 is used.
+                        string lHost = lEndPointName;
+                        string port = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                        if (lEndPointName.Contains(":"))
+                        {
+                            string[] port_array = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (port_array.Length == 2)
+                            {
+                                lHost = port_array[0];
+                                if (port_array[1] == port)
+                                {
+                                    y = Convert.ToInt32(port_array[1]);
+                                }
+                            }
+                        }
+                        // The connection is made to the endpoint's host and port with TLS. Its
                         // failure message is returned through both ErrorString and the return
                         // value.
-                        bool success1 = restObj.Connect(endPointString, /*port*/y, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL);
+                        bool success1 = restObj.Connect(lHost, /*port*/y, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL);
                         if (!success1)
                         {
                             ErrorString = "Please check the internet connection.";
@@ -588,9 +603,7 @@ namespace Clouds
                             // just above.
                             return restObj.LastErrorText;
                         }
-                        // The status code is read from restObj, not from httpResponse, which
-                        // carries the code of the request actually made.
-                        int iStatusCode = restObj.ResponseStatusCode;
+                        int iStatusCode = httpResponse.StatusCode;
                         if (iStatusCode >= 400)
                         {
                             strReturn = "Error: REST error response code encountered";

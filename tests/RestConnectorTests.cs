@@ -94,6 +94,17 @@ namespace Clouds.Tests
             Assert.Equal("RestTestsNullAuth", stopped);
         }
 
+        // Job 2, Http: CollectDelayedEvents works from its arguments (no properties set) and reports a
+        // missing one as its result.
+        [Theory]
+        [InlineData(Token, "Error: Chilkat Licensing Error")]
+        [InlineData("", "Error: Got Null Authentication String")]
+        public void HttpCollectDelayedEventsUsesItsArguments(string auth, string expected)
+        {
+            IConnector c = new Http();
+            Assert.Equal(expected, c.CollectDelayedEvents(auth, Shared.NewOutputFolder(), EndPoint, LogPath, RequestType, Headers, HeaderValues, Params, ParamValues));
+        }
+
         // Job 11
         [Fact]
         public void MappingRebuildWritesNamesForEachPath()
