@@ -321,6 +321,14 @@ namespace Clouds
                                         strstartTime = v.Remove(lQuotesIndex);
                                         File.WriteAllText(DPClienttimestampFilePath, strstartTime);
                                     }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             else
@@ -656,6 +664,14 @@ namespace Clouds
                                     // request.
                                     time1 = v.Remove(lQuotesIndex);
                                 }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                         else

@@ -407,6 +407,14 @@ namespace Clouds
                                         strstartTime = resp.Remove(nIndex2);
                                         System.IO.File.WriteAllText(strTimeFilePath, strstartTime);
                                     }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             else if (resp.EndsWith("\"has_more\": false}"))
@@ -726,6 +734,14 @@ namespace Clouds
                                 {
                                     strstartTime = resp.Remove(nIndex2);
                                 }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                         else if (resp.EndsWith("\"has_more\": false}"))

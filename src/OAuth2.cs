@@ -468,6 +468,14 @@ namespace Clouds
                                         // start of the cycle.
                                         File.WriteAllText(lcResTimeFile, strstartTime);
                                     }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             else if (responseRequest.EndsWith("\"has_more\": false}"))
@@ -798,6 +806,14 @@ namespace Clouds
                                     // the original window.
                                     strStrTime = responseRequest.Remove(indexNextValue);
                                 }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                         else if (responseRequest.EndsWith("\"has_more\": false}"))
