@@ -280,9 +280,9 @@ namespace Clouds
                                 }
 
                                 m_iJSONFileCount++;
-                                // Once the folder reaches 999 files it is flagged as finished,
-                                // ahead of the rollover at 1000.
-                                if (m_iJSONFileCount == 999)
+                                // Once the folder holds 1000 files it is flagged as finished; the
+                                // next page opens a new folder.
+                                if (m_iJSONFileCount == 1000)
                                 {
                                     string DelFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(DelFlagFile, "Delete");

@@ -384,7 +384,7 @@ namespace Clouds
                                 {
                                 }
                                 m_iJSONFileCount++;
-                                if (m_iJSONFileCount == 999)
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string strDeleteFlag = m_TempFolderPath + "\\DeleteFlag.txt";
                                     System.IO.File.AppendAllText(strDeleteFlag, "Delete");

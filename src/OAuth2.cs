@@ -428,10 +428,9 @@ namespace Clouds
                                 {
                                 }
                                 m_iJSONFileCount++;
-                                // The folder is flagged one file before the limit, at count 999.
-                                // The next page is still written into the same folder until the
-                                // counter reaches 1000 and a new folder is opened.
-                                if (m_iJSONFileCount == nLimitFiles - 1)
+                                // The folder is flagged when it holds nLimitFiles (1000) files; the
+                                // next page opens a new folder.
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string DeleteFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(DeleteFile, "Delete");
