@@ -707,9 +707,23 @@ namespace Clouds
                         int nPort = 443;
                         bool lbTls = true;
 
-                        // Unlike StartAudit, the endpoint here is used whole with port 443; a
-                        // "host:port" value is not split.
-                        success = lcRest.Connect(lcEndPoint, nPort, lbFlag, lbTls);
+                        // Same host:port split as in StartAudit; the port is taken only when there
+                        // is exactly one colon.
+                        string host = lcEndPoint;
+                        string strpath = lcEndPoint.Substring(lcEndPoint.IndexOf(":") + 1);
+                        if (lcEndPoint.Contains(":"))
+                        {
+                            string[] endpointstr = lcEndPoint.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (endpointstr.Length == 2)
+                            {
+                                host = endpointstr[0];
+                                if (endpointstr[1] == strpath)
+                                {
+                                    nPort = Convert.ToInt32(endpointstr[1]);
+                                }
+                            }
+                        }
+                        success = lcRest.Connect(host, nPort, lbFlag, lbTls);
                         if (success != true)
                         {
                             responseString = "Error: Unable to Connect to API endpoint";
