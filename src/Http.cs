@@ -549,9 +549,7 @@ namespace Clouds
 
                         for (int iIndex = 0; iIndex < arrHeaderValue.Length; iIndex++)
                         {
-                            // Every configured header value is assigned in turn to Accept, so only
-                            // the last one remains.
-                            restHttp.Accept = arrHeaderValue[iIndex];
+                            restHttp.SetRequestHeader(HeaderNameArr[iIndex], arrHeaderValue[iIndex]);
                         }
 
                         bool NeedSSLStax = true;
