@@ -165,9 +165,15 @@ namespace Clouds
                                 restHttp.SetRequestHeader(HeaderNameArr[iIndex], arrHeaderValue[iIndex]);
                             }
 
+                            // The body is {"limit":1000,"time":{"start_time":"<strstartTime>"}}, so
+                            // each page asks for events from the last timestamp seen.
+                            jsonparam.AppendInt("limit", nLimitRecords);
+                            jsonparam.AddObjectAt(-1, "time");
+                            jsonparam.ObjectAt(jsonparam.Size - 1).AddStringAt(-1, "start_time", strstartTime);
+
                             // lLogPath is passed as the URL of the request, and lRequestType is
                             // the HTTP verb.
-                            HttpResponse lHTTPResponse = restHttp.QuickRequest(lRequestType, lLogPath);
+                            HttpResponse lHTTPResponse = restHttp.PText(lRequestType, lLogPath, jsonparam.Emit(), "utf-8", "application/json", false, false);
 
                             JsonObject lJSONResponse = new JsonObject();
 
@@ -274,9 +280,9 @@ namespace Clouds
                                 }
 
                                 m_iJSONFileCount++;
-                                // Once the folder reaches 999 files it is flagged as finished,
-                                // ahead of the rollover at 1000.
-                                if (m_iJSONFileCount == 999)
+                                // Once the folder holds 1000 files it is flagged as finished; the
+                                // next page opens a new folder.
+                                if (m_iJSONFileCount == 1000)
                                 {
                                     string DelFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(DelFlagFile, "Delete");
@@ -315,6 +321,14 @@ namespace Clouds
                                         strstartTime = v.Remove(lQuotesIndex);
                                         File.WriteAllText(DPClienttimestampFilePath, strstartTime);
                                     }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             else
@@ -476,12 +490,11 @@ namespace Clouds
                     return strReturn;
                 }
 
-                // These checks read the EndPointName, LogPath and RequestType properties, not the
-                // parameters passed in. When a value is missing, the method still returns
-                // "Success", with the reason only in ErrorString.
-                if (authenticationString == "" || EndPointName == "" || LogPath == "" || RequestType == "")
+                // These checks read the parameters passed in. When a value is missing, the reason
+                // is set in ErrorString and returned.
+                if (authenticationString == "" || endPointString == "" || logPathString == "" || requestType == "")
                 {
-                    if (EndPointName == "")
+                    if (endPointString == "")
                     {
                         ErrorString = "Error: Got Null EndPoint String";
                     }
@@ -489,23 +502,23 @@ namespace Clouds
                     {
                         ErrorString = "Error: Got Null Authentication String";
                     }
-                    if (LogPath == "")
+                    if (logPathString == "")
                     {
                         ErrorString = "Error: Got Null LogPath String";
                     }
-                    if (RequestType == "")
+                    if (requestType == "")
                     {
                         ErrorString = "Error: Got Null Http Request String";
                     }
                     File.AppendAllText(DelFileName, "Delete");
-                    return strReturn;
+                    return ErrorString;
                 }
 
                 //disassembling the authentication string
                 string lAuthenticationString = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
-                string lEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
-                string lLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
-                string lRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
+                string lEndPointName = endPointString.Substring(10, endPointString.IndexOf("</EndPoint>") - 10);
+                string lLogPath = logPathString.Substring(9, logPathString.IndexOf("</LogPath>") - 9);
+                string lRequestType = requestType.Substring(13, requestType.IndexOf("</RequestType>") - 13);
 
                 try
                 {
@@ -536,35 +549,48 @@ namespace Clouds
 
                         for (int iIndex = 0; iIndex < arrHeaderValue.Length; iIndex++)
                         {
-                            // Every configured header value is assigned in turn to Accept, so only
-                            // the last one remains.
-                            restHttp.Accept = arrHeaderValue[iIndex];
+                            restHttp.SetRequestHeader(HeaderNameArr[iIndex], arrHeaderValue[iIndex]);
                         }
 
                         bool NeedSSLStax = true;
                         int y = 443;
                         bool IsSSL = true;
-                        // The connection is made to endPointString on port 443 with TLS. Its
+                        // The port is taken from "host:port" as in ValidateAuthentication;
+                        // otherwise 443 is used.
+                        string lHost = lEndPointName;
+                        string port = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                        if (lEndPointName.Contains(":"))
+                        {
+                            string[] port_array = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (port_array.Length == 2)
+                            {
+                                lHost = port_array[0];
+                                if (port_array[1] == port)
+                                {
+                                    y = Convert.ToInt32(port_array[1]);
+                                }
+                            }
+                        }
+                        // The connection is made to the endpoint's host and port with TLS. Its
                         // failure message is returned through both ErrorString and the return
                         // value.
-                        bool success1 = restObj.Connect(endPointString, /*port*/y, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL);
+                        bool success1 = restObj.Connect(lHost, /*port*/y, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL);
                         if (!success1)
                         {
                             ErrorString = "Please check the internet connection.";
                             File.AppendAllText(DelFileName, "Delete");
                             return ErrorString;
                         }
-                        var httpResponse = restHttp.QuickRequest(lRequestType, lLogPath);
-
                         JsonObject apiJSONObj = new JsonObject();
 
-                        // These limit and time fields are overwritten by the Load call below. What
-                        // gets emitted is the response body, not the fields added here.
+                        // These limit and time fields are sent as the request body; the Load call
+                        // below then replaces them with the response, which is what gets emitted.
                         apiJSONObj.AppendInt("limit", nLimitRecords);
                         apiJSONObj.AddObjectAt(-1, "time");
                         Chilkat.JsonObject apiTime = apiJSONObj.ObjectAt(apiJSONObj.Size - 1);
                         apiTime.AddStringAt(-1, "start_time", time1);
                         apiTime.AddStringAt(-1, "end_time", time2);
+                        var httpResponse = restHttp.PText(lRequestType, lLogPath, apiJSONObj.Emit(), "utf-8", "application/json", false, false);
                         apiJSONObj.Load(httpResponse.BodyStr);
                         apiJSONObj.EmitCompact = false;
                         var v = apiJSONObj.Emit();
@@ -583,9 +609,7 @@ namespace Clouds
                             // just above.
                             return restObj.LastErrorText;
                         }
-                        // The status code is read from restObj, not from httpResponse, which
-                        // carries the code of the request actually made.
-                        int iStatusCode = restObj.ResponseStatusCode;
+                        int iStatusCode = httpResponse.StatusCode;
                         if (iStatusCode >= 400)
                         {
                             strReturn = "Error: REST error response code encountered";
@@ -634,10 +658,18 @@ namespace Clouds
                                 if (lQuotesIndex != -1)
                                 {
 
-                                    // On later pages only time1 is advanced, and it is not sent
-                                    // with the next request.
+                                    // On later pages time1 is advanced and sent with the next
+                                    // request.
                                     time1 = v.Remove(lQuotesIndex);
                                 }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                         else

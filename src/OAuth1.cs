@@ -219,7 +219,7 @@ namespace Clouds
                                 OAuth1.ConsumerKey = ConsumerKey;
                                 OAuth1.ConsumerSecret = ConsumerSecret;
                                 OAuth1.SignatureMethod = "HMAC-SHA256";
-                                OAuth1.OauthUrl = "http://" + EndPointName + LogPath;
+                                OAuth1.OauthUrl = "https://" + EndPointName + LogPath;
                                 for (int i = 0; i < strParamSplit.Length; i++)
                                 {
                                     OAuth1.AddParam(strParamSplit[i], strParamKeyValueSplit[i]);
@@ -243,10 +243,11 @@ namespace Clouds
                                 ErrorString = "Please provide a valid input.";
                                 return bSuccess;
                             }
-                            bool bTls = false;
-                            int port = 80;
+                            bool bTls = true;
+                            int port = 443;
                             bool bAutoReconnect2 = true;
                             string[] strEndPointSplit;
+                            string strHost = EndPointName;
                             string strTemp = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
                             if (EndPointName.Contains(":"))
                             {
@@ -254,14 +255,14 @@ namespace Clouds
                                 strEndPointSplit = EndPointName.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
                                 if (strEndPointSplit.Length == 2)
                                 {
-                                    EndPointName = strEndPointSplit[0];
+                                    strHost = strEndPointSplit[0];
                                     if (strEndPointSplit[1] == strTemp)
                                     {
                                         port = Convert.ToInt32(strEndPointSplit[1]);
                                     }
                                 }
                             }
-                            success = rest.Connect(EndPointName, port, bTls, bAutoReconnect2);
+                            success = rest.Connect(strHost, port, bTls, bAutoReconnect2);
                             if (!success)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -295,7 +296,7 @@ namespace Clouds
                             {
                                 rest.AddHeader(strHeaderSplit[i], strHeaderKeyValueSplit[i]);
                             }
-                            string resp = rest.FullRequestNoBody(RequestType, LogPath);
+                            string resp = rest.FullRequestString(RequestType, LogPath, jsonrest.Emit());
                             if (resp == null)
                             {
                                 ErrorString = "Error: Null JSON Output Encountered";
@@ -383,7 +384,7 @@ namespace Clouds
                                 {
                                 }
                                 m_iJSONFileCount++;
-                                if (m_iJSONFileCount == 999)
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string strDeleteFlag = m_TempFolderPath + "\\DeleteFlag.txt";
                                     System.IO.File.AppendAllText(strDeleteFlag, "Delete");
@@ -406,6 +407,14 @@ namespace Clouds
                                         strstartTime = resp.Remove(nIndex2);
                                         System.IO.File.WriteAllText(strTimeFilePath, strstartTime);
                                     }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             else if (resp.EndsWith("\"has_more\": false}"))
@@ -603,7 +612,7 @@ namespace Clouds
                             OAuth1.ConsumerKey = ConsumerKey;
                             OAuth1.ConsumerSecret = ConsumerSecret;
                             OAuth1.SignatureMethod = "HMAC-SHA256";
-                            OAuth1.OauthUrl = "http://" + endPointString + logPathString;
+                            OAuth1.OauthUrl = "https://" + endPointString + logPathString;
                             for (int i = 0; i < strParamSplit.Length; i++)
                             {
                                 OAuth1.AddParam(strParamSplit[i], strParamKeyValueSplit[i]);
@@ -627,10 +636,25 @@ namespace Clouds
                             ErrorString = "Please provide a valid input.";
                             return ErrorString;
                         }
-                        bool bTls = false;
-                        int port = 80;
+                        bool bTls = true;
+                        int port = 443;
                         bool bAutoReconnect2 = true;
-                        success = rest.Connect(endPointString, port, bTls, bAutoReconnect2);
+                        string strHost = endPointString;
+                        string strTemp = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                        if (endPointString.Contains(":"))
+                        {
+                            stringSeparators = new string[] { ":" };
+                            var strEndPointSplit = endPointString.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
+                            if (strEndPointSplit.Length == 2)
+                            {
+                                strHost = strEndPointSplit[0];
+                                if (strEndPointSplit[1] == strTemp)
+                                {
+                                    port = Convert.ToInt32(strEndPointSplit[1]);
+                                }
+                            }
+                        }
+                        success = rest.Connect(strHost, port, bTls, bAutoReconnect2);
                         if (!success)
                         {
                             strErrorString = "Error: Unable to Connect to API endpoint";
@@ -656,7 +680,7 @@ namespace Clouds
                         {
                             rest.AddQueryParam(strParamSplit[i], strParamKeyValueSplit[i]);
                         }
-                        string resp = rest.FullRequestNoBody(requestType, logPathString);
+                        string resp = rest.FullRequestString(requestType, logPathString, jsonrest.Emit());
                         if (resp == null)
                         {
                             strErrorString = "Error: Null JSON Output Encountered";
@@ -710,6 +734,14 @@ namespace Clouds
                                 {
                                     strstartTime = resp.Remove(nIndex2);
                                 }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                         else if (resp.EndsWith("\"has_more\": false}"))
@@ -784,8 +816,8 @@ namespace Clouds
             Chilkat.Rest rest = new Chilkat.Rest();
             try
             {
-                bool bTls = false;
-                int port = 80;
+                bool bTls = true;
+                int port = 443;
                 string strTemp = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
@@ -815,7 +847,7 @@ namespace Clouds
                 http.OAuthCallback = "http://localhost";
                 http.Accept = "application/json";
                 Chilkat.HttpRequest reqPost = new Chilkat.HttpRequest();
-                Chilkat.HttpResponse respPost = http.PostUrlEncoded(logPathString, reqPost);
+                Chilkat.HttpResponse respPost = http.PostUrlEncoded("https://" + endPointString + ":" + port + logPathString, reqPost);
                 Chilkat.JsonObject jsonNext = new Chilkat.JsonObject();
                 jsonNext.AppendInt("limit", 1);
                 jsonNext.Load(respPost.BodyStr);

@@ -269,9 +269,8 @@ namespace Clouds
                                 return false;
                             }
 
-                            // This JSON body (limit and start_time) is built but never attached to
-                            // the request below; the request sends only the configured headers and
-                            // query parameters.
+                            // This JSON body (limit and start_time) is sent with the request below,
+                            // together with the configured headers and query parameters.
                             JsonObject json = new JsonObject();
                             
                             json.AppendInt("limit", nLimitRecords);
@@ -315,7 +314,7 @@ namespace Clouds
                             }
 
 
-                            string responseRequest = lcRest.FullRequestFormUrlEncoded(lRequestType, lLogPath);
+                            string responseRequest = lcRest.FullRequestString(lRequestType, lLogPath, json.Emit());
 
                             if (responseRequest == null)
                             {
@@ -429,10 +428,9 @@ namespace Clouds
                                 {
                                 }
                                 m_iJSONFileCount++;
-                                // The folder is flagged one file before the limit, at count 999.
-                                // The next page is still written into the same folder until the
-                                // counter reaches 1000 and a new folder is opened.
-                                if (m_iJSONFileCount == nLimitFiles - 1)
+                                // The folder is flagged when it holds nLimitFiles (1000) files; the
+                                // next page opens a new folder.
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string DeleteFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(DeleteFile, "Delete");
@@ -469,6 +467,14 @@ namespace Clouds
                                         // start of the cycle.
                                         File.WriteAllText(lcResTimeFile, strstartTime);
                                     }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             else if (responseRequest.EndsWith("\"has_more\": false}"))
@@ -701,9 +707,23 @@ namespace Clouds
                         int nPort = 443;
                         bool lbTls = true;
 
-                        // Unlike StartAudit, the endpoint here is used whole with port 443; a
-                        // "host:port" value is not split.
-                        success = lcRest.Connect(lcEndPoint, nPort, lbFlag, lbTls);
+                        // Same host:port split as in StartAudit; the port is taken only when there
+                        // is exactly one colon.
+                        string host = lcEndPoint;
+                        string strpath = lcEndPoint.Substring(lcEndPoint.IndexOf(":") + 1);
+                        if (lcEndPoint.Contains(":"))
+                        {
+                            string[] endpointstr = lcEndPoint.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (endpointstr.Length == 2)
+                            {
+                                host = endpointstr[0];
+                                if (endpointstr[1] == strpath)
+                                {
+                                    nPort = Convert.ToInt32(endpointstr[1]);
+                                }
+                            }
+                        }
+                        success = lcRest.Connect(host, nPort, lbFlag, lbTls);
                         if (success != true)
                         {
                             responseString = "Error: Unable to Connect to API endpoint";
@@ -733,7 +753,7 @@ namespace Clouds
                             lcRest.AddQueryParam(lcParamHeaders[i], lcParamValues[i]);
                         }
 
-                        string responseRequest = lcRest.FullRequestFormUrlEncoded(lsRequestType, lsLogPath);
+                        string responseRequest = lcRest.FullRequestString(lsRequestType, lsLogPath, lcjson.Emit());
 
                         if (responseRequest == null)
                         {
@@ -799,6 +819,14 @@ namespace Clouds
                                     // the original window.
                                     strStrTime = responseRequest.Remove(indexNextValue);
                                 }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                         else if (responseRequest.EndsWith("\"has_more\": false}"))
