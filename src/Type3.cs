@@ -115,12 +115,6 @@ namespace Clouds
 
             FileName += "ConnectorTimeStamp.txt";
 
-            // Cloning the Values to the Another Values :: 2/7/2022
-            lAuthenticationString = AuthenticationString.Substring(21, AuthenticationString.IndexOf("</AuthenticationToken>") - 21);
-            lEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
-            lLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
-            lRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
-
             try
             {
                 bool sBool = false;
@@ -161,6 +155,11 @@ namespace Clouds
                         m_StopNotification(ComponentName);
                         return false;
                     }
+                    // Cloning the Values to the Another Values :: 2/7/2022
+                    lAuthenticationString = AuthenticationString.Substring(21, AuthenticationString.IndexOf("</AuthenticationToken>") - 21);
+                    lEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
+                    lLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
+                    lRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
                     try
                     {
                     while (true)

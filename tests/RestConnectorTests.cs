@@ -82,10 +82,12 @@ namespace Clouds.Tests
             Assert.Equal("", c.GetUsersDetail("127.0.0.1", Token));
         }
 
-        [Fact]
-        public void EmptyAuthenticationStringStopsBeforeLicence()
+        [Theory]
+        [InlineData(typeof(BasicAuthentication))]
+        [InlineData(typeof(Type3))]
+        public void EmptyAuthenticationStringStopsBeforeLicence(Type type)
         {
-            IConnector c = Configure(typeof(BasicAuthentication), "", "RestTestsNullAuth");
+            IConnector c = Configure(type, "", "RestTestsNullAuth");
             string stopped = null;
             c.StopNotification += name => stopped = name;
 
