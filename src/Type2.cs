@@ -564,31 +564,31 @@ namespace Clouds
                 }
 
                 // if end point is empty then return.
-                if( authenticationString == "" || EndPointName == "" || LogPath == "" || RequestType == "" )
+                if( authenticationString == "" || endPointString == "" || logPathString == "" || requestType == "" )
                 {
-                    if (EndPointName == "") {
+                    if (endPointString == "") {
                         ErrorString = "Error: Got Null EndPoint String";
                     }
                     if (authenticationString == "") {
                         ErrorString = "Error: Got Null Authentication String";
                     }
-                    if (LogPath == "") {
+                    if (logPathString == "") {
                         ErrorString = "Error: Got Null LogPath String";
                     }
-                    if (RequestType == "") {
+                    if (requestType == "") {
                         ErrorString = "Error: Got Null Http Request String";
                     }
                     File.AppendAllText(deleteFileName, "Delete");
-                    return returnString; 
+                    return ErrorString; 
                 }
                 
                 // These locals hide the fields of the same name, so this method does not change
                 // the state StartAudit uses. Here the authentication value is the path to a
                 // service-account JSON key file, read below.
                 string lAuthenticationString = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
-                string lEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
-                string lLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
-                string lRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
+                string lEndPointName = endPointString;
+                string lLogPath = logPathString.Substring(9, logPathString.IndexOf("</LogPath>") - 9);
+                string lRequestType = requestType.Substring(13, requestType.IndexOf("</RequestType>") - 13);
 
                 try
                 {

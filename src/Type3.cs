@@ -828,9 +828,9 @@ namespace Clouds
                 }
 
 
-                if (authenticationString == "" || EndPointName == "" || LogPath == "" || RequestType == "")
+                if (authenticationString == "" || endPointString == "" || logPathString == "" || requestType == "")
                 {
-                    if (EndPointName == "")
+                    if (endPointString == "")
                     {
                         ErrorString = "Error: Got Null EndPoint String";
                     }
@@ -838,22 +838,22 @@ namespace Clouds
                     {
                         ErrorString = "Error: Got Null Authentication String";
                     }
-                    if (LogPath == "")
+                    if (logPathString == "")
                     {
                         ErrorString = "Error: Got Null LogPath String";
                     }
-                    if (RequestType == "")
+                    if (requestType == "")
                     {
                         ErrorString = "Error: Got Null Http Request String";
                     }
                     System.IO.File.AppendAllText(deleteFlagPath, "Delete");
-                    return returnValue;
+                    return ErrorString;
                 }
 
                 string sAuthenticationToken = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
-                string sEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
-                string sLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
-                string sRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
+                string sEndPointName = endPointString;
+                string sLogPath = logPathString.Substring(9, logPathString.IndexOf("</LogPath>") - 9);
+                string sRequestType = requestType.Substring(13, requestType.IndexOf("</RequestType>") - 13);
 
                 try
                 {

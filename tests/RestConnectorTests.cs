@@ -96,6 +96,29 @@ namespace Clouds.Tests
             Assert.Equal("RestTestsNullAuth", stopped);
         }
 
+        // Job 2 with an empty authentication argument: the error is returned, not "Success".
+        [Theory]
+        [InlineData(typeof(Type2))]
+        [InlineData(typeof(Type3))]
+        public void DelayedCollectionReportsEmptyAuthentication(Type type)
+        {
+            IConnector c = Configure(type, Token, "RestTestsDelayedNullAuth");
+            string output = Shared.NewOutputFolder();
+
+            Assert.Equal("Error: Got Null Authentication String", c.CollectDelayedEvents("", output, "127.0.0.1", LogPath, RequestType, Headers, HeaderValues, Params, ParamValues));
+            Assert.True(File.Exists(Path.Combine(Assert.Single(Directory.GetDirectories(output)), "DeleteFlag.txt")));
+        }
+
+        // Job 2 reads its arguments, not the properties, which a host need not set for it.
+        [Theory]
+        [InlineData(typeof(Type2))]
+        [InlineData(typeof(Type3))]
+        public void DelayedCollectionUsesItsArguments(Type type)
+        {
+            IConnector c = (IConnector)Activator.CreateInstance(type);
+            Assert.Equal("Error: Chilkat Licensing Error", c.CollectDelayedEvents(Token, Shared.NewOutputFolder(), "127.0.0.1", LogPath, RequestType, Headers, HeaderValues, Params, ParamValues));
+        }
+
         // Job 11
         [Fact]
         public void MappingRebuildWritesNamesForEachPath()
