@@ -227,6 +227,7 @@ namespace Clouds
                             // endpoint holds exactly one colon, so "api.host:8443" connects to
                             // api.host on 8443. Otherwise 443 is kept. A non-numeric port makes
                             // Convert.ToInt32 throw.
+                            string host = lEndPoint;
                             string portSearch = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
                             if (lEndPoint.Contains(":"))
                             {
@@ -234,16 +235,14 @@ namespace Clouds
                                 string[] hostPortStr = lEndPoint.Split(hostPort2, StringSplitOptions.RemoveEmptyEntries);
                                 if (hostPortStr.Length == 2)
                                 {
-                                    // lEndPoint is overwritten with the bare host. Later pages in
-                                    // this cycle see no colon and fall back to port 443.
-                                    lEndPoint = hostPortStr[0];
+                                    host = hostPortStr[0];
                                     if (hostPortStr[1] == portSearch)
                                     {
                                         port = Convert.ToInt32(hostPortStr[1]);
                                     }
                                 }
                             }
-                            success = rest.Connect(lEndPoint, port, autoReconnect, ssl);
+                            success = rest.Connect(host, port, autoReconnect, ssl);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";

@@ -195,6 +195,7 @@ namespace Clouds
                             bool blnBlockingConnectDefault = true;
                             // strLEndPoint is everything after the first colon, or the whole
                             // string when there is no colon.
+                            string strHost = lEndPoint;
                             string strLEndPoint = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
                             if (lEndPoint.Contains(":"))
                             {
@@ -207,7 +208,7 @@ namespace Clouds
                                 // non-numeric port throws in Convert.ToInt32.
                                 if (arrEndPoint.Length == 2)
                                 {
-                                    lEndPoint = arrEndPoint[0];
+                                    strHost = arrEndPoint[0];
                                     if (arrEndPoint[1] == strLEndPoint)
                                     {
                                         intPort = Convert.ToInt32(arrEndPoint[1]);
@@ -216,7 +217,7 @@ namespace Clouds
                                 }
                             }
 
-                            success = rest.Connect(lEndPoint, intPort, blnTLS, blnBlockingConnectDefault);
+                            success = rest.Connect(strHost, intPort, blnTLS, blnBlockingConnectDefault);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";

@@ -183,11 +183,12 @@ namespace Clouds
                             // The text after the first colon is the candidate port. For
                             // "host:8443", modifiedEndPoint is "8443". With no colon, IndexOf
                             // gives -1, so the whole string is returned and the port stays 443.
-                            string modifiedEndPoint = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
-                            if (EndPointName.Contains(":"))
+                            string strHost = lEndPointName;
+                            string modifiedEndPoint = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                            if (lEndPointName.Contains(":"))
                             {
                                 string[] str1Array = {":"};
-                                string[] strarr1 = EndPointName.Split(str1Array, StringSplitOptions.RemoveEmptyEntries);
+                                string[] strarr1 = lEndPointName.Split(str1Array, StringSplitOptions.RemoveEmptyEntries);
                                 // The port is taken only when the split yields exactly two parts
                                 // and the second part equals the text after the first colon.
                                 // "a::8443" splits into two parts, but ":8443" differs from
@@ -195,10 +196,7 @@ namespace Clouds
                                 // throw.
                                 if (strarr1.Length == 2)
                                 {
-                                    // EndPointName is overwritten with the host alone. Later
-                                    // iterations and cycles see no colon and fall back to port 443
-                                    // unless the setting is reassigned.
-                                    EndPointName = strarr1[0];
+                                    strHost = strarr1[0];
                                     if (strarr1[1] == modifiedEndPoint)
                                     {
                                         EndPointPort = Convert.ToInt32(strarr1[1]);
@@ -207,7 +205,7 @@ namespace Clouds
                             }
                             // Both boolean arguments are true, so their order does not change the
                             // connection: TLS on and automatic reconnect on.
-                            success = http.Connect(EndPointName, EndPointPort, Useauth_auto_accessToken, Usessl);
+                            success = http.Connect(strHost, EndPointPort, Useauth_auto_accessToken, Usessl);
                             if (!success)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";

@@ -188,6 +188,7 @@ namespace Clouds
                         bool sChilkat = true;
                         int sChilkatPort = 443;
                         bool sChilkatSSl = true;
+                        String sChilkatHost = lEndPointName;
                         String strNonIntegerPortValue = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                         if (lEndPointName.Contains(":"))
                         {
@@ -196,7 +197,7 @@ namespace Clouds
 
                             if (sChilkatendPointNew.Length == 2)
                             {
-                                lEndPointName = sChilkatendPointNew[0];
+                                sChilkatHost = sChilkatendPointNew[0];
                                 if (sChilkatendPointNew[1] == strNonIntegerPortValue)
                                 {
                                     sChilkatPort = Convert.ToInt32(sChilkatendPointNew[1]);
@@ -204,7 +205,7 @@ namespace Clouds
                             }
                         }
 
-                        sChilkatUnlock = chilkat.Connect(lEndPointName, sChilkatPort, sChilkat, sChilkatSSl);
+                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
                         if (!sChilkatUnlock)
                         {
                             ErrorString = "Error: Unable to Connect to API endpoint";
@@ -243,7 +244,7 @@ namespace Clouds
                         }
                         if (strCloudName == "Box.com")
                         {
-                            chilkatAuth.Connect(lEndPointName, sChilkatPort, sChilkat, sChilkatSSl);
+                            chilkatAuth.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
                             string sBoxInfoNewSource = OutputFolderPath + "\\BoxInfo.dat";
                             string sBoxInfoNewDestination = OutputFolderPath + "\\BoxInfo_temp_1.txt";
                             System.IO.File.Copy(sBoxInfoNewSource, sBoxInfoNewDestination, true);
