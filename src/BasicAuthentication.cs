@@ -436,6 +436,14 @@ namespace Clouds
                                         // of from the original start time.
                                         File.WriteAllText(strFilePath, strstartTime);
                                     }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             else if (json.EndsWith("\"has_more\": false}"))
@@ -767,6 +775,14 @@ namespace Clouds
                                     // same suffix-and-offset parsing as in StartAudit applies.
                                     start_time = json.Remove(j2);
                                 }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                         else if (json.EndsWith("\"has_more\": false}"))

@@ -461,7 +461,11 @@ namespace Clouds
                                         // from this point instead of from the current time.
                                         File.WriteAllText(configPath, strstartTime);
                                     }
+                                    else
+                                        break;
                                 }
+                                else
+                                    break;
                             }
                             else if (strResponseGetActivityLogJSON.EndsWith(@"""has_more"": false}"))
                             {
@@ -819,7 +823,11 @@ namespace Clouds
                                     // show string till the index
                                     strStartTime = strResponseGetActivityLogJSON.Remove(intEndIndex);
                                 }
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                         else if (strResponseGetActivityLogJSON.EndsWith(@"""has_more"": false}"))
                         {

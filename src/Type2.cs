@@ -412,7 +412,11 @@ namespace Clouds
                                         // seen rather than from the current time.
                                         File.WriteAllText(strworkDirectory, strstartTime);
                                     }
+                                    else
+                                        break;
                                 }
+                                else
+                                    break;
                             }
                             else if (strOutputJSON.EndsWith("\"has_more\": false}"))
                             {
@@ -753,7 +757,11 @@ namespace Clouds
                                 {
                                     strStratTime = strOutputJSON.Remove(iMemberindex);
                                 }
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                         else if (strOutputJSON.EndsWith("\"has_more\": false}"))
                         {

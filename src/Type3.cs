@@ -684,8 +684,11 @@ namespace Clouds
                                     strstartTime = otpVal.Remove(iEnd);
                                     File.WriteAllText(FileName, strstartTime);
                                 }
-
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                         else
                         {
@@ -973,8 +976,11 @@ namespace Clouds
                                 {
                                     start_time = otpVal.Remove(iEnd);
                                 }
-
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                         else if (otpVal.EndsWith("\"has_more\": false}"))
                         {
