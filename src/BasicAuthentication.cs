@@ -25,8 +25,7 @@ namespace Clouds
         /// </summary>
         public const int nLimitRecords = 1000;
         /// <summary>
-        /// The number of files at which a batch folder is flagged finished. The flag is written at
-        /// nLimitFiles - 1, which is 999.
+        /// The number of files at which a batch folder is flagged finished.
         /// </summary>
         public const int nLimitFiles = 1000;
 
@@ -398,10 +397,10 @@ namespace Clouds
                                 }
                                 m_iJSONFileCount = m_iJSONFileCount + 1;
 
-                                // When a folder reaches 999 files it is flagged as finished. The
-                                // folder switch happens when the count hits the next multiple of
-                                // 1000.
-                                if (m_iJSONFileCount == (nLimitFiles - 1))
+                                // When a folder reaches 1000 files it is flagged as finished. The
+                                // folder switch happens at the next page, when the count is a
+                                // multiple of 1000.
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(strDeleteFlagFile, "Delete");

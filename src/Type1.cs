@@ -419,10 +419,9 @@ namespace Clouds
                                 { }
 
                                 m_iJSONFileCount++;
-                                // The flag is written once the counter reaches 999, one page
-                                // before the rotation at 1000. The 1000th file then lands in a
-                                // folder that is already flagged.
-                                if (m_iJSONFileCount == nLimitFiles - 1)
+                                // The flag is written once the counter reaches 1000, just
+                                // before the rotation opens the next folder.
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string strFileDeleteTimeFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(strFileDeleteTimeFilePath, "Delete");

@@ -364,11 +364,10 @@ namespace Clouds
                                 {
                                 }
                                 m_iJSONFileCount++;
-                                // When the counter reaches 999, the folder gets its
-                                // DeleteFlag.txt. The next page still goes to this folder and
-                                // brings it to 1000 files, after which the rollover above opens a
-                                // new one.
-                                if (m_iJSONFileCount == (nLimitFiles - 1))
+                                // When the counter reaches 1000, the folder gets its
+                                // DeleteFlag.txt, and the rollover above opens a new one for the
+                                // next page.
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string strDeleteFlag = m_TempFolderPath + "\\" + "DeleteFlag.txt";
                                     File.AppendAllText(strDeleteFlag, "Delete");

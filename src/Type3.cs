@@ -658,8 +658,8 @@ namespace Clouds
                             m_iJSONFileCount++;
 
 
-                            // When the file limit is about to be reached
-                            if (m_iJSONFileCount == nLimitFiles - 1)
+                            // When the file limit is reached
+                            if (m_iJSONFileCount == nLimitFiles)
                             {
                                 string strFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
                                 System.IO.File.AppendAllText(strFilePath, "Delete");
