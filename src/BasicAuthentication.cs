@@ -682,9 +682,24 @@ namespace Clouds
                         bool autoReconnect = true;
                         int port = 443;
                         bool ssl = true;
-                        // The endpoint is used with its tag removed but without host:port
-                        // splitting, so this call always connects on 443.
-                        success2 = rest.Connect(endPoint, port, autoReconnect, ssl);
+                        // Same host:port rule as StartAudit: one colon means "host:port", anything else
+                        // keeps port 443.
+                        string host = endPoint;
+                        string portSearch = endPoint.Substring(endPoint.IndexOf(":") + 1);
+                        if (endPoint.Contains(":"))
+                        {
+                            string[] hostPort = { ":" };
+                            string[] hostPortStr = endPoint.Split(hostPort, StringSplitOptions.RemoveEmptyEntries);
+                            if (hostPortStr.Length == 2)
+                            {
+                                host = hostPortStr[0];
+                                if (hostPortStr[1] == portSearch)
+                                {
+                                    port = Convert.ToInt32(hostPortStr[1]);
+                                }
+                            }
+                        }
+                        success2 = rest.Connect(host, port, autoReconnect, ssl);
                         if (success2 != true)
                         {
                             retStr = "Error: Unable to Connect to API endpoint";

@@ -707,9 +707,22 @@ namespace Clouds
                         int intPort = 443;
                         bool blnBlockingConnectDefault = true;
 
-                        // Unlike StartAudit, no port is parsed here. The endpoint text is used
-                        // whole with port 443.
-                        success = rest.Connect(strEndPoint, intPort, blnTLS, blnBlockingConnectDefault);
+                        // The port is handled as in StartAudit.
+                        string strHost = strEndPoint;
+                        string strLEndPoint = strEndPoint.Substring(strEndPoint.IndexOf(":") + 1);
+                        if (strEndPoint.Contains(":"))
+                        {
+                            string[] arrEndPoint = strEndPoint.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (arrEndPoint.Length == 2)
+                            {
+                                strHost = arrEndPoint[0];
+                                if (arrEndPoint[1] == strLEndPoint)
+                                {
+                                    intPort = Convert.ToInt32(arrEndPoint[1]);
+                                }
+                            }
+                        }
+                        success = rest.Connect(strHost, intPort, blnTLS, blnBlockingConnectDefault);
                         if (success != true)
                         {
                             strStatus = "Error: Unable to Connect to API endpoint";
