@@ -43,7 +43,7 @@ namespace Clouds
 
         /// <summary>
         /// This counts pages written to the current batch folder. It is reset to 0 when a folder
-        /// rolls over or a cycle ends.
+        /// rolls over or the service reports no more pages.
         /// </summary>
         int m_iJSONFileCount = 0;
         string m_TempFolderPath = "";
