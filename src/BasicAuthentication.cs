@@ -25,8 +25,7 @@ namespace Clouds
         /// </summary>
         public const int nLimitRecords = 1000;
         /// <summary>
-        /// The number of files at which a batch folder is flagged finished. The flag is written at
-        /// nLimitFiles - 1, which is 999.
+        /// The number of files at which a batch folder is flagged finished.
         /// </summary>
         public const int nLimitFiles = 1000;
 
@@ -227,6 +226,7 @@ namespace Clouds
                             // endpoint holds exactly one colon, so "api.host:8443" connects to
                             // api.host on 8443. Otherwise 443 is kept. A non-numeric port makes
                             // Convert.ToInt32 throw.
+                            string host = lEndPoint;
                             string portSearch = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
                             if (lEndPoint.Contains(":"))
                             {
@@ -234,16 +234,14 @@ namespace Clouds
                                 string[] hostPortStr = lEndPoint.Split(hostPort2, StringSplitOptions.RemoveEmptyEntries);
                                 if (hostPortStr.Length == 2)
                                 {
-                                    // lEndPoint is overwritten with the bare host. Later pages in
-                                    // this cycle see no colon and fall back to port 443.
-                                    lEndPoint = hostPortStr[0];
+                                    host = hostPortStr[0];
                                     if (hostPortStr[1] == portSearch)
                                     {
                                         port = Convert.ToInt32(hostPortStr[1]);
                                     }
                                 }
                             }
-                            success = rest.Connect(lEndPoint, port, autoReconnect, ssl);
+                            success = rest.Connect(host, port, autoReconnect, ssl);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -399,10 +397,10 @@ namespace Clouds
                                 }
                                 m_iJSONFileCount = m_iJSONFileCount + 1;
 
-                                // When a folder reaches 999 files it is flagged as finished. The
-                                // folder switch happens when the count hits the next multiple of
-                                // 1000.
-                                if (m_iJSONFileCount == (nLimitFiles - 1))
+                                // When a folder reaches 1000 files it is flagged as finished. The
+                                // folder switch happens at the next page, when the count is a
+                                // multiple of 1000.
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(strDeleteFlagFile, "Delete");
@@ -437,6 +435,14 @@ namespace Clouds
                                         // of from the original start time.
                                         File.WriteAllText(strFilePath, strstartTime);
                                     }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             else if (json.EndsWith("\"has_more\": false}"))
@@ -676,9 +682,24 @@ namespace Clouds
                         bool autoReconnect = true;
                         int port = 443;
                         bool ssl = true;
-                        // The endpoint is used with its tag removed but without host:port
-                        // splitting, so this call always connects on 443.
-                        success2 = rest.Connect(endPoint, port, autoReconnect, ssl);
+                        // Same host:port rule as StartAudit: one colon means "host:port", anything else
+                        // keeps port 443.
+                        string host = endPoint;
+                        string portSearch = endPoint.Substring(endPoint.IndexOf(":") + 1);
+                        if (endPoint.Contains(":"))
+                        {
+                            string[] hostPort = { ":" };
+                            string[] hostPortStr = endPoint.Split(hostPort, StringSplitOptions.RemoveEmptyEntries);
+                            if (hostPortStr.Length == 2)
+                            {
+                                host = hostPortStr[0];
+                                if (hostPortStr[1] == portSearch)
+                                {
+                                    port = Convert.ToInt32(hostPortStr[1]);
+                                }
+                            }
+                        }
+                        success2 = rest.Connect(host, port, autoReconnect, ssl);
                         if (success2 != true)
                         {
                             retStr = "Error: Unable to Connect to API endpoint";
@@ -768,6 +789,14 @@ namespace Clouds
                                     // same suffix-and-offset parsing as in StartAudit applies.
                                     start_time = json.Remove(j2);
                                 }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
                         else if (json.EndsWith("\"has_more\": false}"))

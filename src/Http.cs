@@ -516,7 +516,7 @@ namespace Clouds
 
                 //disassembling the authentication string
                 string lAuthenticationString = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
-                string lEndPointName = endPointString.Substring(10, endPointString.IndexOf("</EndPoint>") - 10);
+                string lEndPointName = endPointString;
                 string lLogPath = logPathString.Substring(9, logPathString.IndexOf("</LogPath>") - 9);
                 string lRequestType = requestType.Substring(13, requestType.IndexOf("</RequestType>") - 13);
 

@@ -195,6 +195,7 @@ namespace Clouds
                             bool blnBlockingConnectDefault = true;
                             // strLEndPoint is everything after the first colon, or the whole
                             // string when there is no colon.
+                            string strHost = lEndPoint;
                             string strLEndPoint = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
                             if (lEndPoint.Contains(":"))
                             {
@@ -207,7 +208,7 @@ namespace Clouds
                                 // non-numeric port throws in Convert.ToInt32.
                                 if (arrEndPoint.Length == 2)
                                 {
-                                    lEndPoint = arrEndPoint[0];
+                                    strHost = arrEndPoint[0];
                                     if (arrEndPoint[1] == strLEndPoint)
                                     {
                                         intPort = Convert.ToInt32(arrEndPoint[1]);
@@ -216,7 +217,7 @@ namespace Clouds
                                 }
                             }
 
-                            success = rest.Connect(lEndPoint, intPort, blnTLS, blnBlockingConnectDefault);
+                            success = rest.Connect(strHost, intPort, blnTLS, blnBlockingConnectDefault);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -418,10 +419,9 @@ namespace Clouds
                                 { }
 
                                 m_iJSONFileCount++;
-                                // The flag is written once the counter reaches 999, one page
-                                // before the rotation at 1000. The 1000th file then lands in a
-                                // folder that is already flagged.
-                                if (m_iJSONFileCount == nLimitFiles - 1)
+                                // The flag is written once the counter reaches 1000, just
+                                // before the rotation opens the next folder.
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string strFileDeleteTimeFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(strFileDeleteTimeFilePath, "Delete");
@@ -460,7 +460,11 @@ namespace Clouds
                                         // from this point instead of from the current time.
                                         File.WriteAllText(configPath, strstartTime);
                                     }
+                                    else
+                                        break;
                                 }
+                                else
+                                    break;
                             }
                             else if (strResponseGetActivityLogJSON.EndsWith(@"""has_more"": false}"))
                             {
@@ -703,9 +707,22 @@ namespace Clouds
                         int intPort = 443;
                         bool blnBlockingConnectDefault = true;
 
-                        // Unlike StartAudit, no port is parsed here. The endpoint text is used
-                        // whole with port 443.
-                        success = rest.Connect(strEndPoint, intPort, blnTLS, blnBlockingConnectDefault);
+                        // The port is handled as in StartAudit.
+                        string strHost = strEndPoint;
+                        string strLEndPoint = strEndPoint.Substring(strEndPoint.IndexOf(":") + 1);
+                        if (strEndPoint.Contains(":"))
+                        {
+                            string[] arrEndPoint = strEndPoint.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (arrEndPoint.Length == 2)
+                            {
+                                strHost = arrEndPoint[0];
+                                if (arrEndPoint[1] == strLEndPoint)
+                                {
+                                    intPort = Convert.ToInt32(arrEndPoint[1]);
+                                }
+                            }
+                        }
+                        success = rest.Connect(strHost, intPort, blnTLS, blnBlockingConnectDefault);
                         if (success != true)
                         {
                             strStatus = "Error: Unable to Connect to API endpoint";
@@ -818,7 +835,11 @@ namespace Clouds
                                     // show string till the index
                                     strStartTime = strResponseGetActivityLogJSON.Remove(intEndIndex);
                                 }
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                         else if (strResponseGetActivityLogJSON.EndsWith(@"""has_more"": false}"))
                         {

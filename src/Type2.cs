@@ -43,7 +43,7 @@ namespace Clouds
 
         /// <summary>
         /// This counts pages written to the current batch folder. It is reset to 0 when a folder
-        /// rolls over or a cycle ends.
+        /// rolls over or the service reports no more pages.
         /// </summary>
         int m_iJSONFileCount = 0;
         string m_TempFolderPath = "";
@@ -183,11 +183,12 @@ namespace Clouds
                             // The text after the first colon is the candidate port. For
                             // "host:8443", modifiedEndPoint is "8443". With no colon, IndexOf
                             // gives -1, so the whole string is returned and the port stays 443.
-                            string modifiedEndPoint = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
-                            if (EndPointName.Contains(":"))
+                            string strHost = lEndPointName;
+                            string modifiedEndPoint = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                            if (lEndPointName.Contains(":"))
                             {
                                 string[] str1Array = {":"};
-                                string[] strarr1 = EndPointName.Split(str1Array, StringSplitOptions.RemoveEmptyEntries);
+                                string[] strarr1 = lEndPointName.Split(str1Array, StringSplitOptions.RemoveEmptyEntries);
                                 // The port is taken only when the split yields exactly two parts
                                 // and the second part equals the text after the first colon.
                                 // "a::8443" splits into two parts, but ":8443" differs from
@@ -195,10 +196,7 @@ namespace Clouds
                                 // throw.
                                 if (strarr1.Length == 2)
                                 {
-                                    // EndPointName is overwritten with the host alone. Later
-                                    // iterations and cycles see no colon and fall back to port 443
-                                    // unless the setting is reassigned.
-                                    EndPointName = strarr1[0];
+                                    strHost = strarr1[0];
                                     if (strarr1[1] == modifiedEndPoint)
                                     {
                                         EndPointPort = Convert.ToInt32(strarr1[1]);
@@ -207,7 +205,7 @@ namespace Clouds
                             }
                             // Both boolean arguments are true, so their order does not change the
                             // connection: TLS on and automatic reconnect on.
-                            success = http.Connect(EndPointName, EndPointPort, Useauth_auto_accessToken, Usessl);
+                            success = http.Connect(strHost, EndPointPort, Useauth_auto_accessToken, Usessl);
                             if (!success)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -366,11 +364,10 @@ namespace Clouds
                                 {
                                 }
                                 m_iJSONFileCount++;
-                                // When the counter reaches 999, the folder gets its
-                                // DeleteFlag.txt. The next page still goes to this folder and
-                                // brings it to 1000 files, after which the rollover above opens a
-                                // new one.
-                                if (m_iJSONFileCount == (nLimitFiles - 1))
+                                // When the counter reaches 1000, the folder gets its
+                                // DeleteFlag.txt, and the rollover above opens a new one for the
+                                // next page.
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string strDeleteFlag = m_TempFolderPath + "\\" + "DeleteFlag.txt";
                                     File.AppendAllText(strDeleteFlag, "Delete");
@@ -414,7 +411,11 @@ namespace Clouds
                                         // seen rather than from the current time.
                                         File.WriteAllText(strworkDirectory, strstartTime);
                                     }
+                                    else
+                                        break;
                                 }
+                                else
+                                    break;
                             }
                             else if (strOutputJSON.EndsWith("\"has_more\": false}"))
                             {
@@ -564,31 +565,31 @@ namespace Clouds
                 }
 
                 // if end point is empty then return.
-                if( authenticationString == "" || EndPointName == "" || LogPath == "" || RequestType == "" )
+                if( authenticationString == "" || endPointString == "" || logPathString == "" || requestType == "" )
                 {
-                    if (EndPointName == "") {
+                    if (endPointString == "") {
                         ErrorString = "Error: Got Null EndPoint String";
                     }
                     if (authenticationString == "") {
                         ErrorString = "Error: Got Null Authentication String";
                     }
-                    if (LogPath == "") {
+                    if (logPathString == "") {
                         ErrorString = "Error: Got Null LogPath String";
                     }
-                    if (RequestType == "") {
+                    if (requestType == "") {
                         ErrorString = "Error: Got Null Http Request String";
                     }
                     File.AppendAllText(deleteFileName, "Delete");
-                    return returnString; 
+                    return ErrorString; 
                 }
                 
                 // These locals hide the fields of the same name, so this method does not change
                 // the state StartAudit uses. Here the authentication value is the path to a
                 // service-account JSON key file, read below.
                 string lAuthenticationString = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
-                string lEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
-                string lLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
-                string lRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
+                string lEndPointName = endPointString;
+                string lLogPath = logPathString.Substring(9, logPathString.IndexOf("</LogPath>") - 9);
+                string lRequestType = requestType.Substring(13, requestType.IndexOf("</RequestType>") - 13);
 
                 try
                 {
@@ -620,10 +621,25 @@ namespace Clouds
                         auth.Scope = "https://www.googleapis.com/auth/cloud-platform";
                         // An expiry of 3600 seconds is requested for the token.
                         auth.ExpireNumSeconds = 3600;
+                        // Host and port of "host:port", split as in StartAudit.
+                        string strHost = lEndPointName;
+                        int nEndPointPort = 443;
+                        if (lEndPointName.Contains(":"))
+                        {
+                            string[] strarr1 = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (strarr1.Length == 2)
+                            {
+                                strHost = strarr1[0];
+                                if (strarr1[1] == lEndPointName.Substring(lEndPointName.IndexOf(":") + 1))
+                                {
+                                    nEndPointPort = Convert.ToInt32(strarr1[1]);
+                                }
+                            }
+                        }
                         Chilkat.Socket socket = new Chilkat.Socket();
                         // A separate TLS socket to port 443 with a 5000 ms timeout is used only to
                         // obtain the access token. The REST connection is made afterwards.
-                        success = socket.Connect(endPointString, 443, true, 5000);
+                        success = socket.Connect(strHost, 443, true, 5000);
 
                         if (!success)
                         {
@@ -644,11 +660,9 @@ namespace Clouds
                         // can reuse it.
                         AccessToken = auth.AccessToken;
                         bool Useauth_auto_accessToken = true;
-                        int EndPortInt = 443;
+                        int EndPortInt = nEndPointPort;
                         bool Usessl = true;
-                        // Unlike StartAudit and ValidateAuthentication, no host:port split is done
-                        // here, so the endpoint string is used as given with port 443.
-                        success = http.Connect(endPointString, EndPortInt, Useauth_auto_accessToken, Usessl);
+                        success = http.Connect(strHost, EndPortInt, Useauth_auto_accessToken, Usessl);
                         if (!success)
                         {
                             ErrorString = "Please check the internet connection.";
@@ -755,7 +769,11 @@ namespace Clouds
                                 {
                                     strStratTime = strOutputJSON.Remove(iMemberindex);
                                 }
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                         else if (strOutputJSON.EndsWith("\"has_more\": false}"))
                         {

@@ -115,12 +115,6 @@ namespace Clouds
 
             FileName += "ConnectorTimeStamp.txt";
 
-            // Cloning the Values to the Another Values :: 2/7/2022
-            lAuthenticationString = AuthenticationString.Substring(21, AuthenticationString.IndexOf("</AuthenticationToken>") - 21);
-            lEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
-            lLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
-            lRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
-
             try
             {
                 bool sBool = false;
@@ -161,6 +155,11 @@ namespace Clouds
                         m_StopNotification(ComponentName);
                         return false;
                     }
+                    // Cloning the Values to the Another Values :: 2/7/2022
+                    lAuthenticationString = AuthenticationString.Substring(21, AuthenticationString.IndexOf("</AuthenticationToken>") - 21);
+                    lEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
+                    lLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
+                    lRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
                     try
                     {
                     while (true)
@@ -189,6 +188,7 @@ namespace Clouds
                         bool sChilkat = true;
                         int sChilkatPort = 443;
                         bool sChilkatSSl = true;
+                        String sChilkatHost = lEndPointName;
                         String strNonIntegerPortValue = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                         if (lEndPointName.Contains(":"))
                         {
@@ -197,7 +197,7 @@ namespace Clouds
 
                             if (sChilkatendPointNew.Length == 2)
                             {
-                                lEndPointName = sChilkatendPointNew[0];
+                                sChilkatHost = sChilkatendPointNew[0];
                                 if (sChilkatendPointNew[1] == strNonIntegerPortValue)
                                 {
                                     sChilkatPort = Convert.ToInt32(sChilkatendPointNew[1]);
@@ -205,7 +205,7 @@ namespace Clouds
                             }
                         }
 
-                        sChilkatUnlock = chilkat.Connect(lEndPointName, sChilkatPort, sChilkat, sChilkatSSl);
+                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
                         if (!sChilkatUnlock)
                         {
                             ErrorString = "Error: Unable to Connect to API endpoint";
@@ -244,7 +244,7 @@ namespace Clouds
                         }
                         if (strCloudName == "Box.com")
                         {
-                            chilkatAuth.Connect(lEndPointName, sChilkatPort, sChilkat, sChilkatSSl);
+                            chilkatAuth.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
                             string sBoxInfoNewSource = OutputFolderPath + "\\BoxInfo.dat";
                             string sBoxInfoNewDestination = OutputFolderPath + "\\BoxInfo_temp_1.txt";
                             System.IO.File.Copy(sBoxInfoNewSource, sBoxInfoNewDestination, true);
@@ -658,8 +658,8 @@ namespace Clouds
                             m_iJSONFileCount++;
 
 
-                            // When the file limit is about to be reached
-                            if (m_iJSONFileCount == nLimitFiles - 1)
+                            // When the file limit is reached
+                            if (m_iJSONFileCount == nLimitFiles)
                             {
                                 string strFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
                                 System.IO.File.AppendAllText(strFilePath, "Delete");
@@ -684,8 +684,11 @@ namespace Clouds
                                     strstartTime = otpVal.Remove(iEnd);
                                     File.WriteAllText(FileName, strstartTime);
                                 }
-
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                         else
                         {
@@ -829,9 +832,9 @@ namespace Clouds
                 }
 
 
-                if (authenticationString == "" || EndPointName == "" || LogPath == "" || RequestType == "")
+                if (authenticationString == "" || endPointString == "" || logPathString == "" || requestType == "")
                 {
-                    if (EndPointName == "")
+                    if (endPointString == "")
                     {
                         ErrorString = "Error: Got Null EndPoint String";
                     }
@@ -839,22 +842,22 @@ namespace Clouds
                     {
                         ErrorString = "Error: Got Null Authentication String";
                     }
-                    if (LogPath == "")
+                    if (logPathString == "")
                     {
                         ErrorString = "Error: Got Null LogPath String";
                     }
-                    if (RequestType == "")
+                    if (requestType == "")
                     {
                         ErrorString = "Error: Got Null Http Request String";
                     }
                     System.IO.File.AppendAllText(deleteFlagPath, "Delete");
-                    return returnValue;
+                    return ErrorString;
                 }
 
                 string sAuthenticationToken = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
-                string sEndPointName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
-                string sLogPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
-                string sRequestType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
+                string sEndPointName = endPointString;
+                string sLogPath = logPathString.Substring(9, logPathString.IndexOf("</LogPath>") - 9);
+                string sRequestType = requestType.Substring(13, requestType.IndexOf("</RequestType>") - 13);
 
                 try
                 {
@@ -872,7 +875,21 @@ namespace Clouds
                         bool sChilkat = true;
                         int sChilkatPort = 443;
                         bool sChilkatSSl = true;
-                        sChilkatUnlock = chilkat.Connect(sEndPointName, sChilkatPort, sChilkat, sChilkatSSl);
+                        // Host and port of "host:port", split as in StartAudit.
+                        String sChilkatHost = sEndPointName;
+                        if (sEndPointName.Contains(":"))
+                        {
+                            string[] sChilkatendPointNew = sEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (sChilkatendPointNew.Length == 2)
+                            {
+                                sChilkatHost = sChilkatendPointNew[0];
+                                if (sChilkatendPointNew[1] == sEndPointName.Substring(sEndPointName.IndexOf(":") + 1))
+                                {
+                                    sChilkatPort = Convert.ToInt32(sChilkatendPointNew[1]);
+                                }
+                            }
+                        }
+                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
 
                         if (!sChilkatUnlock)
                         {
@@ -973,8 +990,11 @@ namespace Clouds
                                 {
                                     start_time = otpVal.Remove(iEnd);
                                 }
-
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                         else if (otpVal.EndsWith("\"has_more\": false}"))
                         {

@@ -70,8 +70,8 @@ namespace Clouds.Tests
             Assert.True(File.Exists(output.Substring(0, output.Length - 7) + "ConnectorTimeStamp.txt"));
             Assert.Contains("Reason : Rest Dependent Component Licensing Error", Shared.ReadStatus(component, "Universal", "AG_COMM", component));
 
-            // Type3 pings the endpoint it is given; the others ping google.com (this machine).
-            string pinged = type == typeof(Type3) ? "127.0.0.1" : EndPoint;
+            // Http, Type2 and Type3 take a plain endpoint here (Type3 pings it); the others take it tagged.
+            string pinged = type == typeof(Http) || type == typeof(Type2) || type == typeof(Type3) ? "127.0.0.1" : EndPoint;
             Assert.Equal("Error: Chilkat Licensing Error", c.CollectDelayedEvents(auth, output, pinged, LogPath, RequestType, Headers, HeaderValues, Params, ParamValues));
             Assert.True(File.Exists(Path.Combine(Assert.Single(Directory.GetDirectories(output)), "DeleteFlag.txt")));
 
@@ -82,10 +82,12 @@ namespace Clouds.Tests
             Assert.Equal("", c.GetUsersDetail("127.0.0.1", Token));
         }
 
-        [Fact]
-        public void EmptyAuthenticationStringStopsBeforeLicence()
+        [Theory]
+        [InlineData(typeof(BasicAuthentication))]
+        [InlineData(typeof(Type3))]
+        public void EmptyAuthenticationStringStopsBeforeLicence(Type type)
         {
-            IConnector c = Configure(typeof(BasicAuthentication), "", "RestTestsNullAuth");
+            IConnector c = Configure(type, "", "RestTestsNullAuth");
             string stopped = null;
             c.StopNotification += name => stopped = name;
 
@@ -94,15 +96,29 @@ namespace Clouds.Tests
             Assert.Equal("RestTestsNullAuth", stopped);
         }
 
-        // Job 2, Http: CollectDelayedEvents works from its arguments (no properties set) and reports a
-        // missing one as its result.
+        // Job 2 with an empty authentication argument: the error is returned, not "Success".
         [Theory]
-        [InlineData(Token, "Error: Chilkat Licensing Error")]
-        [InlineData("", "Error: Got Null Authentication String")]
-        public void HttpCollectDelayedEventsUsesItsArguments(string auth, string expected)
+        [InlineData(typeof(Http))]
+        [InlineData(typeof(Type2))]
+        [InlineData(typeof(Type3))]
+        public void DelayedCollectionReportsEmptyAuthentication(Type type)
         {
-            IConnector c = new Http();
-            Assert.Equal(expected, c.CollectDelayedEvents(auth, Shared.NewOutputFolder(), EndPoint, LogPath, RequestType, Headers, HeaderValues, Params, ParamValues));
+            IConnector c = Configure(type, Token, "RestTestsDelayedNullAuth");
+            string output = Shared.NewOutputFolder();
+
+            Assert.Equal("Error: Got Null Authentication String", c.CollectDelayedEvents("", output, "127.0.0.1", LogPath, RequestType, Headers, HeaderValues, Params, ParamValues));
+            Assert.True(File.Exists(Path.Combine(Assert.Single(Directory.GetDirectories(output)), "DeleteFlag.txt")));
+        }
+
+        // Job 2 reads its arguments, not the properties, which a host need not set for it.
+        [Theory]
+        [InlineData(typeof(Http))]
+        [InlineData(typeof(Type2))]
+        [InlineData(typeof(Type3))]
+        public void DelayedCollectionUsesItsArguments(Type type)
+        {
+            IConnector c = (IConnector)Activator.CreateInstance(type);
+            Assert.Equal("Error: Chilkat Licensing Error", c.CollectDelayedEvents(Token, Shared.NewOutputFolder(), "127.0.0.1", LogPath, RequestType, Headers, HeaderValues, Params, ParamValues));
         }
 
         // Job 11
