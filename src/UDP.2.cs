@@ -797,12 +797,19 @@ namespace Clouds
                         }
                     }
                 }
-                // BeginReceive is called on success only. If anything above it throws, the empty
-                // catch swallows the error and the receive loop stops.
                 udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
             }
             catch (Exception ex)
             {
+                // A failed write loses only this event: the receive is armed again, unless the
+                // client is closed.
+                try
+                {
+                    udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 

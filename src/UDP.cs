@@ -284,7 +284,7 @@ namespace Clouds
                 string tempPath = OutPutFolderPath + "\\DeviceName_temp_2.txt";
                 // Device and filter files are read through a fresh copy, so a writer holding the
                 // originals does not block the read. If DeviceName.dat is missing, Copy throws and
-                // the whole receive chain stops in the catch below.
+                // the catch below drops this datagram.
                 System.IO.File.Copy(DevicePath, tempPath, true);
                 if (System.IO.File.Exists(tempPath))
                 {
@@ -469,15 +469,15 @@ namespace Clouds
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
                 }
-                // Any failure while reading or parsing stops the listener: the batch is flagged,
-                // subscribers are notified, and the socket is closed without re-arming the
-                // receive.
+                // The batch is flagged and subscribers are notified. Only a closed client
+                // (StopAudit) ends the receive chain here; any other failure drops this datagram
+                // and the receive is armed again below.
                 ao(ComponentName);
-                if (udp != null)
+                if (ex is ObjectDisposedException && udp != null)
                 {
                     udp.Close();
+                    return;
                 }
-                return;
             }
             try
             {
@@ -516,8 +516,8 @@ namespace Clouds
                         {
                             // If the write fails, for example because the folder was taken away
                             // after being flagged, a new tick-named batch folder is started and
-                            // the write is retried once. A second failure goes to the outer catch
-                            // and stops the listener.
+                            // the write is retried once. A second failure goes to the outer catch,
+                            // which loses this event and receives on.
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                             if (!System.IO.Directory.Exists(m_TempFolderPath))
                             {
@@ -583,15 +583,22 @@ namespace Clouds
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
                 }
-                // Re-arms the receive only on success. Any exception before this point leaves the
-                // port without a pending receive.
                 udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
             }
             catch (Exception ex)
             {
-                if (udp != null)
+                // A failed write loses only this event: the receive is armed again, and only a
+                // closed client (StopAudit) ends the chain.
+                try
                 {
-                    udp.Close();
+                    udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                }
+                catch (Exception)
+                {
+                    if (udp != null)
+                    {
+                        udp.Close();
+                    }
                 }
             }
         }

@@ -127,6 +127,28 @@ namespace Clouds.Tests
         }
 
         [Fact]
+        public void FailedDatagramDoesNotStopCollection()
+        {
+            Session s = new Session("With Column", "=");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                Assert.StartsWith("<Who>admin</Who>", s.Record("Dell Sonicwall", "usr|N/A|N/A|N/A|N/A|N/A|N/A|N/A", Sonicwall));
+                // An empty DeviceName.dat fails this datagram, which StopNotification reports.
+                File.WriteAllText(Path.Combine(s.Parent, "DeviceName.dat"), "");
+                ManualResetEventSlim failed = new ManualResetEventSlim();
+                s.Connector.StopNotification += name => failed.Set();
+                s.Send(Sonicwall);
+                Assert.True(failed.Wait(5000));
+                Assert.StartsWith("<Who>operator</Who>", s.Record("Dell Sonicwall", "usr|N/A|N/A|N/A|N/A|N/A|N/A|N/A", Sonicwall.Replace("usr=admin", "usr=operator")));
+            }
+            finally
+            {
+                s.Connector.StopAudit();
+            }
+        }
+
+        [Fact]
         public void SettingsCheckRecordsOneDatagram()
         {
             IConnector connector = new UDP();
