@@ -178,8 +178,7 @@ namespace Clouds
                                                 if (m_iJSONFileCount == 999)
                                                 {
                                                     // At 999 files the folder is flagged as ready for
-                                                    // pickup. Writing continues into the same folder,
-                                                    // and AppendAllText adds another "Delete" to the
+                                                    // pickup; AppendAllText adds another "Delete" to the
                                                     // flag if it is already there.
                                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                                     System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
@@ -203,12 +202,13 @@ namespace Clouds
                                                 // The flag is written after every line, even
                                                 // filtered ones, once the folder exists. Each folder
                                                 // is therefore marked for pickup as soon as it holds
-                                                // data.
+                                                // data, and the next line opens a new folder.
                                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                                 if (!System.IO.File.Exists(strDeleteFlagFile))
                                                 {
                                                     System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
+                                                m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
                                         }
 
@@ -408,6 +408,7 @@ namespace Clouds
                                                 {
                                                     System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
+                                                m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
                                         }
 
@@ -599,6 +600,7 @@ namespace Clouds
                                                 {
                                                     System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
+                                                m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
                                         }
 
@@ -795,6 +797,7 @@ namespace Clouds
                         {
                             System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
+                        m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                     }
                 }
                 udp.BeginReceive(new AsyncCallback(UDPReciver), udp);

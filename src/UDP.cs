@@ -554,8 +554,7 @@ namespace Clouds
                         }
 
                         m_iJSONFileCount++;
-                        // At 999 files the batch folder is flagged for deletion and pickup, even
-                        // though writing continues into it.
+                        // At 999 files the batch folder is flagged for deletion and pickup.
                         if (m_iJSONFileCount == (nLimitFiles - 1))
                         {
                             string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
@@ -572,9 +571,8 @@ namespace Clouds
 
                 }
 
-                // Because the flag is written after every datagram, each batch folder is
-                // effectively closed after its first record; any later write to it relies on the
-                // retry path above.
+                // Because the flag is written after every datagram, each batch folder is closed
+                // after its record, and the next record opens a new tick-named folder.
                 if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
@@ -582,6 +580,7 @@ namespace Clouds
                     {
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
+                    m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                 }
                 udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
             }
@@ -745,6 +744,7 @@ namespace Clouds
                                         {
                                             File.AppendAllText(tempDeleteFlagPath, "Delete");
                                         }
+                                        m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                                     }
 
                                 }
@@ -933,6 +933,7 @@ namespace Clouds
                                         {
                                             File.AppendAllText(tempDeleteFlagPath, "Delete");
                                         }
+                                        m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                                     }
 
                                 }

@@ -92,7 +92,12 @@ namespace Clouds.Tests
                 string first = s.Record("Dell Sonicwall", "usr|datetime|msg|fw|src|N/A|N/A|N/A", Sonicwall);
                 Assert.Equal("<Who>admin</Who>\n<When>2021-03-04 10:00:00</When>\n<What>Administrator login allowed</What>\n<Where>10.0.0.1</Where>\n" +
                     "<From>10.0.0.5</From>\n<Operation></Operation>\n<ObjectName>N/A</ObjectName>\n<ObjectType>N/A</ObjectType>\n<Severity>Low</Severity>", first);
+                // A batch folder flagged for pickup takes no more records.
+                string flagged = Path.GetDirectoryName(s.Records().Single());
+                Assert.True(WaitFor(() => File.Exists(Path.Combine(flagged, "DeleteFlag.txt"))));
+                string[] held = Directory.GetFiles(flagged);
                 Assert.StartsWith("<Who>operator</Who>", s.Record("Dell Sonicwall", "usr|datetime|msg|fw|src|N/A|N/A|N/A", Sonicwall.Replace("usr=admin", "usr=operator")));
+                Assert.Equal(held, Directory.GetFiles(flagged));
                 string[] files = s.Records();
                 Assert.Equal(2, files.Length);
                 Assert.All(files, f => Assert.Matches(@"[/\\]Output[/\\]+\d+[/\\]Sysazo_[01]_\d+\.json$", f));
