@@ -126,20 +126,6 @@ namespace Clouds
             SyslogFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7) + "\\Syslog Audit";
             OutPutFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
                 MessageType = EndPointName;
-                // AuthenticationString is expected to start with a 12-character opening tag and
-                // contain "</PortNumber>"; the text between them is the port. If the closing tag
-                // is missing, IndexOf returns -1, the length turns negative and Substring throws
-                // outside the try block.
-                PortNumber = AuthenticationString.Substring(12, AuthenticationString.IndexOf("</PortNumber>") - 12);
-                // Same tag-stripping rule as the port: skip a 17-character prefix and stop at
-                // "</CertificatePath>". A missing closing tag throws here.
-                CertificatePath = LogPath.Substring(17, LogPath.IndexOf("</CertificatePath>") - 17);
-                // Skips a 10-character prefix and stops at "</Password>"; a missing closing tag
-                // throws.
-                CertificatePassword = RequestType.Substring(10, RequestType.IndexOf("</Password>") - 10);
-                // Skips an 11-character prefix and stops at "</Seperator>"; a missing closing tag
-                // throws.
-                Seperator = HeaderName.Substring(11, HeaderName.IndexOf("</Seperator>") - 11);
             try
             {
 
@@ -171,10 +157,7 @@ namespace Clouds
 
                 }
 
-                // The empty check comes after the Substring calls above, so an empty
-                // AuthenticationString has already thrown by this point; this branch is reached
-                // only for a non-null, non-empty string that still equals "" after parsing, which
-                // cannot happen.
+                // An empty AuthenticationString is reported here, before the tags are sliced.
                 if (AuthenticationString == "")
                 {
                     ErrorString = "Error: Got Null Port Number";
@@ -194,6 +177,20 @@ namespace Clouds
                     ao(ComponentName);
                     return false;
                 }
+                // AuthenticationString is expected to start with a 12-character opening tag and
+                // contain "</PortNumber>"; the text between them is the port. If the closing tag
+                // is missing, IndexOf returns -1, the length turns negative and Substring throws
+                // to the catch below.
+                PortNumber = AuthenticationString.Substring(12, AuthenticationString.IndexOf("</PortNumber>") - 12);
+                // Same tag-stripping rule as the port: skip a 17-character prefix and stop at
+                // "</CertificatePath>". A missing closing tag throws here.
+                CertificatePath = LogPath.Substring(17, LogPath.IndexOf("</CertificatePath>") - 17);
+                // Skips a 10-character prefix and stops at "</Password>"; a missing closing tag
+                // throws.
+                CertificatePassword = RequestType.Substring(10, RequestType.IndexOf("</Password>") - 10);
+                // Skips an 11-character prefix and stops at "</Seperator>"; a missing closing tag
+                // throws.
+                Seperator = HeaderName.Substring(11, HeaderName.IndexOf("</Seperator>") - 11);
 
                 GetAllColumnList();
                 DateTime date = DateTime.Now;
@@ -202,7 +199,7 @@ namespace Clouds
                 {
                     // The loop runs once: it binds a UdpClient to the port, starts the receive
                     // chain, and breaks; the chain carries on asynchronously. A bind that fails
-                    // throws a SocketException, which the empty catch swallows.
+                    // throws a SocketException, which goes on to the outer catch.
                     while (true)
                     {
                         ErrorString = "Error: Unknown";
@@ -224,7 +221,7 @@ namespace Clouds
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
                 // The rest of the method runs right after the bind loop exits, which can happen
                 // while the asynchronous receive is still active.

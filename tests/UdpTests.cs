@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -150,6 +151,29 @@ namespace Clouds.Tests
             finally
             {
                 s.Connector.StopAudit();
+            }
+        }
+
+        [Fact]
+        public void StartAuditWithoutPortReportsIt()
+        {
+            Session s = new Session("With Column", "=");
+            s.Connector.AuthenticationString = "";
+            Assert.False(s.Connector.StartAudit(s.Output));
+            Assert.Equal("Error: Got Null Port Number", s.Connector.ErrorString);
+        }
+
+        [Fact]
+        public void StartAuditOnAPortInUseFails()
+        {
+            Session s = new Session("With Column", "=");
+            using (Socket other = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                // A listener that does not share its port, as most syslog daemons.
+                other.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+                other.Bind(new IPEndPoint(IPAddress.Any, s.Port));
+                Assert.False(s.Connector.StartAudit(s.Output));
+                Assert.Contains("SocketException", s.Connector.ErrorString);
             }
         }
 
