@@ -683,9 +683,8 @@ namespace Clouds
                 GetSelectedColumnValues();
                 if (MessageType == "With Column")
                 {
-                    // In "With Column" mode temp stays empty, so the write block below is skipped.
-                    // Only the flag and BeginReceive run for this message.
                     ParseJsonOutPutMessage(OutPut, OutPut);
+                    temp = OutPut;
                 }
                 if (MessageType == "Without Column")
                 {

@@ -40,13 +40,19 @@ namespace Clouds.Tests
                 Connector.StopNotification += name => { };
             }
 
-            /// <summary>Sets the device and its mapping (Who..ObjectType), sends the dropped lines and then one datagram; returns the record written.</summary>
-            public string Record(string device, string mapping, string line, params string[] dropped)
+            /// <summary>Sets the device and its mapping (Who..ObjectType).</summary>
+            public void Device(string device, string mapping)
             {
                 File.WriteAllText(Path.Combine(Parent, "DeviceName.dat"), device);
                 string[] tags = { "Who", "When", "What", "Where", "From", "Operation", "ObjectName", "ObjectType" };
                 string[] items = mapping.Split('|');
                 File.WriteAllLines(Path.Combine(Parent, "CustomMapping.txt"), tags.Select((t, i) => "<" + t + ">" + items[i] + "</" + t + ">"));
+            }
+
+            /// <summary>Sets the device and its mapping, sends the dropped lines and then one datagram; returns the record written.</summary>
+            public string Record(string device, string mapping, string line, params string[] dropped)
+            {
+                Device(device, mapping);
                 int before = Records().Length;
                 foreach (string d in dropped)
                 {
@@ -174,6 +180,23 @@ namespace Clouds.Tests
                 other.Bind(new IPEndPoint(IPAddress.Any, s.Port));
                 Assert.False(s.Connector.StartAudit(s.Output));
                 Assert.Contains("SocketException", s.Connector.ErrorString);
+            }
+        }
+
+        [Fact]
+        public void ProcessIncomingMessagesWritesTheRecordWithColumns()
+        {
+            Session s = new Session("With Column", "=");
+            s.Device("Generic", "user|N/A|action|N/A|src|N/A|N/A|N/A");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                ((UDP)s.Connector).ProcessIncomingMessages("<134>Mar 4 10:00:00 srv1 user=admin action=login src=10.0.0.5");
+                Assert.StartsWith("<Who>admin</Who>", File.ReadAllText(s.Records().Single()));
+            }
+            finally
+            {
+                s.Connector.StopAudit();
             }
         }
 
