@@ -58,7 +58,7 @@ namespace Clouds
                 }
                 // Only empty strings are checked here; a null property passes and then fails in
                 // the Substring calls. When several values are empty, ErrorString keeps the last
-                // one checked, and the method still returns "Success".
+                // one checked, and the method returns it.
                 if (authenticationString == "" || EndPointName == "" || LogPath == "" || RequestType == "")
                 {
                     if (EndPointName == "")
@@ -78,7 +78,7 @@ namespace Clouds
                         ErrorString = "Error: Got Null Http Request String";
                     }
                     File.AppendAllText(delFilePath, "Delete");
-                    return retStatus;
+                    return ErrorString;
                 }
 
                 // The tag-stripping offsets are the lengths of the opening tags:

@@ -201,6 +201,13 @@ namespace Clouds.Tests
         }
 
         [Fact]
+        public void CollectDelayedEventsReportsAnEmptySetting()
+        {
+            IConnector connector = new UDP();
+            Assert.Equal("Error: Got Null Authentication String", connector.CollectDelayedEvents("", Shared.NewOutputFolder(), "google.com", "", "", "", "", "", ""));
+        }
+
+        [Fact]
         public void SettingsCheckRecordsOneDatagram()
         {
             IConnector connector = new UDP();
