@@ -897,7 +897,7 @@ namespace Clouds
                                     // Each line containing node1 sets the user name to the text
                                     // between the first ":" and the next ",", and the last such
                                     // line wins. A matching line with no "," after the ":" throws.
-                                    if (nstrUserInfo1.Contains(node1))
+                                    if (node1 != "" && nstrUserInfo1.Contains(node1))
                                     {
                                         string str = nstrUserInfo1;
                                         strUserName = str.Substring(str.IndexOf(":") + 1);
@@ -920,7 +920,7 @@ namespace Clouds
                                     {
                                         string nstrUserInfo = ln;
                                         nstrUserInfo = nstrUserInfo.Replace("\0", "");
-                                        if (nstrUserInfo.Contains(node1))
+                                        if (node1 != "" && nstrUserInfo.Contains(node1))
                                         {
                                             string str = nstrUserInfo;
                                             strUserName = str.Substring(str.IndexOf(":") + 1);

@@ -60,7 +60,7 @@ namespace Clouds
             rCipher.lpProvider = "";
 
             int Error = WNetCancelConnection2(addr, 1, true);
-            if (Error != 0)
+            if (Error != 0 && Error != ERROR_NOT_CONNECTED)
                 throw new IOException("Error in connection", Error);
             Error = WNetAddConnection2(rCipher, password, userName, 0);
             if (Error != 0)
@@ -98,7 +98,7 @@ namespace Clouds
 
                         derUExt = (USER_INFO_23)Marshal.PtrToStructure(ptrduext, typeof(USER_INFO_23));
 
-                        ConvertSidToStringSid((IntPtr)derUExt.usri23_user_sid, ref SidString);
+                        ConvertSidToStringSid(derUExt.usri23_user_sid, ref SidString);
 
                         userNameList.Add(SidString);
                         string UserNameAndUSerSID = "UserName:" + users + ",UserSID:" + SidString;
@@ -149,7 +149,7 @@ namespace Clouds
             public string usri23_full_name;
             public string usri23_usr_comment;
             public int usri1008_flags;
-            public int usri23_user_sid;
+            public IntPtr usri23_user_sid;
         }
         public enum ResourceScope : int
         {

@@ -32,6 +32,7 @@ namespace Clouds
         internal const int CONNECT_PROFILE_UPDATE = 0x1;
         private const int CONNECT_UPDATE_PROFILE = 0x00000001;
         private const int NO_ERROR = 0;
+        private const int ERROR_NOT_CONNECTED = 2250;
         private bool m_bContinueAudit;
         int m_iJSONFileCount = 0;
         string m_TempFolderPath = "";

@@ -44,15 +44,18 @@ namespace Clouds.Tests
             Assert.Contains("UserName:" + other[0] + ",UserSID:S-1-22-1-" + other[1], lines);
         }
 
-        [Fact]
-        public void IsilonDatagramGetsTheUserNameForItsSid()
+        [Theory]
+        // A line without the user's SID gets no user name.
+        [InlineData("isilon 2026-12-13 12:00:00 user=S-1-22-1-0 op=OPEN", "root")]
+        [InlineData("isilon 2026-12-13 12:00:00 op=OPEN", "N/A")]
+        public void IsilonDatagramGetsTheUserNameForItsSid(string line, string user)
         {
             UdpTests.Session s = new UdpTests.Session("With Column", "=");
             NewDeviceFolder(s.Parent);
             Assert.True(s.Connector.StartAudit(s.Output));
             try
             {
-                Assert.StartsWith("<Who>root</Who>\n", s.Record("Dell EMC Isilon", "user|N/A|N/A|N/A|N/A|N/A|N/A|N/A", "isilon 2026-12-13 12:00:00 user=S-1-22-1-0 op=OPEN"));
+                Assert.StartsWith("<Who>" + user + "</Who>\n", s.Record("Dell EMC Isilon", "user|N/A|N/A|N/A|N/A|N/A|N/A|N/A", line));
             }
             finally
             {

@@ -12,17 +12,16 @@
  *   with PtrToStringUni and a CharSet.Unicode struct).
  * - ConvertSidToStringSid is declared CharSet.Auto with an LPTStr string: Mono on Linux
  *   marshals that as UTF-8, so the SID text is returned as a malloc'd char string (Mono frees it).
- * - USER_INFO_23 as UDP.9.cs declares it holds the SID pointer in a 32-bit int at offset 28
- *   (after three string pointers and the int flags); the C# casts that int back to an IntPtr.
- *   The buffers are therefore mapped below 2 GB so the SID's address survives the cut.
- * - WNetAddConnection2/3 and WNetCancelConnection2 succeed (return 0) and do nothing.
+ * - WNetAddConnection2 records the remote name and succeeds; WNetCancelConnection2 forgets a
+ *   recorded name and succeeds, and answers ERROR_NOT_CONNECTED for a name never connected, as
+ *   Windows does. WNetAddConnection3 succeeds and does nothing.
  */
 #include <pwd.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
-#include <sys/mman.h>
+#include <strings.h>
 #include <sys/types.h>
 #include <unistd.h>
 
@@ -31,6 +30,7 @@
 #define ERROR_INVALID_LEVEL 124
 #define ERROR_NOT_ENOUGH_MEMORY 8
 #define NERR_UserNotFound 2221
+#define ERROR_NOT_CONNECTED 2250
 #define UF_NORMAL_ACCOUNT 0x0200
 
 typedef uint16_t wchar16;
@@ -45,13 +45,13 @@ typedef struct {
     uint32_t usri1_next_index;
 } NET_DISPLAY_USER;
 
-/* USER_INFO_23 as declared in UDP.9.cs: the SID is an int, not a pointer. */
+/* USER_INFO_23 as declared in UDP.9.cs. */
 typedef struct {
     wchar16 *usri23_name;
     wchar16 *usri23_full_name;
     wchar16 *usri23_usr_comment;
     int32_t usri1008_flags;
-    int32_t usri23_user_sid;
+    void *usri23_user_sid;
 } USER_INFO_23;
 
 /* A SID with two sub-authorities: S-1-22-1-<uid>. */
@@ -62,31 +62,27 @@ typedef struct {
     uint32_t SubAuthority[2];
 } SID2;
 
-/* Buffers handed to the caller: mapped low, with their length kept just before them. */
+/* NETRESOURCE as declared in UDP.9.cs (a class, passed by reference; strings UTF-8). */
+typedef struct {
+    int32_t dwScope;
+    int32_t dwType;
+    int32_t dwDisplayType;
+    int32_t dwUsage;
+    char *lpLocalName;
+    char *lpRemoteName;
+    char *lpComment;
+    char *lpProvider;
+} NETRESOURCE;
+
+/* Buffers handed to the caller, zeroed. */
 static void *net_alloc(size_t size)
 {
-    size_t total = (size + 16 + 4095) & ~(size_t)4095;
-    uintptr_t hint;
-    for (hint = 0x10000000; hint < 0x80000000; hint += 0x01000000) {
-        char *p = mmap((void *)hint, total, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS, -1, 0);
-        if (p == MAP_FAILED)
-            return NULL;
-        if ((uintptr_t)p + total <= 0x80000000) {
-            memset(p, 0, total);
-            *(size_t *)p = total;
-            return p + 16;
-        }
-        munmap(p, total);
-    }
-    return NULL;
+    return calloc(1, size);
 }
 
 int NetApiBufferFree(void *buffer)
 {
-    if (buffer != NULL) {
-        char *p = (char *)buffer - 16;
-        munmap(p, *(size_t *)p);
-    }
+    free(buffer);
     return NERR_Success;
 }
 
@@ -275,7 +271,7 @@ int NetUserGetInfo(const wchar16 *serverName, const wchar16 *userName, int level
     to_utf16("", text);
     free(full);
     info->usri1008_flags = UF_NORMAL_ACCOUNT;
-    info->usri23_user_sid = (int32_t)(intptr_t)sid;
+    info->usri23_user_sid = sid;
     *bufPtr = info;
     return NERR_Success;
 }
@@ -300,10 +296,23 @@ int ConvertSidToStringSid(const void *sid, char **stringSid)
     return 1;
 }
 
-/* mpr: connections always succeed. Strings here are UTF-8 (CharSet.Ansi under Mono). */
-int WNetAddConnection2(const void *netResource, const char *password, const char *userName, unsigned int flags)
+/* mpr: the remote names connected so far. Strings here are UTF-8 (CharSet.Ansi under Mono). */
+struct connection {
+    struct connection *next;
+    char name[];
+};
+static struct connection *connections;
+
+int WNetAddConnection2(const NETRESOURCE *netResource, const char *password, const char *userName, unsigned int flags)
 {
-    (void)netResource; (void)password; (void)userName; (void)flags;
+    (void)password; (void)userName; (void)flags;
+    const char *name = netResource->lpRemoteName ? netResource->lpRemoteName : "";
+    struct connection *c = malloc(sizeof *c + strlen(name) + 1);
+    if (c == NULL)
+        return ERROR_NOT_ENOUGH_MEMORY;
+    strcpy(c->name, name);
+    c->next = connections;
+    connections = c;
     return 0;
 }
 
@@ -315,6 +324,14 @@ int WNetAddConnection3(void *hWndOwner, const void *netResource, const char *pas
 
 int WNetCancelConnection2(const char *name, int flags, int force)
 {
-    (void)name; (void)flags; (void)force;
-    return 0;
+    (void)flags; (void)force;
+    for (struct connection **p = &connections; *p != NULL; p = &(*p)->next) {
+        if (strcasecmp((*p)->name, name) == 0) {
+            struct connection *c = *p;
+            *p = c->next;
+            free(c);
+            return 0;
+        }
+    }
+    return ERROR_NOT_CONNECTED;
 }
