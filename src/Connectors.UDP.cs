@@ -120,10 +120,10 @@ namespace Clouds
 
                         node6 = dtevalueArr[dtevalueArr.Length - 1];
 
-                        // Column 8 is the text before the first "on". Column 9 is the text between
-                        // that "on" and " in ", with a leading "host" removed. Column 10 is the
+                        // Column 8 is the text before the first " on ". Column 9 is the text between
+                        // that " on " and " in ", with a leading "host" removed. Column 10 is the
                         // third word from the end.
-                        int startIndex = dtevalue.IndexOf("on");
+                        int startIndex = dtevalue.IndexOf(" on ");
 
                         string resultString = dtevalue.Substring(0, startIndex);
 
@@ -131,7 +131,7 @@ namespace Clouds
 
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
-                        int startIndex1 = dtevalue.IndexOf("on") + "on".Length;
+                        int startIndex1 = dtevalue.IndexOf(" on ") + " on ".Length;
                         int endIndex1 = dtevalue.IndexOf(" in ");
                         string resultString1 = dtevalue.Substring(startIndex1, endIndex1 - startIndex1);
                         resultString1 = resultString1.Trim();
@@ -142,7 +142,7 @@ namespace Clouds
                         }
                         resultString1 = resultString1.Trim();
 
-                        // When the span between "on" and " in " is blank, bracket field 9 is used
+                        // When the span between " on " and " in " is blank, bracket field 9 is used
                         // for column 9. The same fallback appears in several branches below.
                         if (resultString1 == "")
                         {
@@ -222,7 +222,7 @@ namespace Clouds
 
 
                             // Column 9 starts after the first "the" and column 10 after the first
-                            // "on". Both end at " in ".
+                            // " on ". Both end at " in ".
                             int startpos3 = dtevalue.IndexOf("the") + "the".Length;
                             int endpos3 = dtevalue.IndexOf(" on ");
                             string resultString2 = dtevalue.Substring(startpos3, endpos3 - startpos3);
@@ -233,7 +233,7 @@ namespace Clouds
                             }
                             columnValues = columnValues + AllColumnListItems[9] + "=" + resultString2 + "*";
 
-                            startpos3 = dtevalue.IndexOf("on") + "on".Length;
+                            startpos3 = dtevalue.IndexOf(" on ") + " on ".Length;
                             endpos3 = dtevalue.IndexOf(" in ");
                             string resultString3 = dtevalue.Substring(startpos3, endpos3 - startpos3);
                             resultString3 = resultString3.Trim();
@@ -261,7 +261,7 @@ namespace Clouds
                             columnValues = columnValues + AllColumnListItems[9] + "=" + outputstringArr[9] + "*";
 
 
-                            startpos = dtevalue.IndexOf("on") + "on".Length;
+                            startpos = dtevalue.IndexOf(" on ") + " on ".Length;
                             endpos = dtevalue.IndexOf(" in ");
                             string resultString1 = dtevalue.Substring(startpos, endpos - startpos);
                             resultString1 = resultString1.Trim();
@@ -305,7 +305,7 @@ namespace Clouds
                         columnValues = columnValues + AllColumnListItems[9] + "=" + outputstringArr[9] + "*";
 
 
-                        startpos = dtevalue.IndexOf("on") + "on".Length;
+                        startpos = dtevalue.IndexOf(" on ") + " on ".Length;
                         endpos = dtevalue.IndexOf(" in ");
                         string resultString1 = dtevalue.Substring(startpos, endpos - startpos);
                         resultString1 = resultString1.Trim();
@@ -342,9 +342,9 @@ namespace Clouds
                         string resultString = dtevalue.Substring(startpos, endpos - startpos);
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
-                        // The new name is read from the first "to" up to " in ". Column 8 holds
+                        // The new name is read from the first " to " up to " in ". Column 8 holds
                         // the text between "Renamed" and " from ".
-                        startpos = dtevalue.IndexOf("to") + "to".Length;
+                        startpos = dtevalue.IndexOf(" to ") + " to ".Length;
                         endpos = dtevalue.IndexOf(" in ");
                         string resultString1 = dtevalue.Substring(startpos, endpos - startpos);
                         resultString1 = resultString1.Trim();
@@ -363,7 +363,7 @@ namespace Clouds
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "reset" + "*";
 
-                        int lastIndex = dtevalue.IndexOf("on");
+                        int lastIndex = dtevalue.IndexOf(" on ");
 
                         string resultString = dtevalue.Substring(0, lastIndex);
                         resultString = resultString.Trim();

@@ -112,17 +112,15 @@ namespace Clouds
                                     // action.
                                     former = former + AllColumnListItems[7] + "="+ split3[split3.Length-1] + "*";
                                  
-                                    // IndexOf("on") finds the first "on" anywhere, including
-                                    // inside a word, so the target name is the text before that
-                                    // point.
-                                    int index0 = afterEventMessage.IndexOf("on");
+                                    // The target name is the text before the first " on ".
+                                    int index0 = afterEventMessage.IndexOf(" on ");
                                     String afterevent1 = afterEventMessage.Substring(0, index0);
                                     afterevent1 = afterevent1.Trim();
 
                                     former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
-                                    int ind0 = afterEventMessage.IndexOf("on") + ("on").Length;
+                                    int ind0 = afterEventMessage.IndexOf(" on ") + (" on ").Length;
                                     int ind1 = afterEventMessage.IndexOf(" in ");
-                                    // The host is the text between that "on" and " in ", with a
+                                    // The host is the text between that " on " and " in ", with a
                                     // leading "host" word removed. If " in " is missing, the
                                     // length is negative and the message is dropped.
                                     String afterevent2 = afterEventMessage.Substring(ind0, ind1 - ind0);
@@ -184,10 +182,8 @@ namespace Clouds
                                         afterEvent1 = afterEvent1.Trim();
                                         former = former + AllColumnListItems[9] + "=" + afterEvent1 + "*";
 
-                                        // This reuses the first "on" in the text, which may fall
-                                        // inside an earlier word rather than the " on " found
-                                        // above.
-                                        int ind0 = afterEventMessage.IndexOf("on") + ("on").Length;
+                                        // The host runs from the " on " found above up to " in ".
+                                        int ind0 = afterEventMessage.IndexOf(" on ") + (" on ").Length;
                                         int ind = afterEventMessage.IndexOf(" in ");
                                         String afterEvent2 = afterEventMessage.Substring(ind0, ind - ind0);
                                         afterEvent2 = afterEvent2.Trim();
@@ -229,9 +225,8 @@ namespace Clouds
                                     String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
                                     former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
 
-                                    // IndexOf("to") matches the first "to" anywhere, even inside a
-                                    // word like "Renamed ... Datastore".
-                                    index0 = afterEventMessage.IndexOf("to") + ("to").Length;
+                                    // The new name runs from " to " up to " in ".
+                                    index0 = afterEventMessage.IndexOf(" to ") + (" to ").Length;
                                     index1 = afterEventMessage.IndexOf(" in ");
                                     String afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
                                     afterevent2 = afterevent2.Trim();
@@ -245,7 +240,7 @@ namespace Clouds
                                 else if ((afterEventMessage.Contains(" reset")))
                                 {
                                     former = former + AllColumnListItems[7] + "=reset*";
-                                    int index0 = afterEventMessage.IndexOf("on");
+                                    int index0 = afterEventMessage.IndexOf(" on ");
                                     string afterevent1 =afterEventMessage.Substring(0, index0);
                                     afterevent1 = afterevent1.Trim();
                                     former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";

@@ -352,5 +352,25 @@ namespace Clouds.Tests
                 s.Connector.StopAudit();
             }
         }
+
+        [Theory]
+        // The target and host of a vmware event are cut at the words " on " and " to ", not at those letters inside a name.
+        [InlineData("monitor01 on host esx01.local in ha-datacenter is starting", "monitor01", "esx01.local")]
+        [InlineData("Renamed photos01 from photos01-old to photos02 in ha-datacenter", "photos01", "photos02")]
+        public void VmwareNamesHoldingOnOrTo(string text, string target, string hostName)
+        {
+            Session s = new Session("Without Column", "=");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                string record = s.Record("vmware", "user|N/A|N/A|N/A|Target|HostName|N/A|N/A",
+                    "<166>2021-03-04T10:00:00.000Z esx01.local Hostd: info hostd[2099606] [Originator@6876 sub=Vimsvc.ha-eventmgr opID=esxui-1234 user=root] Event 124 : " + text);
+                Assert.Contains("<From>" + target + "</From>\n<Operation>" + hostName + "</Operation>", record);
+            }
+            finally
+            {
+                s.Connector.StopAudit();
+            }
+        }
     }
 }
