@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 namespace Clouds
 {
@@ -873,11 +874,10 @@ namespace Clouds
                 string[] digits = message.Split(input, StringSplitOptions.RemoveEmptyEntries);
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (digits.Contains(ItemInWho))
                     {
-                        // message.Contains can succeed on a substring while the exact token is
-                        // absent. IndexOf then returns -1, and index + 1 reads digits[0]. A label
-                        // that is the last token throws.
+                        // Only a label that is a whole token is looked up. A label that is the
+                        // last token throws.
                         int index = Array.IndexOf(digits, ItemInWho);
                         node1 = digits[index + 1];
                     }
@@ -959,7 +959,7 @@ namespace Clouds
 
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (digits.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(digits, IteminWhat);
                         node3 = digits[index + 1];
@@ -975,7 +975,7 @@ namespace Clouds
 
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (digits.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(digits, IteminWhere);
                         node4 = digits[index + 1];
@@ -985,7 +985,7 @@ namespace Clouds
 
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (digits.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(digits, IteminFrom);
                         node5 = digits[index + 1];
@@ -994,7 +994,7 @@ namespace Clouds
 
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (digits.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(digits, IteminOperation);
                         node6 = digits[index + 1];
@@ -1014,7 +1014,7 @@ namespace Clouds
 
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (digits.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(digits, IteminObjectName);
                         node7 = digits[index + 1];
@@ -1022,7 +1022,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (digits.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(digits, ItmeinObjectType);
                         node8 = digits[index + 1];

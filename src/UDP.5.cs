@@ -166,10 +166,9 @@ namespace Clouds
             string[] split = messageDetails.Split(new[] { space, Seperator }, StringSplitOptions.RemoveEmptyEntries);
                 if (ItemInWho != "N/A")
                 {
-                    // This uses a substring test on the whole message but an exact token match in
-                    // split. If the key is found only inside another token, IndexOf returns -1 and
-                    // split[1] is taken instead.
-                    if (message.Contains(ItemInWho))
+                    // The key is looked up only when it is a whole token of split, so a key found
+                    // only inside another token gives nothing.
+                    if (split.Contains(ItemInWho))
                     {
                         var x = Array.IndexOf(split, ItemInWho);
                         node1 = split[x + 2];
@@ -206,7 +205,7 @@ namespace Clouds
                     {
                         node2 = split[0];
                     }
-                    if (message.Contains(IteminWhen))
+                    if (split.Contains(IteminWhen))
                     {
                         var x = Array.IndexOf(split, IteminWhen);
                         node2 = split[x + 2];
@@ -218,8 +217,8 @@ namespace Clouds
                         node2 = node2.Replace("\"", "");
                     }
                     // When the header timestamp failed, the severity is parsed again from
-                    // words[0]. In that case words[0] still holds the original first token,
-                    // because the earlier attempt may have thrown before stripping it.
+                    // words[0] if the earlier attempt threw before stripping it; a severity
+                    // already read from the prefix is kept.
                     if(timestampmodified==false)
                     {
                         if (words[0].Contains("<"))
@@ -234,7 +233,7 @@ namespace Clouds
                         node9 = GetSeverity(int.Parse(res));
                         words[0] = words[0].Substring(s + 1);
                     }
-                    else
+                    else if (node9 == "")
                         node9 = "Medium";
                     }
                     // This reset is local only; the flag is not read after this point.
@@ -242,7 +241,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (split.Contains(IteminWhat))
                     {
                         var x = Array.IndexOf(split, IteminWhat);
                         node3 = split[x + 2];
@@ -278,7 +277,7 @@ namespace Clouds
                 }
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (split.Contains(IteminWhere))
                     {
                         var x = Array.IndexOf(split, IteminWhere);
                         node4 = split[x + 2];
@@ -306,7 +305,7 @@ namespace Clouds
                 }
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (split.Contains(IteminFrom))
                     {
                         var x = Array.IndexOf(split, IteminFrom);
                         node5 = split[x + 2];
@@ -334,7 +333,7 @@ namespace Clouds
                 }
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (split.Contains(IteminOperation))
                     {
                         var x = Array.IndexOf(split, IteminOperation);
                         node6 = split[x + 2];
@@ -362,7 +361,7 @@ namespace Clouds
                 }
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (split.Contains(IteminObjectName))
                     {
                         var x = Array.IndexOf(split, IteminObjectName);
                         node7 = split[x + 2];
@@ -390,7 +389,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (split.Contains(ItmeinObjectType))
                     {
                         var x = Array.IndexOf(split, ItmeinObjectType);
                         node8 = split[x + 2];
@@ -505,7 +504,7 @@ namespace Clouds
                 string[] split = messageDetails.Split(new[] { Seperator }, StringSplitOptions.RemoveEmptyEntries);
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (ItemInWho != "hostname" && message.Contains(ItemInWho))
                     {
                     // Bare configured keys are wrapped in brackets. This assignment changes the
                     // shared setting, so later messages see the bracketed form; the Contains("[")
@@ -521,9 +520,8 @@ namespace Clouds
                         result = result.Trim();
                         node1 = result;
                     }
-                    // The check for the "hostname" pseudo-key comes after the lookup, so it
-                    // overrides it. Once the key has been rewritten to "[hostname]", this check no
-                    // longer matches.
+                    // The "hostname" pseudo-key is not looked up as "[hostname]"; the check below
+                    // gives it the host token.
                     if (ItemInWho == "hostname")
                     {
                         node1 = timestamp;
@@ -541,9 +539,8 @@ namespace Clouds
                         node2 = split[0];
                     }
                     // Unlike the other fields, "when" still uses the exact-token key+2 rule from
-                    // the backup-cluster format. Here that rule seldom matches, and on a miss x is
-                    // -1, so split[1] is read.
-                    if (message.Contains(IteminWhen))
+                    // the backup-cluster format, taken only when the key is a whole item.
+                    if (split.Contains(IteminWhen))
                     {
                         var x = Array.IndexOf(split, IteminWhen);
                         node2 = split[x + 2];
@@ -570,14 +567,14 @@ namespace Clouds
                             node9 = GetSeverity(int.Parse(res));
                             words[0] = words[0].Substring(s + 1);
                         }
-                        else
+                        else if (node9 == "")
                             node9 = "Medium";
                     }
                     timestampmodified = false;
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
                     {
                     if (!IteminWhat.Contains("["))
                         IteminWhat = "[" + IteminWhat + "]";
@@ -605,7 +602,7 @@ namespace Clouds
                 }
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
                     {
                     if (!IteminWhere.Contains("["))
                         IteminWhere = "[" + IteminWhere + "]";
@@ -626,7 +623,7 @@ namespace Clouds
                 }
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
                     {
                     if (!IteminFrom.Contains("["))
                         IteminFrom = "[" + IteminFrom + "]";
@@ -647,7 +644,7 @@ namespace Clouds
                 }
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
                     {
                     if (!IteminOperation.Contains("["))
                         IteminOperation = "[" + IteminOperation + "]";
@@ -668,7 +665,7 @@ namespace Clouds
                 }
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
                     {
                     if (!IteminObjectName.Contains("["))
                         IteminObjectName = "[" + IteminObjectName + "]";
@@ -689,7 +686,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
                     {
                     if (!ItmeinObjectType.Contains("["))
                         ItmeinObjectType = "[" + ItmeinObjectType + "]";

@@ -354,6 +354,42 @@ namespace Clouds.Tests
         }
 
         [Theory]
+        // A <PRI> header whose date is not "Mon dd" keeps the severity of its priority.
+        [InlineData("Cohesity", "User|Timestamp|Description|hostname|processname|Action|EntityName|EntityType",
+            "<134>2021-03-04T10:00:00Z cohesity-node1 iris_exec[1234]: cluster_audit: {\"User\" : \"admin\", \"Action\" : \"Create\", \"Description\" : \"Created job1\", \"ClusterInfo\" : \"cluster01\"}")]
+        [InlineData("Endpoint Protector", "User|Timestamp|Event|hostname|IP Address|Device|File Name|File Type",
+            "<134>2021-03-04T10:00:00Z epp-server EndpointProtector: [Log ID] 4711, [IP Address] 10.0.0.5, [User] jdoe, [Event] File Copy")]
+        public void PriorityWithAnotherDateFormKeepsItsSeverity(string device, string mapping, string line)
+        {
+            Session s = new Session("With Column", ",");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                Assert.EndsWith("<Severity>Low</Severity>", s.Record(device, mapping, line));
+            }
+            finally
+            {
+                s.Connector.StopAudit();
+            }
+        }
+
+        [Fact]
+        public void CohesityKeyInsideAnotherKeyGivesNothing()
+        {
+            Session s = new Session("With Column", ",");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                Assert.StartsWith("<Who>N/A</Who>\n", s.Record("Cohesity", "User|N/A|N/A|N/A|N/A|Action|N/A|N/A",
+                    "<134>Mar  4 10:00:00 cohesity-node1 iris_exec[1234]: cluster_audit: {\"UserSid\" : \"S-1-5-21-1\", \"Action\" : \"Create\"}"));
+            }
+            finally
+            {
+                s.Connector.StopAudit();
+            }
+        }
+
+        [Theory]
         // The target and host of a vmware event are cut at the words " on " and " to ", not at those letters inside a name.
         [InlineData("monitor01 on host esx01.local in ha-datacenter is starting", "monitor01", "esx01.local")]
         [InlineData("Renamed photos01 from photos01-old to photos02 in ha-datacenter", "photos01", "photos02")]
