@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 namespace Clouds
 {
@@ -178,8 +179,7 @@ namespace Clouds
                                                 if (m_iJSONFileCount == 999)
                                                 {
                                                     // At 999 files the folder is flagged as ready for
-                                                    // pickup. Writing continues into the same folder,
-                                                    // and AppendAllText adds another "Delete" to the
+                                                    // pickup; AppendAllText adds another "Delete" to the
                                                     // flag if it is already there.
                                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                                     System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
@@ -203,12 +203,13 @@ namespace Clouds
                                                 // The flag is written after every line, even
                                                 // filtered ones, once the folder exists. Each folder
                                                 // is therefore marked for pickup as soon as it holds
-                                                // data.
+                                                // data, and the next line opens a new folder.
                                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                                 if (!System.IO.File.Exists(strDeleteFlagFile))
                                                 {
                                                     System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
+                                                m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
                                         }
 
@@ -408,6 +409,7 @@ namespace Clouds
                                                 {
                                                     System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
+                                                m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
                                         }
 
@@ -599,6 +601,7 @@ namespace Clouds
                                                 {
                                                     System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
+                                                m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
                                         }
 
@@ -681,9 +684,8 @@ namespace Clouds
                 GetSelectedColumnValues();
                 if (MessageType == "With Column")
                 {
-                    // In "With Column" mode temp stays empty, so the write block below is skipped.
-                    // Only the flag and BeginReceive run for this message.
                     ParseJsonOutPutMessage(OutPut, OutPut);
+                    temp = OutPut;
                 }
                 if (MessageType == "Without Column")
                 {
@@ -795,14 +797,22 @@ namespace Clouds
                         {
                             System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
+                        m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                     }
                 }
-                // BeginReceive is called on success only. If anything above it throws, the empty
-                // catch swallows the error and the receive loop stops.
                 udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
             }
             catch (Exception ex)
             {
+                // A failed write loses only this event: the receive is armed again, unless the
+                // client is closed.
+                try
+                {
+                    udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
@@ -864,11 +874,10 @@ namespace Clouds
                 string[] digits = message.Split(input, StringSplitOptions.RemoveEmptyEntries);
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (digits.Contains(ItemInWho))
                     {
-                        // message.Contains can succeed on a substring while the exact token is
-                        // absent. IndexOf then returns -1, and index + 1 reads digits[0]. A label
-                        // that is the last token throws.
+                        // Only a label that is a whole token is looked up. A label that is the
+                        // last token throws.
                         int index = Array.IndexOf(digits, ItemInWho);
                         node1 = digits[index + 1];
                     }
@@ -888,7 +897,7 @@ namespace Clouds
                                     // Each line containing node1 sets the user name to the text
                                     // between the first ":" and the next ",", and the last such
                                     // line wins. A matching line with no "," after the ":" throws.
-                                    if (nstrUserInfo1.Contains(node1))
+                                    if (node1 != "" && nstrUserInfo1.Contains(node1))
                                     {
                                         string str = nstrUserInfo1;
                                         strUserName = str.Substring(str.IndexOf(":") + 1);
@@ -911,7 +920,7 @@ namespace Clouds
                                     {
                                         string nstrUserInfo = ln;
                                         nstrUserInfo = nstrUserInfo.Replace("\0", "");
-                                        if (nstrUserInfo.Contains(node1))
+                                        if (node1 != "" && nstrUserInfo.Contains(node1))
                                         {
                                             string str = nstrUserInfo;
                                             strUserName = str.Substring(str.IndexOf(":") + 1);
@@ -950,7 +959,7 @@ namespace Clouds
 
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (digits.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(digits, IteminWhat);
                         node3 = digits[index + 1];
@@ -966,7 +975,7 @@ namespace Clouds
 
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (digits.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(digits, IteminWhere);
                         node4 = digits[index + 1];
@@ -976,7 +985,7 @@ namespace Clouds
 
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (digits.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(digits, IteminFrom);
                         node5 = digits[index + 1];
@@ -985,7 +994,7 @@ namespace Clouds
 
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (digits.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(digits, IteminOperation);
                         node6 = digits[index + 1];
@@ -1005,7 +1014,7 @@ namespace Clouds
 
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (digits.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(digits, IteminObjectName);
                         node7 = digits[index + 1];
@@ -1013,7 +1022,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (digits.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(digits, ItmeinObjectType);
                         node8 = digits[index + 1];

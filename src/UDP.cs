@@ -32,6 +32,7 @@ namespace Clouds
         internal const int CONNECT_PROFILE_UPDATE = 0x1;
         private const int CONNECT_UPDATE_PROFILE = 0x00000001;
         private const int NO_ERROR = 0;
+        private const int ERROR_NOT_CONNECTED = 2250;
         private bool m_bContinueAudit;
         int m_iJSONFileCount = 0;
         string m_TempFolderPath = "";
@@ -126,20 +127,6 @@ namespace Clouds
             SyslogFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7) + "\\Syslog Audit";
             OutPutFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
                 MessageType = EndPointName;
-                // AuthenticationString is expected to start with a 12-character opening tag and
-                // contain "</PortNumber>"; the text between them is the port. If the closing tag
-                // is missing, IndexOf returns -1, the length turns negative and Substring throws
-                // outside the try block.
-                PortNumber = AuthenticationString.Substring(12, AuthenticationString.IndexOf("</PortNumber>") - 12);
-                // Same tag-stripping rule as the port: skip a 17-character prefix and stop at
-                // "</CertificatePath>". A missing closing tag throws here.
-                CertificatePath = LogPath.Substring(17, LogPath.IndexOf("</CertificatePath>") - 17);
-                // Skips a 10-character prefix and stops at "</Password>"; a missing closing tag
-                // throws.
-                CertificatePassword = RequestType.Substring(10, RequestType.IndexOf("</Password>") - 10);
-                // Skips an 11-character prefix and stops at "</Seperator>"; a missing closing tag
-                // throws.
-                Seperator = HeaderName.Substring(11, HeaderName.IndexOf("</Seperator>") - 11);
             try
             {
 
@@ -171,10 +158,7 @@ namespace Clouds
 
                 }
 
-                // The empty check comes after the Substring calls above, so an empty
-                // AuthenticationString has already thrown by this point; this branch is reached
-                // only for a non-null, non-empty string that still equals "" after parsing, which
-                // cannot happen.
+                // An empty AuthenticationString is reported here, before the tags are sliced.
                 if (AuthenticationString == "")
                 {
                     ErrorString = "Error: Got Null Port Number";
@@ -194,6 +178,20 @@ namespace Clouds
                     ao(ComponentName);
                     return false;
                 }
+                // AuthenticationString is expected to start with a 12-character opening tag and
+                // contain "</PortNumber>"; the text between them is the port. If the closing tag
+                // is missing, IndexOf returns -1, the length turns negative and Substring throws
+                // to the catch below.
+                PortNumber = AuthenticationString.Substring(12, AuthenticationString.IndexOf("</PortNumber>") - 12);
+                // Same tag-stripping rule as the port: skip a 17-character prefix and stop at
+                // "</CertificatePath>". A missing closing tag throws here.
+                CertificatePath = LogPath.Substring(17, LogPath.IndexOf("</CertificatePath>") - 17);
+                // Skips a 10-character prefix and stops at "</Password>"; a missing closing tag
+                // throws.
+                CertificatePassword = RequestType.Substring(10, RequestType.IndexOf("</Password>") - 10);
+                // Skips an 11-character prefix and stops at "</Seperator>"; a missing closing tag
+                // throws.
+                Seperator = HeaderName.Substring(11, HeaderName.IndexOf("</Seperator>") - 11);
 
                 GetAllColumnList();
                 DateTime date = DateTime.Now;
@@ -202,7 +200,7 @@ namespace Clouds
                 {
                     // The loop runs once: it binds a UdpClient to the port, starts the receive
                     // chain, and breaks; the chain carries on asynchronously. A bind that fails
-                    // throws a SocketException, which the empty catch swallows.
+                    // throws a SocketException, which goes on to the outer catch.
                     while (true)
                     {
                         ErrorString = "Error: Unknown";
@@ -224,7 +222,7 @@ namespace Clouds
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
                 // The rest of the method runs right after the bind loop exits, which can happen
                 // while the asynchronous receive is still active.
@@ -284,7 +282,7 @@ namespace Clouds
                 string tempPath = OutPutFolderPath + "\\DeviceName_temp_2.txt";
                 // Device and filter files are read through a fresh copy, so a writer holding the
                 // originals does not block the read. If DeviceName.dat is missing, Copy throws and
-                // the whole receive chain stops in the catch below.
+                // the catch below drops this datagram.
                 System.IO.File.Copy(DevicePath, tempPath, true);
                 if (System.IO.File.Exists(tempPath))
                 {
@@ -469,15 +467,15 @@ namespace Clouds
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
                 }
-                // Any failure while reading or parsing stops the listener: the batch is flagged,
-                // subscribers are notified, and the socket is closed without re-arming the
-                // receive.
+                // The batch is flagged and subscribers are notified. Only a closed client
+                // (StopAudit) ends the receive chain here; any other failure drops this datagram
+                // and the receive is armed again below.
                 ao(ComponentName);
-                if (udp != null)
+                if (ex is ObjectDisposedException && udp != null)
                 {
                     udp.Close();
+                    return;
                 }
-                return;
             }
             try
             {
@@ -516,8 +514,8 @@ namespace Clouds
                         {
                             // If the write fails, for example because the folder was taken away
                             // after being flagged, a new tick-named batch folder is started and
-                            // the write is retried once. A second failure goes to the outer catch
-                            // and stops the listener.
+                            // the write is retried once. A second failure goes to the outer catch,
+                            // which loses this event and receives on.
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                             if (!System.IO.Directory.Exists(m_TempFolderPath))
                             {
@@ -554,8 +552,7 @@ namespace Clouds
                         }
 
                         m_iJSONFileCount++;
-                        // At 999 files the batch folder is flagged for deletion and pickup, even
-                        // though writing continues into it.
+                        // At 999 files the batch folder is flagged for deletion and pickup.
                         if (m_iJSONFileCount == (nLimitFiles - 1))
                         {
                             string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
@@ -572,9 +569,8 @@ namespace Clouds
 
                 }
 
-                // Because the flag is written after every datagram, each batch folder is
-                // effectively closed after its first record; any later write to it relies on the
-                // retry path above.
+                // Because the flag is written after every datagram, each batch folder is closed
+                // after its record, and the next record opens a new tick-named folder.
                 if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
@@ -582,16 +578,24 @@ namespace Clouds
                     {
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
+                    m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                 }
-                // Re-arms the receive only on success. Any exception before this point leaves the
-                // port without a pending receive.
                 udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
             }
             catch (Exception ex)
             {
-                if (udp != null)
+                // A failed write loses only this event: the receive is armed again, and only a
+                // closed client (StopAudit) ends the chain.
+                try
                 {
-                    udp.Close();
+                    udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                }
+                catch (Exception)
+                {
+                    if (udp != null)
+                    {
+                        udp.Close();
+                    }
                 }
             }
         }
@@ -738,6 +742,7 @@ namespace Clouds
                                         {
                                             File.AppendAllText(tempDeleteFlagPath, "Delete");
                                         }
+                                        m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                                     }
 
                                 }
@@ -926,6 +931,7 @@ namespace Clouds
                                         {
                                             File.AppendAllText(tempDeleteFlagPath, "Delete");
                                         }
+                                        m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                                     }
 
                                 }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -39,13 +40,19 @@ namespace Clouds.Tests
                 Connector.StopNotification += name => { };
             }
 
-            /// <summary>Sets the device and its mapping (Who..ObjectType), sends the dropped lines and then one datagram; returns the record written.</summary>
-            public string Record(string device, string mapping, string line, params string[] dropped)
+            /// <summary>Sets the device and its mapping (Who..ObjectType).</summary>
+            public void Device(string device, string mapping)
             {
                 File.WriteAllText(Path.Combine(Parent, "DeviceName.dat"), device);
                 string[] tags = { "Who", "When", "What", "Where", "From", "Operation", "ObjectName", "ObjectType" };
                 string[] items = mapping.Split('|');
                 File.WriteAllLines(Path.Combine(Parent, "CustomMapping.txt"), tags.Select((t, i) => "<" + t + ">" + items[i] + "</" + t + ">"));
+            }
+
+            /// <summary>Sets the device and its mapping, sends the dropped lines and then one datagram; returns the record written.</summary>
+            public string Record(string device, string mapping, string line, params string[] dropped)
+            {
+                Device(device, mapping);
                 int before = Records().Length;
                 foreach (string d in dropped)
                 {
@@ -92,7 +99,12 @@ namespace Clouds.Tests
                 string first = s.Record("Dell Sonicwall", "usr|datetime|msg|fw|src|N/A|N/A|N/A", Sonicwall);
                 Assert.Equal("<Who>admin</Who>\n<When>2021-03-04 10:00:00</When>\n<What>Administrator login allowed</What>\n<Where>10.0.0.1</Where>\n" +
                     "<From>10.0.0.5</From>\n<Operation></Operation>\n<ObjectName>N/A</ObjectName>\n<ObjectType>N/A</ObjectType>\n<Severity>Low</Severity>", first);
+                // A batch folder flagged for pickup takes no more records.
+                string flagged = Path.GetDirectoryName(s.Records().Single());
+                Assert.True(WaitFor(() => File.Exists(Path.Combine(flagged, "DeleteFlag.txt"))));
+                string[] held = Directory.GetFiles(flagged);
                 Assert.StartsWith("<Who>operator</Who>", s.Record("Dell Sonicwall", "usr|datetime|msg|fw|src|N/A|N/A|N/A", Sonicwall.Replace("usr=admin", "usr=operator")));
+                Assert.Equal(held, Directory.GetFiles(flagged));
                 string[] files = s.Records();
                 Assert.Equal(2, files.Length);
                 Assert.All(files, f => Assert.Matches(@"[/\\]Output[/\\]+\d+[/\\]Sysazo_[01]_\d+\.json$", f));
@@ -124,6 +136,75 @@ namespace Clouds.Tests
             Assert.True(s.Connector.StartAudit(s.Output));
             Assert.StartsWith("<Who>admin</Who>", s.Record("Dell Sonicwall", "usr|N/A|N/A|N/A|N/A|N/A|N/A|N/A", Sonicwall));
             s.Connector.StopAudit();
+        }
+
+        [Fact]
+        public void FailedDatagramDoesNotStopCollection()
+        {
+            Session s = new Session("With Column", "=");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                Assert.StartsWith("<Who>admin</Who>", s.Record("Dell Sonicwall", "usr|N/A|N/A|N/A|N/A|N/A|N/A|N/A", Sonicwall));
+                // An empty DeviceName.dat fails this datagram, which StopNotification reports.
+                File.WriteAllText(Path.Combine(s.Parent, "DeviceName.dat"), "");
+                ManualResetEventSlim failed = new ManualResetEventSlim();
+                s.Connector.StopNotification += name => failed.Set();
+                s.Send(Sonicwall);
+                Assert.True(failed.Wait(5000));
+                Assert.StartsWith("<Who>operator</Who>", s.Record("Dell Sonicwall", "usr|N/A|N/A|N/A|N/A|N/A|N/A|N/A", Sonicwall.Replace("usr=admin", "usr=operator")));
+            }
+            finally
+            {
+                s.Connector.StopAudit();
+            }
+        }
+
+        [Fact]
+        public void StartAuditWithoutPortReportsIt()
+        {
+            Session s = new Session("With Column", "=");
+            s.Connector.AuthenticationString = "";
+            Assert.False(s.Connector.StartAudit(s.Output));
+            Assert.Equal("Error: Got Null Port Number", s.Connector.ErrorString);
+        }
+
+        [Fact]
+        public void StartAuditOnAPortInUseFails()
+        {
+            Session s = new Session("With Column", "=");
+            using (Socket other = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                // A listener that does not share its port, as most syslog daemons.
+                other.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+                other.Bind(new IPEndPoint(IPAddress.Any, s.Port));
+                Assert.False(s.Connector.StartAudit(s.Output));
+                Assert.Contains("SocketException", s.Connector.ErrorString);
+            }
+        }
+
+        [Fact]
+        public void ProcessIncomingMessagesWritesTheRecordWithColumns()
+        {
+            Session s = new Session("With Column", "=");
+            s.Device("Generic", "user|N/A|action|N/A|src|N/A|N/A|N/A");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                ((UDP)s.Connector).ProcessIncomingMessages("<134>Mar 4 10:00:00 srv1 user=admin action=login src=10.0.0.5");
+                Assert.StartsWith("<Who>admin</Who>", File.ReadAllText(s.Records().Single()));
+            }
+            finally
+            {
+                s.Connector.StopAudit();
+            }
+        }
+
+        [Fact]
+        public void CollectDelayedEventsReportsAnEmptySetting()
+        {
+            IConnector connector = new UDP();
+            Assert.Equal("Error: Got Null Authentication String", connector.CollectDelayedEvents("", Shared.NewOutputFolder(), "google.com", "", "", "", "", "", ""));
         }
 
         [Fact]
@@ -265,6 +346,62 @@ namespace Clouds.Tests
                 // Any other device: after three words, the values between separators fill the columns from the fourth on.
                 Assert.Equal(Fields("admin", "Mar-4", "login", "10.0.0.5", "file.txt", "", "N/A", "N/A", "Low"),
                     s.Record("Generic", "ProcessId|Timestamp|C4|C5|C6|N/A|N/A|N/A", "<134>Mar-4 10:00:00 srv1 admin=login=10.0.0.5=file.txt"));
+            }
+            finally
+            {
+                s.Connector.StopAudit();
+            }
+        }
+
+        [Theory]
+        // A <PRI> header whose date is not "Mon dd" keeps the severity of its priority.
+        [InlineData("Cohesity", "User|Timestamp|Description|hostname|processname|Action|EntityName|EntityType",
+            "<134>2021-03-04T10:00:00Z cohesity-node1 iris_exec[1234]: cluster_audit: {\"User\" : \"admin\", \"Action\" : \"Create\", \"Description\" : \"Created job1\", \"ClusterInfo\" : \"cluster01\"}")]
+        [InlineData("Endpoint Protector", "User|Timestamp|Event|hostname|IP Address|Device|File Name|File Type",
+            "<134>2021-03-04T10:00:00Z epp-server EndpointProtector: [Log ID] 4711, [IP Address] 10.0.0.5, [User] jdoe, [Event] File Copy")]
+        public void PriorityWithAnotherDateFormKeepsItsSeverity(string device, string mapping, string line)
+        {
+            Session s = new Session("With Column", ",");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                Assert.EndsWith("<Severity>Low</Severity>", s.Record(device, mapping, line));
+            }
+            finally
+            {
+                s.Connector.StopAudit();
+            }
+        }
+
+        [Fact]
+        public void CohesityKeyInsideAnotherKeyGivesNothing()
+        {
+            Session s = new Session("With Column", ",");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                Assert.StartsWith("<Who>N/A</Who>\n", s.Record("Cohesity", "User|N/A|N/A|N/A|N/A|Action|N/A|N/A",
+                    "<134>Mar  4 10:00:00 cohesity-node1 iris_exec[1234]: cluster_audit: {\"UserSid\" : \"S-1-5-21-1\", \"Action\" : \"Create\"}"));
+            }
+            finally
+            {
+                s.Connector.StopAudit();
+            }
+        }
+
+        [Theory]
+        // The target and host of a vmware event are cut at the words " on " and " to ", not at those letters inside a name.
+        [InlineData("monitor01 on host esx01.local in ha-datacenter is starting", "monitor01", "esx01.local")]
+        [InlineData("Renamed photos01 from photos01-old to photos02 in ha-datacenter", "photos01", "photos02")]
+        public void VmwareNamesHoldingOnOrTo(string text, string target, string hostName)
+        {
+            Session s = new Session("Without Column", "=");
+            Assert.True(s.Connector.StartAudit(s.Output));
+            try
+            {
+                string record = s.Record("vmware", "user|N/A|N/A|N/A|Target|HostName|N/A|N/A",
+                    "<166>2021-03-04T10:00:00.000Z esx01.local Hostd: info hostd[2099606] [Originator@6876 sub=Vimsvc.ha-eventmgr opID=esxui-1234 user=root] Event 124 : " + text);
+                Assert.Contains("<From>" + target + "</From>\n<Operation>" + hostName + "</Operation>", record);
             }
             finally
             {
