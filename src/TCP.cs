@@ -54,6 +54,7 @@ namespace Clouds
         public bool StartAudit(string outFolderPath)
         {
             ErrorString = "Error: Unknown";
+            m_bContinueAudit = true;
             var TimeFile = outFolderPath.Substring(0, outFolderPath.Length - 7) + "ConnectorTimeStamp.txt";
             OutFolderPath = outFolderPath;
             OutPutFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
@@ -139,7 +140,7 @@ namespace Clouds
                         return false;
                     }
 
-                    while (true)
+                    while (m_bContinueAudit)
                     {
                         // To avoid blocking indefinitely..
                         Chilkat.Socket incomingSocket = listenSocket.AcceptNextConnection(20000);
@@ -152,10 +153,11 @@ namespace Clouds
                             newThread.Start(incomingSocket);
                         }
                     }
+                    listenSocket.Close(100);
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 GC.Collect();
             }
