@@ -512,9 +512,13 @@ namespace Clouds
         List<string> AllColumnListItems = new List<string>();
         Chilkat.Socket listenSocket = null;
         string year = "";
+        // Connection threads handle one received chunk at a time: they share the node fields, the counter and the temp copies.
+        object m_ProcessLock = new object();
         public void Processsocket(object data)
         {
             Chilkat.Socket incomingSocket = (Chilkat.Socket)data;
+            // The accept loop sets the field anew for the next connection; this one keeps its own folder.
+            string m_TempFolderPath = this.m_TempFolderPath;
 
             try
             {
@@ -523,158 +527,119 @@ namespace Clouds
                 {
                     string strmessageReceived = incomingSocket.ReceiveString();
                     System.Threading.Thread.Sleep(100);
-                    string strMessage = "";
+                    lock (m_ProcessLock)
+                    {
+                        string strMessage = "";
 
-                    GetSelectedColumnValues();
-                    string OutDevicefilepath = OutPutFolderPath + "\\DeviceName.dat";
-                    string tempfilepath = OutPutFolderPath + "\\DeviceName_temp_2.txt";
-                    File.Copy(OutDevicefilepath, tempfilepath, true);
-                    string devicename = "";
-                    if (File.Exists(tempfilepath))
-                    {
-                        var strdevicenames = File.ReadAllLines(tempfilepath);
-                        devicename = strdevicenames[0];
-                        devicename = devicename.Replace("\0", "");
-                    }
-                    if (File.Exists(tempfilepath))
-                    {
-                        File.Delete(tempfilepath);
-                    }
-                    string[] strExceptionItems = new string[10];
-                    if (devicename == "Sophos XG" || devicename == "Dell Sonicwall" || devicename == "QNAP Turbo NAS" || devicename == "Cohesity" || devicename == "Endpoint Protector")
-                    {
-                        string Exceptionfilepath = OutPutFolderPath + "\\LogFilter.dat";
-                        string Exceptiontempfilepath = OutPutFolderPath + "\\LogFilter_temp1.txt";
-                        File.Copy(Exceptionfilepath, Exceptiontempfilepath, true);
-                        if (File.Exists(Exceptiontempfilepath))
+                        GetSelectedColumnValues();
+                        string OutDevicefilepath = OutPutFolderPath + "\\DeviceName.dat";
+                        string tempfilepath = OutPutFolderPath + "\\DeviceName_temp_2.txt";
+                        File.Copy(OutDevicefilepath, tempfilepath, true);
+                        string devicename = "";
+                        if (File.Exists(tempfilepath))
                         {
-                            var duplicatestrings = File.ReadAllLines(Exceptiontempfilepath);
-                            Array.Resize(ref strExceptionItems, duplicatestrings.Length);
+                            var strdevicenames = File.ReadAllLines(tempfilepath);
+                            devicename = strdevicenames[0];
+                            devicename = devicename.Replace("\0", "");
+                        }
+                        if (File.Exists(tempfilepath))
+                        {
+                            File.Delete(tempfilepath);
+                        }
+                        string[] strExceptionItems = new string[10];
+                        if (devicename == "Sophos XG" || devicename == "Dell Sonicwall" || devicename == "QNAP Turbo NAS" || devicename == "Cohesity" || devicename == "Endpoint Protector")
+                        {
+                            string Exceptionfilepath = OutPutFolderPath + "\\LogFilter.dat";
+                            string Exceptiontempfilepath = OutPutFolderPath + "\\LogFilter_temp1.txt";
+                            File.Copy(Exceptionfilepath, Exceptiontempfilepath, true);
+                            if (File.Exists(Exceptiontempfilepath))
+                            {
+                                var duplicatestrings = File.ReadAllLines(Exceptiontempfilepath);
+                                Array.Resize(ref strExceptionItems, duplicatestrings.Length);
 
-                            for (int count = 0; count < duplicatestrings.Length; count++)
-                            {
-                                string inputstring = duplicatestrings[count];
-                                inputstring = inputstring.Trim();
-                                inputstring = inputstring.Replace("\0", "");
-                                strExceptionItems[count] = inputstring;
-                            }
-                        }
-                        if (File.Exists(Exceptiontempfilepath))
-                        {
-                            File.Delete(Exceptiontempfilepath);
-                        }
-                    }
-                    if (strmessageReceived != null)
-                    {
-                        if (!Directory.Exists(m_TempFolderPath))
-                        {
-                            Directory.CreateDirectory(m_TempFolderPath);
-                        }
-                        if (m_iJSONFileCount % 1000 == 0)
-                        {
-                            m_iJSONFileCount = 0;
-                        }
-                        if (!String.IsNullOrEmpty(strmessageReceived))
-                        {
-                            Chilkat.JsonObject jsonReceived = new Chilkat.JsonObject();
-                            if (MessageType == "With Column")
-                            {
-                                string[] words = strmessageReceived.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                                foreach (var item in words)
+                                for (int count = 0; count < duplicatestrings.Length; count++)
                                 {
-                                    if (devicename == "FortiNet")
-                                    {
-                                        if (item.Contains($" type=\"event\" ") && !strmessageReceived.Contains("msg=\"Performance statistics:"))
-                                        {
-                                            ParseJsonOutPutMessageForFortiNetDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else if (devicename == "Sophos XG")
-                                    {
-                                        if (!containsWords(item, strExceptionItems) && (strmessageReceived.Contains("device_name=\"XG210\"") || strmessageReceived.Contains("device_name=\"XG430\"") || strmessageReceived.Contains("device_name=\"XG230\"")))
-                                        {
-                                            ParseJsonOutPutMessageForSophosXGDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else if (devicename == "Dell Sonicwall")
-                                    {
-                                        if (!containsWords(item, strExceptionItems))
-                                        {
-                                            ParseJsonOutPutMessageForSonicwallDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else if (devicename == "QNAP Turbo NAS")
-                                    {
-                                        if (!containsWords(item, strExceptionItems))
-                                        {
-                                            ParseJsonOutPutMessageForQNAPTurboNASDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else if (devicename == "Cohesity")
-                                    {
-                                        if (!containsWords(item, strExceptionItems))
-                                        {
-                                            ParseJsonOutPutMessageForCohesityDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else if (devicename == "Endpoint Protector")
-                                    {
-                                        if (!containsWords(item, strExceptionItems))
-                                        {
-                                            ParseJsonOutPutMessageForEndpointProtectorDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else
-                                    {
-                                        ParseJsonOutPutMessage(item, item);
-                                    }
-                                    strMessage = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
-                                    jsonReceived.Load(strMessage);
-                                    jsonReceived.EmitCompact = false;
-
-                                    var strNodeFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                    var strFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                    File.AppendAllText(strNodeFilePath, strMessage);
-                                    try
-                                    {
-                                        if (!File.Exists(strFilePath))
-                                        {
-                                            File.Move(strNodeFilePath, strFilePath);
-                                        }
-                                    }
-                                    catch (Exception e)
-                                    {
-
-                                    }
-                                    m_iJSONFileCount++;
-
-                                    if (m_iJSONFileCount == (nLimitFiles - 1))
-                                    {
-                                        var DeleteFlagFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                        File.AppendAllText(DeleteFlagFilePath, "Delete");
-                                    }
-                                    var strdt = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                                    var strinsertstatus = "Data Collection Successful on : " + strdt;
-                                    WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strinsertstatus);
-                                    WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", strdt);
+                                    string inputstring = duplicatestrings[count];
+                                    inputstring = inputstring.Trim();
+                                    inputstring = inputstring.Replace("\0", "");
+                                    strExceptionItems[count] = inputstring;
                                 }
                             }
-
-                            else if (MessageType == "Without Column")
+                            if (File.Exists(Exceptiontempfilepath))
                             {
-                                string[] words1 = strmessageReceived.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                                foreach (var item in words1)
+                                File.Delete(Exceptiontempfilepath);
+                            }
+                        }
+                        if (strmessageReceived != null)
+                        {
+                            if (!Directory.Exists(m_TempFolderPath))
+                            {
+                                Directory.CreateDirectory(m_TempFolderPath);
+                            }
+                            if (m_iJSONFileCount % 1000 == 0)
+                            {
+                                m_iJSONFileCount = 0;
+                            }
+                            if (!String.IsNullOrEmpty(strmessageReceived))
+                            {
+                                Chilkat.JsonObject jsonReceived = new Chilkat.JsonObject();
+                                if (MessageType == "With Column")
                                 {
-                                    string stringinputMessage = ParseJsonOutputMessageWithColumnName(item);
-                                    if (stringinputMessage != "")
+                                    string[] words = strmessageReceived.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                                    foreach (var item in words)
                                     {
-                                        ParseJsonOutPutMessage(stringinputMessage, item);
+                                        if (devicename == "FortiNet")
+                                        {
+                                            if (item.Contains($" type=\"event\" ") && !strmessageReceived.Contains("msg=\"Performance statistics:"))
+                                            {
+                                                ParseJsonOutPutMessageForFortiNetDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else if (devicename == "Sophos XG")
+                                        {
+                                            if (!containsWords(item, strExceptionItems) && (strmessageReceived.Contains("device_name=\"XG210\"") || strmessageReceived.Contains("device_name=\"XG430\"") || strmessageReceived.Contains("device_name=\"XG230\"")))
+                                            {
+                                                ParseJsonOutPutMessageForSophosXGDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else if (devicename == "Dell Sonicwall")
+                                        {
+                                            if (!containsWords(item, strExceptionItems))
+                                            {
+                                                ParseJsonOutPutMessageForSonicwallDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else if (devicename == "QNAP Turbo NAS")
+                                        {
+                                            if (!containsWords(item, strExceptionItems))
+                                            {
+                                                ParseJsonOutPutMessageForQNAPTurboNASDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else if (devicename == "Cohesity")
+                                        {
+                                            if (!containsWords(item, strExceptionItems))
+                                            {
+                                                ParseJsonOutPutMessageForCohesityDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else if (devicename == "Endpoint Protector")
+                                        {
+                                            if (!containsWords(item, strExceptionItems))
+                                            {
+                                                ParseJsonOutPutMessageForEndpointProtectorDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else
+                                        {
+                                            ParseJsonOutPutMessage(item, item);
+                                        }
                                         strMessage = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
                                         jsonReceived.Load(strMessage);
                                         jsonReceived.EmitCompact = false;
@@ -706,14 +671,56 @@ namespace Clouds
                                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", strdt);
                                     }
                                 }
+
+                                else if (MessageType == "Without Column")
+                                {
+                                    string[] words1 = strmessageReceived.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                                    foreach (var item in words1)
+                                    {
+                                        string stringinputMessage = ParseJsonOutputMessageWithColumnName(item);
+                                        if (stringinputMessage != "")
+                                        {
+                                            ParseJsonOutPutMessage(stringinputMessage, item);
+                                            strMessage = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            jsonReceived.Load(strMessage);
+                                            jsonReceived.EmitCompact = false;
+
+                                            var strNodeFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                            var strFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                            File.AppendAllText(strNodeFilePath, strMessage);
+                                            try
+                                            {
+                                                if (!File.Exists(strFilePath))
+                                                {
+                                                    File.Move(strNodeFilePath, strFilePath);
+                                                }
+                                            }
+                                            catch (Exception e)
+                                            {
+
+                                            }
+                                            m_iJSONFileCount++;
+
+                                            if (m_iJSONFileCount == (nLimitFiles - 1))
+                                            {
+                                                var DeleteFlagFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
+                                                File.AppendAllText(DeleteFlagFilePath, "Delete");
+                                            }
+                                            var strdt = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                            var strinsertstatus = "Data Collection Successful on : " + strdt;
+                                            WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strinsertstatus);
+                                            WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", strdt);
+                                        }
+                                    }
+                                }
                             }
-                        }
-                        if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
-                        {
-                            var DeleteFlagFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                            if (!File.Exists(DeleteFlagFilePath))
+                            if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                             {
-                                File.AppendAllText(DeleteFlagFilePath, "Delete");
+                                var DeleteFlagFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
+                                if (!File.Exists(DeleteFlagFilePath))
+                                {
+                                    File.AppendAllText(DeleteFlagFilePath, "Delete");
+                                }
                             }
                         }
                     }
@@ -721,7 +728,16 @@ namespace Clouds
             }
             catch (Exception ex)
             {
-
+                ErrorString = ex.ToString();
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
+                {
+                    var DeleteFlagFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
+                    if (!File.Exists(DeleteFlagFilePath))
+                    {
+                        File.AppendAllText(DeleteFlagFilePath, "Delete");
+                    }
+                }
+                StopNotification(ComponentName);
             }
         }
 

@@ -52,14 +52,22 @@ namespace Clouds.Tests
         /// </summary>
         internal static string[] Process(Type type, string device, string[] mapping, params string[] lines)
         {
+            IConnector connector;
+            return Process(type, device, mapping, out connector, lines);
+        }
+
+        /// <summary>As above, and hands back the connector; a null mapping leaves CustomMapping.txt out.</summary>
+        internal static string[] Process(Type type, string device, string[] mapping, out IConnector connector, params string[] lines)
+        {
             string outFolder = Shared.NewOutputFolder();
             string parent = Path.GetDirectoryName(Path.GetDirectoryName(outFolder));
             File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), device + "\n");
             string[] tags = { "Who", "When", "What", "Where", "From", "Operation", "ObjectName", "ObjectType" };
-            File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), tags.Select((t, i) => "<" + t + ">" + mapping[i] + "</" + t + ">"));
+            if (mapping != null)
+                File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), tags.Select((t, i) => "<" + t + ">" + mapping[i] + "</" + t + ">"));
             File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Month", "Day", "Time", "Host", "Process", "User", "Action", "Object", "Type", "Result", "Message" });
             File.WriteAllText(Path.Combine(parent, "LogFilter.dat"), "Performance statistics\n");
-            IConnector connector = NewConnector(type, outFolder);
+            connector = NewConnector(type, outFolder);
             connector.StopNotification += name => { };
             connector.StartAudit(outFolder);
             string batch = DateTime.Now.Ticks.ToString();
@@ -96,6 +104,15 @@ namespace Clouds.Tests
             Assert.Contains("<When>2026-12-13 10:00:00</When>", record);
             Assert.Contains("<What>Administrator admin logged in</What>", record);
             Assert.Contains("<Where>FGT60</Where>", record);
+        }
+
+        // TCP (its own mends; SecureTCP's twins are mended on their own branch).
+        [Fact]
+        public void TcpProcesssocketReportsAFailure()
+        {
+            IConnector connector;
+            Assert.Empty(Process(typeof(TCP), "FortiNet", null, out connector, EventLine));
+            Assert.Contains("CustomMapping.txt", connector.ErrorString);
         }
 
         [Fact]
