@@ -590,7 +590,7 @@ namespace Clouds
                                     {
                                         if (devicename == "FortiNet")
                                         {
-                                            if (item.Contains($" type=\"event\" ") && !strmessageReceived.Contains("msg=\"Performance statistics:"))
+                                            if (item.Contains($" type=\"event\" ") && !item.Contains("msg=\"Performance statistics:"))
                                             {
                                                 ParseJsonOutPutMessageForFortiNetDevice(item, item);
                                             }
@@ -598,7 +598,7 @@ namespace Clouds
                                         }
                                         else if (devicename == "Sophos XG")
                                         {
-                                            if (!containsWords(item, strExceptionItems) && (strmessageReceived.Contains("device_name=\"XG210\"") || strmessageReceived.Contains("device_name=\"XG430\"") || strmessageReceived.Contains("device_name=\"XG230\"")))
+                                            if (!containsWords(item, strExceptionItems) && (item.Contains("device_name=\"XG210\"") || item.Contains("device_name=\"XG430\"") || item.Contains("device_name=\"XG230\"")))
                                             {
                                                 ParseJsonOutPutMessageForSophosXGDevice(item, item);
                                             }

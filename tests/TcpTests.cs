@@ -115,6 +115,16 @@ namespace Clouds.Tests
             Assert.Contains("CustomMapping.txt", connector.ErrorString);
         }
 
+        // A line that a device check rejects drops that line only, not the others received with it.
+        [Theory]
+        [InlineData("FortiNet", "user", EventLine, "<189>date=2026-12-13 time=10:00:02 devname=\"FGT60\" type=\"event\" subtype=\"system\" user=\"bob\" msg=\"Performance statistics: average CPU: 1\"")]
+        [InlineData("Sophos XG", "user_name", "<30>date=2026-12-13 time=10:00:00 device_name=\"XG210\" user_name=\"admin\" log_type=\"Event\"", "<30>date=2026-12-13 time=10:00:01 device_name=\"XG310\" log_type=\"Event\" user_name=\"bob\"")]
+        public void TcpDeviceCheckTakesEachLineAlone(string device, string who, string kept, string dropped)
+        {
+            string record = Assert.Single(Process(typeof(TCP), device, new[] { who, "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, kept, dropped));
+            Assert.StartsWith("<Who>admin</Who>", record);
+        }
+
         [Fact]
         public void SecureTcpFieldDiscoveryTakesNestedObjects()
         {
