@@ -294,10 +294,10 @@ namespace Clouds
                         timesubbody.AddStringAt(-1, "end_time", end_time);
 
                         // Set additional headers.
-                        headerKeyName = headerKeyName.Substring(16, headerKeyName.IndexOf("</HeaderNameInfo>") - 16);
-                        headerkeyValue = headerkeyValue.Substring(20, headerkeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
-                        string[] tempHeaderKeyName = headerKeyName.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                        string[] tempHeaderkeyValue = headerkeyValue.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        string headerNames = headerKeyName.Substring(16, headerKeyName.IndexOf("</HeaderNameInfo>") - 16);
+                        string headerValues = headerkeyValue.Substring(20, headerkeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
+                        string[] tempHeaderKeyName = headerNames.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] tempHeaderkeyValue = headerValues.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         for (int count = 0; count < tempHeaderKeyName.Length; count++)
                         {
                             http.AddHeader(tempHeaderKeyName[count], tempHeaderkeyValue[count]);
@@ -306,10 +306,10 @@ namespace Clouds
                         // OAuth HTTP authentication credentials, depending on the implementation of the remote web service.
                         http.AddHeader("Authorization", AuthenticationToken);
 
-                        parameterKeyName = parameterKeyName.Substring(19, parameterKeyName.IndexOf("</ParameterNameInfo>") - 19);
-                        parameterkeyValue = parameterkeyValue.Substring(23, parameterkeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
-                        string[] tempParameterKeyName = parameterKeyName.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                        string[] tempParameterkeyValue = parameterkeyValue.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        string parameterNames = parameterKeyName.Substring(19, parameterKeyName.IndexOf("</ParameterNameInfo>") - 19);
+                        string parameterValues = parameterkeyValue.Substring(23, parameterkeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
+                        string[] tempParameterKeyName = parameterNames.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] tempParameterkeyValue = parameterValues.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         for (int count = 0; count < tempParameterKeyName.Length; count++)
                         {
                             http.AddQueryParam(tempParameterKeyName[count], tempParameterkeyValue[count]);
