@@ -229,9 +229,9 @@ namespace Clouds
                     File.AppendAllText(DeleteFlagFilePath, "Delete");
                     return status;
                 }
-                if (authenticationString == "" || EndPointName == "" || LogPath == "" || RequestType == "")
+                if (authenticationString == "" || endPointString == "" || logPathString == "" || requestType == "")
                 {
-                    if (EndPointName == "")
+                    if (endPointString == "")
                     {
                         ErrorString = "Error: Got Null EndPoint String";
                     }
@@ -239,24 +239,24 @@ namespace Clouds
                     {
                         ErrorString = "Error: Got Null Authentication String";
                     }
-                    if (LogPath == "")
+                    if (logPathString == "")
                     {
                         ErrorString = "Error: Got Null LogPath String";
                     }
-                    if (RequestType == "")
+                    if (requestType == "")
                     {
                         ErrorString = "Error: Got Null Http Request String";
                     }
                     File.AppendAllText(DeleteFlagFilePath, "Delete");
-                    return status;
+                    return ErrorString;
                 }
                 var AuthenticationToken = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
 
-                var urlPath = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
+                var urlPath = endPointString;
 
-                var apiPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
+                var apiPath = logPathString.Substring(9, logPathString.IndexOf("</LogPath>") - 9);
 
-                var auditmethod = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
+                var auditmethod = requestType.Substring(13, requestType.IndexOf("</RequestType>") - 13);
 
                 try
                 {

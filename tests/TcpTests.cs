@@ -125,6 +125,17 @@ namespace Clouds.Tests
             Assert.StartsWith("<Who>admin</Who>", record);
         }
 
+        // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
+        [Theory]
+        [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
+        [InlineData("", "Error: Got Null LogPath String")]
+        public void TcpCollectDelayedEventsUsesItsArguments(string logPath, string expected)
+        {
+            Assert.Equal(expected, new TCP().CollectDelayedEvents("<AuthenticationToken>t</AuthenticationToken>", Shared.NewOutputFolder(), "127.0.0.1", logPath,
+                "<RequestType>POST</RequestType>", "<HeaderNameInfo>a</HeaderNameInfo>", "<HeaderKeyValueInfo>1</HeaderKeyValueInfo>",
+                "<ParameterNameInfo>p</ParameterNameInfo>", "<ParameterKeyValueInfo>v</ParameterKeyValueInfo>"));
+        }
+
         [Fact]
         public void SecureTcpFieldDiscoveryTakesNestedObjects()
         {
