@@ -59,10 +59,6 @@ namespace Clouds
             OutFolderPath = outFolderPath;
             OutPutFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
             MessageType = EndPointName;
-            PortNumber = AuthenticationString.Substring(12, AuthenticationString.IndexOf("</PortNumber>") - 12);
-            CertificatePath = LogPath.Substring(17, LogPath.IndexOf("</CertificatePath>") - 17);
-            CertificatePassword = RequestType.Substring(10, RequestType.IndexOf("</Password>") - 10);
-            Seperator = HeaderName.Substring(11, HeaderName.IndexOf("</Seperator>") - 11);
             try
             {
                 bool timestampfileexists = false;
@@ -100,6 +96,10 @@ namespace Clouds
                     StopNotification(ComponentName);
                     return false;
                 }
+                PortNumber = AuthenticationString.Substring(12, AuthenticationString.IndexOf("</PortNumber>") - 12);
+                CertificatePath = LogPath.Substring(17, LogPath.IndexOf("</CertificatePath>") - 17);
+                CertificatePassword = RequestType.Substring(10, RequestType.IndexOf("</Password>") - 10);
+                Seperator = HeaderName.Substring(11, HeaderName.IndexOf("</Seperator>") - 11);
                 GetAllColumnList();
                 year = DateTime.Now.Year.ToString();
                 try

@@ -125,6 +125,20 @@ namespace Clouds.Tests
             Assert.StartsWith("<Who>admin</Who>", record);
         }
 
+        [Fact]
+        public void TcpStartAuditReportsAnEmptyAuthenticationString()
+        {
+            string outFolder = Shared.NewOutputFolder();
+            IConnector connector = NewConnector(typeof(TCP), outFolder);
+            connector.AuthenticationString = "";
+            string notified = null;
+            connector.StopNotification += name => notified = name;
+
+            Assert.False(connector.StartAudit(outFolder));
+            Assert.Equal("Error: Got Null Authentication String", connector.ErrorString);
+            Assert.Equal(connector.ComponentName, notified);
+        }
+
         // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
         [Theory]
         [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
