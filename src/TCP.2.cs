@@ -32,9 +32,12 @@ namespace Clouds
                         FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
                         jsonObject.Load(FinalMessageToBeWritten);
                         jsonObject.EmitCompact = false;
-                        // A new tick-named folder is built for every event. The write below relies
-                        // on the catch to create that folder when it does not exist yet.
-                        m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+                        // A new tick-named folder is named when there is no current one. The write
+                        // below relies on the catch to create that folder when it does not exist yet.
+                        if (!Directory.Exists(m_TempFolderPath))
+                        {
+                            m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+                        }
                         string tempfilepath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                         string path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                         try
@@ -110,13 +113,13 @@ namespace Clouds
                     foreach (string Message in AllLines)
                     {
                         string MessageWithColumnHeader = ParseJsonOutputMessageWithColumnName(Message);
-                        // An empty result means the column names could not be added. The fields
-                        // are then not re-parsed, and the values from the previous line are
-                        // written again.
+                        // An empty result means the column names could not be added, and the line
+                        // is skipped.
                         if (MessageWithColumnHeader != "")
                         {
                             ParseJsonOutPutMessage(MessageWithColumnHeader, Message);
                         }
+                        else continue;
                         FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
                         jsonObject.Load(FinalMessageToBeWritten);
                         jsonObject.EmitCompact = false;

@@ -139,6 +139,31 @@ namespace Clouds.Tests
             Assert.Equal(connector.ComponentName, notified);
         }
 
+        // ParseLogsFiles writes the lines of Logs/*.txt into the current batch folder, and skips a line that gets no column names.
+        [Theory]
+        [InlineData("With Column", "<134>Mar 4 10:00:00 srv1 user=admin", "<134>Mar 4 10:00:01 srv1 user=bob", 2)]
+        [InlineData("Without Column", "<134>Mar-4 10:00:00 srv1 admin=login", "hello", 1)]
+        public void TcpParseLogsFilesWritesIntoOneBatch(string messageType, string first, string second, int records)
+        {
+            string outFolder = Shared.NewOutputFolder();
+            string parent = Path.GetDirectoryName(Path.GetDirectoryName(outFolder));
+            File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), "Generic\n");
+            File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Month", "Day", "Time", "User", "Action" });
+            Directory.CreateDirectory(Path.Combine(parent, "Logs"));
+            File.WriteAllLines(Path.Combine(parent, "Logs", "a.txt"), new[] { first, second });
+            IConnector connector = NewConnector(typeof(TCP), outFolder);
+            connector.EndPointName = messageType;
+            connector.StopNotification += name => { };
+            connector.StartAudit(outFolder);
+            Directory.CreateDirectory(Path.Combine(outFolder, "batch"));
+            typeof(TCP).GetField("m_TempFolderPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, outFolder + "\\batch");
+
+            ((TCP)connector).ParseLogsFiles();
+
+            Assert.Single(Directory.GetDirectories(outFolder));
+            Assert.Equal(records, Directory.GetFiles(Path.Combine(outFolder, "batch"), "Sysazo_*.json").Length);
+        }
+
         // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
         [Theory]
         [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
