@@ -212,7 +212,7 @@ namespace Clouds
                         node2 = node2.Replace("\"", "");
                     }
                     // With no usable header date, severity is derived again from the first token's
-                    // priority prefix, or set to Medium.
+                    // priority prefix, or set to Medium when none was read above.
                     if (!isDateTimeAvailable)
                     {
                         if (words[0].Contains("<"))
@@ -227,7 +227,7 @@ namespace Clouds
                             node9 = GetSeverity(int.Parse(substr));
                             words[0] = words[0].Substring(wordIndex + 1);
                         }
-                        else
+                        else if (node9 == "")
                         {
                             node9 = "Medium";
                         }
@@ -562,7 +562,7 @@ namespace Clouds
                         node2 = node2.Replace("\"", "");
                     }
                     // With no usable header date, severity is derived again from the first token,
-                    // or set to Medium.
+                    // or set to Medium when none was read above.
                     if (!isDateTimeAvailable)
                     {
                         if (words[0].Contains("<"))
@@ -577,7 +577,7 @@ namespace Clouds
                             node9 = GetSeverity(int.Parse(substr));
                             words[0] = words[0].Substring(wordIndex + 1);
                         }
-                        else
+                        else if (node9 == "")
                         {
                             node9 = "Medium";
                         }

@@ -164,6 +164,16 @@ namespace Clouds.Tests
             Assert.Equal(records, Directory.GetFiles(Path.Combine(outFolder, "batch"), "Sysazo_*.json").Length);
         }
 
+        // A priority prefix keeps its severity when the header that follows is not a date (RFC 5424: "<9>1 2026-...").
+        [Theory]
+        [InlineData("Cohesity", "<9>1 2026-12-13T10:00:00Z cohesity-node1 iris_exec - - - cluster_audit: {\"User\" : \"admin\", \"Action\" : \"Create\"}")]
+        [InlineData("Endpoint Protector", "<9>1 2026-12-13T10:00:00Z epp-server EndpointProtector - - - [Log ID] 4711, [User] jdoe, [Event] File Copy")]
+        public void TcpSeverityComesFromThePriorityPrefix(string device, string line)
+        {
+            string record = Assert.Single(Process(typeof(TCP), device, new[] { "N/A", "Timestamp", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, line));
+            Assert.EndsWith("<Severity>High</Severity>", record);
+        }
+
         // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
         [Theory]
         [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
