@@ -509,11 +509,12 @@ namespace Clouds
 
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (ItemInWho != "hostname" && message.Contains(ItemInWho))
                     {
                         // The key is wrapped in brackets in the setting itself, so the change
                         // persists for later lines. From then on, the presence test above looks
-                        // for the bracketed form.
+                        // for the bracketed form. The hostname keyword is no bracketed key and
+                        // skips this lookup.
                         if (!ItemInWho.Contains("["))
                         {
                             ItemInWho = "[" + ItemInWho+ "]";
@@ -587,7 +588,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
                     {
                         if (!IteminWhat.Contains("["))
                         {
@@ -619,7 +620,7 @@ namespace Clouds
 
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
                     {
                         // The bracket wrapping and first-segment lookup follow the same rules as
                         // Who. The same applies to From, Operation, Object Name and Object Type
@@ -647,7 +648,7 @@ namespace Clouds
 
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
                     {
                         if (!IteminFrom.Contains("["))
                         {
@@ -671,7 +672,7 @@ namespace Clouds
 
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
                     {
                         if (!IteminOperation.Contains("["))
                         {
@@ -694,7 +695,7 @@ namespace Clouds
                 }
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
                     {
                         if (!IteminObjectName.Contains("["))
                         {
@@ -717,7 +718,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
                     {
                         if (!ItmeinObjectType.Contains("["))
                         {

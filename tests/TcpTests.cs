@@ -174,6 +174,14 @@ namespace Clouds.Tests
             Assert.EndsWith("<Severity>High</Severity>", record);
         }
 
+        [Fact]
+        public void TcpEndpointProtectorWhoCanBeTheHostName()
+        {
+            string record = Assert.Single(Process(typeof(TCP), "Endpoint Protector", new[] { "hostname", "Timestamp", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" },
+                "<12>Mar  4 10:00:00 epp-server EndpointProtector: [Log ID] 4711, [Client hostname] PC01, [User] jdoe, [Event] File Copy"));
+            Assert.StartsWith("<Who>epp-server</Who>\n<When>" + DateTime.Now.Year + "-03-4 10:00:00</When>", record);
+        }
+
         // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
         [Theory]
         [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
