@@ -214,11 +214,10 @@ namespace Clouds
 
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (message1.Contains(ItemInWho))
                     {
-                        // Array.IndexOf needs a split token equal to the label, while Contains
-                        // only needs the label somewhere in the text. The value is taken as the
-                        // token right after the label.
+                        // The label has to be a split token of its own, as Array.IndexOf needs. The
+                        // value is taken as the token right after the label.
                         int index = Array.IndexOf(message1, ItemInWho);
                         node1 = message1[index + 1];
 
@@ -240,7 +239,7 @@ namespace Clouds
                                 string tempMessage1 = newstring;
                                 tempMessage1 = tempMessage1.Replace("\0", "");
 
-                                if (tempMessage1.Contains(node1))
+                                if (node1 != "" && tempMessage1.Contains(node1))
                                 {
                                     string FinalRequiredMessage = tempMessage1;
                                     serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
@@ -263,7 +262,7 @@ namespace Clouds
                                     string tempMessage1 = newstring;
                                     tempMessage1 = tempMessage1.Replace("\0", "");
 
-                                    if (tempMessage1.Contains(node1))
+                                    if (node1 != "" && tempMessage1.Contains(node1))
                                     {
                                         string FinalRequiredMessage = tempMessage1;
                                         serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
@@ -303,7 +302,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message1.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(message1, IteminWhat);
                         node3 = message1[index + 1];
@@ -321,7 +320,7 @@ namespace Clouds
 
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message1.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(message1, IteminWhere);
                         node4 = message1[index + 1];
@@ -329,7 +328,7 @@ namespace Clouds
                 }
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message1.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(message1, IteminFrom);
                         node5 = message1[index + 1];
@@ -338,7 +337,7 @@ namespace Clouds
 
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message1.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(message1, IteminOperation);
                         node6 = message1[index + 1];
@@ -357,7 +356,7 @@ namespace Clouds
 
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message1.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(message1, IteminObjectName);
                         node7 = message1[index + 1];
@@ -365,7 +364,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message1.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(message1, ItmeinObjectType);
                         node8 = message1[index + 1];

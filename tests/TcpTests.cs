@@ -182,6 +182,16 @@ namespace Clouds.Tests
             Assert.StartsWith("<Who>epp-server</Who>\n<When>" + DateTime.Now.Year + "-03-4 10:00:00</When>", record);
         }
 
+        // A Who key that is no token of the line (only part of one, or absent) gives no user.
+        [Theory]
+        [InlineData("Generic", "<134>Mar 4 10:00:00 srv1 username=bob action=login")]
+        [InlineData("Dell EMC Isilon", "isilon 2026-12-13 12:00:00 op=OPEN")]
+        public void TcpWhoNeedsItsKeyAsAToken(string device, string line)
+        {
+            string record = Assert.Single(Process(typeof(TCP), device, new[] { "user", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, line));
+            Assert.StartsWith("<Who></Who>", record);
+        }
+
         // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
         [Theory]
         [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
