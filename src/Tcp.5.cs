@@ -156,11 +156,10 @@ namespace Clouds
 
                 if (ItemInWho != "N/A")
                 {
-                    // The presence test is a substring match on the whole line, but IndexOf needs
-                    // an exact token. If the key only appears inside a longer token, index is -1
-                    // and words2[1] is taken. If the key is too close to the end, the index runs
-                    // past the array and the outer catch ends parsing.
-                    if (message.Contains(ItemInWho))
+                    // The presence test is on the tokens, as IndexOf needs an exact token. If the
+                    // key is too close to the end, the index runs past the array and the outer
+                    // catch ends parsing.
+                    if (words2.Contains(ItemInWho))
                     {
                         int index = Array.IndexOf(words2, ItemInWho);
                         node1 = words2[index + 2];
@@ -198,7 +197,7 @@ namespace Clouds
                         node2 = words2[0];
 
                     }
-                    if (message.Contains(IteminWhen))
+                    if (words2.Contains(IteminWhen))
                     {
                         int index = Array.IndexOf(words2, IteminWhen);
                         node2 = words2[index + 2];
@@ -237,7 +236,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (words2.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(words2, IteminWhat);
                         node3 = words2[index + 2];
@@ -273,7 +272,7 @@ namespace Clouds
 
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (words2.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(words2, IteminWhere);
                         node4 = words2[index + 2];
@@ -302,7 +301,7 @@ namespace Clouds
 
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (words2.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(words2, IteminFrom);
                         node5 = words2[index + 2];
@@ -331,7 +330,7 @@ namespace Clouds
 
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (words2.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(words2, IteminOperation);
                         node6 = words2[index + 2];
@@ -359,7 +358,7 @@ namespace Clouds
                 }
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (words2.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(words2, IteminObjectName);
                         node7 = words2[index + 2];
@@ -387,7 +386,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (words2.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(words2, ItmeinObjectType);
                         node8 = words2[index + 2];
@@ -548,7 +547,7 @@ namespace Clouds
                     }
                     // Unlike the other fields, When uses the exact-token lookup two positions
                     // after the key, like the backup-cluster parser.
-                    if (message.Contains(IteminWhen))
+                    if (words2.Contains(IteminWhen))
                     {
                         int index = Array.IndexOf(words2, IteminWhen);
                         node2 = words2[index + 2];

@@ -186,6 +186,7 @@ namespace Clouds.Tests
         [Theory]
         [InlineData("Generic", "<134>Mar 4 10:00:00 srv1 username=bob action=login")]
         [InlineData("Dell EMC Isilon", "isilon 2026-12-13 12:00:00 op=OPEN")]
+        [InlineData("Cohesity", "<134>Mar  4 10:00:00 cohesity-node1 iris_exec[1234]: cluster_audit: {\"username\" : \"admin\", \"Action\" : \"Create\"}")]
         public void TcpWhoNeedsItsKeyAsAToken(string device, string line)
         {
             string record = Assert.Single(Process(typeof(TCP), device, new[] { "user", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, line));
