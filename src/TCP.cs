@@ -146,7 +146,7 @@ namespace Clouds
                         Chilkat.Socket incomingSocket = listenSocket.AcceptNextConnection(20000);
                         if (incomingSocket != null)
                         {
-                            // Accept connections nonstop and create a new thread to
+                            // Accept connections until StopAudit and create a new thread to
                             // handle each incoming connection.
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                             Thread newThread = new Thread(Processsocket);
