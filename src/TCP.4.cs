@@ -489,12 +489,12 @@ namespace Clouds
                     if (s1.Contains("\"")) { s1 = s1.Replace("\"", ""); }
                     // This parse only tests whether tokens 0 and 1 form a date. Its result is not
                     // used. On failure, control goes to the catch below.
-                    DateTime dTime = DateTime.Parse(s1);
+                    DateTime dTime = DateTime.Parse(s1, System.Globalization.CultureInfo.InvariantCulture);
                     if (totalLogmessage[0].Contains("\"")) { totalLogmessage[0] = totalLogmessage[0].Replace("\"", ""); }
-                    // Month abbreviations come from the current culture, while the token is
-                    // title-cased with en-US rules. "JUL" becomes "Jul" and matches only if the
-                    // current culture uses the same abbreviation.
-                    string[] monthNames = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    // Syslog month names are English, so the date check above and the month
+                    // abbreviations here use the invariant culture, whatever the server's culture
+                    // is. The token is title-cased with en-US rules: "JUL" becomes "Jul".
+                    string[] monthNames = System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames;
                     System.Globalization.TextInfo textInfo = new System.Globalization.CultureInfo("en-US", false).TextInfo;
                     string TitleCaseStr = textInfo.ToTitleCase(totalLogmessage[0].ToLower());
                     // No match gives IndexOf -1, so monthIndex is 0. The pattern "0#" always pads

@@ -57,16 +57,17 @@ namespace Clouds
                     // Parse throws when the first two tokens do not read as a date. That sends
                     // control to the catch below, where the hostname comes from words[1] and no
                     // header timestamp is used.
-                    DateTime d = DateTime.Parse(dt);
+                    DateTime d = DateTime.Parse(dt, CultureInfo.InvariantCulture);
                     if (words[0].Contains("\""))
                     {
                         words[0] = words[0].Replace("\"", "");
                     }
-                    // Month names come from the current culture while title casing uses en-US.
-                    // "OCT" becomes "Oct", which under an English culture is index 9, so j is 10
-                    // and month is "10". A name that is not found gives index -1, so j is 0 and
-                    // month is "00".
-                    string[] monthNameArray = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    // Syslog month names are English, so the date check above and the month names
+                    // here use the invariant culture, whatever the server's culture is. Title
+                    // casing uses en-US: "OCT" becomes "Oct", which is index 9, so j is 10 and
+                    // month is "10". A name that is not found gives index -1, so j is 0 and month
+                    // is "00".
+                    string[] monthNameArray = CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames;
                     TextInfo ti = new CultureInfo("en-US", false).TextInfo;
                     string str = ti.ToTitleCase(words[0].ToLower());
                     int j = Array.IndexOf(monthNameArray, str) + 1;
@@ -465,16 +466,16 @@ namespace Clouds
                     }
                     // Parse throws when the first two tokens do not form a date, and the catch
                     // then takes words[1] instead.
-                    DateTime d = DateTime.Parse(dt);
+                    DateTime d = DateTime.Parse(dt, CultureInfo.InvariantCulture);
                     if (words[0].Contains("\""))
                     {
                         words[0] = words[0].Replace("\"", "");
                     }
-                    string[] monthNameArray = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    string[] monthNameArray = CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames;
                     TextInfo ti = new CultureInfo("en-US", false).TextInfo;
                     string str = ti.ToTitleCase(words[0].ToLower());
-                    // A month name not found in the current culture's abbreviations gives "00".
-                    // For example, "Oct" in an English culture gives "10".
+                    // Syslog month names are English, read in the invariant culture whatever the
+                    // server's culture is; one not found gives "00". For example, "Oct" gives "10".
                     int j = Array.IndexOf(monthNameArray, str) + 1;
                     string month = j.ToString("0#");
                     dateTime = year + "-" + month + "-" + words[1] + " " + words[2];

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -229,6 +230,26 @@ namespace Clouds.Tests
         {
             string record = Assert.Single(Process(typeof(TCP), device, new[] { "user", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, line));
             Assert.StartsWith("<Who></Who>", record);
+        }
+
+        // The syslog header's English month is read whatever the server's culture.
+        [Theory]
+        [InlineData("Cohesity", "<134>Mar  4 10:00:00 cohesity-node1 iris_exec[1234]: cluster_audit: {\"User\" : \"admin\"}")]
+        [InlineData("Endpoint Protector", "<12>Mar  4 10:00:00 epp-server EndpointProtector: [Log ID] 4711, [User] jdoe")]
+        [InlineData("QNAP Turbo NAS", "<14>Mar  4 10:00:00 NAS01 qulogd[1234]: conn log: Users: admin, Source IP: 10.0.0.5, Action: Write")]
+        public void TcpHeaderDateInAnyCulture(string device, string line)
+        {
+            CultureInfo culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string record = Assert.Single(Process(typeof(TCP), device, new[] { "N/A", device == "QNAP Turbo NAS" ? "datetime" : "Timestamp", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, line));
+                Assert.Contains("<When>" + DateTime.Now.Year + "-03-4 10:00:00</When>", record);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
         }
 
         // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
