@@ -122,9 +122,13 @@ namespace Clouds
                 {
                     string subString = "Description :";
                     int indexOfX = message.IndexOf(subString, 0) + subString.Length;
-                    // The description stops at the first comma after the label. With no later
-                    // comma, Substring throws and the rest of the line is not mapped.
+                    // The description stops at the first comma after the label, or runs to the end
+                    // of the message when it is the last field.
                     int indexOfY = message.IndexOf(",", indexOfX + 1);
+                    if (indexOfY == -1)
+                    {
+                        indexOfY = message.Length;
+                    }
                     jsonDescription = message.Substring(indexOfX, indexOfY - indexOfX);
                     if (jsonDescription.Contains("\""))
                     {

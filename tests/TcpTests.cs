@@ -252,6 +252,14 @@ namespace Clouds.Tests
             }
         }
 
+        [Fact]
+        public void TcpCohesityDescriptionCanBeTheLastField()
+        {
+            string record = Assert.Single(Process(typeof(TCP), "Cohesity", new[] { "N/A", "N/A", "Description", "N/A", "N/A", "N/A", "N/A", "N/A" },
+                "<134>Mar 5 10:00:00 cohesity1 Description : Login done"));
+            Assert.Contains("<What>Login done</What>", record);
+        }
+
         // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
         [Theory]
         [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
