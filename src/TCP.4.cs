@@ -701,9 +701,9 @@ namespace Clouds
                             a = a.Remove(0, 1);
                             node9 = GetSeverity(int.Parse(a));
                             // Without a date layout, the priority prefix is cut from node2 as
-                            // well when node2 holds that token, using the '>' position found in
-                            // the quote-free token. For "<14>test", node2 becomes "test".
-                            if (node2 != "") { node2 = node2.Remove(0, ind + 1); }
+                            // well when node2 holds that token (datetime), using the '>' position
+                            // found in the quote-free token. For "<14>test", node2 becomes "test".
+                            if (IteminWhen == "datetime") { node2 = node2.Remove(0, ind + 1); }
                             totalLogMsg[0] = totalLogMsg[0].Substring(ind + 1);
                         }
                         else
