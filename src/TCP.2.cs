@@ -32,9 +32,12 @@ namespace Clouds
                         FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
                         jsonObject.Load(FinalMessageToBeWritten);
                         jsonObject.EmitCompact = false;
-                        // A new tick-named folder is built for every event. The write below relies
-                        // on the catch to create that folder when it does not exist yet.
-                        m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+                        // A new tick-named folder is named when there is no current one. The write
+                        // below relies on the catch to create that folder when it does not exist yet.
+                        if (!Directory.Exists(m_TempFolderPath))
+                        {
+                            m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+                        }
                         string tempfilepath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                         string path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                         try
@@ -110,13 +113,13 @@ namespace Clouds
                     foreach (string Message in AllLines)
                     {
                         string MessageWithColumnHeader = ParseJsonOutputMessageWithColumnName(Message);
-                        // An empty result means the column names could not be added. The fields
-                        // are then not re-parsed, and the values from the previous line are
-                        // written again.
+                        // An empty result means the column names could not be added, and the line
+                        // is skipped.
                         if (MessageWithColumnHeader != "")
                         {
                             ParseJsonOutPutMessage(MessageWithColumnHeader, Message);
                         }
+                        else continue;
                         FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
                         jsonObject.Load(FinalMessageToBeWritten);
                         jsonObject.EmitCompact = false;
@@ -211,11 +214,10 @@ namespace Clouds
 
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (message1.Contains(ItemInWho))
                     {
-                        // Array.IndexOf needs a split token equal to the label, while Contains
-                        // only needs the label somewhere in the text. The value is taken as the
-                        // token right after the label.
+                        // The label has to be a split token of its own, as Array.IndexOf needs. The
+                        // value is taken as the token right after the label.
                         int index = Array.IndexOf(message1, ItemInWho);
                         node1 = message1[index + 1];
 
@@ -237,7 +239,7 @@ namespace Clouds
                                 string tempMessage1 = newstring;
                                 tempMessage1 = tempMessage1.Replace("\0", "");
 
-                                if (tempMessage1.Contains(node1))
+                                if (node1 != "" && tempMessage1.Contains(node1))
                                 {
                                     string FinalRequiredMessage = tempMessage1;
                                     serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
@@ -260,7 +262,7 @@ namespace Clouds
                                     string tempMessage1 = newstring;
                                     tempMessage1 = tempMessage1.Replace("\0", "");
 
-                                    if (tempMessage1.Contains(node1))
+                                    if (node1 != "" && tempMessage1.Contains(node1))
                                     {
                                         string FinalRequiredMessage = tempMessage1;
                                         serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
@@ -300,7 +302,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message1.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(message1, IteminWhat);
                         node3 = message1[index + 1];
@@ -318,7 +320,7 @@ namespace Clouds
 
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message1.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(message1, IteminWhere);
                         node4 = message1[index + 1];
@@ -326,7 +328,7 @@ namespace Clouds
                 }
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message1.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(message1, IteminFrom);
                         node5 = message1[index + 1];
@@ -335,7 +337,7 @@ namespace Clouds
 
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message1.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(message1, IteminOperation);
                         node6 = message1[index + 1];
@@ -354,7 +356,7 @@ namespace Clouds
 
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message1.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(message1, IteminObjectName);
                         node7 = message1[index + 1];
@@ -362,7 +364,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message1.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(message1, ItmeinObjectType);
                         node8 = message1[index + 1];

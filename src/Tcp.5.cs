@@ -57,16 +57,17 @@ namespace Clouds
                     // Parse throws when the first two tokens do not read as a date. That sends
                     // control to the catch below, where the hostname comes from words[1] and no
                     // header timestamp is used.
-                    DateTime d = DateTime.Parse(dt);
+                    DateTime d = DateTime.Parse(dt, CultureInfo.InvariantCulture);
                     if (words[0].Contains("\""))
                     {
                         words[0] = words[0].Replace("\"", "");
                     }
-                    // Month names come from the current culture while title casing uses en-US.
-                    // "OCT" becomes "Oct", which under an English culture is index 9, so j is 10
-                    // and month is "10". A name that is not found gives index -1, so j is 0 and
-                    // month is "00".
-                    string[] monthNameArray = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    // Syslog month names are English, so the date check above and the month names
+                    // here use the invariant culture, whatever the server's culture is. Title
+                    // casing uses en-US: "OCT" becomes "Oct", which is index 9, so j is 10 and
+                    // month is "10". A name that is not found gives index -1, so j is 0 and month
+                    // is "00".
+                    string[] monthNameArray = CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames;
                     TextInfo ti = new CultureInfo("en-US", false).TextInfo;
                     string str = ti.ToTitleCase(words[0].ToLower());
                     int j = Array.IndexOf(monthNameArray, str) + 1;
@@ -121,9 +122,13 @@ namespace Clouds
                 {
                     string subString = "Description :";
                     int indexOfX = message.IndexOf(subString, 0) + subString.Length;
-                    // The description stops at the first comma after the label. With no later
-                    // comma, Substring throws and the rest of the line is not mapped.
+                    // The description stops at the first comma after the label, or runs to the end
+                    // of the message when it is the last field.
                     int indexOfY = message.IndexOf(",", indexOfX + 1);
+                    if (indexOfY == -1)
+                    {
+                        indexOfY = message.Length;
+                    }
                     jsonDescription = message.Substring(indexOfX, indexOfY - indexOfX);
                     if (jsonDescription.Contains("\""))
                     {
@@ -156,11 +161,10 @@ namespace Clouds
 
                 if (ItemInWho != "N/A")
                 {
-                    // The presence test is a substring match on the whole line, but IndexOf needs
-                    // an exact token. If the key only appears inside a longer token, index is -1
-                    // and words2[1] is taken. If the key is too close to the end, the index runs
-                    // past the array and the outer catch ends parsing.
-                    if (message.Contains(ItemInWho))
+                    // The presence test is on the tokens, as IndexOf needs an exact token. If the
+                    // key is too close to the end, the index runs past the array and the outer
+                    // catch ends parsing.
+                    if (words2.Contains(ItemInWho))
                     {
                         int index = Array.IndexOf(words2, ItemInWho);
                         node1 = words2[index + 2];
@@ -198,7 +202,7 @@ namespace Clouds
                         node2 = words2[0];
 
                     }
-                    if (message.Contains(IteminWhen))
+                    if (words2.Contains(IteminWhen))
                     {
                         int index = Array.IndexOf(words2, IteminWhen);
                         node2 = words2[index + 2];
@@ -212,7 +216,7 @@ namespace Clouds
                         node2 = node2.Replace("\"", "");
                     }
                     // With no usable header date, severity is derived again from the first token's
-                    // priority prefix, or set to Medium.
+                    // priority prefix, or set to Medium when none was read above.
                     if (!isDateTimeAvailable)
                     {
                         if (words[0].Contains("<"))
@@ -227,7 +231,7 @@ namespace Clouds
                             node9 = GetSeverity(int.Parse(substr));
                             words[0] = words[0].Substring(wordIndex + 1);
                         }
-                        else
+                        else if (node9 == "")
                         {
                             node9 = "Medium";
                         }
@@ -237,7 +241,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (words2.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(words2, IteminWhat);
                         node3 = words2[index + 2];
@@ -273,7 +277,7 @@ namespace Clouds
 
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (words2.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(words2, IteminWhere);
                         node4 = words2[index + 2];
@@ -302,7 +306,7 @@ namespace Clouds
 
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (words2.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(words2, IteminFrom);
                         node5 = words2[index + 2];
@@ -331,7 +335,7 @@ namespace Clouds
 
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (words2.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(words2, IteminOperation);
                         node6 = words2[index + 2];
@@ -359,7 +363,7 @@ namespace Clouds
                 }
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (words2.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(words2, IteminObjectName);
                         node7 = words2[index + 2];
@@ -387,7 +391,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (words2.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(words2, ItmeinObjectType);
                         node8 = words2[index + 2];
@@ -466,16 +470,16 @@ namespace Clouds
                     }
                     // Parse throws when the first two tokens do not form a date, and the catch
                     // then takes words[1] instead.
-                    DateTime d = DateTime.Parse(dt);
+                    DateTime d = DateTime.Parse(dt, CultureInfo.InvariantCulture);
                     if (words[0].Contains("\""))
                     {
                         words[0] = words[0].Replace("\"", "");
                     }
-                    string[] monthNameArray = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    string[] monthNameArray = CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames;
                     TextInfo ti = new CultureInfo("en-US", false).TextInfo;
                     string str = ti.ToTitleCase(words[0].ToLower());
-                    // A month name not found in the current culture's abbreviations gives "00".
-                    // For example, "Oct" in an English culture gives "10".
+                    // Syslog month names are English, read in the invariant culture whatever the
+                    // server's culture is; one not found gives "00". For example, "Oct" gives "10".
                     int j = Array.IndexOf(monthNameArray, str) + 1;
                     string month = j.ToString("0#");
                     dateTime = year + "-" + month + "-" + words[1] + " " + words[2];
@@ -509,11 +513,12 @@ namespace Clouds
 
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (ItemInWho != "hostname" && message.Contains(ItemInWho))
                     {
                         // The key is wrapped in brackets in the setting itself, so the change
                         // persists for later lines. From then on, the presence test above looks
-                        // for the bracketed form.
+                        // for the bracketed form. The hostname keyword is no bracketed key and
+                        // skips this lookup.
                         if (!ItemInWho.Contains("["))
                         {
                             ItemInWho = "[" + ItemInWho+ "]";
@@ -547,7 +552,7 @@ namespace Clouds
                     }
                     // Unlike the other fields, When uses the exact-token lookup two positions
                     // after the key, like the backup-cluster parser.
-                    if (message.Contains(IteminWhen))
+                    if (words2.Contains(IteminWhen))
                     {
                         int index = Array.IndexOf(words2, IteminWhen);
                         node2 = words2[index + 2];
@@ -562,7 +567,7 @@ namespace Clouds
                         node2 = node2.Replace("\"", "");
                     }
                     // With no usable header date, severity is derived again from the first token,
-                    // or set to Medium.
+                    // or set to Medium when none was read above.
                     if (!isDateTimeAvailable)
                     {
                         if (words[0].Contains("<"))
@@ -577,7 +582,7 @@ namespace Clouds
                             node9 = GetSeverity(int.Parse(substr));
                             words[0] = words[0].Substring(wordIndex + 1);
                         }
-                        else
+                        else if (node9 == "")
                         {
                             node9 = "Medium";
                         }
@@ -587,7 +592,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
                     {
                         if (!IteminWhat.Contains("["))
                         {
@@ -619,7 +624,7 @@ namespace Clouds
 
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
                     {
                         // The bracket wrapping and first-segment lookup follow the same rules as
                         // Who. The same applies to From, Operation, Object Name and Object Type
@@ -647,7 +652,7 @@ namespace Clouds
 
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
                     {
                         if (!IteminFrom.Contains("["))
                         {
@@ -671,7 +676,7 @@ namespace Clouds
 
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
                     {
                         if (!IteminOperation.Contains("["))
                         {
@@ -694,7 +699,7 @@ namespace Clouds
                 }
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
                     {
                         if (!IteminObjectName.Contains("["))
                         {
@@ -717,7 +722,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
                     {
                         if (!ItmeinObjectType.Contains("["))
                         {
