@@ -311,7 +311,8 @@ namespace Clouds
 
                 //Load certificate 
                 Chilkat.CertStore certificateStore = new Chilkat.CertStore();
-                success = certificateStore.LoadPfxFile(CertificatePath, Password);
+                // The listener is a TLS server with the first certificate of the PFX file.
+                success = certificateStore.LoadPfxFile(CertificatePath, Password) && listenSocket.InitSslServer(certificateStore.GetCertificate(0));
                 if (success != true)
                 {
                     ErrorString = "Password is incorrect.";

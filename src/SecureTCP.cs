@@ -180,8 +180,10 @@ namespace Clouds
                     Chilkat.Socket listenSocket = new Chilkat.Socket();
 
                     Int32 port = Convert.ToInt32(PortNumber);
-                    // Binds the configured port with a backlog of 25 pending connections.
-                    success = listenSocket.BindAndListen(port, 25);
+                    // The first certificate of the PFX file makes the listener a TLS server, so every
+                    // accepted connection is encrypted. It then binds the configured port with a
+                    // backlog of 25 pending connections.
+                    success = listenSocket.InitSslServer(cs.GetCertificate(0)) && listenSocket.BindAndListen(port, 25);
                     if (success != true)
                     {
                         return false;

@@ -109,13 +109,15 @@ namespace Chilkat
         }
     }
 
-    /// <summary>A TCP socket (client, accepted connection or listener), with TLS for Connect.</summary>
+    /// <summary>A TCP socket (client, accepted connection or listener), with TLS for Connect and for a listener
+    /// given a server certificate.</summary>
     public class Socket
     {
         private TcpListener m_listener;
         private TcpClient m_client;
         private Stream m_stream;
         private bool m_bConnected;
+        private X509Certificate2 m_serverCert;
 
         public int MaxReadIdleMs { get; set; }
         public int MaxSendIdleMs { get; set; }
@@ -143,7 +145,19 @@ namespace Chilkat
             return LastMethodSuccess;
         }
 
-        /// <summary>The next connection, or null when none comes within maxWaitMs.</summary>
+        /// <summary>Makes this listener a TLS server: each accepted connection does the server handshake with cert,
+        /// which must hold its private key.</summary>
+        public bool InitSslServer(Cert cert)
+        {
+            m_serverCert = cert == null ? null : cert.Certificate;
+            LastMethodSuccess = m_serverCert != null && m_serverCert.HasPrivateKey;
+            return LastMethodSuccess;
+        }
+
+        /// <summary>
+        /// The next connection, or null when none comes within maxWaitMs. After InitSslServer, also null when the
+        /// TLS handshake fails or does not end within maxWaitMs.
+        /// </summary>
         public Socket AcceptNextConnection(int maxWaitMs)
         {
             LastMethodSuccess = m_listener != null && m_listener.Server.Poll(maxWaitMs * 1000, SelectMode.SelectRead);
@@ -151,8 +165,26 @@ namespace Chilkat
             {
                 return null;
             }
+            TcpClient client = m_listener.AcceptTcpClient();
+            SslStream tls = null;
+            if (m_serverCert != null)
+            {
+                try
+                {
+                    client.ReceiveTimeout = maxWaitMs;
+                    tls = new SslStream(client.GetStream());
+                    tls.AuthenticateAsServer(m_serverCert);
+                    client.ReceiveTimeout = 0;
+                }
+                catch (Exception)
+                {
+                    client.Close();
+                    LastMethodSuccess = false;
+                    return null;
+                }
+            }
             Socket accepted = new Socket();
-            accepted.Attach(m_listener.AcceptTcpClient(), null);
+            accepted.Attach(client, tls);
             return accepted;
         }
 
@@ -249,10 +281,22 @@ namespace Chilkat
         }
     }
 
+    /// <summary>A certificate, with its private key when it came from a PFX file.</summary>
+    public class Cert
+    {
+        internal X509Certificate2 Certificate { get; set; }
+    }
+
     /// <summary>A certificate store that holds what a PFX file holds.</summary>
     public class CertStore
     {
         private X509Certificate2Collection m_certs = new X509Certificate2Collection();
+
+        /// <summary>The certificate at index (0 is the first in the file), or null.</summary>
+        public Cert GetCertificate(int index)
+        {
+            return index >= 0 && index < m_certs.Count ? new Cert { Certificate = m_certs[index] } : null;
+        }
 
         public bool LoadPfxFile(string pfxPath, string password)
         {
