@@ -53,6 +53,7 @@ namespace Clouds
         public System.Boolean StartAudit(System.String outFolderPath)
         {
             this.ErrorString = "Error: Unknown";
+            m_bContinueAudit = true;
             // Drops the last 7 characters of the output path to get the parent folder, so a
             // 20-character path keeps its first 13. The timestamp file, DeviceName.dat and
             // UserDetails.txt are all read from that folder.
@@ -188,7 +189,8 @@ namespace Clouds
                     {
                         return false;
                     }
-                    while (true)
+                    // Runs until StopAudit clears m_bContinueAudit, which is read after each wait.
+                    while (m_bContinueAudit)
                     {
                         // Waits up to 20000 ms. A null result means no client arrived in that
                         // time, and the loop simply waits again.
@@ -205,6 +207,7 @@ namespace Clouds
                             t1.Start(connectedSocket);
                         }
                     }
+                    listenSocket.Close(100);
 
                 }
                 catch (Exception e2)
