@@ -515,7 +515,7 @@ namespace Clouds
                                     if (strDeviceName == "FortiNet")
                                     {
                                         //Considering only event viewer for FortiNet
-                                        if(item.Contains(" type=\"event\" ") && !strMsg.Contains("msg=\"Performance statistics:"))
+                                        if(item.Contains(" type=\"event\" ") && !item.Contains("msg=\"Performance statistics:"))
                                             ParseJsonOutPutMessageForFortiNetDevice(item, item);
                                         else continue;
                                     }
@@ -525,10 +525,8 @@ namespace Clouds
                                         bool success = containsWords(item, filterstring);
                                         if (!success)
                                         {
-                                            // The model check looks at the whole received message,
-                                            // not at the single line.
-                                            if (strMsg.Contains("device_name=\"XG210\"") ||strMsg.Contains("device_name=\"XG430\"") ||
-                                                strMsg.Contains("device_name=\"XG230\""))
+                                            if (item.Contains("device_name=\"XG210\"") ||item.Contains("device_name=\"XG430\"") ||
+                                                item.Contains("device_name=\"XG230\""))
                                             {
                                                 ParseJsonOutPutMessageForSophosXGDevice(item, item);
                                             }

@@ -99,6 +99,14 @@ namespace Clouds.Tests
         }
 
         [Fact]
+        public void SecureTcpFortiNetKeepsTheEventLineBesideAPerformanceLine()
+        {
+            string performance = "<189>date=2026-12-13 time=10:00:02 devname=\"FGT60\" logid=\"0100040704\" type=\"event\" subtype=\"system\" msg=\"Performance statistics: average CPU: 1\"";
+            string record = Assert.Single(Process(typeof(SecureTCP), "FortiNet", FortiMapping, EventLine, performance));
+            Assert.Contains("<Who>admin</Who>", record);
+        }
+
+        [Fact]
         public void SecureTcpFieldDiscoveryTakesNestedObjects()
         {
             IConnector connector = new SecureTCP();
