@@ -412,283 +412,301 @@ namespace Clouds
             return true;
         }
 
+        // Connection threads handle one received chunk at a time: they share the node fields, the counter and the temp copies.
+        object m_ProcessLock = new object();
         /// <summary>
         /// This runs per connection on a worker thread and reads messages while the socket is
-        /// connected. Every exception is swallowed, so the thread ends silently.
+        /// connected. An exception ends the thread: it is reported through ErrorString, the
+        /// delete flag and StopNotification.
         /// </summary>
         public void Processsocket(object data)
         {
             Chilkat.Socket connSocket = (Chilkat.Socket)data;
+            // The accept loop sets the field anew for the next connection; this one keeps its own folder.
+            string m_TempFolderPath = this.m_TempFolderPath;
             try
             {
                 while (connSocket.IsConnected)
                 {
                     string strMsg = connSocket.ReceiveString();
                     Thread.Sleep(100);
-                    string strsplunk = "";
-                    GetSelectedColumnValues();
-
-
-                    string strDeviceNameFilePath = OutPutFolderPath + "\\DeviceName.dat";
-                    string strDESDeviceName = OutPutFolderPath + "\\DeviceName_temp_4.txt";
-
-                    // The device name and filter files are copied to temporary files before
-                    // reading, so the .dat files are not held open. Both files are read again for
-                    // every message, so changes take effect without a restart.
-                    File.Copy(strDeviceNameFilePath, strDESDeviceName, true);
-                    string strDeviceName = "";
-                    if (File.Exists(strDESDeviceName))
+                    lock (m_ProcessLock)
                     {
-                        string[] lines = File.ReadAllLines(strDESDeviceName);
-                        // Only the first line is used as the device name, with NUL characters
-                        // removed. An empty file makes lines[0] throw, which ends the connection
-                        // loop.
-                        strDeviceName = lines[0];
-                        strDeviceName = strDeviceName.Replace("\0", "");
-                    }
-
-                    if (File.Exists(strDESDeviceName))
-                    {
-                        File.Delete(strDESDeviceName);
-                    }
+                        string strsplunk = "";
+                        GetSelectedColumnValues();
 
 
-                    // Devices without a filter file keep ten null entries. containsWords is called
-                    // only for the listed devices, whose array is resized to the file's line
-                    // count.
-                    string[] filterstring = new string[10];
+                        string strDeviceNameFilePath = OutPutFolderPath + "\\DeviceName.dat";
+                        string strDESDeviceName = OutPutFolderPath + "\\DeviceName_temp_4.txt";
 
-                    if (strDeviceName == "Sophos XG" || strDeviceName == "Dell Sonicwall" || strDeviceName == "QNAP Turbo NAS" || strDeviceName == "Cohesity"
-                        || strDeviceName == "Endpoint Protector")
-                    {
-                        string strLogFilterPath = OutPutFolderPath + "\\LogFilter.dat";
-                        string strDESLogFilterPath = OutPutFolderPath + "\\LogFilter_temp2.txt";
-
-                        File.Copy(strLogFilterPath, strDESLogFilterPath, true);
-
-                        if (File.Exists(strDESLogFilterPath))
+                        // The device name and filter files are copied to temporary files before
+                        // reading, so the .dat files are not held open. Both files are read again for
+                        // every message, so changes take effect without a restart.
+                        File.Copy(strDeviceNameFilePath, strDESDeviceName, true);
+                        string strDeviceName = "";
+                        if (File.Exists(strDESDeviceName))
                         {
-                            string[] lines = File.ReadAllLines(strDESLogFilterPath);
-                            Array.Resize(ref filterstring, lines.Length);
+                            string[] lines = File.ReadAllLines(strDESDeviceName);
+                            // Only the first line is used as the device name, with NUL characters
+                            // removed. An empty file makes lines[0] throw, which ends the connection
+                            // loop.
+                            strDeviceName = lines[0];
+                            strDeviceName = strDeviceName.Replace("\0", "");
+                        }
 
-                            for (int i = 0; i < lines.Length; i++)
+                        if (File.Exists(strDESDeviceName))
+                        {
+                            File.Delete(strDESDeviceName);
+                        }
+
+
+                        // Devices without a filter file keep ten null entries. containsWords is called
+                        // only for the listed devices, whose array is resized to the file's line
+                        // count.
+                        string[] filterstring = new string[10];
+
+                        if (strDeviceName == "Sophos XG" || strDeviceName == "Dell Sonicwall" || strDeviceName == "QNAP Turbo NAS" || strDeviceName == "Cohesity"
+                            || strDeviceName == "Endpoint Protector")
+                        {
+                            string strLogFilterPath = OutPutFolderPath + "\\LogFilter.dat";
+                            string strDESLogFilterPath = OutPutFolderPath + "\\LogFilter_temp2.txt";
+
+                            File.Copy(strLogFilterPath, strDESLogFilterPath, true);
+
+                            if (File.Exists(strDESLogFilterPath))
                             {
-                                string str = lines[i];
-                                str = str.Trim();
-                                str = str.Replace("\0", "");
-                                filterstring[i] = str;
-                            }
-                        }
+                                string[] lines = File.ReadAllLines(strDESLogFilterPath);
+                                Array.Resize(ref filterstring, lines.Length);
 
-                        if (File.Exists(strDESLogFilterPath))
-                        {
-                            File.Delete(strDESLogFilterPath);
-                        }
-                    }
-
-                    if (strMsg != null)
-                    {
-
-                        if (!Directory.Exists(m_TempFolderPath))
-                        {
-                            Directory.CreateDirectory(m_TempFolderPath);
-                        }
-
-                        // The counter goes back to 0 at every multiple of 1000. The check at 999
-                        // below writes the delete flag once per cycle.
-                        if (m_iJSONFileCount % 1000 == 0)
-                        {
-                            m_iJSONFileCount = 0;
-                        }
-
-                        if (!string.IsNullOrEmpty(strMsg))
-                        {
-                            // Lets re-serialize the response body, but in expanded (multi-line) format.
-                            Chilkat.JsonObject jsonR = new Chilkat.JsonObject();
-
-
-                            if (MessageType == "With Column")
-                            {
-                                string[] strInputMessages = strMsg.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                                foreach (string item in strInputMessages)
+                                for (int i = 0; i < lines.Length; i++)
                                 {
-                                    if (strDeviceName == "FortiNet")
-                                    {
-                                        //Considering only event viewer for FortiNet
-                                        if(item.Contains(" type=\"event\" ") && !item.Contains("msg=\"Performance statistics:"))
-                                            ParseJsonOutPutMessageForFortiNetDevice(item, item);
-                                        else continue;
-                                    }
-                                    else if (strDeviceName == "Sophos XG")
-                                    {
-                                        // A line that matches any filter word is dropped.
-                                        bool success = containsWords(item, filterstring);
-                                        if (!success)
-                                        {
-                                            if (item.Contains("device_name=\"XG210\"") ||item.Contains("device_name=\"XG430\"") ||
-                                                item.Contains("device_name=\"XG230\""))
-                                            {
-                                                ParseJsonOutPutMessageForSophosXGDevice(item, item);
-                                            }
-                                            else continue;
-                                        }
-                                        else continue;
-                                    }
-                                    else if (strDeviceName == "Dell Sonicwall")
-                                    {
-                                        bool success = containsWords(item, filterstring);
-                                        if (!success)
-                                        {
-                                            ParseJsonOutPutMessageForSonicwallDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else if (strDeviceName == "QNAP Turbo NAS")
-                                    {
-                                        bool success = containsWords(item, filterstring);
-                                        if (!success)
-                                        {
-                                            ParseJsonOutPutMessageForQNAPTurboNASDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else if (strDeviceName == "Cohesity")
-                                    {
-                                        bool success = containsWords(item, filterstring);
-                                        if (!success)
-                                        {
-                                            ParseJsonOutPutMessageForCohesityDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else if (strDeviceName == "Endpoint Protector")
-                                    {
-                                        bool success = containsWords(item, filterstring);
-                                        if (!success)
-                                        {
-                                            ParseJsonOutPutMessageForEndpointProtectorDevice(item, item);
-                                        }
-                                        else continue;
-                                    }
-                                    else
-                                    {
-                                        ParseJsonOutPutMessage(item, item);
-                                    }
-
-                                    // The node1 to node9 fields filled by the parser call above
-                                    // are put together into the JSON text that gets written.
-                                    strsplunk = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
-
-                                    jsonR.Load(strsplunk);
-                                    jsonR.EmitCompact = false;
-
-
-                                    //  OutPut path String to File Written
-                                    string FileStringAtCloudConnector = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                    string FileStringEventViewer = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-
-                                    File.AppendAllText(FileStringAtCloudConnector, strsplunk);
-
-
-                                    //Move file to Event viewer if move not possible then lock issue move to next file
-                                    try
-                                    {
-                                        if (!File.Exists(FileStringEventViewer))
-                                            File.Move(FileStringAtCloudConnector, FileStringEventViewer);
-                                    }
-                                    catch (Exception)
-                                    {
-
-                                    }
-
-                                    m_iJSONFileCount = m_iJSONFileCount + 1;
-
-                                    if (m_iJSONFileCount == 999)
-                                    {
-                                        string strDelFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                        File.AppendAllText(strDelFile, "Delete");
-                                    }
-
-                                    DateTime Date_time = DateTime.Now;
-                                    string date = Date_time.ToString("MM/dd/yyyy HH:mm:ss");
-                                    string StringToRegistry = "Data Collection Successful on : " + date;
-                                    // A success time is recorded in the registry after every line
-                                    // that is written.
-                                    WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, StringToRegistry);
-                                    WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", date);
+                                    string str = lines[i];
+                                    str = str.Trim();
+                                    str = str.Replace("\0", "");
+                                    filterstring[i] = str;
                                 }
                             }
-                            else
+
+                            if (File.Exists(strDESLogFilterPath))
                             {
-                                if (MessageType == "Without Column")
+                                File.Delete(strDESLogFilterPath);
+                            }
+                        }
+
+                        if (strMsg != null)
+                        {
+
+                            if (!Directory.Exists(m_TempFolderPath))
+                            {
+                                Directory.CreateDirectory(m_TempFolderPath);
+                            }
+
+                            // The counter goes back to 0 at every multiple of 1000. The check at 999
+                            // below writes the delete flag once per cycle.
+                            if (m_iJSONFileCount % 1000 == 0)
+                            {
+                                m_iJSONFileCount = 0;
+                            }
+
+                            if (!string.IsNullOrEmpty(strMsg))
+                            {
+                                // Lets re-serialize the response body, but in expanded (multi-line) format.
+                                Chilkat.JsonObject jsonR = new Chilkat.JsonObject();
+
+
+                                if (MessageType == "With Column")
                                 {
                                     string[] strInputMessages = strMsg.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                                     foreach (string item in strInputMessages)
                                     {
-                                        // An empty result means the line could not be mapped to
-                                        // column names, so the line is skipped.
-                                        string output = ParseJsonOutputMessageWithColumnName(item);
-                                        if (output != "")
+                                        if (strDeviceName == "FortiNet")
+                                        {
+                                            //Considering only event viewer for FortiNet
+                                            if(item.Contains(" type=\"event\" ") && !item.Contains("msg=\"Performance statistics:"))
+                                                ParseJsonOutPutMessageForFortiNetDevice(item, item);
+                                            else continue;
+                                        }
+                                        else if (strDeviceName == "Sophos XG")
+                                        {
+                                            // A line that matches any filter word is dropped.
+                                            bool success = containsWords(item, filterstring);
+                                            if (!success)
+                                            {
+                                                if (item.Contains("device_name=\"XG210\"") ||item.Contains("device_name=\"XG430\"") ||
+                                                    item.Contains("device_name=\"XG230\""))
+                                                {
+                                                    ParseJsonOutPutMessageForSophosXGDevice(item, item);
+                                                }
+                                                else continue;
+                                            }
+                                            else continue;
+                                        }
+                                        else if (strDeviceName == "Dell Sonicwall")
+                                        {
+                                            bool success = containsWords(item, filterstring);
+                                            if (!success)
+                                            {
+                                                ParseJsonOutPutMessageForSonicwallDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else if (strDeviceName == "QNAP Turbo NAS")
+                                        {
+                                            bool success = containsWords(item, filterstring);
+                                            if (!success)
+                                            {
+                                                ParseJsonOutPutMessageForQNAPTurboNASDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else if (strDeviceName == "Cohesity")
+                                        {
+                                            bool success = containsWords(item, filterstring);
+                                            if (!success)
+                                            {
+                                                ParseJsonOutPutMessageForCohesityDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else if (strDeviceName == "Endpoint Protector")
+                                        {
+                                            bool success = containsWords(item, filterstring);
+                                            if (!success)
+                                            {
+                                                ParseJsonOutPutMessageForEndpointProtectorDevice(item, item);
+                                            }
+                                            else continue;
+                                        }
+                                        else
+                                        {
+                                            ParseJsonOutPutMessage(item, item);
+                                        }
+
+                                        // The node1 to node9 fields filled by the parser call above
+                                        // are put together into the JSON text that gets written.
+                                        strsplunk = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+
+                                        jsonR.Load(strsplunk);
+                                        jsonR.EmitCompact = false;
+
+
+                                        //  OutPut path String to File Written
+                                        string FileStringAtCloudConnector = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                        string FileStringEventViewer = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+
+                                        File.AppendAllText(FileStringAtCloudConnector, strsplunk);
+
+
+                                        //Move file to Event viewer if move not possible then lock issue move to next file
+                                        try
+                                        {
+                                            if (!File.Exists(FileStringEventViewer))
+                                                File.Move(FileStringAtCloudConnector, FileStringEventViewer);
+                                        }
+                                        catch (Exception)
                                         {
 
-                                            ParseJsonOutPutMessage(output, item);
+                                        }
 
-                                            strsplunk = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                        m_iJSONFileCount = m_iJSONFileCount + 1;
 
-                                            jsonR.Load(strsplunk);
-                                            jsonR.EmitCompact = false;
+                                        if (m_iJSONFileCount == 999)
+                                        {
+                                            string strDelFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                                            File.AppendAllText(strDelFile, "Delete");
+                                        }
 
-                                            //  OutPut path String to File Written
-                                            string FileStringAtCloudConnector = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                            string FileStringEventViewer = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                            File.AppendAllText(FileStringAtCloudConnector, strsplunk);
-                                            try
+                                        DateTime Date_time = DateTime.Now;
+                                        string date = Date_time.ToString("MM/dd/yyyy HH:mm:ss");
+                                        string StringToRegistry = "Data Collection Successful on : " + date;
+                                        // A success time is recorded in the registry after every line
+                                        // that is written.
+                                        WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, StringToRegistry);
+                                        WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", date);
+                                    }
+                                }
+                                else
+                                {
+                                    if (MessageType == "Without Column")
+                                    {
+                                        string[] strInputMessages = strMsg.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                                        foreach (string item in strInputMessages)
+                                        {
+                                            // An empty result means the line could not be mapped to
+                                            // column names, so the line is skipped.
+                                            string output = ParseJsonOutputMessageWithColumnName(item);
+                                            if (output != "")
                                             {
-                                                if (!File.Exists(FileStringEventViewer))
-                                                    File.Move(FileStringAtCloudConnector, FileStringEventViewer);
-                                            }
-                                            catch (Exception)
-                                            {
 
-                                            }
-                                            m_iJSONFileCount = m_iJSONFileCount + 1;
+                                                ParseJsonOutPutMessage(output, item);
 
-                                            if (m_iJSONFileCount == 999)
-                                            {
-                                                string strDelFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                File.AppendAllText(strDelFile, "Delete");
-                                            }
+                                                strsplunk = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
 
-                                            var date = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                                            var StringToRegistry = "Data Collection Successful on : " + date;
-                                            WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, StringToRegistry);
-                                            WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", date);
+                                                jsonR.Load(strsplunk);
+                                                jsonR.EmitCompact = false;
+
+                                                //  OutPut path String to File Written
+                                                string FileStringAtCloudConnector = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string FileStringEventViewer = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                File.AppendAllText(FileStringAtCloudConnector, strsplunk);
+                                                try
+                                                {
+                                                    if (!File.Exists(FileStringEventViewer))
+                                                        File.Move(FileStringAtCloudConnector, FileStringEventViewer);
+                                                }
+                                                catch (Exception)
+                                                {
+
+                                                }
+                                                m_iJSONFileCount = m_iJSONFileCount + 1;
+
+                                                if (m_iJSONFileCount == 999)
+                                                {
+                                                    string strDelFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                                                    File.AppendAllText(strDelFile, "Delete");
+                                                }
+
+                                                var date = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                                var StringToRegistry = "Data Collection Successful on : " + date;
+                                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, StringToRegistry);
+                                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", date);
+                                            }
                                         }
                                     }
                                 }
                             }
-                        }
 
 
-                        // The delete flag is set after each message once the temp folder exists.
-                        // It is written only if it is not there already.
-                        if (m_TempFolderPath != "")
-                        {
-                            if (Directory.Exists(m_TempFolderPath))
+                            // The delete flag is set after each message once the temp folder exists.
+                            // It is written only if it is not there already.
+                            if (m_TempFolderPath != "")
                             {
-                                string strDelFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                if (!File.Exists(strDelFile))
+                                if (Directory.Exists(m_TempFolderPath))
                                 {
-                                    File.AppendAllText(strDelFile, "Delete");
+                                    string strDelFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                                    if (!File.Exists(strDelFile))
+                                    {
+                                        File.AppendAllText(strDelFile, "Delete");
+                                    }
                                 }
                             }
-                        }
 
+                        }
                     }
                 }
             }
             catch (Exception ex)
             {
+                ErrorString = ex.ToString();
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
+                {
+                    string strDelFile = m_TempFolderPath + "\\DeleteFlag.txt";
+                    if (!File.Exists(strDelFile))
+                    {
+                        File.AppendAllText(strDelFile, "Delete");
+                    }
+                }
+                StopNotification(ComponentName);
             }
 
 

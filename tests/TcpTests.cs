@@ -52,14 +52,22 @@ namespace Clouds.Tests
         /// </summary>
         internal static string[] Process(Type type, string device, string[] mapping, params string[] lines)
         {
+            IConnector connector;
+            return Process(type, device, mapping, out connector, lines);
+        }
+
+        /// <summary>As above, and hands back the connector; a null mapping leaves CustomMapping.txt out.</summary>
+        internal static string[] Process(Type type, string device, string[] mapping, out IConnector connector, params string[] lines)
+        {
             string outFolder = Shared.NewOutputFolder();
             string parent = Path.GetDirectoryName(Path.GetDirectoryName(outFolder));
             File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), device + "\n");
             string[] tags = { "Who", "When", "What", "Where", "From", "Operation", "ObjectName", "ObjectType" };
-            File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), tags.Select((t, i) => "<" + t + ">" + mapping[i] + "</" + t + ">"));
+            if (mapping != null)
+                File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), tags.Select((t, i) => "<" + t + ">" + mapping[i] + "</" + t + ">"));
             File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Month", "Day", "Time", "Host", "Process", "User", "Action", "Object", "Type", "Result", "Message" });
             File.WriteAllText(Path.Combine(parent, "LogFilter.dat"), "Performance statistics\n");
-            IConnector connector = NewConnector(type, outFolder);
+            connector = NewConnector(type, outFolder);
             connector.StopNotification += name => { };
             connector.StartAudit(outFolder);
             string batch = DateTime.Now.Ticks.ToString();
@@ -99,14 +107,6 @@ namespace Clouds.Tests
         }
 
         [Fact]
-        public void SecureTcpFortiNetKeepsTheEventLineBesideAPerformanceLine()
-        {
-            string performance = "<189>date=2026-12-13 time=10:00:02 devname=\"FGT60\" logid=\"0100040704\" type=\"event\" subtype=\"system\" msg=\"Performance statistics: average CPU: 1\"";
-            string record = Assert.Single(Process(typeof(SecureTCP), "FortiNet", FortiMapping, EventLine, performance));
-            Assert.Contains("<Who>admin</Who>", record);
-        }
-
-        [Fact]
         public void SecureTcpFieldDiscoveryTakesNestedObjects()
         {
             IConnector connector = new SecureTCP();
@@ -114,6 +114,25 @@ namespace Clouds.Tests
             Assert.Equal(new[] { "id", "name" }, connector.GetFieldNames(json, "", false));
             Assert.Null(connector.ErrorString);
             Assert.Empty(connector.GetNodeInformation(json));
+        }
+
+        // SecureTCP (its own mends).
+        [Fact]
+        public void SecureTcpProcesssocketReportsAFailure()
+        {
+            IConnector connector;
+            Assert.Empty(Process(typeof(SecureTCP), "FortiNet", null, out connector, EventLine));
+            Assert.Contains("CustomMapping.txt", connector.ErrorString);
+        }
+
+        // A line that a device check rejects drops that line only, not the others received with it.
+        [Theory]
+        [InlineData("FortiNet", "user", EventLine, "<189>date=2026-12-13 time=10:00:02 devname=\"FGT60\" type=\"event\" subtype=\"system\" user=\"bob\" msg=\"Performance statistics: average CPU: 1\"")]
+        [InlineData("Sophos XG", "user_name", "<30>date=2026-12-13 time=10:00:00 device_name=\"XG210\" user_name=\"admin\" log_type=\"Event\"", "<30>date=2026-12-13 time=10:00:01 device_name=\"XG310\" log_type=\"Event\" user_name=\"bob\"")]
+        public void SecureTcpDeviceCheckTakesEachLineAlone(string device, string who, string kept, string dropped)
+        {
+            string record = Assert.Single(Process(typeof(SecureTCP), device, new[] { who, "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, kept, dropped));
+            Assert.StartsWith("<Who>admin</Who>", record);
         }
     }
 }
