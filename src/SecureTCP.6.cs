@@ -132,15 +132,15 @@ namespace Clouds
                         time.AddStringAt(-1, "end_time", strUniversalAudit_To_TimeStamp);
 
                         //  dynamic additional request headers
-                        headerKeyName = headerKeyName.Substring(16, headerKeyName.IndexOf("</HeaderNameInfo>") - 16);
-                        headerkeyValue = headerkeyValue.Substring(20, headerkeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
+                        string headerNames = headerKeyName.Substring(16, headerKeyName.IndexOf("</HeaderNameInfo>") - 16);
+                        string headerValues = headerkeyValue.Substring(20, headerkeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
                         string[] strKeyName;
                         string[] strKeyValue;
                         string[] delimiter = { "," };
                         //  AddHeader - Adds an HTTP request header that will be used with subsequent requests.
 
-                        strKeyName = headerKeyName.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
-                        strKeyValue = headerkeyValue.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+                        strKeyName = headerNames.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+                        strKeyValue = headerValues.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                         // Names and values are matched by position after their commas are split.
                         // If there are more names than values, indexing strValue throws.
                         for (int i = 0; i < strKeyName.Length; i++)
@@ -151,14 +151,14 @@ namespace Clouds
                         rest.AddHeader("Authorization", strToken);
 
                         //  dynamic query parameters
-                        parameterKeyName = parameterKeyName.Substring(19, parameterKeyName.IndexOf("</ParameterNameInfo>") - 19);
-                        parameterkeyValue = parameterkeyValue.Substring(23, parameterkeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
+                        string paramNames = parameterKeyName.Substring(19, parameterKeyName.IndexOf("</ParameterNameInfo>") - 19);
+                        string paramValues = parameterkeyValue.Substring(23, parameterkeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
                         string[] strParamName;
                         string[] strParamValue;
                         //  AddQueryParam - Adds a query parameter to be used with subsequent requests. 
 
-                        strParamName = parameterKeyName.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
-                        strParamValue = parameterkeyValue.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+                        strParamName = paramNames.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+                        strParamValue = paramValues.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < strParamName.Length; i++)
                         {
                             rest.AddQueryParam(strParamName[i], strParamValue[i]);
