@@ -64,19 +64,6 @@ namespace Clouds
             MessageType = EndPointName;
 
 
-            // Each value is wrapped in a tag, and the offset is the opening tag's length:
-            // "<PortNumber>" is 12 characters, so "<PortNumber>6514</PortNumber>" yields "6514".
-            // If the closing tag is missing, IndexOf returns -1, the length goes negative and
-            // Substring throws here, before any try block.
-            PortNumber = AuthenticationString.Substring(12, (AuthenticationString.IndexOf("</PortNumber>")) - 12);
-            // 17 is the length of "<CertificatePath>".
-            CertificatePath = LogPath.Substring(17, (LogPath.IndexOf("</CertificatePath>")) - 17);
-            // 10 is the length of "<Password>".
-            CertificatePassword = RequestType.Substring(10, (RequestType.IndexOf("</Password>")) - 10);
-            // 11 is the length of "<Seperator>". This separator later splits labels from values in
-            // each message.
-            Seperator = HeaderName.Substring(11, (HeaderName.IndexOf("</Seperator>")) - 11);
-
             try
             {
                 Boolean timestampflag = false;
@@ -100,7 +87,6 @@ namespace Clouds
                     File.WriteAllText(str1, strstartTime);
                 }
 
-                // This check runs after AuthenticationString has already been sliced above.
                 if (AuthenticationString == "")
                 {
                     this.ErrorString = "Error: Got Null Authentication String";
@@ -122,6 +108,19 @@ namespace Clouds
                     StopNotification(ComponentName);
                     return false;
                 }
+
+                // Each value is wrapped in a tag, and the offset is the opening tag's length:
+                // "<PortNumber>" is 12 characters, so "<PortNumber>6514</PortNumber>" yields "6514".
+                // If the closing tag is missing, IndexOf returns -1, the length goes negative and
+                // Substring throws into the catch below.
+                PortNumber = AuthenticationString.Substring(12, (AuthenticationString.IndexOf("</PortNumber>")) - 12);
+                // 17 is the length of "<CertificatePath>".
+                CertificatePath = LogPath.Substring(17, (LogPath.IndexOf("</CertificatePath>")) - 17);
+                // 10 is the length of "<Password>".
+                CertificatePassword = RequestType.Substring(10, (RequestType.IndexOf("</Password>")) - 10);
+                // 11 is the length of "<Seperator>". This separator later splits labels from values in
+                // each message.
+                Seperator = HeaderName.Substring(11, (HeaderName.IndexOf("</Seperator>")) - 11);
 
                 // This must run before any message is parsed. ParseJsonOutPutMessage indexes
                 // AllColumnListItems[0..2] and compares against the mapped item labels.
@@ -226,7 +225,8 @@ namespace Clouds
             }
             catch (Exception ex1)
             {
-
+                this.ErrorString = ex1.ToString();
+                return false;
             }
 
             return true;

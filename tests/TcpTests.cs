@@ -117,6 +117,20 @@ namespace Clouds.Tests
         }
 
         // SecureTCP (its own mends).
+        // StartAudit reports a failure before its licence check: an empty authentication string, an output folder whose parent is missing.
+        [Theory]
+        [InlineData("", "", "Error: Got Null Authentication String")]
+        [InlineData("<PortNumber>6514</PortNumber>", "missing/Output/", "DirectoryNotFoundException")]
+        public void SecureTcpStartAuditReportsAFailure(string authentication, string below, string expected)
+        {
+            string outFolder = Shared.NewOutputFolder();
+            IConnector connector = NewConnector(typeof(SecureTCP), outFolder);
+            connector.AuthenticationString = authentication;
+            connector.StopNotification += name => { };
+            Assert.False(connector.StartAudit(outFolder + below));
+            Assert.Contains(expected, connector.ErrorString);
+        }
+
         [Fact]
         public void SecureTcpProcesssocketReportsAFailure()
         {
