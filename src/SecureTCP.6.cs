@@ -54,12 +54,11 @@ namespace Clouds
 
                 }
 
-                // These checks read the EndPointName, LogPath and RequestType members rather than
-                // the parameters. When several of them are empty, the message that survives is the
-                // last one to be assigned.
-                if (authenticationString == "" || EndPointName == "" || LogPath == "" || RequestType == "")
+                // When several of them are empty, the message that survives is the last one to be
+                // assigned.
+                if (authenticationString == "" || endPointString == "" || logPathString == "" || requestType == "")
                 {
-                    if (EndPointName == "")
+                    if (endPointString == "")
                     {
                         ErrorString = "Error: Got Null EndPoint String";
                     }
@@ -67,11 +66,11 @@ namespace Clouds
                     {
                         ErrorString = "Error: Got Null Authentication String";
                     }
-                    if (LogPath == "")
+                    if (logPathString == "")
                     {
                         ErrorString = "Error: Got Null LogPath String";
                     }
-                    if (RequestType == "")
+                    if (requestType == "")
                     {
                         ErrorString = "Error: Got Null Http Request String";
                     }
@@ -85,13 +84,12 @@ namespace Clouds
                 // error result.
                 string strToken = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
 
-                // The endpoint uses the value of the EndPointName member, not the endPointString
-                // parameter, and skips a 10-character opening tag before "</EndPoint>".
-                string strUrlName = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
+                // The endpoint is the host that was pinged above.
+                string strUrlName = endPointString;
 
-                string logPath = LogPath.Substring(9, LogPath.IndexOf("</LogPath>") - 9);
+                string logPath = logPathString.Substring(9, logPathString.IndexOf("</LogPath>") - 9);
 
-                string strMsgType = RequestType.Substring(13, RequestType.IndexOf("</RequestType>") - 13);
+                string strMsgType = requestType.Substring(13, requestType.IndexOf("</RequestType>") - 13);
 
                 try
                 {

@@ -131,6 +131,17 @@ namespace Clouds.Tests
             Assert.Contains(expected, connector.ErrorString);
         }
 
+        // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
+        [Theory]
+        [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
+        [InlineData("", "Error: Got Null LogPath String")]
+        public void SecureTcpCollectDelayedEventsUsesItsArguments(string logPath, string expected)
+        {
+            Assert.Equal(expected, new SecureTCP().CollectDelayedEvents("<AuthenticationToken>t</AuthenticationToken>", Shared.NewOutputFolder(), "127.0.0.1", logPath,
+                "<RequestType>POST</RequestType>", "<HeaderNameInfo>a</HeaderNameInfo>", "<HeaderKeyValueInfo>1</HeaderKeyValueInfo>",
+                "<ParameterNameInfo>p</ParameterNameInfo>", "<ParameterKeyValueInfo>v</ParameterKeyValueInfo>"));
+        }
+
         [Fact]
         public void SecureTcpProcesssocketReportsAFailure()
         {
