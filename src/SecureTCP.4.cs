@@ -70,15 +70,14 @@ namespace Clouds
                     // The parsed value is never used. The call only acts as a check that the first
                     // two tokens form a date such as "Mar 5"; if they do not, it throws into the
                     // catch.
-                    DateTime dateTime = DateTime.Parse(rfc5545Check);
+                    DateTime dateTime = DateTime.Parse(rfc5545Check, System.Globalization.CultureInfo.InvariantCulture);
                     if (words[0].Contains("\""))
                     {
                         words[0] = words[0].Replace("\"", "");
                     }
-                    // Month names come from the current culture, while the title-casing uses
-                    // en-US. When the two differ, IndexOf returns -1 and the month becomes 0,
-                    // written as "00".
-                    string[] monthList = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    // Syslog month names are English, so the date check above and the month names
+                    // here use the invariant culture, whatever the server's culture is.
+                    string[] monthList = System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames;
                     System.Globalization.TextInfo ti = new System.Globalization.CultureInfo("en-US", false).TextInfo;
                     string rfc5545Month = ti.ToTitleCase(words[0].ToLower());
                     int rfc5545Monthint = Array.IndexOf(monthList, rfc5545Month) + 1;
@@ -141,10 +140,11 @@ namespace Clouds
                 {
                     string EndSelector = "Description :";
                     int pos = message.IndexOf(EndSelector, 0) + EndSelector.Length;
-                    // The description runs up to the next comma. With no comma, IndexOf gives -1,
-                    // the length goes negative, Substring throws, and parsing of the whole message
-                    // stops.
+                    // The description runs up to the next comma, or to the end of the message when
+                    // it is the last field.
                     int secEndSelectorPos = message.IndexOf("," , pos + 1);
+                    if (secEndSelectorPos == -1)
+                        secEndSelectorPos = message.Length;
                     descobjects = message.Substring(pos, (secEndSelectorPos) - (pos));
                     if (descobjects.Contains("\""))
                     {
@@ -174,15 +174,16 @@ namespace Clouds
 
                 string delimiter = " ";
                 // Each value is read as the token two places after its key, so the layout must be
-                // key, then one separator token, then value. When a key occurs in the message but
-                // not as a whole token, IndexOf gives -1 and index 1 is read instead.
+                // key, then one separator token, then value. A key that is not a whole token, or
+                // has no value after it, leaves its node empty.
                 string[] substrings = jsonobjects.Split(new string[] { delimiter, Seperator }, StringSplitOptions.RemoveEmptyEntries);
                 if (ItemInWho != "N/A")
                 {
                     if (message.Contains(ItemInWho))
                     {
                         int griffith = Array.IndexOf(substrings, ItemInWho);
-                        node1 = substrings[griffith + 2];
+                        if (griffith != -1 && griffith + 2 < substrings.Length)
+                            node1 = substrings[griffith + 2];
                         
                     }
                     // These fixed names replace any token lookup. Because they are checked after
@@ -220,7 +221,8 @@ namespace Clouds
                     if (message.Contains(IteminWhen))
                     {
                         int griffith2 = Array.IndexOf(substrings, IteminWhen);
-                        node2 = substrings[griffith2 + 2];                       
+                        if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
+                            node2 = substrings[griffith2 + 2];                       
                     }
                     // When the header parsed, its rebuilt time always replaces whatever value was
                     // found in the body.
@@ -233,8 +235,8 @@ namespace Clouds
                     {
                         node2 = node2.Replace("\"", "");
                     }
-                    // This repeats the severity step for messages whose header did not parse. It
-                    // only applies when IteminWhen is configured.
+                    // This repeats the severity step for messages whose header did not parse, when
+                    // the header step set none. It only applies when IteminWhen is configured.
                     if (!Isrfc5424) // message send from rfc3164
                     {
                         if (words[0].Contains("<"))// RFC5424 Severity calculation
@@ -249,7 +251,7 @@ namespace Clouds
                             node9 = GetSeverity(int.Parse(a1));
                             words[0] = words[0].Substring(pos1 + 1);
                         }
-                        else
+                        else if (node9 == "")
                         {
                             node9 = "Medium";
                         }
@@ -262,7 +264,8 @@ namespace Clouds
                     if (message.Contains(IteminWhat))
                     {
                         int griffith3 = Array.IndexOf(substrings, IteminWhat);
-                        node3 = substrings[griffith3 + 2];
+                        if (griffith3 != -1 && griffith3 + 2 < substrings.Length)
+                            node3 = substrings[griffith3 + 2];
                         if (node3.Contains("\""))
                         {
                             node3 = node3.Replace("\"", "");
@@ -304,7 +307,8 @@ namespace Clouds
                     if (message.Contains(IteminWhere))
                     {
                         int griffith4 = Array.IndexOf(substrings, IteminWhere);
-                        node4 = substrings[griffith4 + 2];                       
+                        if (griffith4 != -1 && griffith4 + 2 < substrings.Length)
+                            node4 = substrings[griffith4 + 2];                       
                     }
                     if (IteminWhere == "processname")
                     {
@@ -335,7 +339,8 @@ namespace Clouds
                     if (message.Contains(IteminFrom))
                     {
                         int griffith6 = Array.IndexOf(substrings, IteminFrom);
-                        node5 = substrings[griffith6 + 2];
+                        if (griffith6 != -1 && griffith6 + 2 < substrings.Length)
+                            node5 = substrings[griffith6 + 2];
                     }
                     if (IteminFrom == "processname")
                     {
@@ -364,7 +369,8 @@ namespace Clouds
                     if (message.Contains(IteminOperation))
                     {
                         int griffith7 = Array.IndexOf(substrings, IteminOperation);
-                        node6 = substrings[griffith7 + 2];
+                        if (griffith7 != -1 && griffith7 + 2 < substrings.Length)
+                            node6 = substrings[griffith7 + 2];
                     }
                     if (IteminOperation == "processname")
                     {
@@ -393,7 +399,8 @@ namespace Clouds
                     if (message.Contains(IteminObjectName))
                     {
                         int griffith8 = Array.IndexOf(substrings, IteminObjectName);
-                        node7 = substrings[griffith8 + 2];
+                        if (griffith8 != -1 && griffith8 + 2 < substrings.Length)
+                            node7 = substrings[griffith8 + 2];
                     }
                     if (IteminObjectName == "processname")
                     {
@@ -422,7 +429,8 @@ namespace Clouds
                     if (message.Contains(ItmeinObjectType))
                     {
                         int griffith9 = Array.IndexOf(substrings, ItmeinObjectType);
-                        node8 = substrings[griffith9 + 2];
+                        if (griffith9 != -1 && griffith9 + 2 < substrings.Length)
+                            node8 = substrings[griffith9 + 2];
                     }
                     if (ItmeinObjectType == "processname")
                     {
@@ -502,12 +510,12 @@ namespace Clouds
                     {
                         rfc5545Check = rfc5545Check.Replace("\"", "");
                     }
-                    DateTime dateTime = DateTime.Parse(rfc5545Check);
+                    DateTime dateTime = DateTime.Parse(rfc5545Check, System.Globalization.CultureInfo.InvariantCulture);
                     if (words[0].Contains("\""))
                     {
                         words[0] = words[0].Replace("\"", "");
                     }
-                    string[] monthList = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    string[] monthList = System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames;
                     System.Globalization.TextInfo ti = new System.Globalization.CultureInfo("en-US", false).TextInfo;
                     string rfc5545Month = ti.ToTitleCase(words[0].ToLower());
                     int rfc5545Monthint = Array.IndexOf(monthList, rfc5545Month) + 1;
@@ -548,7 +556,7 @@ namespace Clouds
                 string[] substrings = jsonobjects.Split(new string[] {Seperator}, StringSplitOptions.RemoveEmptyEntries);
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (ItemInWho != "hostname" && message.Contains(ItemInWho))
                     {
                         // This rewrites the field itself, so the bracketed form persists for later
                         // messages. The "[" check prevents wrapping it twice.
@@ -565,8 +573,8 @@ namespace Clouds
                         temp = temp.Trim();
                         node1 = temp;
                     }
-                    // This runs after any bracketing above, so it matches only when the field was
-                    // left as plain "hostname".
+                    // The bracketed lookup above is skipped for "hostname", which takes the header's
+                    // host.
                     if (ItemInWho == "hostname")
                     {
                         node1 = hostname;
@@ -587,7 +595,8 @@ namespace Clouds
                     if (message.Contains(IteminWhen))
                     {
                         int griffith2 = Array.IndexOf(substrings, IteminWhen);
-                        node2 = substrings[griffith2 + 2];
+                        if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
+                            node2 = substrings[griffith2 + 2];
                     }
                     // A parsed header time always overrides the value found in the body.
                     if (Isrfc5424) // Set time to rfc5424
@@ -599,8 +608,8 @@ namespace Clouds
                     {
                         node2 = node2.Replace("\"", "");
                     }
-                    // Severity is recomputed only for headers that did not parse, and only when
-                    // IteminWhen is configured.
+                    // Severity is recomputed only for headers that did not parse, when the header
+                    // step set none, and only when IteminWhen is configured.
                     if (!Isrfc5424) // message send from rfc3164
                     {
                         if (words[0].Contains("<"))// RFC5424 Severity calculation
@@ -615,7 +624,7 @@ namespace Clouds
                             node9 = GetSeverity(int.Parse(a1));
                             words[0] = words[0].Substring(pos1 + 1);
                         }
-                        else
+                        else if (node9 == "")
                         {
                             node9 = "Medium";
                         }
@@ -625,7 +634,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
                     {
                         // The field is rewritten to its bracketed form and persists, as with
                         // ItemInWho.
@@ -661,7 +670,7 @@ namespace Clouds
 
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
                     {
                         // The bracketed form is stored back into the field, which affects every
                         // later message.
@@ -688,7 +697,7 @@ namespace Clouds
                 }
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
                     {
                         if (!IteminFrom.Contains("["))
                         {
@@ -714,7 +723,7 @@ namespace Clouds
                 }
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
                     {
                         // The stored field keeps the brackets added here.
                         if (!IteminOperation.Contains("["))
@@ -738,7 +747,7 @@ namespace Clouds
                 }
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
                     {
                         // The stored field keeps the brackets added here.
                         if (!IteminObjectName.Contains("["))
@@ -762,7 +771,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
                     {
                         // The stored field keeps the brackets added here.
                         if (!ItmeinObjectType.Contains("["))
