@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Clouds
@@ -292,12 +293,13 @@ namespace Clouds
                 string[] messagedata = { splitter, Seperator };
                 // Splits on both the splitter and the separator with empty entries removed, so
                 // each label is followed by its value. With separator "=", "user=bob op=OPEN"
-                // becomes user, bob, op, OPEN, and the label "user" yields "bob".
+                // becomes user, bob, op, OPEN, and the label "user" yields "bob". A label is taken
+                // only as a whole token, so "user" does not match "username".
                 string[] words = message.Split(messagedata, StringSplitOptions.RemoveEmptyEntries);
                 // The value "N/A" means this column is not mapped, and its node stays empty.
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (words.Contains(ItemInWho))
                     {
                         int index = Array.IndexOf(words, ItemInWho);
                         node1 = words[index + 1];
@@ -315,8 +317,8 @@ namespace Clouds
                                 // Each matching line holds the domain between the first ':' and
                                 // the following ','. For example, "bob:CORP,x" gives "CORP".
                                 // Matching is by substring, so a later matching line overwrites an
-                                // earlier one.
-                                if (ss2.Contains(node1))
+                                // earlier one; an empty user name matches no line.
+                                if (node1 != "" && ss2.Contains(node1))
                                 {
                                     string line = ss2;
                                     Domain = line.Substring(line.IndexOf(":") + 1);
@@ -336,7 +338,7 @@ namespace Clouds
                                 {
                                     string ss2 = lstLines;
                                     ss2 = ss2.Replace("\0", "");
-                                    if (ss2.Contains(node1))
+                                    if (node1 != "" && ss2.Contains(node1))
                                     {
                                         string line = ss2;
                                         Domain = line.Substring(line.IndexOf(":") + 1);
@@ -376,7 +378,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (words.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(words, IteminWhat);
                         node3 = words[index + 1];
@@ -390,7 +392,7 @@ namespace Clouds
                 }
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (words.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(words, IteminWhere);
                         node4 = words[index + 1];
@@ -398,7 +400,7 @@ namespace Clouds
                 }
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (words.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(words, IteminFrom);
                         node5 = words[index + 1];
@@ -406,7 +408,7 @@ namespace Clouds
                 }
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (words.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(words, IteminOperation);
                         node6 = words[index + 1];
@@ -423,7 +425,7 @@ namespace Clouds
                 }
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (words.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(words, IteminObjectName);
                         node7 = words[index + 1];
@@ -431,7 +433,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (words.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(words, ItmeinObjectType);
                         node8 = words[index + 1];

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -158,6 +159,39 @@ namespace Clouds.Tests
         {
             string record = Assert.Single(Process(typeof(SecureTCP), device, new[] { who, "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, kept, dropped));
             Assert.StartsWith("<Who>admin</Who>", record);
+        }
+
+        // One device line each: a key inside a longer token, a last Description, a severity before a header that is no
+        // date, the keyword hostname on Endpoint Protector.
+        [Theory]
+        [InlineData("Cohesity", "user,N/A,operation,N/A,N/A,N/A,N/A,N/A", "<134>Mar 5 10:00:00 cohesity1 filesystem_audit: {username : bob, operation : kRead}", "<Who></Who>")]
+        [InlineData("Cohesity", "N/A,N/A,Description,N/A,N/A,N/A,N/A,N/A", "<134>Mar 5 10:00:00 cohesity1 Description : Login done", "<What>Login done</What>")]
+        [InlineData("Cohesity", "N/A,Timestamp,N/A,N/A,N/A,N/A,N/A,N/A", "<134>1 2026-12-13T10:00:00Z cohesity1 iris - - - filesystem_audit: {user : bob}", "<Severity>Low</Severity>")]
+        [InlineData("Endpoint Protector", "N/A,Timestamp,N/A,N/A,N/A,N/A,N/A,N/A", "<134>1 2026-12-13T10:00:00Z epp1 app - - - [Log ID] 7=[User] bob", "<Severity>Low</Severity>")]
+        [InlineData("Endpoint Protector", "hostname,N/A,User,N/A,N/A,N/A,N/A,N/A", "<134>Mar 5 10:00:00 epp1 [Log ID] 7=[User] bob=[Computer] hostname-pc", "<Who>epp1</Who>\n<When></When>\n<What>bob</What>")]
+        [InlineData("Endpoint Protector", "N/A,Time,N/A,N/A,N/A,N/A,N/A,N/A", "epp1 app [Log ID] 7=[User] bob=[Time] 10:00", "<When></When>")]
+        [InlineData("generic", "user,N/A,N/A,N/A,N/A,N/A,N/A,N/A", "Mar 5 10:00:00 host1 username=bob action=login", "<Who></Who>")]
+        public void SecureTcpDeviceLineGivesItsFields(string device, string mapping, string line, string expected)
+        {
+            string record = Assert.Single(Process(typeof(SecureTCP), device, mapping.Split(','), line));
+            Assert.Contains(expected, record);
+        }
+
+        [Fact]
+        public void SecureTcpCohesityReadsTheMonthWhateverTheCulture()
+        {
+            CultureInfo culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string record = Assert.Single(Process(typeof(SecureTCP), "Cohesity", new[] { "N/A", "Timestamp", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" },
+                    "<134>Dec 5 10:00:00 cohesity1 filesystem_audit: {user : bob}"));
+                Assert.Contains("<When>" + DateTime.Now.Year + "-12-5 10:00:00</When>", record);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
         }
     }
 }
