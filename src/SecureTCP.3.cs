@@ -637,15 +637,14 @@ namespace Clouds
                     // DateTime.Parse throws on anything it cannot read as "month day". This throw
                     // is the signal that the message has no leading timestamp, and it sends
                     // control to the fallback hostname below.
-                    dDate = DateTime.Parse(testParseDate5);
+                    dDate = DateTime.Parse(testParseDate5, CultureInfo.InvariantCulture);
                     if (node[0].Contains("\""))
                     {
                         node[0] = node[0].Replace("\"", "");
                     }
-                    // Month names come from the current culture but are title-cased with en-US
-                    // rules. "OCT" becomes "Oct", which matches only where the culture's
-                    // abbreviations are English.
-                    string[] monthNames = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames; // get all the month names 
+                    // Syslog month names are English, so they come from the invariant culture and are
+                    // title-cased with en-US rules: "OCT" becomes "Oct".
+                    string[] monthNames = CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames; // get all the month names 
                     TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
                     var month = textInfo.ToTitleCase(node[0].ToLower());
                     // IndexOf gives -1 when the name is not found, so workMonths becomes 0 and is
@@ -873,7 +872,8 @@ namespace Clouds
                             node9 = GetSeverity(Int32.Parse(PRI));
                             // node2 holds nod[0] only when when is "datetime". Removing index+1
                             // characters then drops the "<n>" prefix, so "<30>text" gives "text".
-                            node2 = node2.Remove(0, index + 1);
+                            if (IteminWhen == "datetime")
+                                node2 = node2.Remove(0, index + 1);
                             nod[0] = nod[0].Substring(index + 1);
                         }
                         else
