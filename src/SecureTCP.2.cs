@@ -146,7 +146,7 @@ namespace Clouds
                                     string DestinationMachine = event2.Substring(IndexOfon, Indexofin - IndexOfon);
                                     DestinationMachine = DestinationMachine.Trim();
 
-                                    if (DestinationMachine.Contains("host "))
+                                    if (DestinationMachine.StartsWith("host "))
                                     {
                                         // A leading "host" word is dropped, and the remaining
                                         // space is trimmed below.
@@ -761,11 +761,13 @@ namespace Clouds
 
 
                 // "N/A" disables a field. The value is the token after the exact key token, while
-                // the Contains test only checks for a substring anywhere.
+                // the Contains test only checks for a substring anywhere; a key that is no token
+                // leaves the node empty.
                 if (ItemInWho!="N/A" && message.Contains(ItemInWho))
                 {
                     int i1 = Array.IndexOf(substrings, ItemInWho);
-                    node1 = substrings[i1 + 1];
+                    if (i1 != -1)
+                        node1 = substrings[i1 + 1];
                     if (ItemInWho == "msg")
                     {
                         node1 = msg_str;
@@ -789,7 +791,8 @@ namespace Clouds
                     else
                     {
                         int i2 = Array.IndexOf(substrings, IteminWhen);
-                        node2 = substrings[i2 + 1];
+                        if (i2 != -1)
+                            node2 = substrings[i2 + 1];
                     }
                     // A leading "<n>" priority is parsed into a number for GetSeverity. For
                     // example, "<189>date=..." passes 189. int.Parse throws on a non-numeric
@@ -813,7 +816,8 @@ namespace Clouds
                     if (message.Contains(IteminWhat))
                     {
                         int i3 = Array.IndexOf(substrings, IteminWhat);
-                        node3 = substrings[i3 + 1];
+                        if (i3 != -1)
+                            node3 = substrings[i3 + 1];
                         if (IteminWhat == "msg")
                         {
                             node3 = msg_str;
@@ -834,7 +838,8 @@ namespace Clouds
                 if (IteminWhere != "N/A" && message.Contains(IteminWhere))
                 {
                     int i4 = Array.IndexOf(substrings, IteminWhere);
-                    node4 = substrings[i4 + 1];
+                    if (i4 != -1)
+                        node4 = substrings[i4 + 1];
                     if (IteminWhere == "msg")
                     {
                         node4 = msg_str;
@@ -847,7 +852,8 @@ namespace Clouds
                 if (IteminFrom != "N/A" && message.Contains(IteminFrom))
                 {
                     int i5 = Array.IndexOf(substrings, IteminFrom);
-                    node5 = substrings[i5 + 1];
+                    if (i5 != -1)
+                        node5 = substrings[i5 + 1];
                     if (IteminFrom == "msg")
                     {
                         node5 = msg_str;
@@ -860,7 +866,8 @@ namespace Clouds
                 if (IteminOperation != "N/A" && message.Contains(IteminOperation))
                 {
                     int i6 = Array.IndexOf(substrings, IteminOperation);
-                    node6 = substrings[i6 + 1];
+                    if (i6 != -1)
+                        node6 = substrings[i6 + 1];
                     if (IteminOperation == "msg")
                     {
                         node6 = msg_str;
@@ -873,7 +880,8 @@ namespace Clouds
                 if (IteminObjectName != "N/A" && message.Contains(IteminObjectName))
                 {
                     int i7 = Array.IndexOf(substrings, IteminObjectName);
-                    node7 = substrings[i7 + 1];
+                    if (i7 != -1)
+                        node7 = substrings[i7 + 1];
                     if (IteminObjectName == "msg")
                     {
                         node7 = msg_str;
@@ -886,7 +894,8 @@ namespace Clouds
                 if (ItmeinObjectType != "N/A" && message.Contains(ItmeinObjectType))
                 {
                     int i8 = Array.IndexOf(substrings, ItmeinObjectType);
-                    node8 = substrings[i8 + 1];
+                    if (i8 != -1)
+                        node8 = substrings[i8 + 1];
                     if (ItmeinObjectType == "msg")
                     {
                         node8 = msg_str;

@@ -147,7 +147,7 @@ namespace Clouds
                         sourceIDValue = sourceIDValue.Trim();
                         // A leading "host " label is dropped so only the host name stays. Only the
                         // four letters are removed; the space is trimmed on the next step.
-                        if (sourceIDValue.Contains("host "))
+                        if (sourceIDValue.StartsWith("host "))
                         {
                             sourceIDValue = sourceIDValue.Remove(0, "host".Length);
                         }
