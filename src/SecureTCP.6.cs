@@ -686,6 +686,8 @@ namespace Clouds
                                     {
                                         File.AppendAllText(strDelFile, "Delete");
                                     }
+                                    // The flagged folder is handed over; the next chunk opens a new one.
+                                    m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                 }
                             }
 

@@ -143,6 +143,44 @@ namespace Clouds.Tests
                 "<ParameterNameInfo>p</ParameterNameInfo>", "<ParameterKeyValueInfo>v</ParameterKeyValueInfo>"));
         }
 
+        // Once a connection's folder is flagged after a received chunk, the next chunk goes into a new folder.
+        [Fact]
+        public void SecureTcpProcesssocketOpensANewBatchAfterFlaggingOne()
+        {
+            string outFolder = Shared.NewOutputFolder();
+            string parent = Path.GetDirectoryName(Path.GetDirectoryName(outFolder));
+            File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), "Generic\n");
+            File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), new[] { "<Who>user</Who>", "<When>N/A</When>", "<What>N/A</What>", "<Where>N/A</Where>",
+                "<From>N/A</From>", "<Operation>N/A</Operation>", "<ObjectName>N/A</ObjectName>", "<ObjectType>N/A</ObjectType>" });
+            File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Month", "Day", "Time" });
+            SecureTCP connector = (SecureTCP)NewConnector(typeof(SecureTCP), outFolder);
+            connector.StopNotification += name => { };
+            connector.StartAudit(outFolder);
+            typeof(SecureTCP).GetField("m_TempFolderPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, outFolder + "\\first");
+
+            Chilkat.Socket listener = new Chilkat.Socket();
+            int port = Shared.FreePort();
+            Assert.True(listener.BindAndListen(port, 1));
+            using (TcpClient client = new TcpClient("127.0.0.1", port))
+            {
+                Thread worker = new Thread(connector.Processsocket) { IsBackground = true };
+                worker.Start(listener.AcceptNextConnection(5000));
+                foreach (string line in new[] { "<134>Mar 4 10:00:00 srv1 user=admin", "<134>Mar 4 10:00:01 srv1 user=bob" })
+                {
+                    byte[] bytes = Encoding.UTF8.GetBytes(line + "\r\n");
+                    client.GetStream().Write(bytes, 0, bytes.Length);
+                    Thread.Sleep(500);
+                }
+                client.Close();
+                Assert.True(worker.Join(10000), "Processsocket did not return after the peer closed");
+            }
+            listener.Close(100);
+
+            string[] folders = Directory.GetDirectories(outFolder);
+            Assert.Equal(2, folders.Length);
+            Assert.All(folders, f => Assert.Equal(new[] { "DeleteFlag.txt", "json" }, Directory.GetFiles(f).Select(n => n.EndsWith(".json") ? "json" : Path.GetFileName(n)).OrderBy(n => n)));
+        }
+
         [Fact]
         public void SecureTcpProcesssocketReportsAFailure()
         {
