@@ -870,9 +870,10 @@ namespace Clouds
                             string PRI = nod[0].Substring(0, index);
                             PRI = PRI.Remove(0, 1);
                             node9 = GetSeverity(Int32.Parse(PRI));
-                            // node2 holds nod[0] only when when is "datetime". Removing index+1
-                            // characters then drops the "<n>" prefix, so "<30>text" gives "text".
-                            if (IteminWhen == "datetime")
+                            // node2 holds nod[0] only when when is "datetime", and is empty
+                            // otherwise. Removing index+1 characters then drops the "<n>" prefix, so
+                            // "<30>text" gives "text".
+                            if (node2 != "")
                                 node2 = node2.Remove(0, index + 1);
                             nod[0] = nod[0].Substring(index + 1);
                         }
