@@ -93,8 +93,9 @@ namespace Clouds
 
                 try
                 {
-                    // Each pass fetches one page of up to 1000 events. The loop ends only when the
-                    // response ends with has_more false, or when an error return is taken.
+                    // Each pass fetches one page of up to 1000 events. The loop ends when the
+                    // response ends with has_more false, when a has_more true page gives no
+                    // timestamp to go on from, or when an error return is taken.
                     while (true)
                     {
                         Chilkat.Rest rest = new Chilkat.Rest();
@@ -238,7 +239,11 @@ namespace Clouds
                                 {
                                     strUniversalAudit_From_TimeStamp = jsonResponse.Remove(iPosTimeStampDiv);
                                 }
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                         else if (jsonResponse.EndsWith("\"has_more\": false}"))
                         {
@@ -262,7 +267,7 @@ namespace Clouds
                     return strErrorString;
                 }
 
-                // Reached only after has_more false breaks out of the loop.
+                // Reached only after a break out of the loop.
                 GC.Collect();
             }
             catch (Exception ex)
