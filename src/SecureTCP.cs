@@ -198,8 +198,8 @@ namespace Clouds
                         if (connectedSocket != null)
                         {
                             // Each accepted connection gets a temp folder name built from the
-                            // current tick count. The field is shared, so it always holds the name
-                            // from the most recent connection.
+                            // current tick count. The field holds the name from the most recent
+                            // connection; Processsocket takes its own copy when it starts.
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                             // Each connection is handled on its own thread, which lets the accept
                             // loop return to listening straight away.
