@@ -199,8 +199,8 @@ namespace Clouds.Tests
             Assert.StartsWith("<Who>admin</Who>", record);
         }
 
-        // One device line each: a key inside a longer token, a last Description, a severity before a header that is no
-        // date, the keyword hostname on Endpoint Protector.
+        // One device line each: a key only inside a longer token or piece (Cohesity, Endpoint Protector's When, generic), a
+        // last Description, a severity before a header that is no date, the keyword hostname on Endpoint Protector.
         [Theory]
         [InlineData("Cohesity", "user,N/A,operation,N/A,N/A,N/A,N/A,N/A", "<134>Mar 5 10:00:00 cohesity1 filesystem_audit: {username : bob, operation : kRead}", "<Who></Who>")]
         [InlineData("Cohesity", "N/A,N/A,Description,N/A,N/A,N/A,N/A,N/A", "<134>Mar 5 10:00:00 cohesity1 Description : Login done", "<What>Login done</What>")]
