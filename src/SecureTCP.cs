@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Clouds
@@ -53,6 +54,7 @@ namespace Clouds
         public System.Boolean StartAudit(System.String outFolderPath)
         {
             this.ErrorString = "Error: Unknown";
+            m_bContinueAudit = true;
             // Drops the last 7 characters of the output path to get the parent folder, so a
             // 20-character path keeps its first 13. The timestamp file, DeviceName.dat and
             // UserDetails.txt are all read from that folder.
@@ -62,19 +64,6 @@ namespace Clouds
             OutPutFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
             MessageType = EndPointName;
 
-
-            // Each value is wrapped in a tag, and the offset is the opening tag's length:
-            // "<PortNumber>" is 12 characters, so "<PortNumber>6514</PortNumber>" yields "6514".
-            // If the closing tag is missing, IndexOf returns -1, the length goes negative and
-            // Substring throws here, before any try block.
-            PortNumber = AuthenticationString.Substring(12, (AuthenticationString.IndexOf("</PortNumber>")) - 12);
-            // 17 is the length of "<CertificatePath>".
-            CertificatePath = LogPath.Substring(17, (LogPath.IndexOf("</CertificatePath>")) - 17);
-            // 10 is the length of "<Password>".
-            CertificatePassword = RequestType.Substring(10, (RequestType.IndexOf("</Password>")) - 10);
-            // 11 is the length of "<Seperator>". This separator later splits labels from values in
-            // each message.
-            Seperator = HeaderName.Substring(11, (HeaderName.IndexOf("</Seperator>")) - 11);
 
             try
             {
@@ -99,7 +88,6 @@ namespace Clouds
                     File.WriteAllText(str1, strstartTime);
                 }
 
-                // This check runs after AuthenticationString has already been sliced above.
                 if (AuthenticationString == "")
                 {
                     this.ErrorString = "Error: Got Null Authentication String";
@@ -121,6 +109,19 @@ namespace Clouds
                     StopNotification(ComponentName);
                     return false;
                 }
+
+                // Each value is wrapped in a tag, and the offset is the opening tag's length:
+                // "<PortNumber>" is 12 characters, so "<PortNumber>6514</PortNumber>" yields "6514".
+                // If the closing tag is missing, IndexOf returns -1, the length goes negative and
+                // Substring throws into the catch below.
+                PortNumber = AuthenticationString.Substring(12, (AuthenticationString.IndexOf("</PortNumber>")) - 12);
+                // 17 is the length of "<CertificatePath>".
+                CertificatePath = LogPath.Substring(17, (LogPath.IndexOf("</CertificatePath>")) - 17);
+                // 10 is the length of "<Password>".
+                CertificatePassword = RequestType.Substring(10, (RequestType.IndexOf("</Password>")) - 10);
+                // 11 is the length of "<Seperator>". This separator later splits labels from values in
+                // each message.
+                Seperator = HeaderName.Substring(11, (HeaderName.IndexOf("</Seperator>")) - 11);
 
                 // This must run before any message is parsed. ParseJsonOutPutMessage indexes
                 // AllColumnListItems[0..2] and compares against the mapped item labels.
@@ -180,13 +181,16 @@ namespace Clouds
                     Chilkat.Socket listenSocket = new Chilkat.Socket();
 
                     Int32 port = Convert.ToInt32(PortNumber);
-                    // Binds the configured port with a backlog of 25 pending connections.
-                    success = listenSocket.BindAndListen(port, 25);
+                    // The first certificate of the PFX file makes the listener a TLS server, so every
+                    // accepted connection is encrypted. It then binds the configured port with a
+                    // backlog of 25 pending connections.
+                    success = listenSocket.InitSslServer(cs.GetCertificate(0)) && listenSocket.BindAndListen(port, 25);
                     if (success != true)
                     {
                         return false;
                     }
-                    while (true)
+                    // Runs until StopAudit clears m_bContinueAudit, which is read after each wait.
+                    while (m_bContinueAudit)
                     {
                         // Waits up to 20000 ms. A null result means no client arrived in that
                         // time, and the loop simply waits again.
@@ -194,8 +198,8 @@ namespace Clouds
                         if (connectedSocket != null)
                         {
                             // Each accepted connection gets a temp folder name built from the
-                            // current tick count. The field is shared, so it always holds the name
-                            // from the most recent connection.
+                            // current tick count. The field holds the name from the most recent
+                            // connection; Processsocket takes its own copy when it starts.
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                             // Each connection is handled on its own thread, which lets the accept
                             // loop return to listening straight away.
@@ -203,6 +207,7 @@ namespace Clouds
                             t1.Start(connectedSocket);
                         }
                     }
+                    listenSocket.Close(100);
 
                 }
                 catch (Exception e2)
@@ -221,7 +226,8 @@ namespace Clouds
             }
             catch (Exception ex1)
             {
-
+                this.ErrorString = ex1.ToString();
+                return false;
             }
 
             return true;
@@ -287,12 +293,13 @@ namespace Clouds
                 string[] messagedata = { splitter, Seperator };
                 // Splits on both the splitter and the separator with empty entries removed, so
                 // each label is followed by its value. With separator "=", "user=bob op=OPEN"
-                // becomes user, bob, op, OPEN, and the label "user" yields "bob".
+                // becomes user, bob, op, OPEN, and the label "user" yields "bob". A label is taken
+                // only as a whole token, so "user" does not match "username".
                 string[] words = message.Split(messagedata, StringSplitOptions.RemoveEmptyEntries);
                 // The value "N/A" means this column is not mapped, and its node stays empty.
                 if (ItemInWho != "N/A")
                 {
-                    if (message.Contains(ItemInWho))
+                    if (words.Contains(ItemInWho))
                     {
                         int index = Array.IndexOf(words, ItemInWho);
                         node1 = words[index + 1];
@@ -310,8 +317,8 @@ namespace Clouds
                                 // Each matching line holds the domain between the first ':' and
                                 // the following ','. For example, "bob:CORP,x" gives "CORP".
                                 // Matching is by substring, so a later matching line overwrites an
-                                // earlier one.
-                                if (ss2.Contains(node1))
+                                // earlier one; an empty user name matches no line.
+                                if (node1 != "" && ss2.Contains(node1))
                                 {
                                     string line = ss2;
                                     Domain = line.Substring(line.IndexOf(":") + 1);
@@ -331,7 +338,7 @@ namespace Clouds
                                 {
                                     string ss2 = lstLines;
                                     ss2 = ss2.Replace("\0", "");
-                                    if (ss2.Contains(node1))
+                                    if (node1 != "" && ss2.Contains(node1))
                                     {
                                         string line = ss2;
                                         Domain = line.Substring(line.IndexOf(":") + 1);
@@ -371,7 +378,7 @@ namespace Clouds
                 }
                 if (IteminWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (words.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(words, IteminWhat);
                         node3 = words[index + 1];
@@ -385,7 +392,7 @@ namespace Clouds
                 }
                 if (IteminWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (words.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(words, IteminWhere);
                         node4 = words[index + 1];
@@ -393,7 +400,7 @@ namespace Clouds
                 }
                 if (IteminFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (words.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(words, IteminFrom);
                         node5 = words[index + 1];
@@ -401,7 +408,7 @@ namespace Clouds
                 }
                 if (IteminOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (words.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(words, IteminOperation);
                         node6 = words[index + 1];
@@ -418,7 +425,7 @@ namespace Clouds
                 }
                 if (IteminObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (words.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(words, IteminObjectName);
                         node7 = words[index + 1];
@@ -426,7 +433,7 @@ namespace Clouds
                 }
                 if (ItmeinObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (words.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(words, ItmeinObjectType);
                         node8 = words[index + 1];

@@ -280,5 +280,120 @@ namespace Clouds.Tests
             Assert.Null(connector.ErrorString);
             Assert.Empty(connector.GetNodeInformation(json));
         }
+
+        // SecureTCP (its own mends).
+        // StartAudit reports a failure before its licence check: an empty authentication string, an output folder whose parent is missing.
+        [Theory]
+        [InlineData("", "", "Error: Got Null Authentication String")]
+        [InlineData("<PortNumber>6514</PortNumber>", "missing/Output/", "DirectoryNotFoundException")]
+        public void SecureTcpStartAuditReportsAFailure(string authentication, string below, string expected)
+        {
+            string outFolder = Shared.NewOutputFolder();
+            IConnector connector = NewConnector(typeof(SecureTCP), outFolder);
+            connector.AuthenticationString = authentication;
+            connector.StopNotification += name => { };
+            Assert.False(connector.StartAudit(outFolder + below));
+            Assert.Contains(expected, connector.ErrorString);
+        }
+
+        // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
+        [Theory]
+        [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
+        [InlineData("", "Error: Got Null LogPath String")]
+        public void SecureTcpCollectDelayedEventsUsesItsArguments(string logPath, string expected)
+        {
+            Assert.Equal(expected, new SecureTCP().CollectDelayedEvents("<AuthenticationToken>t</AuthenticationToken>", Shared.NewOutputFolder(), "127.0.0.1", logPath,
+                "<RequestType>POST</RequestType>", "<HeaderNameInfo>a</HeaderNameInfo>", "<HeaderKeyValueInfo>1</HeaderKeyValueInfo>",
+                "<ParameterNameInfo>p</ParameterNameInfo>", "<ParameterKeyValueInfo>v</ParameterKeyValueInfo>"));
+        }
+
+        // Once a connection's folder is flagged after a received chunk, the next chunk goes into a new folder.
+        [Fact]
+        public void SecureTcpProcesssocketOpensANewBatchAfterFlaggingOne()
+        {
+            string outFolder = Shared.NewOutputFolder();
+            string parent = Path.GetDirectoryName(Path.GetDirectoryName(outFolder));
+            File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), "Generic\n");
+            File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), new[] { "<Who>user</Who>", "<When>N/A</When>", "<What>N/A</What>", "<Where>N/A</Where>",
+                "<From>N/A</From>", "<Operation>N/A</Operation>", "<ObjectName>N/A</ObjectName>", "<ObjectType>N/A</ObjectType>" });
+            File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Month", "Day", "Time" });
+            SecureTCP connector = (SecureTCP)NewConnector(typeof(SecureTCP), outFolder);
+            connector.StopNotification += name => { };
+            connector.StartAudit(outFolder);
+            typeof(SecureTCP).GetField("m_TempFolderPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, outFolder + "\\first");
+
+            Chilkat.Socket listener = new Chilkat.Socket();
+            int port = Shared.FreePort();
+            Assert.True(listener.BindAndListen(port, 1));
+            using (TcpClient client = new TcpClient("127.0.0.1", port))
+            {
+                Thread worker = new Thread(connector.Processsocket) { IsBackground = true };
+                worker.Start(listener.AcceptNextConnection(5000));
+                foreach (string line in new[] { "<134>Mar 4 10:00:00 srv1 user=admin", "<134>Mar 4 10:00:01 srv1 user=bob" })
+                {
+                    byte[] bytes = Encoding.UTF8.GetBytes(line + "\r\n");
+                    client.GetStream().Write(bytes, 0, bytes.Length);
+                    Thread.Sleep(500);
+                }
+                client.Close();
+                Assert.True(worker.Join(10000), "Processsocket did not return after the peer closed");
+            }
+            listener.Close(100);
+
+            string[] folders = Directory.GetDirectories(outFolder);
+            Assert.Equal(2, folders.Length);
+            Assert.All(folders, f => Assert.Equal(new[] { "DeleteFlag.txt", "json" }, Directory.GetFiles(f).Select(n => n.EndsWith(".json") ? "json" : Path.GetFileName(n)).OrderBy(n => n)));
+        }
+
+        [Fact]
+        public void SecureTcpProcesssocketReportsAFailure()
+        {
+            IConnector connector;
+            Assert.Empty(Process(typeof(SecureTCP), "FortiNet", null, out connector, EventLine));
+            Assert.Contains("CustomMapping.txt", connector.ErrorString);
+        }
+
+        // A line that a device check rejects drops that line only, not the others received with it.
+        [Theory]
+        [InlineData("FortiNet", "user", EventLine, "<189>date=2026-12-13 time=10:00:02 devname=\"FGT60\" type=\"event\" subtype=\"system\" user=\"bob\" msg=\"Performance statistics: average CPU: 1\"")]
+        [InlineData("Sophos XG", "user_name", "<30>date=2026-12-13 time=10:00:00 device_name=\"XG210\" user_name=\"admin\" log_type=\"Event\"", "<30>date=2026-12-13 time=10:00:01 device_name=\"XG310\" log_type=\"Event\" user_name=\"bob\"")]
+        public void SecureTcpDeviceCheckTakesEachLineAlone(string device, string who, string kept, string dropped)
+        {
+            string record = Assert.Single(Process(typeof(SecureTCP), device, new[] { who, "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, kept, dropped));
+            Assert.StartsWith("<Who>admin</Who>", record);
+        }
+
+        // One device line each: a key only inside a longer token or piece (Cohesity, Endpoint Protector's When, generic), a
+        // last Description, a severity before a header that is no date, the keyword hostname on Endpoint Protector.
+        [Theory]
+        [InlineData("Cohesity", "user,N/A,operation,N/A,N/A,N/A,N/A,N/A", "<134>Mar 5 10:00:00 cohesity1 filesystem_audit: {username : bob, operation : kRead}", "<Who></Who>")]
+        [InlineData("Cohesity", "N/A,N/A,Description,N/A,N/A,N/A,N/A,N/A", "<134>Mar 5 10:00:00 cohesity1 Description : Login done", "<What>Login done</What>")]
+        [InlineData("Cohesity", "N/A,Timestamp,N/A,N/A,N/A,N/A,N/A,N/A", "<134>1 2026-12-13T10:00:00Z cohesity1 iris - - - filesystem_audit: {user : bob}", "<Severity>Low</Severity>")]
+        [InlineData("Endpoint Protector", "N/A,Timestamp,N/A,N/A,N/A,N/A,N/A,N/A", "<134>1 2026-12-13T10:00:00Z epp1 app - - - [Log ID] 7=[User] bob", "<Severity>Low</Severity>")]
+        [InlineData("Endpoint Protector", "hostname,N/A,User,N/A,N/A,N/A,N/A,N/A", "<134>Mar 5 10:00:00 epp1 [Log ID] 7=[User] bob=[Computer] hostname-pc", "<Who>epp1</Who>\n<When></When>\n<What>bob</What>")]
+        [InlineData("Endpoint Protector", "N/A,Time,N/A,N/A,N/A,N/A,N/A,N/A", "epp1 app [Log ID] 7=[User] bob=[Time] 10:00", "<When></When>")]
+        [InlineData("generic", "user,N/A,N/A,N/A,N/A,N/A,N/A,N/A", "Mar 5 10:00:00 host1 username=bob action=login", "<Who></Who>")]
+        public void SecureTcpDeviceLineGivesItsFields(string device, string mapping, string line, string expected)
+        {
+            string record = Assert.Single(Process(typeof(SecureTCP), device, mapping.Split(','), line));
+            Assert.Contains(expected, record);
+        }
+
+        [Fact]
+        public void SecureTcpCohesityReadsTheMonthWhateverTheCulture()
+        {
+            CultureInfo culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string record = Assert.Single(Process(typeof(SecureTCP), "Cohesity", new[] { "N/A", "Timestamp", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" },
+                    "<134>Dec 5 10:00:00 cohesity1 filesystem_audit: {user : bob}"));
+                Assert.Contains("<When>" + DateTime.Now.Year + "-12-5 10:00:00</When>", record);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
+        }
     }
 }
