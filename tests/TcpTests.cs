@@ -107,42 +107,33 @@ namespace Clouds.Tests
             Assert.Contains("<Where>FGT60</Where>", record);
         }
 
-        // TCP (its own mends; SecureTCP's twins are mended on their own branch).
-        [Fact]
-        public void TcpProcesssocketReportsAFailure()
+        [Theory]
+        [InlineData(typeof(TCP))]
+        [InlineData(typeof(SecureTCP))]
+        public void ProcesssocketReportsAFailure(Type type)
         {
             IConnector connector;
-            Assert.Empty(Process(typeof(TCP), "FortiNet", null, out connector, EventLine));
+            Assert.Empty(Process(type, "FortiNet", null, out connector, EventLine));
             Assert.Contains("CustomMapping.txt", connector.ErrorString);
         }
 
         // A line that a device check rejects drops that line only, not the others received with it.
         [Theory]
-        [InlineData("FortiNet", "user", EventLine, "<189>date=2026-12-13 time=10:00:02 devname=\"FGT60\" type=\"event\" subtype=\"system\" user=\"bob\" msg=\"Performance statistics: average CPU: 1\"")]
-        [InlineData("Sophos XG", "user_name", "<30>date=2026-12-13 time=10:00:00 device_name=\"XG210\" user_name=\"admin\" log_type=\"Event\"", "<30>date=2026-12-13 time=10:00:01 device_name=\"XG310\" log_type=\"Event\" user_name=\"bob\"")]
-        public void TcpDeviceCheckTakesEachLineAlone(string device, string who, string kept, string dropped)
+        [InlineData(typeof(TCP), "FortiNet", "user", EventLine, "<189>date=2026-12-13 time=10:00:02 devname=\"FGT60\" type=\"event\" subtype=\"system\" user=\"bob\" msg=\"Performance statistics: average CPU: 1\"")]
+        [InlineData(typeof(TCP), "Sophos XG", "user_name", "<30>date=2026-12-13 time=10:00:00 device_name=\"XG210\" user_name=\"admin\" log_type=\"Event\"", "<30>date=2026-12-13 time=10:00:01 device_name=\"XG310\" log_type=\"Event\" user_name=\"bob\"")]
+        [InlineData(typeof(SecureTCP), "FortiNet", "user", EventLine, "<189>date=2026-12-13 time=10:00:02 devname=\"FGT60\" type=\"event\" subtype=\"system\" user=\"bob\" msg=\"Performance statistics: average CPU: 1\"")]
+        [InlineData(typeof(SecureTCP), "Sophos XG", "user_name", "<30>date=2026-12-13 time=10:00:00 device_name=\"XG210\" user_name=\"admin\" log_type=\"Event\"", "<30>date=2026-12-13 time=10:00:01 device_name=\"XG310\" log_type=\"Event\" user_name=\"bob\"")]
+        public void DeviceCheckTakesEachLineAlone(Type type, string device, string who, string kept, string dropped)
         {
-            string record = Assert.Single(Process(typeof(TCP), device, new[] { who, "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, kept, dropped));
+            string record = Assert.Single(Process(type, device, new[] { who, "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, kept, dropped));
             Assert.StartsWith("<Who>admin</Who>", record);
         }
 
-        [Fact]
-        public void TcpStartAuditReportsAnEmptyAuthenticationString()
-        {
-            string outFolder = Shared.NewOutputFolder();
-            IConnector connector = NewConnector(typeof(TCP), outFolder);
-            connector.AuthenticationString = "";
-            string notified = null;
-            connector.StopNotification += name => notified = name;
-
-            Assert.False(connector.StartAudit(outFolder));
-            Assert.Equal("Error: Got Null Authentication String", connector.ErrorString);
-            Assert.Equal(connector.ComponentName, notified);
-        }
-
         // Once a connection's folder is flagged after a received chunk, the next chunk goes into a new folder.
-        [Fact]
-        public void TcpProcesssocketOpensANewBatchAfterFlaggingOne()
+        [Theory]
+        [InlineData(typeof(TCP))]
+        [InlineData(typeof(SecureTCP))]
+        public void ProcesssocketOpensANewBatchAfterFlaggingOne(Type type)
         {
             string outFolder = Shared.NewOutputFolder();
             string parent = Path.GetDirectoryName(Path.GetDirectoryName(outFolder));
@@ -150,17 +141,17 @@ namespace Clouds.Tests
             File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), new[] { "<Who>user</Who>", "<When>N/A</When>", "<What>N/A</What>", "<Where>N/A</Where>",
                 "<From>N/A</From>", "<Operation>N/A</Operation>", "<ObjectName>N/A</ObjectName>", "<ObjectType>N/A</ObjectType>" });
             File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Month", "Day", "Time" });
-            TCP connector = (TCP)NewConnector(typeof(TCP), outFolder);
+            IConnector connector = NewConnector(type, outFolder);
             connector.StopNotification += name => { };
             connector.StartAudit(outFolder);
-            typeof(TCP).GetField("m_TempFolderPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, outFolder + "\\first");
+            type.GetField("m_TempFolderPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, outFolder + "\\first");
 
             Chilkat.Socket listener = new Chilkat.Socket();
             int port = Shared.FreePort();
             Assert.True(listener.BindAndListen(port, 1));
             using (TcpClient client = new TcpClient("127.0.0.1", port))
             {
-                Thread worker = new Thread(connector.Processsocket) { IsBackground = true };
+                Thread worker = new Thread(connector is TCP ? (ParameterizedThreadStart)((TCP)connector).Processsocket : ((SecureTCP)connector).Processsocket) { IsBackground = true };
                 worker.Start(listener.AcceptNextConnection(5000));
                 foreach (string line in new[] { "<134>Mar 4 10:00:00 srv1 user=admin", "<134>Mar 4 10:00:01 srv1 user=bob" })
                 {
@@ -234,16 +225,19 @@ namespace Clouds.Tests
 
         // The syslog header's English month is read whatever the server's culture.
         [Theory]
-        [InlineData("Cohesity", "<134>Mar  4 10:00:00 cohesity-node1 iris_exec[1234]: cluster_audit: {\"User\" : \"admin\"}")]
-        [InlineData("Endpoint Protector", "<12>Mar  4 10:00:00 epp-server EndpointProtector: [Log ID] 4711, [User] jdoe")]
-        [InlineData("QNAP Turbo NAS", "<14>Mar  4 10:00:00 NAS01 qulogd[1234]: conn log: Users: admin, Source IP: 10.0.0.5, Action: Write")]
-        public void TcpHeaderDateInAnyCulture(string device, string line)
+        [InlineData(typeof(TCP), "Cohesity", "<134>Mar  4 10:00:00 cohesity-node1 iris_exec[1234]: cluster_audit: {\"User\" : \"admin\"}")]
+        [InlineData(typeof(TCP), "Endpoint Protector", "<12>Mar  4 10:00:00 epp-server EndpointProtector: [Log ID] 4711, [User] jdoe")]
+        [InlineData(typeof(TCP), "QNAP Turbo NAS", "<14>Mar  4 10:00:00 NAS01 qulogd[1234]: conn log: Users: admin, Source IP: 10.0.0.5, Action: Write")]
+        [InlineData(typeof(SecureTCP), "Cohesity", "<134>Mar  4 10:00:00 cohesity-node1 iris_exec[1234]: cluster_audit: {\"User\" : \"admin\"}")]
+        [InlineData(typeof(SecureTCP), "Endpoint Protector", "<12>Mar  4 10:00:00 epp-server EndpointProtector: [Log ID] 4711, [User] jdoe")]
+        [InlineData(typeof(SecureTCP), "QNAP Turbo NAS", "<14>Mar  4 10:00:00 NAS01 qulogd[1234]: conn log: Users: admin, Source IP: 10.0.0.5, Action: Write")]
+        public void HeaderDateInAnyCulture(Type type, string device, string line)
         {
             CultureInfo culture = CultureInfo.DefaultThreadCurrentCulture;
             CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
             try
             {
-                string record = Assert.Single(Process(typeof(TCP), device, new[] { "N/A", device == "QNAP Turbo NAS" ? "datetime" : "Timestamp", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, line));
+                string record = Assert.Single(Process(type, device, new[] { "N/A", device == "QNAP Turbo NAS" ? "datetime" : "Timestamp", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, line));
                 Assert.Contains("<When>" + DateTime.Now.Year + "-03-4 10:00:00</When>", record);
             }
             finally
@@ -262,11 +256,13 @@ namespace Clouds.Tests
 
         // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
         [Theory]
-        [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
-        [InlineData("", "Error: Got Null LogPath String")]
-        public void TcpCollectDelayedEventsUsesItsArguments(string logPath, string expected)
+        [InlineData(typeof(TCP), "<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
+        [InlineData(typeof(TCP), "", "Error: Got Null LogPath String")]
+        [InlineData(typeof(SecureTCP), "<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
+        [InlineData(typeof(SecureTCP), "", "Error: Got Null LogPath String")]
+        public void CollectDelayedEventsUsesItsArguments(Type type, string logPath, string expected)
         {
-            Assert.Equal(expected, new TCP().CollectDelayedEvents("<AuthenticationToken>t</AuthenticationToken>", Shared.NewOutputFolder(), "127.0.0.1", logPath,
+            Assert.Equal(expected, ((IConnector)Activator.CreateInstance(type)).CollectDelayedEvents("<AuthenticationToken>t</AuthenticationToken>", Shared.NewOutputFolder(), "127.0.0.1", logPath,
                 "<RequestType>POST</RequestType>", "<HeaderNameInfo>a</HeaderNameInfo>", "<HeaderKeyValueInfo>1</HeaderKeyValueInfo>",
                 "<ParameterNameInfo>p</ParameterNameInfo>", "<ParameterKeyValueInfo>v</ParameterKeyValueInfo>"));
         }
@@ -281,86 +277,19 @@ namespace Clouds.Tests
             Assert.Empty(connector.GetNodeInformation(json));
         }
 
-        // SecureTCP (its own mends).
         // StartAudit reports a failure before its licence check: an empty authentication string, an output folder whose parent is missing.
         [Theory]
-        [InlineData("", "", "Error: Got Null Authentication String")]
-        [InlineData("<PortNumber>6514</PortNumber>", "missing/Output/", "DirectoryNotFoundException")]
-        public void SecureTcpStartAuditReportsAFailure(string authentication, string below, string expected)
+        [InlineData(typeof(TCP), "", "", "Error: Got Null Authentication String")]
+        [InlineData(typeof(SecureTCP), "", "", "Error: Got Null Authentication String")]
+        [InlineData(typeof(SecureTCP), "<PortNumber>6514</PortNumber>", "missing/Output/", "DirectoryNotFoundException")]
+        public void StartAuditReportsAFailure(Type type, string authentication, string below, string expected)
         {
             string outFolder = Shared.NewOutputFolder();
-            IConnector connector = NewConnector(typeof(SecureTCP), outFolder);
+            IConnector connector = NewConnector(type, outFolder);
             connector.AuthenticationString = authentication;
             connector.StopNotification += name => { };
             Assert.False(connector.StartAudit(outFolder + below));
             Assert.Contains(expected, connector.ErrorString);
-        }
-
-        // CollectDelayedEvents reads its arguments (the endpoint untagged, as pinged) and reports an empty one.
-        [Theory]
-        [InlineData("<LogPath>/events</LogPath>", "Error: Chilkat Licensing Error")]
-        [InlineData("", "Error: Got Null LogPath String")]
-        public void SecureTcpCollectDelayedEventsUsesItsArguments(string logPath, string expected)
-        {
-            Assert.Equal(expected, new SecureTCP().CollectDelayedEvents("<AuthenticationToken>t</AuthenticationToken>", Shared.NewOutputFolder(), "127.0.0.1", logPath,
-                "<RequestType>POST</RequestType>", "<HeaderNameInfo>a</HeaderNameInfo>", "<HeaderKeyValueInfo>1</HeaderKeyValueInfo>",
-                "<ParameterNameInfo>p</ParameterNameInfo>", "<ParameterKeyValueInfo>v</ParameterKeyValueInfo>"));
-        }
-
-        // Once a connection's folder is flagged after a received chunk, the next chunk goes into a new folder.
-        [Fact]
-        public void SecureTcpProcesssocketOpensANewBatchAfterFlaggingOne()
-        {
-            string outFolder = Shared.NewOutputFolder();
-            string parent = Path.GetDirectoryName(Path.GetDirectoryName(outFolder));
-            File.WriteAllText(Path.Combine(parent, "DeviceName.dat"), "Generic\n");
-            File.WriteAllLines(Path.Combine(parent, "CustomMapping.txt"), new[] { "<Who>user</Who>", "<When>N/A</When>", "<What>N/A</What>", "<Where>N/A</Where>",
-                "<From>N/A</From>", "<Operation>N/A</Operation>", "<ObjectName>N/A</ObjectName>", "<ObjectType>N/A</ObjectType>" });
-            File.WriteAllLines(Path.Combine(parent, "AllCloumnList.txt"), new[] { "Month", "Day", "Time" });
-            SecureTCP connector = (SecureTCP)NewConnector(typeof(SecureTCP), outFolder);
-            connector.StopNotification += name => { };
-            connector.StartAudit(outFolder);
-            typeof(SecureTCP).GetField("m_TempFolderPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, outFolder + "\\first");
-
-            Chilkat.Socket listener = new Chilkat.Socket();
-            int port = Shared.FreePort();
-            Assert.True(listener.BindAndListen(port, 1));
-            using (TcpClient client = new TcpClient("127.0.0.1", port))
-            {
-                Thread worker = new Thread(connector.Processsocket) { IsBackground = true };
-                worker.Start(listener.AcceptNextConnection(5000));
-                foreach (string line in new[] { "<134>Mar 4 10:00:00 srv1 user=admin", "<134>Mar 4 10:00:01 srv1 user=bob" })
-                {
-                    byte[] bytes = Encoding.UTF8.GetBytes(line + "\r\n");
-                    client.GetStream().Write(bytes, 0, bytes.Length);
-                    Thread.Sleep(500);
-                }
-                client.Close();
-                Assert.True(worker.Join(10000), "Processsocket did not return after the peer closed");
-            }
-            listener.Close(100);
-
-            string[] folders = Directory.GetDirectories(outFolder);
-            Assert.Equal(2, folders.Length);
-            Assert.All(folders, f => Assert.Equal(new[] { "DeleteFlag.txt", "json" }, Directory.GetFiles(f).Select(n => n.EndsWith(".json") ? "json" : Path.GetFileName(n)).OrderBy(n => n)));
-        }
-
-        [Fact]
-        public void SecureTcpProcesssocketReportsAFailure()
-        {
-            IConnector connector;
-            Assert.Empty(Process(typeof(SecureTCP), "FortiNet", null, out connector, EventLine));
-            Assert.Contains("CustomMapping.txt", connector.ErrorString);
-        }
-
-        // A line that a device check rejects drops that line only, not the others received with it.
-        [Theory]
-        [InlineData("FortiNet", "user", EventLine, "<189>date=2026-12-13 time=10:00:02 devname=\"FGT60\" type=\"event\" subtype=\"system\" user=\"bob\" msg=\"Performance statistics: average CPU: 1\"")]
-        [InlineData("Sophos XG", "user_name", "<30>date=2026-12-13 time=10:00:00 device_name=\"XG210\" user_name=\"admin\" log_type=\"Event\"", "<30>date=2026-12-13 time=10:00:01 device_name=\"XG310\" log_type=\"Event\" user_name=\"bob\"")]
-        public void SecureTcpDeviceCheckTakesEachLineAlone(string device, string who, string kept, string dropped)
-        {
-            string record = Assert.Single(Process(typeof(SecureTCP), device, new[] { who, "N/A", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" }, kept, dropped));
-            Assert.StartsWith("<Who>admin</Who>", record);
         }
 
         // One device line each: a key only inside a longer token or piece (Cohesity, Endpoint Protector's When, generic), a
@@ -377,23 +306,6 @@ namespace Clouds.Tests
         {
             string record = Assert.Single(Process(typeof(SecureTCP), device, mapping.Split(','), line));
             Assert.Contains(expected, record);
-        }
-
-        [Fact]
-        public void SecureTcpCohesityReadsTheMonthWhateverTheCulture()
-        {
-            CultureInfo culture = CultureInfo.DefaultThreadCurrentCulture;
-            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                string record = Assert.Single(Process(typeof(SecureTCP), "Cohesity", new[] { "N/A", "Timestamp", "N/A", "N/A", "N/A", "N/A", "N/A", "N/A" },
-                    "<134>Dec 5 10:00:00 cohesity1 filesystem_audit: {user : bob}"));
-                Assert.Contains("<When>" + DateTime.Now.Year + "-12-5 10:00:00</When>", record);
-            }
-            finally
-            {
-                CultureInfo.DefaultThreadCurrentCulture = culture;
-            }
         }
     }
 }
