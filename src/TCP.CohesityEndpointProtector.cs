@@ -15,7 +15,7 @@ namespace Clouds
                 // Every field is cleared first so nothing carries over from the previous line.
                 // Because the outer catch swallows any error, a line that fails midway keeps
                 // whatever fields were set before the failure.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string json = "";
                 string jsonDescription = "";
                 string jsonClusterInfo = "";
@@ -41,13 +41,13 @@ namespace Clouds
                         int wordIndex = words[0].IndexOf('>', 0);
                         string substr = words[0].Substring(0, wordIndex);
                         substr = substr.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(substr));
+                        nodeSeverity = GetSeverity(int.Parse(substr));
                         words[0] = words[0].Substring(wordIndex + 1);
                     }
                     else
                     {
                         // Without a priority prefix the severity falls back to Medium.
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                     string dt = words[0] + " " + words[1];
                     if (dt.Contains("\""))
@@ -167,29 +167,29 @@ namespace Clouds
                     if (words2.Contains(ItemInWho))
                     {
                         int index = Array.IndexOf(words2, ItemInWho);
-                        node1 = words2[index + 2];
+                        nodeWho = words2[index + 2];
                     }
                     // The keywords processname, Description, ClusterInfo and hostname come after
                     // the token lookup, so they override it with the values extracted above.
                     if (ItemInWho == "processname")
                     {
-                        node1 = processName;
+                        nodeWho = processName;
                     }
                     if (ItemInWho == "Description")
                     {
-                        node1 = jsonDescription;
+                        nodeWho = jsonDescription;
                     }
                     if (ItemInWho == "ClusterInfo")
                     {
-                        node1 = jsonClusterInfo;
+                        nodeWho = jsonClusterInfo;
                     }
                     if (ItemInWho == "hostname")
                     {
-                        node1 = hostName;
+                        nodeWho = hostName;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
@@ -199,21 +199,21 @@ namespace Clouds
                 {
                     if (IteminWhen == "Timestamp")
                     {
-                        node2 = words2[0];
+                        nodeWhen = words2[0];
 
                     }
                     if (words2.Contains(IteminWhen))
                     {
                         int index = Array.IndexOf(words2, IteminWhen);
-                        node2 = words2[index + 2];
+                        nodeWhen = words2[index + 2];
                     }
                     if (isDateTimeAvailable)
                     {
-                        node2 = dateTime;
+                        nodeWhen = dateTime;
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // With no usable header date, severity is derived again from the first token's
                     // priority prefix, or set to Medium when none was read above.
@@ -228,12 +228,12 @@ namespace Clouds
                             int wordIndex = words[0].IndexOf('>', 0);
                             string substr = words[0].Substring(0, wordIndex);
                             substr = substr.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(substr));
+                            nodeSeverity = GetSeverity(int.Parse(substr));
                             words[0] = words[0].Substring(wordIndex + 1);
                         }
-                        else if (node9 == "")
+                        else if (nodeSeverity == "")
                         {
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     // The flag is cleared so the date state from this line is not read again.
@@ -244,34 +244,34 @@ namespace Clouds
                     if (words2.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(words2, IteminWhat);
-                        node3 = words2[index + 2];
-                        if (node3.Contains("\""))
+                        nodeWhat = words2[index + 2];
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     if (IteminWhat == "processname")
                     {
-                        node3 = processName;
+                        nodeWhat = processName;
                     }
                     if (IteminWhat == "Description")
                     {
-                        node3 = jsonDescription;
+                        nodeWhat = jsonDescription;
                     }
                     if (IteminWhat == "ClusterInfo")
                     {
-                        node3 = jsonClusterInfo;
+                        nodeWhat = jsonClusterInfo;
                     }
                     if (IteminWhat == "hostname")
                     {
-                        node3 = hostName;
+                        nodeWhat = hostName;
                     }
                     // Any When setting containing CompleteSysLogMessage stores the raw line
                     // instead. TrimEnd removes any trailing CR and LF characters in any order.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -280,27 +280,27 @@ namespace Clouds
                     if (words2.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(words2, IteminWhere);
-                        node4 = words2[index + 2];
+                        nodeWhere = words2[index + 2];
                     }
                     if (IteminWhere == "processname")
                     {
-                        node4 = processName;
+                        nodeWhere = processName;
                     }
                     if (IteminWhere == "Description")
                     {
-                        node4 = jsonDescription;
+                        nodeWhere = jsonDescription;
                     }
                     if (IteminWhere == "ClusterInfo")
                     {
-                        node4 = jsonClusterInfo;
+                        nodeWhere = jsonClusterInfo;
                     }
                     if (IteminWhere == "hostname")
                     {
-                        node4 = hostName;
+                        nodeWhere = hostName;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
 
@@ -309,27 +309,27 @@ namespace Clouds
                     if (words2.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(words2, IteminFrom);
-                        node5 = words2[index + 2];
+                        nodeFrom = words2[index + 2];
                     }
                     if (IteminFrom == "processname")
                     {
-                        node5 = processName;
+                        nodeFrom = processName;
                     }
                     if (IteminFrom == "Description")
                     {
-                        node5 = jsonDescription;
+                        nodeFrom = jsonDescription;
                     }
                     if (IteminFrom == "ClusterInfo")
                     {
-                        node5 = jsonClusterInfo;
+                        nodeFrom = jsonClusterInfo;
                     }
                     if (IteminFrom == "hostname")
                     {
-                        node5 = hostName;
+                        nodeFrom = hostName;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
 
@@ -338,27 +338,27 @@ namespace Clouds
                     if (words2.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(words2, IteminOperation);
-                        node6 = words2[index + 2];
+                        nodeOperation = words2[index + 2];
                     }
                     if (IteminOperation == "processname")
                     {
-                        node6 = processName;
+                        nodeOperation = processName;
                     }
                     if (IteminOperation == "Description")
                     {
-                        node6 = jsonDescription;
+                        nodeOperation = jsonDescription;
                     }
                     if (IteminOperation == "ClusterInfo")
                     {
-                        node6 = jsonClusterInfo;
+                        nodeOperation = jsonClusterInfo;
                     }
                     if (IteminOperation == "hostname")
                     {
-                        node6 = hostName;
+                        nodeOperation = hostName;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
                 if (IteminObjectName != "N/A")
@@ -366,27 +366,27 @@ namespace Clouds
                     if (words2.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(words2, IteminObjectName);
-                        node7 = words2[index + 2];
+                        nodeObjectName = words2[index + 2];
                     }
                     if (IteminObjectName == "processname")
                     {
-                        node7 = processName;
+                        nodeObjectName = processName;
                     }
                     if (IteminObjectName == "Description")
                     {
-                        node7 = jsonDescription;
+                        nodeObjectName = jsonDescription;
                     }
                     if (IteminObjectName == "ClusterInfo")
                     {
-                        node7 = jsonClusterInfo;
+                        nodeObjectName = jsonClusterInfo;
                     }
                     if (IteminObjectName == "hostname")
                     {
-                        node7 = hostName;
+                        nodeObjectName = hostName;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
                 if (ItmeinObjectType != "N/A")
@@ -394,27 +394,27 @@ namespace Clouds
                     if (words2.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(words2, ItmeinObjectType);
-                        node8 = words2[index + 2];
+                        nodeObjectType = words2[index + 2];
                     }
                     if (ItmeinObjectType == "processname")
                     {
-                        node8 = processName;
+                        nodeObjectType = processName;
                     }
                     if (ItmeinObjectType == "Description")
                     {
-                        node8 = jsonDescription;
+                        nodeObjectType = jsonDescription;
                     }
                     if (ItmeinObjectType == "ClusterInfo")
                     {
-                        node8 = jsonClusterInfo;
+                        nodeObjectType = jsonClusterInfo;
                     }
                     if (ItmeinObjectType == "hostname")
                     {
-                        node8 = hostName;
+                        nodeObjectType = hostName;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }
@@ -424,7 +424,7 @@ namespace Clouds
             }
         }
         /// <summary>
-        /// Maps one device-control syslog line into node1..node9. Values are read from "[Key]
+        /// Maps one device-control syslog line into nodeWho..nodeSeverity. Values are read from "[Key]
         /// value" segments that follow the "[Log ID]" marker.
         /// </summary>
         public void ParseJsonOutPutMessageForEndpointProtectorDevice(string message, string Message)
@@ -433,7 +433,7 @@ namespace Clouds
             {
                 // Every field is cleared first, and any failure below is swallowed by the outer
                 // catch, which leaves the fields filled so far.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string json = "";
                 string date = "";
                 bool isDateTimeAvailable = false;
@@ -456,12 +456,12 @@ namespace Clouds
                         int wordIndex = words[0].IndexOf('>', 0);
                         string substr = words[0].Substring(0, wordIndex);
                         substr = substr.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(substr));
+                        nodeSeverity = GetSeverity(int.Parse(substr));
                         words[0] = words[0].Substring(wordIndex + 1);
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                     string dt = words[0] + " " + words[1];
                     if (dt.Contains("\""))
@@ -530,16 +530,16 @@ namespace Clouds
                         int subStringIndex = words2[index].IndexOf(ItemInWho, 0);
                         string substring = words2[index].Substring(subStringIndex + ItemInWho.Length);
                         substring = substring.Trim();
-                        node1 = substring;
+                        nodeWho = substring;
                     }
                     // The hostname keyword replaces any lookup result with the header token.
                     if (ItemInWho == "hostname")
                     {
-                        node1 = date;
+                        nodeWho = date;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
@@ -547,7 +547,7 @@ namespace Clouds
                 {
                     if (IteminWhen == "Timestamp")
                     {
-                        node2 = words2[0];
+                        nodeWhen = words2[0];
 
                     }
                     // Unlike the other fields, When uses the exact-token lookup two positions
@@ -555,16 +555,16 @@ namespace Clouds
                     if (words2.Contains(IteminWhen))
                     {
                         int index = Array.IndexOf(words2, IteminWhen);
-                        node2 = words2[index + 2];
+                        nodeWhen = words2[index + 2];
                     }
                     // A parsed header time overrides both the Timestamp token and the key lookup.
                     if (isDateTimeAvailable)
                     {
-                        node2 = dateTime;
+                        nodeWhen = dateTime;
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // With no usable header date, severity is derived again from the first token,
                     // or set to Medium when none was read above.
@@ -579,12 +579,12 @@ namespace Clouds
                             int wordIndex = words[0].IndexOf('>', 0);
                             string substr = words[0].Substring(0, wordIndex);
                             substr = substr.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(substr));
+                            nodeSeverity = GetSeverity(int.Parse(substr));
                             words[0] = words[0].Substring(wordIndex + 1);
                         }
-                        else if (node9 == "")
+                        else if (nodeSeverity == "")
                         {
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     // The flag is cleared so this line's date state is not reused.
@@ -603,22 +603,22 @@ namespace Clouds
 
                         string substring = words2[index].Substring(subStringIndex + IteminWhat.Length);
                         substring = substring.Trim();
-                        node3 = substring;
-                        if (node3.Contains("\""))
+                        nodeWhat = substring;
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     if (IteminWhat == "hostname")
                     {
-                        node3 = date;
+                        nodeWhat = date;
                     }
                     // The raw line goes in unchanged apart from trailing CR and LF characters.
                     // This check comes last, so it overrides both the bracket lookup and hostname.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -638,15 +638,15 @@ namespace Clouds
 
                         string substring = words2[index].Substring(subStringIndex + IteminWhere.Length);
                         substring = substring.Trim();
-                        node4 = substring;
+                        nodeWhere = substring;
                     }
                     if (IteminWhere == "hostname")
                     {
-                        node4 = date;
+                        nodeWhere = date;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
 
@@ -662,15 +662,15 @@ namespace Clouds
                         int subStringIndex = words2[index].IndexOf(IteminFrom, 0);
                         string substring = words2[index].Substring(subStringIndex + IteminFrom.Length);
                         substring = substring.Trim();
-                        node5 = substring;
+                        nodeFrom = substring;
                     }
                     if (IteminFrom == "hostname")
                     {
-                        node5 = date;
+                        nodeFrom = date;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
 
@@ -686,15 +686,15 @@ namespace Clouds
                         int subStringIndex = words2[index].IndexOf(IteminOperation, 0);
                         string substring = words2[index].Substring(subStringIndex + IteminOperation.Length);
                         substring = substring.Trim();
-                        node6 = substring;
+                        nodeOperation = substring;
                     }
                     if (IteminOperation == "hostname")
                     {
-                        node6 = date;
+                        nodeOperation = date;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
                 if (IteminObjectName != "N/A")
@@ -709,15 +709,15 @@ namespace Clouds
                         int subStringIndex = words2[index].IndexOf(IteminObjectName, 0);
                         string substring = words2[index].Substring(subStringIndex + IteminObjectName.Length);
                         substring = substring.Trim();
-                        node7 = substring;
+                        nodeObjectName = substring;
                     }
                     if (IteminObjectName == "hostname")
                     {
-                        node7 = date;
+                        nodeObjectName = date;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
                 if (ItmeinObjectType != "N/A")
@@ -732,15 +732,15 @@ namespace Clouds
                         int subStringIndex = words2[index].IndexOf(ItmeinObjectType, 0);
                         string substring = words2[index].Substring(subStringIndex + ItmeinObjectType.Length);
                         substring = substring.Trim();
-                        node8 = substring;
+                        nodeObjectType = substring;
                     }
                     if (ItmeinObjectType == "hostname")
                     {
-                        node8 = date;
+                        nodeObjectType = date;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }

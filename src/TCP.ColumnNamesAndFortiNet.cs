@@ -490,7 +490,7 @@ namespace Clouds
             return parse_Columns_By_Seperator;
         }
         /// <summary>
-        /// Fills node1..node9 (who, when, what, where, from, operation, object name, object type,
+        /// Fills nodeWho..nodeSeverity (who, when, what, where, from, operation, object name, object type,
         /// severity) from a key=value syslog line. Each configured key name is looked up as a
         /// token, and the token that follows it is used as the value. "N/A" turns a field off.
         /// </summary>
@@ -500,7 +500,7 @@ namespace Clouds
             {
                 // Every field is reset first so that values from the previous message are never
                 // carried over when a key is absent.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string msg = "";
                 string user = "";
                 if (message.Contains("msg="))
@@ -543,14 +543,14 @@ namespace Clouds
                     // matches only inside a longer token, IndexOf returns -1 and mess[0] is used
                     // as the value.
                     ind = Array.IndexOf(mess, ItemInWho);
-                    node1 = mess[ind + 1];
+                    nodeWho = mess[ind + 1];
                     if (ItemInWho == "msg")
                     {
-                        node1 = msg;
+                        nodeWho = msg;
                     }
                     if (ItemInWho == "user")
                     {
-                        node1 = user;
+                        nodeWho = user;
                     }
                 }
                 if (IteminWhen != "N/A")
@@ -559,12 +559,12 @@ namespace Clouds
                     {
                         // For "datetime", the date and time are taken from tokens 1 and 3, which
                         // skips token 2.
-                        node2 = mess[1] + " " + mess[3];
+                        nodeWhen = mess[1] + " " + mess[3];
                     }
                     else
                     {
                         int index2 = Array.IndexOf(mess, IteminWhen);
-                        node2 = mess[index2 + 1];
+                        nodeWhen = mess[index2 + 1];
                     }
                     if (mess[0].Contains("<"))
                     {
@@ -576,11 +576,11 @@ namespace Clouds
                         string sub = mess[0].Substring(0, index88);
                         sub = sub.Remove(0, 1);
 
-                        node9 = GetSeverity(int.Parse(sub));
+                        nodeSeverity = GetSeverity(int.Parse(sub));
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                 }
                 if (IteminWhat != "N/A")
@@ -588,87 +588,87 @@ namespace Clouds
                     if (message.Contains(IteminWhat))
                     {
                         int ind3 = Array.IndexOf(mess, IteminWhat);
-                        node3 = mess[ind3 + 1];
+                        nodeWhat = mess[ind3 + 1];
                         if (IteminWhat == "msg")
                         {
-                            node3 = msg;
+                            nodeWhat = msg;
                         }
                         if (IteminWhat == "user")
                         {
-                            node3 = user;
+                            nodeWhat = user;
                         }
                     }
                     // "CompleteSysLogMessage" stores the whole original line, without trailing
                     // newlines, in place of a single token.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if ((IteminWhere != "N/A") && (message.Contains(IteminWhere)))
                 {
                     int ind4 = Array.IndexOf(mess, IteminWhere);
-                    node4 = mess[ind4 + 1];
+                    nodeWhere = mess[ind4 + 1];
                     if (IteminWhere == "msg")
                     {
-                        node4 = msg;
+                        nodeWhere = msg;
                     }
                     if (IteminWhere == "user")
                     {
-                        node4 = user;
+                        nodeWhere = user;
                     }
                 }
                 if ((IteminFrom != "N/A") && (message.Contains(IteminFrom)))
                 {
                     int ind5 = Array.IndexOf(mess, IteminFrom);
-                    node5 = mess[ind5 + 1];
+                    nodeFrom = mess[ind5 + 1];
                     if (IteminFrom == "msg")
                     {
-                        node5 = msg;
+                        nodeFrom = msg;
                     }
                     if (IteminFrom == "user")
                     {
-                        node5 = user;
+                        nodeFrom = user;
                     }
                 }
                 if ((IteminOperation != "N/A") && (message.Contains(IteminOperation)))
                 {
                     int ind6 = Array.IndexOf(mess, IteminOperation);
-                    node6 = mess[ind6 + 1];
+                    nodeOperation = mess[ind6 + 1];
                     if (IteminOperation == "msg")
                     {
-                        node6 = msg;
+                        nodeOperation = msg;
                     }
                     if (IteminOperation == "user")
                     {
-                        node6 = user;
+                        nodeOperation = user;
                     }
                 }
                 if ((IteminObjectName != "N/A") && (message.Contains(IteminObjectName)))
                 {
                     int ind7 = Array.IndexOf(mess, IteminObjectName);
-                    node7 = mess[ind7 + 1];
+                    nodeObjectName = mess[ind7 + 1];
                     if (IteminObjectName == "msg")
                     {
-                        node7 = msg;
+                        nodeObjectName = msg;
                     }
                     if (IteminObjectName == "user")
                     {
-                        node7 = user;
+                        nodeObjectName = user;
                     }
                 }
                 if ((ItmeinObjectType != "N/A") && (message.Contains(ItmeinObjectType)))
                 {
                     int ind8 = Array.IndexOf(mess, ItmeinObjectType);
-                    node8 = mess[ind8 + 1];
+                    nodeObjectType = mess[ind8 + 1];
                     if (ItmeinObjectType == "msg")
                     {
-                        node8 = msg;
+                        nodeObjectType = msg;
                     }
                     if (ItmeinObjectType == "user")
                     {
-                        node8 = user;
+                        nodeObjectType = user;
                     }
                 }
 

@@ -29,7 +29,7 @@ namespace Clouds
                     foreach (string Message in AllLines)
                     {
                         ParseJsonOutPutMessage(Message, Message);
-                        FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                        FinalMessageToBeWritten = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                         jsonObject.Load(FinalMessageToBeWritten);
                         jsonObject.EmitCompact = false;
                         // A new tick-named folder is named when there is no current one. The write
@@ -120,7 +120,7 @@ namespace Clouds
                             ParseJsonOutPutMessage(MessageWithColumnHeader, Message);
                         }
                         else continue;
-                        FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                        FinalMessageToBeWritten = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                         jsonObject.Load(FinalMessageToBeWritten);
                         jsonObject.EmitCompact = false;
                         // This branch writes into the existing m_TempFolderPath and does not
@@ -164,7 +164,7 @@ namespace Clouds
         {
             // All nine fields are cleared first, so a field that is not found in this line stays
             // empty and no value carries over from the previous line.
-            node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+            nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
             try
             {
                 if (MessageType == "With Column")
@@ -219,7 +219,7 @@ namespace Clouds
                         // The label has to be a split token of its own, as Array.IndexOf needs. The
                         // value is taken as the token right after the label.
                         int index = Array.IndexOf(message1, ItemInWho);
-                        node1 = message1[index + 1];
+                        nodeWho = message1[index + 1];
 
                     }
                     // For this one storage product, the raw who-token is replaced by a service
@@ -239,7 +239,7 @@ namespace Clouds
                                 string tempMessage1 = newstring;
                                 tempMessage1 = tempMessage1.Replace("\0", "");
 
-                                if (node1 != "" && tempMessage1.Contains(node1))
+                                if (nodeWho != "" && tempMessage1.Contains(nodeWho))
                                 {
                                     string FinalRequiredMessage = tempMessage1;
                                     serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
@@ -248,7 +248,7 @@ namespace Clouds
                             }
                         }
                         // If no match is found, user details are fetched again into the same file
-                        // and the search is repeated once. When both searches fail, node1 ends up
+                        // and the search is repeated once. When both searches fail, nodeWho ends up
                         // empty.
                         if (serviceuser == "")
                         {
@@ -262,7 +262,7 @@ namespace Clouds
                                     string tempMessage1 = newstring;
                                     tempMessage1 = tempMessage1.Replace("\0", "");
 
-                                    if (node1 != "" && tempMessage1.Contains(node1))
+                                    if (nodeWho != "" && tempMessage1.Contains(nodeWho))
                                     {
                                         string FinalRequiredMessage = tempMessage1;
                                         serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
@@ -271,7 +271,7 @@ namespace Clouds
                                 }
                             }
                         }
-                        node1 = serviceuser;
+                        nodeWho = serviceuser;
 
                     }
                 }
@@ -280,24 +280,24 @@ namespace Clouds
                     if (message.Contains(IteminWhen))
                     {
                         int index = Array.IndexOf(message1, IteminWhen);
-                        node2 = message1[index + 1];
+                        nodeWhen = message1[index + 1];
 
                     }
                     else
                     {
                         // With no when-label present, the first token is used as the timestamp.
-                        node2 = message1[0];
+                        nodeWhen = message1[0];
                     }
 
                     // A leading "<n>" prefix is a syslog priority. For example, "<14>Jan" gives
                     // severity from GetSeverity(14) and leaves "Jan" as the time.
-                    if (node2.Contains("<"))
+                    if (nodeWhen.Contains("<"))
                     {
-                        int IsLessthanpresent = node2.IndexOf('>', 0);
-                        string sub = node2.Substring(0, IsLessthanpresent);
+                        int IsLessthanpresent = nodeWhen.IndexOf('>', 0);
+                        string sub = nodeWhen.Substring(0, IsLessthanpresent);
                         sub = sub.Remove(0, 1);
-                        node9 = GetSeverity(Int32.Parse(sub));
-                        node2 = node2.Remove(0, IsLessthanpresent + 1);
+                        nodeSeverity = GetSeverity(Int32.Parse(sub));
+                        nodeWhen = nodeWhen.Remove(0, IsLessthanpresent + 1);
                     }
                 }
                 if (IteminWhat != "N/A")
@@ -305,7 +305,7 @@ namespace Clouds
                     if (message1.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(message1, IteminWhat);
-                        node3 = message1[index + 1];
+                        nodeWhat = message1[index + 1];
 
                     }
                     // When the what-item is CompleteSysLogMessage, the unmodified original line is
@@ -313,8 +313,8 @@ namespace Clouds
                     // characters trimmed.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -323,7 +323,7 @@ namespace Clouds
                     if (message1.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(message1, IteminWhere);
-                        node4 = message1[index + 1];
+                        nodeWhere = message1[index + 1];
                     }
                 }
                 if (IteminFrom != "N/A")
@@ -331,7 +331,7 @@ namespace Clouds
                     if (message1.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(message1, IteminFrom);
-                        node5 = message1[index + 1];
+                        nodeFrom = message1[index + 1];
                     }
                 }
 
@@ -340,15 +340,15 @@ namespace Clouds
                     if (message1.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(message1, IteminOperation);
-                        node6 = message1[index + 1];
+                        nodeOperation = message1[index + 1];
                     }
                     if (device_name == "Dell EMC Isilon")
                     {
                         // An OPEN operation on a line that also mentions CREATED is reported as
                         // CREATED.
-                        if (node6 == "OPEN" && message.Contains("CREATED"))
+                        if (nodeOperation == "OPEN" && message.Contains("CREATED"))
                         {
-                            node6 = "CREATED";
+                            nodeOperation = "CREATED";
 
                         }
                     }
@@ -359,7 +359,7 @@ namespace Clouds
                     if (message1.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(message1, IteminObjectName);
-                        node7 = message1[index + 1];
+                        nodeObjectName = message1[index + 1];
                     }
                 }
                 if (ItmeinObjectType != "N/A")
@@ -367,14 +367,14 @@ namespace Clouds
                     if (message1.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(message1, ItmeinObjectType);
-                        node8 = message1[index + 1];
+                        nodeObjectType = message1[index + 1];
                     }
                     if (device_name == "Dell EMC Isilon")
                     {
                         // Any line containing DIR is reported with the object type Folder.
                         if (message.Contains("DIR"))
                         {
-                            node8 = "Folder";
+                            nodeObjectType = "Folder";
 
                         }
                     }

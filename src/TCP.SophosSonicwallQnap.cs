@@ -12,7 +12,7 @@ namespace Clouds
     public partial class TCP : IConnector
     {
         /// <summary>
-        /// Fills node1 to node8 from a Sophos XG syslog line, and node9 with the severity. The
+        /// Fills nodeWho to nodeObjectType from a Sophos XG syslog line, and nodeSeverity with the severity. The
         /// Item* settings pick which key feeds each field, and "N/A" leaves a field empty. Any
         /// exception ends parsing silently, so fields set before the failure keep their values and
         /// later ones stay empty.
@@ -23,7 +23,7 @@ namespace Clouds
             {
                 // Every field is reset first, so nothing carries over from the previous line when
                 // a step below returns early or throws.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string msgpair = "";
                 string usrpair = "";
                 string log_type_pair = "";
@@ -85,14 +85,14 @@ namespace Clouds
                         // the next lines replace that value for msg, user and log_type. A key that
                         // is the last token makes VarWho + 1 out of range, which throws.
                         int VarWho = Array.IndexOf(totalLogMsg, ItemInWho);
-                        node1 = totalLogMsg[VarWho + 1];
-                        if (ItemInWho == "msg") { node1 = msgpair; }
-                        if (ItemInWho == "user") { node1 = usrpair; }
-                        if (ItemInWho == "log_type") { node1 = log_type_pair; }
+                        nodeWho = totalLogMsg[VarWho + 1];
+                        if (ItemInWho == "msg") { nodeWho = msgpair; }
+                        if (ItemInWho == "user") { nodeWho = usrpair; }
+                        if (ItemInWho == "log_type") { nodeWho = log_type_pair; }
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
 
@@ -103,14 +103,14 @@ namespace Clouds
                         // Takes the date from token 3 and the time from token 5, so this depends
                         // on a fixed token layout after splitting. A line with fewer than six
                         // tokens throws here.
-                        node2 = totalLogMsg[3] + " " + totalLogMsg[5];
+                        nodeWhen = totalLogMsg[3] + " " + totalLogMsg[5];
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // Severity is worked out only inside the When block. If IteminWhen is "N/A",
-                    // node9 stays empty.
+                    // nodeSeverity stays empty.
                     if (totalLogMsg[0].Contains("<"))
                     {
                         // Reads the syslog priority in front of the first token. For "<134>Jul",
@@ -120,7 +120,7 @@ namespace Clouds
                         int ind = totalLogMsg[0].IndexOf('>', 0);
                         string a = totalLogMsg[0].Substring(0, ind);
                         a = a.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(a));
+                        nodeSeverity = GetSeverity(int.Parse(a));
                         // The priority is cut from token 0 so that later whole-token lookups see
                         // the bare token. The date was already built from tokens 3 and 5, which
                         // this does not change.
@@ -129,7 +129,7 @@ namespace Clouds
                     else
                     {
                         // Lines without a "<" prefix get a fixed "Medium" severity.
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                 }
 
@@ -138,13 +138,13 @@ namespace Clouds
                     if (message.Contains(IteminWhat))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminWhat);
-                        node3 = totalLogMsg[VarWho + 1];
-                        if (IteminWhat == "msg") { node3 = msgpair; }
-                        if (IteminWhat == "user") { node3 = usrpair; }
-                        if (IteminWhat == "log_type") { node3 = log_type_pair; }
-                        if (node3.Contains("\""))
+                        nodeWhat = totalLogMsg[VarWho + 1];
+                        if (IteminWhat == "msg") { nodeWhat = msgpair; }
+                        if (IteminWhat == "user") { nodeWhat = usrpair; }
+                        if (IteminWhat == "log_type") { nodeWhat = log_type_pair; }
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     // CompleteSysLogMessage replaces any value found above with the whole second
@@ -152,8 +152,8 @@ namespace Clouds
                     // text is kept as it is.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -162,13 +162,13 @@ namespace Clouds
                     if (message.Contains(IteminWhere))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminWhere);
-                        node4 = totalLogMsg[VarWho + 1];
-                        if (IteminWhere == "msg") { node4 = msgpair; }
-                        if (IteminWhere == "user") { node4 = usrpair; }
-                        if (IteminWhere == "log_type") { node4 = log_type_pair; }
-                        if (node4.Contains("\""))
+                        nodeWhere = totalLogMsg[VarWho + 1];
+                        if (IteminWhere == "msg") { nodeWhere = msgpair; }
+                        if (IteminWhere == "user") { nodeWhere = usrpair; }
+                        if (IteminWhere == "log_type") { nodeWhere = log_type_pair; }
+                        if (nodeWhere.Contains("\""))
                         {
-                            node4 = node4.Replace("\"", "");
+                            nodeWhere = nodeWhere.Replace("\"", "");
                         }
                     }
                 }
@@ -178,13 +178,13 @@ namespace Clouds
                     if (message.Contains(IteminFrom))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminFrom);
-                        node5 = totalLogMsg[VarWho + 1];
-                        if (IteminFrom == "msg") { node5 = msgpair; }
-                        if (IteminFrom == "user") { node5 = usrpair; }
-                        if (IteminFrom == "log_type") { node5 = log_type_pair; }
-                        if (node5.Contains("\""))
+                        nodeFrom = totalLogMsg[VarWho + 1];
+                        if (IteminFrom == "msg") { nodeFrom = msgpair; }
+                        if (IteminFrom == "user") { nodeFrom = usrpair; }
+                        if (IteminFrom == "log_type") { nodeFrom = log_type_pair; }
+                        if (nodeFrom.Contains("\""))
                         {
-                            node5 = node5.Replace("\"", "");
+                            nodeFrom = nodeFrom.Replace("\"", "");
                         }
                     }
                 }
@@ -194,13 +194,13 @@ namespace Clouds
                     if (message.Contains(IteminOperation))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminOperation);
-                        node6 = totalLogMsg[VarWho + 1];
-                        if (IteminOperation == "msg") { node6 = msgpair; }
-                        if (IteminOperation == "user") { node6 = usrpair; }
-                        if (IteminOperation == "log_type") {node6 = log_type_pair; }
-                        if (node6.Contains("\""))
+                        nodeOperation = totalLogMsg[VarWho + 1];
+                        if (IteminOperation == "msg") { nodeOperation = msgpair; }
+                        if (IteminOperation == "user") { nodeOperation = usrpair; }
+                        if (IteminOperation == "log_type") {nodeOperation = log_type_pair; }
+                        if (nodeOperation.Contains("\""))
                         {
-                            node6 = node6.Replace("\"", "");
+                            nodeOperation = nodeOperation.Replace("\"", "");
                         }
                     }
                 }
@@ -210,13 +210,13 @@ namespace Clouds
                     if (message.Contains(IteminObjectName))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminObjectName);
-                        node7 = totalLogMsg[VarWho + 1];
-                        if (IteminObjectName == "msg") { node7 = msgpair; }
-                        if (IteminObjectName == "user") { node7 = usrpair; }
-                        if (IteminObjectName == "log_type") {node7 = log_type_pair; }
-                        if (node7.Contains("\""))
+                        nodeObjectName = totalLogMsg[VarWho + 1];
+                        if (IteminObjectName == "msg") { nodeObjectName = msgpair; }
+                        if (IteminObjectName == "user") { nodeObjectName = usrpair; }
+                        if (IteminObjectName == "log_type") {nodeObjectName = log_type_pair; }
+                        if (nodeObjectName.Contains("\""))
                         {
-                            node7 = node7.Replace("\"", "");
+                            nodeObjectName = nodeObjectName.Replace("\"", "");
                         }
                     }
                 }
@@ -226,13 +226,13 @@ namespace Clouds
                     if (message.Contains(ItmeinObjectType))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, ItmeinObjectType);
-                        node8 = totalLogMsg[VarWho + 1];
-                        if (ItmeinObjectType == "msg") { node8 = msgpair; }
-                        if (ItmeinObjectType == "user") { node8 = usrpair; }
-                        if (ItmeinObjectType == "log_type") { node8 = log_type_pair; }
-                        if (node8.Contains("\""))
+                        nodeObjectType = totalLogMsg[VarWho + 1];
+                        if (ItmeinObjectType == "msg") { nodeObjectType = msgpair; }
+                        if (ItmeinObjectType == "user") { nodeObjectType = usrpair; }
+                        if (ItmeinObjectType == "log_type") { nodeObjectType = log_type_pair; }
+                        if (nodeObjectType.Contains("\""))
                         {
-                            node8 = node8.Replace("\"", "");
+                            nodeObjectType = nodeObjectType.Replace("\"", "");
                         }
                     }
                 }
@@ -250,7 +250,7 @@ namespace Clouds
         {
             try
             {
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string msgpair = "";
                 string notepair = "";
 
@@ -293,13 +293,13 @@ namespace Clouds
                     if (message.Contains(ItemInWho))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, ItemInWho);
-                        node1 = totalLogMsg[VarWho + 1];
-                        if (ItemInWho == "msg") { node1 = msgpair; }
-                        if (ItemInWho == "note") { node1 = notepair; }
+                        nodeWho = totalLogMsg[VarWho + 1];
+                        if (ItemInWho == "msg") { nodeWho = msgpair; }
+                        if (ItemInWho == "note") { nodeWho = notepair; }
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
 
@@ -316,20 +316,20 @@ namespace Clouds
                         DateTime dt;
                         if (DateTime.TryParse(s1, out dt))
                         {
-                            node2 = totalLogMsg[5] + " " + totalLogMsg[6];
+                            nodeWhen = totalLogMsg[5] + " " + totalLogMsg[6];
                         }
                         // This check runs after the first one. When both pairs parse as dates, the
-                        // 6 and 7 pair wins. When neither parses, node2 stays empty. A line with
+                        // 6 and 7 pair wins. When neither parses, nodeWhen stays empty. A line with
                         // fewer than eight tokens throws at the lines above, before any date is
                         // set.
                         if (DateTime.TryParse(s2, out dt))
                         {
-                            node2 = totalLogMsg[6] + " " + totalLogMsg[7];
+                            nodeWhen = totalLogMsg[6] + " " + totalLogMsg[7];
                         }
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     if (totalLogMsg[0].Contains("<"))
                     {
@@ -338,12 +338,12 @@ namespace Clouds
                         a = a.Remove(0, 1);
                         // Same priority extraction as in the Sophos parser. "<30>id=..." gives
                         // "30" to GetSeverity.
-                        node9 = GetSeverity(int.Parse(a));
+                        nodeSeverity = GetSeverity(int.Parse(a));
                         totalLogMsg[0] = totalLogMsg[0].Substring(ind + 1);
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                 }
 
@@ -352,18 +352,18 @@ namespace Clouds
                     if (message.Contains(IteminWhat))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminWhat);
-                        node3 = totalLogMsg[VarWho + 1];
-                        if (IteminWhat == "msg") { node3 = msgpair; }
-                        if (IteminWhat == "note") { node3 = notepair; }
-                        if (node3.Contains("\""))
+                        nodeWhat = totalLogMsg[VarWho + 1];
+                        if (IteminWhat == "msg") { nodeWhat = msgpair; }
+                        if (IteminWhat == "note") { nodeWhat = notepair; }
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -372,12 +372,12 @@ namespace Clouds
                     if (message.Contains(IteminWhere))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminWhere);
-                        node4 = totalLogMsg[VarWho + 1];
-                        if (IteminWhere == "msg") { node4 = msgpair; }
-                        if (IteminWhere == "note") { node4 = notepair; }
-                        if (node4.Contains("\""))
+                        nodeWhere = totalLogMsg[VarWho + 1];
+                        if (IteminWhere == "msg") { nodeWhere = msgpair; }
+                        if (IteminWhere == "note") { nodeWhere = notepair; }
+                        if (nodeWhere.Contains("\""))
                         {
-                            node4 = node4.Replace("\"", "");
+                            nodeWhere = nodeWhere.Replace("\"", "");
                         }
                     }
                 }
@@ -387,12 +387,12 @@ namespace Clouds
                     if (message.Contains(IteminFrom))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminFrom);
-                        node5 = totalLogMsg[VarWho + 1];
-                        if (IteminFrom == "msg") { node5 = msgpair; }
-                        if (IteminFrom == "note") { node5 = notepair; }
-                        if (node5.Contains("\""))
+                        nodeFrom = totalLogMsg[VarWho + 1];
+                        if (IteminFrom == "msg") { nodeFrom = msgpair; }
+                        if (IteminFrom == "note") { nodeFrom = notepair; }
+                        if (nodeFrom.Contains("\""))
                         {
-                            node5 = node5.Replace("\"", "");
+                            nodeFrom = nodeFrom.Replace("\"", "");
                         }
                     }
                 }
@@ -402,12 +402,12 @@ namespace Clouds
                     if (message.Contains(IteminOperation))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminOperation);
-                        node6 = totalLogMsg[VarWho + 1];
-                        if (IteminOperation == "msg") { node6 = msgpair; }
-                        if (IteminOperation == "note") { node6 = notepair; }
-                        if (node6.Contains("\""))
+                        nodeOperation = totalLogMsg[VarWho + 1];
+                        if (IteminOperation == "msg") { nodeOperation = msgpair; }
+                        if (IteminOperation == "note") { nodeOperation = notepair; }
+                        if (nodeOperation.Contains("\""))
                         {
-                            node6 = node6.Replace("\"", "");
+                            nodeOperation = nodeOperation.Replace("\"", "");
                         }
                     }
                 }
@@ -417,12 +417,12 @@ namespace Clouds
                     if (message.Contains(IteminObjectName))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, IteminObjectName);
-                        node7 = totalLogMsg[VarWho + 1];
-                        if (IteminObjectName == "msg") { node7 = msgpair; }
-                        if (IteminObjectName == "note") { node7 = notepair; }
-                        if (node7.Contains("\""))
+                        nodeObjectName = totalLogMsg[VarWho + 1];
+                        if (IteminObjectName == "msg") { nodeObjectName = msgpair; }
+                        if (IteminObjectName == "note") { nodeObjectName = notepair; }
+                        if (nodeObjectName.Contains("\""))
                         {
-                            node7 = node7.Replace("\"", "");
+                            nodeObjectName = nodeObjectName.Replace("\"", "");
                         }
                     }
                 }
@@ -432,12 +432,12 @@ namespace Clouds
                     if (message.Contains(ItmeinObjectType))
                     {
                         int VarWho = Array.IndexOf(totalLogMsg, ItmeinObjectType);
-                        node8 = totalLogMsg[VarWho + 1];
-                        if (ItmeinObjectType == "msg") { node8 = msgpair; }
-                        if (ItmeinObjectType == "note") { node8 = notepair; }
-                        if (node8.Contains("\""))
+                        nodeObjectType = totalLogMsg[VarWho + 1];
+                        if (ItmeinObjectType == "msg") { nodeObjectType = msgpair; }
+                        if (ItmeinObjectType == "note") { nodeObjectType = notepair; }
+                        if (nodeObjectType.Contains("\""))
                         {
-                            node8 = node8.Replace("\"", "");
+                            nodeObjectType = nodeObjectType.Replace("\"", "");
                         }
                     }
                 }
@@ -456,7 +456,7 @@ namespace Clouds
         {
             try
             {
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string space = " ";
                 bool peakdate = false;
                 string p = "", s = "", ac = "", ct = "", ar = "", ap = "", app = "", cat = "", cont = "", newDate="", hostname = "";
@@ -477,12 +477,12 @@ namespace Clouds
                         a = a.Remove(0, 1);
                         // Sets the severity from a leading priority before the date parse. For
                         // "<14>Jul", GetSeverity gets 14 and token 0 becomes "Jul".
-                        node9 = GetSeverity(int.Parse(a));
+                        nodeSeverity = GetSeverity(int.Parse(a));
                         totalLogmessage[0] = totalLogmessage[0].Substring(ind + 1);
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
 
                     string s1 = totalLogmessage[0] + " " + totalLogmessage[1];
@@ -655,23 +655,23 @@ namespace Clouds
                         // -1, and token 0 is read. The label overrides below then replace the
                         // value for known names.
                         int firstInWho = Array.IndexOf(totalLogMsg, ItemInWho);
-                        node1 = totalLogMsg[firstInWho + 1];
+                        nodeWho = totalLogMsg[firstInWho + 1];
                     }
-                    if (ItemInWho == "Users") { node1 = p; }
-                    if (ItemInWho == "Source IP") { node1 = s; }
-                    if (ItemInWho == "Computer name") { node1 = ac; }
-                    if (ItemInWho == "Connection type") { node1 = ct; }
-                    if (ItemInWho == "Accessed resources") { node1 = ar; }
-                    if (ItemInWho == "Action") { node1 = ap; }
-                    if (ItemInWho == "Application") { node1 = app; }
-                    if (ItemInWho == "Category") { node1 = cat; }
-                    if (ItemInWho == "Content") { node1 = cont; }
+                    if (ItemInWho == "Users") { nodeWho = p; }
+                    if (ItemInWho == "Source IP") { nodeWho = s; }
+                    if (ItemInWho == "Computer name") { nodeWho = ac; }
+                    if (ItemInWho == "Connection type") { nodeWho = ct; }
+                    if (ItemInWho == "Accessed resources") { nodeWho = ar; }
+                    if (ItemInWho == "Action") { nodeWho = ap; }
+                    if (ItemInWho == "Application") { nodeWho = app; }
+                    if (ItemInWho == "Category") { nodeWho = cat; }
+                    if (ItemInWho == "Content") { nodeWho = cont; }
                     // "hostname" is not a label in the text. It selects the host token chosen by
                     // the date test above.
-                    if (ItemInWho == "hostname") { node1 = hostname; }
-                    if (node1.Contains("\""))
+                    if (ItemInWho == "hostname") { nodeWho = hostname; }
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
 
@@ -680,16 +680,16 @@ namespace Clouds
                     if (IteminWhen == "datetime")
                     {
                         // Token 0 is only a fallback date, used when the date test above failed.
-                        node2 = totalLogMsg[0];
+                        nodeWhen = totalLogMsg[0];
                     }
                     
                     
                     // When the date test passed, the rebuilt date always replaces the token-0
                     // value, and severity was already set in the inner try.
-                    if (peakdate) { node2 = newDate; }
-                    if (node2.Contains("\""))
+                    if (peakdate) { nodeWhen = newDate; }
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
 
                     if(peakdate == false)
@@ -699,16 +699,16 @@ namespace Clouds
                             int ind = totalLogMsg[0].IndexOf('>', 0);
                             string a = totalLogMsg[0].Substring(0, ind);
                             a = a.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(a));
-                            // Without a date layout, the priority prefix is cut from node2 as
-                            // well when node2 holds that token (datetime), using the '>' position
-                            // found in the quote-free token. For "<14>test", node2 becomes "test".
-                            if (IteminWhen == "datetime") { node2 = node2.Remove(0, ind + 1); }
+                            nodeSeverity = GetSeverity(int.Parse(a));
+                            // Without a date layout, the priority prefix is cut from nodeWhen as
+                            // well when nodeWhen holds that token (datetime), using the '>' position
+                            // found in the quote-free token. For "<14>test", nodeWhen becomes "test".
+                            if (IteminWhen == "datetime") { nodeWhen = nodeWhen.Remove(0, ind + 1); }
                             totalLogMsg[0] = totalLogMsg[0].Substring(ind + 1);
                         }
                         else
                         {
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     // Clears the flag after use. It is local to this call, so the reset has no
@@ -721,29 +721,29 @@ namespace Clouds
                     if (message.Contains(IteminWhat))
                     {
                         int firstInWhat = Array.IndexOf(totalLogMsg, IteminWhat);
-                        node3 = totalLogMsg[firstInWhat + 1];
+                        nodeWhat = totalLogMsg[firstInWhat + 1];
                     }
-                    if (IteminWhat == "Users") { node3 = p; }
-                    if (IteminWhat == "Source IP") { node3 = s; }
-                    if (IteminWhat == "Computer name") { node3 = ac; }
-                    if (IteminWhat == "Connection type") { node3 = ct; }
-                    if (IteminWhat == "Accessed resources") { node3 = ar; }
-                    if (IteminWhat == "Action") { node3 = ap; }
-                    if (IteminWhat == "Application") { node3 = app; }
-                    if (IteminWhat == "Category") { node3 = cat; }
-                    if (IteminWhat == "Content") { node3 = cont; }
-                    if (IteminWhat == "hostname") { node3 = hostname; }
-                    if (node3.Contains("\""))
+                    if (IteminWhat == "Users") { nodeWhat = p; }
+                    if (IteminWhat == "Source IP") { nodeWhat = s; }
+                    if (IteminWhat == "Computer name") { nodeWhat = ac; }
+                    if (IteminWhat == "Connection type") { nodeWhat = ct; }
+                    if (IteminWhat == "Accessed resources") { nodeWhat = ar; }
+                    if (IteminWhat == "Action") { nodeWhat = ap; }
+                    if (IteminWhat == "Application") { nodeWhat = app; }
+                    if (IteminWhat == "Category") { nodeWhat = cat; }
+                    if (IteminWhat == "Content") { nodeWhat = cont; }
+                    if (IteminWhat == "hostname") { nodeWhat = hostname; }
+                    if (nodeWhat.Contains("\""))
                     {
-                        node3 = node3.Replace("\"", "");
+                        nodeWhat = nodeWhat.Replace("\"", "");
                     }
 
                     // Checked last so that the full message always wins over a label value. Only
                     // trailing newline characters are trimmed.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -752,21 +752,21 @@ namespace Clouds
                     if (message.Contains(IteminWhere))
                     {
                         int firstInWhere = Array.IndexOf(totalLogMsg, IteminWhere);
-                        node4 = totalLogMsg[firstInWhere + 1];
+                        nodeWhere = totalLogMsg[firstInWhere + 1];
                     }
-                    if (IteminWhere == "Users") { node4 = p; }
-                    if (IteminWhere == "Source IP") { node4 = s; }
-                    if (IteminWhere == "Computer name") { node4 = ac; }
-                    if (IteminWhere == "Connection type") { node4 = ct; }
-                    if (IteminWhere == "Accessed resources") { node4 = ar; }
-                    if (IteminWhere == "Action") { node4 = ap; }
-                    if (IteminWhere == "Application") { node4 = app; }
-                    if (IteminWhere == "Category") { node4 = cat; }
-                    if (IteminWhere == "Content") { node4 = cont; }
-                    if (IteminWhere == "hostname") { node4 = hostname; }
-                    if (node4.Contains("\""))
+                    if (IteminWhere == "Users") { nodeWhere = p; }
+                    if (IteminWhere == "Source IP") { nodeWhere = s; }
+                    if (IteminWhere == "Computer name") { nodeWhere = ac; }
+                    if (IteminWhere == "Connection type") { nodeWhere = ct; }
+                    if (IteminWhere == "Accessed resources") { nodeWhere = ar; }
+                    if (IteminWhere == "Action") { nodeWhere = ap; }
+                    if (IteminWhere == "Application") { nodeWhere = app; }
+                    if (IteminWhere == "Category") { nodeWhere = cat; }
+                    if (IteminWhere == "Content") { nodeWhere = cont; }
+                    if (IteminWhere == "hostname") { nodeWhere = hostname; }
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
 
@@ -775,21 +775,21 @@ namespace Clouds
                     if (message.Contains(IteminFrom))
                     {
                         int firstInFrom = Array.IndexOf(totalLogMsg, IteminFrom);
-                        node5 = totalLogMsg[firstInFrom + 1];
+                        nodeFrom = totalLogMsg[firstInFrom + 1];
                     }
-                    if (IteminFrom == "Users") { node5 = p; }
-                    if (IteminFrom == "Source IP") { node5 = s; }
-                    if (IteminFrom == "Computer name") { node5 = ac; }
-                    if (IteminFrom == "Connection type") { node5 = ct; }
-                    if (IteminFrom == "Accessed resources") { node5 = ar; }
-                    if (IteminFrom == "Action") { node5 = ap; }
-                    if (IteminFrom == "Application") { node5 = app; }
-                    if (IteminFrom == "Category") { node5 = cat; }
-                    if (IteminFrom == "Content") { node5 = cont; }
-                    if (IteminFrom == "hostname") { node5 = hostname; }
-                    if (node5.Contains("\""))
+                    if (IteminFrom == "Users") { nodeFrom = p; }
+                    if (IteminFrom == "Source IP") { nodeFrom = s; }
+                    if (IteminFrom == "Computer name") { nodeFrom = ac; }
+                    if (IteminFrom == "Connection type") { nodeFrom = ct; }
+                    if (IteminFrom == "Accessed resources") { nodeFrom = ar; }
+                    if (IteminFrom == "Action") { nodeFrom = ap; }
+                    if (IteminFrom == "Application") { nodeFrom = app; }
+                    if (IteminFrom == "Category") { nodeFrom = cat; }
+                    if (IteminFrom == "Content") { nodeFrom = cont; }
+                    if (IteminFrom == "hostname") { nodeFrom = hostname; }
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
 
@@ -798,21 +798,21 @@ namespace Clouds
                     if (message.Contains(IteminOperation))
                     {
                         int firstInOperation = Array.IndexOf(totalLogMsg, IteminOperation);
-                        node6 = totalLogMsg[firstInOperation + 1];
+                        nodeOperation = totalLogMsg[firstInOperation + 1];
                     }
-                    if (IteminOperation == "Users") { node6 = p; }
-                    if (IteminOperation == "Source IP") { node6 = s; }
-                    if (IteminOperation == "Computer name") { node6 = ac; }
-                    if (IteminOperation == "Connection type") { node6 = ct; }
-                    if (IteminOperation == "Accessed resources") { node6 = ar; }
-                    if (IteminOperation == "Action") { node6 = ap; }
-                    if (IteminOperation == "Application") { node6 = app; }
-                    if (IteminOperation == "Category") { node6 = cat; }
-                    if (IteminOperation == "Content") { node6 = cont; }
-                    if (IteminOperation == "hostname") { node6 = hostname; }
-                    if (node6.Contains("\""))
+                    if (IteminOperation == "Users") { nodeOperation = p; }
+                    if (IteminOperation == "Source IP") { nodeOperation = s; }
+                    if (IteminOperation == "Computer name") { nodeOperation = ac; }
+                    if (IteminOperation == "Connection type") { nodeOperation = ct; }
+                    if (IteminOperation == "Accessed resources") { nodeOperation = ar; }
+                    if (IteminOperation == "Action") { nodeOperation = ap; }
+                    if (IteminOperation == "Application") { nodeOperation = app; }
+                    if (IteminOperation == "Category") { nodeOperation = cat; }
+                    if (IteminOperation == "Content") { nodeOperation = cont; }
+                    if (IteminOperation == "hostname") { nodeOperation = hostname; }
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
 
@@ -821,21 +821,21 @@ namespace Clouds
                     if (message.Contains(IteminObjectName))
                     {
                         int firstInObjectName = Array.IndexOf(totalLogMsg, IteminObjectName);
-                        node7 = totalLogMsg[firstInObjectName + 1];
+                        nodeObjectName = totalLogMsg[firstInObjectName + 1];
                     }
-                    if (IteminObjectName == "Users") { node7 = p; }
-                    if (IteminObjectName == "Source IP") { node7 = s; }
-                    if (IteminObjectName == "Computer name") { node7 = ac; }
-                    if (IteminObjectName == "Connection type") { node7 = ct; }
-                    if (IteminObjectName == "Accessed resources") { node7 = ar; }
-                    if (IteminObjectName == "Action") { node7 = ap; }
-                    if (IteminObjectName == "Application") { node7 = app; }
-                    if (IteminObjectName == "Category") { node7 = cat; }
-                    if (IteminObjectName == "Content") { node7 = cont; }
-                    if (IteminObjectName == "hostname") { node7 = hostname; }
-                    if (node7.Contains("\""))
+                    if (IteminObjectName == "Users") { nodeObjectName = p; }
+                    if (IteminObjectName == "Source IP") { nodeObjectName = s; }
+                    if (IteminObjectName == "Computer name") { nodeObjectName = ac; }
+                    if (IteminObjectName == "Connection type") { nodeObjectName = ct; }
+                    if (IteminObjectName == "Accessed resources") { nodeObjectName = ar; }
+                    if (IteminObjectName == "Action") { nodeObjectName = ap; }
+                    if (IteminObjectName == "Application") { nodeObjectName = app; }
+                    if (IteminObjectName == "Category") { nodeObjectName = cat; }
+                    if (IteminObjectName == "Content") { nodeObjectName = cont; }
+                    if (IteminObjectName == "hostname") { nodeObjectName = hostname; }
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
 
@@ -844,21 +844,21 @@ namespace Clouds
                     if (message.Contains(ItmeinObjectType))
                     {
                         int firstInobjectType = Array.IndexOf(totalLogMsg, ItmeinObjectType);
-                        node8 = totalLogMsg[firstInobjectType + 1];
+                        nodeObjectType = totalLogMsg[firstInobjectType + 1];
                     }
-                    if (ItmeinObjectType == "Users") { node8 = p; }
-                    if (ItmeinObjectType == "Source IP") { node8 = s; }
-                    if (ItmeinObjectType == "Computer name") { node8 = ac; }
-                    if (ItmeinObjectType == "Connection type") { node8 = ct; }
-                    if (ItmeinObjectType == "Accessed resources") { node8 = ar; }
-                    if (ItmeinObjectType == "Action") { node8 = ap; }
-                    if (ItmeinObjectType == "Application") { node8 = app; }
-                    if (ItmeinObjectType == "Category") { node8 = cat; }
-                    if (ItmeinObjectType == "Content") { node8 = cont; }
-                    if (ItmeinObjectType == "hostname") { node8 = hostname; }
-                    if (node8.Contains("\""))
+                    if (ItmeinObjectType == "Users") { nodeObjectType = p; }
+                    if (ItmeinObjectType == "Source IP") { nodeObjectType = s; }
+                    if (ItmeinObjectType == "Computer name") { nodeObjectType = ac; }
+                    if (ItmeinObjectType == "Connection type") { nodeObjectType = ct; }
+                    if (ItmeinObjectType == "Accessed resources") { nodeObjectType = ar; }
+                    if (ItmeinObjectType == "Action") { nodeObjectType = ap; }
+                    if (ItmeinObjectType == "Application") { nodeObjectType = app; }
+                    if (ItmeinObjectType == "Category") { nodeObjectType = cat; }
+                    if (ItmeinObjectType == "Content") { nodeObjectType = cont; }
+                    if (ItmeinObjectType == "hostname") { nodeObjectType = hostname; }
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
              

@@ -46,7 +46,7 @@ namespace Clouds
                             var intNUmber = splitInputList[0].IndexOf('>', 0);
                             var strNo = splitInputList[0].Substring(0, intNUmber);
                             strNo = strNo.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(strNo));
+                            nodeSeverity = GetSeverity(int.Parse(strNo));
                             splitInputList[0] = splitInputList[0].Substring(intNUmber + 1);
                             // The priority is moved onto token 1 so the first column carries it.
                             // Token 0 keeps only the text after ">".
@@ -109,7 +109,7 @@ namespace Clouds
                             }
 
                             ReturnString = ReturnString + AllColumnListItems[7] + "=" + VMName + "*";
-                            node6 = LastStringSplit[LastStringSplit.Length - 1];
+                            nodeOperation = LastStringSplit[LastStringSplit.Length - 1];
 
                             // IndexOf("on") matches the first "on" anywhere, including inside a
                             // word. The operation is the text before that point. If the text has

@@ -43,8 +43,8 @@ namespace Clouds
         string SyslogFolderPath = "";
         string ItemInWho, IteminWhen, IteminWhat, IteminWhere,
               IteminFrom, IteminOperation, IteminObjectName,
-              ItmeinObjectType, node1 = "", node2 = "", node3 = "", node4 = "", node5 = "",
-              node6 = "", node7 = "", node8 = "", node9 = "";
+              ItmeinObjectType, nodeWho = "", nodeWhen = "", nodeWhat = "", nodeWhere = "", nodeFrom = "",
+              nodeOperation = "", nodeObjectName = "", nodeObjectType = "", nodeSeverity = "";
         string strstartTime = DateTime.MinValue.ToString();
         #region Method Definitions
 
@@ -640,7 +640,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessage(item, item);
                                         }
-                                        strMessage = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                        strMessage = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                         jsonReceived.Load(strMessage);
                                         jsonReceived.EmitCompact = false;
 
@@ -681,7 +681,7 @@ namespace Clouds
                                         if (stringinputMessage != "")
                                         {
                                             ParseJsonOutPutMessage(stringinputMessage, item);
-                                            strMessage = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            strMessage = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             jsonReceived.Load(strMessage);
                                             jsonReceived.EmitCompact = false;
 
