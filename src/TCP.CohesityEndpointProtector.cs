@@ -195,16 +195,16 @@ namespace Clouds
                 }
                 // Precedence for When, lowest to highest: the first payload token for "Timestamp",
                 // then the key lookup, then the syslog header time whenever one was parsed.
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
                         nodeWhen = words2[0];
 
                     }
-                    if (words2.Contains(IteminWhen))
+                    if (words2.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(words2, IteminWhen);
+                        int index = Array.IndexOf(words2, ItemInWhen);
                         nodeWhen = words2[index + 2];
                     }
                     if (isDateTimeAvailable)
@@ -239,62 +239,62 @@ namespace Clouds
                     // The flag is cleared so the date state from this line is not read again.
                     isDateTimeAvailable = false;
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (words2.Contains(IteminWhat))
+                    if (words2.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(words2, IteminWhat);
+                        int index = Array.IndexOf(words2, ItemInWhat);
                         nodeWhat = words2[index + 2];
                         if (nodeWhat.Contains("\""))
                         {
                             nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
-                    if (IteminWhat == "processname")
+                    if (ItemInWhat == "processname")
                     {
                         nodeWhat = processName;
                     }
-                    if (IteminWhat == "Description")
+                    if (ItemInWhat == "Description")
                     {
                         nodeWhat = jsonDescription;
                     }
-                    if (IteminWhat == "ClusterInfo")
+                    if (ItemInWhat == "ClusterInfo")
                     {
                         nodeWhat = jsonClusterInfo;
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
                         nodeWhat = hostName;
                     }
                     // Any When setting containing CompleteSysLogMessage stores the raw line
                     // instead. TrimEnd removes any trailing CR and LF characters in any order.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (words2.Contains(IteminWhere))
+                    if (words2.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(words2, IteminWhere);
+                        int index = Array.IndexOf(words2, ItemInWhere);
                         nodeWhere = words2[index + 2];
                     }
-                    if (IteminWhere == "processname")
+                    if (ItemInWhere == "processname")
                     {
                         nodeWhere = processName;
                     }
-                    if (IteminWhere == "Description")
+                    if (ItemInWhere == "Description")
                     {
                         nodeWhere = jsonDescription;
                     }
-                    if (IteminWhere == "ClusterInfo")
+                    if (ItemInWhere == "ClusterInfo")
                     {
                         nodeWhere = jsonClusterInfo;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
                         nodeWhere = hostName;
                     }
@@ -304,26 +304,26 @@ namespace Clouds
                     }
                 }
 
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (words2.Contains(IteminFrom))
+                    if (words2.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(words2, IteminFrom);
+                        int index = Array.IndexOf(words2, ItemInFrom);
                         nodeFrom = words2[index + 2];
                     }
-                    if (IteminFrom == "processname")
+                    if (ItemInFrom == "processname")
                     {
                         nodeFrom = processName;
                     }
-                    if (IteminFrom == "Description")
+                    if (ItemInFrom == "Description")
                     {
                         nodeFrom = jsonDescription;
                     }
-                    if (IteminFrom == "ClusterInfo")
+                    if (ItemInFrom == "ClusterInfo")
                     {
                         nodeFrom = jsonClusterInfo;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
                         nodeFrom = hostName;
                     }
@@ -333,26 +333,26 @@ namespace Clouds
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (words2.Contains(IteminOperation))
+                    if (words2.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(words2, IteminOperation);
+                        int index = Array.IndexOf(words2, ItemInOperation);
                         nodeOperation = words2[index + 2];
                     }
-                    if (IteminOperation == "processname")
+                    if (ItemInOperation == "processname")
                     {
                         nodeOperation = processName;
                     }
-                    if (IteminOperation == "Description")
+                    if (ItemInOperation == "Description")
                     {
                         nodeOperation = jsonDescription;
                     }
-                    if (IteminOperation == "ClusterInfo")
+                    if (ItemInOperation == "ClusterInfo")
                     {
                         nodeOperation = jsonClusterInfo;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
                         nodeOperation = hostName;
                     }
@@ -361,26 +361,26 @@ namespace Clouds
                         nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (words2.Contains(IteminObjectName))
+                    if (words2.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(words2, IteminObjectName);
+                        int index = Array.IndexOf(words2, ItemInObjectName);
                         nodeObjectName = words2[index + 2];
                     }
-                    if (IteminObjectName == "processname")
+                    if (ItemInObjectName == "processname")
                     {
                         nodeObjectName = processName;
                     }
-                    if (IteminObjectName == "Description")
+                    if (ItemInObjectName == "Description")
                     {
                         nodeObjectName = jsonDescription;
                     }
-                    if (IteminObjectName == "ClusterInfo")
+                    if (ItemInObjectName == "ClusterInfo")
                     {
                         nodeObjectName = jsonClusterInfo;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
                         nodeObjectName = hostName;
                     }
@@ -389,26 +389,26 @@ namespace Clouds
                         nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (words2.Contains(ItmeinObjectType))
+                    if (words2.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(words2, ItmeinObjectType);
+                        int index = Array.IndexOf(words2, ItemInObjectType);
                         nodeObjectType = words2[index + 2];
                     }
-                    if (ItmeinObjectType == "processname")
+                    if (ItemInObjectType == "processname")
                     {
                         nodeObjectType = processName;
                     }
-                    if (ItmeinObjectType == "Description")
+                    if (ItemInObjectType == "Description")
                     {
                         nodeObjectType = jsonDescription;
                     }
-                    if (ItmeinObjectType == "ClusterInfo")
+                    if (ItemInObjectType == "ClusterInfo")
                     {
                         nodeObjectType = jsonClusterInfo;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
                         nodeObjectType = hostName;
                     }
@@ -543,18 +543,18 @@ namespace Clouds
                     }
 
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
                         nodeWhen = words2[0];
 
                     }
                     // Unlike the other fields, When uses the exact-token lookup two positions
                     // after the key, like the backup-cluster parser.
-                    if (words2.Contains(IteminWhen))
+                    if (words2.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(words2, IteminWhen);
+                        int index = Array.IndexOf(words2, ItemInWhen);
                         nodeWhen = words2[index + 2];
                     }
                     // A parsed header time overrides both the Timestamp token and the key lookup.
@@ -590,18 +590,18 @@ namespace Clouds
                     // The flag is cleared so this line's date state is not reused.
                     isDateTimeAvailable = false;
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
+                    if (ItemInWhat != "hostname" && message.Contains(ItemInWhat))
                     {
-                        if (!IteminWhat.Contains("["))
+                        if (!ItemInWhat.Contains("["))
                         {
-                            IteminWhat = "[" + IteminWhat + "]";
+                            ItemInWhat = "[" + ItemInWhat + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminWhat));
-                        int subStringIndex = words2[index].IndexOf(IteminWhat, 0);
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInWhat));
+                        int subStringIndex = words2[index].IndexOf(ItemInWhat, 0);
 
-                        string substring = words2[index].Substring(subStringIndex + IteminWhat.Length);
+                        string substring = words2[index].Substring(subStringIndex + ItemInWhat.Length);
                         substring = substring.Trim();
                         nodeWhat = substring;
                         if (nodeWhat.Contains("\""))
@@ -609,38 +609,38 @@ namespace Clouds
                             nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
                         nodeWhat = date;
                     }
                     // The raw line goes in unchanged apart from trailing CR and LF characters.
                     // This check comes last, so it overrides both the bracket lookup and hostname.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
+                    if (ItemInWhere != "hostname" && message.Contains(ItemInWhere))
                     {
                         // The bracket wrapping and first-segment lookup follow the same rules as
                         // Who. The same applies to From, Operation, Object Name and Object Type
                         // below.
-                        if (!IteminWhere.Contains("["))
+                        if (!ItemInWhere.Contains("["))
                         {
-                            IteminWhere = "[" + IteminWhere + "]";
+                            ItemInWhere = "[" + ItemInWhere + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminWhere));
-                        int subStringIndex = words2[index].IndexOf(IteminWhere, 0);
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInWhere));
+                        int subStringIndex = words2[index].IndexOf(ItemInWhere, 0);
 
-                        string substring = words2[index].Substring(subStringIndex + IteminWhere.Length);
+                        string substring = words2[index].Substring(subStringIndex + ItemInWhere.Length);
                         substring = substring.Trim();
                         nodeWhere = substring;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
                         nodeWhere = date;
                     }
@@ -650,21 +650,21 @@ namespace Clouds
                     }
                 }
 
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
+                    if (ItemInFrom != "hostname" && message.Contains(ItemInFrom))
                     {
-                        if (!IteminFrom.Contains("["))
+                        if (!ItemInFrom.Contains("["))
                         {
-                            IteminFrom = "[" + IteminFrom + "]";
+                            ItemInFrom = "[" + ItemInFrom + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminFrom));
-                        int subStringIndex = words2[index].IndexOf(IteminFrom, 0);
-                        string substring = words2[index].Substring(subStringIndex + IteminFrom.Length);
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInFrom));
+                        int subStringIndex = words2[index].IndexOf(ItemInFrom, 0);
+                        string substring = words2[index].Substring(subStringIndex + ItemInFrom.Length);
                         substring = substring.Trim();
                         nodeFrom = substring;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
                         nodeFrom = date;
                     }
@@ -674,21 +674,21 @@ namespace Clouds
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
+                    if (ItemInOperation != "hostname" && message.Contains(ItemInOperation))
                     {
-                        if (!IteminOperation.Contains("["))
+                        if (!ItemInOperation.Contains("["))
                         {
-                            IteminOperation = "[" + IteminOperation + "]";
+                            ItemInOperation = "[" + ItemInOperation + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminOperation));
-                        int subStringIndex = words2[index].IndexOf(IteminOperation, 0);
-                        string substring = words2[index].Substring(subStringIndex + IteminOperation.Length);
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInOperation));
+                        int subStringIndex = words2[index].IndexOf(ItemInOperation, 0);
+                        string substring = words2[index].Substring(subStringIndex + ItemInOperation.Length);
                         substring = substring.Trim();
                         nodeOperation = substring;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
                         nodeOperation = date;
                     }
@@ -697,21 +697,21 @@ namespace Clouds
                         nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
+                    if (ItemInObjectName != "hostname" && message.Contains(ItemInObjectName))
                     {
-                        if (!IteminObjectName.Contains("["))
+                        if (!ItemInObjectName.Contains("["))
                         {
-                            IteminObjectName = "[" + IteminObjectName + "]";
+                            ItemInObjectName = "[" + ItemInObjectName + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminObjectName));
-                        int subStringIndex = words2[index].IndexOf(IteminObjectName, 0);
-                        string substring = words2[index].Substring(subStringIndex + IteminObjectName.Length);
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInObjectName));
+                        int subStringIndex = words2[index].IndexOf(ItemInObjectName, 0);
+                        string substring = words2[index].Substring(subStringIndex + ItemInObjectName.Length);
                         substring = substring.Trim();
                         nodeObjectName = substring;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
                         nodeObjectName = date;
                     }
@@ -720,21 +720,21 @@ namespace Clouds
                         nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
+                    if (ItemInObjectType != "hostname" && message.Contains(ItemInObjectType))
                     {
-                        if (!ItmeinObjectType.Contains("["))
+                        if (!ItemInObjectType.Contains("["))
                         {
-                            ItmeinObjectType = "[" + ItmeinObjectType + "]";
+                            ItemInObjectType = "[" + ItemInObjectType + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItmeinObjectType));
-                        int subStringIndex = words2[index].IndexOf(ItmeinObjectType, 0);
-                        string substring = words2[index].Substring(subStringIndex + ItmeinObjectType.Length);
+                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInObjectType));
+                        int subStringIndex = words2[index].IndexOf(ItemInObjectType, 0);
+                        string substring = words2[index].Substring(subStringIndex + ItemInObjectType.Length);
                         substring = substring.Trim();
                         nodeObjectType = substring;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
                         nodeObjectType = date;
                     }

@@ -553,9 +553,9 @@ namespace Clouds
                         nodeWho = user;
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // For "datetime", the date and time are taken from tokens 1 and 3, which
                         // skips token 2.
@@ -563,7 +563,7 @@ namespace Clouds
                     }
                     else
                     {
-                        int index2 = Array.IndexOf(mess, IteminWhen);
+                        int index2 = Array.IndexOf(mess, ItemInWhen);
                         nodeWhen = mess[index2 + 1];
                     }
                     if (mess[0].Contains("<"))
@@ -583,90 +583,90 @@ namespace Clouds
                         nodeSeverity = "Medium";
                     }
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int ind3 = Array.IndexOf(mess, IteminWhat);
+                        int ind3 = Array.IndexOf(mess, ItemInWhat);
                         nodeWhat = mess[ind3 + 1];
-                        if (IteminWhat == "msg")
+                        if (ItemInWhat == "msg")
                         {
                             nodeWhat = msg;
                         }
-                        if (IteminWhat == "user")
+                        if (ItemInWhat == "user")
                         {
                             nodeWhat = user;
                         }
                     }
                     // "CompleteSysLogMessage" stores the whole original line, without trailing
                     // newlines, in place of a single token.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if ((IteminWhere != "N/A") && (message.Contains(IteminWhere)))
+                if ((ItemInWhere != "N/A") && (message.Contains(ItemInWhere)))
                 {
-                    int ind4 = Array.IndexOf(mess, IteminWhere);
+                    int ind4 = Array.IndexOf(mess, ItemInWhere);
                     nodeWhere = mess[ind4 + 1];
-                    if (IteminWhere == "msg")
+                    if (ItemInWhere == "msg")
                     {
                         nodeWhere = msg;
                     }
-                    if (IteminWhere == "user")
+                    if (ItemInWhere == "user")
                     {
                         nodeWhere = user;
                     }
                 }
-                if ((IteminFrom != "N/A") && (message.Contains(IteminFrom)))
+                if ((ItemInFrom != "N/A") && (message.Contains(ItemInFrom)))
                 {
-                    int ind5 = Array.IndexOf(mess, IteminFrom);
+                    int ind5 = Array.IndexOf(mess, ItemInFrom);
                     nodeFrom = mess[ind5 + 1];
-                    if (IteminFrom == "msg")
+                    if (ItemInFrom == "msg")
                     {
                         nodeFrom = msg;
                     }
-                    if (IteminFrom == "user")
+                    if (ItemInFrom == "user")
                     {
                         nodeFrom = user;
                     }
                 }
-                if ((IteminOperation != "N/A") && (message.Contains(IteminOperation)))
+                if ((ItemInOperation != "N/A") && (message.Contains(ItemInOperation)))
                 {
-                    int ind6 = Array.IndexOf(mess, IteminOperation);
+                    int ind6 = Array.IndexOf(mess, ItemInOperation);
                     nodeOperation = mess[ind6 + 1];
-                    if (IteminOperation == "msg")
+                    if (ItemInOperation == "msg")
                     {
                         nodeOperation = msg;
                     }
-                    if (IteminOperation == "user")
+                    if (ItemInOperation == "user")
                     {
                         nodeOperation = user;
                     }
                 }
-                if ((IteminObjectName != "N/A") && (message.Contains(IteminObjectName)))
+                if ((ItemInObjectName != "N/A") && (message.Contains(ItemInObjectName)))
                 {
-                    int ind7 = Array.IndexOf(mess, IteminObjectName);
+                    int ind7 = Array.IndexOf(mess, ItemInObjectName);
                     nodeObjectName = mess[ind7 + 1];
-                    if (IteminObjectName == "msg")
+                    if (ItemInObjectName == "msg")
                     {
                         nodeObjectName = msg;
                     }
-                    if (IteminObjectName == "user")
+                    if (ItemInObjectName == "user")
                     {
                         nodeObjectName = user;
                     }
                 }
-                if ((ItmeinObjectType != "N/A") && (message.Contains(ItmeinObjectType)))
+                if ((ItemInObjectType != "N/A") && (message.Contains(ItemInObjectType)))
                 {
-                    int ind8 = Array.IndexOf(mess, ItmeinObjectType);
+                    int ind8 = Array.IndexOf(mess, ItemInObjectType);
                     nodeObjectType = mess[ind8 + 1];
-                    if (ItmeinObjectType == "msg")
+                    if (ItemInObjectType == "msg")
                     {
                         nodeObjectType = msg;
                     }
-                    if (ItmeinObjectType == "user")
+                    if (ItemInObjectType == "user")
                     {
                         nodeObjectType = user;
                     }

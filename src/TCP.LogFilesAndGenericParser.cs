@@ -275,11 +275,11 @@ namespace Clouds
 
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(message1, IteminWhen);
+                        int index = Array.IndexOf(message1, ItemInWhen);
                         nodeWhen = message1[index + 1];
 
                     }
@@ -300,46 +300,46 @@ namespace Clouds
                         nodeWhen = nodeWhen.Remove(0, IsLessthanpresent + 1);
                     }
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message1.Contains(IteminWhat))
+                    if (message1.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(message1, IteminWhat);
+                        int index = Array.IndexOf(message1, ItemInWhat);
                         nodeWhat = message1[index + 1];
 
                     }
                     // When the what-item is CompleteSysLogMessage, the unmodified original line is
                     // stored as the what-value instead of a single token, with trailing newline
                     // characters trimmed.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message1.Contains(IteminWhere))
+                    if (message1.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(message1, IteminWhere);
+                        int index = Array.IndexOf(message1, ItemInWhere);
                         nodeWhere = message1[index + 1];
                     }
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message1.Contains(IteminFrom))
+                    if (message1.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(message1, IteminFrom);
+                        int index = Array.IndexOf(message1, ItemInFrom);
                         nodeFrom = message1[index + 1];
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message1.Contains(IteminOperation))
+                    if (message1.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(message1, IteminOperation);
+                        int index = Array.IndexOf(message1, ItemInOperation);
                         nodeOperation = message1[index + 1];
                     }
                     if (device_name == "Dell EMC Isilon")
@@ -354,19 +354,19 @@ namespace Clouds
                     }
                 }
 
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message1.Contains(IteminObjectName))
+                    if (message1.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(message1, IteminObjectName);
+                        int index = Array.IndexOf(message1, ItemInObjectName);
                         nodeObjectName = message1[index + 1];
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message1.Contains(ItmeinObjectType))
+                    if (message1.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(message1, ItmeinObjectType);
+                        int index = Array.IndexOf(message1, ItemInObjectType);
                         nodeObjectType = message1[index + 1];
                     }
                     if (device_name == "Dell EMC Isilon")

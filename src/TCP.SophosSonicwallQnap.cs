@@ -96,9 +96,9 @@ namespace Clouds
                     }
                 }
 
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // Takes the date from token 3 and the time from token 5, so this depends
                         // on a fixed token layout after splitting. A line with fewer than six
@@ -109,7 +109,7 @@ namespace Clouds
                     {
                         nodeWhen = nodeWhen.Replace("\"", "");
                     }
-                    // Severity is worked out only inside the When block. If IteminWhen is "N/A",
+                    // Severity is worked out only inside the When block. If ItemInWhen is "N/A",
                     // nodeSeverity stays empty.
                     if (totalLogMsg[0].Contains("<"))
                     {
@@ -133,15 +133,15 @@ namespace Clouds
                     }
                 }
 
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminWhat);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWhat);
                         nodeWhat = totalLogMsg[VarWho + 1];
-                        if (IteminWhat == "msg") { nodeWhat = msgpair; }
-                        if (IteminWhat == "user") { nodeWhat = usrpair; }
-                        if (IteminWhat == "log_type") { nodeWhat = log_type_pair; }
+                        if (ItemInWhat == "msg") { nodeWhat = msgpair; }
+                        if (ItemInWhat == "user") { nodeWhat = usrpair; }
+                        if (ItemInWhat == "log_type") { nodeWhat = log_type_pair; }
                         if (nodeWhat.Contains("\""))
                         {
                             nodeWhat = nodeWhat.Replace("\"", "");
@@ -150,22 +150,22 @@ namespace Clouds
                     // CompleteSysLogMessage replaces any value found above with the whole second
                     // argument. Trailing CR and LF characters are trimmed off, but the rest of the
                     // text is kept as it is.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminWhere);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWhere);
                         nodeWhere = totalLogMsg[VarWho + 1];
-                        if (IteminWhere == "msg") { nodeWhere = msgpair; }
-                        if (IteminWhere == "user") { nodeWhere = usrpair; }
-                        if (IteminWhere == "log_type") { nodeWhere = log_type_pair; }
+                        if (ItemInWhere == "msg") { nodeWhere = msgpair; }
+                        if (ItemInWhere == "user") { nodeWhere = usrpair; }
+                        if (ItemInWhere == "log_type") { nodeWhere = log_type_pair; }
                         if (nodeWhere.Contains("\""))
                         {
                             nodeWhere = nodeWhere.Replace("\"", "");
@@ -173,15 +173,15 @@ namespace Clouds
                     }
                 }
 
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminFrom);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInFrom);
                         nodeFrom = totalLogMsg[VarWho + 1];
-                        if (IteminFrom == "msg") { nodeFrom = msgpair; }
-                        if (IteminFrom == "user") { nodeFrom = usrpair; }
-                        if (IteminFrom == "log_type") { nodeFrom = log_type_pair; }
+                        if (ItemInFrom == "msg") { nodeFrom = msgpair; }
+                        if (ItemInFrom == "user") { nodeFrom = usrpair; }
+                        if (ItemInFrom == "log_type") { nodeFrom = log_type_pair; }
                         if (nodeFrom.Contains("\""))
                         {
                             nodeFrom = nodeFrom.Replace("\"", "");
@@ -189,15 +189,15 @@ namespace Clouds
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminOperation);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInOperation);
                         nodeOperation = totalLogMsg[VarWho + 1];
-                        if (IteminOperation == "msg") { nodeOperation = msgpair; }
-                        if (IteminOperation == "user") { nodeOperation = usrpair; }
-                        if (IteminOperation == "log_type") {nodeOperation = log_type_pair; }
+                        if (ItemInOperation == "msg") { nodeOperation = msgpair; }
+                        if (ItemInOperation == "user") { nodeOperation = usrpair; }
+                        if (ItemInOperation == "log_type") {nodeOperation = log_type_pair; }
                         if (nodeOperation.Contains("\""))
                         {
                             nodeOperation = nodeOperation.Replace("\"", "");
@@ -205,15 +205,15 @@ namespace Clouds
                     }
                 }
 
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminObjectName);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInObjectName);
                         nodeObjectName = totalLogMsg[VarWho + 1];
-                        if (IteminObjectName == "msg") { nodeObjectName = msgpair; }
-                        if (IteminObjectName == "user") { nodeObjectName = usrpair; }
-                        if (IteminObjectName == "log_type") {nodeObjectName = log_type_pair; }
+                        if (ItemInObjectName == "msg") { nodeObjectName = msgpair; }
+                        if (ItemInObjectName == "user") { nodeObjectName = usrpair; }
+                        if (ItemInObjectName == "log_type") {nodeObjectName = log_type_pair; }
                         if (nodeObjectName.Contains("\""))
                         {
                             nodeObjectName = nodeObjectName.Replace("\"", "");
@@ -221,15 +221,15 @@ namespace Clouds
                     }
                 }
 
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItmeinObjectType);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInObjectType);
                         nodeObjectType = totalLogMsg[VarWho + 1];
-                        if (ItmeinObjectType == "msg") { nodeObjectType = msgpair; }
-                        if (ItmeinObjectType == "user") { nodeObjectType = usrpair; }
-                        if (ItmeinObjectType == "log_type") { nodeObjectType = log_type_pair; }
+                        if (ItemInObjectType == "msg") { nodeObjectType = msgpair; }
+                        if (ItemInObjectType == "user") { nodeObjectType = usrpair; }
+                        if (ItemInObjectType == "log_type") { nodeObjectType = log_type_pair; }
                         if (nodeObjectType.Contains("\""))
                         {
                             nodeObjectType = nodeObjectType.Replace("\"", "");
@@ -303,9 +303,9 @@ namespace Clouds
                     }
                 }
 
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // The date may sit at tokens 5 and 6 or at tokens 6 and 7. Each pair is
                         // parsed with the current culture.
@@ -347,34 +347,34 @@ namespace Clouds
                     }
                 }
 
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminWhat);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWhat);
                         nodeWhat = totalLogMsg[VarWho + 1];
-                        if (IteminWhat == "msg") { nodeWhat = msgpair; }
-                        if (IteminWhat == "note") { nodeWhat = notepair; }
+                        if (ItemInWhat == "msg") { nodeWhat = msgpair; }
+                        if (ItemInWhat == "note") { nodeWhat = notepair; }
                         if (nodeWhat.Contains("\""))
                         {
                             nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminWhere);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWhere);
                         nodeWhere = totalLogMsg[VarWho + 1];
-                        if (IteminWhere == "msg") { nodeWhere = msgpair; }
-                        if (IteminWhere == "note") { nodeWhere = notepair; }
+                        if (ItemInWhere == "msg") { nodeWhere = msgpair; }
+                        if (ItemInWhere == "note") { nodeWhere = notepair; }
                         if (nodeWhere.Contains("\""))
                         {
                             nodeWhere = nodeWhere.Replace("\"", "");
@@ -382,14 +382,14 @@ namespace Clouds
                     }
                 }
 
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminFrom);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInFrom);
                         nodeFrom = totalLogMsg[VarWho + 1];
-                        if (IteminFrom == "msg") { nodeFrom = msgpair; }
-                        if (IteminFrom == "note") { nodeFrom = notepair; }
+                        if (ItemInFrom == "msg") { nodeFrom = msgpair; }
+                        if (ItemInFrom == "note") { nodeFrom = notepair; }
                         if (nodeFrom.Contains("\""))
                         {
                             nodeFrom = nodeFrom.Replace("\"", "");
@@ -397,14 +397,14 @@ namespace Clouds
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminOperation);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInOperation);
                         nodeOperation = totalLogMsg[VarWho + 1];
-                        if (IteminOperation == "msg") { nodeOperation = msgpair; }
-                        if (IteminOperation == "note") { nodeOperation = notepair; }
+                        if (ItemInOperation == "msg") { nodeOperation = msgpair; }
+                        if (ItemInOperation == "note") { nodeOperation = notepair; }
                         if (nodeOperation.Contains("\""))
                         {
                             nodeOperation = nodeOperation.Replace("\"", "");
@@ -412,14 +412,14 @@ namespace Clouds
                     }
                 }
 
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, IteminObjectName);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInObjectName);
                         nodeObjectName = totalLogMsg[VarWho + 1];
-                        if (IteminObjectName == "msg") { nodeObjectName = msgpair; }
-                        if (IteminObjectName == "note") { nodeObjectName = notepair; }
+                        if (ItemInObjectName == "msg") { nodeObjectName = msgpair; }
+                        if (ItemInObjectName == "note") { nodeObjectName = notepair; }
                         if (nodeObjectName.Contains("\""))
                         {
                             nodeObjectName = nodeObjectName.Replace("\"", "");
@@ -427,14 +427,14 @@ namespace Clouds
                     }
                 }
 
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItmeinObjectType);
+                        int VarWho = Array.IndexOf(totalLogMsg, ItemInObjectType);
                         nodeObjectType = totalLogMsg[VarWho + 1];
-                        if (ItmeinObjectType == "msg") { nodeObjectType = msgpair; }
-                        if (ItmeinObjectType == "note") { nodeObjectType = notepair; }
+                        if (ItemInObjectType == "msg") { nodeObjectType = msgpair; }
+                        if (ItemInObjectType == "note") { nodeObjectType = notepair; }
                         if (nodeObjectType.Contains("\""))
                         {
                             nodeObjectType = nodeObjectType.Replace("\"", "");
@@ -675,9 +675,9 @@ namespace Clouds
                     }
                 }
 
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // Token 0 is only a fallback date, used when the date test above failed.
                         nodeWhen = totalLogMsg[0];
@@ -703,7 +703,7 @@ namespace Clouds
                             // Without a date layout, the priority prefix is cut from nodeWhen as
                             // well when nodeWhen holds that token (datetime), using the '>' position
                             // found in the quote-free token. For "<14>test", nodeWhen becomes "test".
-                            if (IteminWhen == "datetime") { nodeWhen = nodeWhen.Remove(0, ind + 1); }
+                            if (ItemInWhen == "datetime") { nodeWhen = nodeWhen.Remove(0, ind + 1); }
                             totalLogMsg[0] = totalLogMsg[0].Substring(ind + 1);
                         }
                         else
@@ -716,23 +716,23 @@ namespace Clouds
                     peakdate = false;
                 }
 
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int firstInWhat = Array.IndexOf(totalLogMsg, IteminWhat);
+                        int firstInWhat = Array.IndexOf(totalLogMsg, ItemInWhat);
                         nodeWhat = totalLogMsg[firstInWhat + 1];
                     }
-                    if (IteminWhat == "Users") { nodeWhat = p; }
-                    if (IteminWhat == "Source IP") { nodeWhat = s; }
-                    if (IteminWhat == "Computer name") { nodeWhat = ac; }
-                    if (IteminWhat == "Connection type") { nodeWhat = ct; }
-                    if (IteminWhat == "Accessed resources") { nodeWhat = ar; }
-                    if (IteminWhat == "Action") { nodeWhat = ap; }
-                    if (IteminWhat == "Application") { nodeWhat = app; }
-                    if (IteminWhat == "Category") { nodeWhat = cat; }
-                    if (IteminWhat == "Content") { nodeWhat = cont; }
-                    if (IteminWhat == "hostname") { nodeWhat = hostname; }
+                    if (ItemInWhat == "Users") { nodeWhat = p; }
+                    if (ItemInWhat == "Source IP") { nodeWhat = s; }
+                    if (ItemInWhat == "Computer name") { nodeWhat = ac; }
+                    if (ItemInWhat == "Connection type") { nodeWhat = ct; }
+                    if (ItemInWhat == "Accessed resources") { nodeWhat = ar; }
+                    if (ItemInWhat == "Action") { nodeWhat = ap; }
+                    if (ItemInWhat == "Application") { nodeWhat = app; }
+                    if (ItemInWhat == "Category") { nodeWhat = cat; }
+                    if (ItemInWhat == "Content") { nodeWhat = cont; }
+                    if (ItemInWhat == "hostname") { nodeWhat = hostname; }
                     if (nodeWhat.Contains("\""))
                     {
                         nodeWhat = nodeWhat.Replace("\"", "");
@@ -740,122 +740,122 @@ namespace Clouds
 
                     // Checked last so that the full message always wins over a label value. Only
                     // trailing newline characters are trimmed.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
-                        int firstInWhere = Array.IndexOf(totalLogMsg, IteminWhere);
+                        int firstInWhere = Array.IndexOf(totalLogMsg, ItemInWhere);
                         nodeWhere = totalLogMsg[firstInWhere + 1];
                     }
-                    if (IteminWhere == "Users") { nodeWhere = p; }
-                    if (IteminWhere == "Source IP") { nodeWhere = s; }
-                    if (IteminWhere == "Computer name") { nodeWhere = ac; }
-                    if (IteminWhere == "Connection type") { nodeWhere = ct; }
-                    if (IteminWhere == "Accessed resources") { nodeWhere = ar; }
-                    if (IteminWhere == "Action") { nodeWhere = ap; }
-                    if (IteminWhere == "Application") { nodeWhere = app; }
-                    if (IteminWhere == "Category") { nodeWhere = cat; }
-                    if (IteminWhere == "Content") { nodeWhere = cont; }
-                    if (IteminWhere == "hostname") { nodeWhere = hostname; }
+                    if (ItemInWhere == "Users") { nodeWhere = p; }
+                    if (ItemInWhere == "Source IP") { nodeWhere = s; }
+                    if (ItemInWhere == "Computer name") { nodeWhere = ac; }
+                    if (ItemInWhere == "Connection type") { nodeWhere = ct; }
+                    if (ItemInWhere == "Accessed resources") { nodeWhere = ar; }
+                    if (ItemInWhere == "Action") { nodeWhere = ap; }
+                    if (ItemInWhere == "Application") { nodeWhere = app; }
+                    if (ItemInWhere == "Category") { nodeWhere = cat; }
+                    if (ItemInWhere == "Content") { nodeWhere = cont; }
+                    if (ItemInWhere == "hostname") { nodeWhere = hostname; }
                     if (nodeWhere.Contains("\""))
                     {
                         nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
 
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
-                        int firstInFrom = Array.IndexOf(totalLogMsg, IteminFrom);
+                        int firstInFrom = Array.IndexOf(totalLogMsg, ItemInFrom);
                         nodeFrom = totalLogMsg[firstInFrom + 1];
                     }
-                    if (IteminFrom == "Users") { nodeFrom = p; }
-                    if (IteminFrom == "Source IP") { nodeFrom = s; }
-                    if (IteminFrom == "Computer name") { nodeFrom = ac; }
-                    if (IteminFrom == "Connection type") { nodeFrom = ct; }
-                    if (IteminFrom == "Accessed resources") { nodeFrom = ar; }
-                    if (IteminFrom == "Action") { nodeFrom = ap; }
-                    if (IteminFrom == "Application") { nodeFrom = app; }
-                    if (IteminFrom == "Category") { nodeFrom = cat; }
-                    if (IteminFrom == "Content") { nodeFrom = cont; }
-                    if (IteminFrom == "hostname") { nodeFrom = hostname; }
+                    if (ItemInFrom == "Users") { nodeFrom = p; }
+                    if (ItemInFrom == "Source IP") { nodeFrom = s; }
+                    if (ItemInFrom == "Computer name") { nodeFrom = ac; }
+                    if (ItemInFrom == "Connection type") { nodeFrom = ct; }
+                    if (ItemInFrom == "Accessed resources") { nodeFrom = ar; }
+                    if (ItemInFrom == "Action") { nodeFrom = ap; }
+                    if (ItemInFrom == "Application") { nodeFrom = app; }
+                    if (ItemInFrom == "Category") { nodeFrom = cat; }
+                    if (ItemInFrom == "Content") { nodeFrom = cont; }
+                    if (ItemInFrom == "hostname") { nodeFrom = hostname; }
                     if (nodeFrom.Contains("\""))
                     {
                         nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
-                        int firstInOperation = Array.IndexOf(totalLogMsg, IteminOperation);
+                        int firstInOperation = Array.IndexOf(totalLogMsg, ItemInOperation);
                         nodeOperation = totalLogMsg[firstInOperation + 1];
                     }
-                    if (IteminOperation == "Users") { nodeOperation = p; }
-                    if (IteminOperation == "Source IP") { nodeOperation = s; }
-                    if (IteminOperation == "Computer name") { nodeOperation = ac; }
-                    if (IteminOperation == "Connection type") { nodeOperation = ct; }
-                    if (IteminOperation == "Accessed resources") { nodeOperation = ar; }
-                    if (IteminOperation == "Action") { nodeOperation = ap; }
-                    if (IteminOperation == "Application") { nodeOperation = app; }
-                    if (IteminOperation == "Category") { nodeOperation = cat; }
-                    if (IteminOperation == "Content") { nodeOperation = cont; }
-                    if (IteminOperation == "hostname") { nodeOperation = hostname; }
+                    if (ItemInOperation == "Users") { nodeOperation = p; }
+                    if (ItemInOperation == "Source IP") { nodeOperation = s; }
+                    if (ItemInOperation == "Computer name") { nodeOperation = ac; }
+                    if (ItemInOperation == "Connection type") { nodeOperation = ct; }
+                    if (ItemInOperation == "Accessed resources") { nodeOperation = ar; }
+                    if (ItemInOperation == "Action") { nodeOperation = ap; }
+                    if (ItemInOperation == "Application") { nodeOperation = app; }
+                    if (ItemInOperation == "Category") { nodeOperation = cat; }
+                    if (ItemInOperation == "Content") { nodeOperation = cont; }
+                    if (ItemInOperation == "hostname") { nodeOperation = hostname; }
                     if (nodeOperation.Contains("\""))
                     {
                         nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
 
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
-                        int firstInObjectName = Array.IndexOf(totalLogMsg, IteminObjectName);
+                        int firstInObjectName = Array.IndexOf(totalLogMsg, ItemInObjectName);
                         nodeObjectName = totalLogMsg[firstInObjectName + 1];
                     }
-                    if (IteminObjectName == "Users") { nodeObjectName = p; }
-                    if (IteminObjectName == "Source IP") { nodeObjectName = s; }
-                    if (IteminObjectName == "Computer name") { nodeObjectName = ac; }
-                    if (IteminObjectName == "Connection type") { nodeObjectName = ct; }
-                    if (IteminObjectName == "Accessed resources") { nodeObjectName = ar; }
-                    if (IteminObjectName == "Action") { nodeObjectName = ap; }
-                    if (IteminObjectName == "Application") { nodeObjectName = app; }
-                    if (IteminObjectName == "Category") { nodeObjectName = cat; }
-                    if (IteminObjectName == "Content") { nodeObjectName = cont; }
-                    if (IteminObjectName == "hostname") { nodeObjectName = hostname; }
+                    if (ItemInObjectName == "Users") { nodeObjectName = p; }
+                    if (ItemInObjectName == "Source IP") { nodeObjectName = s; }
+                    if (ItemInObjectName == "Computer name") { nodeObjectName = ac; }
+                    if (ItemInObjectName == "Connection type") { nodeObjectName = ct; }
+                    if (ItemInObjectName == "Accessed resources") { nodeObjectName = ar; }
+                    if (ItemInObjectName == "Action") { nodeObjectName = ap; }
+                    if (ItemInObjectName == "Application") { nodeObjectName = app; }
+                    if (ItemInObjectName == "Category") { nodeObjectName = cat; }
+                    if (ItemInObjectName == "Content") { nodeObjectName = cont; }
+                    if (ItemInObjectName == "hostname") { nodeObjectName = hostname; }
                     if (nodeObjectName.Contains("\""))
                     {
                         nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
 
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
-                        int firstInobjectType = Array.IndexOf(totalLogMsg, ItmeinObjectType);
+                        int firstInobjectType = Array.IndexOf(totalLogMsg, ItemInObjectType);
                         nodeObjectType = totalLogMsg[firstInobjectType + 1];
                     }
-                    if (ItmeinObjectType == "Users") { nodeObjectType = p; }
-                    if (ItmeinObjectType == "Source IP") { nodeObjectType = s; }
-                    if (ItmeinObjectType == "Computer name") { nodeObjectType = ac; }
-                    if (ItmeinObjectType == "Connection type") { nodeObjectType = ct; }
-                    if (ItmeinObjectType == "Accessed resources") { nodeObjectType = ar; }
-                    if (ItmeinObjectType == "Action") { nodeObjectType = ap; }
-                    if (ItmeinObjectType == "Application") { nodeObjectType = app; }
-                    if (ItmeinObjectType == "Category") { nodeObjectType = cat; }
-                    if (ItmeinObjectType == "Content") { nodeObjectType = cont; }
-                    if (ItmeinObjectType == "hostname") { nodeObjectType = hostname; }
+                    if (ItemInObjectType == "Users") { nodeObjectType = p; }
+                    if (ItemInObjectType == "Source IP") { nodeObjectType = s; }
+                    if (ItemInObjectType == "Computer name") { nodeObjectType = ac; }
+                    if (ItemInObjectType == "Connection type") { nodeObjectType = ct; }
+                    if (ItemInObjectType == "Accessed resources") { nodeObjectType = ar; }
+                    if (ItemInObjectType == "Action") { nodeObjectType = ap; }
+                    if (ItemInObjectType == "Application") { nodeObjectType = app; }
+                    if (ItemInObjectType == "Category") { nodeObjectType = cat; }
+                    if (ItemInObjectType == "Content") { nodeObjectType = cont; }
+                    if (ItemInObjectType == "hostname") { nodeObjectType = hostname; }
                     if (nodeObjectType.Contains("\""))
                     {
                         nodeObjectType = nodeObjectType.Replace("\"", "");

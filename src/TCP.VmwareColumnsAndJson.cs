@@ -608,14 +608,14 @@ namespace Clouds
                             string tsr = ColumnValueListStatic[1];
 
                             tsr = tsr.Replace("\0", "");
-                            IteminWhen = tsr.Substring(6, tsr.IndexOf("</When>") - 6);
+                            ItemInWhen = tsr.Substring(6, tsr.IndexOf("</When>") - 6);
                         }
                         if (ColumnValueListStatic[2] != "")
                         {
                             string tsr = ColumnValueListStatic[2];
 
                             tsr = tsr.Replace("\0", "");
-                            IteminWhat = tsr.Substring(6, tsr.IndexOf("</What>") - 6);
+                            ItemInWhat = tsr.Substring(6, tsr.IndexOf("</What>") - 6);
                         }
 
                         if (ColumnValueListStatic[3] != "")
@@ -623,35 +623,35 @@ namespace Clouds
                             string tsr = ColumnValueListStatic[3];
 
                             tsr = tsr.Replace("\0", "");
-                            IteminWhere = tsr.Substring(7, tsr.IndexOf("</Where>") - 7);
+                            ItemInWhere = tsr.Substring(7, tsr.IndexOf("</Where>") - 7);
                         }
                         if (ColumnValueListStatic[4] != "")
                         {
                             string tsr = ColumnValueListStatic[4];
 
                             tsr = tsr.Replace("\0", "");
-                            IteminFrom = tsr.Substring(6, tsr.IndexOf("</From>") - 6);
+                            ItemInFrom = tsr.Substring(6, tsr.IndexOf("</From>") - 6);
                         }
                         if (ColumnValueListStatic[5] != "")
                         {
                             string tsr = ColumnValueListStatic[5];
 
                             tsr = tsr.Replace("\0", "");
-                            IteminOperation = tsr.Substring(11, tsr.IndexOf("</Operation>") - 11);
+                            ItemInOperation = tsr.Substring(11, tsr.IndexOf("</Operation>") - 11);
                         }
                         if (ColumnValueListStatic[6] != "")
                         {
                             string tsr = ColumnValueListStatic[6];
 
                             tsr = tsr.Replace("\0", "");
-                            IteminObjectName = tsr.Substring(12, tsr.IndexOf("</ObjectName>") - 12);
+                            ItemInObjectName = tsr.Substring(12, tsr.IndexOf("</ObjectName>") - 12);
                         }
                         if (ColumnValueListStatic[7] != "")
                         {
                             string tsr = ColumnValueListStatic[7];
 
                             tsr = tsr.Replace("\0", "");
-                            ItmeinObjectType = tsr.Substring(12, tsr.IndexOf("</ObjectType>") - 12);
+                            ItemInObjectType = tsr.Substring(12, tsr.IndexOf("</ObjectType>") - 12);
                         }
                     }
 

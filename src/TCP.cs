@@ -41,9 +41,9 @@ namespace Clouds
         string receivedMessage = "";
         string strSysLogMessage = "";
         string SyslogFolderPath = "";
-        string ItemInWho, IteminWhen, IteminWhat, IteminWhere,
-              IteminFrom, IteminOperation, IteminObjectName,
-              ItmeinObjectType, nodeWho = "", nodeWhen = "", nodeWhat = "", nodeWhere = "", nodeFrom = "",
+        string ItemInWho, ItemInWhen, ItemInWhat, ItemInWhere,
+              ItemInFrom, ItemInOperation, ItemInObjectName,
+              ItemInObjectType, nodeWho = "", nodeWhen = "", nodeWhat = "", nodeWhere = "", nodeFrom = "",
               nodeOperation = "", nodeObjectName = "", nodeObjectType = "", nodeSeverity = "";
         string strstartTime = DateTime.MinValue.ToString();
         #region Method Definitions
