@@ -180,23 +180,23 @@ namespace Clouds
                     var Seg = AllColumnListItems[0] + Seperator + readText[0] + " " + AllColumnListItems[1] + Seperator + readText[1] + " " + AllColumnListItems[2] + Seperator + readText[2] + " ";
                     message = Seg + " " + message;
                 }
-                string temp_device = OutPutFolderPath + "\\DeviceName.dat";
-                string temp_device1 = OutPutFolderPath + "\\DeviceName_temp1.txt";
+                string deviceNameFile = OutPutFolderPath + "\\DeviceName.dat";
+                string deviceNameCopy = OutPutFolderPath + "\\DeviceName_temp1.txt";
                 // The device name is read from a copy of the file, and the copy is deleted
                 // afterwards. Only the first line is used, with NUL characters removed.
-                File.Copy(temp_device, temp_device1, true);
+                File.Copy(deviceNameFile, deviceNameCopy, true);
                 String device_name = "";
-                if (File.Exists(temp_device1))
+                if (File.Exists(deviceNameCopy))
                 {
-                    String[] Tempdevicename = System.IO.File.ReadAllLines(temp_device1);
+                    String[] Tempdevicename = System.IO.File.ReadAllLines(deviceNameCopy);
                     device_name = Tempdevicename[0];
                     device_name = device_name.Replace("\0", "");
                 }
-                if (File.Exists(temp_device1))
+                if (File.Exists(deviceNameCopy))
                 {
-                    File.Delete(temp_device1);
+                    File.Delete(deviceNameCopy);
                 }
-                string[] message1;
+                string[] messageTokens;
                 String Seperator2 = "";
                 if (MessageType == "With Column")
                 {
@@ -210,16 +210,16 @@ namespace Clouds
                 // depending on the message type. Empty entries are dropped, so runs of separators
                 // do not create blank tokens.
                 string[] SeperatorSplitter = { Seperator2, Seperator };
-                message1 = message.Split(SeperatorSplitter, StringSplitOptions.RemoveEmptyEntries);
+                messageTokens = message.Split(SeperatorSplitter, StringSplitOptions.RemoveEmptyEntries);
 
                 if (ItemInWho != "N/A")
                 {
-                    if (message1.Contains(ItemInWho))
+                    if (messageTokens.Contains(ItemInWho))
                     {
                         // The label has to be a split token of its own, as Array.IndexOf needs. The
                         // value is taken as the token right after the label.
-                        int index = Array.IndexOf(message1, ItemInWho);
-                        nodeWho = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWho);
+                        nodeWho = messageTokens[index + 1];
 
                     }
                     // For this one storage product, the raw who-token is replaced by a service
@@ -233,8 +233,8 @@ namespace Clouds
 
                         if (File.Exists(Temppath))
                         {
-                            string[] temoCompleteMessage = System.IO.File.ReadAllLines(Temppath);
-                            foreach (string newstring in temoCompleteMessage)
+                            string[] userDetailLines = System.IO.File.ReadAllLines(Temppath);
+                            foreach (string newstring in userDetailLines)
                             {
                                 string tempMessage1 = newstring;
                                 tempMessage1 = tempMessage1.Replace("\0", "");
@@ -256,8 +256,8 @@ namespace Clouds
                             userDetails.GetUserInfo(OutPutFolderPath);
                             if (File.Exists(Temppath))
                             {
-                                string[] temoCompleteMessage = System.IO.File.ReadAllLines(Temppath);
-                                foreach (string newstring in temoCompleteMessage)
+                                string[] userDetailLines = System.IO.File.ReadAllLines(Temppath);
+                                foreach (string newstring in userDetailLines)
                                 {
                                     string tempMessage1 = newstring;
                                     tempMessage1 = tempMessage1.Replace("\0", "");
@@ -279,33 +279,33 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(message1, ItemInWhen);
-                        nodeWhen = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhen);
+                        nodeWhen = messageTokens[index + 1];
 
                     }
                     else
                     {
                         // With no when-label present, the first token is used as the timestamp.
-                        nodeWhen = message1[0];
+                        nodeWhen = messageTokens[0];
                     }
 
                     // A leading "<n>" prefix is a syslog priority. For example, "<14>Jan" gives
                     // severity from GetSeverity(14) and leaves "Jan" as the time.
                     if (nodeWhen.Contains("<"))
                     {
-                        int IsLessthanpresent = nodeWhen.IndexOf('>', 0);
-                        string sub = nodeWhen.Substring(0, IsLessthanpresent);
-                        sub = sub.Remove(0, 1);
-                        nodeSeverity = GetSeverity(Int32.Parse(sub));
-                        nodeWhen = nodeWhen.Remove(0, IsLessthanpresent + 1);
+                        int priorityEnd = nodeWhen.IndexOf('>', 0);
+                        string priority = nodeWhen.Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(Int32.Parse(priority));
+                        nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
                     }
                 }
                 if (ItemInWhat != "N/A")
                 {
-                    if (message1.Contains(ItemInWhat))
+                    if (messageTokens.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(message1, ItemInWhat);
-                        nodeWhat = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhat);
+                        nodeWhat = messageTokens[index + 1];
 
                     }
                     // When the what-item is CompleteSysLogMessage, the unmodified original line is
@@ -320,27 +320,27 @@ namespace Clouds
 
                 if (ItemInWhere != "N/A")
                 {
-                    if (message1.Contains(ItemInWhere))
+                    if (messageTokens.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(message1, ItemInWhere);
-                        nodeWhere = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhere);
+                        nodeWhere = messageTokens[index + 1];
                     }
                 }
                 if (ItemInFrom != "N/A")
                 {
-                    if (message1.Contains(ItemInFrom))
+                    if (messageTokens.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(message1, ItemInFrom);
-                        nodeFrom = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInFrom);
+                        nodeFrom = messageTokens[index + 1];
                     }
                 }
 
                 if (ItemInOperation != "N/A")
                 {
-                    if (message1.Contains(ItemInOperation))
+                    if (messageTokens.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(message1, ItemInOperation);
-                        nodeOperation = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInOperation);
+                        nodeOperation = messageTokens[index + 1];
                     }
                     if (device_name == "Dell EMC Isilon")
                     {
@@ -356,18 +356,18 @@ namespace Clouds
 
                 if (ItemInObjectName != "N/A")
                 {
-                    if (message1.Contains(ItemInObjectName))
+                    if (messageTokens.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(message1, ItemInObjectName);
-                        nodeObjectName = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectName);
+                        nodeObjectName = messageTokens[index + 1];
                     }
                 }
                 if (ItemInObjectType != "N/A")
                 {
-                    if (message1.Contains(ItemInObjectType))
+                    if (messageTokens.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(message1, ItemInObjectType);
-                        nodeObjectType = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectType);
+                        nodeObjectType = messageTokens[index + 1];
                     }
                     if (device_name == "Dell EMC Isilon")
                     {
