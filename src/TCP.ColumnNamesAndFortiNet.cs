@@ -76,19 +76,19 @@ namespace Clouds
                             // ParseJsonOutPutMessageForvmwareDevice further down.
                             if (message.Contains(" user=") || message.Contains(" logged ") || message.Contains(" unreachable"))
                             {
-                                int itakeindexevent1 = message.IndexOf("Event");
-                                int it11 = message.IndexOf(' ', message.IndexOf(' ') + 1);
+                                int eventIndex = message.IndexOf("Event");
+                                int secondSpaceIndex = message.IndexOf(' ', message.IndexOf(' ') + 1);
                                 // The split is capped at 10 parts, so Columns[9] keeps the rest of
                                 // the line intact. Columns[0..2] and [4], [6], [7] are fixed
                                 // header positions, and a line with fewer than 9 tokens throws and
                                 // returns "".
                                 string[] Columns = message.Split(new[] { " " }, 10, StringSplitOptions.RemoveEmptyEntries);
                                 string CloumnsName = Columns[8].Replace("]", "");
-                                string itakeIndex2 = message.Substring(itakeindexevent1);
-                                int index = itakeIndex2.IndexOf(":");
-                                string itakeIndex = itakeIndex2.Substring(index + 2);
-                                string[] Columns_values = itakeIndex.Split(new[] { " " }, StringSplitOptions.None);
-                                if (CloumnsName == "Event" && itakeIndex.Contains("logged in "))
+                                string eventText = message.Substring(eventIndex);
+                                int index = eventText.IndexOf(":");
+                                string eventBody = eventText.Substring(index + 2);
+                                string[] Columns_values = eventBody.Split(new[] { " " }, StringSplitOptions.None);
+                                if (CloumnsName == "Event" && eventBody.Contains("logged in "))
                                 {
                                     CloumnsName = Columns_values[1];
                                     int index1 = CloumnsName.IndexOf("@");
@@ -106,7 +106,7 @@ namespace Clouds
                                 // The branches are checked in order and the first match wins. A
                                 // body that contains both "starting" and "logged in" is treated as
                                 // a power event.
-                                if (itakeIndex.Contains("stopping") || itakeIndex.Contains("starting") || itakeIndex.Contains("suspended") || itakeIndex.Contains("resumed"))
+                                if (eventBody.Contains("stopping") || eventBody.Contains("starting") || eventBody.Contains("suspended") || eventBody.Contains("resumed"))
                                 {
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + Columns_values[Columns_values.Length - 1] + "*";
@@ -114,17 +114,17 @@ namespace Clouds
                                     // IndexOf("on") finds the first "on" anywhere, including
                                     // inside words such as "configuration". The text before it
                                     // becomes the operation.
-                                    int it4 = itakeIndex.IndexOf("on");
-                                    string itemAction = itakeIndex.Substring(0, it4);
+                                    int it4 = eventBody.IndexOf("on");
+                                    string itemAction = eventBody.Substring(0, it4);
                                     itemAction = itemAction.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction + "*";
 
-                                    int x3 = itakeIndex.IndexOf("on") + "on".Length;
-                                    int x4 = itakeIndex.IndexOf(" in ");
+                                    int x3 = eventBody.IndexOf("on") + "on".Length;
+                                    int x4 = eventBody.IndexOf(" in ");
                                     // The host name sits between the first "on" and " in ". If "
                                     // in " is missing, the length is negative and Substring
                                     // throws.
-                                    string devicehostname = itakeIndex.Substring(x3, x4 - x3);
+                                    string devicehostname = eventBody.Substring(x3, x4 - x3);
                                     devicehostname = devicehostname.Trim();
                                     if (devicehostname.Contains("host "))
                                     {
@@ -140,13 +140,13 @@ namespace Clouds
                                     // relies on the body ending in "... in <name> <x> <type>".
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 3] + "*";
                                 }
-                                else if (itakeIndex.Contains(" logged out ") || itakeIndex.Contains("logged in"))
+                                else if (eventBody.Contains(" logged out ") || eventBody.Contains("logged in"))
                                 {
-                                    if (itakeIndex.Contains(" logged out "))
+                                    if (eventBody.Contains(" logged out "))
                                     {
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=logged out" + "*";
                                     }
-                                    if (itakeIndex.Contains(" logged in "))
+                                    if (eventBody.Contains(" logged in "))
                                     {
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=logged in" + "*";
                                     }
@@ -157,7 +157,7 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + Columns_values[0] + " " + Columns_values[1] + "*";
                                 }
 
-                                else if (itakeIndex.Contains(" reboot "))
+                                else if (eventBody.Contains(" reboot "))
                                 {
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=reboot" + "*";
@@ -166,32 +166,32 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + Columns_values[Columns_values.Length - 3] + "*";
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 1] + "*";
                                 }
-                                else if (itakeIndex.Contains(" shut down "))
+                                else if (eventBody.Contains(" shut down "))
                                 {
                                     // Power-off failures have a different sentence layout, so
                                     // their fields are cut out by keywords rather than taken from
                                     // fixed positions.
-                                    if (itakeIndex.Contains(" Failed to power off the virtual machine"))
+                                    if (eventBody.Contains(" Failed to power off the virtual machine"))
                                     {
 
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=shut down" + "*";
 
-                                        int y1 = itakeIndex.IndexOf("cannot");
-                                        string itemAction_actionresults = itakeIndex.Substring(0, y1);
+                                        int y1 = eventBody.IndexOf("cannot");
+                                        string itemAction_actionresults = eventBody.Substring(0, y1);
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
                                         // IndexOf("the") matches the first occurrence, including
                                         // inside other words. The object name is the text from
                                         // there up to " on ".
-                                        int x66 = itakeIndex.IndexOf("the") + "the".Length;
-                                        int x14 = itakeIndex.IndexOf(" on ");
-                                        string itemAction_objectname = itakeIndex.Substring(x66, x14 - x66);
+                                        int x66 = eventBody.IndexOf("the") + "the".Length;
+                                        int x14 = eventBody.IndexOf(" on ");
+                                        string itemAction_objectname = eventBody.Substring(x66, x14 - x66);
                                         itemAction_objectname = itemAction_objectname.Trim();
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + itemAction_objectname + "*";
 
-                                        int x15 = itakeIndex.IndexOf("on") + "on".Length;
-                                        int x16 = itakeIndex.IndexOf(" in ");
-                                        string itemAction_objecttype = itakeIndex.Substring(x15, x16 - x15);
+                                        int x15 = eventBody.IndexOf("on") + "on".Length;
+                                        int x16 = eventBody.IndexOf(" in ");
+                                        string itemAction_objecttype = eventBody.Substring(x15, x16 - x15);
                                         itemAction_objecttype = itemAction_objecttype.Trim();
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + itemAction_objecttype + "*";
 
@@ -210,15 +210,15 @@ namespace Clouds
 
 
                                 }
-                                else if (itakeIndex.Contains("Reconfigured"))
+                                else if (eventBody.Contains("Reconfigured"))
                                 {
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=Reconfigured" + "*";
 
-                                    int x22 = itakeIndex.IndexOf("Reconfigured") + "Reconfigured".Length;
-                                    int x8 = itakeIndex.IndexOf(" on ");
+                                    int x22 = eventBody.IndexOf("Reconfigured") + "Reconfigured".Length;
+                                    int x8 = eventBody.IndexOf(" on ");
                                     // The text between "Reconfigured" and " on " is kept with its
                                     // surrounding spaces, because it is not trimmed.
-                                    string itemAction_actionresults = itakeIndex.Substring(x22, x8 - x22);
+                                    string itemAction_actionresults = eventBody.Substring(x22, x8 - x22);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + Columns_values[Columns_values.Length - 3] + "*";
@@ -228,33 +228,33 @@ namespace Clouds
 
                                 }
 
-                                else if (itakeIndex.Contains("Renamed"))
+                                else if (eventBody.Contains("Renamed"))
                                 {
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=Renamed" + "*";
 
-                                    int x57 = itakeIndex.IndexOf("Renamed") + "Renamed".Length;
-                                    int x17 = itakeIndex.IndexOf(" from ");
-                                    string itemAction_actionresults = itakeIndex.Substring(x57, x17 - x57);
+                                    int x57 = eventBody.IndexOf("Renamed") + "Renamed".Length;
+                                    int x17 = eventBody.IndexOf(" from ");
+                                    string itemAction_actionresults = eventBody.Substring(x57, x17 - x57);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
                                     // IndexOf("to") matches the first "to" anywhere in the body,
                                     // which may come before " in ". If it does, the length is
                                     // negative and Substring throws.
-                                    int x18 = itakeIndex.IndexOf("to") + "to".Length;
-                                    int x19 = itakeIndex.IndexOf(" in ");
-                                    string itemAction_objecttype = itakeIndex.Substring(x18, x19 - x18);
+                                    int x18 = eventBody.IndexOf("to") + "to".Length;
+                                    int x19 = eventBody.IndexOf(" in ");
+                                    string itemAction_objecttype = eventBody.Substring(x18, x19 - x18);
                                     itemAction_objecttype = itemAction_objecttype.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + itemAction_objecttype + "*";
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 1] + "*";
 
                                 }
-                                else if (itakeIndex.Contains(" reset"))
+                                else if (eventBody.Contains(" reset"))
                                 {
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=reset" + "*";
 
-                                    int x23 = itakeIndex.IndexOf("on");
-                                    string itemAction = itakeIndex.Substring(0, x23);
+                                    int x23 = eventBody.IndexOf("on");
+                                    string itemAction = eventBody.Substring(0, x23);
                                     itemAction = itemAction.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction + "*";
 
@@ -265,7 +265,7 @@ namespace Clouds
                                 }
 
 
-                                else if (itakeIndex.Contains(" unreachable"))
+                                else if (eventBody.Contains(" unreachable"))
                                 {
                                     // The remote logging target is the third word of the body. The
                                     // object type is written as an empty value.
@@ -274,67 +274,67 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=unreachable" + "*" + AllColumnListItems[10] + "=" + "*";
                                 }
 
-                                else if (itakeIndex.Contains("Permission"))
+                                else if (eventBody.Contains("Permission"))
                                 {
                                     // The text before the first "for" becomes the operation, and
                                     // the text from there to " on " becomes the object name. The
                                     // object type is fixed to "role".
-                                    int x22 = itakeIndex.IndexOf("for");
-                                    string itemAction = itakeIndex.Substring(0, x22);
+                                    int x22 = eventBody.IndexOf("for");
+                                    string itemAction = eventBody.Substring(0, x22);
                                     itemAction = itemAction.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
 
 
-                                    int x26 = itakeIndex.IndexOf("for") + "for".Length;
-                                    int x28 = itakeIndex.IndexOf(" on ");
-                                    string itemAction_objectname = itakeIndex.Substring(x26, x28 - x26);
+                                    int x26 = eventBody.IndexOf("for") + "for".Length;
+                                    int x28 = eventBody.IndexOf(" on ");
+                                    string itemAction_objectname = eventBody.Substring(x26, x28 - x26);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
 
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=role" + "*" + AllColumnListItems[10] + "= " + "*";
                                 }
 
-                                else if (itakeIndex.Contains("Account"))
+                                else if (eventBody.Contains("Account"))
                                 {
                                     // The word after "was" and before " on " is the operation, for
                                     // example "created" in "Account bob was created on host".
-                                    int x22 = itakeIndex.IndexOf("was") + "was".Length;
-                                    int x24 = itakeIndex.IndexOf(" on ");
-                                    string itemAction = itakeIndex.Substring(x22, x24 - x22);
+                                    int x22 = eventBody.IndexOf("was") + "was".Length;
+                                    int x24 = eventBody.IndexOf(" on ");
+                                    string itemAction = eventBody.Substring(x22, x24 - x22);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
 
 
-                                    x22 = itakeIndex.IndexOf("Account") + "Account".Length;
-                                    x24 = itakeIndex.IndexOf(" was ");
-                                    string itemAction_objectname = itakeIndex.Substring(x22, x24 - x22);
+                                    x22 = eventBody.IndexOf("Account") + "Account".Length;
+                                    x24 = eventBody.IndexOf(" was ");
+                                    string itemAction_objectname = eventBody.Substring(x22, x24 - x22);
                                     itemAction_objectname = itemAction_objectname.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=Account" + "*" + AllColumnListItems[10] + "=" + " " + "*";
                                 }
 
-                                else if (itakeIndex.Contains("Password "))
+                                else if (eventBody.Contains("Password "))
                                 {
                                     // The text between "was" and " for " is prefixed with
                                     // "Password " to form the operation. The account name is read
                                     // from after the lowercase word "account".
-                                    int x22 = itakeIndex.IndexOf("was") + "was".Length;
-                                    int x24 = itakeIndex.IndexOf(" for ");
-                                    string itemAction = itakeIndex.Substring(x22, x24 - x22);
+                                    int x22 = eventBody.IndexOf("was") + "was".Length;
+                                    int x24 = eventBody.IndexOf(" for ");
+                                    string itemAction = eventBody.Substring(x22, x24 - x22);
                                     itemAction = "Password " + itemAction;
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
 
 
-                                    x22 = itakeIndex.IndexOf("account") + "account".Length;
-                                    x24 = itakeIndex.IndexOf(" on ");
-                                    string itemAction_objectname = itakeIndex.Substring(x22, x24 - x22);
+                                    x22 = eventBody.IndexOf("account") + "account".Length;
+                                    x24 = eventBody.IndexOf(" on ");
+                                    string itemAction_objectname = eventBody.Substring(x22, x24 - x22);
                                     itemAction_objectname = itemAction_objectname.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=User" + "*" + AllColumnListItems[10] + "=" + " " + "*";
                                 }
 
-                                else if (itakeIndex.Contains("enabled"))
+                                else if (eventBody.Contains("enabled"))
                                 {
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=enabled" + "*";
@@ -345,10 +345,10 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + " " + "*" + AllColumnListItems[10] + "=" + " " + "*";
                                 }
 
-                                else if (itakeIndex.Contains("Firewall"))
+                                else if (eventBody.Contains("Firewall"))
                                 {
                                     string firewall = "";
-                                    string input = itakeIndex;
+                                    string input = eventBody;
                                     // The pattern is non-greedy and matches single-quoted text.
                                     // When there are several quoted parts, only the last one is
                                     // kept.
@@ -362,12 +362,12 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + firewall + "*";
 
 
-                                    int x22 = itakeIndex.IndexOf(" set ");
+                                    int x22 = eventBody.IndexOf(" set ");
                                     // The end of the setting text is the first occurrence of the
                                     // last word, which can appear earlier in the body. If it does,
                                     // Substring throws and the partial header is returned.
-                                    int x24 = itakeIndex.IndexOf(Columns_values[Columns_values.Length - 1]);
-                                    string itemAction_actionresults = itakeIndex.Substring(x22, x24 - x22);
+                                    int x24 = eventBody.IndexOf(Columns_values[Columns_values.Length - 1]);
+                                    string itemAction_actionresults = eventBody.Substring(x22, x24 - x22);
                                     itemAction_actionresults = itemAction_actionresults.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
@@ -391,11 +391,11 @@ namespace Clouds
 
                                     if (Columns_values[0] == "Created")
                                     {
-                                        int d3 = itakeIndex.IndexOf("Created") + "Created".Length;
-                                        int d4 = itakeIndex.IndexOf(" on ");
+                                        int d3 = eventBody.IndexOf("Created") + "Created".Length;
+                                        int d4 = eventBody.IndexOf(" on ");
                                         // The text between "Created" and " on " becomes the action
                                         // result, untrimmed.
-                                        string itemActionResults = itakeIndex.Substring(d3, d4 - d3);
+                                        string itemActionResults = eventBody.Substring(d3, d4 - d3);
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemActionResults + "*";
                                     }
                                     else
@@ -438,16 +438,16 @@ namespace Clouds
                     // header fields, and the fourth part keeps the rest of the line unsplit. A
                     // message with fewer than three tokens throws and returns whatever was built
                     // so far, which may be "".
-                    string[] ipeach_by_sep = message.Split(seperators, 4, StringSplitOptions.None);
-                    parse_Columns_By_Seperator = AllColumnListItems[0] + Seperator + ipeach_by_sep[0] + "*" + AllColumnListItems[1] + Seperator + ipeach_by_sep[1] + "*" + AllColumnListItems[2] + Seperator + ipeach_by_sep[2] + "*";
-                    foreach (var ipeach in ipeach_by_sep)
+                    string[] parts = message.Split(seperators, 4, StringSplitOptions.None);
+                    parse_Columns_By_Seperator = AllColumnListItems[0] + Seperator + parts[0] + "*" + AllColumnListItems[1] + Seperator + parts[1] + "*" + AllColumnListItems[2] + Seperator + parts[2] + "*";
+                    foreach (var part in parts)
                     {
                         // Any part that contains Seperator is split further, and its pieces are
                         // labelled starting from AllColumnListItems[3].
-                        if (ipeach.Contains(Seperator))
+                        if (part.Contains(Seperator))
                         {
                             int countlista = AllColumnListItems.Count;
-                            string[] col = ipeach.Split(new[] { Seperator }, StringSplitOptions.None);
+                            string[] col = part.Split(new[] { Seperator }, StringSplitOptions.None);
                             lastItem = "";
                             int countTemp = 3;
 
@@ -535,15 +535,15 @@ namespace Clouds
                     message = message.Replace("\"", "");
                 }
                 string[] seperators = { " ", Seperator };
-                string[] mess = message.Split(seperators, StringSplitOptions.RemoveEmptyEntries);
-                int ind;
+                string[] tokens = message.Split(seperators, StringSplitOptions.RemoveEmptyEntries);
+                int indexInWho;
                 if ((ItemInWho != "N/A") && (message.Contains(ItemInWho)))
                 {
                     // The key has to be a token of its own for this lookup. If message.Contains
-                    // matches only inside a longer token, IndexOf returns -1 and mess[0] is used
+                    // matches only inside a longer token, IndexOf returns -1 and tokens[0] is used
                     // as the value.
-                    ind = Array.IndexOf(mess, ItemInWho);
-                    nodeWho = mess[ind + 1];
+                    indexInWho = Array.IndexOf(tokens, ItemInWho);
+                    nodeWho = tokens[indexInWho + 1];
                     if (ItemInWho == "msg")
                     {
                         nodeWho = msg;
@@ -559,24 +559,24 @@ namespace Clouds
                     {
                         // For "datetime", the date and time are taken from tokens 1 and 3, which
                         // skips token 2.
-                        nodeWhen = mess[1] + " " + mess[3];
+                        nodeWhen = tokens[1] + " " + tokens[3];
                     }
                     else
                     {
-                        int index2 = Array.IndexOf(mess, ItemInWhen);
-                        nodeWhen = mess[index2 + 1];
+                        int indexInWhen = Array.IndexOf(tokens, ItemInWhen);
+                        nodeWhen = tokens[indexInWhen + 1];
                     }
-                    if (mess[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
                         // A leading "<n>" priority is converted into severity text. The number
                         // between "<" and ">" must parse as an int, or the exception leaves the
                         // remaining fields empty. Severity is only set when a "when" field is
                         // configured.
-                        int index88 = mess[0].IndexOf('>', 0);
-                        string sub = mess[0].Substring(0, index88);
-                        sub = sub.Remove(0, 1);
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
+                        string priority = tokens[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
 
-                        nodeSeverity = GetSeverity(int.Parse(sub));
+                        nodeSeverity = GetSeverity(int.Parse(priority));
                     }
                     else
                     {
@@ -587,8 +587,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhat))
                     {
-                        int ind3 = Array.IndexOf(mess, ItemInWhat);
-                        nodeWhat = mess[ind3 + 1];
+                        int indexInWhat = Array.IndexOf(tokens, ItemInWhat);
+                        nodeWhat = tokens[indexInWhat + 1];
                         if (ItemInWhat == "msg")
                         {
                             nodeWhat = msg;
@@ -608,8 +608,8 @@ namespace Clouds
                 }
                 if ((ItemInWhere != "N/A") && (message.Contains(ItemInWhere)))
                 {
-                    int ind4 = Array.IndexOf(mess, ItemInWhere);
-                    nodeWhere = mess[ind4 + 1];
+                    int indexInWhere = Array.IndexOf(tokens, ItemInWhere);
+                    nodeWhere = tokens[indexInWhere + 1];
                     if (ItemInWhere == "msg")
                     {
                         nodeWhere = msg;
@@ -621,8 +621,8 @@ namespace Clouds
                 }
                 if ((ItemInFrom != "N/A") && (message.Contains(ItemInFrom)))
                 {
-                    int ind5 = Array.IndexOf(mess, ItemInFrom);
-                    nodeFrom = mess[ind5 + 1];
+                    int indexInFrom = Array.IndexOf(tokens, ItemInFrom);
+                    nodeFrom = tokens[indexInFrom + 1];
                     if (ItemInFrom == "msg")
                     {
                         nodeFrom = msg;
@@ -634,8 +634,8 @@ namespace Clouds
                 }
                 if ((ItemInOperation != "N/A") && (message.Contains(ItemInOperation)))
                 {
-                    int ind6 = Array.IndexOf(mess, ItemInOperation);
-                    nodeOperation = mess[ind6 + 1];
+                    int indexInOperation = Array.IndexOf(tokens, ItemInOperation);
+                    nodeOperation = tokens[indexInOperation + 1];
                     if (ItemInOperation == "msg")
                     {
                         nodeOperation = msg;
@@ -647,8 +647,8 @@ namespace Clouds
                 }
                 if ((ItemInObjectName != "N/A") && (message.Contains(ItemInObjectName)))
                 {
-                    int ind7 = Array.IndexOf(mess, ItemInObjectName);
-                    nodeObjectName = mess[ind7 + 1];
+                    int indexInObjectName = Array.IndexOf(tokens, ItemInObjectName);
+                    nodeObjectName = tokens[indexInObjectName + 1];
                     if (ItemInObjectName == "msg")
                     {
                         nodeObjectName = msg;
@@ -660,8 +660,8 @@ namespace Clouds
                 }
                 if ((ItemInObjectType != "N/A") && (message.Contains(ItemInObjectType)))
                 {
-                    int ind8 = Array.IndexOf(mess, ItemInObjectType);
-                    nodeObjectType = mess[ind8 + 1];
+                    int indexInObjectType = Array.IndexOf(tokens, ItemInObjectType);
+                    nodeObjectType = tokens[indexInObjectType + 1];
                     if (ItemInObjectType == "msg")
                     {
                         nodeObjectType = msg;
