@@ -83,9 +83,9 @@ namespace Clouds
                         // the message while no token equals it, for example "msg" inside
                         // "msg=...". IndexOf then returns -1 and index 0 is read. The overrides on
                         // the next lines replace that value for msg, user and log_type. A key that
-                        // is the last token makes VarWho + 1 out of range, which throws.
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWho);
-                        nodeWho = totalLogMsg[VarWho + 1];
+                        // is the last token makes indexInWho + 1 out of range, which throws.
+                        int indexInWho = Array.IndexOf(totalLogMsg, ItemInWho);
+                        nodeWho = totalLogMsg[indexInWho + 1];
                         if (ItemInWho == "msg") { nodeWho = msgpair; }
                         if (ItemInWho == "user") { nodeWho = usrpair; }
                         if (ItemInWho == "log_type") { nodeWho = log_type_pair; }
@@ -114,17 +114,17 @@ namespace Clouds
                     if (totalLogMsg[0].Contains("<"))
                     {
                         // Reads the syslog priority in front of the first token. For "<134>Jul",
-                        // ind is 4, the slice is "<134", and removing the first character leaves
+                        // priorityEnd is 4, the slice is "<134", and removing the first character leaves
                         // "134", which goes to GetSeverity. A missing '>' or a non-numeric
                         // priority throws.
-                        int ind = totalLogMsg[0].IndexOf('>', 0);
-                        string a = totalLogMsg[0].Substring(0, ind);
-                        a = a.Remove(0, 1);
-                        nodeSeverity = GetSeverity(int.Parse(a));
+                        int priorityEnd = totalLogMsg[0].IndexOf('>', 0);
+                        string priority = totalLogMsg[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
                         // The priority is cut from token 0 so that later whole-token lookups see
                         // the bare token. The date was already built from tokens 3 and 5, which
                         // this does not change.
-                        totalLogMsg[0] = totalLogMsg[0].Substring(ind + 1);
+                        totalLogMsg[0] = totalLogMsg[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
@@ -137,8 +137,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhat))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWhat);
-                        nodeWhat = totalLogMsg[VarWho + 1];
+                        int indexInWhat = Array.IndexOf(totalLogMsg, ItemInWhat);
+                        nodeWhat = totalLogMsg[indexInWhat + 1];
                         if (ItemInWhat == "msg") { nodeWhat = msgpair; }
                         if (ItemInWhat == "user") { nodeWhat = usrpair; }
                         if (ItemInWhat == "log_type") { nodeWhat = log_type_pair; }
@@ -161,8 +161,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhere))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWhere);
-                        nodeWhere = totalLogMsg[VarWho + 1];
+                        int indexInWhere = Array.IndexOf(totalLogMsg, ItemInWhere);
+                        nodeWhere = totalLogMsg[indexInWhere + 1];
                         if (ItemInWhere == "msg") { nodeWhere = msgpair; }
                         if (ItemInWhere == "user") { nodeWhere = usrpair; }
                         if (ItemInWhere == "log_type") { nodeWhere = log_type_pair; }
@@ -177,8 +177,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInFrom))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInFrom);
-                        nodeFrom = totalLogMsg[VarWho + 1];
+                        int indexInFrom = Array.IndexOf(totalLogMsg, ItemInFrom);
+                        nodeFrom = totalLogMsg[indexInFrom + 1];
                         if (ItemInFrom == "msg") { nodeFrom = msgpair; }
                         if (ItemInFrom == "user") { nodeFrom = usrpair; }
                         if (ItemInFrom == "log_type") { nodeFrom = log_type_pair; }
@@ -193,8 +193,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInOperation))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInOperation);
-                        nodeOperation = totalLogMsg[VarWho + 1];
+                        int indexInOperation = Array.IndexOf(totalLogMsg, ItemInOperation);
+                        nodeOperation = totalLogMsg[indexInOperation + 1];
                         if (ItemInOperation == "msg") { nodeOperation = msgpair; }
                         if (ItemInOperation == "user") { nodeOperation = usrpair; }
                         if (ItemInOperation == "log_type") {nodeOperation = log_type_pair; }
@@ -209,8 +209,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectName))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInObjectName);
-                        nodeObjectName = totalLogMsg[VarWho + 1];
+                        int indexInObjectName = Array.IndexOf(totalLogMsg, ItemInObjectName);
+                        nodeObjectName = totalLogMsg[indexInObjectName + 1];
                         if (ItemInObjectName == "msg") { nodeObjectName = msgpair; }
                         if (ItemInObjectName == "user") { nodeObjectName = usrpair; }
                         if (ItemInObjectName == "log_type") {nodeObjectName = log_type_pair; }
@@ -225,8 +225,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectType))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInObjectType);
-                        nodeObjectType = totalLogMsg[VarWho + 1];
+                        int indexInObjectType = Array.IndexOf(totalLogMsg, ItemInObjectType);
+                        nodeObjectType = totalLogMsg[indexInObjectType + 1];
                         if (ItemInObjectType == "msg") { nodeObjectType = msgpair; }
                         if (ItemInObjectType == "user") { nodeObjectType = usrpair; }
                         if (ItemInObjectType == "log_type") { nodeObjectType = log_type_pair; }
@@ -292,8 +292,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWho))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWho);
-                        nodeWho = totalLogMsg[VarWho + 1];
+                        int indexInWho = Array.IndexOf(totalLogMsg, ItemInWho);
+                        nodeWho = totalLogMsg[indexInWho + 1];
                         if (ItemInWho == "msg") { nodeWho = msgpair; }
                         if (ItemInWho == "note") { nodeWho = notepair; }
                     }
@@ -309,12 +309,12 @@ namespace Clouds
                     {
                         // The date may sit at tokens 5 and 6 or at tokens 6 and 7. Each pair is
                         // parsed with the current culture.
-                        string s1 = totalLogMsg[5] + " " + totalLogMsg[6];
-                        string s2 = totalLogMsg[6] + " " + totalLogMsg[7];
-                        if (s1.Contains("\"")) { s1 = s1.Replace("\"", ""); }
-                        if (s2.Contains("\"")) { s2 = s2.Replace("\"", ""); }
+                        string dateAt5 = totalLogMsg[5] + " " + totalLogMsg[6];
+                        string dateAt6 = totalLogMsg[6] + " " + totalLogMsg[7];
+                        if (dateAt5.Contains("\"")) { dateAt5 = dateAt5.Replace("\"", ""); }
+                        if (dateAt6.Contains("\"")) { dateAt6 = dateAt6.Replace("\"", ""); }
                         DateTime dt;
-                        if (DateTime.TryParse(s1, out dt))
+                        if (DateTime.TryParse(dateAt5, out dt))
                         {
                             nodeWhen = totalLogMsg[5] + " " + totalLogMsg[6];
                         }
@@ -322,7 +322,7 @@ namespace Clouds
                         // 6 and 7 pair wins. When neither parses, nodeWhen stays empty. A line with
                         // fewer than eight tokens throws at the lines above, before any date is
                         // set.
-                        if (DateTime.TryParse(s2, out dt))
+                        if (DateTime.TryParse(dateAt6, out dt))
                         {
                             nodeWhen = totalLogMsg[6] + " " + totalLogMsg[7];
                         }
@@ -333,13 +333,13 @@ namespace Clouds
                     }
                     if (totalLogMsg[0].Contains("<"))
                     {
-                        int ind = totalLogMsg[0].IndexOf('>', 0);
-                        string a = totalLogMsg[0].Substring(0, ind);
-                        a = a.Remove(0, 1);
+                        int priorityEnd = totalLogMsg[0].IndexOf('>', 0);
+                        string priority = totalLogMsg[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
                         // Same priority extraction as in the Sophos parser. "<30>id=..." gives
                         // "30" to GetSeverity.
-                        nodeSeverity = GetSeverity(int.Parse(a));
-                        totalLogMsg[0] = totalLogMsg[0].Substring(ind + 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        totalLogMsg[0] = totalLogMsg[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
@@ -351,8 +351,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhat))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWhat);
-                        nodeWhat = totalLogMsg[VarWho + 1];
+                        int indexInWhat = Array.IndexOf(totalLogMsg, ItemInWhat);
+                        nodeWhat = totalLogMsg[indexInWhat + 1];
                         if (ItemInWhat == "msg") { nodeWhat = msgpair; }
                         if (ItemInWhat == "note") { nodeWhat = notepair; }
                         if (nodeWhat.Contains("\""))
@@ -371,8 +371,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhere))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInWhere);
-                        nodeWhere = totalLogMsg[VarWho + 1];
+                        int indexInWhere = Array.IndexOf(totalLogMsg, ItemInWhere);
+                        nodeWhere = totalLogMsg[indexInWhere + 1];
                         if (ItemInWhere == "msg") { nodeWhere = msgpair; }
                         if (ItemInWhere == "note") { nodeWhere = notepair; }
                         if (nodeWhere.Contains("\""))
@@ -386,8 +386,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInFrom))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInFrom);
-                        nodeFrom = totalLogMsg[VarWho + 1];
+                        int indexInFrom = Array.IndexOf(totalLogMsg, ItemInFrom);
+                        nodeFrom = totalLogMsg[indexInFrom + 1];
                         if (ItemInFrom == "msg") { nodeFrom = msgpair; }
                         if (ItemInFrom == "note") { nodeFrom = notepair; }
                         if (nodeFrom.Contains("\""))
@@ -401,8 +401,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInOperation))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInOperation);
-                        nodeOperation = totalLogMsg[VarWho + 1];
+                        int indexInOperation = Array.IndexOf(totalLogMsg, ItemInOperation);
+                        nodeOperation = totalLogMsg[indexInOperation + 1];
                         if (ItemInOperation == "msg") { nodeOperation = msgpair; }
                         if (ItemInOperation == "note") { nodeOperation = notepair; }
                         if (nodeOperation.Contains("\""))
@@ -416,8 +416,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectName))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInObjectName);
-                        nodeObjectName = totalLogMsg[VarWho + 1];
+                        int indexInObjectName = Array.IndexOf(totalLogMsg, ItemInObjectName);
+                        nodeObjectName = totalLogMsg[indexInObjectName + 1];
                         if (ItemInObjectName == "msg") { nodeObjectName = msgpair; }
                         if (ItemInObjectName == "note") { nodeObjectName = notepair; }
                         if (nodeObjectName.Contains("\""))
@@ -431,8 +431,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectType))
                     {
-                        int VarWho = Array.IndexOf(totalLogMsg, ItemInObjectType);
-                        nodeObjectType = totalLogMsg[VarWho + 1];
+                        int indexInObjectType = Array.IndexOf(totalLogMsg, ItemInObjectType);
+                        nodeObjectType = totalLogMsg[indexInObjectType + 1];
                         if (ItemInObjectType == "msg") { nodeObjectType = msgpair; }
                         if (ItemInObjectType == "note") { nodeObjectType = notepair; }
                         if (nodeObjectType.Contains("\""))
@@ -458,8 +458,8 @@ namespace Clouds
             {
                 nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string space = " ";
-                bool peakdate = false;
-                string p = "", s = "", ac = "", ct = "", ar = "", ap = "", app = "", cat = "", cont = "", newDate="", hostname = "";
+                bool isDateTimeAvailable = false;
+                string users = "", sourceIp = "", computerName = "", connectionType = "", accessedResources = "", action = "", application = "", category = "", content = "", newDate="", hostname = "";
                 
                 var totalLogmessage = message.Split(new string[] { space }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -472,24 +472,24 @@ namespace Clouds
 
                     if (totalLogmessage[0].Contains("<"))
                     {
-                        int ind = totalLogmessage[0].IndexOf('>', 0);
-                        string a = totalLogmessage[0].Substring(0, ind);
-                        a = a.Remove(0, 1);
+                        int priorityEnd = totalLogmessage[0].IndexOf('>', 0);
+                        string priority = totalLogmessage[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
                         // Sets the severity from a leading priority before the date parse. For
                         // "<14>Jul", GetSeverity gets 14 and token 0 becomes "Jul".
-                        nodeSeverity = GetSeverity(int.Parse(a));
-                        totalLogmessage[0] = totalLogmessage[0].Substring(ind + 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        totalLogmessage[0] = totalLogmessage[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
                         nodeSeverity = "Medium";
                     }
 
-                    string s1 = totalLogmessage[0] + " " + totalLogmessage[1];
-                    if (s1.Contains("\"")) { s1 = s1.Replace("\"", ""); }
+                    string dateAt0 = totalLogmessage[0] + " " + totalLogmessage[1];
+                    if (dateAt0.Contains("\"")) { dateAt0 = dateAt0.Replace("\"", ""); }
                     // This parse only tests whether tokens 0 and 1 form a date. Its result is not
                     // used. On failure, control goes to the catch below.
-                    DateTime dTime = DateTime.Parse(s1, System.Globalization.CultureInfo.InvariantCulture);
+                    DateTime dTime = DateTime.Parse(dateAt0, System.Globalization.CultureInfo.InvariantCulture);
                     if (totalLogmessage[0].Contains("\"")) { totalLogmessage[0] = totalLogmessage[0].Replace("\"", ""); }
                     // Syslog month names are English, so the date check above and the month
                     // abbreviations here use the invariant culture, whatever the server's culture
@@ -504,7 +504,7 @@ namespace Clouds
                     // Produces year-MM-day time from the field year. For "Jul 5 10:00:00" with
                     // year 2024, the result is 2024-07-5 10:00:00. The day is not padded.
                     newDate = year + "-" + monthName + "-" + totalLogmessage[1] + " " + totalLogmessage[2];
-                    peakdate = true;
+                    isDateTimeAvailable = true;
                     hostname = totalLogmessage[3];
                 }
                 catch (Exception)
@@ -522,13 +522,13 @@ namespace Clouds
                     // one character past the value start. The value is trimmed. If no comma
                     // follows, Substring throws and the whole method ends.
                     int lastIndex = message.IndexOf(",", Index1 + 1);
-                    p = message.Substring(Index1, (lastIndex - Index1));
+                    users = message.Substring(Index1, (lastIndex - Index1));
 
-                    if (p.Contains("\""))
+                    if (users.Contains("\""))
                     {
-                        p = p.Replace("\"", "");
+                        users = users.Replace("\"", "");
                     }
-                    p = p.Trim();
+                    users = users.Trim();
                 }
 
                 if (message.Contains("Source IP:"))
@@ -536,13 +536,13 @@ namespace Clouds
                     string item = "Source IP:";
                     int Index1 = message.IndexOf(item, 0) + item.Length;
                     int lastIndex = message.IndexOf(",", Index1 + 1);
-                    s = message.Substring(Index1, (lastIndex - Index1));
+                    sourceIp = message.Substring(Index1, (lastIndex - Index1));
 
-                    if (s.Contains("\""))
+                    if (sourceIp.Contains("\""))
                     {
-                        s = s.Replace("\"", "");
+                        sourceIp = sourceIp.Replace("\"", "");
                     }
-                    s = s.Trim();
+                    sourceIp = sourceIp.Trim();
                 }
 
                 if (message.Contains("Computer name:"))
@@ -550,13 +550,13 @@ namespace Clouds
                     string item = "Computer name:";
                     int Index1 = message.IndexOf(item, 0) + item.Length;
                     int lastIndex = message.IndexOf(",", Index1 + 1);
-                    ac = message.Substring(Index1, (lastIndex - Index1));
+                    computerName = message.Substring(Index1, (lastIndex - Index1));
 
-                    if (ac.Contains("\""))
+                    if (computerName.Contains("\""))
                     {
-                        ac = ac.Replace("\"", "");
+                        computerName = computerName.Replace("\"", "");
                     }
-                    ac = ac.Trim();
+                    computerName = computerName.Trim();
                 }
 
                 if (message.Contains("Connection type:"))
@@ -564,13 +564,13 @@ namespace Clouds
                     string item = "Connection type:";
                     int Index1 = message.IndexOf(item, 0) + item.Length;
                     int lastIndex = message.IndexOf(",", Index1 + 1);
-                    ct = message.Substring(Index1, (lastIndex - Index1));
+                    connectionType = message.Substring(Index1, (lastIndex - Index1));
 
-                    if (ct.Contains("\""))
+                    if (connectionType.Contains("\""))
                     {
-                        ct = ct.Replace("\"", "");
+                        connectionType = connectionType.Replace("\"", "");
                     }
-                    ct = ct.Trim();
+                    connectionType = connectionType.Trim();
                 }
 
                 if (message.Contains("Accessed resources:"))
@@ -578,13 +578,13 @@ namespace Clouds
                     string item = "Accessed resources:";
                     int Index1 = message.IndexOf(item, 0) + item.Length;
                     int lastIndex = message.IndexOf(",", Index1 + 1);
-                    ar = message.Substring(Index1, (lastIndex - Index1));
+                    accessedResources = message.Substring(Index1, (lastIndex - Index1));
 
-                    if (ar.Contains("\""))
+                    if (accessedResources.Contains("\""))
                     {
-                        ar = ar.Replace("\"", "");
+                        accessedResources = accessedResources.Replace("\"", "");
                     }
-                    ar = ar.Trim();
+                    accessedResources = accessedResources.Trim();
                 }
 
                 if (message.Contains("Action:"))
@@ -593,13 +593,13 @@ namespace Clouds
                     int Index1 = message.IndexOf(item, 0) + item.Length;
                     // Action and Content have no comma end. Each runs to the end of the message,
                     // so anything after it, including other labels, becomes part of the value.
-                    ap = message.Substring(Index1, (message.Length - Index1));
+                    action = message.Substring(Index1, (message.Length - Index1));
 
-                    if (ap.Contains("\""))
+                    if (action.Contains("\""))
                     {
-                        ap = ap.Replace("\"", "");
+                        action = action.Replace("\"", "");
                     }
-                    ap = ap.Trim();
+                    action = action.Trim();
                 }
 
                 if (message.Contains("Application:"))
@@ -607,13 +607,13 @@ namespace Clouds
                     string item = "Application:";
                     int Index1 = message.IndexOf(item, 0) + item.Length;
                     int lastIndex = message.IndexOf(",", Index1 + 1);
-                    app = message.Substring(Index1, (lastIndex - Index1));
+                    application = message.Substring(Index1, (lastIndex - Index1));
 
-                    if (app.Contains("\""))
+                    if (application.Contains("\""))
                     {
-                        app = app.Replace("\"", "");
+                        application = application.Replace("\"", "");
                     }
-                    app = app.Trim();
+                    application = application.Trim();
                 }
 
                 if (message.Contains("Category:"))
@@ -621,26 +621,26 @@ namespace Clouds
                     string item = "Category:";
                     int Index1 = message.IndexOf(item, 0) + item.Length;
                     int lastIndex = message.IndexOf(",", Index1 + 1);
-                    cat = message.Substring(Index1, (lastIndex - Index1));
+                    category = message.Substring(Index1, (lastIndex - Index1));
 
-                    if (cat.Contains("\""))
+                    if (category.Contains("\""))
                     {
-                        cat = cat.Replace("\"", "");
+                        category = category.Replace("\"", "");
                     }
-                    cat = cat.Trim();
+                    category = category.Trim();
                 }
 
                 if (message.Contains("Content:"))
                 {
                     string item = "Content:";
                     int Index1 = message.IndexOf(item, 0) + item.Length;
-                    cont = message.Substring(Index1, (message.Length - Index1));
+                    content = message.Substring(Index1, (message.Length - Index1));
 
-                    if (cont.Contains("\""))
+                    if (content.Contains("\""))
                     {
-                        cont = cont.Replace("\"", "");
+                        content = content.Replace("\"", "");
                     }
-                    cont = cont.Trim();
+                    content = content.Trim();
                 }
 
                 var Separator = " ";
@@ -654,18 +654,18 @@ namespace Clouds
                         // A configured key that does not match a whole token makes IndexOf return
                         // -1, and token 0 is read. The label overrides below then replace the
                         // value for known names.
-                        int firstInWho = Array.IndexOf(totalLogMsg, ItemInWho);
-                        nodeWho = totalLogMsg[firstInWho + 1];
+                        int indexInWho = Array.IndexOf(totalLogMsg, ItemInWho);
+                        nodeWho = totalLogMsg[indexInWho + 1];
                     }
-                    if (ItemInWho == "Users") { nodeWho = p; }
-                    if (ItemInWho == "Source IP") { nodeWho = s; }
-                    if (ItemInWho == "Computer name") { nodeWho = ac; }
-                    if (ItemInWho == "Connection type") { nodeWho = ct; }
-                    if (ItemInWho == "Accessed resources") { nodeWho = ar; }
-                    if (ItemInWho == "Action") { nodeWho = ap; }
-                    if (ItemInWho == "Application") { nodeWho = app; }
-                    if (ItemInWho == "Category") { nodeWho = cat; }
-                    if (ItemInWho == "Content") { nodeWho = cont; }
+                    if (ItemInWho == "Users") { nodeWho = users; }
+                    if (ItemInWho == "Source IP") { nodeWho = sourceIp; }
+                    if (ItemInWho == "Computer name") { nodeWho = computerName; }
+                    if (ItemInWho == "Connection type") { nodeWho = connectionType; }
+                    if (ItemInWho == "Accessed resources") { nodeWho = accessedResources; }
+                    if (ItemInWho == "Action") { nodeWho = action; }
+                    if (ItemInWho == "Application") { nodeWho = application; }
+                    if (ItemInWho == "Category") { nodeWho = category; }
+                    if (ItemInWho == "Content") { nodeWho = content; }
                     // "hostname" is not a label in the text. It selects the host token chosen by
                     // the date test above.
                     if (ItemInWho == "hostname") { nodeWho = hostname; }
@@ -686,25 +686,25 @@ namespace Clouds
                     
                     // When the date test passed, the rebuilt date always replaces the token-0
                     // value, and severity was already set in the inner try.
-                    if (peakdate) { nodeWhen = newDate; }
+                    if (isDateTimeAvailable) { nodeWhen = newDate; }
                     if (nodeWhen.Contains("\""))
                     {
                         nodeWhen = nodeWhen.Replace("\"", "");
                     }
 
-                    if(peakdate == false)
+                    if(isDateTimeAvailable == false)
                     {
                         if (totalLogMsg[0].Contains("<"))
                         {
-                            int ind = totalLogMsg[0].IndexOf('>', 0);
-                            string a = totalLogMsg[0].Substring(0, ind);
-                            a = a.Remove(0, 1);
-                            nodeSeverity = GetSeverity(int.Parse(a));
+                            int priorityEnd = totalLogMsg[0].IndexOf('>', 0);
+                            string priority = totalLogMsg[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
                             // Without a date layout, the priority prefix is cut from nodeWhen as
                             // well when nodeWhen holds that token (datetime), using the '>' position
                             // found in the quote-free token. For "<14>test", nodeWhen becomes "test".
-                            if (ItemInWhen == "datetime") { nodeWhen = nodeWhen.Remove(0, ind + 1); }
-                            totalLogMsg[0] = totalLogMsg[0].Substring(ind + 1);
+                            if (ItemInWhen == "datetime") { nodeWhen = nodeWhen.Remove(0, priorityEnd + 1); }
+                            totalLogMsg[0] = totalLogMsg[0].Substring(priorityEnd + 1);
                         }
                         else
                         {
@@ -713,25 +713,25 @@ namespace Clouds
                     }
                     // Clears the flag after use. It is local to this call, so the reset has no
                     // effect beyond this point.
-                    peakdate = false;
+                    isDateTimeAvailable = false;
                 }
 
                 if (ItemInWhat != "N/A")
                 {
                     if (message.Contains(ItemInWhat))
                     {
-                        int firstInWhat = Array.IndexOf(totalLogMsg, ItemInWhat);
-                        nodeWhat = totalLogMsg[firstInWhat + 1];
+                        int indexInWhat = Array.IndexOf(totalLogMsg, ItemInWhat);
+                        nodeWhat = totalLogMsg[indexInWhat + 1];
                     }
-                    if (ItemInWhat == "Users") { nodeWhat = p; }
-                    if (ItemInWhat == "Source IP") { nodeWhat = s; }
-                    if (ItemInWhat == "Computer name") { nodeWhat = ac; }
-                    if (ItemInWhat == "Connection type") { nodeWhat = ct; }
-                    if (ItemInWhat == "Accessed resources") { nodeWhat = ar; }
-                    if (ItemInWhat == "Action") { nodeWhat = ap; }
-                    if (ItemInWhat == "Application") { nodeWhat = app; }
-                    if (ItemInWhat == "Category") { nodeWhat = cat; }
-                    if (ItemInWhat == "Content") { nodeWhat = cont; }
+                    if (ItemInWhat == "Users") { nodeWhat = users; }
+                    if (ItemInWhat == "Source IP") { nodeWhat = sourceIp; }
+                    if (ItemInWhat == "Computer name") { nodeWhat = computerName; }
+                    if (ItemInWhat == "Connection type") { nodeWhat = connectionType; }
+                    if (ItemInWhat == "Accessed resources") { nodeWhat = accessedResources; }
+                    if (ItemInWhat == "Action") { nodeWhat = action; }
+                    if (ItemInWhat == "Application") { nodeWhat = application; }
+                    if (ItemInWhat == "Category") { nodeWhat = category; }
+                    if (ItemInWhat == "Content") { nodeWhat = content; }
                     if (ItemInWhat == "hostname") { nodeWhat = hostname; }
                     if (nodeWhat.Contains("\""))
                     {
@@ -751,18 +751,18 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhere))
                     {
-                        int firstInWhere = Array.IndexOf(totalLogMsg, ItemInWhere);
-                        nodeWhere = totalLogMsg[firstInWhere + 1];
+                        int indexInWhere = Array.IndexOf(totalLogMsg, ItemInWhere);
+                        nodeWhere = totalLogMsg[indexInWhere + 1];
                     }
-                    if (ItemInWhere == "Users") { nodeWhere = p; }
-                    if (ItemInWhere == "Source IP") { nodeWhere = s; }
-                    if (ItemInWhere == "Computer name") { nodeWhere = ac; }
-                    if (ItemInWhere == "Connection type") { nodeWhere = ct; }
-                    if (ItemInWhere == "Accessed resources") { nodeWhere = ar; }
-                    if (ItemInWhere == "Action") { nodeWhere = ap; }
-                    if (ItemInWhere == "Application") { nodeWhere = app; }
-                    if (ItemInWhere == "Category") { nodeWhere = cat; }
-                    if (ItemInWhere == "Content") { nodeWhere = cont; }
+                    if (ItemInWhere == "Users") { nodeWhere = users; }
+                    if (ItemInWhere == "Source IP") { nodeWhere = sourceIp; }
+                    if (ItemInWhere == "Computer name") { nodeWhere = computerName; }
+                    if (ItemInWhere == "Connection type") { nodeWhere = connectionType; }
+                    if (ItemInWhere == "Accessed resources") { nodeWhere = accessedResources; }
+                    if (ItemInWhere == "Action") { nodeWhere = action; }
+                    if (ItemInWhere == "Application") { nodeWhere = application; }
+                    if (ItemInWhere == "Category") { nodeWhere = category; }
+                    if (ItemInWhere == "Content") { nodeWhere = content; }
                     if (ItemInWhere == "hostname") { nodeWhere = hostname; }
                     if (nodeWhere.Contains("\""))
                     {
@@ -774,18 +774,18 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInFrom))
                     {
-                        int firstInFrom = Array.IndexOf(totalLogMsg, ItemInFrom);
-                        nodeFrom = totalLogMsg[firstInFrom + 1];
+                        int indexInFrom = Array.IndexOf(totalLogMsg, ItemInFrom);
+                        nodeFrom = totalLogMsg[indexInFrom + 1];
                     }
-                    if (ItemInFrom == "Users") { nodeFrom = p; }
-                    if (ItemInFrom == "Source IP") { nodeFrom = s; }
-                    if (ItemInFrom == "Computer name") { nodeFrom = ac; }
-                    if (ItemInFrom == "Connection type") { nodeFrom = ct; }
-                    if (ItemInFrom == "Accessed resources") { nodeFrom = ar; }
-                    if (ItemInFrom == "Action") { nodeFrom = ap; }
-                    if (ItemInFrom == "Application") { nodeFrom = app; }
-                    if (ItemInFrom == "Category") { nodeFrom = cat; }
-                    if (ItemInFrom == "Content") { nodeFrom = cont; }
+                    if (ItemInFrom == "Users") { nodeFrom = users; }
+                    if (ItemInFrom == "Source IP") { nodeFrom = sourceIp; }
+                    if (ItemInFrom == "Computer name") { nodeFrom = computerName; }
+                    if (ItemInFrom == "Connection type") { nodeFrom = connectionType; }
+                    if (ItemInFrom == "Accessed resources") { nodeFrom = accessedResources; }
+                    if (ItemInFrom == "Action") { nodeFrom = action; }
+                    if (ItemInFrom == "Application") { nodeFrom = application; }
+                    if (ItemInFrom == "Category") { nodeFrom = category; }
+                    if (ItemInFrom == "Content") { nodeFrom = content; }
                     if (ItemInFrom == "hostname") { nodeFrom = hostname; }
                     if (nodeFrom.Contains("\""))
                     {
@@ -797,18 +797,18 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInOperation))
                     {
-                        int firstInOperation = Array.IndexOf(totalLogMsg, ItemInOperation);
-                        nodeOperation = totalLogMsg[firstInOperation + 1];
+                        int indexInOperation = Array.IndexOf(totalLogMsg, ItemInOperation);
+                        nodeOperation = totalLogMsg[indexInOperation + 1];
                     }
-                    if (ItemInOperation == "Users") { nodeOperation = p; }
-                    if (ItemInOperation == "Source IP") { nodeOperation = s; }
-                    if (ItemInOperation == "Computer name") { nodeOperation = ac; }
-                    if (ItemInOperation == "Connection type") { nodeOperation = ct; }
-                    if (ItemInOperation == "Accessed resources") { nodeOperation = ar; }
-                    if (ItemInOperation == "Action") { nodeOperation = ap; }
-                    if (ItemInOperation == "Application") { nodeOperation = app; }
-                    if (ItemInOperation == "Category") { nodeOperation = cat; }
-                    if (ItemInOperation == "Content") { nodeOperation = cont; }
+                    if (ItemInOperation == "Users") { nodeOperation = users; }
+                    if (ItemInOperation == "Source IP") { nodeOperation = sourceIp; }
+                    if (ItemInOperation == "Computer name") { nodeOperation = computerName; }
+                    if (ItemInOperation == "Connection type") { nodeOperation = connectionType; }
+                    if (ItemInOperation == "Accessed resources") { nodeOperation = accessedResources; }
+                    if (ItemInOperation == "Action") { nodeOperation = action; }
+                    if (ItemInOperation == "Application") { nodeOperation = application; }
+                    if (ItemInOperation == "Category") { nodeOperation = category; }
+                    if (ItemInOperation == "Content") { nodeOperation = content; }
                     if (ItemInOperation == "hostname") { nodeOperation = hostname; }
                     if (nodeOperation.Contains("\""))
                     {
@@ -820,18 +820,18 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectName))
                     {
-                        int firstInObjectName = Array.IndexOf(totalLogMsg, ItemInObjectName);
-                        nodeObjectName = totalLogMsg[firstInObjectName + 1];
+                        int indexInObjectName = Array.IndexOf(totalLogMsg, ItemInObjectName);
+                        nodeObjectName = totalLogMsg[indexInObjectName + 1];
                     }
-                    if (ItemInObjectName == "Users") { nodeObjectName = p; }
-                    if (ItemInObjectName == "Source IP") { nodeObjectName = s; }
-                    if (ItemInObjectName == "Computer name") { nodeObjectName = ac; }
-                    if (ItemInObjectName == "Connection type") { nodeObjectName = ct; }
-                    if (ItemInObjectName == "Accessed resources") { nodeObjectName = ar; }
-                    if (ItemInObjectName == "Action") { nodeObjectName = ap; }
-                    if (ItemInObjectName == "Application") { nodeObjectName = app; }
-                    if (ItemInObjectName == "Category") { nodeObjectName = cat; }
-                    if (ItemInObjectName == "Content") { nodeObjectName = cont; }
+                    if (ItemInObjectName == "Users") { nodeObjectName = users; }
+                    if (ItemInObjectName == "Source IP") { nodeObjectName = sourceIp; }
+                    if (ItemInObjectName == "Computer name") { nodeObjectName = computerName; }
+                    if (ItemInObjectName == "Connection type") { nodeObjectName = connectionType; }
+                    if (ItemInObjectName == "Accessed resources") { nodeObjectName = accessedResources; }
+                    if (ItemInObjectName == "Action") { nodeObjectName = action; }
+                    if (ItemInObjectName == "Application") { nodeObjectName = application; }
+                    if (ItemInObjectName == "Category") { nodeObjectName = category; }
+                    if (ItemInObjectName == "Content") { nodeObjectName = content; }
                     if (ItemInObjectName == "hostname") { nodeObjectName = hostname; }
                     if (nodeObjectName.Contains("\""))
                     {
@@ -843,18 +843,18 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectType))
                     {
-                        int firstInobjectType = Array.IndexOf(totalLogMsg, ItemInObjectType);
-                        nodeObjectType = totalLogMsg[firstInobjectType + 1];
+                        int indexInObjectType = Array.IndexOf(totalLogMsg, ItemInObjectType);
+                        nodeObjectType = totalLogMsg[indexInObjectType + 1];
                     }
-                    if (ItemInObjectType == "Users") { nodeObjectType = p; }
-                    if (ItemInObjectType == "Source IP") { nodeObjectType = s; }
-                    if (ItemInObjectType == "Computer name") { nodeObjectType = ac; }
-                    if (ItemInObjectType == "Connection type") { nodeObjectType = ct; }
-                    if (ItemInObjectType == "Accessed resources") { nodeObjectType = ar; }
-                    if (ItemInObjectType == "Action") { nodeObjectType = ap; }
-                    if (ItemInObjectType == "Application") { nodeObjectType = app; }
-                    if (ItemInObjectType == "Category") { nodeObjectType = cat; }
-                    if (ItemInObjectType == "Content") { nodeObjectType = cont; }
+                    if (ItemInObjectType == "Users") { nodeObjectType = users; }
+                    if (ItemInObjectType == "Source IP") { nodeObjectType = sourceIp; }
+                    if (ItemInObjectType == "Computer name") { nodeObjectType = computerName; }
+                    if (ItemInObjectType == "Connection type") { nodeObjectType = connectionType; }
+                    if (ItemInObjectType == "Accessed resources") { nodeObjectType = accessedResources; }
+                    if (ItemInObjectType == "Action") { nodeObjectType = action; }
+                    if (ItemInObjectType == "Application") { nodeObjectType = application; }
+                    if (ItemInObjectType == "Category") { nodeObjectType = category; }
+                    if (ItemInObjectType == "Content") { nodeObjectType = content; }
                     if (ItemInObjectType == "hostname") { nodeObjectType = hostname; }
                     if (nodeObjectType.Contains("\""))
                     {
