@@ -32,17 +32,17 @@ namespace Clouds
                         words[0] = words[0].Replace("\"", "");
                     }
 
-                    // A syslog priority prefix such as "<13>Oct" gives substr "13" and
+                    // A syslog priority prefix such as "<13>Oct" gives priority "13" and
                     // GetSeverity(13). words[0] is then cut down to "Oct" so the date parse below
                     // sees a plain month.
                     if (words[0].Contains("<"))
                     {
 
-                        int wordIndex = words[0].IndexOf('>', 0);
-                        string substr = words[0].Substring(0, wordIndex);
-                        substr = substr.Remove(0, 1);
-                        nodeSeverity = GetSeverity(int.Parse(substr));
-                        words[0] = words[0].Substring(wordIndex + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        string priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
@@ -64,14 +64,14 @@ namespace Clouds
                     }
                     // Syslog month names are English, so the date check above and the month names
                     // here use the invariant culture, whatever the server's culture is. Title
-                    // casing uses en-US: "OCT" becomes "Oct", which is index 9, so j is 10 and
-                    // month is "10". A name that is not found gives index -1, so j is 0 and month
+                    // casing uses en-US: "OCT" becomes "Oct", which is index 9, so monthIndex is 10 and
+                    // month is "10". A name that is not found gives index -1, so monthIndex is 0 and month
                     // is "00".
                     string[] monthNameArray = CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames;
                     TextInfo ti = new CultureInfo("en-US", false).TextInfo;
                     string str = ti.ToTitleCase(words[0].ToLower());
-                    int j = Array.IndexOf(monthNameArray, str) + 1;
-                    string month = j.ToString("0#");
+                    int monthIndex = Array.IndexOf(monthNameArray, str) + 1;
+                    string month = monthIndex.ToString("0#");
                     // The syslog header has no year, so the year field supplies it. The day and
                     // time are copied as written: "Oct 5 10:00:00" becomes year + "-10-5
                     // 10:00:00", and the day is not zero-padded.
@@ -93,9 +93,9 @@ namespace Clouds
                     // The payload runs from just after the opening brace to the first "}" that
                     // follows. Nested braces cut it short. With no closing brace, IndexOf returns
                     // -1, Substring throws, and parsing stops silently.
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
-                    int indexOfY = message.IndexOf("}", indexOfX + 1);
-                    json = message.Substring(indexOfX, indexOfY - indexOfX);
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
+                    int valueEnd = message.IndexOf("}", valueStart + 1);
+                    json = message.Substring(valueStart, valueEnd - valueStart);
                     if (json.Contains("\""))
                     {
                         json = json.Replace("\"", "");
@@ -108,9 +108,9 @@ namespace Clouds
                 if (message.Contains("cluster_audit: {"))
                 {
                     string subString = "cluster_audit: {";
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
-                    int indexOfY = message.IndexOf("}", indexOfX + 1);
-                    json = message.Substring(indexOfX, indexOfY - indexOfX);
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
+                    int valueEnd = message.IndexOf("}", valueStart + 1);
+                    json = message.Substring(valueStart, valueEnd - valueStart);
                     processName = "cluster_audit";
                     if (json.Contains("\""))
                     {
@@ -121,15 +121,15 @@ namespace Clouds
                 if (message.Contains("Description :"))
                 {
                     string subString = "Description :";
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
                     // The description stops at the first comma after the label, or runs to the end
                     // of the message when it is the last field.
-                    int indexOfY = message.IndexOf(",", indexOfX + 1);
-                    if (indexOfY == -1)
+                    int valueEnd = message.IndexOf(",", valueStart + 1);
+                    if (valueEnd == -1)
                     {
-                        indexOfY = message.Length;
+                        valueEnd = message.Length;
                     }
-                    jsonDescription = message.Substring(indexOfX, indexOfY - indexOfX);
+                    jsonDescription = message.Substring(valueStart, valueEnd - valueStart);
                     if (jsonDescription.Contains("\""))
                     {
                         jsonDescription = jsonDescription.Replace("\"", "");
@@ -139,10 +139,10 @@ namespace Clouds
                 if (message.Contains("ClusterInfo :"))
                 {
                     string subString = "ClusterInfo :";
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
                     // ClusterInfo takes everything to the end of the line, with every "}" removed
                     // rather than only the closing one.
-                    jsonClusterInfo = message.Substring(indexOfX, message.Length - indexOfX);
+                    jsonClusterInfo = message.Substring(valueStart, message.Length - valueStart);
                     if (jsonClusterInfo.Contains("\""))
                     {
                         jsonClusterInfo = jsonClusterInfo.Replace("\"", "");
@@ -157,17 +157,17 @@ namespace Clouds
                 // Tokens are split on spaces and on the configured Seperator. Each lookup below
                 // takes the value two tokens after the key, so one token is assumed to sit between
                 // a key and its value.
-                string[] words2 = json.Split(new string[] { " ", Seperator }, StringSplitOptions.RemoveEmptyEntries);
+                string[] payloadParts = json.Split(new string[] { " ", Seperator }, StringSplitOptions.RemoveEmptyEntries);
 
                 if (ItemInWho != "N/A")
                 {
                     // The presence test is on the tokens, as IndexOf needs an exact token. If the
                     // key is too close to the end, the index runs past the array and the outer
                     // catch ends parsing.
-                    if (words2.Contains(ItemInWho))
+                    if (payloadParts.Contains(ItemInWho))
                     {
-                        int index = Array.IndexOf(words2, ItemInWho);
-                        nodeWho = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInWho);
+                        nodeWho = payloadParts[index + 2];
                     }
                     // The keywords processname, Description, ClusterInfo and hostname come after
                     // the token lookup, so they override it with the values extracted above.
@@ -199,13 +199,13 @@ namespace Clouds
                 {
                     if (ItemInWhen == "Timestamp")
                     {
-                        nodeWhen = words2[0];
+                        nodeWhen = payloadParts[0];
 
                     }
-                    if (words2.Contains(ItemInWhen))
+                    if (payloadParts.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(words2, ItemInWhen);
-                        nodeWhen = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInWhen);
+                        nodeWhen = payloadParts[index + 2];
                     }
                     if (isDateTimeAvailable)
                     {
@@ -225,11 +225,11 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int wordIndex = words[0].IndexOf('>', 0);
-                            string substr = words[0].Substring(0, wordIndex);
-                            substr = substr.Remove(0, 1);
-                            nodeSeverity = GetSeverity(int.Parse(substr));
-                            words[0] = words[0].Substring(wordIndex + 1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            string priority = words[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
                         else if (nodeSeverity == "")
                         {
@@ -241,10 +241,10 @@ namespace Clouds
                 }
                 if (ItemInWhat != "N/A")
                 {
-                    if (words2.Contains(ItemInWhat))
+                    if (payloadParts.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(words2, ItemInWhat);
-                        nodeWhat = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInWhat);
+                        nodeWhat = payloadParts[index + 2];
                         if (nodeWhat.Contains("\""))
                         {
                             nodeWhat = nodeWhat.Replace("\"", "");
@@ -277,10 +277,10 @@ namespace Clouds
 
                 if (ItemInWhere != "N/A")
                 {
-                    if (words2.Contains(ItemInWhere))
+                    if (payloadParts.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(words2, ItemInWhere);
-                        nodeWhere = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInWhere);
+                        nodeWhere = payloadParts[index + 2];
                     }
                     if (ItemInWhere == "processname")
                     {
@@ -306,10 +306,10 @@ namespace Clouds
 
                 if (ItemInFrom != "N/A")
                 {
-                    if (words2.Contains(ItemInFrom))
+                    if (payloadParts.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(words2, ItemInFrom);
-                        nodeFrom = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInFrom);
+                        nodeFrom = payloadParts[index + 2];
                     }
                     if (ItemInFrom == "processname")
                     {
@@ -335,10 +335,10 @@ namespace Clouds
 
                 if (ItemInOperation != "N/A")
                 {
-                    if (words2.Contains(ItemInOperation))
+                    if (payloadParts.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(words2, ItemInOperation);
-                        nodeOperation = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInOperation);
+                        nodeOperation = payloadParts[index + 2];
                     }
                     if (ItemInOperation == "processname")
                     {
@@ -363,10 +363,10 @@ namespace Clouds
                 }
                 if (ItemInObjectName != "N/A")
                 {
-                    if (words2.Contains(ItemInObjectName))
+                    if (payloadParts.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(words2, ItemInObjectName);
-                        nodeObjectName = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInObjectName);
+                        nodeObjectName = payloadParts[index + 2];
                     }
                     if (ItemInObjectName == "processname")
                     {
@@ -391,10 +391,10 @@ namespace Clouds
                 }
                 if (ItemInObjectType != "N/A")
                 {
-                    if (words2.Contains(ItemInObjectType))
+                    if (payloadParts.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(words2, ItemInObjectType);
-                        nodeObjectType = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInObjectType);
+                        nodeObjectType = payloadParts[index + 2];
                     }
                     if (ItemInObjectType == "processname")
                     {
@@ -435,7 +435,7 @@ namespace Clouds
                 // catch, which leaves the fields filled so far.
                 nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string json = "";
-                string date = "";
+                string hostName = "";
                 bool isDateTimeAvailable = false;
                 string dateTime = "";
                 string[] words = message.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
@@ -453,11 +453,11 @@ namespace Clouds
                     if (words[0].Contains("<"))
                     {
 
-                        int wordIndex = words[0].IndexOf('>', 0);
-                        string substr = words[0].Substring(0, wordIndex);
-                        substr = substr.Remove(0, 1);
-                        nodeSeverity = GetSeverity(int.Parse(substr));
-                        words[0] = words[0].Substring(wordIndex + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        string priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
@@ -480,15 +480,15 @@ namespace Clouds
                     string str = ti.ToTitleCase(words[0].ToLower());
                     // Syslog month names are English, read in the invariant culture whatever the
                     // server's culture is; one not found gives "00". For example, "Oct" gives "10".
-                    int j = Array.IndexOf(monthNameArray, str) + 1;
-                    string month = j.ToString("0#");
+                    int monthIndex = Array.IndexOf(monthNameArray, str) + 1;
+                    string month = monthIndex.ToString("0#");
                     dateTime = year + "-" + month + "-" + words[1] + " " + words[2];
                     isDateTimeAvailable = true;
-                    // Despite its name, date holds the fourth header token, which the hostname
+                    // hostName holds the fourth header token, which the hostname
                     // keyword returns below.
-                    date = words[3];
+                    hostName = words[3];
                 }
-                catch (Exception) { date = words[1] ; }
+                catch (Exception) { hostName = words[1] ; }
                 if (message.Contains("\""))
                 {
                     message = message.Replace("\"", "");
@@ -496,11 +496,11 @@ namespace Clouds
                 if (message.Contains("[Log ID]"))
                 {
                     string subString = "[Log ID]";
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
                     // The payload is everything after "[Log ID]" to the end of the line. Without
                     // the marker json stays empty, and every bracket lookup below fails into the
                     // outer catch.
-                    json = message.Substring(indexOfX, message.Length - indexOfX);
+                    json = message.Substring(valueStart, message.Length - valueStart);
                     if (json.Contains("\""))
                     {
                         json = json.Replace("\"", "");
@@ -509,7 +509,7 @@ namespace Clouds
                 }
                 // The split is on Seperator only, so each segment keeps its inner spaces, for
                 // example "[User] alice smith".
-                string[] words2 = json.Split(new string[] { Seperator }, StringSplitOptions.RemoveEmptyEntries);
+                string[] payloadParts = json.Split(new string[] { Seperator }, StringSplitOptions.RemoveEmptyEntries);
 
                 if (ItemInWho != "N/A")
                 {
@@ -526,16 +526,16 @@ namespace Clouds
                         // The value is whatever follows the bracketed key in the first segment
                         // that contains it. "[User] alice" gives "alice". If no segment matches,
                         // index is -1 and the access throws into the outer catch.
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInWho));
-                        int subStringIndex = words2[index].IndexOf(ItemInWho, 0);
-                        string substring = words2[index].Substring(subStringIndex + ItemInWho.Length);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInWho));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInWho, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInWho.Length);
                         substring = substring.Trim();
                         nodeWho = substring;
                     }
                     // The hostname keyword replaces any lookup result with the header token.
                     if (ItemInWho == "hostname")
                     {
-                        nodeWho = date;
+                        nodeWho = hostName;
                     }
                     if (nodeWho.Contains("\""))
                     {
@@ -547,15 +547,15 @@ namespace Clouds
                 {
                     if (ItemInWhen == "Timestamp")
                     {
-                        nodeWhen = words2[0];
+                        nodeWhen = payloadParts[0];
 
                     }
                     // Unlike the other fields, When uses the exact-token lookup two positions
                     // after the key, like the backup-cluster parser.
-                    if (words2.Contains(ItemInWhen))
+                    if (payloadParts.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(words2, ItemInWhen);
-                        nodeWhen = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInWhen);
+                        nodeWhen = payloadParts[index + 2];
                     }
                     // A parsed header time overrides both the Timestamp token and the key lookup.
                     if (isDateTimeAvailable)
@@ -576,11 +576,11 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int wordIndex = words[0].IndexOf('>', 0);
-                            string substr = words[0].Substring(0, wordIndex);
-                            substr = substr.Remove(0, 1);
-                            nodeSeverity = GetSeverity(int.Parse(substr));
-                            words[0] = words[0].Substring(wordIndex + 1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            string priority = words[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
                         else if (nodeSeverity == "")
                         {
@@ -598,10 +598,10 @@ namespace Clouds
                         {
                             ItemInWhat = "[" + ItemInWhat + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInWhat));
-                        int subStringIndex = words2[index].IndexOf(ItemInWhat, 0);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInWhat));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInWhat, 0);
 
-                        string substring = words2[index].Substring(subStringIndex + ItemInWhat.Length);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInWhat.Length);
                         substring = substring.Trim();
                         nodeWhat = substring;
                         if (nodeWhat.Contains("\""))
@@ -611,7 +611,7 @@ namespace Clouds
                     }
                     if (ItemInWhat == "hostname")
                     {
-                        nodeWhat = date;
+                        nodeWhat = hostName;
                     }
                     // The raw line goes in unchanged apart from trailing CR and LF characters.
                     // This check comes last, so it overrides both the bracket lookup and hostname.
@@ -633,16 +633,16 @@ namespace Clouds
                         {
                             ItemInWhere = "[" + ItemInWhere + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInWhere));
-                        int subStringIndex = words2[index].IndexOf(ItemInWhere, 0);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInWhere));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInWhere, 0);
 
-                        string substring = words2[index].Substring(subStringIndex + ItemInWhere.Length);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInWhere.Length);
                         substring = substring.Trim();
                         nodeWhere = substring;
                     }
                     if (ItemInWhere == "hostname")
                     {
-                        nodeWhere = date;
+                        nodeWhere = hostName;
                     }
                     if (nodeWhere.Contains("\""))
                     {
@@ -658,15 +658,15 @@ namespace Clouds
                         {
                             ItemInFrom = "[" + ItemInFrom + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInFrom));
-                        int subStringIndex = words2[index].IndexOf(ItemInFrom, 0);
-                        string substring = words2[index].Substring(subStringIndex + ItemInFrom.Length);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInFrom));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInFrom, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInFrom.Length);
                         substring = substring.Trim();
                         nodeFrom = substring;
                     }
                     if (ItemInFrom == "hostname")
                     {
-                        nodeFrom = date;
+                        nodeFrom = hostName;
                     }
                     if (nodeFrom.Contains("\""))
                     {
@@ -682,15 +682,15 @@ namespace Clouds
                         {
                             ItemInOperation = "[" + ItemInOperation + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInOperation));
-                        int subStringIndex = words2[index].IndexOf(ItemInOperation, 0);
-                        string substring = words2[index].Substring(subStringIndex + ItemInOperation.Length);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInOperation));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInOperation, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInOperation.Length);
                         substring = substring.Trim();
                         nodeOperation = substring;
                     }
                     if (ItemInOperation == "hostname")
                     {
-                        nodeOperation = date;
+                        nodeOperation = hostName;
                     }
                     if (nodeOperation.Contains("\""))
                     {
@@ -705,15 +705,15 @@ namespace Clouds
                         {
                             ItemInObjectName = "[" + ItemInObjectName + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInObjectName));
-                        int subStringIndex = words2[index].IndexOf(ItemInObjectName, 0);
-                        string substring = words2[index].Substring(subStringIndex + ItemInObjectName.Length);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInObjectName));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInObjectName, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInObjectName.Length);
                         substring = substring.Trim();
                         nodeObjectName = substring;
                     }
                     if (ItemInObjectName == "hostname")
                     {
-                        nodeObjectName = date;
+                        nodeObjectName = hostName;
                     }
                     if (nodeObjectName.Contains("\""))
                     {
@@ -728,15 +728,15 @@ namespace Clouds
                         {
                             ItemInObjectType = "[" + ItemInObjectType + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInObjectType));
-                        int subStringIndex = words2[index].IndexOf(ItemInObjectType, 0);
-                        string substring = words2[index].Substring(subStringIndex + ItemInObjectType.Length);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInObjectType));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInObjectType, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInObjectType.Length);
                         substring = substring.Trim();
                         nodeObjectType = substring;
                     }
                     if (ItemInObjectType == "hostname")
                     {
-                        nodeObjectType = date;
+                        nodeObjectType = hostName;
                     }
                     if (nodeObjectType.Contains("\""))
                     {
