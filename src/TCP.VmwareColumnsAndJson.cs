@@ -41,16 +41,16 @@ namespace Clouds
                             // The syslog priority prefix, such as "<14>" glued to the first token,
                             // is read as an integer. int.Parse throws on a non-numeric value, and
                             // the whole method then returns "". For example, "<14>host" gives
-                            // strNo "14", then the severity for 14 % 8 = 6, and the first token
+                            // priority "14", then the severity for 14 % 8 = 6, and the first token
                             // becomes "host".
-                            var intNUmber = splitInputList[0].IndexOf('>', 0);
-                            var strNo = splitInputList[0].Substring(0, intNUmber);
-                            strNo = strNo.Remove(0, 1);
-                            nodeSeverity = GetSeverity(int.Parse(strNo));
-                            splitInputList[0] = splitInputList[0].Substring(intNUmber + 1);
+                            var priorityEnd = splitInputList[0].IndexOf('>', 0);
+                            var priority = splitInputList[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
+                            splitInputList[0] = splitInputList[0].Substring(priorityEnd + 1);
                             // The priority is moved onto token 1 so the first column carries it.
                             // Token 0 keeps only the text after ">".
-                            splitInputList[1] = "<" + strNo + ">" + splitInputList[1];
+                            splitInputList[1] = "<" + priority + ">" + splitInputList[1];
                         }
 
                         // The split stops at 10 tokens, so token 9 keeps the rest of the line,
@@ -181,12 +181,12 @@ namespace Clouds
                             // This needs at least five words in the event text; otherwise the
                             // index throws and "" is returned.
                             ReturnString = ReturnString + AllColumnListItems[8] + "=" + LastStringSplit[4] + "*";
-                            string vmname444 = LastStringSplit[LastStringSplit.Length - 3];
-                            if (vmname444 == "")
+                            string vmname = LastStringSplit[LastStringSplit.Length - 3];
+                            if (vmname == "")
                             {
-                                vmname444 = newSplitList[9];
+                                vmname = newSplitList[9];
                             }
-                            ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname444 + "*" + AllColumnListItems[10] + "=" + LastStringSplit[LastStringSplit.Length - 1] + "*";
+                            ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname + "*" + AllColumnListItems[10] + "=" + LastStringSplit[LastStringSplit.Length - 1] + "*";
                         }
 
                         else if (lastString.Contains(" shut down ") || lastString.Contains(" powered off"))
@@ -243,13 +243,13 @@ namespace Clouds
                             {
                                 ReturnString = ReturnString + AllColumnListItems[7] + "=shut down" + "*";
                                 ReturnString = ReturnString + AllColumnListItems[8] + "=" + LastStringSplit[0] + " " + LastStringSplit[1] + "*";
-                                string vmname79 = LastStringSplit[LastStringSplit.Length - 3];
-                                if (vmname79 == "")
+                                string vmname = LastStringSplit[LastStringSplit.Length - 3];
+                                if (vmname == "")
                                 {
-                                    vmname79 = newSplitList[9];
+                                    vmname = newSplitList[9];
                                 }
 
-                                ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname79 + "*" + AllColumnListItems[10] + "=" + LastStringSplit[LastStringSplit.Length - 1] + "*";
+                                ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname + "*" + AllColumnListItems[10] + "=" + LastStringSplit[LastStringSplit.Length - 1] + "*";
                             }
 
                         }
@@ -281,33 +281,33 @@ namespace Clouds
                             var endd = lastString.IndexOf(" on ");
                             string manipulatedMessage = lastString.Substring(startt, endd - startt);
                             ReturnString = ReturnString + AllColumnListItems[8] + "=" + manipulatedMessage + "*";
-                            string vmname44 = LastStringSplit[LastStringSplit.Length - 3];
-                            if (vmname44 == "")
+                            string vmname = LastStringSplit[LastStringSplit.Length - 3];
+                            if (vmname == "")
                             {
-                                vmname44 = newSplitList[9];
+                                vmname = newSplitList[9];
                             }
-                            ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname44 + "*" + AllColumnListItems[10] + "=" + LastStringSplit[LastStringSplit.Length - 1] + "*";
+                            ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname + "*" + AllColumnListItems[10] + "=" + LastStringSplit[LastStringSplit.Length - 1] + "*";
                         }
                         else if (lastString.Contains("Renamed"))
                         {
                             ReturnString = ReturnString + AllColumnListItems[7] + "=Renamed" + "*";
                             var start1 = lastString.IndexOf("Renamed") + "Renamed".Length;
                             var end1 = lastString.IndexOf(" from ");
-                            string Operationation = lastString.Substring(start1, end1 - start1);
-                            ReturnString = ReturnString + AllColumnListItems[8] + "=" + Operationation + "*";
+                            string operation = lastString.Substring(start1, end1 - start1);
+                            ReturnString = ReturnString + AllColumnListItems[8] + "=" + operation + "*";
 
                             // IndexOf("to") finds the first "to", which can fall inside an earlier
                             // word. The new name is read from there up to " in ".
                             start1 = lastString.IndexOf("to") + "to".Length;
                             end1 = lastString.IndexOf(" in ");
-                            string vmname2 = lastString.Substring(start1, end1 - start1);
-                            vmname2 = vmname2.Trim();
-                            if (vmname2 == "")
+                            string vmname = lastString.Substring(start1, end1 - start1);
+                            vmname = vmname.Trim();
+                            if (vmname == "")
                             {
-                                vmname2 = newSplitList[9];
+                                vmname = newSplitList[9];
                             }
 
-                            ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname2 + "*";
+                            ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname + "*";
                             ReturnString = ReturnString + AllColumnListItems[10] + "=" + LastStringSplit[LastStringSplit.Length - 1] + "*";
                         }
                         else if (lastString.Contains(" reset"))
@@ -324,12 +324,12 @@ namespace Clouds
 
                             // The name is read five words from the end and the host three words
                             // from the end. Both assume a fixed tail of words after them.
-                            string vmname789 = LastStringSplit[LastStringSplit.Length - 5];
-                            if (vmname789 == "")
+                            string vmname = LastStringSplit[LastStringSplit.Length - 5];
+                            if (vmname == "")
                             {
-                                vmname789 = newSplitList[9];
+                                vmname = newSplitList[9];
                             }
-                            ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname789 + "*" + AllColumnListItems[10] + "=" + LastStringSplit[LastStringSplit.Length - 3] + "*";
+                            ReturnString = ReturnString + AllColumnListItems[9] + "=" + vmname + "*" + AllColumnListItems[10] + "=" + LastStringSplit[LastStringSplit.Length - 3] + "*";
 
                         }
                         else if (lastString.Contains(" unreachable"))
@@ -344,8 +344,8 @@ namespace Clouds
                             // The first "for" can be inside a word. The text before it becomes the
                             // action.
                             int endindex = lastString.IndexOf("for");
-                            string mystring = lastString.Substring(0, endindex);
-                            ReturnString = ReturnString + AllColumnListItems[7] + "=" + mystring.Trim() + "*";
+                            string action = lastString.Substring(0, endindex);
+                            ReturnString = ReturnString + AllColumnListItems[7] + "=" + action.Trim() + "*";
 
                             var start1 = lastString.IndexOf("for") + "for".Length;
                             var end1 = lastString.IndexOf(" on ");
@@ -360,14 +360,14 @@ namespace Clouds
                             // between "Account" and " was ".
                             var start1 = lastString.IndexOf("was") + "was".Length;
                             var end1 = lastString.IndexOf(" on ");
-                            string mystring = lastString.Substring(start1, end1 - start1);
-                            ReturnString = ReturnString + AllColumnListItems[7] + "=" + mystring + "*";
+                            string action = lastString.Substring(start1, end1 - start1);
+                            ReturnString = ReturnString + AllColumnListItems[7] + "=" + action + "*";
 
                             start1 = lastString.IndexOf("Account") + "Account".Length;
                             end1 = lastString.IndexOf(" was ");
-                            string mystring2 = lastString.Substring(start1, end1 - start1);
-                            mystring2 = mystring2.Trim();
-                            ReturnString = ReturnString + AllColumnListItems[8] + "=" + mystring2 + "*";
+                            string accountName = lastString.Substring(start1, end1 - start1);
+                            accountName = accountName.Trim();
+                            ReturnString = ReturnString + AllColumnListItems[8] + "=" + accountName + "*";
                             ReturnString = ReturnString + AllColumnListItems[9] + "=Account" + "*" + AllColumnListItems[10] + "= " + "*";
 
                         }
@@ -377,15 +377,15 @@ namespace Clouds
                             // "Password " test that chose this branch.
                             var start1 = lastString.IndexOf("was") + "was".Length;
                             var end1 = lastString.IndexOf(" for ");
-                            string mystring3 = lastString.Substring(start1, end1 - start1);
-                            mystring3 = "Password " + mystring3;
-                            ReturnString = ReturnString + AllColumnListItems[7] + "=" + mystring3 + "*";
+                            string action = lastString.Substring(start1, end1 - start1);
+                            action = "Password " + action;
+                            ReturnString = ReturnString + AllColumnListItems[7] + "=" + action + "*";
 
                             start1 = lastString.IndexOf("account") + "account".Length;
                             end1 = lastString.IndexOf(" on ");
-                            string mystring4 = lastString.Substring(start1, end1 - start1);
-                            mystring4 = mystring4.Trim();
-                            ReturnString = ReturnString + AllColumnListItems[8] + "=" + mystring4 + "*";
+                            string accountName = lastString.Substring(start1, end1 - start1);
+                            accountName = accountName.Trim();
+                            ReturnString = ReturnString + AllColumnListItems[8] + "=" + accountName + "*";
                             ReturnString = ReturnString + AllColumnListItems[9] + "=User" + "*" + AllColumnListItems[10] + "= " + "*";
 
                         }
@@ -456,8 +456,8 @@ namespace Clouds
                             {
                                 var start12 = lastString.IndexOf("Created") + "Created".Length;
                                 var end12 = lastString.IndexOf(" on ");
-                                string mystirngv = lastString.Substring(start12, end12 - start12);
-                                ReturnString = ReturnString + AllColumnListItems[8] + "=" + mystirngv + "*";
+                                string actionResult = lastString.Substring(start12, end12 - start12);
+                                ReturnString = ReturnString + AllColumnListItems[8] + "=" + actionResult + "*";
                             }
                             else
                             {
@@ -555,13 +555,13 @@ namespace Clouds
 
                     foreach (String str in AllLinesList)
                     {
-                        string tsr = str;
+                        string line = str;
 
                         // NUL characters are stripped, for files written with two-byte or padded
                         // encodings.
-                        tsr = tsr.Replace("\0", "");
+                        line = line.Replace("\0", "");
 
-                        AllColumnListItems.Add(tsr);
+                        AllColumnListItems.Add(line);
                     }
                 }
             }
@@ -593,65 +593,65 @@ namespace Clouds
                     {
                         if (ColumnValueListStatic[0] != "")
                         {
-                            string tsr = ColumnValueListStatic[0];
-                            tsr = tsr.Replace("\0", "");
+                            string line = ColumnValueListStatic[0];
+                            line = line.Replace("\0", "");
 
                             // The fixed offset is the length of the opening tag. For example,
                             // "<Who>" is 5 characters, so "<Who>user</Who>" gives "user". A line
                             // that lacks the closing tag throws, and the catch skips the remaining
                             // lines.
-                            ItemInWho = tsr.Substring(5, tsr.IndexOf("</Who>") - 5);
+                            ItemInWho = line.Substring(5, line.IndexOf("</Who>") - 5);
                         }
 
                         if (ColumnValueListStatic[1] != "")
                         {
-                            string tsr = ColumnValueListStatic[1];
+                            string line = ColumnValueListStatic[1];
 
-                            tsr = tsr.Replace("\0", "");
-                            ItemInWhen = tsr.Substring(6, tsr.IndexOf("</When>") - 6);
+                            line = line.Replace("\0", "");
+                            ItemInWhen = line.Substring(6, line.IndexOf("</When>") - 6);
                         }
                         if (ColumnValueListStatic[2] != "")
                         {
-                            string tsr = ColumnValueListStatic[2];
+                            string line = ColumnValueListStatic[2];
 
-                            tsr = tsr.Replace("\0", "");
-                            ItemInWhat = tsr.Substring(6, tsr.IndexOf("</What>") - 6);
+                            line = line.Replace("\0", "");
+                            ItemInWhat = line.Substring(6, line.IndexOf("</What>") - 6);
                         }
 
                         if (ColumnValueListStatic[3] != "")
                         {
-                            string tsr = ColumnValueListStatic[3];
+                            string line = ColumnValueListStatic[3];
 
-                            tsr = tsr.Replace("\0", "");
-                            ItemInWhere = tsr.Substring(7, tsr.IndexOf("</Where>") - 7);
+                            line = line.Replace("\0", "");
+                            ItemInWhere = line.Substring(7, line.IndexOf("</Where>") - 7);
                         }
                         if (ColumnValueListStatic[4] != "")
                         {
-                            string tsr = ColumnValueListStatic[4];
+                            string line = ColumnValueListStatic[4];
 
-                            tsr = tsr.Replace("\0", "");
-                            ItemInFrom = tsr.Substring(6, tsr.IndexOf("</From>") - 6);
+                            line = line.Replace("\0", "");
+                            ItemInFrom = line.Substring(6, line.IndexOf("</From>") - 6);
                         }
                         if (ColumnValueListStatic[5] != "")
                         {
-                            string tsr = ColumnValueListStatic[5];
+                            string line = ColumnValueListStatic[5];
 
-                            tsr = tsr.Replace("\0", "");
-                            ItemInOperation = tsr.Substring(11, tsr.IndexOf("</Operation>") - 11);
+                            line = line.Replace("\0", "");
+                            ItemInOperation = line.Substring(11, line.IndexOf("</Operation>") - 11);
                         }
                         if (ColumnValueListStatic[6] != "")
                         {
-                            string tsr = ColumnValueListStatic[6];
+                            string line = ColumnValueListStatic[6];
 
-                            tsr = tsr.Replace("\0", "");
-                            ItemInObjectName = tsr.Substring(12, tsr.IndexOf("</ObjectName>") - 12);
+                            line = line.Replace("\0", "");
+                            ItemInObjectName = line.Substring(12, line.IndexOf("</ObjectName>") - 12);
                         }
                         if (ColumnValueListStatic[7] != "")
                         {
-                            string tsr = ColumnValueListStatic[7];
+                            string line = ColumnValueListStatic[7];
 
-                            tsr = tsr.Replace("\0", "");
-                            ItemInObjectType = tsr.Substring(12, tsr.IndexOf("</ObjectType>") - 12);
+                            line = line.Replace("\0", "");
+                            ItemInObjectType = line.Substring(12, line.IndexOf("</ObjectType>") - 12);
                         }
                     }
 
@@ -754,8 +754,8 @@ namespace Clouds
             // The token is taken after a 21-character opening tag, "<AuthenticationToken>", up to
             // its closing tag. If the closing tag is missing, this throws to the caller, because
             // it sits outside the try.
-            string authe = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
-            string xml = "";
+            string authToken = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
+            string responseBody = "";
             // A host that fails ping is never contacted over HTTPS, even if it would answer there,
             // and the result is then "".
             if (pingCloud(endPointString) == IPStatus.Success)
@@ -777,7 +777,7 @@ namespace Clouds
                         {
                             Chilkat.JsonObject json = new JsonObject();
                             rest.AddHeader("Content-Type", "application/json");
-                            rest.AddHeader("Authorization", "Bearer " + authe);
+                            rest.AddHeader("Authorization", "Bearer " + authToken);
 
                             string method = "POST";
                             string resource = "/2/team/members/list";
@@ -793,7 +793,7 @@ namespace Clouds
                             // string. Anything else leaves the result as "".
                             if ((respString != null) && (!respString.StartsWith("Error")) && (respStatusCode == 200))
                             {
-                                xml = respString;
+                                responseBody = respString;
                             }
                         }
                     }
@@ -803,13 +803,13 @@ namespace Clouds
                     return "";
                 }
             }
-            return xml;
+            return responseBody;
         }
         public IPStatus pingCloud(String EndPointName)
         {
             try
             {
-                Ping x = new Ping();
+                Ping ping = new Ping();
                 string hostNameOrAddress = EndPointName;
 
                 byte[] buffer = new byte[32];
@@ -818,14 +818,14 @@ namespace Clouds
                 // The host is tried up to three times, but only timeouts are retried; other
                 // failures return at once. A host that never answers can therefore take about 9
                 // seconds.
-                PingReply reply = x.Send(hostNameOrAddress, timeout, buffer, pingOptions);
+                PingReply reply = ping.Send(hostNameOrAddress, timeout, buffer, pingOptions);
 
                 if (reply.Status == IPStatus.TimedOut)
                 {
-                    reply = x.Send(hostNameOrAddress, timeout, buffer, pingOptions);
+                    reply = ping.Send(hostNameOrAddress, timeout, buffer, pingOptions);
                     if (reply.Status == IPStatus.TimedOut)
                     {
-                        reply = x.Send(hostNameOrAddress, timeout, buffer, pingOptions);
+                        reply = ping.Send(hostNameOrAddress, timeout, buffer, pingOptions);
                     }
                 }
                 return reply.Status;
