@@ -275,10 +275,10 @@ namespace Clouds
                         }
 
                         //  Connect using TLS.
-                        bool bAutoReconnect = true;
-                        int port = 443;
                         bool bTls = true;
-                        success = http.Connect(urlPath, port, bAutoReconnect, bTls);
+                        int port = 443;
+                        bool bAutoReconnect = true;
+                        success = http.Connect(urlPath, port, bTls, bAutoReconnect);
                         if (success != true)
                         {
                             status = "Error: Unable to Connect to API endpoint";
