@@ -67,7 +67,7 @@ namespace Clouds
                         string[] lines = Regex.Split(message, Environment.NewLine);
                         // Trailing CR/LF characters are removed so that the last space-separated
                         // token, used below as the object type or name, has no newline attached.
-                        message = message.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        message = message.TrimEnd(Environment.NewLine.ToCharArray());
                         string[] message_line = Regex.Split(message, Environment.NewLine);
                         if (message.Contains(" Event "))
                         {
@@ -603,7 +603,7 @@ namespace Clouds
                     if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if ((ItemInWhere != "N/A") && (message.Contains(ItemInWhere)))

@@ -237,9 +237,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode.AppendChild(valChildNode);
 
-                    // ToString on a string returns the same text, so val is the parsed entry
-                    // unchanged.
-                    string val = lstWho[i].ToString();
+                    string val = lstWho[i];
                     if (val.Contains("/"))
                     {
                         // Empty parts are dropped, so "a//b" gives two Names. An entry of only
@@ -286,7 +284,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode1.AppendChild(valChildNode);
 
-                    string val = lstWhen[i].ToString();
+                    string val = lstWhen[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -329,7 +327,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode2.AppendChild(valChildNode);
 
-                    string val = lstWhat[i].ToString();
+                    string val = lstWhat[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -372,7 +370,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode3.AppendChild(valChildNode);
 
-                    string val = lstWhere[i].ToString();
+                    string val = lstWhere[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -415,7 +413,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode4.AppendChild(valChildNode);
 
-                    string val = lstOperation[i].ToString();
+                    string val = lstOperation[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -473,7 +471,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode6.AppendChild(valChildNode);
 
-                    string val = lstFrom[i].ToString();
+                    string val = lstFrom[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -528,7 +526,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode8.AppendChild(valChildNode);
 
-                    string val = lstObjectName[i].ToString();
+                    string val = lstObjectName[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -582,7 +580,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode10.AppendChild(valChildNode);
 
-                    string val = lstObjectType[i].ToString();
+                    string val = lstObjectType[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);

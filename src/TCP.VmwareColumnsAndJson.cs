@@ -29,7 +29,7 @@ namespace Clouds
                 // Only lines containing " Event " are parsed; every other line returns "".
                 if (message.Contains(" Event "))
                 {
-                    message = message.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    message = message.TrimEnd(Environment.NewLine.ToCharArray());
 
                     if (message.Contains(" Event "))
                     {
