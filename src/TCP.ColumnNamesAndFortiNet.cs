@@ -32,10 +32,10 @@ namespace Clouds
             try
             {
                 // The last argument lets an old temp copy be overwritten.
-                System.IO.File.Copy(FileToCopy, NewCopy, true);
-                if (System.IO.File.Exists(NewCopy))
+                File.Copy(FileToCopy, NewCopy, true);
+                if (File.Exists(NewCopy))
                 {
-                    string[] txttext = System.IO.File.ReadAllLines(NewCopy);
+                    string[] txttext = File.ReadAllLines(NewCopy);
                     // Only the first line of the file counts. Any NUL characters are stripped so
                     // that the comparisons with "vmware" and "Dell EMC Isilon" can match.
                     DeviceName = txttext[0];
@@ -49,7 +49,7 @@ namespace Clouds
                 // temp copy is not deleted on this path.
                 return "";
             }
-            if (System.IO.File.Exists(NewCopy))
+            if (File.Exists(NewCopy))
             {
                 File.Delete(NewCopy);
             }

@@ -42,7 +42,7 @@ namespace Clouds
 
                     if(result.GetType()== typeof(JObject))
                     {
-                        JObject oJO = Newtonsoft.Json.Linq.JObject.FromObject(result);
+                        JObject oJO = JObject.FromObject(result);
                         IEnumerable<JProperty> properties = oJO.Properties();
                         foreach (JProperty prop in properties)
                         {

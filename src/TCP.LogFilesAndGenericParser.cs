@@ -42,14 +42,14 @@ namespace Clouds
                         string path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                         try
                         {
-                            System.IO.File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
+                            File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
                         }
                         catch (Exception e)
                         {
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
-                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                            if (!Directory.Exists(m_TempFolderPath))
                             {
-                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                Directory.CreateDirectory(m_TempFolderPath);
                             }
                             // The counter is reset when it is a multiple of 1000, so the file
                             // index restarts in each new folder.
@@ -59,7 +59,7 @@ namespace Clouds
                             }
                             tempfilepath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                             path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                            System.IO.File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
+                            File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
                         }
 
                         try
@@ -84,7 +84,7 @@ namespace Clouds
                         {
 
                             string Flagpath = m_TempFolderPath + "\\DeleteFlag.txt";
-                            System.IO.File.AppendAllText(Flagpath, "Delete");
+                            File.AppendAllText(Flagpath, "Delete");
                         }
                         {
                             DateTime myDateTime = DateTime.Now;
@@ -100,7 +100,7 @@ namespace Clouds
                     }
                     // The source log file is deleted only after all its lines have been processed.
                     // An exception before this point leaves the file in place to be read again.
-                    System.IO.File.Delete(FilePath);
+                    File.Delete(FilePath);
                 }
             }
             else if (MessageType == "Without Column")
@@ -127,7 +127,7 @@ namespace Clouds
                         // create a new folder.
                         string tempfilepath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                         string path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                        System.IO.File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
+                        File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
                         try
                         {
                             if (!(File.Exists(path)))
@@ -146,7 +146,7 @@ namespace Clouds
                         {
 
                             string Flagpath = m_TempFolderPath + "\\DeleteFlag.txt";
-                            System.IO.File.AppendAllText(Flagpath, "Delete");
+                            File.AppendAllText(Flagpath, "Delete");
                         }
                         
                         string format = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -154,7 +154,7 @@ namespace Clouds
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, Text_Collection_Success);
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", format);
                     }
-                    System.IO.File.Delete(FilePath);
+                    File.Delete(FilePath);
                 }
 
             }
@@ -188,7 +188,7 @@ namespace Clouds
                 String device_name = "";
                 if (File.Exists(deviceNameCopy))
                 {
-                    String[] Tempdevicename = System.IO.File.ReadAllLines(deviceNameCopy);
+                    String[] Tempdevicename = File.ReadAllLines(deviceNameCopy);
                     device_name = Tempdevicename[0];
                     device_name = device_name.Replace("\0", "");
                 }
@@ -233,7 +233,7 @@ namespace Clouds
 
                         if (File.Exists(Temppath))
                         {
-                            string[] userDetailLines = System.IO.File.ReadAllLines(Temppath);
+                            string[] userDetailLines = File.ReadAllLines(Temppath);
                             foreach (string newstring in userDetailLines)
                             {
                                 string tempMessage1 = newstring;
@@ -256,7 +256,7 @@ namespace Clouds
                             userDetails.GetUserInfo(OutPutFolderPath);
                             if (File.Exists(Temppath))
                             {
-                                string[] userDetailLines = System.IO.File.ReadAllLines(Temppath);
+                                string[] userDetailLines = File.ReadAllLines(Temppath);
                                 foreach (string newstring in userDetailLines)
                                 {
                                     string tempMessage1 = newstring;
@@ -296,7 +296,7 @@ namespace Clouds
                         int priorityEnd = nodeWhen.IndexOf('>', 0);
                         string priority = nodeWhen.Substring(0, priorityEnd);
                         priority = priority.Remove(0, 1);
-                        nodeSeverity = GetSeverity(Int32.Parse(priority));
+                        nodeSeverity = GetSeverity(int.Parse(priority));
                         nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
                     }
                 }

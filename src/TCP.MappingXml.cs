@@ -143,9 +143,9 @@ namespace Clouds
             }
 
             // remove temp file
-            if (System.IO.File.Exists(temppath))
+            if (File.Exists(temppath))
             {
-                System.IO.File.Delete(temppath);
+                File.Delete(temppath);
             }
             #endregion
             

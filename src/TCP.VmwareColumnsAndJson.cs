@@ -548,9 +548,9 @@ namespace Clouds
             try
             {
                 string SamplePath = OutPutFolderPath + "\\AllCloumnList.txt";
-                if (System.IO.File.Exists(SamplePath))
+                if (File.Exists(SamplePath))
                 {
-                    string[] AllLinesList = System.IO.File.ReadAllLines(SamplePath);
+                    string[] AllLinesList = File.ReadAllLines(SamplePath);
 
 
                     foreach (String str in AllLinesList)
@@ -582,9 +582,9 @@ namespace Clouds
             File.Copy(FilePath, FilePathTemp, true);
             try
             {
-                if (System.IO.File.Exists(FilePathTemp))
+                if (File.Exists(FilePathTemp))
                 {
-                    string[] ColumnValueListStatic = System.IO.File.ReadAllLines(FilePathTemp);
+                    string[] ColumnValueListStatic = File.ReadAllLines(FilePathTemp);
 
                     // Only a file with exactly eight lines is used, in the order Who, When, What,
                     // Where, From, Operation, ObjectName, ObjectType. Any other count leaves all

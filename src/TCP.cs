@@ -37,7 +37,7 @@ namespace Clouds
         public string HeaderKeyValue { get; set; }
         public string ParameterName { get; set; }
         public string ParameterKeyValue { get; set; }
-        System.Net.Sockets.UdpClient receivingUdpClient;
+        UdpClient receivingUdpClient;
         string receivedMessage = "";
         string strSysLogMessage = "";
         string SyslogFolderPath = "";
@@ -382,7 +382,7 @@ namespace Clouds
                                 File.AppendAllText(DeleteFlagFilePath, "Delete");
                                 return status;
                             }
-                            System.Threading.Thread.Sleep(1000);
+                            Thread.Sleep(1000);
                         }
                     }
                 }
@@ -526,7 +526,7 @@ namespace Clouds
                 while (incomingSocket.IsConnected)
                 {
                     string strmessageReceived = incomingSocket.ReceiveString();
-                    System.Threading.Thread.Sleep(100);
+                    Thread.Sleep(100);
                     lock (m_ProcessLock)
                     {
                         string strMessage = "";
