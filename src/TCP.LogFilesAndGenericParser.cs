@@ -53,7 +53,7 @@ namespace Clouds
                             }
                             // The counter is reset when it is a multiple of 1000, so the file
                             // index restarts in each new folder.
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                             {
                                 m_iJSONFileCount = 0;
                             }

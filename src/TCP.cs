@@ -287,7 +287,7 @@ namespace Clouds
                         }
 
                         Chilkat.JsonObject jsonbody = new Chilkat.JsonObject();
-                        jsonbody.AppendInt("limit", 1000);
+                        jsonbody.AppendInt("limit", nLimitRecords);
                         jsonbody.AddObjectAt(-1, "time");
                         Chilkat.JsonObject timesubbody = jsonbody.ObjectAt(jsonbody.Size - 1);
                         timesubbody.AddStringAt(-1, "start_time", start_time);
@@ -576,7 +576,7 @@ namespace Clouds
                             {
                                 Directory.CreateDirectory(m_TempFolderPath);
                             }
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                             {
                                 m_iJSONFileCount = 0;
                             }
