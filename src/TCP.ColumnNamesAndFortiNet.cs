@@ -348,12 +348,11 @@ namespace Clouds
                                 else if (eventBody.Contains("Firewall"))
                                 {
                                     string firewall = "";
-                                    string input = eventBody;
                                     // The pattern is non-greedy and matches single-quoted text.
                                     // When there are several quoted parts, only the last one is
                                     // kept.
                                     Regex regex = new Regex(@"\'.*?\'");
-                                    MatchCollection m = regex.Matches(input);
+                                    MatchCollection m = regex.Matches(eventBody);
                                     foreach (var M in m)
                                     {
                                         firewall = M.ToString();

@@ -402,8 +402,7 @@ namespace Clouds
                             // match is kept as the action, and the action is empty when nothing is
                             // quoted.
                             Regex MyRegex = new Regex(@"'.*?'");
-                            string myString = lastString;
-                            MatchCollection Matches = MyRegex.Matches(myString);
+                            MatchCollection Matches = MyRegex.Matches(lastString);
                             foreach (Match Match in Matches)
                             {
                                 FirewallAction = Match.ToString();
