@@ -43,7 +43,7 @@ namespace Clouds
                 {
                     string currentLine = readSettings.ReadLine();
                     // Trim runs before spaces are stripped, so it only removes tabs and line
-                    // breaks. Line 44 then deletes every space, so field names can never contain
+                    // breaks. The Replace below then deletes every space, so field names can never contain
                     // spaces.
                     currentLine = currentLine.Trim();
                     // Null characters become spaces here, and the next line removes them along
@@ -455,7 +455,7 @@ namespace Clouds
                 }
 
                 // Again the first match is taken, so this is the FieldsSource added to whichever
-                // From line 406 found.
+                // From the lookup above found.
                 XmlElement itemChildNode6 = (XmlElement)document.SelectSingleNode("FieldsMapping/From/FieldsSource");
                 if (itemChildNode6 != null)
                 {
