@@ -114,17 +114,17 @@ namespace Clouds
                                     // IndexOf("on") finds the first "on" anywhere, including
                                     // inside words such as "configuration". The text before it
                                     // becomes the operation.
-                                    int it4 = eventBody.IndexOf("on");
-                                    string itemAction = eventBody.Substring(0, it4);
+                                    int endindex = eventBody.IndexOf("on");
+                                    string itemAction = eventBody.Substring(0, endindex);
                                     itemAction = itemAction.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction + "*";
 
-                                    int x3 = eventBody.IndexOf("on") + "on".Length;
-                                    int x4 = eventBody.IndexOf(" in ");
+                                    int start = eventBody.IndexOf("on") + "on".Length;
+                                    int end = eventBody.IndexOf(" in ");
                                     // The host name sits between the first "on" and " in ". If "
                                     // in " is missing, the length is negative and Substring
                                     // throws.
-                                    string devicehostname = eventBody.Substring(x3, x4 - x3);
+                                    string devicehostname = eventBody.Substring(start, end - start);
                                     devicehostname = devicehostname.Trim();
                                     if (devicehostname.Contains("host "))
                                     {
@@ -176,22 +176,22 @@ namespace Clouds
 
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=shut down" + "*";
 
-                                        int y1 = eventBody.IndexOf("cannot");
-                                        string itemAction_actionresults = eventBody.Substring(0, y1);
+                                        int endindex = eventBody.IndexOf("cannot");
+                                        string itemAction_actionresults = eventBody.Substring(0, endindex);
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
                                         // IndexOf("the") matches the first occurrence, including
                                         // inside other words. The object name is the text from
                                         // there up to " on ".
-                                        int x66 = eventBody.IndexOf("the") + "the".Length;
-                                        int x14 = eventBody.IndexOf(" on ");
-                                        string itemAction_objectname = eventBody.Substring(x66, x14 - x66);
+                                        int start = eventBody.IndexOf("the") + "the".Length;
+                                        int end = eventBody.IndexOf(" on ");
+                                        string itemAction_objectname = eventBody.Substring(start, end - start);
                                         itemAction_objectname = itemAction_objectname.Trim();
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + itemAction_objectname + "*";
 
-                                        int x15 = eventBody.IndexOf("on") + "on".Length;
-                                        int x16 = eventBody.IndexOf(" in ");
-                                        string itemAction_objecttype = eventBody.Substring(x15, x16 - x15);
+                                        int start1 = eventBody.IndexOf("on") + "on".Length;
+                                        int end1 = eventBody.IndexOf(" in ");
+                                        string itemAction_objecttype = eventBody.Substring(start1, end1 - start1);
                                         itemAction_objecttype = itemAction_objecttype.Trim();
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + itemAction_objecttype + "*";
 
@@ -214,11 +214,11 @@ namespace Clouds
                                 {
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=Reconfigured" + "*";
 
-                                    int x22 = eventBody.IndexOf("Reconfigured") + "Reconfigured".Length;
-                                    int x8 = eventBody.IndexOf(" on ");
+                                    int start = eventBody.IndexOf("Reconfigured") + "Reconfigured".Length;
+                                    int end = eventBody.IndexOf(" on ");
                                     // The text between "Reconfigured" and " on " is kept with its
                                     // surrounding spaces, because it is not trimmed.
-                                    string itemAction_actionresults = eventBody.Substring(x22, x8 - x22);
+                                    string itemAction_actionresults = eventBody.Substring(start, end - start);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + Columns_values[Columns_values.Length - 3] + "*";
@@ -232,17 +232,17 @@ namespace Clouds
                                 {
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=Renamed" + "*";
 
-                                    int x57 = eventBody.IndexOf("Renamed") + "Renamed".Length;
-                                    int x17 = eventBody.IndexOf(" from ");
-                                    string itemAction_actionresults = eventBody.Substring(x57, x17 - x57);
+                                    int start = eventBody.IndexOf("Renamed") + "Renamed".Length;
+                                    int end = eventBody.IndexOf(" from ");
+                                    string itemAction_actionresults = eventBody.Substring(start, end - start);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
                                     // IndexOf("to") matches the first "to" anywhere in the body,
                                     // which may come before " in ". If it does, the length is
                                     // negative and Substring throws.
-                                    int x18 = eventBody.IndexOf("to") + "to".Length;
-                                    int x19 = eventBody.IndexOf(" in ");
-                                    string itemAction_objecttype = eventBody.Substring(x18, x19 - x18);
+                                    int start1 = eventBody.IndexOf("to") + "to".Length;
+                                    int end1 = eventBody.IndexOf(" in ");
+                                    string itemAction_objecttype = eventBody.Substring(start1, end1 - start1);
                                     itemAction_objecttype = itemAction_objecttype.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + itemAction_objecttype + "*";
 
@@ -253,8 +253,8 @@ namespace Clouds
                                 {
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=reset" + "*";
 
-                                    int x23 = eventBody.IndexOf("on");
-                                    string itemAction = eventBody.Substring(0, x23);
+                                    int endindex = eventBody.IndexOf("on");
+                                    string itemAction = eventBody.Substring(0, endindex);
                                     itemAction = itemAction.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction + "*";
 
@@ -279,15 +279,15 @@ namespace Clouds
                                     // The text before the first "for" becomes the operation, and
                                     // the text from there to " on " becomes the object name. The
                                     // object type is fixed to "role".
-                                    int x22 = eventBody.IndexOf("for");
-                                    string itemAction = eventBody.Substring(0, x22);
+                                    int endindex = eventBody.IndexOf("for");
+                                    string itemAction = eventBody.Substring(0, endindex);
                                     itemAction = itemAction.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
 
 
-                                    int x26 = eventBody.IndexOf("for") + "for".Length;
-                                    int x28 = eventBody.IndexOf(" on ");
-                                    string itemAction_objectname = eventBody.Substring(x26, x28 - x26);
+                                    int start = eventBody.IndexOf("for") + "for".Length;
+                                    int end = eventBody.IndexOf(" on ");
+                                    string itemAction_objectname = eventBody.Substring(start, end - start);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
 
 
@@ -298,15 +298,15 @@ namespace Clouds
                                 {
                                     // The word after "was" and before " on " is the operation, for
                                     // example "created" in "Account bob was created on host".
-                                    int x22 = eventBody.IndexOf("was") + "was".Length;
-                                    int x24 = eventBody.IndexOf(" on ");
-                                    string itemAction = eventBody.Substring(x22, x24 - x22);
+                                    int start = eventBody.IndexOf("was") + "was".Length;
+                                    int end = eventBody.IndexOf(" on ");
+                                    string itemAction = eventBody.Substring(start, end - start);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
 
 
-                                    x22 = eventBody.IndexOf("Account") + "Account".Length;
-                                    x24 = eventBody.IndexOf(" was ");
-                                    string itemAction_objectname = eventBody.Substring(x22, x24 - x22);
+                                    start = eventBody.IndexOf("Account") + "Account".Length;
+                                    end = eventBody.IndexOf(" was ");
+                                    string itemAction_objectname = eventBody.Substring(start, end - start);
                                     itemAction_objectname = itemAction_objectname.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
 
@@ -318,16 +318,16 @@ namespace Clouds
                                     // The text between "was" and " for " is prefixed with
                                     // "Password " to form the operation. The account name is read
                                     // from after the lowercase word "account".
-                                    int x22 = eventBody.IndexOf("was") + "was".Length;
-                                    int x24 = eventBody.IndexOf(" for ");
-                                    string itemAction = eventBody.Substring(x22, x24 - x22);
+                                    int start = eventBody.IndexOf("was") + "was".Length;
+                                    int end = eventBody.IndexOf(" for ");
+                                    string itemAction = eventBody.Substring(start, end - start);
                                     itemAction = "Password " + itemAction;
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
 
 
-                                    x22 = eventBody.IndexOf("account") + "account".Length;
-                                    x24 = eventBody.IndexOf(" on ");
-                                    string itemAction_objectname = eventBody.Substring(x22, x24 - x22);
+                                    start = eventBody.IndexOf("account") + "account".Length;
+                                    end = eventBody.IndexOf(" on ");
+                                    string itemAction_objectname = eventBody.Substring(start, end - start);
                                     itemAction_objectname = itemAction_objectname.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
 
@@ -361,12 +361,12 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + firewall + "*";
 
 
-                                    int x22 = eventBody.IndexOf(" set ");
+                                    int start = eventBody.IndexOf(" set ");
                                     // The end of the setting text is the first occurrence of the
                                     // last word, which can appear earlier in the body. If it does,
                                     // Substring throws and the partial header is returned.
-                                    int x24 = eventBody.IndexOf(Columns_values[Columns_values.Length - 1]);
-                                    string itemAction_actionresults = eventBody.Substring(x22, x24 - x22);
+                                    int end = eventBody.IndexOf(Columns_values[Columns_values.Length - 1]);
+                                    string itemAction_actionresults = eventBody.Substring(start, end - start);
                                     itemAction_actionresults = itemAction_actionresults.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
@@ -390,11 +390,11 @@ namespace Clouds
 
                                     if (Columns_values[0] == "Created")
                                     {
-                                        int d3 = eventBody.IndexOf("Created") + "Created".Length;
-                                        int d4 = eventBody.IndexOf(" on ");
+                                        int start = eventBody.IndexOf("Created") + "Created".Length;
+                                        int end = eventBody.IndexOf(" on ");
                                         // The text between "Created" and " on " becomes the action
                                         // result, untrimmed.
-                                        string itemActionResults = eventBody.Substring(d3, d4 - d3);
+                                        string itemActionResults = eventBody.Substring(start, end - start);
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemActionResults + "*";
                                     }
                                     else
