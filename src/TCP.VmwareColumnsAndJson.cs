@@ -277,9 +277,9 @@ namespace Clouds
 
                             // The text between "Reconfigured" and " on " is kept untrimmed, so its
                             // leading space stays in column 8.
-                            var startt = lastString.IndexOf("Reconfigured") + "Reconfigured".Length;
-                            var endd = lastString.IndexOf(" on ");
-                            string manipulatedMessage = lastString.Substring(startt, endd - startt);
+                            var start = lastString.IndexOf("Reconfigured") + "Reconfigured".Length;
+                            var end = lastString.IndexOf(" on ");
+                            string manipulatedMessage = lastString.Substring(start, end - start);
                             ReturnString = ReturnString + AllColumnListItems[8] + "=" + manipulatedMessage + "*";
                             string vmname = LastStringSplit[LastStringSplit.Length - 3];
                             if (vmname == "")
@@ -453,9 +453,9 @@ namespace Clouds
                             }
                             else if (LastStringSplit[0] == "Created")
                             {
-                                var start12 = lastString.IndexOf("Created") + "Created".Length;
-                                var end12 = lastString.IndexOf(" on ");
-                                string actionResult = lastString.Substring(start12, end12 - start12);
+                                var start = lastString.IndexOf("Created") + "Created".Length;
+                                var end = lastString.IndexOf(" on ");
+                                string actionResult = lastString.Substring(start, end - start);
                                 ReturnString = ReturnString + AllColumnListItems[8] + "=" + actionResult + "*";
                             }
                             else
