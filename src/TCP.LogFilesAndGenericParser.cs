@@ -229,19 +229,19 @@ namespace Clouds
                     {
 
                         string serviceuser = "";
-                        string Temppath = OutPutFolderPath + "\\UserDetails.txt";
+                        string userDetailsPath = OutPutFolderPath + "\\UserDetails.txt";
 
-                        if (File.Exists(Temppath))
+                        if (File.Exists(userDetailsPath))
                         {
-                            string[] userDetailLines = File.ReadAllLines(Temppath);
+                            string[] userDetailLines = File.ReadAllLines(userDetailsPath);
                             foreach (string newstring in userDetailLines)
                             {
-                                string tempMessage1 = newstring;
-                                tempMessage1 = tempMessage1.Replace("\0", "");
+                                string userLine = newstring;
+                                userLine = userLine.Replace("\0", "");
 
-                                if (nodeWho != "" && tempMessage1.Contains(nodeWho))
+                                if (nodeWho != "" && userLine.Contains(nodeWho))
                                 {
-                                    string FinalRequiredMessage = tempMessage1;
+                                    string FinalRequiredMessage = userLine;
                                     serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
                                     serviceuser = serviceuser.Substring(0, serviceuser.IndexOf(","));
                                 }
@@ -254,17 +254,17 @@ namespace Clouds
                         {
                             Clouds.UDP userDetails = new UDP();
                             userDetails.GetUserInfo(OutPutFolderPath);
-                            if (File.Exists(Temppath))
+                            if (File.Exists(userDetailsPath))
                             {
-                                string[] userDetailLines = File.ReadAllLines(Temppath);
+                                string[] userDetailLines = File.ReadAllLines(userDetailsPath);
                                 foreach (string newstring in userDetailLines)
                                 {
-                                    string tempMessage1 = newstring;
-                                    tempMessage1 = tempMessage1.Replace("\0", "");
+                                    string userLine = newstring;
+                                    userLine = userLine.Replace("\0", "");
 
-                                    if (nodeWho != "" && tempMessage1.Contains(nodeWho))
+                                    if (nodeWho != "" && userLine.Contains(nodeWho))
                                     {
-                                        string FinalRequiredMessage = tempMessage1;
+                                        string FinalRequiredMessage = userLine;
                                         serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
                                         serviceuser = serviceuser.Substring(0, serviceuser.IndexOf(","));
                                     }
