@@ -37,14 +37,14 @@ namespace Clouds
         public string HeaderKeyValue { get; set; }
         public string ParameterName { get; set; }
         public string ParameterKeyValue { get; set; }
-        System.Net.Sockets.UdpClient receivingUdpClient;
+        UdpClient receivingUdpClient;
         string receivedMessage = "";
         string strSysLogMessage = "";
         string SyslogFolderPath = "";
-        string ItemInWho, IteminWhen, IteminWhat, IteminWhere,
-              IteminFrom, IteminOperation, IteminObjectName,
-              ItmeinObjectType, node1 = "", node2 = "", node3 = "", node4 = "", node5 = "",
-              node6 = "", node7 = "", node8 = "", node9 = "";
+        string ItemInWho, ItemInWhen, ItemInWhat, ItemInWhere,
+              ItemInFrom, ItemInOperation, ItemInObjectName,
+              ItemInObjectType, nodeWho = "", nodeWhen = "", nodeWhat = "", nodeWhere = "", nodeFrom = "",
+              nodeOperation = "", nodeObjectName = "", nodeObjectType = "", nodeSeverity = "";
         string strstartTime = DateTime.MinValue.ToString();
         #region Method Definitions
 
@@ -275,10 +275,10 @@ namespace Clouds
                         }
 
                         //  Connect using TLS.
-                        bool bAutoReconnect = true;
-                        int port = 443;
                         bool bTls = true;
-                        success = http.Connect(urlPath, port, bAutoReconnect, bTls);
+                        int port = 443;
+                        bool bAutoReconnect = true;
+                        success = http.Connect(urlPath, port, bTls, bAutoReconnect);
                         if (success != true)
                         {
                             status = "Error: Unable to Connect to API endpoint";
@@ -287,7 +287,7 @@ namespace Clouds
                         }
 
                         Chilkat.JsonObject jsonbody = new Chilkat.JsonObject();
-                        jsonbody.AppendInt("limit", 1000);
+                        jsonbody.AppendInt("limit", nLimitRecords);
                         jsonbody.AddObjectAt(-1, "time");
                         Chilkat.JsonObject timesubbody = jsonbody.ObjectAt(jsonbody.Size - 1);
                         timesubbody.AddStringAt(-1, "start_time", start_time);
@@ -382,7 +382,7 @@ namespace Clouds
                                 File.AppendAllText(DeleteFlagFilePath, "Delete");
                                 return status;
                             }
-                            System.Threading.Thread.Sleep(1000);
+                            Thread.Sleep(1000);
                         }
                     }
                 }
@@ -526,7 +526,7 @@ namespace Clouds
                 while (incomingSocket.IsConnected)
                 {
                     string strmessageReceived = incomingSocket.ReceiveString();
-                    System.Threading.Thread.Sleep(100);
+                    Thread.Sleep(100);
                     lock (m_ProcessLock)
                     {
                         string strMessage = "";
@@ -576,7 +576,7 @@ namespace Clouds
                             {
                                 Directory.CreateDirectory(m_TempFolderPath);
                             }
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                             {
                                 m_iJSONFileCount = 0;
                             }
@@ -640,7 +640,7 @@ namespace Clouds
                                         {
                                             ParseJsonOutPutMessage(item, item);
                                         }
-                                        strMessage = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                        strMessage = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                         jsonReceived.Load(strMessage);
                                         jsonReceived.EmitCompact = false;
 
@@ -681,7 +681,7 @@ namespace Clouds
                                         if (stringinputMessage != "")
                                         {
                                             ParseJsonOutPutMessage(stringinputMessage, item);
-                                            strMessage = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            strMessage = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             jsonReceived.Load(strMessage);
                                             jsonReceived.EmitCompact = false;
 

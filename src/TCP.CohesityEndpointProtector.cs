@@ -15,7 +15,7 @@ namespace Clouds
                 // Every field is cleared first so nothing carries over from the previous line.
                 // Because the outer catch swallows any error, a line that fails midway keeps
                 // whatever fields were set before the failure.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string json = "";
                 string jsonDescription = "";
                 string jsonClusterInfo = "";
@@ -32,22 +32,22 @@ namespace Clouds
                         words[0] = words[0].Replace("\"", "");
                     }
 
-                    // A syslog priority prefix such as "<13>Oct" gives substr "13" and
+                    // A syslog priority prefix such as "<13>Oct" gives priority "13" and
                     // GetSeverity(13). words[0] is then cut down to "Oct" so the date parse below
                     // sees a plain month.
                     if (words[0].Contains("<"))
                     {
 
-                        int wordIndex = words[0].IndexOf('>', 0);
-                        string substr = words[0].Substring(0, wordIndex);
-                        substr = substr.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(substr));
-                        words[0] = words[0].Substring(wordIndex + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        string priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
                         // Without a priority prefix the severity falls back to Medium.
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                     string dt = words[0] + " " + words[1];
                     if (dt.Contains("\""))
@@ -64,14 +64,14 @@ namespace Clouds
                     }
                     // Syslog month names are English, so the date check above and the month names
                     // here use the invariant culture, whatever the server's culture is. Title
-                    // casing uses en-US: "OCT" becomes "Oct", which is index 9, so j is 10 and
-                    // month is "10". A name that is not found gives index -1, so j is 0 and month
+                    // casing uses en-US: "OCT" becomes "Oct", which is index 9, so monthIndex is 10 and
+                    // month is "10". A name that is not found gives index -1, so monthIndex is 0 and month
                     // is "00".
                     string[] monthNameArray = CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames;
                     TextInfo ti = new CultureInfo("en-US", false).TextInfo;
                     string str = ti.ToTitleCase(words[0].ToLower());
-                    int j = Array.IndexOf(monthNameArray, str) + 1;
-                    string month = j.ToString("0#");
+                    int monthIndex = Array.IndexOf(monthNameArray, str) + 1;
+                    string month = monthIndex.ToString("0#");
                     // The syslog header has no year, so the year field supplies it. The day and
                     // time are copied as written: "Oct 5 10:00:00" becomes year + "-10-5
                     // 10:00:00", and the day is not zero-padded.
@@ -93,9 +93,9 @@ namespace Clouds
                     // The payload runs from just after the opening brace to the first "}" that
                     // follows. Nested braces cut it short. With no closing brace, IndexOf returns
                     // -1, Substring throws, and parsing stops silently.
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
-                    int indexOfY = message.IndexOf("}", indexOfX + 1);
-                    json = message.Substring(indexOfX, indexOfY - indexOfX);
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
+                    int valueEnd = message.IndexOf("}", valueStart + 1);
+                    json = message.Substring(valueStart, valueEnd - valueStart);
                     if (json.Contains("\""))
                     {
                         json = json.Replace("\"", "");
@@ -108,9 +108,9 @@ namespace Clouds
                 if (message.Contains("cluster_audit: {"))
                 {
                     string subString = "cluster_audit: {";
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
-                    int indexOfY = message.IndexOf("}", indexOfX + 1);
-                    json = message.Substring(indexOfX, indexOfY - indexOfX);
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
+                    int valueEnd = message.IndexOf("}", valueStart + 1);
+                    json = message.Substring(valueStart, valueEnd - valueStart);
                     processName = "cluster_audit";
                     if (json.Contains("\""))
                     {
@@ -121,15 +121,15 @@ namespace Clouds
                 if (message.Contains("Description :"))
                 {
                     string subString = "Description :";
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
                     // The description stops at the first comma after the label, or runs to the end
                     // of the message when it is the last field.
-                    int indexOfY = message.IndexOf(",", indexOfX + 1);
-                    if (indexOfY == -1)
+                    int valueEnd = message.IndexOf(",", valueStart + 1);
+                    if (valueEnd == -1)
                     {
-                        indexOfY = message.Length;
+                        valueEnd = message.Length;
                     }
-                    jsonDescription = message.Substring(indexOfX, indexOfY - indexOfX);
+                    jsonDescription = message.Substring(valueStart, valueEnd - valueStart);
                     if (jsonDescription.Contains("\""))
                     {
                         jsonDescription = jsonDescription.Replace("\"", "");
@@ -139,10 +139,10 @@ namespace Clouds
                 if (message.Contains("ClusterInfo :"))
                 {
                     string subString = "ClusterInfo :";
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
                     // ClusterInfo takes everything to the end of the line, with every "}" removed
                     // rather than only the closing one.
-                    jsonClusterInfo = message.Substring(indexOfX, message.Length - indexOfX);
+                    jsonClusterInfo = message.Substring(valueStart, message.Length - valueStart);
                     if (jsonClusterInfo.Contains("\""))
                     {
                         jsonClusterInfo = jsonClusterInfo.Replace("\"", "");
@@ -157,63 +157,63 @@ namespace Clouds
                 // Tokens are split on spaces and on the configured Seperator. Each lookup below
                 // takes the value two tokens after the key, so one token is assumed to sit between
                 // a key and its value.
-                string[] words2 = json.Split(new string[] { " ", Seperator }, StringSplitOptions.RemoveEmptyEntries);
+                string[] payloadParts = json.Split(new string[] { " ", Seperator }, StringSplitOptions.RemoveEmptyEntries);
 
                 if (ItemInWho != "N/A")
                 {
                     // The presence test is on the tokens, as IndexOf needs an exact token. If the
                     // key is too close to the end, the index runs past the array and the outer
                     // catch ends parsing.
-                    if (words2.Contains(ItemInWho))
+                    if (payloadParts.Contains(ItemInWho))
                     {
-                        int index = Array.IndexOf(words2, ItemInWho);
-                        node1 = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInWho);
+                        nodeWho = payloadParts[index + 2];
                     }
                     // The keywords processname, Description, ClusterInfo and hostname come after
                     // the token lookup, so they override it with the values extracted above.
                     if (ItemInWho == "processname")
                     {
-                        node1 = processName;
+                        nodeWho = processName;
                     }
                     if (ItemInWho == "Description")
                     {
-                        node1 = jsonDescription;
+                        nodeWho = jsonDescription;
                     }
                     if (ItemInWho == "ClusterInfo")
                     {
-                        node1 = jsonClusterInfo;
+                        nodeWho = jsonClusterInfo;
                     }
                     if (ItemInWho == "hostname")
                     {
-                        node1 = hostName;
+                        nodeWho = hostName;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
                 // Precedence for When, lowest to highest: the first payload token for "Timestamp",
                 // then the key lookup, then the syslog header time whenever one was parsed.
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
-                        node2 = words2[0];
+                        nodeWhen = payloadParts[0];
 
                     }
-                    if (words2.Contains(IteminWhen))
+                    if (payloadParts.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(words2, IteminWhen);
-                        node2 = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInWhen);
+                        nodeWhen = payloadParts[index + 2];
                     }
                     if (isDateTimeAvailable)
                     {
-                        node2 = dateTime;
+                        nodeWhen = dateTime;
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // With no usable header date, severity is derived again from the first token's
                     // priority prefix, or set to Medium when none was read above.
@@ -225,196 +225,196 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int wordIndex = words[0].IndexOf('>', 0);
-                            string substr = words[0].Substring(0, wordIndex);
-                            substr = substr.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(substr));
-                            words[0] = words[0].Substring(wordIndex + 1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            string priority = words[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
-                        else if (node9 == "")
+                        else if (nodeSeverity == "")
                         {
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     // The flag is cleared so the date state from this line is not read again.
                     isDateTimeAvailable = false;
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (words2.Contains(IteminWhat))
+                    if (payloadParts.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(words2, IteminWhat);
-                        node3 = words2[index + 2];
-                        if (node3.Contains("\""))
+                        int index = Array.IndexOf(payloadParts, ItemInWhat);
+                        nodeWhat = payloadParts[index + 2];
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
-                    if (IteminWhat == "processname")
+                    if (ItemInWhat == "processname")
                     {
-                        node3 = processName;
+                        nodeWhat = processName;
                     }
-                    if (IteminWhat == "Description")
+                    if (ItemInWhat == "Description")
                     {
-                        node3 = jsonDescription;
+                        nodeWhat = jsonDescription;
                     }
-                    if (IteminWhat == "ClusterInfo")
+                    if (ItemInWhat == "ClusterInfo")
                     {
-                        node3 = jsonClusterInfo;
+                        nodeWhat = jsonClusterInfo;
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
-                        node3 = hostName;
+                        nodeWhat = hostName;
                     }
                     // Any When setting containing CompleteSysLogMessage stores the raw line
                     // instead. TrimEnd removes any trailing CR and LF characters in any order.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (words2.Contains(IteminWhere))
+                    if (payloadParts.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(words2, IteminWhere);
-                        node4 = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInWhere);
+                        nodeWhere = payloadParts[index + 2];
                     }
-                    if (IteminWhere == "processname")
+                    if (ItemInWhere == "processname")
                     {
-                        node4 = processName;
+                        nodeWhere = processName;
                     }
-                    if (IteminWhere == "Description")
+                    if (ItemInWhere == "Description")
                     {
-                        node4 = jsonDescription;
+                        nodeWhere = jsonDescription;
                     }
-                    if (IteminWhere == "ClusterInfo")
+                    if (ItemInWhere == "ClusterInfo")
                     {
-                        node4 = jsonClusterInfo;
+                        nodeWhere = jsonClusterInfo;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
-                        node4 = hostName;
+                        nodeWhere = hostName;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
 
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (words2.Contains(IteminFrom))
+                    if (payloadParts.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(words2, IteminFrom);
-                        node5 = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInFrom);
+                        nodeFrom = payloadParts[index + 2];
                     }
-                    if (IteminFrom == "processname")
+                    if (ItemInFrom == "processname")
                     {
-                        node5 = processName;
+                        nodeFrom = processName;
                     }
-                    if (IteminFrom == "Description")
+                    if (ItemInFrom == "Description")
                     {
-                        node5 = jsonDescription;
+                        nodeFrom = jsonDescription;
                     }
-                    if (IteminFrom == "ClusterInfo")
+                    if (ItemInFrom == "ClusterInfo")
                     {
-                        node5 = jsonClusterInfo;
+                        nodeFrom = jsonClusterInfo;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
-                        node5 = hostName;
+                        nodeFrom = hostName;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (words2.Contains(IteminOperation))
+                    if (payloadParts.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(words2, IteminOperation);
-                        node6 = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInOperation);
+                        nodeOperation = payloadParts[index + 2];
                     }
-                    if (IteminOperation == "processname")
+                    if (ItemInOperation == "processname")
                     {
-                        node6 = processName;
+                        nodeOperation = processName;
                     }
-                    if (IteminOperation == "Description")
+                    if (ItemInOperation == "Description")
                     {
-                        node6 = jsonDescription;
+                        nodeOperation = jsonDescription;
                     }
-                    if (IteminOperation == "ClusterInfo")
+                    if (ItemInOperation == "ClusterInfo")
                     {
-                        node6 = jsonClusterInfo;
+                        nodeOperation = jsonClusterInfo;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
-                        node6 = hostName;
+                        nodeOperation = hostName;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (words2.Contains(IteminObjectName))
+                    if (payloadParts.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(words2, IteminObjectName);
-                        node7 = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInObjectName);
+                        nodeObjectName = payloadParts[index + 2];
                     }
-                    if (IteminObjectName == "processname")
+                    if (ItemInObjectName == "processname")
                     {
-                        node7 = processName;
+                        nodeObjectName = processName;
                     }
-                    if (IteminObjectName == "Description")
+                    if (ItemInObjectName == "Description")
                     {
-                        node7 = jsonDescription;
+                        nodeObjectName = jsonDescription;
                     }
-                    if (IteminObjectName == "ClusterInfo")
+                    if (ItemInObjectName == "ClusterInfo")
                     {
-                        node7 = jsonClusterInfo;
+                        nodeObjectName = jsonClusterInfo;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
-                        node7 = hostName;
+                        nodeObjectName = hostName;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (words2.Contains(ItmeinObjectType))
+                    if (payloadParts.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(words2, ItmeinObjectType);
-                        node8 = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInObjectType);
+                        nodeObjectType = payloadParts[index + 2];
                     }
-                    if (ItmeinObjectType == "processname")
+                    if (ItemInObjectType == "processname")
                     {
-                        node8 = processName;
+                        nodeObjectType = processName;
                     }
-                    if (ItmeinObjectType == "Description")
+                    if (ItemInObjectType == "Description")
                     {
-                        node8 = jsonDescription;
+                        nodeObjectType = jsonDescription;
                     }
-                    if (ItmeinObjectType == "ClusterInfo")
+                    if (ItemInObjectType == "ClusterInfo")
                     {
-                        node8 = jsonClusterInfo;
+                        nodeObjectType = jsonClusterInfo;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
-                        node8 = hostName;
+                        nodeObjectType = hostName;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }
@@ -424,7 +424,7 @@ namespace Clouds
             }
         }
         /// <summary>
-        /// Maps one device-control syslog line into node1..node9. Values are read from "[Key]
+        /// Maps one device-control syslog line into nodeWho..nodeSeverity. Values are read from "[Key]
         /// value" segments that follow the "[Log ID]" marker.
         /// </summary>
         public void ParseJsonOutPutMessageForEndpointProtectorDevice(string message, string Message)
@@ -433,9 +433,9 @@ namespace Clouds
             {
                 // Every field is cleared first, and any failure below is swallowed by the outer
                 // catch, which leaves the fields filled so far.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string json = "";
-                string date = "";
+                string hostName = "";
                 bool isDateTimeAvailable = false;
                 string dateTime = "";
                 string[] words = message.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
@@ -453,15 +453,15 @@ namespace Clouds
                     if (words[0].Contains("<"))
                     {
 
-                        int wordIndex = words[0].IndexOf('>', 0);
-                        string substr = words[0].Substring(0, wordIndex);
-                        substr = substr.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(substr));
-                        words[0] = words[0].Substring(wordIndex + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        string priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                     string dt = words[0] + " " + words[1];
                     if (dt.Contains("\""))
@@ -480,15 +480,15 @@ namespace Clouds
                     string str = ti.ToTitleCase(words[0].ToLower());
                     // Syslog month names are English, read in the invariant culture whatever the
                     // server's culture is; one not found gives "00". For example, "Oct" gives "10".
-                    int j = Array.IndexOf(monthNameArray, str) + 1;
-                    string month = j.ToString("0#");
+                    int monthIndex = Array.IndexOf(monthNameArray, str) + 1;
+                    string month = monthIndex.ToString("0#");
                     dateTime = year + "-" + month + "-" + words[1] + " " + words[2];
                     isDateTimeAvailable = true;
-                    // Despite its name, date holds the fourth header token, which the hostname
+                    // hostName holds the fourth header token, which the hostname
                     // keyword returns below.
-                    date = words[3];
+                    hostName = words[3];
                 }
-                catch (Exception) { date = words[1] ; }
+                catch (Exception) { hostName = words[1] ; }
                 if (message.Contains("\""))
                 {
                     message = message.Replace("\"", "");
@@ -496,11 +496,11 @@ namespace Clouds
                 if (message.Contains("[Log ID]"))
                 {
                     string subString = "[Log ID]";
-                    int indexOfX = message.IndexOf(subString, 0) + subString.Length;
+                    int valueStart = message.IndexOf(subString, 0) + subString.Length;
                     // The payload is everything after "[Log ID]" to the end of the line. Without
                     // the marker json stays empty, and every bracket lookup below fails into the
                     // outer catch.
-                    json = message.Substring(indexOfX, message.Length - indexOfX);
+                    json = message.Substring(valueStart, message.Length - valueStart);
                     if (json.Contains("\""))
                     {
                         json = json.Replace("\"", "");
@@ -509,7 +509,7 @@ namespace Clouds
                 }
                 // The split is on Seperator only, so each segment keeps its inner spaces, for
                 // example "[User] alice smith".
-                string[] words2 = json.Split(new string[] { Seperator }, StringSplitOptions.RemoveEmptyEntries);
+                string[] payloadParts = json.Split(new string[] { Seperator }, StringSplitOptions.RemoveEmptyEntries);
 
                 if (ItemInWho != "N/A")
                 {
@@ -526,45 +526,45 @@ namespace Clouds
                         // The value is whatever follows the bracketed key in the first segment
                         // that contains it. "[User] alice" gives "alice". If no segment matches,
                         // index is -1 and the access throws into the outer catch.
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItemInWho));
-                        int subStringIndex = words2[index].IndexOf(ItemInWho, 0);
-                        string substring = words2[index].Substring(subStringIndex + ItemInWho.Length);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInWho));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInWho, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInWho.Length);
                         substring = substring.Trim();
-                        node1 = substring;
+                        nodeWho = substring;
                     }
                     // The hostname keyword replaces any lookup result with the header token.
                     if (ItemInWho == "hostname")
                     {
-                        node1 = date;
+                        nodeWho = hostName;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
-                        node2 = words2[0];
+                        nodeWhen = payloadParts[0];
 
                     }
                     // Unlike the other fields, When uses the exact-token lookup two positions
                     // after the key, like the backup-cluster parser.
-                    if (words2.Contains(IteminWhen))
+                    if (payloadParts.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(words2, IteminWhen);
-                        node2 = words2[index + 2];
+                        int index = Array.IndexOf(payloadParts, ItemInWhen);
+                        nodeWhen = payloadParts[index + 2];
                     }
                     // A parsed header time overrides both the Timestamp token and the key lookup.
                     if (isDateTimeAvailable)
                     {
-                        node2 = dateTime;
+                        nodeWhen = dateTime;
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // With no usable header date, severity is derived again from the first token,
                     // or set to Medium when none was read above.
@@ -576,171 +576,171 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int wordIndex = words[0].IndexOf('>', 0);
-                            string substr = words[0].Substring(0, wordIndex);
-                            substr = substr.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(substr));
-                            words[0] = words[0].Substring(wordIndex + 1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            string priority = words[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
-                        else if (node9 == "")
+                        else if (nodeSeverity == "")
                         {
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     // The flag is cleared so this line's date state is not reused.
                     isDateTimeAvailable = false;
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
+                    if (ItemInWhat != "hostname" && message.Contains(ItemInWhat))
                     {
-                        if (!IteminWhat.Contains("["))
+                        if (!ItemInWhat.Contains("["))
                         {
-                            IteminWhat = "[" + IteminWhat + "]";
+                            ItemInWhat = "[" + ItemInWhat + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminWhat));
-                        int subStringIndex = words2[index].IndexOf(IteminWhat, 0);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInWhat));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInWhat, 0);
 
-                        string substring = words2[index].Substring(subStringIndex + IteminWhat.Length);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInWhat.Length);
                         substring = substring.Trim();
-                        node3 = substring;
-                        if (node3.Contains("\""))
+                        nodeWhat = substring;
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
-                        node3 = date;
+                        nodeWhat = hostName;
                     }
                     // The raw line goes in unchanged apart from trailing CR and LF characters.
                     // This check comes last, so it overrides both the bracket lookup and hostname.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
+                    if (ItemInWhere != "hostname" && message.Contains(ItemInWhere))
                     {
                         // The bracket wrapping and first-segment lookup follow the same rules as
                         // Who. The same applies to From, Operation, Object Name and Object Type
                         // below.
-                        if (!IteminWhere.Contains("["))
+                        if (!ItemInWhere.Contains("["))
                         {
-                            IteminWhere = "[" + IteminWhere + "]";
+                            ItemInWhere = "[" + ItemInWhere + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminWhere));
-                        int subStringIndex = words2[index].IndexOf(IteminWhere, 0);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInWhere));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInWhere, 0);
 
-                        string substring = words2[index].Substring(subStringIndex + IteminWhere.Length);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInWhere.Length);
                         substring = substring.Trim();
-                        node4 = substring;
+                        nodeWhere = substring;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
-                        node4 = date;
+                        nodeWhere = hostName;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
-                    }
-                }
-
-                if (IteminFrom != "N/A")
-                {
-                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
-                    {
-                        if (!IteminFrom.Contains("["))
-                        {
-                            IteminFrom = "[" + IteminFrom + "]";
-                        }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminFrom));
-                        int subStringIndex = words2[index].IndexOf(IteminFrom, 0);
-                        string substring = words2[index].Substring(subStringIndex + IteminFrom.Length);
-                        substring = substring.Trim();
-                        node5 = substring;
-                    }
-                    if (IteminFrom == "hostname")
-                    {
-                        node5 = date;
-                    }
-                    if (node5.Contains("\""))
-                    {
-                        node5 = node5.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
+                    if (ItemInFrom != "hostname" && message.Contains(ItemInFrom))
                     {
-                        if (!IteminOperation.Contains("["))
+                        if (!ItemInFrom.Contains("["))
                         {
-                            IteminOperation = "[" + IteminOperation + "]";
+                            ItemInFrom = "[" + ItemInFrom + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminOperation));
-                        int subStringIndex = words2[index].IndexOf(IteminOperation, 0);
-                        string substring = words2[index].Substring(subStringIndex + IteminOperation.Length);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInFrom));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInFrom, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInFrom.Length);
                         substring = substring.Trim();
-                        node6 = substring;
+                        nodeFrom = substring;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
-                        node6 = date;
+                        nodeFrom = hostName;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+
+                if (ItemInOperation != "N/A")
                 {
-                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
+                    if (ItemInOperation != "hostname" && message.Contains(ItemInOperation))
                     {
-                        if (!IteminObjectName.Contains("["))
+                        if (!ItemInOperation.Contains("["))
                         {
-                            IteminObjectName = "[" + IteminObjectName + "]";
+                            ItemInOperation = "[" + ItemInOperation + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(IteminObjectName));
-                        int subStringIndex = words2[index].IndexOf(IteminObjectName, 0);
-                        string substring = words2[index].Substring(subStringIndex + IteminObjectName.Length);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInOperation));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInOperation, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInOperation.Length);
                         substring = substring.Trim();
-                        node7 = substring;
+                        nodeOperation = substring;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
-                        node7 = date;
+                        nodeOperation = hostName;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
+                    if (ItemInObjectName != "hostname" && message.Contains(ItemInObjectName))
                     {
-                        if (!ItmeinObjectType.Contains("["))
+                        if (!ItemInObjectName.Contains("["))
                         {
-                            ItmeinObjectType = "[" + ItmeinObjectType + "]";
+                            ItemInObjectName = "[" + ItemInObjectName + "]";
                         }
-                        int index = Array.FindIndex(words2, 0, element => element.Contains(ItmeinObjectType));
-                        int subStringIndex = words2[index].IndexOf(ItmeinObjectType, 0);
-                        string substring = words2[index].Substring(subStringIndex + ItmeinObjectType.Length);
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInObjectName));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInObjectName, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInObjectName.Length);
                         substring = substring.Trim();
-                        node8 = substring;
+                        nodeObjectName = substring;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
-                        node8 = date;
+                        nodeObjectName = hostName;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
+                    }
+                }
+                if (ItemInObjectType != "N/A")
+                {
+                    if (ItemInObjectType != "hostname" && message.Contains(ItemInObjectType))
+                    {
+                        if (!ItemInObjectType.Contains("["))
+                        {
+                            ItemInObjectType = "[" + ItemInObjectType + "]";
+                        }
+                        int index = Array.FindIndex(payloadParts, 0, element => element.Contains(ItemInObjectType));
+                        int subStringIndex = payloadParts[index].IndexOf(ItemInObjectType, 0);
+                        string substring = payloadParts[index].Substring(subStringIndex + ItemInObjectType.Length);
+                        substring = substring.Trim();
+                        nodeObjectType = substring;
+                    }
+                    if (ItemInObjectType == "hostname")
+                    {
+                        nodeObjectType = hostName;
+                    }
+                    if (nodeObjectType.Contains("\""))
+                    {
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }

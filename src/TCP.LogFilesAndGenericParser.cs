@@ -29,7 +29,7 @@ namespace Clouds
                     foreach (string Message in AllLines)
                     {
                         ParseJsonOutPutMessage(Message, Message);
-                        FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                        FinalMessageToBeWritten = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                         jsonObject.Load(FinalMessageToBeWritten);
                         jsonObject.EmitCompact = false;
                         // A new tick-named folder is named when there is no current one. The write
@@ -42,24 +42,24 @@ namespace Clouds
                         string path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                         try
                         {
-                            System.IO.File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
+                            File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
                         }
                         catch (Exception e)
                         {
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
-                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                            if (!Directory.Exists(m_TempFolderPath))
                             {
-                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                Directory.CreateDirectory(m_TempFolderPath);
                             }
                             // The counter is reset when it is a multiple of 1000, so the file
                             // index restarts in each new folder.
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                             {
                                 m_iJSONFileCount = 0;
                             }
                             tempfilepath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                             path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                            System.IO.File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
+                            File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
                         }
 
                         try
@@ -84,7 +84,7 @@ namespace Clouds
                         {
 
                             string Flagpath = m_TempFolderPath + "\\DeleteFlag.txt";
-                            System.IO.File.AppendAllText(Flagpath, "Delete");
+                            File.AppendAllText(Flagpath, "Delete");
                         }
                         {
                             DateTime myDateTime = DateTime.Now;
@@ -100,7 +100,7 @@ namespace Clouds
                     }
                     // The source log file is deleted only after all its lines have been processed.
                     // An exception before this point leaves the file in place to be read again.
-                    System.IO.File.Delete(FilePath);
+                    File.Delete(FilePath);
                 }
             }
             else if (MessageType == "Without Column")
@@ -120,14 +120,14 @@ namespace Clouds
                             ParseJsonOutPutMessage(MessageWithColumnHeader, Message);
                         }
                         else continue;
-                        FinalMessageToBeWritten = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                        FinalMessageToBeWritten = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                         jsonObject.Load(FinalMessageToBeWritten);
                         jsonObject.EmitCompact = false;
                         // This branch writes into the existing m_TempFolderPath and does not
                         // create a new folder.
                         string tempfilepath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                         string path = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                        System.IO.File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
+                        File.AppendAllText(tempfilepath, FinalMessageToBeWritten);
                         try
                         {
                             if (!(File.Exists(path)))
@@ -146,7 +146,7 @@ namespace Clouds
                         {
 
                             string Flagpath = m_TempFolderPath + "\\DeleteFlag.txt";
-                            System.IO.File.AppendAllText(Flagpath, "Delete");
+                            File.AppendAllText(Flagpath, "Delete");
                         }
                         
                         string format = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -154,7 +154,7 @@ namespace Clouds
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, Text_Collection_Success);
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", format);
                     }
-                    System.IO.File.Delete(FilePath);
+                    File.Delete(FilePath);
                 }
 
             }
@@ -164,7 +164,7 @@ namespace Clouds
         {
             // All nine fields are cleared first, so a field that is not found in this line stays
             // empty and no value carries over from the previous line.
-            node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+            nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
             try
             {
                 if (MessageType == "With Column")
@@ -180,23 +180,23 @@ namespace Clouds
                     var Seg = AllColumnListItems[0] + Seperator + readText[0] + " " + AllColumnListItems[1] + Seperator + readText[1] + " " + AllColumnListItems[2] + Seperator + readText[2] + " ";
                     message = Seg + " " + message;
                 }
-                string temp_device = OutPutFolderPath + "\\DeviceName.dat";
-                string temp_device1 = OutPutFolderPath + "\\DeviceName_temp1.txt";
+                string deviceNameFile = OutPutFolderPath + "\\DeviceName.dat";
+                string deviceNameCopy = OutPutFolderPath + "\\DeviceName_temp1.txt";
                 // The device name is read from a copy of the file, and the copy is deleted
                 // afterwards. Only the first line is used, with NUL characters removed.
-                File.Copy(temp_device, temp_device1, true);
+                File.Copy(deviceNameFile, deviceNameCopy, true);
                 String device_name = "";
-                if (File.Exists(temp_device1))
+                if (File.Exists(deviceNameCopy))
                 {
-                    String[] Tempdevicename = System.IO.File.ReadAllLines(temp_device1);
+                    String[] Tempdevicename = File.ReadAllLines(deviceNameCopy);
                     device_name = Tempdevicename[0];
                     device_name = device_name.Replace("\0", "");
                 }
-                if (File.Exists(temp_device1))
+                if (File.Exists(deviceNameCopy))
                 {
-                    File.Delete(temp_device1);
+                    File.Delete(deviceNameCopy);
                 }
-                string[] message1;
+                string[] messageTokens;
                 String Seperator2 = "";
                 if (MessageType == "With Column")
                 {
@@ -210,16 +210,16 @@ namespace Clouds
                 // depending on the message type. Empty entries are dropped, so runs of separators
                 // do not create blank tokens.
                 string[] SeperatorSplitter = { Seperator2, Seperator };
-                message1 = message.Split(SeperatorSplitter, StringSplitOptions.RemoveEmptyEntries);
+                messageTokens = message.Split(SeperatorSplitter, StringSplitOptions.RemoveEmptyEntries);
 
                 if (ItemInWho != "N/A")
                 {
-                    if (message1.Contains(ItemInWho))
+                    if (messageTokens.Contains(ItemInWho))
                     {
                         // The label has to be a split token of its own, as Array.IndexOf needs. The
                         // value is taken as the token right after the label.
-                        int index = Array.IndexOf(message1, ItemInWho);
-                        node1 = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWho);
+                        nodeWho = messageTokens[index + 1];
 
                     }
                     // For this one storage product, the raw who-token is replaced by a service
@@ -229,152 +229,152 @@ namespace Clouds
                     {
 
                         string serviceuser = "";
-                        string Temppath = OutPutFolderPath + "\\UserDetails.txt";
+                        string userDetailsPath = OutPutFolderPath + "\\UserDetails.txt";
 
-                        if (File.Exists(Temppath))
+                        if (File.Exists(userDetailsPath))
                         {
-                            string[] temoCompleteMessage = System.IO.File.ReadAllLines(Temppath);
-                            foreach (string newstring in temoCompleteMessage)
+                            string[] userDetailLines = File.ReadAllLines(userDetailsPath);
+                            foreach (string newstring in userDetailLines)
                             {
-                                string tempMessage1 = newstring;
-                                tempMessage1 = tempMessage1.Replace("\0", "");
+                                string userLine = newstring;
+                                userLine = userLine.Replace("\0", "");
 
-                                if (node1 != "" && tempMessage1.Contains(node1))
+                                if (nodeWho != "" && userLine.Contains(nodeWho))
                                 {
-                                    string FinalRequiredMessage = tempMessage1;
+                                    string FinalRequiredMessage = userLine;
                                     serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
                                     serviceuser = serviceuser.Substring(0, serviceuser.IndexOf(","));
                                 }
                             }
                         }
                         // If no match is found, user details are fetched again into the same file
-                        // and the search is repeated once. When both searches fail, node1 ends up
+                        // and the search is repeated once. When both searches fail, nodeWho ends up
                         // empty.
                         if (serviceuser == "")
                         {
                             Clouds.UDP userDetails = new UDP();
                             userDetails.GetUserInfo(OutPutFolderPath);
-                            if (File.Exists(Temppath))
+                            if (File.Exists(userDetailsPath))
                             {
-                                string[] temoCompleteMessage = System.IO.File.ReadAllLines(Temppath);
-                                foreach (string newstring in temoCompleteMessage)
+                                string[] userDetailLines = File.ReadAllLines(userDetailsPath);
+                                foreach (string newstring in userDetailLines)
                                 {
-                                    string tempMessage1 = newstring;
-                                    tempMessage1 = tempMessage1.Replace("\0", "");
+                                    string userLine = newstring;
+                                    userLine = userLine.Replace("\0", "");
 
-                                    if (node1 != "" && tempMessage1.Contains(node1))
+                                    if (nodeWho != "" && userLine.Contains(nodeWho))
                                     {
-                                        string FinalRequiredMessage = tempMessage1;
+                                        string FinalRequiredMessage = userLine;
                                         serviceuser = FinalRequiredMessage.Substring(FinalRequiredMessage.IndexOf(":") + 1);
                                         serviceuser = serviceuser.Substring(0, serviceuser.IndexOf(","));
                                     }
                                 }
                             }
                         }
-                        node1 = serviceuser;
+                        nodeWho = serviceuser;
 
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(message1, IteminWhen);
-                        node2 = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhen);
+                        nodeWhen = messageTokens[index + 1];
 
                     }
                     else
                     {
                         // With no when-label present, the first token is used as the timestamp.
-                        node2 = message1[0];
+                        nodeWhen = messageTokens[0];
                     }
 
                     // A leading "<n>" prefix is a syslog priority. For example, "<14>Jan" gives
                     // severity from GetSeverity(14) and leaves "Jan" as the time.
-                    if (node2.Contains("<"))
+                    if (nodeWhen.Contains("<"))
                     {
-                        int IsLessthanpresent = node2.IndexOf('>', 0);
-                        string sub = node2.Substring(0, IsLessthanpresent);
-                        sub = sub.Remove(0, 1);
-                        node9 = GetSeverity(Int32.Parse(sub));
-                        node2 = node2.Remove(0, IsLessthanpresent + 1);
+                        int priorityEnd = nodeWhen.IndexOf('>', 0);
+                        string priority = nodeWhen.Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
                     }
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message1.Contains(IteminWhat))
+                    if (messageTokens.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(message1, IteminWhat);
-                        node3 = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhat);
+                        nodeWhat = messageTokens[index + 1];
 
                     }
                     // When the what-item is CompleteSysLogMessage, the unmodified original line is
                     // stored as the what-value instead of a single token, with trailing newline
                     // characters trimmed.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message1.Contains(IteminWhere))
+                    if (messageTokens.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(message1, IteminWhere);
-                        node4 = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhere);
+                        nodeWhere = messageTokens[index + 1];
                     }
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message1.Contains(IteminFrom))
+                    if (messageTokens.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(message1, IteminFrom);
-                        node5 = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInFrom);
+                        nodeFrom = messageTokens[index + 1];
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message1.Contains(IteminOperation))
+                    if (messageTokens.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(message1, IteminOperation);
-                        node6 = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInOperation);
+                        nodeOperation = messageTokens[index + 1];
                     }
                     if (device_name == "Dell EMC Isilon")
                     {
                         // An OPEN operation on a line that also mentions CREATED is reported as
                         // CREATED.
-                        if (node6 == "OPEN" && message.Contains("CREATED"))
+                        if (nodeOperation == "OPEN" && message.Contains("CREATED"))
                         {
-                            node6 = "CREATED";
+                            nodeOperation = "CREATED";
 
                         }
                     }
                 }
 
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message1.Contains(IteminObjectName))
+                    if (messageTokens.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(message1, IteminObjectName);
-                        node7 = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectName);
+                        nodeObjectName = messageTokens[index + 1];
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message1.Contains(ItmeinObjectType))
+                    if (messageTokens.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(message1, ItmeinObjectType);
-                        node8 = message1[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectType);
+                        nodeObjectType = messageTokens[index + 1];
                     }
                     if (device_name == "Dell EMC Isilon")
                     {
                         // Any line containing DIR is reported with the object type Folder.
                         if (message.Contains("DIR"))
                         {
-                            node8 = "Folder";
+                            nodeObjectType = "Folder";
 
                         }
                     }

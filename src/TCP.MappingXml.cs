@@ -43,7 +43,7 @@ namespace Clouds
                 {
                     string currentLine = readSettings.ReadLine();
                     // Trim runs before spaces are stripped, so it only removes tabs and line
-                    // breaks. Line 44 then deletes every space, so field names can never contain
+                    // breaks. The Replace below then deletes every space, so field names can never contain
                     // spaces.
                     currentLine = currentLine.Trim();
                     // Null characters become spaces here, and the next line removes them along
@@ -143,9 +143,9 @@ namespace Clouds
             }
 
             // remove temp file
-            if (System.IO.File.Exists(temppath))
+            if (File.Exists(temppath))
             {
-                System.IO.File.Delete(temppath);
+                File.Delete(temppath);
             }
             #endregion
             
@@ -237,9 +237,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode.AppendChild(valChildNode);
 
-                    // ToString on a string returns the same text, so val is the parsed entry
-                    // unchanged.
-                    string val = lstWho[i].ToString();
+                    string val = lstWho[i];
                     if (val.Contains("/"))
                     {
                         // Empty parts are dropped, so "a//b" gives two Names. An entry of only
@@ -286,7 +284,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode1.AppendChild(valChildNode);
 
-                    string val = lstWhen[i].ToString();
+                    string val = lstWhen[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -329,7 +327,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode2.AppendChild(valChildNode);
 
-                    string val = lstWhat[i].ToString();
+                    string val = lstWhat[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -372,7 +370,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode3.AppendChild(valChildNode);
 
-                    string val = lstWhere[i].ToString();
+                    string val = lstWhere[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -415,7 +413,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode4.AppendChild(valChildNode);
 
-                    string val = lstOperation[i].ToString();
+                    string val = lstOperation[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -457,7 +455,7 @@ namespace Clouds
                 }
 
                 // Again the first match is taken, so this is the FieldsSource added to whichever
-                // From line 406 found.
+                // From the lookup above found.
                 XmlElement itemChildNode6 = (XmlElement)document.SelectSingleNode("FieldsMapping/From/FieldsSource");
                 if (itemChildNode6 != null)
                 {
@@ -473,7 +471,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode6.AppendChild(valChildNode);
 
-                    string val = lstFrom[i].ToString();
+                    string val = lstFrom[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -528,7 +526,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode8.AppendChild(valChildNode);
 
-                    string val = lstObjectName[i].ToString();
+                    string val = lstObjectName[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -582,7 +580,7 @@ namespace Clouds
                     valChildNode.InnerText = "";
                     itemChildNode10.AppendChild(valChildNode);
 
-                    string val = lstObjectType[i].ToString();
+                    string val = lstObjectType[i];
                     if (val.Contains("/"))
                     {
                         string[] vals = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);

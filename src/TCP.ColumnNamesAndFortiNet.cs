@@ -32,10 +32,10 @@ namespace Clouds
             try
             {
                 // The last argument lets an old temp copy be overwritten.
-                System.IO.File.Copy(FileToCopy, NewCopy, true);
-                if (System.IO.File.Exists(NewCopy))
+                File.Copy(FileToCopy, NewCopy, true);
+                if (File.Exists(NewCopy))
                 {
-                    string[] txttext = System.IO.File.ReadAllLines(NewCopy);
+                    string[] txttext = File.ReadAllLines(NewCopy);
                     // Only the first line of the file counts. Any NUL characters are stripped so
                     // that the comparisons with "vmware" and "Dell EMC Isilon" can match.
                     DeviceName = txttext[0];
@@ -49,7 +49,7 @@ namespace Clouds
                 // temp copy is not deleted on this path.
                 return "";
             }
-            if (System.IO.File.Exists(NewCopy))
+            if (File.Exists(NewCopy))
             {
                 File.Delete(NewCopy);
             }
@@ -67,7 +67,7 @@ namespace Clouds
                         string[] lines = Regex.Split(message, Environment.NewLine);
                         // Trailing CR/LF characters are removed so that the last space-separated
                         // token, used below as the object type or name, has no newline attached.
-                        message = message.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        message = message.TrimEnd(Environment.NewLine.ToCharArray());
                         string[] message_line = Regex.Split(message, Environment.NewLine);
                         if (message.Contains(" Event "))
                         {
@@ -76,19 +76,19 @@ namespace Clouds
                             // ParseJsonOutPutMessageForvmwareDevice further down.
                             if (message.Contains(" user=") || message.Contains(" logged ") || message.Contains(" unreachable"))
                             {
-                                int itakeindexevent1 = message.IndexOf("Event");
-                                int it11 = message.IndexOf(' ', message.IndexOf(' ') + 1);
+                                int eventIndex = message.IndexOf("Event");
+                                int secondSpaceIndex = message.IndexOf(' ', message.IndexOf(' ') + 1);
                                 // The split is capped at 10 parts, so Columns[9] keeps the rest of
                                 // the line intact. Columns[0..2] and [4], [6], [7] are fixed
                                 // header positions, and a line with fewer than 9 tokens throws and
                                 // returns "".
                                 string[] Columns = message.Split(new[] { " " }, 10, StringSplitOptions.RemoveEmptyEntries);
                                 string CloumnsName = Columns[8].Replace("]", "");
-                                string itakeIndex2 = message.Substring(itakeindexevent1);
-                                int index = itakeIndex2.IndexOf(":");
-                                string itakeIndex = itakeIndex2.Substring(index + 2);
-                                string[] Columns_values = itakeIndex.Split(new[] { " " }, StringSplitOptions.None);
-                                if (CloumnsName == "Event" && itakeIndex.Contains("logged in "))
+                                string eventText = message.Substring(eventIndex);
+                                int index = eventText.IndexOf(":");
+                                string eventBody = eventText.Substring(index + 2);
+                                string[] Columns_values = eventBody.Split(new[] { " " }, StringSplitOptions.None);
+                                if (CloumnsName == "Event" && eventBody.Contains("logged in "))
                                 {
                                     CloumnsName = Columns_values[1];
                                     int index1 = CloumnsName.IndexOf("@");
@@ -106,7 +106,7 @@ namespace Clouds
                                 // The branches are checked in order and the first match wins. A
                                 // body that contains both "starting" and "logged in" is treated as
                                 // a power event.
-                                if (itakeIndex.Contains("stopping") || itakeIndex.Contains("starting") || itakeIndex.Contains("suspended") || itakeIndex.Contains("resumed"))
+                                if (eventBody.Contains("stopping") || eventBody.Contains("starting") || eventBody.Contains("suspended") || eventBody.Contains("resumed"))
                                 {
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + Columns_values[Columns_values.Length - 1] + "*";
@@ -114,17 +114,17 @@ namespace Clouds
                                     // IndexOf("on") finds the first "on" anywhere, including
                                     // inside words such as "configuration". The text before it
                                     // becomes the operation.
-                                    int it4 = itakeIndex.IndexOf("on");
-                                    string itemAction = itakeIndex.Substring(0, it4);
+                                    int endindex = eventBody.IndexOf("on");
+                                    string itemAction = eventBody.Substring(0, endindex);
                                     itemAction = itemAction.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction + "*";
 
-                                    int x3 = itakeIndex.IndexOf("on") + "on".Length;
-                                    int x4 = itakeIndex.IndexOf(" in ");
+                                    int start = eventBody.IndexOf("on") + "on".Length;
+                                    int end = eventBody.IndexOf(" in ");
                                     // The host name sits between the first "on" and " in ". If "
                                     // in " is missing, the length is negative and Substring
                                     // throws.
-                                    string devicehostname = itakeIndex.Substring(x3, x4 - x3);
+                                    string devicehostname = eventBody.Substring(start, end - start);
                                     devicehostname = devicehostname.Trim();
                                     if (devicehostname.Contains("host "))
                                     {
@@ -140,13 +140,13 @@ namespace Clouds
                                     // relies on the body ending in "... in <name> <x> <type>".
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 3] + "*";
                                 }
-                                else if (itakeIndex.Contains(" logged out ") || itakeIndex.Contains("logged in"))
+                                else if (eventBody.Contains(" logged out ") || eventBody.Contains("logged in"))
                                 {
-                                    if (itakeIndex.Contains(" logged out "))
+                                    if (eventBody.Contains(" logged out "))
                                     {
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=logged out" + "*";
                                     }
-                                    if (itakeIndex.Contains(" logged in "))
+                                    if (eventBody.Contains(" logged in "))
                                     {
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=logged in" + "*";
                                     }
@@ -157,7 +157,7 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + Columns_values[0] + " " + Columns_values[1] + "*";
                                 }
 
-                                else if (itakeIndex.Contains(" reboot "))
+                                else if (eventBody.Contains(" reboot "))
                                 {
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=reboot" + "*";
@@ -166,32 +166,32 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + Columns_values[Columns_values.Length - 3] + "*";
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 1] + "*";
                                 }
-                                else if (itakeIndex.Contains(" shut down "))
+                                else if (eventBody.Contains(" shut down "))
                                 {
                                     // Power-off failures have a different sentence layout, so
                                     // their fields are cut out by keywords rather than taken from
                                     // fixed positions.
-                                    if (itakeIndex.Contains(" Failed to power off the virtual machine"))
+                                    if (eventBody.Contains(" Failed to power off the virtual machine"))
                                     {
 
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=shut down" + "*";
 
-                                        int y1 = itakeIndex.IndexOf("cannot");
-                                        string itemAction_actionresults = itakeIndex.Substring(0, y1);
+                                        int endindex = eventBody.IndexOf("cannot");
+                                        string itemAction_actionresults = eventBody.Substring(0, endindex);
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
                                         // IndexOf("the") matches the first occurrence, including
                                         // inside other words. The object name is the text from
                                         // there up to " on ".
-                                        int x66 = itakeIndex.IndexOf("the") + "the".Length;
-                                        int x14 = itakeIndex.IndexOf(" on ");
-                                        string itemAction_objectname = itakeIndex.Substring(x66, x14 - x66);
+                                        int start = eventBody.IndexOf("the") + "the".Length;
+                                        int end = eventBody.IndexOf(" on ");
+                                        string itemAction_objectname = eventBody.Substring(start, end - start);
                                         itemAction_objectname = itemAction_objectname.Trim();
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + itemAction_objectname + "*";
 
-                                        int x15 = itakeIndex.IndexOf("on") + "on".Length;
-                                        int x16 = itakeIndex.IndexOf(" in ");
-                                        string itemAction_objecttype = itakeIndex.Substring(x15, x16 - x15);
+                                        int start1 = eventBody.IndexOf("on") + "on".Length;
+                                        int end1 = eventBody.IndexOf(" in ");
+                                        string itemAction_objecttype = eventBody.Substring(start1, end1 - start1);
                                         itemAction_objecttype = itemAction_objecttype.Trim();
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + itemAction_objecttype + "*";
 
@@ -210,15 +210,15 @@ namespace Clouds
 
 
                                 }
-                                else if (itakeIndex.Contains("Reconfigured"))
+                                else if (eventBody.Contains("Reconfigured"))
                                 {
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=Reconfigured" + "*";
 
-                                    int x22 = itakeIndex.IndexOf("Reconfigured") + "Reconfigured".Length;
-                                    int x8 = itakeIndex.IndexOf(" on ");
+                                    int start = eventBody.IndexOf("Reconfigured") + "Reconfigured".Length;
+                                    int end = eventBody.IndexOf(" on ");
                                     // The text between "Reconfigured" and " on " is kept with its
                                     // surrounding spaces, because it is not trimmed.
-                                    string itemAction_actionresults = itakeIndex.Substring(x22, x8 - x22);
+                                    string itemAction_actionresults = eventBody.Substring(start, end - start);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + Columns_values[Columns_values.Length - 3] + "*";
@@ -228,33 +228,33 @@ namespace Clouds
 
                                 }
 
-                                else if (itakeIndex.Contains("Renamed"))
+                                else if (eventBody.Contains("Renamed"))
                                 {
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=Renamed" + "*";
 
-                                    int x57 = itakeIndex.IndexOf("Renamed") + "Renamed".Length;
-                                    int x17 = itakeIndex.IndexOf(" from ");
-                                    string itemAction_actionresults = itakeIndex.Substring(x57, x17 - x57);
+                                    int start = eventBody.IndexOf("Renamed") + "Renamed".Length;
+                                    int end = eventBody.IndexOf(" from ");
+                                    string itemAction_actionresults = eventBody.Substring(start, end - start);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
                                     // IndexOf("to") matches the first "to" anywhere in the body,
                                     // which may come before " in ". If it does, the length is
                                     // negative and Substring throws.
-                                    int x18 = itakeIndex.IndexOf("to") + "to".Length;
-                                    int x19 = itakeIndex.IndexOf(" in ");
-                                    string itemAction_objecttype = itakeIndex.Substring(x18, x19 - x18);
+                                    int start1 = eventBody.IndexOf("to") + "to".Length;
+                                    int end1 = eventBody.IndexOf(" in ");
+                                    string itemAction_objecttype = eventBody.Substring(start1, end1 - start1);
                                     itemAction_objecttype = itemAction_objecttype.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + itemAction_objecttype + "*";
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[10] + "=" + Columns_values[Columns_values.Length - 1] + "*";
 
                                 }
-                                else if (itakeIndex.Contains(" reset"))
+                                else if (eventBody.Contains(" reset"))
                                 {
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=reset" + "*";
 
-                                    int x23 = itakeIndex.IndexOf("on");
-                                    string itemAction = itakeIndex.Substring(0, x23);
+                                    int endindex = eventBody.IndexOf("on");
+                                    string itemAction = eventBody.Substring(0, endindex);
                                     itemAction = itemAction.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction + "*";
 
@@ -265,7 +265,7 @@ namespace Clouds
                                 }
 
 
-                                else if (itakeIndex.Contains(" unreachable"))
+                                else if (eventBody.Contains(" unreachable"))
                                 {
                                     // The remote logging target is the third word of the body. The
                                     // object type is written as an empty value.
@@ -274,67 +274,67 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=unreachable" + "*" + AllColumnListItems[10] + "=" + "*";
                                 }
 
-                                else if (itakeIndex.Contains("Permission"))
+                                else if (eventBody.Contains("Permission"))
                                 {
                                     // The text before the first "for" becomes the operation, and
                                     // the text from there to " on " becomes the object name. The
                                     // object type is fixed to "role".
-                                    int x22 = itakeIndex.IndexOf("for");
-                                    string itemAction = itakeIndex.Substring(0, x22);
+                                    int endindex = eventBody.IndexOf("for");
+                                    string itemAction = eventBody.Substring(0, endindex);
                                     itemAction = itemAction.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
 
 
-                                    int x26 = itakeIndex.IndexOf("for") + "for".Length;
-                                    int x28 = itakeIndex.IndexOf(" on ");
-                                    string itemAction_objectname = itakeIndex.Substring(x26, x28 - x26);
+                                    int start = eventBody.IndexOf("for") + "for".Length;
+                                    int end = eventBody.IndexOf(" on ");
+                                    string itemAction_objectname = eventBody.Substring(start, end - start);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
 
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=role" + "*" + AllColumnListItems[10] + "= " + "*";
                                 }
 
-                                else if (itakeIndex.Contains("Account"))
+                                else if (eventBody.Contains("Account"))
                                 {
                                     // The word after "was" and before " on " is the operation, for
                                     // example "created" in "Account bob was created on host".
-                                    int x22 = itakeIndex.IndexOf("was") + "was".Length;
-                                    int x24 = itakeIndex.IndexOf(" on ");
-                                    string itemAction = itakeIndex.Substring(x22, x24 - x22);
+                                    int start = eventBody.IndexOf("was") + "was".Length;
+                                    int end = eventBody.IndexOf(" on ");
+                                    string itemAction = eventBody.Substring(start, end - start);
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
 
 
-                                    x22 = itakeIndex.IndexOf("Account") + "Account".Length;
-                                    x24 = itakeIndex.IndexOf(" was ");
-                                    string itemAction_objectname = itakeIndex.Substring(x22, x24 - x22);
+                                    start = eventBody.IndexOf("Account") + "Account".Length;
+                                    end = eventBody.IndexOf(" was ");
+                                    string itemAction_objectname = eventBody.Substring(start, end - start);
                                     itemAction_objectname = itemAction_objectname.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=Account" + "*" + AllColumnListItems[10] + "=" + " " + "*";
                                 }
 
-                                else if (itakeIndex.Contains("Password "))
+                                else if (eventBody.Contains("Password "))
                                 {
                                     // The text between "was" and " for " is prefixed with
                                     // "Password " to form the operation. The account name is read
                                     // from after the lowercase word "account".
-                                    int x22 = itakeIndex.IndexOf("was") + "was".Length;
-                                    int x24 = itakeIndex.IndexOf(" for ");
-                                    string itemAction = itakeIndex.Substring(x22, x24 - x22);
+                                    int start = eventBody.IndexOf("was") + "was".Length;
+                                    int end = eventBody.IndexOf(" for ");
+                                    string itemAction = eventBody.Substring(start, end - start);
                                     itemAction = "Password " + itemAction;
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + itemAction + "*";
 
 
-                                    x22 = itakeIndex.IndexOf("account") + "account".Length;
-                                    x24 = itakeIndex.IndexOf(" on ");
-                                    string itemAction_objectname = itakeIndex.Substring(x22, x24 - x22);
+                                    start = eventBody.IndexOf("account") + "account".Length;
+                                    end = eventBody.IndexOf(" on ");
+                                    string itemAction_objectname = eventBody.Substring(start, end - start);
                                     itemAction_objectname = itemAction_objectname.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_objectname + "*";
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=User" + "*" + AllColumnListItems[10] + "=" + " " + "*";
                                 }
 
-                                else if (itakeIndex.Contains("enabled"))
+                                else if (eventBody.Contains("enabled"))
                                 {
 
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=enabled" + "*";
@@ -345,15 +345,14 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[9] + "=" + " " + "*" + AllColumnListItems[10] + "=" + " " + "*";
                                 }
 
-                                else if (itakeIndex.Contains("Firewall"))
+                                else if (eventBody.Contains("Firewall"))
                                 {
                                     string firewall = "";
-                                    string input = itakeIndex;
                                     // The pattern is non-greedy and matches single-quoted text.
                                     // When there are several quoted parts, only the last one is
                                     // kept.
                                     Regex regex = new Regex(@"\'.*?\'");
-                                    MatchCollection m = regex.Matches(input);
+                                    MatchCollection m = regex.Matches(eventBody);
                                     foreach (var M in m)
                                     {
                                         firewall = M.ToString();
@@ -362,12 +361,12 @@ namespace Clouds
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[7] + "=" + firewall + "*";
 
 
-                                    int x22 = itakeIndex.IndexOf(" set ");
+                                    int start = eventBody.IndexOf(" set ");
                                     // The end of the setting text is the first occurrence of the
                                     // last word, which can appear earlier in the body. If it does,
                                     // Substring throws and the partial header is returned.
-                                    int x24 = itakeIndex.IndexOf(Columns_values[Columns_values.Length - 1]);
-                                    string itemAction_actionresults = itakeIndex.Substring(x22, x24 - x22);
+                                    int end = eventBody.IndexOf(Columns_values[Columns_values.Length - 1]);
+                                    string itemAction_actionresults = eventBody.Substring(start, end - start);
                                     itemAction_actionresults = itemAction_actionresults.Trim();
                                     parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemAction_actionresults + "*";
 
@@ -391,11 +390,11 @@ namespace Clouds
 
                                     if (Columns_values[0] == "Created")
                                     {
-                                        int d3 = itakeIndex.IndexOf("Created") + "Created".Length;
-                                        int d4 = itakeIndex.IndexOf(" on ");
+                                        int start = eventBody.IndexOf("Created") + "Created".Length;
+                                        int end = eventBody.IndexOf(" on ");
                                         // The text between "Created" and " on " becomes the action
                                         // result, untrimmed.
-                                        string itemActionResults = itakeIndex.Substring(d3, d4 - d3);
+                                        string itemActionResults = eventBody.Substring(start, end - start);
                                         parse_Columns_By_Seperator = parse_Columns_By_Seperator + AllColumnListItems[8] + "=" + itemActionResults + "*";
                                     }
                                     else
@@ -438,16 +437,16 @@ namespace Clouds
                     // header fields, and the fourth part keeps the rest of the line unsplit. A
                     // message with fewer than three tokens throws and returns whatever was built
                     // so far, which may be "".
-                    string[] ipeach_by_sep = message.Split(seperators, 4, StringSplitOptions.None);
-                    parse_Columns_By_Seperator = AllColumnListItems[0] + Seperator + ipeach_by_sep[0] + "*" + AllColumnListItems[1] + Seperator + ipeach_by_sep[1] + "*" + AllColumnListItems[2] + Seperator + ipeach_by_sep[2] + "*";
-                    foreach (var ipeach in ipeach_by_sep)
+                    string[] parts = message.Split(seperators, 4, StringSplitOptions.None);
+                    parse_Columns_By_Seperator = AllColumnListItems[0] + Seperator + parts[0] + "*" + AllColumnListItems[1] + Seperator + parts[1] + "*" + AllColumnListItems[2] + Seperator + parts[2] + "*";
+                    foreach (var part in parts)
                     {
                         // Any part that contains Seperator is split further, and its pieces are
                         // labelled starting from AllColumnListItems[3].
-                        if (ipeach.Contains(Seperator))
+                        if (part.Contains(Seperator))
                         {
                             int countlista = AllColumnListItems.Count;
-                            string[] col = ipeach.Split(new[] { Seperator }, StringSplitOptions.None);
+                            string[] col = part.Split(new[] { Seperator }, StringSplitOptions.None);
                             lastItem = "";
                             int countTemp = 3;
 
@@ -490,7 +489,7 @@ namespace Clouds
             return parse_Columns_By_Seperator;
         }
         /// <summary>
-        /// Fills node1..node9 (who, when, what, where, from, operation, object name, object type,
+        /// Fills nodeWho..nodeSeverity (who, when, what, where, from, operation, object name, object type,
         /// severity) from a key=value syslog line. Each configured key name is looked up as a
         /// token, and the token that follows it is used as the value. "N/A" turns a field off.
         /// </summary>
@@ -500,7 +499,7 @@ namespace Clouds
             {
                 // Every field is reset first so that values from the previous message are never
                 // carried over when a key is absent.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string msg = "";
                 string user = "";
                 if (message.Contains("msg="))
@@ -535,140 +534,140 @@ namespace Clouds
                     message = message.Replace("\"", "");
                 }
                 string[] seperators = { " ", Seperator };
-                string[] mess = message.Split(seperators, StringSplitOptions.RemoveEmptyEntries);
-                int ind;
+                string[] tokens = message.Split(seperators, StringSplitOptions.RemoveEmptyEntries);
+                int indexInWho;
                 if ((ItemInWho != "N/A") && (message.Contains(ItemInWho)))
                 {
                     // The key has to be a token of its own for this lookup. If message.Contains
-                    // matches only inside a longer token, IndexOf returns -1 and mess[0] is used
+                    // matches only inside a longer token, IndexOf returns -1 and tokens[0] is used
                     // as the value.
-                    ind = Array.IndexOf(mess, ItemInWho);
-                    node1 = mess[ind + 1];
+                    indexInWho = Array.IndexOf(tokens, ItemInWho);
+                    nodeWho = tokens[indexInWho + 1];
                     if (ItemInWho == "msg")
                     {
-                        node1 = msg;
+                        nodeWho = msg;
                     }
                     if (ItemInWho == "user")
                     {
-                        node1 = user;
+                        nodeWho = user;
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // For "datetime", the date and time are taken from tokens 1 and 3, which
                         // skips token 2.
-                        node2 = mess[1] + " " + mess[3];
+                        nodeWhen = tokens[1] + " " + tokens[3];
                     }
                     else
                     {
-                        int index2 = Array.IndexOf(mess, IteminWhen);
-                        node2 = mess[index2 + 1];
+                        int indexInWhen = Array.IndexOf(tokens, ItemInWhen);
+                        nodeWhen = tokens[indexInWhen + 1];
                     }
-                    if (mess[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
                         // A leading "<n>" priority is converted into severity text. The number
                         // between "<" and ">" must parse as an int, or the exception leaves the
                         // remaining fields empty. Severity is only set when a "when" field is
                         // configured.
-                        int index88 = mess[0].IndexOf('>', 0);
-                        string sub = mess[0].Substring(0, index88);
-                        sub = sub.Remove(0, 1);
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
+                        string priority = tokens[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
 
-                        node9 = GetSeverity(int.Parse(sub));
+                        nodeSeverity = GetSeverity(int.Parse(priority));
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int ind3 = Array.IndexOf(mess, IteminWhat);
-                        node3 = mess[ind3 + 1];
-                        if (IteminWhat == "msg")
+                        int indexInWhat = Array.IndexOf(tokens, ItemInWhat);
+                        nodeWhat = tokens[indexInWhat + 1];
+                        if (ItemInWhat == "msg")
                         {
-                            node3 = msg;
+                            nodeWhat = msg;
                         }
-                        if (IteminWhat == "user")
+                        if (ItemInWhat == "user")
                         {
-                            node3 = user;
+                            nodeWhat = user;
                         }
                     }
                     // "CompleteSysLogMessage" stores the whole original line, without trailing
                     // newlines, in place of a single token.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if ((IteminWhere != "N/A") && (message.Contains(IteminWhere)))
+                if ((ItemInWhere != "N/A") && (message.Contains(ItemInWhere)))
                 {
-                    int ind4 = Array.IndexOf(mess, IteminWhere);
-                    node4 = mess[ind4 + 1];
-                    if (IteminWhere == "msg")
+                    int indexInWhere = Array.IndexOf(tokens, ItemInWhere);
+                    nodeWhere = tokens[indexInWhere + 1];
+                    if (ItemInWhere == "msg")
                     {
-                        node4 = msg;
+                        nodeWhere = msg;
                     }
-                    if (IteminWhere == "user")
+                    if (ItemInWhere == "user")
                     {
-                        node4 = user;
+                        nodeWhere = user;
                     }
                 }
-                if ((IteminFrom != "N/A") && (message.Contains(IteminFrom)))
+                if ((ItemInFrom != "N/A") && (message.Contains(ItemInFrom)))
                 {
-                    int ind5 = Array.IndexOf(mess, IteminFrom);
-                    node5 = mess[ind5 + 1];
-                    if (IteminFrom == "msg")
+                    int indexInFrom = Array.IndexOf(tokens, ItemInFrom);
+                    nodeFrom = tokens[indexInFrom + 1];
+                    if (ItemInFrom == "msg")
                     {
-                        node5 = msg;
+                        nodeFrom = msg;
                     }
-                    if (IteminFrom == "user")
+                    if (ItemInFrom == "user")
                     {
-                        node5 = user;
+                        nodeFrom = user;
                     }
                 }
-                if ((IteminOperation != "N/A") && (message.Contains(IteminOperation)))
+                if ((ItemInOperation != "N/A") && (message.Contains(ItemInOperation)))
                 {
-                    int ind6 = Array.IndexOf(mess, IteminOperation);
-                    node6 = mess[ind6 + 1];
-                    if (IteminOperation == "msg")
+                    int indexInOperation = Array.IndexOf(tokens, ItemInOperation);
+                    nodeOperation = tokens[indexInOperation + 1];
+                    if (ItemInOperation == "msg")
                     {
-                        node6 = msg;
+                        nodeOperation = msg;
                     }
-                    if (IteminOperation == "user")
+                    if (ItemInOperation == "user")
                     {
-                        node6 = user;
+                        nodeOperation = user;
                     }
                 }
-                if ((IteminObjectName != "N/A") && (message.Contains(IteminObjectName)))
+                if ((ItemInObjectName != "N/A") && (message.Contains(ItemInObjectName)))
                 {
-                    int ind7 = Array.IndexOf(mess, IteminObjectName);
-                    node7 = mess[ind7 + 1];
-                    if (IteminObjectName == "msg")
+                    int indexInObjectName = Array.IndexOf(tokens, ItemInObjectName);
+                    nodeObjectName = tokens[indexInObjectName + 1];
+                    if (ItemInObjectName == "msg")
                     {
-                        node7 = msg;
+                        nodeObjectName = msg;
                     }
-                    if (IteminObjectName == "user")
+                    if (ItemInObjectName == "user")
                     {
-                        node7 = user;
+                        nodeObjectName = user;
                     }
                 }
-                if ((ItmeinObjectType != "N/A") && (message.Contains(ItmeinObjectType)))
+                if ((ItemInObjectType != "N/A") && (message.Contains(ItemInObjectType)))
                 {
-                    int ind8 = Array.IndexOf(mess, ItmeinObjectType);
-                    node8 = mess[ind8 + 1];
-                    if (ItmeinObjectType == "msg")
+                    int indexInObjectType = Array.IndexOf(tokens, ItemInObjectType);
+                    nodeObjectType = tokens[indexInObjectType + 1];
+                    if (ItemInObjectType == "msg")
                     {
-                        node8 = msg;
+                        nodeObjectType = msg;
                     }
-                    if (ItmeinObjectType == "user")
+                    if (ItemInObjectType == "user")
                     {
-                        node8 = user;
+                        nodeObjectType = user;
                     }
                 }
 
