@@ -5,7 +5,7 @@ namespace Clouds
     public partial class SecureTCP : ConnectorInterfaces.IConnector
     {
         /// <summary>
-        /// Fills node1 to node8 for one syslog line from a Cohesity device, and node9 with its
+        /// Fills nodeWho to nodeObjectType for one syslog line from a Cohesity device, and nodeSeverity with its
         /// severity. The Item* fields choose which key feeds each node. Any exception ends parsing
         /// silently, so nodes set before the failure keep their values and the rest stay empty.
         /// </summary>
@@ -15,15 +15,15 @@ namespace Clouds
             {
                 // Clear every node first so values from the previous message never carry over when
                 // a key is missing from this one.
-                node1 = "";
-                node2 = "";
-                node3 = "";
-                node4 = "";
-                node5 = "";
-                node6 = "";
-                node7 = "";
-                node8 = "";
-                node9 = "";
+                nodeWho = "";
+                nodeWhen = "";
+                nodeWhat = "";
+                nodeWhere = "";
+                nodeFrom = "";
+                nodeOperation = "";
+                nodeObjectName = "";
+                nodeObjectType = "";
+                nodeSeverity = "";
 
                 string jsonobjects = "";
                 string descobjects = "";
@@ -53,13 +53,13 @@ namespace Clouds
                         int pos1 = words[0].IndexOf('>', 0);
                         string a = words[0].Substring(0, pos1);
                         a = a.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(a));
+                        nodeSeverity = GetSeverity(int.Parse(a));
                         words[0] = words[0].Substring(pos1 + 1);
                     }
                     else
                     {
                         // A line with no priority prefix gets "Medium" as its default severity.
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                     
                     string rfc5545Check = words[0] + " " + words[1];
@@ -183,31 +183,31 @@ namespace Clouds
                     {
                         int griffith = Array.IndexOf(substrings, ItemInWho);
                         if (griffith != -1 && griffith + 2 < substrings.Length)
-                            node1 = substrings[griffith + 2];
+                            nodeWho = substrings[griffith + 2];
                         
                     }
                     // These fixed names replace any token lookup. Because they are checked after
                     // it, they take priority over it.
                     if(ItemInWho =="processname")
                     {
-                        node1 = audittype;
+                        nodeWho = audittype;
                     }
                     if (ItemInWho == "Description")
                     {
-                        node1 = descobjects;
+                        nodeWho = descobjects;
                     }
 
                     if (ItemInWho == "ClusterInfo")
                     {
-                        node1 = clusterobjects;
+                        nodeWho = clusterobjects;
                     }
                     if (ItemInWho == "hostname")
                     {
-                        node1 = hostname;
+                        nodeWho = hostname;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
                 if (IteminWhen != "N/A")
@@ -216,24 +216,24 @@ namespace Clouds
                     // key is found as a token or when the RFC header parsed.
                     if (IteminWhen == "Timestamp")
                     {
-                        node2 = substrings[0];                        
+                        nodeWhen = substrings[0];                        
                     }
                     if (message.Contains(IteminWhen))
                     {
                         int griffith2 = Array.IndexOf(substrings, IteminWhen);
                         if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
-                            node2 = substrings[griffith2 + 2];                       
+                            nodeWhen = substrings[griffith2 + 2];                       
                     }
                     // When the header parsed, its rebuilt time always replaces whatever value was
                     // found in the body.
                     if (Isrfc5424) // Set time to rfc5424
                     {
-                        node2 = rfc5545time;
+                        nodeWhen = rfc5545time;
                     }
 
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // This repeats the severity step for messages whose header did not parse, when
                     // the header step set none. It only applies when IteminWhen is configured.
@@ -248,12 +248,12 @@ namespace Clouds
                             int pos1 = words[0].IndexOf('>', 0);
                             string a1 = words[0].Substring(0, pos1);
                             a1 = a1.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(a1));
+                            nodeSeverity = GetSeverity(int.Parse(a1));
                             words[0] = words[0].Substring(pos1 + 1);
                         }
-                        else if (node9 == "")
+                        else if (nodeSeverity == "")
                         {
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     Isrfc5424 = false;
@@ -265,10 +265,10 @@ namespace Clouds
                     {
                         int griffith3 = Array.IndexOf(substrings, IteminWhat);
                         if (griffith3 != -1 && griffith3 + 2 < substrings.Length)
-                            node3 = substrings[griffith3 + 2];
-                        if (node3.Contains("\""))
+                            nodeWhat = substrings[griffith3 + 2];
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
 
@@ -276,19 +276,19 @@ namespace Clouds
 
                     if (IteminWhat == "processname")
                     {
-                        node3 = audittype;
+                        nodeWhat = audittype;
                     }
                     if (IteminWhat == "Description")
                     {
-                        node3 = descobjects;
+                        nodeWhat = descobjects;
                     }
                     if (IteminWhat == "ClusterInfo")
                     {
-                        node3 = clusterobjects;
+                        nodeWhat = clusterobjects;
                     }
                     if (IteminWhat == "hostname")
                     {
-                        node3 = hostname;
+                        nodeWhat = hostname;
                     }
                     // This uses Contains rather than equality, so any name that includes this text
                     // selects the raw message. Only trailing CR and LF characters are removed from
@@ -297,8 +297,8 @@ namespace Clouds
                     {
                         // Message is the unmodified input, which still has its quotes, unlike
                         // message.
-                        node3 = Message;                        
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());                       
+                        nodeWhat = Message;                        
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());                       
                     }  
                 }
 
@@ -308,29 +308,29 @@ namespace Clouds
                     {
                         int griffith4 = Array.IndexOf(substrings, IteminWhere);
                         if (griffith4 != -1 && griffith4 + 2 < substrings.Length)
-                            node4 = substrings[griffith4 + 2];                       
+                            nodeWhere = substrings[griffith4 + 2];                       
                     }
                     if (IteminWhere == "processname")
                     {
-                        node4 = audittype;
+                        nodeWhere = audittype;
                     }
                     if(IteminWhere == "Description")
                     {
-                        node4 = descobjects;
+                        nodeWhere = descobjects;
                     }
 
                     if (IteminWhere == "ClusterInfo")
                     {
-                        node4 = clusterobjects;
+                        nodeWhere = clusterobjects;
                     }
                     if (IteminWhere == "hostname")
                     {
-                        node4 = hostname;
+                        nodeWhere = hostname;
                     }
 
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
 
                 }
@@ -340,28 +340,28 @@ namespace Clouds
                     {
                         int griffith6 = Array.IndexOf(substrings, IteminFrom);
                         if (griffith6 != -1 && griffith6 + 2 < substrings.Length)
-                            node5 = substrings[griffith6 + 2];
+                            nodeFrom = substrings[griffith6 + 2];
                     }
                     if (IteminFrom == "processname")
                     {
-                        node5 = audittype;
+                        nodeFrom = audittype;
                     }
                     if (IteminFrom == "Description")
                     {
-                        node5 = descobjects;
+                        nodeFrom = descobjects;
                     }
 
                     if (IteminFrom == "ClusterInfo")
                     {
-                        node5 = clusterobjects;
+                        nodeFrom = clusterobjects;
                     }
                     if (IteminFrom == "hostname")
                     {
-                        node5 = hostname;
+                        nodeFrom = hostname;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
                 if (IteminOperation != "N/A")
@@ -370,28 +370,28 @@ namespace Clouds
                     {
                         int griffith7 = Array.IndexOf(substrings, IteminOperation);
                         if (griffith7 != -1 && griffith7 + 2 < substrings.Length)
-                            node6 = substrings[griffith7 + 2];
+                            nodeOperation = substrings[griffith7 + 2];
                     }
                     if (IteminOperation == "processname")
                     {
-                        node6 = audittype;
+                        nodeOperation = audittype;
                     }
                     if (IteminOperation == "Description")
                     {
-                        node6 = descobjects;
+                        nodeOperation = descobjects;
                     }
 
                     if (IteminOperation == "ClusterInfo")
                     {
-                        node6 = clusterobjects;
+                        nodeOperation = clusterobjects;
                     }
                     if (IteminOperation == "hostname")
                     {
-                        node6 = hostname;
+                        nodeOperation = hostname;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
                 if (IteminObjectName != "N/A")
@@ -400,28 +400,28 @@ namespace Clouds
                     {
                         int griffith8 = Array.IndexOf(substrings, IteminObjectName);
                         if (griffith8 != -1 && griffith8 + 2 < substrings.Length)
-                            node7 = substrings[griffith8 + 2];
+                            nodeObjectName = substrings[griffith8 + 2];
                     }
                     if (IteminObjectName == "processname")
                     {
-                        node7 = audittype;
+                        nodeObjectName = audittype;
                     }
                     if (IteminObjectName == "Description")
                     {
-                        node7 = descobjects;
+                        nodeObjectName = descobjects;
                     }
 
                     if (IteminObjectName == "ClusterInfo")
                     {
-                        node7 = clusterobjects;
+                        nodeObjectName = clusterobjects;
                     }
                     if (IteminObjectName == "hostname")
                     {
-                        node7 = hostname;
+                        nodeObjectName = hostname;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
                 if (ItmeinObjectType != "N/A")
@@ -430,28 +430,28 @@ namespace Clouds
                     {
                         int griffith9 = Array.IndexOf(substrings, ItmeinObjectType);
                         if (griffith9 != -1 && griffith9 + 2 < substrings.Length)
-                            node8 = substrings[griffith9 + 2];
+                            nodeObjectType = substrings[griffith9 + 2];
                     }
                     if (ItmeinObjectType == "processname")
                     {
-                        node8 = audittype;
+                        nodeObjectType = audittype;
                     }
                     if (ItmeinObjectType == "Description")
                     {
-                        node8 = descobjects;
+                        nodeObjectType = descobjects;
                     }
 
                     if (ItmeinObjectType == "ClusterInfo")
                     {
-                        node8 = clusterobjects;
+                        nodeObjectType = clusterobjects;
                     }
                     if (ItmeinObjectType == "hostname")
                     {
-                        node8 = hostname;
+                        nodeObjectType = hostname;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
 
@@ -470,15 +470,15 @@ namespace Clouds
         {
             try
             {
-                node1 = "";
-                node2 = "";
-                node3 = "";
-                node4 = "";
-                node5 = "";
-                node6 = "";
-                node7 = "";
-                node8 = "";
-                node9 = "";
+                nodeWho = "";
+                nodeWhen = "";
+                nodeWhat = "";
+                nodeWhere = "";
+                nodeFrom = "";
+                nodeOperation = "";
+                nodeObjectName = "";
+                nodeObjectType = "";
+                nodeSeverity = "";
 
                 string jsonobjects="";
                 bool Isrfc5424 = false;
@@ -497,12 +497,12 @@ namespace Clouds
                         int pos1 = words[0].IndexOf('>', 0);
                         string a = words[0].Substring(0, pos1);
                         a = a.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(a));
+                        nodeSeverity = GetSeverity(int.Parse(a));
                         words[0] = words[0].Substring(pos1 + 1);
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
 
                     string rfc5545Check = words[0] + " " + words[1];
@@ -571,24 +571,24 @@ namespace Clouds
                         int pos1 = substrings[griffith].IndexOf(ItemInWho, 0);
                         string temp = substrings[griffith].Substring(pos1 + ItemInWho.Length);
                         temp = temp.Trim();
-                        node1 = temp;
+                        nodeWho = temp;
                     }
                     // The bracketed lookup above is skipped for "hostname", which takes the header's
                     // host.
                     if (ItemInWho == "hostname")
                     {
-                        node1 = hostname;
+                        nodeWho = hostname;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
                 if (IteminWhen != "N/A")
                 {
                     if (IteminWhen == "Timestamp")
                     {
-                        node2 = substrings[0];
+                        nodeWhen = substrings[0];
                     }
                     // Unlike the other fields here, When is looked up as a whole token two places
                     // after its key, using the same rule as the Cohesity parser.
@@ -596,17 +596,17 @@ namespace Clouds
                     {
                         int griffith2 = Array.IndexOf(substrings, IteminWhen);
                         if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
-                            node2 = substrings[griffith2 + 2];
+                            nodeWhen = substrings[griffith2 + 2];
                     }
                     // A parsed header time always overrides the value found in the body.
                     if (Isrfc5424) // Set time to rfc5424
                     {
-                        node2 = rfc5545time;
+                        nodeWhen = rfc5545time;
                     }
 
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // Severity is recomputed only for headers that did not parse, when the header
                     // step set none, and only when IteminWhen is configured.
@@ -621,12 +621,12 @@ namespace Clouds
                             int pos1 = words[0].IndexOf('>', 0);
                             string a1 = words[0].Substring(0, pos1);
                             a1 = a1.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(a1));
+                            nodeSeverity = GetSeverity(int.Parse(a1));
                             words[0] = words[0].Substring(pos1 + 1);
                         }
-                        else if (node9 == "")
+                        else if (nodeSeverity == "")
                         {
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     Isrfc5424 = false;
@@ -646,10 +646,10 @@ namespace Clouds
                         int pos1 = substrings[griffith3].IndexOf(IteminWhat, 0);
                         string temp = substrings[griffith3].Substring(pos1 + IteminWhat.Length);
                         temp = temp.Trim();
-                        node3 = temp;
-                        if (node3.Contains("\""))
+                        nodeWhat = temp;
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
 
@@ -657,14 +657,14 @@ namespace Clouds
 
                     if (IteminWhat == "hostname")
                     {
-                        node3 = hostname;
+                        nodeWhat = hostname;
                     }
                     // Contains selects the raw, quote-preserving message for any name that
                     // includes this text. Trailing newline characters are trimmed.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -682,16 +682,16 @@ namespace Clouds
                         int pos1 = substrings[griffith4].IndexOf(IteminWhere, 0);
                         string temp = substrings[griffith4].Substring(pos1 + IteminWhere.Length);
                         temp = temp.Trim();
-                        node4 = temp;
+                        nodeWhere = temp;
                     }
                     if (IteminWhere == "hostname")
                     {
-                        node4 = hostname;
+                        nodeWhere = hostname;
                     }
 
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
 
                 }
@@ -710,15 +710,15 @@ namespace Clouds
                         int pos1 = substrings[griffith6].IndexOf(IteminFrom, 0);
                         string temp = substrings[griffith6].Substring(pos1 + IteminFrom.Length);
                         temp = temp.Trim();
-                        node5 = temp;
+                        nodeFrom = temp;
                     }
                     if (IteminFrom == "hostname")
                     {
-                        node5 = hostname;
+                        nodeFrom = hostname;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
                 if (IteminOperation != "N/A")
@@ -734,15 +734,15 @@ namespace Clouds
                         int pos1 = substrings[griffith7].IndexOf(IteminOperation, 0);
                         string temp = substrings[griffith7].Substring(pos1 + IteminOperation.Length);
                         temp = temp.Trim();
-                        node6 = temp;
+                        nodeOperation = temp;
                     }
                     if (IteminOperation == "hostname")
                     {
-                        node6 = hostname;
+                        nodeOperation = hostname;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
                 if (IteminObjectName != "N/A")
@@ -758,15 +758,15 @@ namespace Clouds
                         int pos1 = substrings[griffith8].IndexOf(IteminObjectName, 0);
                         string temp = substrings[griffith8].Substring(pos1 + IteminObjectName.Length);
                         temp = temp.Trim();
-                        node7 = temp;
+                        nodeObjectName = temp;
                     }
                     if (IteminObjectName == "hostname")
                     {
-                        node7 = hostname;
+                        nodeObjectName = hostname;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
                 if (ItmeinObjectType != "N/A")
@@ -782,15 +782,15 @@ namespace Clouds
                         int pos1 = substrings[griffith9].IndexOf(ItmeinObjectType, 0);
                         string temp = substrings[griffith9].Substring(pos1 + ItmeinObjectType.Length);
                         temp = temp.Trim();
-                        node8 = temp;
+                        nodeObjectType = temp;
                     }
                     if (ItmeinObjectType == "hostname")
                     {
-                        node8 = hostname;
+                        nodeObjectType = hostname;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
 

@@ -705,7 +705,7 @@ namespace Clouds
             return FormattedMessage;
         }
         /// <summary>
-        /// Results go into the fields node1 to node9 rather than a return value: who, when, what,
+        /// Results go into the fields nodeWho to nodeSeverity rather than a return value: who, when, what,
         /// where, from, operation, object name, object type and severity. Any exception is
         /// swallowed and leaves the nodes filled up to that point.
         /// </summary>
@@ -715,7 +715,7 @@ namespace Clouds
             {
                
                 // All nodes are reset first so values from the previous message never carry over.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 var msg_str = "";
                 var user_str = "";
                 if (message.Contains("msg="))
@@ -767,18 +767,18 @@ namespace Clouds
                 {
                     int i1 = Array.IndexOf(substrings, ItemInWho);
                     if (i1 != -1)
-                        node1 = substrings[i1 + 1];
+                        nodeWho = substrings[i1 + 1];
                     if (ItemInWho == "msg")
                     {
-                        node1 = msg_str;
+                        nodeWho = msg_str;
                     }
 
                     if (ItemInWho == "user")
                     {
-                        node1 = user_str;
+                        nodeWho = user_str;
                     }
                 }
-                // The severity in node9 is filled only when a "when" key is configured. Otherwise
+                // The severity in nodeSeverity is filled only when a "when" key is configured. Otherwise
                 // it stays empty.
                 if(IteminWhen != "N/A")
                 {
@@ -786,13 +786,13 @@ namespace Clouds
                     {
                         // "datetime" joins tokens 1 and 3 with a space instead of looking up a
                         // key.
-                        node2 = substrings[1] + " " + substrings[3];
+                        nodeWhen = substrings[1] + " " + substrings[3];
                     }
                     else
                     {
                         int i2 = Array.IndexOf(substrings, IteminWhen);
                         if (i2 != -1)
-                            node2 = substrings[i2 + 1];
+                            nodeWhen = substrings[i2 + 1];
                     }
                     // A leading "<n>" priority is parsed into a number for GetSeverity. For
                     // example, "<189>date=..." passes 189. int.Parse throws on a non-numeric
@@ -803,12 +803,12 @@ namespace Clouds
                         string result = substrings[0].Substring(0, endIndex);
                         result=result.Remove(0, 1);
                         int level = int.Parse(result);
-                        node9 = GetSeverity(level);
+                        nodeSeverity = GetSeverity(level);
                         
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                 }
                 if (IteminWhat != "N/A")
@@ -817,92 +817,92 @@ namespace Clouds
                     {
                         int i3 = Array.IndexOf(substrings, IteminWhat);
                         if (i3 != -1)
-                            node3 = substrings[i3 + 1];
+                            nodeWhat = substrings[i3 + 1];
                         if (IteminWhat == "msg")
                         {
-                            node3 = msg_str;
+                            nodeWhat = msg_str;
                         }
                         if (IteminWhat == "user")
                         {
-                            node3 = user_str;
+                            nodeWhat = user_str;
                         }
                     }
                     // "CompleteSysLogMessage" overrides any token lookup with the untouched second
                     // argument, trimmed of trailing CR/LF.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (IteminWhere != "N/A" && message.Contains(IteminWhere))
                 {
                     int i4 = Array.IndexOf(substrings, IteminWhere);
                     if (i4 != -1)
-                        node4 = substrings[i4 + 1];
+                        nodeWhere = substrings[i4 + 1];
                     if (IteminWhere == "msg")
                     {
-                        node4 = msg_str;
+                        nodeWhere = msg_str;
                     }
                     if (IteminWhere == "user")
                     {
-                        node4 = user_str;
+                        nodeWhere = user_str;
                     }
                 }
                 if (IteminFrom != "N/A" && message.Contains(IteminFrom))
                 {
                     int i5 = Array.IndexOf(substrings, IteminFrom);
                     if (i5 != -1)
-                        node5 = substrings[i5 + 1];
+                        nodeFrom = substrings[i5 + 1];
                     if (IteminFrom == "msg")
                     {
-                        node5 = msg_str;
+                        nodeFrom = msg_str;
                     }
                     if (IteminFrom == "user")
                     {
-                        node5 = user_str;
+                        nodeFrom = user_str;
                     }
                 }
                 if (IteminOperation != "N/A" && message.Contains(IteminOperation))
                 {
                     int i6 = Array.IndexOf(substrings, IteminOperation);
                     if (i6 != -1)
-                        node6 = substrings[i6 + 1];
+                        nodeOperation = substrings[i6 + 1];
                     if (IteminOperation == "msg")
                     {
-                        node6 = msg_str;
+                        nodeOperation = msg_str;
                     }
                     if (IteminOperation == "user")
                     {
-                        node6 = user_str;
+                        nodeOperation = user_str;
                     }
                 }
                 if (IteminObjectName != "N/A" && message.Contains(IteminObjectName))
                 {
                     int i7 = Array.IndexOf(substrings, IteminObjectName);
                     if (i7 != -1)
-                        node7 = substrings[i7 + 1];
+                        nodeObjectName = substrings[i7 + 1];
                     if (IteminObjectName == "msg")
                     {
-                        node7 = msg_str;
+                        nodeObjectName = msg_str;
                     }
                     if (IteminObjectName == "user")
                     {
-                        node7 = user_str;
+                        nodeObjectName = user_str;
                     }
                 }
                 if (ItmeinObjectType != "N/A" && message.Contains(ItmeinObjectType))
                 {
                     int i8 = Array.IndexOf(substrings, ItmeinObjectType);
                     if (i8 != -1)
-                        node8 = substrings[i8 + 1];
+                        nodeObjectType = substrings[i8 + 1];
                     if (ItmeinObjectType == "msg")
                     {
-                        node8 = msg_str;
+                        nodeObjectType = msg_str;
                     }
                     if (ItmeinObjectType == "user")
                     {
-                        node8 = user_str;
+                        nodeObjectType = user_str;
                     }
                 }
             }

@@ -585,9 +585,9 @@ namespace Clouds
                                             ParseJsonOutPutMessage(item, item);
                                         }
 
-                                        // The node1 to node9 fields filled by the parser call above
+                                        // The nodeWho to nodeSeverity fields filled by the parser call above
                                         // are put together into the JSON text that gets written.
-                                        strsplunk = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                        strsplunk = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                         jsonR.Load(strsplunk);
                                         jsonR.EmitCompact = false;
@@ -643,7 +643,7 @@ namespace Clouds
 
                                                 ParseJsonOutPutMessage(output, item);
 
-                                                strsplunk = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                                strsplunk = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                                 jsonR.Load(strsplunk);
                                                 jsonR.EmitCompact = false;

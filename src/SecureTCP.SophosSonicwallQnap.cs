@@ -11,7 +11,7 @@ namespace Clouds
     {
         /// <summary>
         /// Maps the configured who, when, what, where, from, operation, object name and object type
-        /// items onto node1 to node8, with severity in node9. message is the text that gets parsed.
+        /// items onto nodeWho to nodeObjectType, with severity in nodeSeverity. message is the text that gets parsed.
         /// Message is emitted whole only when what is "CompleteSysLogMessage". Any exception ends
         /// parsing silently, and fields not yet reached stay empty.
         /// </summary>
@@ -22,7 +22,7 @@ namespace Clouds
                 // All nine output fields are cleared first, so an exception part-way through
                 // leaves every field not yet reached as an empty string rather than a value from
                 // the previous message.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string Msg = "", User = "", TypeOfLog = "";
 
                 if (message.Contains("msg="))
@@ -85,23 +85,23 @@ namespace Clouds
                         // is -1 and node[0] is read instead. For "msg", "user" and "log_type" the
                         // pre-extracted quoted values below replace whatever was read.
                         int indexInWho = Array.IndexOf(node, ItemInWho);
-                        node1 = node[indexInWho + 1];
+                        nodeWho = node[indexInWho + 1];
                         if (ItemInWho == "msg")
                         {
-                            node1 = Msg;
+                            nodeWho = Msg;
                         }
                         if (ItemInWho == "user")
                         {
-                            node1 = User;
+                            nodeWho = User;
                         }
                         if (ItemInWho == "log_type")
                         {
-                            node1 = TypeOfLog;
+                            nodeWho = TypeOfLog;
                         }
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
@@ -114,14 +114,14 @@ namespace Clouds
                         // The timestamp is taken from fixed token positions 3 and 5. A message
                         // with fewer than six tokens throws here, and the catch leaves who filled
                         // but when and later fields empty.
-                        node2 = node[3] + " " + node[5];
+                        nodeWhen = node[3] + " " + node[5];
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // The syslog PRI prefix, such as "<134>", is glued to the first token.
-                    // Severity is set only inside the when block, so when is "N/A" node9 stays
+                    // Severity is set only inside the when block, so when is "N/A" nodeSeverity stays
                     // empty.
                     if (node[0].Contains("<"))
                     {
@@ -131,7 +131,7 @@ namespace Clouds
                         // non-numeric PRI, and the outer catch ends the method.
                         string PRI = node[0].Substring(0, index);
                         PRI = PRI.Remove(0, 1);
-                        node9 = GetSeverity(Int32.Parse(PRI));
+                        nodeSeverity = GetSeverity(Int32.Parse(PRI));
                         // The prefix is stripped only after the who lookup has already run, so a
                         // who fallback to node[0] still carries "<134>".
                         node[0] = node[0].Substring(index + 1);
@@ -139,7 +139,7 @@ namespace Clouds
                     else
                     {
                         // With no PRI prefix, severity defaults to "Medium".
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                 }
 
@@ -149,22 +149,22 @@ namespace Clouds
                     if (message.Contains(IteminWhat))
                     {
                         int indexInWhat = Array.IndexOf(node, IteminWhat);
-                        node3 = node[indexInWhat + 1];
+                        nodeWhat = node[indexInWhat + 1];
                         if (IteminWhat == "msg")
                         {
-                            node3 = Msg;
+                            nodeWhat = Msg;
                         }
                         if (IteminWhat == "user")
                         {
-                            node3 = User;
+                            nodeWhat = User;
                         }
                         if (IteminWhat == "log_type")
                         {
-                            node3 = TypeOfLog;
+                            nodeWhat = TypeOfLog;
                         }
-                        if (node3.Contains("\""))
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     // "CompleteSysLogMessage" uses the second parameter, Message, rather than the
@@ -172,10 +172,10 @@ namespace Clouds
                     // characters are trimmed off.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
+                        nodeWhat = Message;
                         // TrimEnd with NewLine characters removes any trailing run of '\r' and
                         // '\n', in any order.
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -185,22 +185,22 @@ namespace Clouds
                     if (message.Contains(IteminWhere))
                     {
                         int indexInWhere = Array.IndexOf(node, IteminWhere);
-                        node4 = node[indexInWhere + 1];
+                        nodeWhere = node[indexInWhere + 1];
                         if (IteminWhere == "msg")
                         {
-                            node4 = Msg;
+                            nodeWhere = Msg;
                         }
                         if (IteminWhere == "user")
                         {
-                            node4 = User;
+                            nodeWhere = User;
                         }
                         if (IteminWhere == "log_type")
                         {
-                            node4 = TypeOfLog;
+                            nodeWhere = TypeOfLog;
                         }
-                        if (node4.Contains("\""))
+                        if (nodeWhere.Contains("\""))
                         {
-                            node4 = node4.Replace("\"", "");
+                            nodeWhere = nodeWhere.Replace("\"", "");
                         }
                     }
                 }
@@ -211,22 +211,22 @@ namespace Clouds
                     if (message.Contains(IteminFrom))
                     {
                         int indexInFrom = Array.IndexOf(node, IteminFrom);
-                        node5 = node[indexInFrom + 1];
+                        nodeFrom = node[indexInFrom + 1];
                         if (IteminFrom == "msg")
                         {
-                            node5 = Msg;
+                            nodeFrom = Msg;
                         }
                         if (IteminFrom == "user")
                         {
-                            node5 = User;
+                            nodeFrom = User;
                         }
                         if (IteminFrom == "log_type")
                         {
-                            node5 = TypeOfLog;
+                            nodeFrom = TypeOfLog;
                         }
-                        if (node5.Contains("\""))
+                        if (nodeFrom.Contains("\""))
                         {
-                            node5 = node5.Replace("\"", "");
+                            nodeFrom = nodeFrom.Replace("\"", "");
                         }
                     }
                 }
@@ -237,22 +237,22 @@ namespace Clouds
                     if (message.Contains(IteminOperation))
                     {
                         int indexInOperation = Array.IndexOf(node, IteminOperation);
-                        node6 = node[indexInOperation + 1];
+                        nodeOperation = node[indexInOperation + 1];
                         if (IteminOperation == "msg")
                         {
-                            node6 = Msg;
+                            nodeOperation = Msg;
                         }
                         if (IteminOperation == "user")
                         {
-                            node6 = User;
+                            nodeOperation = User;
                         }
                         if (IteminOperation == "log_type")
                         {
-                            node6 = TypeOfLog;
+                            nodeOperation = TypeOfLog;
                         }
-                        if (node6.Contains("\""))
+                        if (nodeOperation.Contains("\""))
                         {
-                            node6 = node6.Replace("\"", "");
+                            nodeOperation = nodeOperation.Replace("\"", "");
                         }
                     }
                 }
@@ -263,22 +263,22 @@ namespace Clouds
                     if (message.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(node, IteminObjectName);
-                        node7 = node[index + 1];
+                        nodeObjectName = node[index + 1];
                         if (IteminObjectName == "msg")
                         {
-                            node7 = Msg;
+                            nodeObjectName = Msg;
                         }
                         if (IteminObjectName == "user")
                         {
-                            node7 = User;
+                            nodeObjectName = User;
                         }
                         if (IteminObjectName == "log_type")
                         {
-                            node7 = TypeOfLog;
+                            nodeObjectName = TypeOfLog;
                         }
-                        if (node7.Contains("\""))
+                        if (nodeObjectName.Contains("\""))
                         {
-                            node7 = node7.Replace("\"", "");
+                            nodeObjectName = nodeObjectName.Replace("\"", "");
                         }
                     }
                 }
@@ -289,22 +289,22 @@ namespace Clouds
                     if (message.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(node, ItmeinObjectType);
-                        node8 = node[index + 1];
+                        nodeObjectType = node[index + 1];
                         if (ItmeinObjectType == "msg")
                         {
-                            node8 = Msg;
+                            nodeObjectType = Msg;
                         }
                         if (ItmeinObjectType == "user")
                         {
-                            node8 = User;
+                            nodeObjectType = User;
                         }
                         if (ItmeinObjectType == "log_type")
                         {
-                            node8 = TypeOfLog;
+                            nodeObjectType = TypeOfLog;
                         }
-                        if (node8.Contains("\""))
+                        if (nodeObjectType.Contains("\""))
                         {
-                            node8 = node8.Replace("\"", "");
+                            nodeObjectType = nodeObjectType.Replace("\"", "");
                         }
                     }
                 }
@@ -324,7 +324,7 @@ namespace Clouds
         {
             try
             {
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string Msg = "", Note = "";
 
                 if (message.Contains("msg="))
@@ -364,19 +364,19 @@ namespace Clouds
                         // A mapped name must be a whole token. Otherwise the index is -1 and
                         // node[0] is read, unless "msg" or "note" overrides it.
                         int indexInWho = Array.IndexOf(node, ItemInWho);
-                        node1 = node[indexInWho + 1];
+                        nodeWho = node[indexInWho + 1];
                         if (ItemInWho == "msg")
                         {
-                            node1 = Msg;
+                            nodeWho = Msg;
                         }
                         if (ItemInWho == "note")
                         {
-                            node1 = Note;
+                            nodeWho = Note;
                         }
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
@@ -407,18 +407,18 @@ namespace Clouds
                         {
                             // The unstripped tokens are stored here. Their quotes are removed just
                             // below.
-                            node2 = node[5] + " " + node[6];
+                            nodeWhen = node[5] + " " + node[6];
                         }
                         // This check runs after the 5+6 check without an else. When both pairs
-                        // parse, the 6+7 pair wins. When neither parses, node2 stays empty.
+                        // parse, the 6+7 pair wins. When neither parses, nodeWhen stays empty.
                         if (DateTime.TryParse(testParseDate6, out parseDateTime))
                         {
-                            node2 = node[6] + " " + node[7];
+                            nodeWhen = node[6] + " " + node[7];
                         }
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     if (node[0].Contains("<"))
                     {
@@ -428,13 +428,13 @@ namespace Clouds
                         int index = node[0].IndexOf('>', 0);
                         string PRI = node[0].Substring(0, index);
                         PRI = PRI.Remove(0, 1);
-                        node9 = GetSeverity(Int32.Parse(PRI));
+                        nodeSeverity = GetSeverity(Int32.Parse(PRI));
                         node[0] = node[0].Substring(index + 1);
                     }
                     else
                     {
                         // Without a PRI prefix, severity defaults to "Medium".
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
 
                 }
@@ -445,26 +445,26 @@ namespace Clouds
                     if (message.Contains(IteminWhat))
                     {
                         int indexInWhat = Array.IndexOf(node, IteminWhat);
-                        node3 = node[indexInWhat + 1];
+                        nodeWhat = node[indexInWhat + 1];
                         if (IteminWhat == "msg")
                         {
-                            node3 = Msg;
+                            nodeWhat = Msg;
                         }
                         if (IteminWhat == "note")
                         {
-                            node3 = Note;
+                            nodeWhat = Note;
                         }
-                        if (node3.Contains("\""))
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     // Any value found above is replaced by the whole raw Message, with trailing
                     // newline characters trimmed.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -474,18 +474,18 @@ namespace Clouds
                     if (message.Contains(IteminWhere))
                     {
                         int indexInWhere = Array.IndexOf(node, IteminWhere);
-                        node4 = node[indexInWhere + 1];
+                        nodeWhere = node[indexInWhere + 1];
                         if (IteminWhere == "msg")
                         {
-                            node4 = Msg;
+                            nodeWhere = Msg;
                         }
                         if (IteminWhere == "note")
                         {
-                            node4 = Note;
+                            nodeWhere = Note;
                         }
-                        if (node4.Contains("\""))
+                        if (nodeWhere.Contains("\""))
                         {
-                            node4 = node4.Replace("\"", "");
+                            nodeWhere = nodeWhere.Replace("\"", "");
                         }
                     }
                 }
@@ -496,18 +496,18 @@ namespace Clouds
                     if (message.Contains(IteminFrom))
                     {
                         int indexInFrom = Array.IndexOf(node, IteminFrom);
-                        node5 = node[indexInFrom + 1];
+                        nodeFrom = node[indexInFrom + 1];
                         if (IteminFrom == "msg")
                         {
-                            node5 = Msg;
+                            nodeFrom = Msg;
                         }
                         if (IteminFrom == "note")
                         {
-                            node5 = Note;
+                            nodeFrom = Note;
                         }
-                        if (node5.Contains("\""))
+                        if (nodeFrom.Contains("\""))
                         {
-                            node5 = node5.Replace("\"", "");
+                            nodeFrom = nodeFrom.Replace("\"", "");
                         }
                     }
                 }
@@ -518,18 +518,18 @@ namespace Clouds
                     if (message.Contains(IteminOperation))
                     {
                         int indexInOperation = Array.IndexOf(node, IteminOperation);
-                        node6 = node[indexInOperation + 1];
+                        nodeOperation = node[indexInOperation + 1];
                         if (IteminOperation == "msg")
                         {
-                            node6 = Msg;
+                            nodeOperation = Msg;
                         }
                         if (IteminOperation == "note")
                         {
-                            node6 = Note;
+                            nodeOperation = Note;
                         }
-                        if (node6.Contains("\""))
+                        if (nodeOperation.Contains("\""))
                         {
-                            node6 = node6.Replace("\"", "");
+                            nodeOperation = nodeOperation.Replace("\"", "");
                         }
                     }
                 }
@@ -540,18 +540,18 @@ namespace Clouds
                     if (message.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(node, IteminObjectName);
-                        node7 = node[index + 1];
+                        nodeObjectName = node[index + 1];
                         if (IteminObjectName == "msg")
                         {
-                            node7 = Msg;
+                            nodeObjectName = Msg;
                         }
                         if (IteminObjectName == "note")
                         {
-                            node7 = Note;
+                            nodeObjectName = Note;
                         }
-                        if (node7.Contains("\""))
+                        if (nodeObjectName.Contains("\""))
                         {
-                            node7 = node7.Replace("\"", "");
+                            nodeObjectName = nodeObjectName.Replace("\"", "");
                         }
                     }
                 }
@@ -562,18 +562,18 @@ namespace Clouds
                     if (message.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(node, ItmeinObjectType);
-                        node8 = node[index + 1];
+                        nodeObjectType = node[index + 1];
                         if (ItmeinObjectType == "msg")
                         {
-                            node8 = Msg;
+                            nodeObjectType = Msg;
                         }
                         if (ItmeinObjectType == "note")
                         {
-                            node8 = Note;
+                            nodeObjectType = Note;
                         }
-                        if (node8.Contains("\""))
+                        if (nodeObjectType.Contains("\""))
                         {
-                            node8 = node8.Replace("\"", "");
+                            nodeObjectType = nodeObjectType.Replace("\"", "");
                         }
                     }
                 }
@@ -594,7 +594,7 @@ namespace Clouds
         {
             try
             {
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string Users = "", SourceIP = "", ComputerName = "", ConnectionType = "", AccessedResources = "", Action = "", Application = "", Category = "", Content = "", hostname ="";
                 bool datetime = false;
                 string todaysTime="";
@@ -617,14 +617,14 @@ namespace Clouds
                         int index = node[0].IndexOf('>', 0);
                         string PRI = node[0].Substring(0, index);
                         PRI = PRI.Remove(0, 1);
-                        // When this succeeds, node9 is already set here. The when block later
+                        // When this succeeds, nodeSeverity is already set here. The when block later
                         // recomputes severity only if the date parse failed.
-                        node9 = GetSeverity(Int32.Parse(PRI));
+                        nodeSeverity = GetSeverity(Int32.Parse(PRI));
                         node[0] = node[0].Substring(index + 1);
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
 
                     var testParseDate5 = node[0] + " " + node[1];
@@ -793,53 +793,53 @@ namespace Clouds
                     if (message.Contains(ItemInWho))
                     {
                         int indexInWho = Array.IndexOf(nod, ItemInWho);
-                        node1 = nod[indexInWho + 1];
+                        nodeWho = nod[indexInWho + 1];
                     }
                     if (ItemInWho == "Users")
                     {
-                        node1 = Users;
+                        nodeWho = Users;
                     }
                     if (ItemInWho == "Source IP")
                     {
-                        node1 = SourceIP;
+                        nodeWho = SourceIP;
                     }
                     if (ItemInWho == "Computer name")
                     {
-                        node1 = ComputerName;
+                        nodeWho = ComputerName;
                     }
                     if (ItemInWho == "Connection type")
                     {
-                        node1 = ConnectionType;
+                        nodeWho = ConnectionType;
                     }
                     if (ItemInWho == "Accessed resources")
                     {
-                        node1 = AccessedResources;
+                        nodeWho = AccessedResources;
                     }
                     if (ItemInWho == "Action")
                     {
-                        node1 = Action;
+                        nodeWho = Action;
                     }
                     if (ItemInWho == "Application")
                     {
-                        node1 = Application;
+                        nodeWho = Application;
                     }
                     if (ItemInWho == "Category")
                     {
-                        node1 = Category;
+                        nodeWho = Category;
                     }
                     if (ItemInWho == "Content")
                     {
-                        node1 = Content;
+                        nodeWho = Content;
                     }
                     // "hostname" selects the value chosen by the date block: token 3 after a
                     // parsed date, otherwise token 1.
                     if (ItemInWho == "hostname")
                     {
-                        node1 = hostname;
+                        nodeWho = hostname;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
 
@@ -850,18 +850,18 @@ namespace Clouds
                     {
                         // nod[0] is used as the raw fallback time. When the date parsed, it is
                         // replaced just below by the rebuilt string.
-                        node2 = nod[0];
+                        nodeWhen = nod[0];
                     }
                     if(datetime)
                     {
-                        node2 = todaysTime;
+                        nodeWhen = todaysTime;
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // Only when the date parse failed is PRI handled here, from nod[0]. The
-                    // earlier block may already have set node9 before it threw.
+                    // earlier block may already have set nodeSeverity before it threw.
                     if (!datetime)
                     {
                         if (nod[0].Contains("<"))
@@ -869,18 +869,18 @@ namespace Clouds
                             int index = nod[0].IndexOf('>', 0);
                             string PRI = nod[0].Substring(0, index);
                             PRI = PRI.Remove(0, 1);
-                            node9 = GetSeverity(Int32.Parse(PRI));
-                            // node2 holds nod[0] only when when is "datetime", and is empty
+                            nodeSeverity = GetSeverity(Int32.Parse(PRI));
+                            // nodeWhen holds nod[0] only when when is "datetime", and is empty
                             // otherwise. Removing index+1 characters then drops the "<n>" prefix, so
                             // "<30>text" gives "text".
-                            if (node2 != "")
-                                node2 = node2.Remove(0, index + 1);
+                            if (nodeWhen != "")
+                                nodeWhen = nodeWhen.Remove(0, index + 1);
                             nod[0] = nod[0].Substring(index + 1);
                         }
                         else
                         {
                             // Without a PRI prefix, severity defaults to "Medium".
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     // This resets the local flag only. It has no effect after this block.
@@ -895,58 +895,58 @@ namespace Clouds
                         // Multi-word label names never equal a single token, so for them this
                         // lookup gives -1 and reads nod[0] before the label value overwrites it.
                         int indexInWhat = Array.IndexOf(nod, IteminWhat);
-                        node3 = nod[indexInWhat + 1];
+                        nodeWhat = nod[indexInWhat + 1];
                     }
                     if (IteminWhat == "Users")
                     {
-                        node3 = Users;
+                        nodeWhat = Users;
                     }
                     if (IteminWhat == "Source IP")
                     {
-                        node3 = SourceIP;
+                        nodeWhat = SourceIP;
                     }
                     if (IteminWhat == "Computer name")
                     {
-                        node3 = ComputerName;
+                        nodeWhat = ComputerName;
                     }
                     if (IteminWhat == "Connection type")
                     {
-                        node3 = ConnectionType;
+                        nodeWhat = ConnectionType;
                     }
                     if (IteminWhat == "Accessed resources")
                     {
-                        node3 = AccessedResources;
+                        nodeWhat = AccessedResources;
                     }
                     if (IteminWhat == "Action")
                     {
-                        node3 = Action;
+                        nodeWhat = Action;
                     }
                     if (IteminWhat == "Application")
                     {
-                        node3 = Application;
+                        nodeWhat = Application;
                     }
                     if (IteminWhat == "Category")
                     {
-                        node3 = Category;
+                        nodeWhat = Category;
                     }
                     if (IteminWhat == "Content")
                     {
-                        node3 = Content;
+                        nodeWhat = Content;
                     }
                     if (IteminWhat == "hostname")
                     {
-                        node3 = hostname;
+                        nodeWhat = hostname;
                     }
-                    if (node3.Contains("\""))
+                    if (nodeWhat.Contains("\""))
                     {
-                        node3 = node3.Replace("\"", "");
+                        nodeWhat = nodeWhat.Replace("\"", "");
                     }
                     // This is checked last, so the raw Message with trailing newlines trimmed
                     // takes precedence over every other what mapping.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -958,51 +958,51 @@ namespace Clouds
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
                         int indexInWhere = Array.IndexOf(nod, IteminWhere);
-                        node4 = nod[indexInWhere + 1];
+                        nodeWhere = nod[indexInWhere + 1];
                     }
                     if (IteminWhere == "Users")
                     {
-                        node4 = Users;
+                        nodeWhere = Users;
                     }
                     if (IteminWhere == "Source IP")
                     {
-                        node4 = SourceIP;
+                        nodeWhere = SourceIP;
                     }
                     if (IteminWhere == "Computer name")
                     {
-                        node4 = ComputerName;
+                        nodeWhere = ComputerName;
                     }
                     if (IteminWhere == "Connection type")
                     {
-                        node4 = ConnectionType;
+                        nodeWhere = ConnectionType;
                     }
                     if (IteminWhere == "Accessed resources")
                     {
-                        node4 = AccessedResources;
+                        nodeWhere = AccessedResources;
                     }
                     if (IteminWhere == "Action")
                     {
-                        node4 = Action;
+                        nodeWhere = Action;
                     }
                     if (IteminWhere == "Application")
                     {
-                        node4 = Application;
+                        nodeWhere = Application;
                     }
                     if (IteminWhere == "Category")
                     {
-                        node4 = Category;
+                        nodeWhere = Category;
                     }
                     if (IteminWhere == "Content")
                     {
-                        node4 = Content;
+                        nodeWhere = Content;
                     }
                     if (IteminWhere == "hostname")
                     {
-                        node4 = hostname;
+                        nodeWhere = hostname;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
 
@@ -1014,51 +1014,51 @@ namespace Clouds
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
                         int indexInFrom = Array.IndexOf(nod, IteminFrom);
-                        node5 = nod[indexInFrom + 1];
+                        nodeFrom = nod[indexInFrom + 1];
                     }
                     if (IteminFrom == "Users")
                     {
-                        node5 = Users;
+                        nodeFrom = Users;
                     }
                     if (IteminFrom == "Source IP")
                     {
-                        node5 = SourceIP;
+                        nodeFrom = SourceIP;
                     }
                     if (IteminFrom == "Computer name")
                     {
-                        node5 = ComputerName;
+                        nodeFrom = ComputerName;
                     }
                     if (IteminFrom == "Connection type")
                     {
-                        node5 = ConnectionType;
+                        nodeFrom = ConnectionType;
                     }
                     if (IteminFrom == "Accessed resources")
                     {
-                        node5 = AccessedResources;
+                        nodeFrom = AccessedResources;
                     }
                     if (IteminFrom == "Action")
                     {
-                        node5 = Action;
+                        nodeFrom = Action;
                     }
                     if (IteminFrom == "Application")
                     {
-                        node5 = Application;
+                        nodeFrom = Application;
                     }
                     if (IteminFrom == "Category")
                     {
-                        node5 = Category;
+                        nodeFrom = Category;
                     }
                     if (IteminFrom == "Content")
                     {
-                        node5 = Content;
+                        nodeFrom = Content;
                     }
                     if (IteminFrom == "hostname")
                     {
-                        node5 = hostname;
+                        nodeFrom = hostname;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
 
@@ -1070,51 +1070,51 @@ namespace Clouds
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
                         int indexInOperation = Array.IndexOf(nod, IteminOperation);
-                        node6 = nod[indexInOperation + 1];
+                        nodeOperation = nod[indexInOperation + 1];
                     }
                     if (IteminOperation == "Users")
                     {
-                        node6 = Users;
+                        nodeOperation = Users;
                     }
                     if (IteminOperation == "Source IP")
                     {
-                        node6 = SourceIP;
+                        nodeOperation = SourceIP;
                     }
                     if (IteminOperation == "Computer name")
                     {
-                        node6 = ComputerName;
+                        nodeOperation = ComputerName;
                     }
                     if (IteminOperation == "Connection type")
                     {
-                        node6 = ConnectionType;
+                        nodeOperation = ConnectionType;
                     }
                     if (IteminOperation == "Accessed resources")
                     {
-                        node6 = AccessedResources;
+                        nodeOperation = AccessedResources;
                     }
                     if (IteminOperation == "Action")
                     {
-                        node6 = Action;
+                        nodeOperation = Action;
                     }
                     if (IteminOperation == "Application")
                     {
-                        node6 = Application;
+                        nodeOperation = Application;
                     }
                     if (IteminOperation == "Category")
                     {
-                        node6 = Category;
+                        nodeOperation = Category;
                     }
                     if (IteminOperation == "Content")
                     {
-                        node6 = Content;
+                        nodeOperation = Content;
                     }
                     if (IteminOperation == "hostname")
                     {
-                        node6 = hostname;
+                        nodeOperation = hostname;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
 
@@ -1126,51 +1126,51 @@ namespace Clouds
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
                         int index = Array.IndexOf(nod, IteminObjectName);
-                        node7 = nod[index + 1];
+                        nodeObjectName = nod[index + 1];
                     }
                     if (IteminObjectName == "Users")
                     {
-                        node7 = Users;
+                        nodeObjectName = Users;
                     }
                     if (IteminObjectName == "Source IP")
                     {
-                        node7 = SourceIP;
+                        nodeObjectName = SourceIP;
                     }
                     if (IteminObjectName == "Computer name")
                     {
-                        node7 = ComputerName;
+                        nodeObjectName = ComputerName;
                     }
                     if (IteminObjectName == "Connection type")
                     {
-                        node7 = ConnectionType;
+                        nodeObjectName = ConnectionType;
                     }
                     if (IteminObjectName == "Accessed resources")
                     {
-                        node7 = AccessedResources;
+                        nodeObjectName = AccessedResources;
                     }
                     if (IteminObjectName == "Action")
                     {
-                        node7 = Action;
+                        nodeObjectName = Action;
                     }
                     if (IteminObjectName == "Application")
                     {
-                        node7 = Application;
+                        nodeObjectName = Application;
                     }
                     if (IteminObjectName == "Category")
                     {
-                        node7 = Category;
+                        nodeObjectName = Category;
                     }
                     if (IteminObjectName == "Content")
                     {
-                        node7 = Content;
+                        nodeObjectName = Content;
                     }
                     if (IteminObjectName == "hostname")
                     {
-                        node7 = hostname;
+                        nodeObjectName = hostname;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
 
@@ -1182,51 +1182,51 @@ namespace Clouds
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
                         int index = Array.IndexOf(nod, ItmeinObjectType);
-                        node8 = nod[index + 1];
+                        nodeObjectType = nod[index + 1];
                     }
                     if (ItmeinObjectType == "Users")
                     {
-                        node8 = Users;
+                        nodeObjectType = Users;
                     }
                     if (ItmeinObjectType == "Source IP")
                     {
-                        node8 = SourceIP;
+                        nodeObjectType = SourceIP;
                     }
                     if (ItmeinObjectType == "Computer name")
                     {
-                        node8 = ComputerName;
+                        nodeObjectType = ComputerName;
                     }
                     if (ItmeinObjectType == "Connection type")
                     {
-                        node8 = ConnectionType;
+                        nodeObjectType = ConnectionType;
                     }
                     if (ItmeinObjectType == "Accessed resources")
                     {
-                        node8 = AccessedResources;
+                        nodeObjectType = AccessedResources;
                     }
                     if (ItmeinObjectType == "Action")
                     {
-                        node8 = Action;
+                        nodeObjectType = Action;
                     }
                     if (ItmeinObjectType == "Application")
                     {
-                        node8 = Application;
+                        nodeObjectType = Application;
                     }
                     if (ItmeinObjectType == "Category")
                     {
-                        node8 = Category;
+                        nodeObjectType = Category;
                     }
                     if (ItmeinObjectType == "Content")
                     {
-                        node8 = Content;
+                        nodeObjectType = Content;
                     }
                     if (ItmeinObjectType == "hostname")
                     {
-                        node8 = hostname;
+                        nodeObjectType = hostname;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }

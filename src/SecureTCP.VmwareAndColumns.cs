@@ -56,7 +56,7 @@ namespace Clouds
 
                         // The priority value goes through GetSeverity, which looks only at the low
                         // three bits, e.g. 166 % 8 = 6 gives "Low".
-                        node9 = GetSeverity(int.Parse(node6));
+                        nodeSeverity = GetSeverity(int.Parse(node6));
  
                         ParseNode = ParseNode.Substring(node6Position + 1);
                         SplittedPlaceItems[1] = "<" + node6 + ">" + SplittedPlaceItems[1];
@@ -128,9 +128,9 @@ namespace Clouds
                         //<StatusID>
                         ItemOutPut += AllColumnListItems[7] + "=" + Last2Index + "*";
 
-                        // This reassigns node6, which is declared outside this method. After a
+                        // This reassigns nodeOperation, which is declared outside this method. After a
                         // prefixed line its value is replaced by the last word of the text.
-                        node6 = ItemsValues[ItemsValues.Length - 1];
+                        nodeOperation = ItemsValues[ItemsValues.Length - 1];
 
                         //<ActionID>
                         int actionID = Values.IndexOf("on");

@@ -47,7 +47,7 @@ namespace Clouds
         String strSysLogMessage = "";
         String SyslogFolderPath;
         String ItemInWho, IteminWhen, IteminWhat, IteminWhere, IteminFrom, IteminOperation, IteminObjectName, ItmeinObjectType;
-        String node1, node2, node3, node4, node5, node6, node7, node8, node9;
+        String nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity;
         List<String> AllColumnListItems = new List<String>();
         String year;
         Chilkat.Socket listenSocket;
@@ -241,7 +241,7 @@ namespace Clouds
         {
             // The node fields are shared per instance. They are cleared on every call so that no
             // values carry over from a previous message.
-            node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+            nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
             try
             {
                 if (MessageType == "With Column")
@@ -302,7 +302,7 @@ namespace Clouds
                     if (words.Contains(ItemInWho))
                     {
                         int index = Array.IndexOf(words, ItemInWho);
-                        node1 = words[index + 1];
+                        nodeWho = words[index + 1];
                     }
                     if (deviceName == "Dell EMC Isilon")
                     {
@@ -318,7 +318,7 @@ namespace Clouds
                                 // the following ','. For example, "bob:CORP,x" gives "CORP".
                                 // Matching is by substring, so a later matching line overwrites an
                                 // earlier one; an empty user name matches no line.
-                                if (node1 != "" && ss2.Contains(node1))
+                                if (nodeWho != "" && ss2.Contains(nodeWho))
                                 {
                                     string line = ss2;
                                     Domain = line.Substring(line.IndexOf(":") + 1);
@@ -338,7 +338,7 @@ namespace Clouds
                                 {
                                     string ss2 = lstLines;
                                     ss2 = ss2.Replace("\0", "");
-                                    if (node1 != "" && ss2.Contains(node1))
+                                    if (nodeWho != "" && ss2.Contains(nodeWho))
                                     {
                                         string line = ss2;
                                         Domain = line.Substring(line.IndexOf(":") + 1);
@@ -349,7 +349,7 @@ namespace Clouds
                         }
                         // For this device the who column reports the domain instead of the user
                         // name. It is empty if neither lookup found a match.
-                        node1 = Domain;
+                        nodeWho = Domain;
                     }
                 }
                 if (IteminWhen != "N/A")
@@ -357,23 +357,23 @@ namespace Clouds
                     if (message.Contains(IteminWhen))
                     {
                         int index = Array.IndexOf(words, IteminWhen);
-                        node2 = words[index + 1];
+                        nodeWhen = words[index + 1];
                     }
                     else
                     {
                         // If the when label is absent, the first token is taken as the time.
-                        node2 = words[0];
+                        nodeWhen = words[0];
                     }
                     // A leading syslog priority such as "<134>Jan" is removed. The number 134 is
-                    // passed to GetSeverity to fill node9, and node2 becomes "Jan". A non-numeric
+                    // passed to GetSeverity to fill nodeSeverity, and nodeWhen becomes "Jan". A non-numeric
                     // value inside the brackets makes int.Parse throw.
-                    if (node2.Contains("<"))
+                    if (nodeWhen.Contains("<"))
                     {
-                        int stringcut = node2.IndexOf('>', 0);
-                        string ss = node2.Substring(0, stringcut);
+                        int stringcut = nodeWhen.IndexOf('>', 0);
+                        string ss = nodeWhen.Substring(0, stringcut);
                         ss = ss.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(ss));
-                        node2 = node2.Remove(0, stringcut + 1);
+                        nodeSeverity = GetSeverity(int.Parse(ss));
+                        nodeWhen = nodeWhen.Remove(0, stringcut + 1);
                     }
                 }
                 if (IteminWhat != "N/A")
@@ -381,13 +381,13 @@ namespace Clouds
                     if (words.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(words, IteminWhat);
-                        node3 = words[index + 1];
+                        nodeWhat = words[index + 1];
                     }
                     // The label CompleteSysLogMessage sends the whole raw Message to the what
                     // column. This replaces any token-based value.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
+                        nodeWhat = Message;
                     }
                 }
                 if (IteminWhere != "N/A")
@@ -395,7 +395,7 @@ namespace Clouds
                     if (words.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(words, IteminWhere);
-                        node4 = words[index + 1];
+                        nodeWhere = words[index + 1];
                     }
                 }
                 if (IteminFrom != "N/A")
@@ -403,7 +403,7 @@ namespace Clouds
                     if (words.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(words, IteminFrom);
-                        node5 = words[index + 1];
+                        nodeFrom = words[index + 1];
                     }
                 }
                 if (IteminOperation != "N/A")
@@ -411,15 +411,15 @@ namespace Clouds
                     if (words.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(words, IteminOperation);
-                        node6 = words[index + 1];
+                        nodeOperation = words[index + 1];
                     }
                     if (deviceName == "Dell EMC Isilon")
                     {
                         // For this device, an OPEN on a message that also mentions CREATED is
                         // reported as CREATED.
-                        if (node6 == "OPEN" && message.Contains("CREATED"))
+                        if (nodeOperation == "OPEN" && message.Contains("CREATED"))
                         {
-                            node6 = "CREATED";
+                            nodeOperation = "CREATED";
                         }
                     }
                 }
@@ -428,7 +428,7 @@ namespace Clouds
                     if (words.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(words, IteminObjectName);
-                        node7 = words[index + 1];
+                        nodeObjectName = words[index + 1];
                     }
                 }
                 if (ItmeinObjectType != "N/A")
@@ -436,7 +436,7 @@ namespace Clouds
                     if (words.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(words, ItmeinObjectType);
-                        node8 = words[index + 1];
+                        nodeObjectType = words[index + 1];
                     }
                     if (deviceName == "Dell EMC Isilon")
                     {
@@ -444,7 +444,7 @@ namespace Clouds
                         // "Folder", whatever token was found.
                         if (message.Contains("DIR"))
                         {
-                            node8 = "Folder";
+                            nodeObjectType = "Folder";
                         }
                     }
                 }
