@@ -210,17 +210,17 @@ namespace Clouds
                         nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
                     // "Timestamp" first takes the first token. This is overwritten below when the
                     // key is found as a token or when the RFC header parsed.
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
                         nodeWhen = substrings[0];                        
                     }
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int griffith2 = Array.IndexOf(substrings, IteminWhen);
+                        int griffith2 = Array.IndexOf(substrings, ItemInWhen);
                         if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
                             nodeWhen = substrings[griffith2 + 2];                       
                     }
@@ -236,7 +236,7 @@ namespace Clouds
                         nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // This repeats the severity step for messages whose header did not parse, when
-                    // the header step set none. It only applies when IteminWhen is configured.
+                    // the header step set none. It only applies when ItemInWhen is configured.
                     if (!Isrfc5424) // message send from rfc3164
                     {
                         if (words[0].Contains("<"))// RFC5424 Severity calculation
@@ -259,11 +259,11 @@ namespace Clouds
                     Isrfc5424 = false;
 
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int griffith3 = Array.IndexOf(substrings, IteminWhat);
+                        int griffith3 = Array.IndexOf(substrings, ItemInWhat);
                         if (griffith3 != -1 && griffith3 + 2 < substrings.Length)
                             nodeWhat = substrings[griffith3 + 2];
                         if (nodeWhat.Contains("\""))
@@ -274,26 +274,26 @@ namespace Clouds
 
 
 
-                    if (IteminWhat == "processname")
+                    if (ItemInWhat == "processname")
                     {
                         nodeWhat = audittype;
                     }
-                    if (IteminWhat == "Description")
+                    if (ItemInWhat == "Description")
                     {
                         nodeWhat = descobjects;
                     }
-                    if (IteminWhat == "ClusterInfo")
+                    if (ItemInWhat == "ClusterInfo")
                     {
                         nodeWhat = clusterobjects;
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
                         nodeWhat = hostname;
                     }
                     // This uses Contains rather than equality, so any name that includes this text
                     // selects the raw message. Only trailing CR and LF characters are removed from
                     // it.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         // Message is the unmodified input, which still has its quotes, unlike
                         // message.
@@ -302,28 +302,28 @@ namespace Clouds
                     }  
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
-                        int griffith4 = Array.IndexOf(substrings, IteminWhere);
+                        int griffith4 = Array.IndexOf(substrings, ItemInWhere);
                         if (griffith4 != -1 && griffith4 + 2 < substrings.Length)
                             nodeWhere = substrings[griffith4 + 2];                       
                     }
-                    if (IteminWhere == "processname")
+                    if (ItemInWhere == "processname")
                     {
                         nodeWhere = audittype;
                     }
-                    if(IteminWhere == "Description")
+                    if(ItemInWhere == "Description")
                     {
                         nodeWhere = descobjects;
                     }
 
-                    if (IteminWhere == "ClusterInfo")
+                    if (ItemInWhere == "ClusterInfo")
                     {
                         nodeWhere = clusterobjects;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
                         nodeWhere = hostname;
                     }
@@ -334,28 +334,28 @@ namespace Clouds
                     }
 
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
-                        int griffith6 = Array.IndexOf(substrings, IteminFrom);
+                        int griffith6 = Array.IndexOf(substrings, ItemInFrom);
                         if (griffith6 != -1 && griffith6 + 2 < substrings.Length)
                             nodeFrom = substrings[griffith6 + 2];
                     }
-                    if (IteminFrom == "processname")
+                    if (ItemInFrom == "processname")
                     {
                         nodeFrom = audittype;
                     }
-                    if (IteminFrom == "Description")
+                    if (ItemInFrom == "Description")
                     {
                         nodeFrom = descobjects;
                     }
 
-                    if (IteminFrom == "ClusterInfo")
+                    if (ItemInFrom == "ClusterInfo")
                     {
                         nodeFrom = clusterobjects;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
                         nodeFrom = hostname;
                     }
@@ -364,28 +364,28 @@ namespace Clouds
                         nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
-                        int griffith7 = Array.IndexOf(substrings, IteminOperation);
+                        int griffith7 = Array.IndexOf(substrings, ItemInOperation);
                         if (griffith7 != -1 && griffith7 + 2 < substrings.Length)
                             nodeOperation = substrings[griffith7 + 2];
                     }
-                    if (IteminOperation == "processname")
+                    if (ItemInOperation == "processname")
                     {
                         nodeOperation = audittype;
                     }
-                    if (IteminOperation == "Description")
+                    if (ItemInOperation == "Description")
                     {
                         nodeOperation = descobjects;
                     }
 
-                    if (IteminOperation == "ClusterInfo")
+                    if (ItemInOperation == "ClusterInfo")
                     {
                         nodeOperation = clusterobjects;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
                         nodeOperation = hostname;
                     }
@@ -394,28 +394,28 @@ namespace Clouds
                         nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
-                        int griffith8 = Array.IndexOf(substrings, IteminObjectName);
+                        int griffith8 = Array.IndexOf(substrings, ItemInObjectName);
                         if (griffith8 != -1 && griffith8 + 2 < substrings.Length)
                             nodeObjectName = substrings[griffith8 + 2];
                     }
-                    if (IteminObjectName == "processname")
+                    if (ItemInObjectName == "processname")
                     {
                         nodeObjectName = audittype;
                     }
-                    if (IteminObjectName == "Description")
+                    if (ItemInObjectName == "Description")
                     {
                         nodeObjectName = descobjects;
                     }
 
-                    if (IteminObjectName == "ClusterInfo")
+                    if (ItemInObjectName == "ClusterInfo")
                     {
                         nodeObjectName = clusterobjects;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
                         nodeObjectName = hostname;
                     }
@@ -424,28 +424,28 @@ namespace Clouds
                         nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
-                        int griffith9 = Array.IndexOf(substrings, ItmeinObjectType);
+                        int griffith9 = Array.IndexOf(substrings, ItemInObjectType);
                         if (griffith9 != -1 && griffith9 + 2 < substrings.Length)
                             nodeObjectType = substrings[griffith9 + 2];
                     }
-                    if (ItmeinObjectType == "processname")
+                    if (ItemInObjectType == "processname")
                     {
                         nodeObjectType = audittype;
                     }
-                    if (ItmeinObjectType == "Description")
+                    if (ItemInObjectType == "Description")
                     {
                         nodeObjectType = descobjects;
                     }
 
-                    if (ItmeinObjectType == "ClusterInfo")
+                    if (ItemInObjectType == "ClusterInfo")
                     {
                         nodeObjectType = clusterobjects;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
                         nodeObjectType = hostname;
                     }
@@ -584,17 +584,17 @@ namespace Clouds
                         nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
                         nodeWhen = substrings[0];
                     }
                     // Unlike the other fields here, When is looked up as a whole token two places
                     // after its key, using the same rule as the Cohesity parser.
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int griffith2 = Array.IndexOf(substrings, IteminWhen);
+                        int griffith2 = Array.IndexOf(substrings, ItemInWhen);
                         if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
                             nodeWhen = substrings[griffith2 + 2];
                     }
@@ -609,7 +609,7 @@ namespace Clouds
                         nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // Severity is recomputed only for headers that did not parse, when the header
-                    // step set none, and only when IteminWhen is configured.
+                    // step set none, and only when ItemInWhen is configured.
                     if (!Isrfc5424) // message send from rfc3164
                     {
                         if (words[0].Contains("<"))// RFC5424 Severity calculation
@@ -632,19 +632,19 @@ namespace Clouds
                     Isrfc5424 = false;
 
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
+                    if (ItemInWhat != "hostname" && message.Contains(ItemInWhat))
                     {
                         // The field is rewritten to its bracketed form and persists, as with
                         // ItemInWho.
-                        if (!IteminWhat.Contains("["))
+                        if (!ItemInWhat.Contains("["))
                         {
-                            IteminWhat = "[" + IteminWhat + "]";
+                            ItemInWhat = "[" + ItemInWhat + "]";
                         }
-                        int griffith3 = Array.FindIndex(substrings, 0, element => element.Contains(IteminWhat));
-                        int pos1 = substrings[griffith3].IndexOf(IteminWhat, 0);
-                        string temp = substrings[griffith3].Substring(pos1 + IteminWhat.Length);
+                        int griffith3 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWhat));
+                        int pos1 = substrings[griffith3].IndexOf(ItemInWhat, 0);
+                        string temp = substrings[griffith3].Substring(pos1 + ItemInWhat.Length);
                         temp = temp.Trim();
                         nodeWhat = temp;
                         if (nodeWhat.Contains("\""))
@@ -655,36 +655,36 @@ namespace Clouds
 
 
 
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
                         nodeWhat = hostname;
                     }
                     // Contains selects the raw, quote-preserving message for any name that
                     // includes this text. Trailing newline characters are trimmed.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
+                    if (ItemInWhere != "hostname" && message.Contains(ItemInWhere))
                     {
                         // The bracketed form is stored back into the field, which affects every
                         // later message.
-                        if (!IteminWhere.Contains("["))
+                        if (!ItemInWhere.Contains("["))
                         {
-                            IteminWhere = "[" + IteminWhere + "]";
+                            ItemInWhere = "[" + ItemInWhere + "]";
                         }
-                        int griffith4 = Array.FindIndex(substrings, 0, element => element.Contains(IteminWhere));
-                        int pos1 = substrings[griffith4].IndexOf(IteminWhere, 0);
-                        string temp = substrings[griffith4].Substring(pos1 + IteminWhere.Length);
+                        int griffith4 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWhere));
+                        int pos1 = substrings[griffith4].IndexOf(ItemInWhere, 0);
+                        string temp = substrings[griffith4].Substring(pos1 + ItemInWhere.Length);
                         temp = temp.Trim();
                         nodeWhere = temp;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
                         nodeWhere = hostname;
                     }
@@ -695,24 +695,24 @@ namespace Clouds
                     }
 
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
+                    if (ItemInFrom != "hostname" && message.Contains(ItemInFrom))
                     {
-                        if (!IteminFrom.Contains("["))
+                        if (!ItemInFrom.Contains("["))
                         {
-                            IteminFrom = "[" + IteminFrom + "]";
+                            ItemInFrom = "[" + ItemInFrom + "]";
                         }
                         // This follows the same rules as the other bracketed lookups: first
                         // matching piece, remaining text trimmed, and an exception if no piece
                         // matches.
-                        int griffith6 = Array.FindIndex(substrings, 0, element => element.Contains(IteminFrom));
-                        int pos1 = substrings[griffith6].IndexOf(IteminFrom, 0);
-                        string temp = substrings[griffith6].Substring(pos1 + IteminFrom.Length);
+                        int griffith6 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInFrom));
+                        int pos1 = substrings[griffith6].IndexOf(ItemInFrom, 0);
+                        string temp = substrings[griffith6].Substring(pos1 + ItemInFrom.Length);
                         temp = temp.Trim();
                         nodeFrom = temp;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
                         nodeFrom = hostname;
                     }
@@ -721,22 +721,22 @@ namespace Clouds
                         nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
+                    if (ItemInOperation != "hostname" && message.Contains(ItemInOperation))
                     {
                         // The stored field keeps the brackets added here.
-                        if (!IteminOperation.Contains("["))
+                        if (!ItemInOperation.Contains("["))
                         {
-                            IteminOperation = "[" + IteminOperation + "]";
+                            ItemInOperation = "[" + ItemInOperation + "]";
                         }
-                        int griffith7 = Array.FindIndex(substrings, 0, element => element.Contains(IteminOperation));
-                        int pos1 = substrings[griffith7].IndexOf(IteminOperation, 0);
-                        string temp = substrings[griffith7].Substring(pos1 + IteminOperation.Length);
+                        int griffith7 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInOperation));
+                        int pos1 = substrings[griffith7].IndexOf(ItemInOperation, 0);
+                        string temp = substrings[griffith7].Substring(pos1 + ItemInOperation.Length);
                         temp = temp.Trim();
                         nodeOperation = temp;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
                         nodeOperation = hostname;
                     }
@@ -745,22 +745,22 @@ namespace Clouds
                         nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
+                    if (ItemInObjectName != "hostname" && message.Contains(ItemInObjectName))
                     {
                         // The stored field keeps the brackets added here.
-                        if (!IteminObjectName.Contains("["))
+                        if (!ItemInObjectName.Contains("["))
                         {
-                            IteminObjectName = "[" + IteminObjectName + "]";
+                            ItemInObjectName = "[" + ItemInObjectName + "]";
                         }
-                        int griffith8 = Array.FindIndex(substrings, 0, element => element.Contains(IteminObjectName));
-                        int pos1 = substrings[griffith8].IndexOf(IteminObjectName, 0);
-                        string temp = substrings[griffith8].Substring(pos1 + IteminObjectName.Length);
+                        int griffith8 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInObjectName));
+                        int pos1 = substrings[griffith8].IndexOf(ItemInObjectName, 0);
+                        string temp = substrings[griffith8].Substring(pos1 + ItemInObjectName.Length);
                         temp = temp.Trim();
                         nodeObjectName = temp;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
                         nodeObjectName = hostname;
                     }
@@ -769,22 +769,22 @@ namespace Clouds
                         nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
+                    if (ItemInObjectType != "hostname" && message.Contains(ItemInObjectType))
                     {
                         // The stored field keeps the brackets added here.
-                        if (!ItmeinObjectType.Contains("["))
+                        if (!ItemInObjectType.Contains("["))
                         {
-                            ItmeinObjectType = "[" + ItmeinObjectType + "]";
+                            ItemInObjectType = "[" + ItemInObjectType + "]";
                         }
-                        int griffith9 = Array.FindIndex(substrings, 0, element => element.Contains(ItmeinObjectType));
-                        int pos1 = substrings[griffith9].IndexOf(ItmeinObjectType, 0);
-                        string temp = substrings[griffith9].Substring(pos1 + ItmeinObjectType.Length);
+                        int griffith9 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInObjectType));
+                        int pos1 = substrings[griffith9].IndexOf(ItemInObjectType, 0);
+                        string temp = substrings[griffith9].Substring(pos1 + ItemInObjectType.Length);
                         temp = temp.Trim();
                         nodeObjectType = temp;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
                         nodeObjectType = hostname;
                     }

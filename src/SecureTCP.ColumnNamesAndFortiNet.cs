@@ -780,9 +780,9 @@ namespace Clouds
                 }
                 // The severity in nodeSeverity is filled only when a "when" key is configured. Otherwise
                 // it stays empty.
-                if(IteminWhen != "N/A")
+                if(ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // "datetime" joins tokens 1 and 3 with a space instead of looking up a
                         // key.
@@ -790,7 +790,7 @@ namespace Clouds
                     }
                     else
                     {
-                        int i2 = Array.IndexOf(substrings, IteminWhen);
+                        int i2 = Array.IndexOf(substrings, ItemInWhen);
                         if (i2 != -1)
                             nodeWhen = substrings[i2 + 1];
                     }
@@ -811,96 +811,96 @@ namespace Clouds
                         nodeSeverity = "Medium";
                     }
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int i3 = Array.IndexOf(substrings, IteminWhat);
+                        int i3 = Array.IndexOf(substrings, ItemInWhat);
                         if (i3 != -1)
                             nodeWhat = substrings[i3 + 1];
-                        if (IteminWhat == "msg")
+                        if (ItemInWhat == "msg")
                         {
                             nodeWhat = msg_str;
                         }
-                        if (IteminWhat == "user")
+                        if (ItemInWhat == "user")
                         {
                             nodeWhat = user_str;
                         }
                     }
                     // "CompleteSysLogMessage" overrides any token lookup with the untouched second
                     // argument, trimmed of trailing CR/LF.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if (IteminWhere != "N/A" && message.Contains(IteminWhere))
+                if (ItemInWhere != "N/A" && message.Contains(ItemInWhere))
                 {
-                    int i4 = Array.IndexOf(substrings, IteminWhere);
+                    int i4 = Array.IndexOf(substrings, ItemInWhere);
                     if (i4 != -1)
                         nodeWhere = substrings[i4 + 1];
-                    if (IteminWhere == "msg")
+                    if (ItemInWhere == "msg")
                     {
                         nodeWhere = msg_str;
                     }
-                    if (IteminWhere == "user")
+                    if (ItemInWhere == "user")
                     {
                         nodeWhere = user_str;
                     }
                 }
-                if (IteminFrom != "N/A" && message.Contains(IteminFrom))
+                if (ItemInFrom != "N/A" && message.Contains(ItemInFrom))
                 {
-                    int i5 = Array.IndexOf(substrings, IteminFrom);
+                    int i5 = Array.IndexOf(substrings, ItemInFrom);
                     if (i5 != -1)
                         nodeFrom = substrings[i5 + 1];
-                    if (IteminFrom == "msg")
+                    if (ItemInFrom == "msg")
                     {
                         nodeFrom = msg_str;
                     }
-                    if (IteminFrom == "user")
+                    if (ItemInFrom == "user")
                     {
                         nodeFrom = user_str;
                     }
                 }
-                if (IteminOperation != "N/A" && message.Contains(IteminOperation))
+                if (ItemInOperation != "N/A" && message.Contains(ItemInOperation))
                 {
-                    int i6 = Array.IndexOf(substrings, IteminOperation);
+                    int i6 = Array.IndexOf(substrings, ItemInOperation);
                     if (i6 != -1)
                         nodeOperation = substrings[i6 + 1];
-                    if (IteminOperation == "msg")
+                    if (ItemInOperation == "msg")
                     {
                         nodeOperation = msg_str;
                     }
-                    if (IteminOperation == "user")
+                    if (ItemInOperation == "user")
                     {
                         nodeOperation = user_str;
                     }
                 }
-                if (IteminObjectName != "N/A" && message.Contains(IteminObjectName))
+                if (ItemInObjectName != "N/A" && message.Contains(ItemInObjectName))
                 {
-                    int i7 = Array.IndexOf(substrings, IteminObjectName);
+                    int i7 = Array.IndexOf(substrings, ItemInObjectName);
                     if (i7 != -1)
                         nodeObjectName = substrings[i7 + 1];
-                    if (IteminObjectName == "msg")
+                    if (ItemInObjectName == "msg")
                     {
                         nodeObjectName = msg_str;
                     }
-                    if (IteminObjectName == "user")
+                    if (ItemInObjectName == "user")
                     {
                         nodeObjectName = user_str;
                     }
                 }
-                if (ItmeinObjectType != "N/A" && message.Contains(ItmeinObjectType))
+                if (ItemInObjectType != "N/A" && message.Contains(ItemInObjectType))
                 {
-                    int i8 = Array.IndexOf(substrings, ItmeinObjectType);
+                    int i8 = Array.IndexOf(substrings, ItemInObjectType);
                     if (i8 != -1)
                         nodeObjectType = substrings[i8 + 1];
-                    if (ItmeinObjectType == "msg")
+                    if (ItemInObjectType == "msg")
                     {
                         nodeObjectType = msg_str;
                     }
-                    if (ItmeinObjectType == "user")
+                    if (ItemInObjectType == "user")
                     {
                         nodeObjectType = user_str;
                     }

@@ -107,9 +107,9 @@ namespace Clouds
                 }
 
                 //when
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // The timestamp is taken from fixed token positions 3 and 5. A message
                         // with fewer than six tokens throws here, and the catch leaves who filled
@@ -144,21 +144,21 @@ namespace Clouds
                 }
 
                 //what
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int indexInWhat = Array.IndexOf(node, IteminWhat);
+                        int indexInWhat = Array.IndexOf(node, ItemInWhat);
                         nodeWhat = node[indexInWhat + 1];
-                        if (IteminWhat == "msg")
+                        if (ItemInWhat == "msg")
                         {
                             nodeWhat = Msg;
                         }
-                        if (IteminWhat == "user")
+                        if (ItemInWhat == "user")
                         {
                             nodeWhat = User;
                         }
-                        if (IteminWhat == "log_type")
+                        if (ItemInWhat == "log_type")
                         {
                             nodeWhat = TypeOfLog;
                         }
@@ -170,7 +170,7 @@ namespace Clouds
                     // "CompleteSysLogMessage" uses the second parameter, Message, rather than the
                     // split text. It replaces any what value found above, and trailing CR/LF
                     // characters are trimmed off.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         // TrimEnd with NewLine characters removes any trailing run of '\r' and
@@ -180,21 +180,21 @@ namespace Clouds
                 }
 
                 //where
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
-                        int indexInWhere = Array.IndexOf(node, IteminWhere);
+                        int indexInWhere = Array.IndexOf(node, ItemInWhere);
                         nodeWhere = node[indexInWhere + 1];
-                        if (IteminWhere == "msg")
+                        if (ItemInWhere == "msg")
                         {
                             nodeWhere = Msg;
                         }
-                        if (IteminWhere == "user")
+                        if (ItemInWhere == "user")
                         {
                             nodeWhere = User;
                         }
-                        if (IteminWhere == "log_type")
+                        if (ItemInWhere == "log_type")
                         {
                             nodeWhere = TypeOfLog;
                         }
@@ -206,21 +206,21 @@ namespace Clouds
                 }
 
                 //from
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
-                        int indexInFrom = Array.IndexOf(node, IteminFrom);
+                        int indexInFrom = Array.IndexOf(node, ItemInFrom);
                         nodeFrom = node[indexInFrom + 1];
-                        if (IteminFrom == "msg")
+                        if (ItemInFrom == "msg")
                         {
                             nodeFrom = Msg;
                         }
-                        if (IteminFrom == "user")
+                        if (ItemInFrom == "user")
                         {
                             nodeFrom = User;
                         }
-                        if (IteminFrom == "log_type")
+                        if (ItemInFrom == "log_type")
                         {
                             nodeFrom = TypeOfLog;
                         }
@@ -232,21 +232,21 @@ namespace Clouds
                 }
 
                 //operation
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
-                        int indexInOperation = Array.IndexOf(node, IteminOperation);
+                        int indexInOperation = Array.IndexOf(node, ItemInOperation);
                         nodeOperation = node[indexInOperation + 1];
-                        if (IteminOperation == "msg")
+                        if (ItemInOperation == "msg")
                         {
                             nodeOperation = Msg;
                         }
-                        if (IteminOperation == "user")
+                        if (ItemInOperation == "user")
                         {
                             nodeOperation = User;
                         }
-                        if (IteminOperation == "log_type")
+                        if (ItemInOperation == "log_type")
                         {
                             nodeOperation = TypeOfLog;
                         }
@@ -258,21 +258,21 @@ namespace Clouds
                 }
 
                 //object name
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(node, IteminObjectName);
+                        int index = Array.IndexOf(node, ItemInObjectName);
                         nodeObjectName = node[index + 1];
-                        if (IteminObjectName == "msg")
+                        if (ItemInObjectName == "msg")
                         {
                             nodeObjectName = Msg;
                         }
-                        if (IteminObjectName == "user")
+                        if (ItemInObjectName == "user")
                         {
                             nodeObjectName = User;
                         }
-                        if (IteminObjectName == "log_type")
+                        if (ItemInObjectName == "log_type")
                         {
                             nodeObjectName = TypeOfLog;
                         }
@@ -284,21 +284,21 @@ namespace Clouds
                 }
 
                 //object Type
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(node, ItmeinObjectType);
+                        int index = Array.IndexOf(node, ItemInObjectType);
                         nodeObjectType = node[index + 1];
-                        if (ItmeinObjectType == "msg")
+                        if (ItemInObjectType == "msg")
                         {
                             nodeObjectType = Msg;
                         }
-                        if (ItmeinObjectType == "user")
+                        if (ItemInObjectType == "user")
                         {
                             nodeObjectType = User;
                         }
-                        if (ItmeinObjectType == "log_type")
+                        if (ItemInObjectType == "log_type")
                         {
                             nodeObjectType = TypeOfLog;
                         }
@@ -382,9 +382,9 @@ namespace Clouds
                 }
 
                 //when
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // Two candidate timestamp positions are tried, 5+6 and 6+7. Reading
                         // node[7] throws on messages with fewer than eight tokens, even when
@@ -440,17 +440,17 @@ namespace Clouds
                 }
 
                 //what
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int indexInWhat = Array.IndexOf(node, IteminWhat);
+                        int indexInWhat = Array.IndexOf(node, ItemInWhat);
                         nodeWhat = node[indexInWhat + 1];
-                        if (IteminWhat == "msg")
+                        if (ItemInWhat == "msg")
                         {
                             nodeWhat = Msg;
                         }
-                        if (IteminWhat == "note")
+                        if (ItemInWhat == "note")
                         {
                             nodeWhat = Note;
                         }
@@ -461,7 +461,7 @@ namespace Clouds
                     }
                     // Any value found above is replaced by the whole raw Message, with trailing
                     // newline characters trimmed.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
@@ -469,17 +469,17 @@ namespace Clouds
                 }
 
                 //where
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
-                        int indexInWhere = Array.IndexOf(node, IteminWhere);
+                        int indexInWhere = Array.IndexOf(node, ItemInWhere);
                         nodeWhere = node[indexInWhere + 1];
-                        if (IteminWhere == "msg")
+                        if (ItemInWhere == "msg")
                         {
                             nodeWhere = Msg;
                         }
-                        if (IteminWhere == "note")
+                        if (ItemInWhere == "note")
                         {
                             nodeWhere = Note;
                         }
@@ -491,17 +491,17 @@ namespace Clouds
                 }
 
                 //from
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
-                        int indexInFrom = Array.IndexOf(node, IteminFrom);
+                        int indexInFrom = Array.IndexOf(node, ItemInFrom);
                         nodeFrom = node[indexInFrom + 1];
-                        if (IteminFrom == "msg")
+                        if (ItemInFrom == "msg")
                         {
                             nodeFrom = Msg;
                         }
-                        if (IteminFrom == "note")
+                        if (ItemInFrom == "note")
                         {
                             nodeFrom = Note;
                         }
@@ -513,17 +513,17 @@ namespace Clouds
                 }
 
                 //operation
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
-                        int indexInOperation = Array.IndexOf(node, IteminOperation);
+                        int indexInOperation = Array.IndexOf(node, ItemInOperation);
                         nodeOperation = node[indexInOperation + 1];
-                        if (IteminOperation == "msg")
+                        if (ItemInOperation == "msg")
                         {
                             nodeOperation = Msg;
                         }
-                        if (IteminOperation == "note")
+                        if (ItemInOperation == "note")
                         {
                             nodeOperation = Note;
                         }
@@ -535,17 +535,17 @@ namespace Clouds
                 }
 
                 //object name
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(node, IteminObjectName);
+                        int index = Array.IndexOf(node, ItemInObjectName);
                         nodeObjectName = node[index + 1];
-                        if (IteminObjectName == "msg")
+                        if (ItemInObjectName == "msg")
                         {
                             nodeObjectName = Msg;
                         }
-                        if (IteminObjectName == "note")
+                        if (ItemInObjectName == "note")
                         {
                             nodeObjectName = Note;
                         }
@@ -557,17 +557,17 @@ namespace Clouds
                 }
 
                 //object Type
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(node, ItmeinObjectType);
+                        int index = Array.IndexOf(node, ItemInObjectType);
                         nodeObjectType = node[index + 1];
-                        if (ItmeinObjectType == "msg")
+                        if (ItemInObjectType == "msg")
                         {
                             nodeObjectType = Msg;
                         }
-                        if (ItmeinObjectType == "note")
+                        if (ItemInObjectType == "note")
                         {
                             nodeObjectType = Note;
                         }
@@ -844,9 +844,9 @@ namespace Clouds
                 }
 
                 //when
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // nod[0] is used as the raw fallback time. When the date parsed, it is
                         // replaced just below by the rebuilt string.
@@ -888,52 +888,52 @@ namespace Clouds
                 }
 
                 //what
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
                         // Multi-word label names never equal a single token, so for them this
                         // lookup gives -1 and reads nod[0] before the label value overwrites it.
-                        int indexInWhat = Array.IndexOf(nod, IteminWhat);
+                        int indexInWhat = Array.IndexOf(nod, ItemInWhat);
                         nodeWhat = nod[indexInWhat + 1];
                     }
-                    if (IteminWhat == "Users")
+                    if (ItemInWhat == "Users")
                     {
                         nodeWhat = Users;
                     }
-                    if (IteminWhat == "Source IP")
+                    if (ItemInWhat == "Source IP")
                     {
                         nodeWhat = SourceIP;
                     }
-                    if (IteminWhat == "Computer name")
+                    if (ItemInWhat == "Computer name")
                     {
                         nodeWhat = ComputerName;
                     }
-                    if (IteminWhat == "Connection type")
+                    if (ItemInWhat == "Connection type")
                     {
                         nodeWhat = ConnectionType;
                     }
-                    if (IteminWhat == "Accessed resources")
+                    if (ItemInWhat == "Accessed resources")
                     {
                         nodeWhat = AccessedResources;
                     }
-                    if (IteminWhat == "Action")
+                    if (ItemInWhat == "Action")
                     {
                         nodeWhat = Action;
                     }
-                    if (IteminWhat == "Application")
+                    if (ItemInWhat == "Application")
                     {
                         nodeWhat = Application;
                     }
-                    if (IteminWhat == "Category")
+                    if (ItemInWhat == "Category")
                     {
                         nodeWhat = Category;
                     }
-                    if (IteminWhat == "Content")
+                    if (ItemInWhat == "Content")
                     {
                         nodeWhat = Content;
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
                         nodeWhat = hostname;
                     }
@@ -943,7 +943,7 @@ namespace Clouds
                     }
                     // This is checked last, so the raw Message with trailing newlines trimmed
                     // takes precedence over every other what mapping.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
@@ -951,52 +951,52 @@ namespace Clouds
                 }
 
                 //where
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int indexInWhere = Array.IndexOf(nod, IteminWhere);
+                        int indexInWhere = Array.IndexOf(nod, ItemInWhere);
                         nodeWhere = nod[indexInWhere + 1];
                     }
-                    if (IteminWhere == "Users")
+                    if (ItemInWhere == "Users")
                     {
                         nodeWhere = Users;
                     }
-                    if (IteminWhere == "Source IP")
+                    if (ItemInWhere == "Source IP")
                     {
                         nodeWhere = SourceIP;
                     }
-                    if (IteminWhere == "Computer name")
+                    if (ItemInWhere == "Computer name")
                     {
                         nodeWhere = ComputerName;
                     }
-                    if (IteminWhere == "Connection type")
+                    if (ItemInWhere == "Connection type")
                     {
                         nodeWhere = ConnectionType;
                     }
-                    if (IteminWhere == "Accessed resources")
+                    if (ItemInWhere == "Accessed resources")
                     {
                         nodeWhere = AccessedResources;
                     }
-                    if (IteminWhere == "Action")
+                    if (ItemInWhere == "Action")
                     {
                         nodeWhere = Action;
                     }
-                    if (IteminWhere == "Application")
+                    if (ItemInWhere == "Application")
                     {
                         nodeWhere = Application;
                     }
-                    if (IteminWhere == "Category")
+                    if (ItemInWhere == "Category")
                     {
                         nodeWhere = Category;
                     }
-                    if (IteminWhere == "Content")
+                    if (ItemInWhere == "Content")
                     {
                         nodeWhere = Content;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
                         nodeWhere = hostname;
                     }
@@ -1007,52 +1007,52 @@ namespace Clouds
                 }
 
                 //from
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int indexInFrom = Array.IndexOf(nod, IteminFrom);
+                        int indexInFrom = Array.IndexOf(nod, ItemInFrom);
                         nodeFrom = nod[indexInFrom + 1];
                     }
-                    if (IteminFrom == "Users")
+                    if (ItemInFrom == "Users")
                     {
                         nodeFrom = Users;
                     }
-                    if (IteminFrom == "Source IP")
+                    if (ItemInFrom == "Source IP")
                     {
                         nodeFrom = SourceIP;
                     }
-                    if (IteminFrom == "Computer name")
+                    if (ItemInFrom == "Computer name")
                     {
                         nodeFrom = ComputerName;
                     }
-                    if (IteminFrom == "Connection type")
+                    if (ItemInFrom == "Connection type")
                     {
                         nodeFrom = ConnectionType;
                     }
-                    if (IteminFrom == "Accessed resources")
+                    if (ItemInFrom == "Accessed resources")
                     {
                         nodeFrom = AccessedResources;
                     }
-                    if (IteminFrom == "Action")
+                    if (ItemInFrom == "Action")
                     {
                         nodeFrom = Action;
                     }
-                    if (IteminFrom == "Application")
+                    if (ItemInFrom == "Application")
                     {
                         nodeFrom = Application;
                     }
-                    if (IteminFrom == "Category")
+                    if (ItemInFrom == "Category")
                     {
                         nodeFrom = Category;
                     }
-                    if (IteminFrom == "Content")
+                    if (ItemInFrom == "Content")
                     {
                         nodeFrom = Content;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
                         nodeFrom = hostname;
                     }
@@ -1063,52 +1063,52 @@ namespace Clouds
                 }
 
                 //operation
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int indexInOperation = Array.IndexOf(nod, IteminOperation);
+                        int indexInOperation = Array.IndexOf(nod, ItemInOperation);
                         nodeOperation = nod[indexInOperation + 1];
                     }
-                    if (IteminOperation == "Users")
+                    if (ItemInOperation == "Users")
                     {
                         nodeOperation = Users;
                     }
-                    if (IteminOperation == "Source IP")
+                    if (ItemInOperation == "Source IP")
                     {
                         nodeOperation = SourceIP;
                     }
-                    if (IteminOperation == "Computer name")
+                    if (ItemInOperation == "Computer name")
                     {
                         nodeOperation = ComputerName;
                     }
-                    if (IteminOperation == "Connection type")
+                    if (ItemInOperation == "Connection type")
                     {
                         nodeOperation = ConnectionType;
                     }
-                    if (IteminOperation == "Accessed resources")
+                    if (ItemInOperation == "Accessed resources")
                     {
                         nodeOperation = AccessedResources;
                     }
-                    if (IteminOperation == "Action")
+                    if (ItemInOperation == "Action")
                     {
                         nodeOperation = Action;
                     }
-                    if (IteminOperation == "Application")
+                    if (ItemInOperation == "Application")
                     {
                         nodeOperation = Application;
                     }
-                    if (IteminOperation == "Category")
+                    if (ItemInOperation == "Category")
                     {
                         nodeOperation = Category;
                     }
-                    if (IteminOperation == "Content")
+                    if (ItemInOperation == "Content")
                     {
                         nodeOperation = Content;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
                         nodeOperation = hostname;
                     }
@@ -1119,52 +1119,52 @@ namespace Clouds
                 }
 
                 //object name
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int index = Array.IndexOf(nod, IteminObjectName);
+                        int index = Array.IndexOf(nod, ItemInObjectName);
                         nodeObjectName = nod[index + 1];
                     }
-                    if (IteminObjectName == "Users")
+                    if (ItemInObjectName == "Users")
                     {
                         nodeObjectName = Users;
                     }
-                    if (IteminObjectName == "Source IP")
+                    if (ItemInObjectName == "Source IP")
                     {
                         nodeObjectName = SourceIP;
                     }
-                    if (IteminObjectName == "Computer name")
+                    if (ItemInObjectName == "Computer name")
                     {
                         nodeObjectName = ComputerName;
                     }
-                    if (IteminObjectName == "Connection type")
+                    if (ItemInObjectName == "Connection type")
                     {
                         nodeObjectName = ConnectionType;
                     }
-                    if (IteminObjectName == "Accessed resources")
+                    if (ItemInObjectName == "Accessed resources")
                     {
                         nodeObjectName = AccessedResources;
                     }
-                    if (IteminObjectName == "Action")
+                    if (ItemInObjectName == "Action")
                     {
                         nodeObjectName = Action;
                     }
-                    if (IteminObjectName == "Application")
+                    if (ItemInObjectName == "Application")
                     {
                         nodeObjectName = Application;
                     }
-                    if (IteminObjectName == "Category")
+                    if (ItemInObjectName == "Category")
                     {
                         nodeObjectName = Category;
                     }
-                    if (IteminObjectName == "Content")
+                    if (ItemInObjectName == "Content")
                     {
                         nodeObjectName = Content;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
                         nodeObjectName = hostname;
                     }
@@ -1175,52 +1175,52 @@ namespace Clouds
                 }
 
                 //object Type
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int index = Array.IndexOf(nod, ItmeinObjectType);
+                        int index = Array.IndexOf(nod, ItemInObjectType);
                         nodeObjectType = nod[index + 1];
                     }
-                    if (ItmeinObjectType == "Users")
+                    if (ItemInObjectType == "Users")
                     {
                         nodeObjectType = Users;
                     }
-                    if (ItmeinObjectType == "Source IP")
+                    if (ItemInObjectType == "Source IP")
                     {
                         nodeObjectType = SourceIP;
                     }
-                    if (ItmeinObjectType == "Computer name")
+                    if (ItemInObjectType == "Computer name")
                     {
                         nodeObjectType = ComputerName;
                     }
-                    if (ItmeinObjectType == "Connection type")
+                    if (ItemInObjectType == "Connection type")
                     {
                         nodeObjectType = ConnectionType;
                     }
-                    if (ItmeinObjectType == "Accessed resources")
+                    if (ItemInObjectType == "Accessed resources")
                     {
                         nodeObjectType = AccessedResources;
                     }
-                    if (ItmeinObjectType == "Action")
+                    if (ItemInObjectType == "Action")
                     {
                         nodeObjectType = Action;
                     }
-                    if (ItmeinObjectType == "Application")
+                    if (ItemInObjectType == "Application")
                     {
                         nodeObjectType = Application;
                     }
-                    if (ItmeinObjectType == "Category")
+                    if (ItemInObjectType == "Category")
                     {
                         nodeObjectType = Category;
                     }
-                    if (ItmeinObjectType == "Content")
+                    if (ItemInObjectType == "Content")
                     {
                         nodeObjectType = Content;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
                         nodeObjectType = hostname;
                     }

@@ -638,43 +638,43 @@ namespace Clouds
                         {
                             string tmpLine = lines[1];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminWhen = tmpLine.Substring(6, tmpLine.IndexOf("</When>") - 6);
+                            ItemInWhen = tmpLine.Substring(6, tmpLine.IndexOf("</When>") - 6);
                         }
                         if (lines[2] != "")
                         {
                             string tmpLine = lines[2];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminWhat = tmpLine.Substring(6, tmpLine.IndexOf("</What>") - 6);
+                            ItemInWhat = tmpLine.Substring(6, tmpLine.IndexOf("</What>") - 6);
                         }
                         if (lines[3] != "")
                         {
                             string tmpLine = lines[3];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminWhere = tmpLine.Substring(7, tmpLine.IndexOf("</Where>") - 7);
+                            ItemInWhere = tmpLine.Substring(7, tmpLine.IndexOf("</Where>") - 7);
                         }
                         if (lines[4] != "")
                         {
                             string tmpLine = lines[4];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminFrom = tmpLine.Substring(6, tmpLine.IndexOf("</From>") - 6);
+                            ItemInFrom = tmpLine.Substring(6, tmpLine.IndexOf("</From>") - 6);
                         }
                         if (lines[5] != "")
                         {
                             string tmpLine = lines[5];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminOperation = tmpLine.Substring(11, tmpLine.IndexOf("</Operation>") - 11);
+                            ItemInOperation = tmpLine.Substring(11, tmpLine.IndexOf("</Operation>") - 11);
                         }
                         if (lines[6] != "")
                         {
                             string tmpLine = lines[6];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminObjectName = tmpLine.Substring(12, tmpLine.IndexOf("</ObjectName>") - 12);
+                            ItemInObjectName = tmpLine.Substring(12, tmpLine.IndexOf("</ObjectName>") - 12);
                         }
                         if (lines[7] != "")
                         {
                             string tmpLine = lines[7];
                             tmpLine = tmpLine.Replace("\0", "");
-                            ItmeinObjectType = tmpLine.Substring(12, tmpLine.IndexOf("</ObjectType>") - 12);
+                            ItemInObjectType = tmpLine.Substring(12, tmpLine.IndexOf("</ObjectType>") - 12);
                         }
                     }
                 }

@@ -46,7 +46,7 @@ namespace Clouds
         String receivedMessage;
         String strSysLogMessage = "";
         String SyslogFolderPath;
-        String ItemInWho, IteminWhen, IteminWhat, IteminWhere, IteminFrom, IteminOperation, IteminObjectName, ItmeinObjectType;
+        String ItemInWho, ItemInWhen, ItemInWhat, ItemInWhere, ItemInFrom, ItemInOperation, ItemInObjectName, ItemInObjectType;
         String nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity;
         List<String> AllColumnListItems = new List<String>();
         String year;
@@ -352,11 +352,11 @@ namespace Clouds
                         nodeWho = Domain;
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(words, IteminWhen);
+                        int index = Array.IndexOf(words, ItemInWhen);
                         nodeWhen = words[index + 1];
                     }
                     else
@@ -376,41 +376,41 @@ namespace Clouds
                         nodeWhen = nodeWhen.Remove(0, stringcut + 1);
                     }
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (words.Contains(IteminWhat))
+                    if (words.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(words, IteminWhat);
+                        int index = Array.IndexOf(words, ItemInWhat);
                         nodeWhat = words[index + 1];
                     }
                     // The label CompleteSysLogMessage sends the whole raw Message to the what
                     // column. This replaces any token-based value.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                     }
                 }
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (words.Contains(IteminWhere))
+                    if (words.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(words, IteminWhere);
+                        int index = Array.IndexOf(words, ItemInWhere);
                         nodeWhere = words[index + 1];
                     }
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (words.Contains(IteminFrom))
+                    if (words.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(words, IteminFrom);
+                        int index = Array.IndexOf(words, ItemInFrom);
                         nodeFrom = words[index + 1];
                     }
                 }
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (words.Contains(IteminOperation))
+                    if (words.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(words, IteminOperation);
+                        int index = Array.IndexOf(words, ItemInOperation);
                         nodeOperation = words[index + 1];
                     }
                     if (deviceName == "Dell EMC Isilon")
@@ -423,19 +423,19 @@ namespace Clouds
                         }
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (words.Contains(IteminObjectName))
+                    if (words.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(words, IteminObjectName);
+                        int index = Array.IndexOf(words, ItemInObjectName);
                         nodeObjectName = words[index + 1];
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (words.Contains(ItmeinObjectType))
+                    if (words.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(words, ItmeinObjectType);
+                        int index = Array.IndexOf(words, ItemInObjectType);
                         nodeObjectType = words[index + 1];
                     }
                     if (deviceName == "Dell EMC Isilon")
