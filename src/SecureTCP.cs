@@ -58,8 +58,8 @@ namespace Clouds
             // Drops the last 7 characters of the output path to get the parent folder, so a
             // 20-character path keeps its first 13. The timestamp file, DeviceName.dat and
             // UserDetails.txt are all read from that folder.
-            String str1 = outFolderPath.Substring(0, outFolderPath.Length - 7);
-            str1 = str1 + "ConnectorTimeStamp.txt";
+            String TimeFile = outFolderPath.Substring(0, outFolderPath.Length - 7);
+            TimeFile = TimeFile + "ConnectorTimeStamp.txt";
             OutFolderPath = outFolderPath;
             OutPutFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
             MessageType = EndPointName;
@@ -68,9 +68,9 @@ namespace Clouds
             try
             {
                 Boolean timestampflag = false;
-                if (File.Exists(str1))
+                if (File.Exists(TimeFile))
                 {
-                    strstartTime = File.ReadAllText(str1);
+                    strstartTime = File.ReadAllText(TimeFile);
                     strstartTime.Trim();
                     DateTime dtstartTime;
 
@@ -82,10 +82,10 @@ namespace Clouds
                         timestampflag = true;
                     }
                 }
-                else if (!File.Exists(str1) || timestampflag == false)
+                else if (!File.Exists(TimeFile) || timestampflag == false)
                 {
                     strstartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
-                    File.WriteAllText(str1, strstartTime);
+                    File.WriteAllText(TimeFile, strstartTime);
                 }
 
                 if (AuthenticationString == "")
@@ -312,15 +312,15 @@ namespace Clouds
                         {
                             foreach (var lstLines in File.ReadAllLines(UserDetailsPath))
                             {
-                                string ss2 = lstLines;
-                                ss2 = ss2.Replace("\0", "");
+                                string userLine = lstLines;
+                                userLine = userLine.Replace("\0", "");
                                 // Each matching line holds the domain between the first ':' and
                                 // the following ','. For example, "bob:CORP,x" gives "CORP".
                                 // Matching is by substring, so a later matching line overwrites an
                                 // earlier one; an empty user name matches no line.
-                                if (nodeWho != "" && ss2.Contains(nodeWho))
+                                if (nodeWho != "" && userLine.Contains(nodeWho))
                                 {
-                                    string line = ss2;
+                                    string line = userLine;
                                     Domain = line.Substring(line.IndexOf(":") + 1);
                                     Domain = Domain.Substring(0, Domain.IndexOf(","));
                                 }
@@ -330,17 +330,17 @@ namespace Clouds
                         // UDP.GetUserInfo and searched once more.
                         if (Domain == "")
                         {
-                            UDP o1 = new UDP();
-                            o1.GetUserInfo(OutPutFolderPath);
+                            UDP udp = new UDP();
+                            udp.GetUserInfo(OutPutFolderPath);
                             if (File.Exists(UserDetailsPath))
                             {
                                 foreach (var lstLines in File.ReadAllLines(UserDetailsPath))
                                 {
-                                    string ss2 = lstLines;
-                                    ss2 = ss2.Replace("\0", "");
-                                    if (nodeWho != "" && ss2.Contains(nodeWho))
+                                    string userLine = lstLines;
+                                    userLine = userLine.Replace("\0", "");
+                                    if (nodeWho != "" && userLine.Contains(nodeWho))
                                     {
-                                        string line = ss2;
+                                        string line = userLine;
                                         Domain = line.Substring(line.IndexOf(":") + 1);
                                         Domain = Domain.Substring(0, Domain.IndexOf(","));
                                     }
@@ -370,9 +370,9 @@ namespace Clouds
                     if (nodeWhen.Contains("<"))
                     {
                         int stringcut = nodeWhen.IndexOf('>', 0);
-                        string ss = nodeWhen.Substring(0, stringcut);
-                        ss = ss.Remove(0, 1);
-                        nodeSeverity = GetSeverity(int.Parse(ss));
+                        string priority = nodeWhen.Substring(0, stringcut);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
                         nodeWhen = nodeWhen.Remove(0, stringcut + 1);
                     }
                 }
