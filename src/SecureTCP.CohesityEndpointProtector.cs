@@ -47,13 +47,13 @@ namespace Clouds
                     }
                     if (words[0].Contains("<"))// RFC5424 Severity calculation
                     {
-                        // For "<134>Mar", pos1 is 4, a becomes "134" and words[0] becomes "Mar".
+                        // For "<134>Mar", pos1 is 4, priority becomes "134" and words[0] becomes "Mar".
                         // Without a '>', pos1 is -1 and Substring throws, which selects the
                         // fallback hostname.
                         int pos1 = words[0].IndexOf('>', 0);
-                        string a = words[0].Substring(0, pos1);
-                        a = a.Remove(0, 1);
-                        nodeSeverity = GetSeverity(int.Parse(a));
+                        string priority = words[0].Substring(0, pos1);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
                         words[0] = words[0].Substring(pos1 + 1);
                     }
                     else
@@ -181,9 +181,9 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWho))
                     {
-                        int griffith = Array.IndexOf(substrings, ItemInWho);
-                        if (griffith != -1 && griffith + 2 < substrings.Length)
-                            nodeWho = substrings[griffith + 2];
+                        int indexInWho = Array.IndexOf(substrings, ItemInWho);
+                        if (indexInWho != -1 && indexInWho + 2 < substrings.Length)
+                            nodeWho = substrings[indexInWho + 2];
                         
                     }
                     // These fixed names replace any token lookup. Because they are checked after
@@ -220,9 +220,9 @@ namespace Clouds
                     }
                     if (message.Contains(ItemInWhen))
                     {
-                        int griffith2 = Array.IndexOf(substrings, ItemInWhen);
-                        if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
-                            nodeWhen = substrings[griffith2 + 2];                       
+                        int indexInWhen = Array.IndexOf(substrings, ItemInWhen);
+                        if (indexInWhen != -1 && indexInWhen + 2 < substrings.Length)
+                            nodeWhen = substrings[indexInWhen + 2];                       
                     }
                     // When the header parsed, its rebuilt time always replaces whatever value was
                     // found in the body.
@@ -246,9 +246,9 @@ namespace Clouds
                                 words[0] = words[0].Replace("\"", "");
                             }
                             int pos1 = words[0].IndexOf('>', 0);
-                            string a1 = words[0].Substring(0, pos1);
-                            a1 = a1.Remove(0, 1);
-                            nodeSeverity = GetSeverity(int.Parse(a1));
+                            string priority = words[0].Substring(0, pos1);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
                             words[0] = words[0].Substring(pos1 + 1);
                         }
                         else if (nodeSeverity == "")
@@ -263,9 +263,9 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhat))
                     {
-                        int griffith3 = Array.IndexOf(substrings, ItemInWhat);
-                        if (griffith3 != -1 && griffith3 + 2 < substrings.Length)
-                            nodeWhat = substrings[griffith3 + 2];
+                        int indexInWhat = Array.IndexOf(substrings, ItemInWhat);
+                        if (indexInWhat != -1 && indexInWhat + 2 < substrings.Length)
+                            nodeWhat = substrings[indexInWhat + 2];
                         if (nodeWhat.Contains("\""))
                         {
                             nodeWhat = nodeWhat.Replace("\"", "");
@@ -306,9 +306,9 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhere))
                     {
-                        int griffith4 = Array.IndexOf(substrings, ItemInWhere);
-                        if (griffith4 != -1 && griffith4 + 2 < substrings.Length)
-                            nodeWhere = substrings[griffith4 + 2];                       
+                        int indexInWhere = Array.IndexOf(substrings, ItemInWhere);
+                        if (indexInWhere != -1 && indexInWhere + 2 < substrings.Length)
+                            nodeWhere = substrings[indexInWhere + 2];                       
                     }
                     if (ItemInWhere == "processname")
                     {
@@ -338,9 +338,9 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInFrom))
                     {
-                        int griffith6 = Array.IndexOf(substrings, ItemInFrom);
-                        if (griffith6 != -1 && griffith6 + 2 < substrings.Length)
-                            nodeFrom = substrings[griffith6 + 2];
+                        int indexInFrom = Array.IndexOf(substrings, ItemInFrom);
+                        if (indexInFrom != -1 && indexInFrom + 2 < substrings.Length)
+                            nodeFrom = substrings[indexInFrom + 2];
                     }
                     if (ItemInFrom == "processname")
                     {
@@ -368,9 +368,9 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInOperation))
                     {
-                        int griffith7 = Array.IndexOf(substrings, ItemInOperation);
-                        if (griffith7 != -1 && griffith7 + 2 < substrings.Length)
-                            nodeOperation = substrings[griffith7 + 2];
+                        int indexInOperation = Array.IndexOf(substrings, ItemInOperation);
+                        if (indexInOperation != -1 && indexInOperation + 2 < substrings.Length)
+                            nodeOperation = substrings[indexInOperation + 2];
                     }
                     if (ItemInOperation == "processname")
                     {
@@ -398,9 +398,9 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectName))
                     {
-                        int griffith8 = Array.IndexOf(substrings, ItemInObjectName);
-                        if (griffith8 != -1 && griffith8 + 2 < substrings.Length)
-                            nodeObjectName = substrings[griffith8 + 2];
+                        int indexInObjectName = Array.IndexOf(substrings, ItemInObjectName);
+                        if (indexInObjectName != -1 && indexInObjectName + 2 < substrings.Length)
+                            nodeObjectName = substrings[indexInObjectName + 2];
                     }
                     if (ItemInObjectName == "processname")
                     {
@@ -428,9 +428,9 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectType))
                     {
-                        int griffith9 = Array.IndexOf(substrings, ItemInObjectType);
-                        if (griffith9 != -1 && griffith9 + 2 < substrings.Length)
-                            nodeObjectType = substrings[griffith9 + 2];
+                        int indexInObjectType = Array.IndexOf(substrings, ItemInObjectType);
+                        if (indexInObjectType != -1 && indexInObjectType + 2 < substrings.Length)
+                            nodeObjectType = substrings[indexInObjectType + 2];
                     }
                     if (ItemInObjectType == "processname")
                     {
@@ -495,9 +495,9 @@ namespace Clouds
                     if (words[0].Contains("<"))// RFC5424 Severity calculation
                     {
                         int pos1 = words[0].IndexOf('>', 0);
-                        string a = words[0].Substring(0, pos1);
-                        a = a.Remove(0, 1);
-                        nodeSeverity = GetSeverity(int.Parse(a));
+                        string priority = words[0].Substring(0, pos1);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
                         words[0] = words[0].Substring(pos1 + 1);
                     }
                     else
@@ -567,9 +567,9 @@ namespace Clouds
                         // The first piece containing the label is used, and the value is the rest
                         // of that piece. For example, "[User] bob" gives "bob". If no piece
                         // matches, the index is -1, indexing throws, and parsing stops.
-                        int griffith = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWho));
-                        int pos1 = substrings[griffith].IndexOf(ItemInWho, 0);
-                        string temp = substrings[griffith].Substring(pos1 + ItemInWho.Length);
+                        int indexInWho = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWho));
+                        int pos1 = substrings[indexInWho].IndexOf(ItemInWho, 0);
+                        string temp = substrings[indexInWho].Substring(pos1 + ItemInWho.Length);
                         temp = temp.Trim();
                         nodeWho = temp;
                     }
@@ -594,9 +594,9 @@ namespace Clouds
                     // after its key, using the same rule as the Cohesity parser.
                     if (message.Contains(ItemInWhen))
                     {
-                        int griffith2 = Array.IndexOf(substrings, ItemInWhen);
-                        if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
-                            nodeWhen = substrings[griffith2 + 2];
+                        int indexInWhen = Array.IndexOf(substrings, ItemInWhen);
+                        if (indexInWhen != -1 && indexInWhen + 2 < substrings.Length)
+                            nodeWhen = substrings[indexInWhen + 2];
                     }
                     // A parsed header time always overrides the value found in the body.
                     if (Isrfc5424) // Set time to rfc5424
@@ -619,9 +619,9 @@ namespace Clouds
                                 words[0] = words[0].Replace("\"", "");
                             }
                             int pos1 = words[0].IndexOf('>', 0);
-                            string a1 = words[0].Substring(0, pos1);
-                            a1 = a1.Remove(0, 1);
-                            nodeSeverity = GetSeverity(int.Parse(a1));
+                            string priority = words[0].Substring(0, pos1);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
                             words[0] = words[0].Substring(pos1 + 1);
                         }
                         else if (nodeSeverity == "")
@@ -642,9 +642,9 @@ namespace Clouds
                         {
                             ItemInWhat = "[" + ItemInWhat + "]";
                         }
-                        int griffith3 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWhat));
-                        int pos1 = substrings[griffith3].IndexOf(ItemInWhat, 0);
-                        string temp = substrings[griffith3].Substring(pos1 + ItemInWhat.Length);
+                        int indexInWhat = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWhat));
+                        int pos1 = substrings[indexInWhat].IndexOf(ItemInWhat, 0);
+                        string temp = substrings[indexInWhat].Substring(pos1 + ItemInWhat.Length);
                         temp = temp.Trim();
                         nodeWhat = temp;
                         if (nodeWhat.Contains("\""))
@@ -678,9 +678,9 @@ namespace Clouds
                         {
                             ItemInWhere = "[" + ItemInWhere + "]";
                         }
-                        int griffith4 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWhere));
-                        int pos1 = substrings[griffith4].IndexOf(ItemInWhere, 0);
-                        string temp = substrings[griffith4].Substring(pos1 + ItemInWhere.Length);
+                        int indexInWhere = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWhere));
+                        int pos1 = substrings[indexInWhere].IndexOf(ItemInWhere, 0);
+                        string temp = substrings[indexInWhere].Substring(pos1 + ItemInWhere.Length);
                         temp = temp.Trim();
                         nodeWhere = temp;
                     }
@@ -706,9 +706,9 @@ namespace Clouds
                         // This follows the same rules as the other bracketed lookups: first
                         // matching piece, remaining text trimmed, and an exception if no piece
                         // matches.
-                        int griffith6 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInFrom));
-                        int pos1 = substrings[griffith6].IndexOf(ItemInFrom, 0);
-                        string temp = substrings[griffith6].Substring(pos1 + ItemInFrom.Length);
+                        int indexInFrom = Array.FindIndex(substrings, 0, element => element.Contains(ItemInFrom));
+                        int pos1 = substrings[indexInFrom].IndexOf(ItemInFrom, 0);
+                        string temp = substrings[indexInFrom].Substring(pos1 + ItemInFrom.Length);
                         temp = temp.Trim();
                         nodeFrom = temp;
                     }
@@ -730,9 +730,9 @@ namespace Clouds
                         {
                             ItemInOperation = "[" + ItemInOperation + "]";
                         }
-                        int griffith7 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInOperation));
-                        int pos1 = substrings[griffith7].IndexOf(ItemInOperation, 0);
-                        string temp = substrings[griffith7].Substring(pos1 + ItemInOperation.Length);
+                        int indexInOperation = Array.FindIndex(substrings, 0, element => element.Contains(ItemInOperation));
+                        int pos1 = substrings[indexInOperation].IndexOf(ItemInOperation, 0);
+                        string temp = substrings[indexInOperation].Substring(pos1 + ItemInOperation.Length);
                         temp = temp.Trim();
                         nodeOperation = temp;
                     }
@@ -754,9 +754,9 @@ namespace Clouds
                         {
                             ItemInObjectName = "[" + ItemInObjectName + "]";
                         }
-                        int griffith8 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInObjectName));
-                        int pos1 = substrings[griffith8].IndexOf(ItemInObjectName, 0);
-                        string temp = substrings[griffith8].Substring(pos1 + ItemInObjectName.Length);
+                        int indexInObjectName = Array.FindIndex(substrings, 0, element => element.Contains(ItemInObjectName));
+                        int pos1 = substrings[indexInObjectName].IndexOf(ItemInObjectName, 0);
+                        string temp = substrings[indexInObjectName].Substring(pos1 + ItemInObjectName.Length);
                         temp = temp.Trim();
                         nodeObjectName = temp;
                     }
@@ -778,9 +778,9 @@ namespace Clouds
                         {
                             ItemInObjectType = "[" + ItemInObjectType + "]";
                         }
-                        int griffith9 = Array.FindIndex(substrings, 0, element => element.Contains(ItemInObjectType));
-                        int pos1 = substrings[griffith9].IndexOf(ItemInObjectType, 0);
-                        string temp = substrings[griffith9].Substring(pos1 + ItemInObjectType.Length);
+                        int indexInObjectType = Array.FindIndex(substrings, 0, element => element.Contains(ItemInObjectType));
+                        int pos1 = substrings[indexInObjectType].IndexOf(ItemInObjectType, 0);
+                        string temp = substrings[indexInObjectType].Substring(pos1 + ItemInObjectType.Length);
                         temp = temp.Trim();
                         nodeObjectType = temp;
                     }
