@@ -44,22 +44,22 @@ namespace Clouds
                     string ParseNode = SplittedPlaceItems[0];
 
                     // Handles a syslog priority prefix glued to the first token, e.g. "<166>host"
-                    // gives node6 = "166". The "<166>" prefix is then moved onto token 1 so that
+                    // gives priority = "166". The "<166>" prefix is then moved onto token 1 so that
                     // token carries it into the first output column.
                     if (ParseNode.Contains("<"))
                     {
                         // If the token holds "<" but no ">", IndexOf returns -1 and Substring
                         // throws, which the outer catch turns into an empty result.
-                        int node6Position = ParseNode.IndexOf('>', 0);
-                        string node6 = ParseNode.Substring(0, node6Position);
-                        node6 = node6.Remove(0, 1);
+                        int priorityEnd = ParseNode.IndexOf('>', 0);
+                        string priority = ParseNode.Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
 
                         // The priority value goes through GetSeverity, which looks only at the low
                         // three bits, e.g. 166 % 8 = 6 gives "Low".
-                        nodeSeverity = GetSeverity(int.Parse(node6));
+                        nodeSeverity = GetSeverity(int.Parse(priority));
  
-                        ParseNode = ParseNode.Substring(node6Position + 1);
-                        SplittedPlaceItems[1] = "<" + node6 + ">" + SplittedPlaceItems[1];
+                        ParseNode = ParseNode.Substring(priorityEnd + 1);
+                        SplittedPlaceItems[1] = "<" + priority + ">" + SplittedPlaceItems[1];
                     }
 
                     // EventIdentifier
