@@ -69,10 +69,10 @@ namespace Clouds
                 }
 
                 // Tokens are split on spaces and on the configured Seperator, and empty entries
-                // are dropped. The positional reads below (node[3], node[5], node[0]) depend on
+                // are dropped. The positional reads below (tokens[3], tokens[5], tokens[0]) depend on
                 // this exact token layout.
                 string[] separtor2 = { " ", Seperator };
-                string[] node = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
+                string[] tokens = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
                 //who
                 if (ItemInWho != "N/A")
                 {
@@ -82,10 +82,10 @@ namespace Clouds
                     {
                         // Array.IndexOf needs a token exactly equal to the mapped name. A
                         // key=value token such as "user=bob" is not equal to "user", so the index
-                        // is -1 and node[0] is read instead. For "msg", "user" and "log_type" the
+                        // is -1 and tokens[0] is read instead. For "msg", "user" and "log_type" the
                         // pre-extracted quoted values below replace whatever was read.
-                        int indexInWho = Array.IndexOf(node, ItemInWho);
-                        nodeWho = node[indexInWho + 1];
+                        int indexInWho = Array.IndexOf(tokens, ItemInWho);
+                        nodeWho = tokens[indexInWho + 1];
                         if (ItemInWho == "msg")
                         {
                             nodeWho = Msg;
@@ -114,7 +114,7 @@ namespace Clouds
                         // The timestamp is taken from fixed token positions 3 and 5. A message
                         // with fewer than six tokens throws here, and the catch leaves who filled
                         // but when and later fields empty.
-                        nodeWhen = node[3] + " " + node[5];
+                        nodeWhen = tokens[3] + " " + tokens[5];
                     }
                     if (nodeWhen.Contains("\""))
                     {
@@ -123,18 +123,18 @@ namespace Clouds
                     // The syslog PRI prefix, such as "<134>", is glued to the first token.
                     // Severity is set only inside the when block, so when is "N/A" nodeSeverity stays
                     // empty.
-                    if (node[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
-                        int index = node[0].IndexOf('>', 0);
+                        int index = tokens[0].IndexOf('>', 0);
                         // For "<134>date" the index of '>' is 4, Substring(0,4) gives "<134", and
                         // Remove(0,1) leaves "134" for GetSeverity. Int32.Parse throws on a
                         // non-numeric PRI, and the outer catch ends the method.
-                        string PRI = node[0].Substring(0, index);
+                        string PRI = tokens[0].Substring(0, index);
                         PRI = PRI.Remove(0, 1);
                         nodeSeverity = GetSeverity(Int32.Parse(PRI));
                         // The prefix is stripped only after the who lookup has already run, so a
-                        // who fallback to node[0] still carries "<134>".
-                        node[0] = node[0].Substring(index + 1);
+                        // who fallback to tokens[0] still carries "<134>".
+                        tokens[0] = tokens[0].Substring(index + 1);
                     }
                     else
                     {
@@ -148,8 +148,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhat))
                     {
-                        int indexInWhat = Array.IndexOf(node, ItemInWhat);
-                        nodeWhat = node[indexInWhat + 1];
+                        int indexInWhat = Array.IndexOf(tokens, ItemInWhat);
+                        nodeWhat = tokens[indexInWhat + 1];
                         if (ItemInWhat == "msg")
                         {
                             nodeWhat = Msg;
@@ -184,8 +184,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhere))
                     {
-                        int indexInWhere = Array.IndexOf(node, ItemInWhere);
-                        nodeWhere = node[indexInWhere + 1];
+                        int indexInWhere = Array.IndexOf(tokens, ItemInWhere);
+                        nodeWhere = tokens[indexInWhere + 1];
                         if (ItemInWhere == "msg")
                         {
                             nodeWhere = Msg;
@@ -210,8 +210,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInFrom))
                     {
-                        int indexInFrom = Array.IndexOf(node, ItemInFrom);
-                        nodeFrom = node[indexInFrom + 1];
+                        int indexInFrom = Array.IndexOf(tokens, ItemInFrom);
+                        nodeFrom = tokens[indexInFrom + 1];
                         if (ItemInFrom == "msg")
                         {
                             nodeFrom = Msg;
@@ -236,8 +236,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInOperation))
                     {
-                        int indexInOperation = Array.IndexOf(node, ItemInOperation);
-                        nodeOperation = node[indexInOperation + 1];
+                        int indexInOperation = Array.IndexOf(tokens, ItemInOperation);
+                        nodeOperation = tokens[indexInOperation + 1];
                         if (ItemInOperation == "msg")
                         {
                             nodeOperation = Msg;
@@ -262,8 +262,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(node, ItemInObjectName);
-                        nodeObjectName = node[index + 1];
+                        int index = Array.IndexOf(tokens, ItemInObjectName);
+                        nodeObjectName = tokens[index + 1];
                         if (ItemInObjectName == "msg")
                         {
                             nodeObjectName = Msg;
@@ -288,8 +288,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(node, ItemInObjectType);
-                        nodeObjectType = node[index + 1];
+                        int index = Array.IndexOf(tokens, ItemInObjectType);
+                        nodeObjectType = tokens[index + 1];
                         if (ItemInObjectType == "msg")
                         {
                             nodeObjectType = Msg;
@@ -355,16 +355,16 @@ namespace Clouds
                 // Same separators as the other parser, listed in the reverse order. Because empty
                 // entries are dropped, the token positions are the same either way.
                 string[] separtor2 = {Seperator, " "};
-                string[] node = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
+                string[] tokens = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
                 //who
                 if (ItemInWho != "N/A")
                 {
                     if (message.Contains(ItemInWho))
                     {
                         // A mapped name must be a whole token. Otherwise the index is -1 and
-                        // node[0] is read, unless "msg" or "note" overrides it.
-                        int indexInWho = Array.IndexOf(node, ItemInWho);
-                        nodeWho = node[indexInWho + 1];
+                        // tokens[0] is read, unless "msg" or "note" overrides it.
+                        int indexInWho = Array.IndexOf(tokens, ItemInWho);
+                        nodeWho = tokens[indexInWho + 1];
                         if (ItemInWho == "msg")
                         {
                             nodeWho = Msg;
@@ -387,10 +387,10 @@ namespace Clouds
                     if (ItemInWhen == "datetime")
                     {
                         // Two candidate timestamp positions are tried, 5+6 and 6+7. Reading
-                        // node[7] throws on messages with fewer than eight tokens, even when
+                        // tokens[7] throws on messages with fewer than eight tokens, even when
                         // positions 5+6 would have parsed.
-                        var testParseDate5 = node[5] + " " + node[6];
-                        var testParseDate6 = node[6] + " " + node[7];
+                        var testParseDate5 = tokens[5] + " " + tokens[6];
+                        var testParseDate6 = tokens[6] + " " + tokens[7];
                         if (testParseDate5.Contains("\""))
                         {
                             testParseDate5 = testParseDate5.Replace("\"", "");
@@ -407,29 +407,29 @@ namespace Clouds
                         {
                             // The unstripped tokens are stored here. Their quotes are removed just
                             // below.
-                            nodeWhen = node[5] + " " + node[6];
+                            nodeWhen = tokens[5] + " " + tokens[6];
                         }
                         // This check runs after the 5+6 check without an else. When both pairs
                         // parse, the 6+7 pair wins. When neither parses, nodeWhen stays empty.
                         if (DateTime.TryParse(testParseDate6, out parseDateTime))
                         {
-                            nodeWhen = node[6] + " " + node[7];
+                            nodeWhen = tokens[6] + " " + tokens[7];
                         }
                     }
                     if (nodeWhen.Contains("\""))
                     {
                         nodeWhen = nodeWhen.Replace("\"", "");
                     }
-                    if (node[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
                         // This strips the PRI the same way as the other parser, for example "<14>"
                         // gives 14 for GetSeverity. It happens after who has already read from
-                        // node.
-                        int index = node[0].IndexOf('>', 0);
-                        string PRI = node[0].Substring(0, index);
+                        // tokens.
+                        int index = tokens[0].IndexOf('>', 0);
+                        string PRI = tokens[0].Substring(0, index);
                         PRI = PRI.Remove(0, 1);
                         nodeSeverity = GetSeverity(Int32.Parse(PRI));
-                        node[0] = node[0].Substring(index + 1);
+                        tokens[0] = tokens[0].Substring(index + 1);
                     }
                     else
                     {
@@ -444,8 +444,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhat))
                     {
-                        int indexInWhat = Array.IndexOf(node, ItemInWhat);
-                        nodeWhat = node[indexInWhat + 1];
+                        int indexInWhat = Array.IndexOf(tokens, ItemInWhat);
+                        nodeWhat = tokens[indexInWhat + 1];
                         if (ItemInWhat == "msg")
                         {
                             nodeWhat = Msg;
@@ -473,8 +473,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhere))
                     {
-                        int indexInWhere = Array.IndexOf(node, ItemInWhere);
-                        nodeWhere = node[indexInWhere + 1];
+                        int indexInWhere = Array.IndexOf(tokens, ItemInWhere);
+                        nodeWhere = tokens[indexInWhere + 1];
                         if (ItemInWhere == "msg")
                         {
                             nodeWhere = Msg;
@@ -495,8 +495,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInFrom))
                     {
-                        int indexInFrom = Array.IndexOf(node, ItemInFrom);
-                        nodeFrom = node[indexInFrom + 1];
+                        int indexInFrom = Array.IndexOf(tokens, ItemInFrom);
+                        nodeFrom = tokens[indexInFrom + 1];
                         if (ItemInFrom == "msg")
                         {
                             nodeFrom = Msg;
@@ -517,8 +517,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInOperation))
                     {
-                        int indexInOperation = Array.IndexOf(node, ItemInOperation);
-                        nodeOperation = node[indexInOperation + 1];
+                        int indexInOperation = Array.IndexOf(tokens, ItemInOperation);
+                        nodeOperation = tokens[indexInOperation + 1];
                         if (ItemInOperation == "msg")
                         {
                             nodeOperation = Msg;
@@ -539,8 +539,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(node, ItemInObjectName);
-                        nodeObjectName = node[index + 1];
+                        int index = Array.IndexOf(tokens, ItemInObjectName);
+                        nodeObjectName = tokens[index + 1];
                         if (ItemInObjectName == "msg")
                         {
                             nodeObjectName = Msg;
@@ -561,8 +561,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(node, ItemInObjectType);
-                        nodeObjectType = node[index + 1];
+                        int index = Array.IndexOf(tokens, ItemInObjectType);
+                        nodeObjectType = tokens[index + 1];
                         if (ItemInObjectType == "msg")
                         {
                             nodeObjectType = Msg;
@@ -600,7 +600,7 @@ namespace Clouds
                 string todaysTime="";
 
                 string[] separtor2 = { " " };
-                string[] node = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
+                string[] tokens = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
                 // A failure in the date and hostname block is caught here. hostname then falls
                 // back to token 1 and datetime stays false, so the when block later takes its own
                 // path.
@@ -608,26 +608,26 @@ namespace Clouds
                 {
                     // Quotes come off before the PRI check so a quoted first token still shows its
                     // "<".
-                    if (node[0].Contains("\""))
+                    if (tokens[0].Contains("\""))
                     {
-                        node[0] = node[0].Replace("\"", "");
+                        tokens[0] = tokens[0].Replace("\"", "");
                     }
-                    if (node[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
-                        int index = node[0].IndexOf('>', 0);
-                        string PRI = node[0].Substring(0, index);
+                        int index = tokens[0].IndexOf('>', 0);
+                        string PRI = tokens[0].Substring(0, index);
                         PRI = PRI.Remove(0, 1);
                         // When this succeeds, nodeSeverity is already set here. The when block later
                         // recomputes severity only if the date parse failed.
                         nodeSeverity = GetSeverity(Int32.Parse(PRI));
-                        node[0] = node[0].Substring(index + 1);
+                        tokens[0] = tokens[0].Substring(index + 1);
                     }
                     else
                     {
                         nodeSeverity = "Medium";
                     }
 
-                    var testParseDate5 = node[0] + " " + node[1];
+                    var testParseDate5 = tokens[0] + " " + tokens[1];
                     if(testParseDate5.Contains("\""))
                     {
                         testParseDate5 = testParseDate5.Replace("\"", "");
@@ -638,34 +638,34 @@ namespace Clouds
                     // is the signal that the message has no leading timestamp, and it sends
                     // control to the fallback hostname below.
                     dDate = DateTime.Parse(testParseDate5, CultureInfo.InvariantCulture);
-                    if (node[0].Contains("\""))
+                    if (tokens[0].Contains("\""))
                     {
-                        node[0] = node[0].Replace("\"", "");
+                        tokens[0] = tokens[0].Replace("\"", "");
                     }
                     // Syslog month names are English, so they come from the invariant culture and are
                     // title-cased with en-US rules: "OCT" becomes "Oct".
                     string[] monthNames = CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames; // get all the month names 
                     TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
-                    var month = textInfo.ToTitleCase(node[0].ToLower());
+                    var month = textInfo.ToTitleCase(tokens[0].ToLower());
                     // IndexOf gives -1 when the name is not found, so workMonths becomes 0 and is
                     // formatted as "00".
                     int workMonths = Array.IndexOf(monthNames, month) + 1;  // get month number by the name given
                     // "0#" pads to two digits, so 3 becomes "03" and 11 becomes "11".
                     var monthValue = workMonths.ToString("0#");
                     // The year comes from the class field year, because syslog timestamps do not
-                    // carry one. With node "Mar","5","10:02:01" this gives year-03-5 10:02:01. The
+                    // carry one. With tokens "Mar","5","10:02:01" this gives year-03-5 10:02:01. The
                     // day is not padded.
-                    todaysTime = year + "-" + monthValue + "-" + node[1] + " " + node[2];
+                    todaysTime = year + "-" + monthValue + "-" + tokens[1] + " " + tokens[2];
                     datetime = true;
                     // Token 3 is the hostname only in the layout "month day time host".
-                    hostname = node[3];
+                    hostname = tokens[3];
 
                 }
                 catch(Exception e)
                 {
                     // When there is no parsable date, the hostname is assumed to be the second
                     // token.
-                    hostname = node[1];
+                    hostname = tokens[1];
                 }
 
                 if (message.Contains("Users:"))
@@ -781,9 +781,9 @@ namespace Clouds
                     Content = Content.Trim();
                 }
                 string[] separtor3 = { " " };
-                // This is a fresh split of the unmodified message, so nod[0] still carries any PRI
-                // prefix stripped from node earlier.
-                string[] nod = message.Split(separtor3, StringSplitOptions.RemoveEmptyEntries);
+                // This is a fresh split of the unmodified message, so messageTokens[0] still carries any PRI
+                // prefix stripped from tokens earlier.
+                string[] messageTokens = message.Split(separtor3, StringSplitOptions.RemoveEmptyEntries);
                 //who
                 if (ItemInWho != "N/A")
                 {
@@ -792,8 +792,8 @@ namespace Clouds
                     // them only the label match applies.
                     if (message.Contains(ItemInWho))
                     {
-                        int indexInWho = Array.IndexOf(nod, ItemInWho);
-                        nodeWho = nod[indexInWho + 1];
+                        int indexInWho = Array.IndexOf(messageTokens, ItemInWho);
+                        nodeWho = messageTokens[indexInWho + 1];
                     }
                     if (ItemInWho == "Users")
                     {
@@ -848,9 +848,9 @@ namespace Clouds
                 {
                     if (ItemInWhen == "datetime")
                     {
-                        // nod[0] is used as the raw fallback time. When the date parsed, it is
+                        // messageTokens[0] is used as the raw fallback time. When the date parsed, it is
                         // replaced just below by the rebuilt string.
-                        nodeWhen = nod[0];
+                        nodeWhen = messageTokens[0];
                     }
                     if(datetime)
                     {
@@ -860,22 +860,22 @@ namespace Clouds
                     {
                         nodeWhen = nodeWhen.Replace("\"", "");
                     }
-                    // Only when the date parse failed is PRI handled here, from nod[0]. The
+                    // Only when the date parse failed is PRI handled here, from messageTokens[0]. The
                     // earlier block may already have set nodeSeverity before it threw.
                     if (!datetime)
                     {
-                        if (nod[0].Contains("<"))
+                        if (messageTokens[0].Contains("<"))
                         {
-                            int index = nod[0].IndexOf('>', 0);
-                            string PRI = nod[0].Substring(0, index);
+                            int index = messageTokens[0].IndexOf('>', 0);
+                            string PRI = messageTokens[0].Substring(0, index);
                             PRI = PRI.Remove(0, 1);
                             nodeSeverity = GetSeverity(Int32.Parse(PRI));
-                            // nodeWhen holds nod[0] only when when is "datetime", and is empty
+                            // nodeWhen holds messageTokens[0] only when when is "datetime", and is empty
                             // otherwise. Removing index+1 characters then drops the "<n>" prefix, so
                             // "<30>text" gives "text".
                             if (nodeWhen != "")
                                 nodeWhen = nodeWhen.Remove(0, index + 1);
-                            nod[0] = nod[0].Substring(index + 1);
+                            messageTokens[0] = messageTokens[0].Substring(index + 1);
                         }
                         else
                         {
@@ -893,9 +893,9 @@ namespace Clouds
                     if (message.Contains(ItemInWhat))
                     {
                         // Multi-word label names never equal a single token, so for them this
-                        // lookup gives -1 and reads nod[0] before the label value overwrites it.
-                        int indexInWhat = Array.IndexOf(nod, ItemInWhat);
-                        nodeWhat = nod[indexInWhat + 1];
+                        // lookup gives -1 and reads messageTokens[0] before the label value overwrites it.
+                        int indexInWhat = Array.IndexOf(messageTokens, ItemInWhat);
+                        nodeWhat = messageTokens[indexInWhat + 1];
                     }
                     if (ItemInWhat == "Users")
                     {
@@ -957,8 +957,8 @@ namespace Clouds
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int indexInWhere = Array.IndexOf(nod, ItemInWhere);
-                        nodeWhere = nod[indexInWhere + 1];
+                        int indexInWhere = Array.IndexOf(messageTokens, ItemInWhere);
+                        nodeWhere = messageTokens[indexInWhere + 1];
                     }
                     if (ItemInWhere == "Users")
                     {
@@ -1013,8 +1013,8 @@ namespace Clouds
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int indexInFrom = Array.IndexOf(nod, ItemInFrom);
-                        nodeFrom = nod[indexInFrom + 1];
+                        int indexInFrom = Array.IndexOf(messageTokens, ItemInFrom);
+                        nodeFrom = messageTokens[indexInFrom + 1];
                     }
                     if (ItemInFrom == "Users")
                     {
@@ -1069,8 +1069,8 @@ namespace Clouds
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int indexInOperation = Array.IndexOf(nod, ItemInOperation);
-                        nodeOperation = nod[indexInOperation + 1];
+                        int indexInOperation = Array.IndexOf(messageTokens, ItemInOperation);
+                        nodeOperation = messageTokens[indexInOperation + 1];
                     }
                     if (ItemInOperation == "Users")
                     {
@@ -1125,8 +1125,8 @@ namespace Clouds
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int index = Array.IndexOf(nod, ItemInObjectName);
-                        nodeObjectName = nod[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectName);
+                        nodeObjectName = messageTokens[index + 1];
                     }
                     if (ItemInObjectName == "Users")
                     {
@@ -1181,8 +1181,8 @@ namespace Clouds
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int index = Array.IndexOf(nod, ItemInObjectType);
-                        nodeObjectType = nod[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectType);
+                        nodeObjectType = messageTokens[index + 1];
                     }
                     if (ItemInObjectType == "Users")
                     {
