@@ -70,11 +70,11 @@ namespace Clouds
 
                                 int IndexofEventOccurrence = message.IndexOf(' ', (message.IndexOf(' ') + 1));
 
-                                string[] mSEcondHalf = { " " }; // What to seperate by 
+                                string[] spaceSeparator = { " " }; // What to seperate by 
                                 // The message is split into at most 10 space-separated pieces with
                                 // empties removed, so piece 9 holds the whole remainder. Pieces 0
                                 // to 8 are the fixed header words the record uses.
-                                String[] resultInAction = message.Split(mSEcondHalf, 10, StringSplitOptions.RemoveEmptyEntries);
+                                String[] resultInAction = message.Split(spaceSeparator, 10, StringSplitOptions.RemoveEmptyEntries);
                                 // The ninth header word, with "]" removed, is the action word. It
                                 // is written into the record without a column label.
                                 String actionWord = resultInAction[8].Replace("]", "");
@@ -88,7 +88,7 @@ namespace Clouds
                                 // Empty entries are kept, so counting back from the end (Length-1,
                                 // Length-3, Length-5) depends on the exact spacing of the event
                                 // text.
-                                string[] event3 = event2.Split(mSEcondHalf, StringSplitOptions.None);
+                                string[] event3 = event2.Split(spaceSeparator, StringSplitOptions.None);
 
 
                                 if (actionWord == "Event" && event2.Contains("logged in "))
@@ -638,11 +638,11 @@ namespace Clouds
                 try
                 {
                     
-                    string[] mS5 = { " " }; // What to seperate by 
+                    string[] spaceSeparator = { " " }; // What to seperate by 
                     // The split yields at most 4 pieces, so the fourth holds the rest of the line.
                     // The first three pieces fill columns 0 to 2 using the configured separator
                     // instead of "=".
-                    String[] Message = message.Split(mS5, 4, StringSplitOptions.None);
+                    String[] Message = message.Split(spaceSeparator, 4, StringSplitOptions.None);
 
                     FormattedMessage = (AllColumnListItems[0] + Seperator + Message[0] + "*" + AllColumnListItems[1] + Seperator + Message[1] + "*" + AllColumnListItems[2] + Seperator + Message[2] + "*");
 
@@ -655,8 +655,8 @@ namespace Clouds
                         {
 
                             var columnsize = AllColumnListItems.Count;
-                            string[] mSEcondHalf1 = { Seperator }; // What to seperate by 
-                            String[] result = value1.Split(mSEcondHalf1, StringSplitOptions.None);
+                            string[] columnSeparator = { Seperator }; // What to seperate by 
+                            String[] result = value1.Split(columnSeparator, StringSplitOptions.None);
                             string ColumnName = "";
                             int k = 3;
 
@@ -765,9 +765,9 @@ namespace Clouds
                 // leaves the node empty.
                 if (ItemInWho!="N/A" && message.Contains(ItemInWho))
                 {
-                    int i1 = Array.IndexOf(substrings, ItemInWho);
-                    if (i1 != -1)
-                        nodeWho = substrings[i1 + 1];
+                    int indexInWho = Array.IndexOf(substrings, ItemInWho);
+                    if (indexInWho != -1)
+                        nodeWho = substrings[indexInWho + 1];
                     if (ItemInWho == "msg")
                     {
                         nodeWho = msg_str;
@@ -790,9 +790,9 @@ namespace Clouds
                     }
                     else
                     {
-                        int i2 = Array.IndexOf(substrings, ItemInWhen);
-                        if (i2 != -1)
-                            nodeWhen = substrings[i2 + 1];
+                        int indexInWhen = Array.IndexOf(substrings, ItemInWhen);
+                        if (indexInWhen != -1)
+                            nodeWhen = substrings[indexInWhen + 1];
                     }
                     // A leading "<n>" priority is parsed into a number for GetSeverity. For
                     // example, "<189>date=..." passes 189. int.Parse throws on a non-numeric
@@ -815,9 +815,9 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhat))
                     {
-                        int i3 = Array.IndexOf(substrings, ItemInWhat);
-                        if (i3 != -1)
-                            nodeWhat = substrings[i3 + 1];
+                        int indexInWhat = Array.IndexOf(substrings, ItemInWhat);
+                        if (indexInWhat != -1)
+                            nodeWhat = substrings[indexInWhat + 1];
                         if (ItemInWhat == "msg")
                         {
                             nodeWhat = msg_str;
@@ -837,9 +837,9 @@ namespace Clouds
                 }
                 if (ItemInWhere != "N/A" && message.Contains(ItemInWhere))
                 {
-                    int i4 = Array.IndexOf(substrings, ItemInWhere);
-                    if (i4 != -1)
-                        nodeWhere = substrings[i4 + 1];
+                    int indexInWhere = Array.IndexOf(substrings, ItemInWhere);
+                    if (indexInWhere != -1)
+                        nodeWhere = substrings[indexInWhere + 1];
                     if (ItemInWhere == "msg")
                     {
                         nodeWhere = msg_str;
@@ -851,9 +851,9 @@ namespace Clouds
                 }
                 if (ItemInFrom != "N/A" && message.Contains(ItemInFrom))
                 {
-                    int i5 = Array.IndexOf(substrings, ItemInFrom);
-                    if (i5 != -1)
-                        nodeFrom = substrings[i5 + 1];
+                    int indexInFrom = Array.IndexOf(substrings, ItemInFrom);
+                    if (indexInFrom != -1)
+                        nodeFrom = substrings[indexInFrom + 1];
                     if (ItemInFrom == "msg")
                     {
                         nodeFrom = msg_str;
@@ -865,9 +865,9 @@ namespace Clouds
                 }
                 if (ItemInOperation != "N/A" && message.Contains(ItemInOperation))
                 {
-                    int i6 = Array.IndexOf(substrings, ItemInOperation);
-                    if (i6 != -1)
-                        nodeOperation = substrings[i6 + 1];
+                    int indexInOperation = Array.IndexOf(substrings, ItemInOperation);
+                    if (indexInOperation != -1)
+                        nodeOperation = substrings[indexInOperation + 1];
                     if (ItemInOperation == "msg")
                     {
                         nodeOperation = msg_str;
@@ -879,9 +879,9 @@ namespace Clouds
                 }
                 if (ItemInObjectName != "N/A" && message.Contains(ItemInObjectName))
                 {
-                    int i7 = Array.IndexOf(substrings, ItemInObjectName);
-                    if (i7 != -1)
-                        nodeObjectName = substrings[i7 + 1];
+                    int indexInObjectName = Array.IndexOf(substrings, ItemInObjectName);
+                    if (indexInObjectName != -1)
+                        nodeObjectName = substrings[indexInObjectName + 1];
                     if (ItemInObjectName == "msg")
                     {
                         nodeObjectName = msg_str;
@@ -893,9 +893,9 @@ namespace Clouds
                 }
                 if (ItemInObjectType != "N/A" && message.Contains(ItemInObjectType))
                 {
-                    int i8 = Array.IndexOf(substrings, ItemInObjectType);
-                    if (i8 != -1)
-                        nodeObjectType = substrings[i8 + 1];
+                    int indexInObjectType = Array.IndexOf(substrings, ItemInObjectType);
+                    if (indexInObjectType != -1)
+                        nodeObjectType = substrings[indexInObjectType + 1];
                     if (ItemInObjectType == "msg")
                     {
                         nodeObjectType = msg_str;
