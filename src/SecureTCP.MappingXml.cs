@@ -28,8 +28,8 @@ namespace Clouds
             List<String> listWhere = new List<String>();
             List<String> listFrom = new List<String>();
             List<String> listOperation = new List<String>();
-            List<String> listObjctName = new List<String>();
-            List<String> listBObjctType = new List<String>();
+            List<String> listObjectName = new List<String>();
+            List<String> listObjectType = new List<String>();
 
             string MetaPath = filePath + @"\CustomMapping.txt";
             string tempPath = filePath + @"\CustomMapping_temp.txt";
@@ -129,7 +129,7 @@ namespace Clouds
                         string[] ObjectNamelst = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int l = 0; l < ObjectNamelst.Length; l++)
                         {
-                            listObjctName.Add(ObjectNamelst[l]);
+                            listObjectName.Add(ObjectNamelst[l]);
                         }
                     }
                     if (line.Contains("<ObjectType>"))
@@ -139,7 +139,7 @@ namespace Clouds
                         string[] ObjectTypelst = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int l = 0; l < ObjectTypelst.Length; l++)
                         {
-                            listBObjctType.Add(ObjectTypelst[l]);
+                            listObjectType.Add(ObjectTypelst[l]);
                         }
                     }
                 }
@@ -163,47 +163,47 @@ namespace Clouds
                 doc.Load(pathname);
 
                 // Select to all nodes of Who, When, etc & remove all child nodes
-                XmlNodeList nodeWho = doc.GetElementsByTagName("Who");
-                XmlNodeList nodeWhen = doc.GetElementsByTagName("When");
-                XmlNodeList nodeWhat = doc.GetElementsByTagName("What");
-                XmlNodeList nodeWhere = doc.GetElementsByTagName("Where");
-                XmlNodeList nodeOperation = doc.GetElementsByTagName("Operation"); 
-                XmlNodeList nodeFrom = doc.GetElementsByTagName("From");
-                XmlNodeList nodeObjectName = doc.GetElementsByTagName("ObjectName");
-                XmlNodeList nodeObjectType = doc.GetElementsByTagName("ObjectType");
+                XmlNodeList whoNodes = doc.GetElementsByTagName("Who");
+                XmlNodeList whenNodes = doc.GetElementsByTagName("When");
+                XmlNodeList whatNodes = doc.GetElementsByTagName("What");
+                XmlNodeList whereNodes = doc.GetElementsByTagName("Where");
+                XmlNodeList operationNodes = doc.GetElementsByTagName("Operation"); 
+                XmlNodeList fromNodes = doc.GetElementsByTagName("From");
+                XmlNodeList objectNameNodes = doc.GetElementsByTagName("ObjectName");
+                XmlNodeList objectTypeNodes = doc.GetElementsByTagName("ObjectType");
 
                 // RemoveAll clears attributes as well as child nodes. After this step each
                 // category element is empty, so the entries below replace the old mapping rather
                 // than add to it.
-                foreach (XmlNode node in nodeWho)
+                foreach (XmlNode node in whoNodes)
                 {
                     node.RemoveAll();
                 }
-                foreach (XmlNode node in nodeWhen)
+                foreach (XmlNode node in whenNodes)
                 {
                     node.RemoveAll();
                 }
-                foreach (XmlNode node in nodeWhat)
+                foreach (XmlNode node in whatNodes)
                 {
                     node.RemoveAll();
                 }
-                foreach (XmlNode node in nodeWhere)
+                foreach (XmlNode node in whereNodes)
                 {
                     node.RemoveAll();
                 }
-                foreach (XmlNode node in nodeOperation)
+                foreach (XmlNode node in operationNodes)
                 {
                     node.RemoveAll();
                 }
-                foreach (XmlNode node in nodeFrom)
+                foreach (XmlNode node in fromNodes)
                 {
                     node.RemoveAll();
                 }
-                foreach (XmlNode node in nodeObjectName)
+                foreach (XmlNode node in objectNameNodes)
                 {
                     node.RemoveAll();
                 }
-                foreach (XmlNode node in nodeObjectType)
+                foreach (XmlNode node in objectTypeNodes)
                 {
                     node.RemoveAll();
                 }
@@ -531,14 +531,14 @@ namespace Clouds
                     element.InnerText = "";
                 }
 
-                for (int i = 0; i < listObjctName.Count; i++)
+                for (int i = 0; i < listObjectName.Count; i++)
                 {
 
                     XmlElement FieldSource1 = doc.CreateElement("FieldSource");
                     FieldSource1.InnerText = "";
                     root4.AppendChild(FieldSource1);
 
-                    string Value1 = listObjctName[i].ToString();
+                    string Value1 = listObjectName[i].ToString();
 
                     if (Value1.Contains("/"))
                     {
@@ -588,14 +588,14 @@ namespace Clouds
                     element.InnerText = "";
                 }
 
-                for (int i = 0; i < listBObjctType.Count; i++)
+                for (int i = 0; i < listObjectType.Count; i++)
                 {
 
                     XmlElement FieldSource1 = doc.CreateElement("FieldSource");
                     FieldSource1.InnerText = "";
                     root4.AppendChild(FieldSource1);
 
-                    string Value1 = listBObjctType[i].ToString();
+                    string Value1 = listObjectType[i].ToString();
 
                     if (Value1.Contains("/"))
                     {
