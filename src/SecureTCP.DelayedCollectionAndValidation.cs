@@ -310,7 +310,7 @@ namespace Clouds
                
                 listenSocket = new Chilkat.Socket();
 
-                Int32 iPortNumber = Convert.ToInt32(PortNumber);
+                int iPortNumber = Convert.ToInt32(PortNumber);
 
                 //Load certificate 
                 Chilkat.CertStore certificateStore = new Chilkat.CertStore();

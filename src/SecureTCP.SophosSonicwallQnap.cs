@@ -127,11 +127,11 @@ namespace Clouds
                     {
                         int index = tokens[0].IndexOf('>', 0);
                         // For "<134>date" the index of '>' is 4, Substring(0,4) gives "<134", and
-                        // Remove(0,1) leaves "134" for GetSeverity. Int32.Parse throws on a
+                        // Remove(0,1) leaves "134" for GetSeverity. int.Parse throws on a
                         // non-numeric PRI, and the outer catch ends the method.
                         string PRI = tokens[0].Substring(0, index);
                         PRI = PRI.Remove(0, 1);
-                        nodeSeverity = GetSeverity(Int32.Parse(PRI));
+                        nodeSeverity = GetSeverity(int.Parse(PRI));
                         // The prefix is stripped only after the who lookup has already run, so a
                         // who fallback to tokens[0] still carries "<134>".
                         tokens[0] = tokens[0].Substring(index + 1);
@@ -428,7 +428,7 @@ namespace Clouds
                         int index = tokens[0].IndexOf('>', 0);
                         string PRI = tokens[0].Substring(0, index);
                         PRI = PRI.Remove(0, 1);
-                        nodeSeverity = GetSeverity(Int32.Parse(PRI));
+                        nodeSeverity = GetSeverity(int.Parse(PRI));
                         tokens[0] = tokens[0].Substring(index + 1);
                     }
                     else
@@ -619,7 +619,7 @@ namespace Clouds
                         PRI = PRI.Remove(0, 1);
                         // When this succeeds, nodeSeverity is already set here. The when block later
                         // recomputes severity only if the date parse failed.
-                        nodeSeverity = GetSeverity(Int32.Parse(PRI));
+                        nodeSeverity = GetSeverity(int.Parse(PRI));
                         tokens[0] = tokens[0].Substring(index + 1);
                     }
                     else
@@ -869,7 +869,7 @@ namespace Clouds
                             int index = messageTokens[0].IndexOf('>', 0);
                             string PRI = messageTokens[0].Substring(0, index);
                             PRI = PRI.Remove(0, 1);
-                            nodeSeverity = GetSeverity(Int32.Parse(PRI));
+                            nodeSeverity = GetSeverity(int.Parse(PRI));
                             // nodeWhen holds messageTokens[0] only when when is "datetime", and is empty
                             // otherwise. Removing index+1 characters then drops the "<n>" prefix, so
                             // "<30>text" gives "text".

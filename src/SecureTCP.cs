@@ -11,28 +11,28 @@ namespace Clouds
 {
     public partial class SecureTCP : IConnector
     {
-        public const Int32 nLimitRecords = 1000;
-        public const Int32 nLimitFiles = 1000;
-        private System.String strstartTime;
+        public const int nLimitRecords = 1000;
+        public const int nLimitFiles = 1000;
+        private string strstartTime;
         private bool m_bContinueAudit;
-        private Int32 m_iJSONFileCount;
-        private System.String lAuthenticationString;
-        private System.String lEndPointName;
-        private System.String lLogPath;
-        private System.String lRequestType;
-        private System.String m_TempFolderPath;
-        public System.String AuthenticationString { get; set; }
-        public System.String ComponentName { get; set; }
+        private int m_iJSONFileCount;
+        private string lAuthenticationString;
+        private string lEndPointName;
+        private string lLogPath;
+        private string lRequestType;
+        private string m_TempFolderPath;
+        public string AuthenticationString { get; set; }
+        public string ComponentName { get; set; }
         private String CloudComponentName = "Universal";
-        public System.String ErrorString { get; set; }
-        public System.String RefreshToken { get; set; }
-        public System.String EndPointName { get; set; }
-        public System.String LogPath { get; set; }
-        public System.String RequestType { get; set; }
-        public System.String HeaderName { get; set; }
-        public System.String HeaderKeyValue { get; set; }
-        public System.String ParameterName { get; set; }
-        public System.String ParameterKeyValue { get; set; }
+        public string ErrorString { get; set; }
+        public string RefreshToken { get; set; }
+        public string EndPointName { get; set; }
+        public string LogPath { get; set; }
+        public string RequestType { get; set; }
+        public string HeaderName { get; set; }
+        public string HeaderKeyValue { get; set; }
+        public string ParameterName { get; set; }
+        public string ParameterKeyValue { get; set; }
         public event Action<String> StopNotification;
         String OutFolderPath;
         String OutPutFolderPath;
@@ -51,7 +51,7 @@ namespace Clouds
         List<String> AllColumnListItems = new List<String>();
         String year;
         Chilkat.Socket listenSocket;
-        public System.Boolean StartAudit(System.String outFolderPath)
+        public bool StartAudit(string outFolderPath)
         {
             this.ErrorString = "Error: Unknown";
             m_bContinueAudit = true;
@@ -67,7 +67,7 @@ namespace Clouds
 
             try
             {
-                Boolean timestampflag = false;
+                bool timestampflag = false;
                 if (File.Exists(TimeFile))
                 {
                     strstartTime = File.ReadAllText(TimeFile);
@@ -180,7 +180,7 @@ namespace Clouds
 
                     Chilkat.Socket listenSocket = new Chilkat.Socket();
 
-                    Int32 port = Convert.ToInt32(PortNumber);
+                    int port = Convert.ToInt32(PortNumber);
                     // The first certificate of the PFX file makes the listener a TLS server, so every
                     // accepted connection is encrypted. It then binds the configured port with a
                     // backlog of 25 pending connections.
@@ -232,12 +232,12 @@ namespace Clouds
 
             return true;
         }
-        public Boolean StopAudit()
+        public bool StopAudit()
         {
             m_bContinueAudit = false;
             return true;
         }
-        public void ParseJsonOutPutMessage(System.String message, System.String Message)
+        public void ParseJsonOutPutMessage(string message, string Message)
         {
             // The node fields are shared per instance. They are cleared on every call so that no
             // values carry over from a previous message.
