@@ -298,7 +298,7 @@ namespace Clouds
                         // Message is the unmodified input, which still has its quotes, unlike
                         // message.
                         nodeWhat = Message;                        
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());                       
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());                       
                     }  
                 }
 
@@ -664,7 +664,7 @@ namespace Clouds
                     if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 

@@ -59,7 +59,7 @@ namespace Clouds
                         string[] messages = Regex.Split(message, Environment.NewLine);
                         // Trailing CR/LF characters are trimmed so the last word of the event text
                         // does not carry a line break into the record.
-                        message = message.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        message = message.TrimEnd(Environment.NewLine.ToCharArray());
                         string[] messageMulltiline = Regex.Split(message, Environment.NewLine);
                         // Only events that mention a user, a login or an unreachable target are
                         // decoded here. Other events from " vpxd " go to the dedicated parser, and
@@ -832,7 +832,7 @@ namespace Clouds
                     if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (ItemInWhere != "N/A" && message.Contains(ItemInWhere))

@@ -235,7 +235,7 @@ namespace Clouds
                     XmlElement FieldSource1 = doc.CreateElement("FieldSource");
                     FieldSource1.InnerText = "";
                     root4.AppendChild(FieldSource1);
-                    string Value = listWho[i].ToString();
+                    string Value = listWho[i];
 
                     // A slash turns one entry into several Name elements inside a single
                     // FieldSource. For example, "Src/User" gives Name "Src" and Name "User". Empty
@@ -284,7 +284,7 @@ namespace Clouds
                     XmlElement FieldSource1 = doc.CreateElement("FieldSource");
                     FieldSource1.InnerText = "";
                     root4.AppendChild(FieldSource1);
-                    string Value10 = listWhen[j].ToString();
+                    string Value10 = listWhen[j];
 
                     if (Value10.Contains("/"))
                     {
@@ -329,7 +329,7 @@ namespace Clouds
                     FieldSource1.InnerText = "";
                     root5.AppendChild(FieldSource1);
 
-                    string Value1 = listWhat[i].ToString();
+                    string Value1 = listWhat[i];
 
                         if (Value1.Contains("/"))
                         {
@@ -376,7 +376,7 @@ namespace Clouds
                     FieldSource1.InnerText = "";
                     root4.AppendChild(FieldSource1);
 
-                    string Value1 = listWhere[i].ToString();
+                    string Value1 = listWhere[i];
 
                         if (Value1.Contains("/"))
                         {
@@ -422,7 +422,7 @@ namespace Clouds
                     FieldSource1.InnerText = "";
                     root10.AppendChild(FieldSource1);
 
-                    string Value1 = listOperation[i].ToString();
+                    string Value1 = listOperation[i];
 
                         if (Value1.Contains("/"))
                         {
@@ -481,7 +481,7 @@ namespace Clouds
                     FieldSource1.InnerText = "";
                     root4.AppendChild(FieldSource1);
 
-                    string Value1 = listFrom[i].ToString();
+                    string Value1 = listFrom[i];
 
                     if (Value1.Contains("/"))
                     {
@@ -538,7 +538,7 @@ namespace Clouds
                     FieldSource1.InnerText = "";
                     root4.AppendChild(FieldSource1);
 
-                    string Value1 = listObjectName[i].ToString();
+                    string Value1 = listObjectName[i];
 
                     if (Value1.Contains("/"))
                     {
@@ -595,7 +595,7 @@ namespace Clouds
                     FieldSource1.InnerText = "";
                     root4.AppendChild(FieldSource1);
 
-                    string Value1 = listObjectType[i].ToString();
+                    string Value1 = listObjectType[i];
 
                     if (Value1.Contains("/"))
                     {

@@ -175,7 +175,7 @@ namespace Clouds
                         nodeWhat = Message;
                         // TrimEnd with NewLine characters removes any trailing run of '\r' and
                         // '\n', in any order.
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -464,7 +464,7 @@ namespace Clouds
                     if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -946,7 +946,7 @@ namespace Clouds
                     if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 

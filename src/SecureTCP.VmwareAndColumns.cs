@@ -27,7 +27,7 @@ namespace Clouds
                 string[] mp = Regex.Split(message, System.Environment.NewLine);
                 // Trailing newline characters are stripped before the real split, so a line ending
                 // in a newline does not produce an empty last element in mp.
-                message = message.ToString().TrimEnd(System.Environment.NewLine.ToCharArray());
+                message = message.TrimEnd(System.Environment.NewLine.ToCharArray());
                 mp = Regex.Split(message, System.Environment.NewLine);
 
                 // Only lines with " Event " get parsed. The spaces around the keyword keep it from

@@ -258,7 +258,7 @@ namespace Clouds
                     // Puts the first three column names in front of the date tokens, joined by the
                     // separator. This lets the date fields be found by label, the same way as
                     // every other field.
-                    string datetime = AllColumnListItems[0].ToString() + Seperator + Splitteditems[0] + " " + AllColumnListItems[1].ToString() + Seperator + Splitteditems[1] + " " + AllColumnListItems[2].ToString() + Seperator + Splitteditems[2] + " ";
+                    string datetime = AllColumnListItems[0] + Seperator + Splitteditems[0] + " " + AllColumnListItems[1] + Seperator + Splitteditems[1] + " " + AllColumnListItems[2] + Seperator + Splitteditems[2] + " ";
                     message = datetime + " " + message;
                 }
 
