@@ -22,11 +22,11 @@ namespace Clouds
             {
                 // The name file is copied to a temporary file and read from the copy. If the copy
                 // or the read throws, the whole message yields an empty string.
-                System.IO.File.Copy(DeviceNamePath, tempdeviceName, true);
-                if (System.IO.File.Exists(tempdeviceName) == true)
+                File.Copy(DeviceNamePath, tempdeviceName, true);
+                if (File.Exists(tempdeviceName) == true)
                 {
 
-                    string[] devicename = System.IO.File.ReadAllLines(tempdeviceName);
+                    string[] devicename = File.ReadAllLines(tempdeviceName);
                     // Only the first line of the name file is used, with NUL characters removed.
                     // The result must match a device name exactly, such as "vmware" or "Dell EMC
                     // Isilon", to pick a parsing path.
@@ -40,9 +40,9 @@ namespace Clouds
             }
             // The temporary copy is deleted after every successful read, so the next message makes
             // a fresh copy.
-            if (System.IO.File.Exists(tempdeviceName) == true)
+            if (File.Exists(tempdeviceName) == true)
             {
-                System.IO.File.Delete(tempdeviceName);
+                File.Delete(tempdeviceName);
             }
             
             string FormattedMessage = "";

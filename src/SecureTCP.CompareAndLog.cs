@@ -153,7 +153,7 @@ namespace Clouds
 
                 // Every .txt file in the log folder is checked, not only Log.txt; a file over 1 MB
                 // is deleted outright, so its earlier entries are lost.
-                System.Collections.Generic.IEnumerable<string> files = System.IO.Directory.EnumerateFiles(ApplicationLocation, "*.txt");
+                IEnumerable<string> files = Directory.EnumerateFiles(ApplicationLocation, "*.txt");
                 foreach (string currentFile in files)
                 {
                     if (File.Exists(currentFile) && GetFileSizeInMB(currentFile) > 1)

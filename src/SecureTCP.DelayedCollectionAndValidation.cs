@@ -324,7 +324,7 @@ namespace Clouds
                 }
 
                 //  Is UDP Port active? Open?
-                bool isUDPport_open = (System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners()).Any(p => p.Port == iPortNumber);
+                bool isUDPport_open = (IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners()).Any(p => p.Port == iPortNumber);
                 if (isUDPport_open)
                 {
                     ErrorString = "Given Port No is already in use.";
@@ -669,7 +669,7 @@ namespace Clouds
                                                     File.AppendAllText(strDelFile, "Delete");
                                                 }
 
-                                                var date = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                                var date = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                                 var StringToRegistry = "Data Collection Successful on : " + date;
                                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, StringToRegistry);
                                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", date);

@@ -24,11 +24,11 @@ namespace Clouds
                 // New Way to parse...
                 //Split with keywords, Since this log message has not constant length so keywords are best way to split it.
                 //new line splitters
-                string[] mp = Regex.Split(message, System.Environment.NewLine);
+                string[] mp = Regex.Split(message, Environment.NewLine);
                 // Trailing newline characters are stripped before the real split, so a line ending
                 // in a newline does not produce an empty last element in mp.
-                message = message.TrimEnd(System.Environment.NewLine.ToCharArray());
-                mp = Regex.Split(message, System.Environment.NewLine);
+                message = message.TrimEnd(Environment.NewLine.ToCharArray());
+                mp = Regex.Split(message, Environment.NewLine);
 
                 // Only lines with " Event " get parsed. The spaces around the keyword keep it from
                 // matching inside a longer word.
@@ -38,7 +38,7 @@ namespace Clouds
                     String[] spaceSepartor = { " " };
 
                     // Split message with given splitters
-                    String[] SplittedPlaceItems = message.Split(spaceSepartor, System.StringSplitOptions.RemoveEmptyEntries);
+                    String[] SplittedPlaceItems = message.Split(spaceSepartor, StringSplitOptions.RemoveEmptyEntries);
 
                     // Priority/Severity/Value1
                     string ParseNode = SplittedPlaceItems[0];
@@ -73,7 +73,7 @@ namespace Clouds
 
                     // The count of 10 keeps everything from the tenth token onward together in
                     // element 9, so the free-text tail stays intact for the bracket split below.
-                    String[] ItemsinSquareValue3 = message.Split(innerSpaceSepartor, 10, System.StringSplitOptions.RemoveEmptyEntries);
+                    String[] ItemsinSquareValue3 = message.Split(innerSpaceSepartor, 10, StringSplitOptions.RemoveEmptyEntries);
 
                     String InMessage = ItemsinSquareValue3[9];
                     // [ & ] seperator
@@ -82,7 +82,7 @@ namespace Clouds
                     // The tail is split on "[" and "]" into up to 15 parts. The checks that follow
                     // index parts 8, 9 and 10, so fewer than 11 parts throws and the line yields
                     // an empty result.
-                    String[] ValueInSquareValue3 = ItemsinSquareValue3[9].Split(separators, 15, System.StringSplitOptions.RemoveEmptyEntries);
+                    String[] ValueInSquareValue3 = ItemsinSquareValue3[9].Split(separators, 15, StringSplitOptions.RemoveEmptyEntries);
 
                     // New FormaT
                     if (ValueInSquareValue3[9] == " " & ValueInSquareValue3[10] != " ")
@@ -587,7 +587,7 @@ namespace Clouds
                 string filePath = OutPutFolderPath + "\\AllCloumnList.txt";
                 if (File.Exists(filePath))
                 {
-                    foreach (string line in System.IO.File.ReadAllLines(filePath))
+                    foreach (string line in File.ReadAllLines(filePath))
                     {
                         string tmpLine = line;
                         tmpLine = tmpLine.Replace("\0", "");
@@ -618,7 +618,7 @@ namespace Clouds
             {
                 if (File.Exists(filePathTemp))
                 {
-                    string[] lines = System.IO.File.ReadAllLines(filePathTemp);
+                    string[] lines = File.ReadAllLines(filePathTemp);
 
                     // The file is applied only when it has exactly eight lines, one per tag in the
                     // WriteColumnNameWithValues order. Any other count changes nothing.

@@ -97,12 +97,12 @@ namespace Clouds
 
                     // DeleteFlag.txt is a marker left in the temp folder. It is written at most
                     // once, because an existing flag is kept.
-                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                     {
                         string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strPath))
+                        if (!File.Exists(strPath))
                         {
-                            System.IO.File.AppendAllText(strPath, "Delete");
+                            File.AppendAllText(strPath, "Delete");
                         }
                     }
 
@@ -165,12 +165,12 @@ namespace Clouds
                         string Message3 = "Data Collection failed on : " + TimeStamp3 + ".\n" + " Reason :" + ErrorString;
                         WriteStatusintoRegistry(this.ComponentName, CloudComponentName, "AG_COMM", ComponentName, Message3);
 
-                        if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                        if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                         {
                             string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                            if (!System.IO.File.Exists(strPath))
+                            if (!File.Exists(strPath))
                             {
-                                System.IO.File.AppendAllText(strPath, "Delete");
+                                File.AppendAllText(strPath, "Delete");
                             }
                         }
 
@@ -213,12 +213,12 @@ namespace Clouds
                 catch (Exception e2)
                 {
                     this.ErrorString = e2.ToString();
-                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                     {
                         string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strPath))
+                        if (!File.Exists(strPath))
                         {
-                            System.IO.File.AppendAllText(strPath, "Delete");
+                            File.AppendAllText(strPath, "Delete");
                         }
                     }
                     return false;
@@ -267,7 +267,7 @@ namespace Clouds
                 // The device file is copied to a temporary file and read from there, and the copy
                 // is deleted afterwards. A missing DeviceName.dat makes Copy throw, and the whole
                 // parse stops.
-                System.IO.File.Copy(FilePath, TempFilePath1, true);
+                File.Copy(FilePath, TempFilePath1, true);
                 string deviceName = "";
                 if (File.Exists(TempFilePath1))
                 {
