@@ -124,7 +124,7 @@ namespace Clouds
 
                         //  request details and load to JSON body
                         Chilkat.JsonObject json = new Chilkat.JsonObject();
-                        json.AppendInt("limit", 1000);
+                        json.AppendInt("limit", nLimitRecords);
                         json.AddObjectAt(-1, "time");
                         Chilkat.JsonObject time = json.ObjectAt(json.Size - 1);
                         time.AddStringAt(-1, "start_time", strUniversalAudit_From_TimeStamp);
@@ -506,7 +506,7 @@ namespace Clouds
 
                             // The counter goes back to 0 at every multiple of 1000. The check at 999
                             // below writes the delete flag once per cycle.
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                             {
                                 m_iJSONFileCount = 0;
                             }
