@@ -34,7 +34,7 @@ namespace Clouds
                     deviceName = deviceName.Replace("\0", "");
                 }
             }
-            catch(Exception nn)
+            catch(Exception ex)
             {
                 return "";
             }
@@ -626,7 +626,7 @@ namespace Clouds
                         }
                     
                 }
-                catch (Exception llll)
+                catch (Exception ex)
                 {
                     // On any parsing error, the fields built so far are returned as a partial
                     // record rather than an empty one.
@@ -642,14 +642,14 @@ namespace Clouds
                     // The split yields at most 4 pieces, so the fourth holds the rest of the line.
                     // The first three pieces fill columns 0 to 2 using the configured separator
                     // instead of "=".
-                    String[] Message = message.Split(spaceSeparator, 4, StringSplitOptions.None);
+                    String[] pieces = message.Split(spaceSeparator, 4, StringSplitOptions.None);
 
-                    FormattedMessage = (AllColumnListItems[0] + Seperator + Message[0] + "*" + AllColumnListItems[1] + Seperator + Message[1] + "*" + AllColumnListItems[2] + Seperator + Message[2] + "*");
+                    FormattedMessage = (AllColumnListItems[0] + Seperator + pieces[0] + "*" + AllColumnListItems[1] + Seperator + pieces[1] + "*" + AllColumnListItems[2] + Seperator + pieces[2] + "*");
 
                     // Every piece containing the separator is split and mapped from column 3
                     // onward, including the first three pieces if they contain it. A second such
                     // piece would restart at column 3.
-                    foreach (string value1 in Message)
+                    foreach (string value1 in pieces)
                     {
                         if (value1.Contains(Seperator))
                         {
@@ -695,7 +695,7 @@ namespace Clouds
                     }
                    
                 }
-                catch (Exception lll)
+                catch (Exception ex)
                 {
                     // As above, an error returns the partial record built so far.
                     return FormattedMessage;
@@ -906,7 +906,7 @@ namespace Clouds
                     }
                 }
             }
-            catch (Exception mm)
+            catch (Exception ex)
             {
 
             }
