@@ -141,7 +141,7 @@ namespace Clouds
                         strKeyName = headerNames.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                         strKeyValue = headerValues.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                         // Names and values are matched by position after their commas are split.
-                        // If there are more names than values, indexing strValue throws.
+                        // If there are more names than values, indexing strKeyValue throws.
                         for (int i = 0; i < strKeyName.Length; i++)
                         {
                             rest.AddHeader(strKeyName[i], strKeyValue[i]);
