@@ -47,14 +47,14 @@ namespace Clouds
                     }
                     if (words[0].Contains("<"))// RFC5424 Severity calculation
                     {
-                        // For "<134>Mar", pos1 is 4, priority becomes "134" and words[0] becomes "Mar".
-                        // Without a '>', pos1 is -1 and Substring throws, which selects the
+                        // For "<134>Mar", priorityEnd is 4, priority becomes "134" and words[0] becomes "Mar".
+                        // Without a '>', priorityEnd is -1 and Substring throws, which selects the
                         // fallback hostname.
-                        int pos1 = words[0].IndexOf('>', 0);
-                        string priority = words[0].Substring(0, pos1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        string priority = words[0].Substring(0, priorityEnd);
                         priority = priority.Remove(0, 1);
                         nodeSeverity = GetSeverity(int.Parse(priority));
-                        words[0] = words[0].Substring(pos1 + 1);
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
@@ -245,11 +245,11 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int pos1 = words[0].IndexOf('>', 0);
-                            string priority = words[0].Substring(0, pos1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            string priority = words[0].Substring(0, priorityEnd);
                             priority = priority.Remove(0, 1);
                             nodeSeverity = GetSeverity(int.Parse(priority));
-                            words[0] = words[0].Substring(pos1 + 1);
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
                         else if (nodeSeverity == "")
                         {
@@ -494,11 +494,11 @@ namespace Clouds
                     }
                     if (words[0].Contains("<"))// RFC5424 Severity calculation
                     {
-                        int pos1 = words[0].IndexOf('>', 0);
-                        string priority = words[0].Substring(0, pos1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        string priority = words[0].Substring(0, priorityEnd);
                         priority = priority.Remove(0, 1);
                         nodeSeverity = GetSeverity(int.Parse(priority));
-                        words[0] = words[0].Substring(pos1 + 1);
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
@@ -618,11 +618,11 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int pos1 = words[0].IndexOf('>', 0);
-                            string priority = words[0].Substring(0, pos1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            string priority = words[0].Substring(0, priorityEnd);
                             priority = priority.Remove(0, 1);
                             nodeSeverity = GetSeverity(int.Parse(priority));
-                            words[0] = words[0].Substring(pos1 + 1);
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
                         else if (nodeSeverity == "")
                         {

@@ -642,14 +642,14 @@ namespace Clouds
                     // The split yields at most 4 pieces, so the fourth holds the rest of the line.
                     // The first three pieces fill columns 0 to 2 using the configured separator
                     // instead of "=".
-                    String[] pieces = message.Split(spaceSeparator, 4, StringSplitOptions.None);
+                    String[] parts = message.Split(spaceSeparator, 4, StringSplitOptions.None);
 
-                    FormattedMessage = (AllColumnListItems[0] + Seperator + pieces[0] + "*" + AllColumnListItems[1] + Seperator + pieces[1] + "*" + AllColumnListItems[2] + Seperator + pieces[2] + "*");
+                    FormattedMessage = (AllColumnListItems[0] + Seperator + parts[0] + "*" + AllColumnListItems[1] + Seperator + parts[1] + "*" + AllColumnListItems[2] + Seperator + parts[2] + "*");
 
                     // Every piece containing the separator is split and mapped from column 3
                     // onward, including the first three pieces if they contain it. A second such
                     // piece would restart at column 3.
-                    foreach (string value1 in pieces)
+                    foreach (string value1 in parts)
                     {
                         if (value1.Contains(Seperator))
                         {
@@ -799,10 +799,10 @@ namespace Clouds
                     // value, which ends the parse. Without a priority, the severity is "Medium".
                     if (substrings[0].Contains("<"))
                     {
-                        int endIndex = substrings[0].IndexOf('>', 0);
-                        string result = substrings[0].Substring(0, endIndex);
-                        result=result.Remove(0, 1);
-                        int level = int.Parse(result);
+                        int priorityEnd = substrings[0].IndexOf('>', 0);
+                        string priority = substrings[0].Substring(0, priorityEnd);
+                        priority=priority.Remove(0, 1);
+                        int level = int.Parse(priority);
                         nodeSeverity = GetSeverity(level);
                         
                     }

@@ -125,16 +125,16 @@ namespace Clouds
                     // empty.
                     if (tokens[0].Contains("<"))
                     {
-                        int index = tokens[0].IndexOf('>', 0);
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
                         // For "<134>date" the index of '>' is 4, Substring(0,4) gives "<134", and
                         // Remove(0,1) leaves "134" for GetSeverity. int.Parse throws on a
                         // non-numeric PRI, and the outer catch ends the method.
-                        string PRI = tokens[0].Substring(0, index);
+                        string PRI = tokens[0].Substring(0, priorityEnd);
                         PRI = PRI.Remove(0, 1);
                         nodeSeverity = GetSeverity(int.Parse(PRI));
                         // The prefix is stripped only after the who lookup has already run, so a
                         // who fallback to tokens[0] still carries "<134>".
-                        tokens[0] = tokens[0].Substring(index + 1);
+                        tokens[0] = tokens[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
@@ -262,8 +262,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(tokens, ItemInObjectName);
-                        nodeObjectName = tokens[index + 1];
+                        int indexInObjectName = Array.IndexOf(tokens, ItemInObjectName);
+                        nodeObjectName = tokens[indexInObjectName + 1];
                         if (ItemInObjectName == "msg")
                         {
                             nodeObjectName = Msg;
@@ -288,8 +288,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(tokens, ItemInObjectType);
-                        nodeObjectType = tokens[index + 1];
+                        int indexInObjectType = Array.IndexOf(tokens, ItemInObjectType);
+                        nodeObjectType = tokens[indexInObjectType + 1];
                         if (ItemInObjectType == "msg")
                         {
                             nodeObjectType = Msg;
@@ -425,11 +425,11 @@ namespace Clouds
                         // This strips the PRI the same way as the other parser, for example "<14>"
                         // gives 14 for GetSeverity. It happens after who has already read from
                         // tokens.
-                        int index = tokens[0].IndexOf('>', 0);
-                        string PRI = tokens[0].Substring(0, index);
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
+                        string PRI = tokens[0].Substring(0, priorityEnd);
                         PRI = PRI.Remove(0, 1);
                         nodeSeverity = GetSeverity(int.Parse(PRI));
-                        tokens[0] = tokens[0].Substring(index + 1);
+                        tokens[0] = tokens[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
@@ -539,8 +539,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(tokens, ItemInObjectName);
-                        nodeObjectName = tokens[index + 1];
+                        int indexInObjectName = Array.IndexOf(tokens, ItemInObjectName);
+                        nodeObjectName = tokens[indexInObjectName + 1];
                         if (ItemInObjectName == "msg")
                         {
                             nodeObjectName = Msg;
@@ -561,8 +561,8 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(tokens, ItemInObjectType);
-                        nodeObjectType = tokens[index + 1];
+                        int indexInObjectType = Array.IndexOf(tokens, ItemInObjectType);
+                        nodeObjectType = tokens[indexInObjectType + 1];
                         if (ItemInObjectType == "msg")
                         {
                             nodeObjectType = Msg;
@@ -614,13 +614,13 @@ namespace Clouds
                     }
                     if (tokens[0].Contains("<"))
                     {
-                        int index = tokens[0].IndexOf('>', 0);
-                        string PRI = tokens[0].Substring(0, index);
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
+                        string PRI = tokens[0].Substring(0, priorityEnd);
                         PRI = PRI.Remove(0, 1);
                         // When this succeeds, nodeSeverity is already set here. The when block later
                         // recomputes severity only if the date parse failed.
                         nodeSeverity = GetSeverity(int.Parse(PRI));
-                        tokens[0] = tokens[0].Substring(index + 1);
+                        tokens[0] = tokens[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
@@ -866,16 +866,16 @@ namespace Clouds
                     {
                         if (messageTokens[0].Contains("<"))
                         {
-                            int index = messageTokens[0].IndexOf('>', 0);
-                            string PRI = messageTokens[0].Substring(0, index);
+                            int priorityEnd = messageTokens[0].IndexOf('>', 0);
+                            string PRI = messageTokens[0].Substring(0, priorityEnd);
                             PRI = PRI.Remove(0, 1);
                             nodeSeverity = GetSeverity(int.Parse(PRI));
                             // nodeWhen holds messageTokens[0] only when when is "datetime", and is empty
-                            // otherwise. Removing index+1 characters then drops the "<n>" prefix, so
+                            // otherwise. Removing priorityEnd+1 characters then drops the "<n>" prefix, so
                             // "<30>text" gives "text".
                             if (nodeWhen != "")
-                                nodeWhen = nodeWhen.Remove(0, index + 1);
-                            messageTokens[0] = messageTokens[0].Substring(index + 1);
+                                nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
+                            messageTokens[0] = messageTokens[0].Substring(priorityEnd + 1);
                         }
                         else
                         {
@@ -1125,8 +1125,8 @@ namespace Clouds
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int index = Array.IndexOf(messageTokens, ItemInObjectName);
-                        nodeObjectName = messageTokens[index + 1];
+                        int indexInObjectName = Array.IndexOf(messageTokens, ItemInObjectName);
+                        nodeObjectName = messageTokens[indexInObjectName + 1];
                     }
                     if (ItemInObjectName == "Users")
                     {
@@ -1181,8 +1181,8 @@ namespace Clouds
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int index = Array.IndexOf(messageTokens, ItemInObjectType);
-                        nodeObjectType = messageTokens[index + 1];
+                        int indexInObjectType = Array.IndexOf(messageTokens, ItemInObjectType);
+                        nodeObjectType = messageTokens[indexInObjectType + 1];
                     }
                     if (ItemInObjectType == "Users")
                     {

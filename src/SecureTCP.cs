@@ -369,11 +369,11 @@ namespace Clouds
                     // value inside the brackets makes int.Parse throw.
                     if (nodeWhen.Contains("<"))
                     {
-                        int stringcut = nodeWhen.IndexOf('>', 0);
-                        string priority = nodeWhen.Substring(0, stringcut);
+                        int priorityEnd = nodeWhen.IndexOf('>', 0);
+                        string priority = nodeWhen.Substring(0, priorityEnd);
                         priority = priority.Remove(0, 1);
                         nodeSeverity = GetSeverity(int.Parse(priority));
-                        nodeWhen = nodeWhen.Remove(0, stringcut + 1);
+                        nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
                     }
                 }
                 if (ItemInWhat != "N/A")
