@@ -11,28 +11,28 @@ namespace Clouds
 {
     public partial class SecureTCP : IConnector
     {
-        public const Int32 nLimitRecords = 1000;
-        public const Int32 nLimitFiles = 1000;
-        private System.String strstartTime;
+        public const int nLimitRecords = 1000;
+        public const int nLimitFiles = 1000;
+        private string strstartTime;
         private bool m_bContinueAudit;
-        private Int32 m_iJSONFileCount;
-        private System.String lAuthenticationString;
-        private System.String lEndPointName;
-        private System.String lLogPath;
-        private System.String lRequestType;
-        private System.String m_TempFolderPath;
-        public System.String AuthenticationString { get; set; }
-        public System.String ComponentName { get; set; }
+        private int m_iJSONFileCount;
+        private string lAuthenticationString;
+        private string lEndPointName;
+        private string lLogPath;
+        private string lRequestType;
+        private string m_TempFolderPath;
+        public string AuthenticationString { get; set; }
+        public string ComponentName { get; set; }
         private String CloudComponentName = "Universal";
-        public System.String ErrorString { get; set; }
-        public System.String RefreshToken { get; set; }
-        public System.String EndPointName { get; set; }
-        public System.String LogPath { get; set; }
-        public System.String RequestType { get; set; }
-        public System.String HeaderName { get; set; }
-        public System.String HeaderKeyValue { get; set; }
-        public System.String ParameterName { get; set; }
-        public System.String ParameterKeyValue { get; set; }
+        public string ErrorString { get; set; }
+        public string RefreshToken { get; set; }
+        public string EndPointName { get; set; }
+        public string LogPath { get; set; }
+        public string RequestType { get; set; }
+        public string HeaderName { get; set; }
+        public string HeaderKeyValue { get; set; }
+        public string ParameterName { get; set; }
+        public string ParameterKeyValue { get; set; }
         public event Action<String> StopNotification;
         String OutFolderPath;
         String OutPutFolderPath;
@@ -46,20 +46,20 @@ namespace Clouds
         String receivedMessage;
         String strSysLogMessage = "";
         String SyslogFolderPath;
-        String ItemInWho, IteminWhen, IteminWhat, IteminWhere, IteminFrom, IteminOperation, IteminObjectName, ItmeinObjectType;
-        String node1, node2, node3, node4, node5, node6, node7, node8, node9;
+        String ItemInWho, ItemInWhen, ItemInWhat, ItemInWhere, ItemInFrom, ItemInOperation, ItemInObjectName, ItemInObjectType;
+        String nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity;
         List<String> AllColumnListItems = new List<String>();
         String year;
         Chilkat.Socket listenSocket;
-        public System.Boolean StartAudit(System.String outFolderPath)
+        public bool StartAudit(string outFolderPath)
         {
             this.ErrorString = "Error: Unknown";
             m_bContinueAudit = true;
             // Drops the last 7 characters of the output path to get the parent folder, so a
             // 20-character path keeps its first 13. The timestamp file, DeviceName.dat and
             // UserDetails.txt are all read from that folder.
-            String str1 = outFolderPath.Substring(0, outFolderPath.Length - 7);
-            str1 = str1 + "ConnectorTimeStamp.txt";
+            String TimeFile = outFolderPath.Substring(0, outFolderPath.Length - 7);
+            TimeFile = TimeFile + "ConnectorTimeStamp.txt";
             OutFolderPath = outFolderPath;
             OutPutFolderPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
             MessageType = EndPointName;
@@ -67,10 +67,10 @@ namespace Clouds
 
             try
             {
-                Boolean timestampflag = false;
-                if (File.Exists(str1))
+                bool timestampflag = false;
+                if (File.Exists(TimeFile))
                 {
-                    strstartTime = File.ReadAllText(str1);
+                    strstartTime = File.ReadAllText(TimeFile);
                     strstartTime.Trim();
                     DateTime dtstartTime;
 
@@ -82,10 +82,10 @@ namespace Clouds
                         timestampflag = true;
                     }
                 }
-                else if (!File.Exists(str1) || timestampflag == false)
+                else if (!File.Exists(TimeFile) || timestampflag == false)
                 {
                     strstartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
-                    File.WriteAllText(str1, strstartTime);
+                    File.WriteAllText(TimeFile, strstartTime);
                 }
 
                 if (AuthenticationString == "")
@@ -97,12 +97,12 @@ namespace Clouds
 
                     // DeleteFlag.txt is a marker left in the temp folder. It is written at most
                     // once, because an existing flag is kept.
-                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                     {
                         string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strPath))
+                        if (!File.Exists(strPath))
                         {
-                            System.IO.File.AppendAllText(strPath, "Delete");
+                            File.AppendAllText(strPath, "Delete");
                         }
                     }
 
@@ -165,12 +165,12 @@ namespace Clouds
                         string Message3 = "Data Collection failed on : " + TimeStamp3 + ".\n" + " Reason :" + ErrorString;
                         WriteStatusintoRegistry(this.ComponentName, CloudComponentName, "AG_COMM", ComponentName, Message3);
 
-                        if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                        if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                         {
                             string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                            if (!System.IO.File.Exists(strPath))
+                            if (!File.Exists(strPath))
                             {
-                                System.IO.File.AppendAllText(strPath, "Delete");
+                                File.AppendAllText(strPath, "Delete");
                             }
                         }
 
@@ -180,7 +180,7 @@ namespace Clouds
 
                     Chilkat.Socket listenSocket = new Chilkat.Socket();
 
-                    Int32 port = Convert.ToInt32(PortNumber);
+                    int port = Convert.ToInt32(PortNumber);
                     // The first certificate of the PFX file makes the listener a TLS server, so every
                     // accepted connection is encrypted. It then binds the configured port with a
                     // backlog of 25 pending connections.
@@ -213,12 +213,12 @@ namespace Clouds
                 catch (Exception e2)
                 {
                     this.ErrorString = e2.ToString();
-                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                     {
                         string strPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strPath))
+                        if (!File.Exists(strPath))
                         {
-                            System.IO.File.AppendAllText(strPath, "Delete");
+                            File.AppendAllText(strPath, "Delete");
                         }
                     }
                     return false;
@@ -232,16 +232,16 @@ namespace Clouds
 
             return true;
         }
-        public Boolean StopAudit()
+        public bool StopAudit()
         {
             m_bContinueAudit = false;
             return true;
         }
-        public void ParseJsonOutPutMessage(System.String message, System.String Message)
+        public void ParseJsonOutPutMessage(string message, string Message)
         {
             // The node fields are shared per instance. They are cleared on every call so that no
             // values carry over from a previous message.
-            node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+            nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
             try
             {
                 if (MessageType == "With Column")
@@ -258,7 +258,7 @@ namespace Clouds
                     // Puts the first three column names in front of the date tokens, joined by the
                     // separator. This lets the date fields be found by label, the same way as
                     // every other field.
-                    string datetime = AllColumnListItems[0].ToString() + Seperator + Splitteditems[0] + " " + AllColumnListItems[1].ToString() + Seperator + Splitteditems[1] + " " + AllColumnListItems[2].ToString() + Seperator + Splitteditems[2] + " ";
+                    string datetime = AllColumnListItems[0] + Seperator + Splitteditems[0] + " " + AllColumnListItems[1] + Seperator + Splitteditems[1] + " " + AllColumnListItems[2] + Seperator + Splitteditems[2] + " ";
                     message = datetime + " " + message;
                 }
 
@@ -267,7 +267,7 @@ namespace Clouds
                 // The device file is copied to a temporary file and read from there, and the copy
                 // is deleted afterwards. A missing DeviceName.dat makes Copy throw, and the whole
                 // parse stops.
-                System.IO.File.Copy(FilePath, TempFilePath1, true);
+                File.Copy(FilePath, TempFilePath1, true);
                 string deviceName = "";
                 if (File.Exists(TempFilePath1))
                 {
@@ -302,7 +302,7 @@ namespace Clouds
                     if (words.Contains(ItemInWho))
                     {
                         int index = Array.IndexOf(words, ItemInWho);
-                        node1 = words[index + 1];
+                        nodeWho = words[index + 1];
                     }
                     if (deviceName == "Dell EMC Isilon")
                     {
@@ -312,15 +312,15 @@ namespace Clouds
                         {
                             foreach (var lstLines in File.ReadAllLines(UserDetailsPath))
                             {
-                                string ss2 = lstLines;
-                                ss2 = ss2.Replace("\0", "");
+                                string userLine = lstLines;
+                                userLine = userLine.Replace("\0", "");
                                 // Each matching line holds the domain between the first ':' and
                                 // the following ','. For example, "bob:CORP,x" gives "CORP".
                                 // Matching is by substring, so a later matching line overwrites an
                                 // earlier one; an empty user name matches no line.
-                                if (node1 != "" && ss2.Contains(node1))
+                                if (nodeWho != "" && userLine.Contains(nodeWho))
                                 {
-                                    string line = ss2;
+                                    string line = userLine;
                                     Domain = line.Substring(line.IndexOf(":") + 1);
                                     Domain = Domain.Substring(0, Domain.IndexOf(","));
                                 }
@@ -330,17 +330,17 @@ namespace Clouds
                         // UDP.GetUserInfo and searched once more.
                         if (Domain == "")
                         {
-                            UDP o1 = new UDP();
-                            o1.GetUserInfo(OutPutFolderPath);
+                            UDP udp = new UDP();
+                            udp.GetUserInfo(OutPutFolderPath);
                             if (File.Exists(UserDetailsPath))
                             {
                                 foreach (var lstLines in File.ReadAllLines(UserDetailsPath))
                                 {
-                                    string ss2 = lstLines;
-                                    ss2 = ss2.Replace("\0", "");
-                                    if (node1 != "" && ss2.Contains(node1))
+                                    string userLine = lstLines;
+                                    userLine = userLine.Replace("\0", "");
+                                    if (nodeWho != "" && userLine.Contains(nodeWho))
                                     {
-                                        string line = ss2;
+                                        string line = userLine;
                                         Domain = line.Substring(line.IndexOf(":") + 1);
                                         Domain = Domain.Substring(0, Domain.IndexOf(","));
                                     }
@@ -349,94 +349,94 @@ namespace Clouds
                         }
                         // For this device the who column reports the domain instead of the user
                         // name. It is empty if neither lookup found a match.
-                        node1 = Domain;
+                        nodeWho = Domain;
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(words, IteminWhen);
-                        node2 = words[index + 1];
+                        int index = Array.IndexOf(words, ItemInWhen);
+                        nodeWhen = words[index + 1];
                     }
                     else
                     {
                         // If the when label is absent, the first token is taken as the time.
-                        node2 = words[0];
+                        nodeWhen = words[0];
                     }
                     // A leading syslog priority such as "<134>Jan" is removed. The number 134 is
-                    // passed to GetSeverity to fill node9, and node2 becomes "Jan". A non-numeric
+                    // passed to GetSeverity to fill nodeSeverity, and nodeWhen becomes "Jan". A non-numeric
                     // value inside the brackets makes int.Parse throw.
-                    if (node2.Contains("<"))
+                    if (nodeWhen.Contains("<"))
                     {
-                        int stringcut = node2.IndexOf('>', 0);
-                        string ss = node2.Substring(0, stringcut);
-                        ss = ss.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(ss));
-                        node2 = node2.Remove(0, stringcut + 1);
+                        int priorityEnd = nodeWhen.IndexOf('>', 0);
+                        string priority = nodeWhen.Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
                     }
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (words.Contains(IteminWhat))
+                    if (words.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(words, IteminWhat);
-                        node3 = words[index + 1];
+                        int index = Array.IndexOf(words, ItemInWhat);
+                        nodeWhat = words[index + 1];
                     }
                     // The label CompleteSysLogMessage sends the whole raw Message to the what
                     // column. This replaces any token-based value.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
+                        nodeWhat = Message;
                     }
                 }
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (words.Contains(IteminWhere))
+                    if (words.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(words, IteminWhere);
-                        node4 = words[index + 1];
+                        int index = Array.IndexOf(words, ItemInWhere);
+                        nodeWhere = words[index + 1];
                     }
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (words.Contains(IteminFrom))
+                    if (words.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(words, IteminFrom);
-                        node5 = words[index + 1];
+                        int index = Array.IndexOf(words, ItemInFrom);
+                        nodeFrom = words[index + 1];
                     }
                 }
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (words.Contains(IteminOperation))
+                    if (words.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(words, IteminOperation);
-                        node6 = words[index + 1];
+                        int index = Array.IndexOf(words, ItemInOperation);
+                        nodeOperation = words[index + 1];
                     }
                     if (deviceName == "Dell EMC Isilon")
                     {
                         // For this device, an OPEN on a message that also mentions CREATED is
                         // reported as CREATED.
-                        if (node6 == "OPEN" && message.Contains("CREATED"))
+                        if (nodeOperation == "OPEN" && message.Contains("CREATED"))
                         {
-                            node6 = "CREATED";
+                            nodeOperation = "CREATED";
                         }
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (words.Contains(IteminObjectName))
+                    if (words.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(words, IteminObjectName);
-                        node7 = words[index + 1];
+                        int index = Array.IndexOf(words, ItemInObjectName);
+                        nodeObjectName = words[index + 1];
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (words.Contains(ItmeinObjectType))
+                    if (words.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(words, ItmeinObjectType);
-                        node8 = words[index + 1];
+                        int index = Array.IndexOf(words, ItemInObjectType);
+                        nodeObjectType = words[index + 1];
                     }
                     if (deviceName == "Dell EMC Isilon")
                     {
@@ -444,7 +444,7 @@ namespace Clouds
                         // "Folder", whatever token was found.
                         if (message.Contains("DIR"))
                         {
-                            node8 = "Folder";
+                            nodeObjectType = "Folder";
                         }
                     }
                 }

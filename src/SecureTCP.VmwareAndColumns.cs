@@ -24,11 +24,11 @@ namespace Clouds
                 // New Way to parse...
                 //Split with keywords, Since this log message has not constant length so keywords are best way to split it.
                 //new line splitters
-                string[] mp = Regex.Split(message, System.Environment.NewLine);
+                string[] mp = Regex.Split(message, Environment.NewLine);
                 // Trailing newline characters are stripped before the real split, so a line ending
                 // in a newline does not produce an empty last element in mp.
-                message = message.ToString().TrimEnd(System.Environment.NewLine.ToCharArray());
-                mp = Regex.Split(message, System.Environment.NewLine);
+                message = message.TrimEnd(Environment.NewLine.ToCharArray());
+                mp = Regex.Split(message, Environment.NewLine);
 
                 // Only lines with " Event " get parsed. The spaces around the keyword keep it from
                 // matching inside a longer word.
@@ -38,28 +38,28 @@ namespace Clouds
                     String[] spaceSepartor = { " " };
 
                     // Split message with given splitters
-                    String[] SplittedPlaceItems = message.Split(spaceSepartor, System.StringSplitOptions.RemoveEmptyEntries);
+                    String[] SplittedPlaceItems = message.Split(spaceSepartor, StringSplitOptions.RemoveEmptyEntries);
 
                     // Priority/Severity/Value1
                     string ParseNode = SplittedPlaceItems[0];
 
                     // Handles a syslog priority prefix glued to the first token, e.g. "<166>host"
-                    // gives node6 = "166". The "<166>" prefix is then moved onto token 1 so that
+                    // gives priority = "166". The "<166>" prefix is then moved onto token 1 so that
                     // token carries it into the first output column.
                     if (ParseNode.Contains("<"))
                     {
                         // If the token holds "<" but no ">", IndexOf returns -1 and Substring
                         // throws, which the outer catch turns into an empty result.
-                        int node6Position = ParseNode.IndexOf('>', 0);
-                        string node6 = ParseNode.Substring(0, node6Position);
-                        node6 = node6.Remove(0, 1);
+                        int priorityEnd = ParseNode.IndexOf('>', 0);
+                        string priority = ParseNode.Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
 
                         // The priority value goes through GetSeverity, which looks only at the low
                         // three bits, e.g. 166 % 8 = 6 gives "Low".
-                        node9 = GetSeverity(int.Parse(node6));
+                        nodeSeverity = GetSeverity(int.Parse(priority));
  
-                        ParseNode = ParseNode.Substring(node6Position + 1);
-                        SplittedPlaceItems[1] = "<" + node6 + ">" + SplittedPlaceItems[1];
+                        ParseNode = ParseNode.Substring(priorityEnd + 1);
+                        SplittedPlaceItems[1] = "<" + priority + ">" + SplittedPlaceItems[1];
                     }
 
                     // EventIdentifier
@@ -73,7 +73,7 @@ namespace Clouds
 
                     // The count of 10 keeps everything from the tenth token onward together in
                     // element 9, so the free-text tail stays intact for the bracket split below.
-                    String[] ItemsinSquareValue3 = message.Split(innerSpaceSepartor, 10, System.StringSplitOptions.RemoveEmptyEntries);
+                    String[] ItemsinSquareValue3 = message.Split(innerSpaceSepartor, 10, StringSplitOptions.RemoveEmptyEntries);
 
                     String InMessage = ItemsinSquareValue3[9];
                     // [ & ] seperator
@@ -82,7 +82,7 @@ namespace Clouds
                     // The tail is split on "[" and "]" into up to 15 parts. The checks that follow
                     // index parts 8, 9 and 10, so fewer than 11 parts throws and the line yields
                     // an empty result.
-                    String[] ValueInSquareValue3 = ItemsinSquareValue3[9].Split(separators, 15, System.StringSplitOptions.RemoveEmptyEntries);
+                    String[] ValueInSquareValue3 = ItemsinSquareValue3[9].Split(separators, 15, StringSplitOptions.RemoveEmptyEntries);
 
                     // New FormaT
                     if (ValueInSquareValue3[9] == " " & ValueInSquareValue3[10] != " ")
@@ -128,9 +128,9 @@ namespace Clouds
                         //<StatusID>
                         ItemOutPut += AllColumnListItems[7] + "=" + Last2Index + "*";
 
-                        // This reassigns node6, which is declared outside this method. After a
+                        // This reassigns nodeOperation, which is declared outside this method. After a
                         // prefixed line its value is replaced by the last word of the text.
-                        node6 = ItemsValues[ItemsValues.Length - 1];
+                        nodeOperation = ItemsValues[ItemsValues.Length - 1];
 
                         //<ActionID>
                         int actionID = Values.IndexOf("on");
@@ -587,7 +587,7 @@ namespace Clouds
                 string filePath = OutPutFolderPath + "\\AllCloumnList.txt";
                 if (File.Exists(filePath))
                 {
-                    foreach (string line in System.IO.File.ReadAllLines(filePath))
+                    foreach (string line in File.ReadAllLines(filePath))
                     {
                         string tmpLine = line;
                         tmpLine = tmpLine.Replace("\0", "");
@@ -618,7 +618,7 @@ namespace Clouds
             {
                 if (File.Exists(filePathTemp))
                 {
-                    string[] lines = System.IO.File.ReadAllLines(filePathTemp);
+                    string[] lines = File.ReadAllLines(filePathTemp);
 
                     // The file is applied only when it has exactly eight lines, one per tag in the
                     // WriteColumnNameWithValues order. Any other count changes nothing.
@@ -638,43 +638,43 @@ namespace Clouds
                         {
                             string tmpLine = lines[1];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminWhen = tmpLine.Substring(6, tmpLine.IndexOf("</When>") - 6);
+                            ItemInWhen = tmpLine.Substring(6, tmpLine.IndexOf("</When>") - 6);
                         }
                         if (lines[2] != "")
                         {
                             string tmpLine = lines[2];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminWhat = tmpLine.Substring(6, tmpLine.IndexOf("</What>") - 6);
+                            ItemInWhat = tmpLine.Substring(6, tmpLine.IndexOf("</What>") - 6);
                         }
                         if (lines[3] != "")
                         {
                             string tmpLine = lines[3];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminWhere = tmpLine.Substring(7, tmpLine.IndexOf("</Where>") - 7);
+                            ItemInWhere = tmpLine.Substring(7, tmpLine.IndexOf("</Where>") - 7);
                         }
                         if (lines[4] != "")
                         {
                             string tmpLine = lines[4];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminFrom = tmpLine.Substring(6, tmpLine.IndexOf("</From>") - 6);
+                            ItemInFrom = tmpLine.Substring(6, tmpLine.IndexOf("</From>") - 6);
                         }
                         if (lines[5] != "")
                         {
                             string tmpLine = lines[5];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminOperation = tmpLine.Substring(11, tmpLine.IndexOf("</Operation>") - 11);
+                            ItemInOperation = tmpLine.Substring(11, tmpLine.IndexOf("</Operation>") - 11);
                         }
                         if (lines[6] != "")
                         {
                             string tmpLine = lines[6];
                             tmpLine = tmpLine.Replace("\0", "");
-                            IteminObjectName = tmpLine.Substring(12, tmpLine.IndexOf("</ObjectName>") - 12);
+                            ItemInObjectName = tmpLine.Substring(12, tmpLine.IndexOf("</ObjectName>") - 12);
                         }
                         if (lines[7] != "")
                         {
                             string tmpLine = lines[7];
                             tmpLine = tmpLine.Replace("\0", "");
-                            ItmeinObjectType = tmpLine.Substring(12, tmpLine.IndexOf("</ObjectType>") - 12);
+                            ItemInObjectType = tmpLine.Substring(12, tmpLine.IndexOf("</ObjectType>") - 12);
                         }
                     }
                 }

@@ -11,7 +11,7 @@ namespace Clouds
     {
         /// <summary>
         /// Maps the configured who, when, what, where, from, operation, object name and object type
-        /// items onto node1 to node8, with severity in node9. message is the text that gets parsed.
+        /// items onto nodeWho to nodeObjectType, with severity in nodeSeverity. message is the text that gets parsed.
         /// Message is emitted whole only when what is "CompleteSysLogMessage". Any exception ends
         /// parsing silently, and fields not yet reached stay empty.
         /// </summary>
@@ -22,7 +22,7 @@ namespace Clouds
                 // All nine output fields are cleared first, so an exception part-way through
                 // leaves every field not yet reached as an empty string rather than a value from
                 // the previous message.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string Msg = "", User = "", TypeOfLog = "";
 
                 if (message.Contains("msg="))
@@ -69,10 +69,10 @@ namespace Clouds
                 }
 
                 // Tokens are split on spaces and on the configured Seperator, and empty entries
-                // are dropped. The positional reads below (node[3], node[5], node[0]) depend on
+                // are dropped. The positional reads below (tokens[3], tokens[5], tokens[0]) depend on
                 // this exact token layout.
                 string[] separtor2 = { " ", Seperator };
-                string[] node = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
+                string[] tokens = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
                 //who
                 if (ItemInWho != "N/A")
                 {
@@ -82,229 +82,229 @@ namespace Clouds
                     {
                         // Array.IndexOf needs a token exactly equal to the mapped name. A
                         // key=value token such as "user=bob" is not equal to "user", so the index
-                        // is -1 and node[0] is read instead. For "msg", "user" and "log_type" the
+                        // is -1 and tokens[0] is read instead. For "msg", "user" and "log_type" the
                         // pre-extracted quoted values below replace whatever was read.
-                        int indexInWho = Array.IndexOf(node, ItemInWho);
-                        node1 = node[indexInWho + 1];
+                        int indexInWho = Array.IndexOf(tokens, ItemInWho);
+                        nodeWho = tokens[indexInWho + 1];
                         if (ItemInWho == "msg")
                         {
-                            node1 = Msg;
+                            nodeWho = Msg;
                         }
                         if (ItemInWho == "user")
                         {
-                            node1 = User;
+                            nodeWho = User;
                         }
                         if (ItemInWho == "log_type")
                         {
-                            node1 = TypeOfLog;
+                            nodeWho = TypeOfLog;
                         }
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
 
                 //when
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // The timestamp is taken from fixed token positions 3 and 5. A message
                         // with fewer than six tokens throws here, and the catch leaves who filled
                         // but when and later fields empty.
-                        node2 = node[3] + " " + node[5];
+                        nodeWhen = tokens[3] + " " + tokens[5];
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // The syslog PRI prefix, such as "<134>", is glued to the first token.
-                    // Severity is set only inside the when block, so when is "N/A" node9 stays
+                    // Severity is set only inside the when block, so when is "N/A" nodeSeverity stays
                     // empty.
-                    if (node[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
-                        int index = node[0].IndexOf('>', 0);
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
                         // For "<134>date" the index of '>' is 4, Substring(0,4) gives "<134", and
-                        // Remove(0,1) leaves "134" for GetSeverity. Int32.Parse throws on a
+                        // Remove(0,1) leaves "134" for GetSeverity. int.Parse throws on a
                         // non-numeric PRI, and the outer catch ends the method.
-                        string PRI = node[0].Substring(0, index);
+                        string PRI = tokens[0].Substring(0, priorityEnd);
                         PRI = PRI.Remove(0, 1);
-                        node9 = GetSeverity(Int32.Parse(PRI));
+                        nodeSeverity = GetSeverity(int.Parse(PRI));
                         // The prefix is stripped only after the who lookup has already run, so a
-                        // who fallback to node[0] still carries "<134>".
-                        node[0] = node[0].Substring(index + 1);
+                        // who fallback to tokens[0] still carries "<134>".
+                        tokens[0] = tokens[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
                         // With no PRI prefix, severity defaults to "Medium".
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                 }
 
                 //what
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int indexInWhat = Array.IndexOf(node, IteminWhat);
-                        node3 = node[indexInWhat + 1];
-                        if (IteminWhat == "msg")
+                        int indexInWhat = Array.IndexOf(tokens, ItemInWhat);
+                        nodeWhat = tokens[indexInWhat + 1];
+                        if (ItemInWhat == "msg")
                         {
-                            node3 = Msg;
+                            nodeWhat = Msg;
                         }
-                        if (IteminWhat == "user")
+                        if (ItemInWhat == "user")
                         {
-                            node3 = User;
+                            nodeWhat = User;
                         }
-                        if (IteminWhat == "log_type")
+                        if (ItemInWhat == "log_type")
                         {
-                            node3 = TypeOfLog;
+                            nodeWhat = TypeOfLog;
                         }
-                        if (node3.Contains("\""))
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     // "CompleteSysLogMessage" uses the second parameter, Message, rather than the
                     // split text. It replaces any what value found above, and trailing CR/LF
                     // characters are trimmed off.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
+                        nodeWhat = Message;
                         // TrimEnd with NewLine characters removes any trailing run of '\r' and
                         // '\n', in any order.
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
                 //where
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
-                        int indexInWhere = Array.IndexOf(node, IteminWhere);
-                        node4 = node[indexInWhere + 1];
-                        if (IteminWhere == "msg")
+                        int indexInWhere = Array.IndexOf(tokens, ItemInWhere);
+                        nodeWhere = tokens[indexInWhere + 1];
+                        if (ItemInWhere == "msg")
                         {
-                            node4 = Msg;
+                            nodeWhere = Msg;
                         }
-                        if (IteminWhere == "user")
+                        if (ItemInWhere == "user")
                         {
-                            node4 = User;
+                            nodeWhere = User;
                         }
-                        if (IteminWhere == "log_type")
+                        if (ItemInWhere == "log_type")
                         {
-                            node4 = TypeOfLog;
+                            nodeWhere = TypeOfLog;
                         }
-                        if (node4.Contains("\""))
+                        if (nodeWhere.Contains("\""))
                         {
-                            node4 = node4.Replace("\"", "");
+                            nodeWhere = nodeWhere.Replace("\"", "");
                         }
                     }
                 }
 
                 //from
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
-                        int indexInFrom = Array.IndexOf(node, IteminFrom);
-                        node5 = node[indexInFrom + 1];
-                        if (IteminFrom == "msg")
+                        int indexInFrom = Array.IndexOf(tokens, ItemInFrom);
+                        nodeFrom = tokens[indexInFrom + 1];
+                        if (ItemInFrom == "msg")
                         {
-                            node5 = Msg;
+                            nodeFrom = Msg;
                         }
-                        if (IteminFrom == "user")
+                        if (ItemInFrom == "user")
                         {
-                            node5 = User;
+                            nodeFrom = User;
                         }
-                        if (IteminFrom == "log_type")
+                        if (ItemInFrom == "log_type")
                         {
-                            node5 = TypeOfLog;
+                            nodeFrom = TypeOfLog;
                         }
-                        if (node5.Contains("\""))
+                        if (nodeFrom.Contains("\""))
                         {
-                            node5 = node5.Replace("\"", "");
+                            nodeFrom = nodeFrom.Replace("\"", "");
                         }
                     }
                 }
 
                 //operation
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
-                        int indexInOperation = Array.IndexOf(node, IteminOperation);
-                        node6 = node[indexInOperation + 1];
-                        if (IteminOperation == "msg")
+                        int indexInOperation = Array.IndexOf(tokens, ItemInOperation);
+                        nodeOperation = tokens[indexInOperation + 1];
+                        if (ItemInOperation == "msg")
                         {
-                            node6 = Msg;
+                            nodeOperation = Msg;
                         }
-                        if (IteminOperation == "user")
+                        if (ItemInOperation == "user")
                         {
-                            node6 = User;
+                            nodeOperation = User;
                         }
-                        if (IteminOperation == "log_type")
+                        if (ItemInOperation == "log_type")
                         {
-                            node6 = TypeOfLog;
+                            nodeOperation = TypeOfLog;
                         }
-                        if (node6.Contains("\""))
+                        if (nodeOperation.Contains("\""))
                         {
-                            node6 = node6.Replace("\"", "");
+                            nodeOperation = nodeOperation.Replace("\"", "");
                         }
                     }
                 }
 
                 //object name
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(node, IteminObjectName);
-                        node7 = node[index + 1];
-                        if (IteminObjectName == "msg")
+                        int indexInObjectName = Array.IndexOf(tokens, ItemInObjectName);
+                        nodeObjectName = tokens[indexInObjectName + 1];
+                        if (ItemInObjectName == "msg")
                         {
-                            node7 = Msg;
+                            nodeObjectName = Msg;
                         }
-                        if (IteminObjectName == "user")
+                        if (ItemInObjectName == "user")
                         {
-                            node7 = User;
+                            nodeObjectName = User;
                         }
-                        if (IteminObjectName == "log_type")
+                        if (ItemInObjectName == "log_type")
                         {
-                            node7 = TypeOfLog;
+                            nodeObjectName = TypeOfLog;
                         }
-                        if (node7.Contains("\""))
+                        if (nodeObjectName.Contains("\""))
                         {
-                            node7 = node7.Replace("\"", "");
+                            nodeObjectName = nodeObjectName.Replace("\"", "");
                         }
                     }
                 }
 
                 //object Type
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(node, ItmeinObjectType);
-                        node8 = node[index + 1];
-                        if (ItmeinObjectType == "msg")
+                        int indexInObjectType = Array.IndexOf(tokens, ItemInObjectType);
+                        nodeObjectType = tokens[indexInObjectType + 1];
+                        if (ItemInObjectType == "msg")
                         {
-                            node8 = Msg;
+                            nodeObjectType = Msg;
                         }
-                        if (ItmeinObjectType == "user")
+                        if (ItemInObjectType == "user")
                         {
-                            node8 = User;
+                            nodeObjectType = User;
                         }
-                        if (ItmeinObjectType == "log_type")
+                        if (ItemInObjectType == "log_type")
                         {
-                            node8 = TypeOfLog;
+                            nodeObjectType = TypeOfLog;
                         }
-                        if (node8.Contains("\""))
+                        if (nodeObjectType.Contains("\""))
                         {
-                            node8 = node8.Replace("\"", "");
+                            nodeObjectType = nodeObjectType.Replace("\"", "");
                         }
                     }
                 }
@@ -324,7 +324,7 @@ namespace Clouds
         {
             try
             {
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string Msg = "", Note = "";
 
                 if (message.Contains("msg="))
@@ -355,42 +355,42 @@ namespace Clouds
                 // Same separators as the other parser, listed in the reverse order. Because empty
                 // entries are dropped, the token positions are the same either way.
                 string[] separtor2 = {Seperator, " "};
-                string[] node = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
+                string[] tokens = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
                 //who
                 if (ItemInWho != "N/A")
                 {
                     if (message.Contains(ItemInWho))
                     {
                         // A mapped name must be a whole token. Otherwise the index is -1 and
-                        // node[0] is read, unless "msg" or "note" overrides it.
-                        int indexInWho = Array.IndexOf(node, ItemInWho);
-                        node1 = node[indexInWho + 1];
+                        // tokens[0] is read, unless "msg" or "note" overrides it.
+                        int indexInWho = Array.IndexOf(tokens, ItemInWho);
+                        nodeWho = tokens[indexInWho + 1];
                         if (ItemInWho == "msg")
                         {
-                            node1 = Msg;
+                            nodeWho = Msg;
                         }
                         if (ItemInWho == "note")
                         {
-                            node1 = Note;
+                            nodeWho = Note;
                         }
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
 
                 //when
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // Two candidate timestamp positions are tried, 5+6 and 6+7. Reading
-                        // node[7] throws on messages with fewer than eight tokens, even when
+                        // tokens[7] throws on messages with fewer than eight tokens, even when
                         // positions 5+6 would have parsed.
-                        var testParseDate5 = node[5] + " " + node[6];
-                        var testParseDate6 = node[6] + " " + node[7];
+                        var testParseDate5 = tokens[5] + " " + tokens[6];
+                        var testParseDate6 = tokens[6] + " " + tokens[7];
                         if (testParseDate5.Contains("\""))
                         {
                             testParseDate5 = testParseDate5.Replace("\"", "");
@@ -407,173 +407,173 @@ namespace Clouds
                         {
                             // The unstripped tokens are stored here. Their quotes are removed just
                             // below.
-                            node2 = node[5] + " " + node[6];
+                            nodeWhen = tokens[5] + " " + tokens[6];
                         }
                         // This check runs after the 5+6 check without an else. When both pairs
-                        // parse, the 6+7 pair wins. When neither parses, node2 stays empty.
+                        // parse, the 6+7 pair wins. When neither parses, nodeWhen stays empty.
                         if (DateTime.TryParse(testParseDate6, out parseDateTime))
                         {
-                            node2 = node[6] + " " + node[7];
+                            nodeWhen = tokens[6] + " " + tokens[7];
                         }
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
-                    if (node[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
                         // This strips the PRI the same way as the other parser, for example "<14>"
                         // gives 14 for GetSeverity. It happens after who has already read from
-                        // node.
-                        int index = node[0].IndexOf('>', 0);
-                        string PRI = node[0].Substring(0, index);
+                        // tokens.
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
+                        string PRI = tokens[0].Substring(0, priorityEnd);
                         PRI = PRI.Remove(0, 1);
-                        node9 = GetSeverity(Int32.Parse(PRI));
-                        node[0] = node[0].Substring(index + 1);
+                        nodeSeverity = GetSeverity(int.Parse(PRI));
+                        tokens[0] = tokens[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
                         // Without a PRI prefix, severity defaults to "Medium".
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
 
                 }
 
                 //what
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int indexInWhat = Array.IndexOf(node, IteminWhat);
-                        node3 = node[indexInWhat + 1];
-                        if (IteminWhat == "msg")
+                        int indexInWhat = Array.IndexOf(tokens, ItemInWhat);
+                        nodeWhat = tokens[indexInWhat + 1];
+                        if (ItemInWhat == "msg")
                         {
-                            node3 = Msg;
+                            nodeWhat = Msg;
                         }
-                        if (IteminWhat == "note")
+                        if (ItemInWhat == "note")
                         {
-                            node3 = Note;
+                            nodeWhat = Note;
                         }
-                        if (node3.Contains("\""))
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     // Any value found above is replaced by the whole raw Message, with trailing
                     // newline characters trimmed.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
                 //where
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
-                        int indexInWhere = Array.IndexOf(node, IteminWhere);
-                        node4 = node[indexInWhere + 1];
-                        if (IteminWhere == "msg")
+                        int indexInWhere = Array.IndexOf(tokens, ItemInWhere);
+                        nodeWhere = tokens[indexInWhere + 1];
+                        if (ItemInWhere == "msg")
                         {
-                            node4 = Msg;
+                            nodeWhere = Msg;
                         }
-                        if (IteminWhere == "note")
+                        if (ItemInWhere == "note")
                         {
-                            node4 = Note;
+                            nodeWhere = Note;
                         }
-                        if (node4.Contains("\""))
+                        if (nodeWhere.Contains("\""))
                         {
-                            node4 = node4.Replace("\"", "");
+                            nodeWhere = nodeWhere.Replace("\"", "");
                         }
                     }
                 }
 
                 //from
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
-                        int indexInFrom = Array.IndexOf(node, IteminFrom);
-                        node5 = node[indexInFrom + 1];
-                        if (IteminFrom == "msg")
+                        int indexInFrom = Array.IndexOf(tokens, ItemInFrom);
+                        nodeFrom = tokens[indexInFrom + 1];
+                        if (ItemInFrom == "msg")
                         {
-                            node5 = Msg;
+                            nodeFrom = Msg;
                         }
-                        if (IteminFrom == "note")
+                        if (ItemInFrom == "note")
                         {
-                            node5 = Note;
+                            nodeFrom = Note;
                         }
-                        if (node5.Contains("\""))
+                        if (nodeFrom.Contains("\""))
                         {
-                            node5 = node5.Replace("\"", "");
+                            nodeFrom = nodeFrom.Replace("\"", "");
                         }
                     }
                 }
 
                 //operation
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
-                        int indexInOperation = Array.IndexOf(node, IteminOperation);
-                        node6 = node[indexInOperation + 1];
-                        if (IteminOperation == "msg")
+                        int indexInOperation = Array.IndexOf(tokens, ItemInOperation);
+                        nodeOperation = tokens[indexInOperation + 1];
+                        if (ItemInOperation == "msg")
                         {
-                            node6 = Msg;
+                            nodeOperation = Msg;
                         }
-                        if (IteminOperation == "note")
+                        if (ItemInOperation == "note")
                         {
-                            node6 = Note;
+                            nodeOperation = Note;
                         }
-                        if (node6.Contains("\""))
+                        if (nodeOperation.Contains("\""))
                         {
-                            node6 = node6.Replace("\"", "");
+                            nodeOperation = nodeOperation.Replace("\"", "");
                         }
                     }
                 }
 
                 //object name
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(node, IteminObjectName);
-                        node7 = node[index + 1];
-                        if (IteminObjectName == "msg")
+                        int indexInObjectName = Array.IndexOf(tokens, ItemInObjectName);
+                        nodeObjectName = tokens[indexInObjectName + 1];
+                        if (ItemInObjectName == "msg")
                         {
-                            node7 = Msg;
+                            nodeObjectName = Msg;
                         }
-                        if (IteminObjectName == "note")
+                        if (ItemInObjectName == "note")
                         {
-                            node7 = Note;
+                            nodeObjectName = Note;
                         }
-                        if (node7.Contains("\""))
+                        if (nodeObjectName.Contains("\""))
                         {
-                            node7 = node7.Replace("\"", "");
+                            nodeObjectName = nodeObjectName.Replace("\"", "");
                         }
                     }
                 }
 
                 //object Type
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(node, ItmeinObjectType);
-                        node8 = node[index + 1];
-                        if (ItmeinObjectType == "msg")
+                        int indexInObjectType = Array.IndexOf(tokens, ItemInObjectType);
+                        nodeObjectType = tokens[indexInObjectType + 1];
+                        if (ItemInObjectType == "msg")
                         {
-                            node8 = Msg;
+                            nodeObjectType = Msg;
                         }
-                        if (ItmeinObjectType == "note")
+                        if (ItemInObjectType == "note")
                         {
-                            node8 = Note;
+                            nodeObjectType = Note;
                         }
-                        if (node8.Contains("\""))
+                        if (nodeObjectType.Contains("\""))
                         {
-                            node8 = node8.Replace("\"", "");
+                            nodeObjectType = nodeObjectType.Replace("\"", "");
                         }
                     }
                 }
@@ -594,13 +594,13 @@ namespace Clouds
         {
             try
             {
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string Users = "", SourceIP = "", ComputerName = "", ConnectionType = "", AccessedResources = "", Action = "", Application = "", Category = "", Content = "", hostname ="";
                 bool datetime = false;
                 string todaysTime="";
 
                 string[] separtor2 = { " " };
-                string[] node = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
+                string[] tokens = message.Split(separtor2, StringSplitOptions.RemoveEmptyEntries);
                 // A failure in the date and hostname block is caught here. hostname then falls
                 // back to token 1 and datetime stays false, so the when block later takes its own
                 // path.
@@ -608,26 +608,26 @@ namespace Clouds
                 {
                     // Quotes come off before the PRI check so a quoted first token still shows its
                     // "<".
-                    if (node[0].Contains("\""))
+                    if (tokens[0].Contains("\""))
                     {
-                        node[0] = node[0].Replace("\"", "");
+                        tokens[0] = tokens[0].Replace("\"", "");
                     }
-                    if (node[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
-                        int index = node[0].IndexOf('>', 0);
-                        string PRI = node[0].Substring(0, index);
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
+                        string PRI = tokens[0].Substring(0, priorityEnd);
                         PRI = PRI.Remove(0, 1);
-                        // When this succeeds, node9 is already set here. The when block later
+                        // When this succeeds, nodeSeverity is already set here. The when block later
                         // recomputes severity only if the date parse failed.
-                        node9 = GetSeverity(Int32.Parse(PRI));
-                        node[0] = node[0].Substring(index + 1);
+                        nodeSeverity = GetSeverity(int.Parse(PRI));
+                        tokens[0] = tokens[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
 
-                    var testParseDate5 = node[0] + " " + node[1];
+                    var testParseDate5 = tokens[0] + " " + tokens[1];
                     if(testParseDate5.Contains("\""))
                     {
                         testParseDate5 = testParseDate5.Replace("\"", "");
@@ -638,34 +638,34 @@ namespace Clouds
                     // is the signal that the message has no leading timestamp, and it sends
                     // control to the fallback hostname below.
                     dDate = DateTime.Parse(testParseDate5, CultureInfo.InvariantCulture);
-                    if (node[0].Contains("\""))
+                    if (tokens[0].Contains("\""))
                     {
-                        node[0] = node[0].Replace("\"", "");
+                        tokens[0] = tokens[0].Replace("\"", "");
                     }
                     // Syslog month names are English, so they come from the invariant culture and are
                     // title-cased with en-US rules: "OCT" becomes "Oct".
                     string[] monthNames = CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedMonthNames; // get all the month names 
                     TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
-                    var month = textInfo.ToTitleCase(node[0].ToLower());
+                    var month = textInfo.ToTitleCase(tokens[0].ToLower());
                     // IndexOf gives -1 when the name is not found, so workMonths becomes 0 and is
                     // formatted as "00".
                     int workMonths = Array.IndexOf(monthNames, month) + 1;  // get month number by the name given
                     // "0#" pads to two digits, so 3 becomes "03" and 11 becomes "11".
                     var monthValue = workMonths.ToString("0#");
                     // The year comes from the class field year, because syslog timestamps do not
-                    // carry one. With node "Mar","5","10:02:01" this gives year-03-5 10:02:01. The
+                    // carry one. With tokens "Mar","5","10:02:01" this gives year-03-5 10:02:01. The
                     // day is not padded.
-                    todaysTime = year + "-" + monthValue + "-" + node[1] + " " + node[2];
+                    todaysTime = year + "-" + monthValue + "-" + tokens[1] + " " + tokens[2];
                     datetime = true;
                     // Token 3 is the hostname only in the layout "month day time host".
-                    hostname = node[3];
+                    hostname = tokens[3];
 
                 }
                 catch(Exception e)
                 {
                     // When there is no parsable date, the hostname is assumed to be the second
                     // token.
-                    hostname = node[1];
+                    hostname = tokens[1];
                 }
 
                 if (message.Contains("Users:"))
@@ -781,9 +781,9 @@ namespace Clouds
                     Content = Content.Trim();
                 }
                 string[] separtor3 = { " " };
-                // This is a fresh split of the unmodified message, so nod[0] still carries any PRI
-                // prefix stripped from node earlier.
-                string[] nod = message.Split(separtor3, StringSplitOptions.RemoveEmptyEntries);
+                // This is a fresh split of the unmodified message, so messageTokens[0] still carries any PRI
+                // prefix stripped from tokens earlier.
+                string[] messageTokens = message.Split(separtor3, StringSplitOptions.RemoveEmptyEntries);
                 //who
                 if (ItemInWho != "N/A")
                 {
@@ -792,95 +792,95 @@ namespace Clouds
                     // them only the label match applies.
                     if (message.Contains(ItemInWho))
                     {
-                        int indexInWho = Array.IndexOf(nod, ItemInWho);
-                        node1 = nod[indexInWho + 1];
+                        int indexInWho = Array.IndexOf(messageTokens, ItemInWho);
+                        nodeWho = messageTokens[indexInWho + 1];
                     }
                     if (ItemInWho == "Users")
                     {
-                        node1 = Users;
+                        nodeWho = Users;
                     }
                     if (ItemInWho == "Source IP")
                     {
-                        node1 = SourceIP;
+                        nodeWho = SourceIP;
                     }
                     if (ItemInWho == "Computer name")
                     {
-                        node1 = ComputerName;
+                        nodeWho = ComputerName;
                     }
                     if (ItemInWho == "Connection type")
                     {
-                        node1 = ConnectionType;
+                        nodeWho = ConnectionType;
                     }
                     if (ItemInWho == "Accessed resources")
                     {
-                        node1 = AccessedResources;
+                        nodeWho = AccessedResources;
                     }
                     if (ItemInWho == "Action")
                     {
-                        node1 = Action;
+                        nodeWho = Action;
                     }
                     if (ItemInWho == "Application")
                     {
-                        node1 = Application;
+                        nodeWho = Application;
                     }
                     if (ItemInWho == "Category")
                     {
-                        node1 = Category;
+                        nodeWho = Category;
                     }
                     if (ItemInWho == "Content")
                     {
-                        node1 = Content;
+                        nodeWho = Content;
                     }
                     // "hostname" selects the value chosen by the date block: token 3 after a
                     // parsed date, otherwise token 1.
                     if (ItemInWho == "hostname")
                     {
-                        node1 = hostname;
+                        nodeWho = hostname;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
 
                 //when
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
-                        // nod[0] is used as the raw fallback time. When the date parsed, it is
+                        // messageTokens[0] is used as the raw fallback time. When the date parsed, it is
                         // replaced just below by the rebuilt string.
-                        node2 = nod[0];
+                        nodeWhen = messageTokens[0];
                     }
                     if(datetime)
                     {
-                        node2 = todaysTime;
+                        nodeWhen = todaysTime;
                     }
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
-                    // Only when the date parse failed is PRI handled here, from nod[0]. The
-                    // earlier block may already have set node9 before it threw.
+                    // Only when the date parse failed is PRI handled here, from messageTokens[0]. The
+                    // earlier block may already have set nodeSeverity before it threw.
                     if (!datetime)
                     {
-                        if (nod[0].Contains("<"))
+                        if (messageTokens[0].Contains("<"))
                         {
-                            int index = nod[0].IndexOf('>', 0);
-                            string PRI = nod[0].Substring(0, index);
+                            int priorityEnd = messageTokens[0].IndexOf('>', 0);
+                            string PRI = messageTokens[0].Substring(0, priorityEnd);
                             PRI = PRI.Remove(0, 1);
-                            node9 = GetSeverity(Int32.Parse(PRI));
-                            // node2 holds nod[0] only when when is "datetime", and is empty
-                            // otherwise. Removing index+1 characters then drops the "<n>" prefix, so
+                            nodeSeverity = GetSeverity(int.Parse(PRI));
+                            // nodeWhen holds messageTokens[0] only when when is "datetime", and is empty
+                            // otherwise. Removing priorityEnd+1 characters then drops the "<n>" prefix, so
                             // "<30>text" gives "text".
-                            if (node2 != "")
-                                node2 = node2.Remove(0, index + 1);
-                            nod[0] = nod[0].Substring(index + 1);
+                            if (nodeWhen != "")
+                                nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
+                            messageTokens[0] = messageTokens[0].Substring(priorityEnd + 1);
                         }
                         else
                         {
                             // Without a PRI prefix, severity defaults to "Medium".
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     // This resets the local flag only. It has no effect after this block.
@@ -888,345 +888,345 @@ namespace Clouds
                 }
 
                 //what
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
                         // Multi-word label names never equal a single token, so for them this
-                        // lookup gives -1 and reads nod[0] before the label value overwrites it.
-                        int indexInWhat = Array.IndexOf(nod, IteminWhat);
-                        node3 = nod[indexInWhat + 1];
+                        // lookup gives -1 and reads messageTokens[0] before the label value overwrites it.
+                        int indexInWhat = Array.IndexOf(messageTokens, ItemInWhat);
+                        nodeWhat = messageTokens[indexInWhat + 1];
                     }
-                    if (IteminWhat == "Users")
+                    if (ItemInWhat == "Users")
                     {
-                        node3 = Users;
+                        nodeWhat = Users;
                     }
-                    if (IteminWhat == "Source IP")
+                    if (ItemInWhat == "Source IP")
                     {
-                        node3 = SourceIP;
+                        nodeWhat = SourceIP;
                     }
-                    if (IteminWhat == "Computer name")
+                    if (ItemInWhat == "Computer name")
                     {
-                        node3 = ComputerName;
+                        nodeWhat = ComputerName;
                     }
-                    if (IteminWhat == "Connection type")
+                    if (ItemInWhat == "Connection type")
                     {
-                        node3 = ConnectionType;
+                        nodeWhat = ConnectionType;
                     }
-                    if (IteminWhat == "Accessed resources")
+                    if (ItemInWhat == "Accessed resources")
                     {
-                        node3 = AccessedResources;
+                        nodeWhat = AccessedResources;
                     }
-                    if (IteminWhat == "Action")
+                    if (ItemInWhat == "Action")
                     {
-                        node3 = Action;
+                        nodeWhat = Action;
                     }
-                    if (IteminWhat == "Application")
+                    if (ItemInWhat == "Application")
                     {
-                        node3 = Application;
+                        nodeWhat = Application;
                     }
-                    if (IteminWhat == "Category")
+                    if (ItemInWhat == "Category")
                     {
-                        node3 = Category;
+                        nodeWhat = Category;
                     }
-                    if (IteminWhat == "Content")
+                    if (ItemInWhat == "Content")
                     {
-                        node3 = Content;
+                        nodeWhat = Content;
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
-                        node3 = hostname;
+                        nodeWhat = hostname;
                     }
-                    if (node3.Contains("\""))
+                    if (nodeWhat.Contains("\""))
                     {
-                        node3 = node3.Replace("\"", "");
+                        nodeWhat = nodeWhat.Replace("\"", "");
                     }
                     // This is checked last, so the raw Message with trailing newlines trimmed
                     // takes precedence over every other what mapping.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
                 //where
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int indexInWhere = Array.IndexOf(nod, IteminWhere);
-                        node4 = nod[indexInWhere + 1];
+                        int indexInWhere = Array.IndexOf(messageTokens, ItemInWhere);
+                        nodeWhere = messageTokens[indexInWhere + 1];
                     }
-                    if (IteminWhere == "Users")
+                    if (ItemInWhere == "Users")
                     {
-                        node4 = Users;
+                        nodeWhere = Users;
                     }
-                    if (IteminWhere == "Source IP")
+                    if (ItemInWhere == "Source IP")
                     {
-                        node4 = SourceIP;
+                        nodeWhere = SourceIP;
                     }
-                    if (IteminWhere == "Computer name")
+                    if (ItemInWhere == "Computer name")
                     {
-                        node4 = ComputerName;
+                        nodeWhere = ComputerName;
                     }
-                    if (IteminWhere == "Connection type")
+                    if (ItemInWhere == "Connection type")
                     {
-                        node4 = ConnectionType;
+                        nodeWhere = ConnectionType;
                     }
-                    if (IteminWhere == "Accessed resources")
+                    if (ItemInWhere == "Accessed resources")
                     {
-                        node4 = AccessedResources;
+                        nodeWhere = AccessedResources;
                     }
-                    if (IteminWhere == "Action")
+                    if (ItemInWhere == "Action")
                     {
-                        node4 = Action;
+                        nodeWhere = Action;
                     }
-                    if (IteminWhere == "Application")
+                    if (ItemInWhere == "Application")
                     {
-                        node4 = Application;
+                        nodeWhere = Application;
                     }
-                    if (IteminWhere == "Category")
+                    if (ItemInWhere == "Category")
                     {
-                        node4 = Category;
+                        nodeWhere = Category;
                     }
-                    if (IteminWhere == "Content")
+                    if (ItemInWhere == "Content")
                     {
-                        node4 = Content;
+                        nodeWhere = Content;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
-                        node4 = hostname;
+                        nodeWhere = hostname;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
 
                 //from
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int indexInFrom = Array.IndexOf(nod, IteminFrom);
-                        node5 = nod[indexInFrom + 1];
+                        int indexInFrom = Array.IndexOf(messageTokens, ItemInFrom);
+                        nodeFrom = messageTokens[indexInFrom + 1];
                     }
-                    if (IteminFrom == "Users")
+                    if (ItemInFrom == "Users")
                     {
-                        node5 = Users;
+                        nodeFrom = Users;
                     }
-                    if (IteminFrom == "Source IP")
+                    if (ItemInFrom == "Source IP")
                     {
-                        node5 = SourceIP;
+                        nodeFrom = SourceIP;
                     }
-                    if (IteminFrom == "Computer name")
+                    if (ItemInFrom == "Computer name")
                     {
-                        node5 = ComputerName;
+                        nodeFrom = ComputerName;
                     }
-                    if (IteminFrom == "Connection type")
+                    if (ItemInFrom == "Connection type")
                     {
-                        node5 = ConnectionType;
+                        nodeFrom = ConnectionType;
                     }
-                    if (IteminFrom == "Accessed resources")
+                    if (ItemInFrom == "Accessed resources")
                     {
-                        node5 = AccessedResources;
+                        nodeFrom = AccessedResources;
                     }
-                    if (IteminFrom == "Action")
+                    if (ItemInFrom == "Action")
                     {
-                        node5 = Action;
+                        nodeFrom = Action;
                     }
-                    if (IteminFrom == "Application")
+                    if (ItemInFrom == "Application")
                     {
-                        node5 = Application;
+                        nodeFrom = Application;
                     }
-                    if (IteminFrom == "Category")
+                    if (ItemInFrom == "Category")
                     {
-                        node5 = Category;
+                        nodeFrom = Category;
                     }
-                    if (IteminFrom == "Content")
+                    if (ItemInFrom == "Content")
                     {
-                        node5 = Content;
+                        nodeFrom = Content;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
-                        node5 = hostname;
+                        nodeFrom = hostname;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
 
                 //operation
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int indexInOperation = Array.IndexOf(nod, IteminOperation);
-                        node6 = nod[indexInOperation + 1];
+                        int indexInOperation = Array.IndexOf(messageTokens, ItemInOperation);
+                        nodeOperation = messageTokens[indexInOperation + 1];
                     }
-                    if (IteminOperation == "Users")
+                    if (ItemInOperation == "Users")
                     {
-                        node6 = Users;
+                        nodeOperation = Users;
                     }
-                    if (IteminOperation == "Source IP")
+                    if (ItemInOperation == "Source IP")
                     {
-                        node6 = SourceIP;
+                        nodeOperation = SourceIP;
                     }
-                    if (IteminOperation == "Computer name")
+                    if (ItemInOperation == "Computer name")
                     {
-                        node6 = ComputerName;
+                        nodeOperation = ComputerName;
                     }
-                    if (IteminOperation == "Connection type")
+                    if (ItemInOperation == "Connection type")
                     {
-                        node6 = ConnectionType;
+                        nodeOperation = ConnectionType;
                     }
-                    if (IteminOperation == "Accessed resources")
+                    if (ItemInOperation == "Accessed resources")
                     {
-                        node6 = AccessedResources;
+                        nodeOperation = AccessedResources;
                     }
-                    if (IteminOperation == "Action")
+                    if (ItemInOperation == "Action")
                     {
-                        node6 = Action;
+                        nodeOperation = Action;
                     }
-                    if (IteminOperation == "Application")
+                    if (ItemInOperation == "Application")
                     {
-                        node6 = Application;
+                        nodeOperation = Application;
                     }
-                    if (IteminOperation == "Category")
+                    if (ItemInOperation == "Category")
                     {
-                        node6 = Category;
+                        nodeOperation = Category;
                     }
-                    if (IteminOperation == "Content")
+                    if (ItemInOperation == "Content")
                     {
-                        node6 = Content;
+                        nodeOperation = Content;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
-                        node6 = hostname;
+                        nodeOperation = hostname;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
 
                 //object name
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int index = Array.IndexOf(nod, IteminObjectName);
-                        node7 = nod[index + 1];
+                        int indexInObjectName = Array.IndexOf(messageTokens, ItemInObjectName);
+                        nodeObjectName = messageTokens[indexInObjectName + 1];
                     }
-                    if (IteminObjectName == "Users")
+                    if (ItemInObjectName == "Users")
                     {
-                        node7 = Users;
+                        nodeObjectName = Users;
                     }
-                    if (IteminObjectName == "Source IP")
+                    if (ItemInObjectName == "Source IP")
                     {
-                        node7 = SourceIP;
+                        nodeObjectName = SourceIP;
                     }
-                    if (IteminObjectName == "Computer name")
+                    if (ItemInObjectName == "Computer name")
                     {
-                        node7 = ComputerName;
+                        nodeObjectName = ComputerName;
                     }
-                    if (IteminObjectName == "Connection type")
+                    if (ItemInObjectName == "Connection type")
                     {
-                        node7 = ConnectionType;
+                        nodeObjectName = ConnectionType;
                     }
-                    if (IteminObjectName == "Accessed resources")
+                    if (ItemInObjectName == "Accessed resources")
                     {
-                        node7 = AccessedResources;
+                        nodeObjectName = AccessedResources;
                     }
-                    if (IteminObjectName == "Action")
+                    if (ItemInObjectName == "Action")
                     {
-                        node7 = Action;
+                        nodeObjectName = Action;
                     }
-                    if (IteminObjectName == "Application")
+                    if (ItemInObjectName == "Application")
                     {
-                        node7 = Application;
+                        nodeObjectName = Application;
                     }
-                    if (IteminObjectName == "Category")
+                    if (ItemInObjectName == "Category")
                     {
-                        node7 = Category;
+                        nodeObjectName = Category;
                     }
-                    if (IteminObjectName == "Content")
+                    if (ItemInObjectName == "Content")
                     {
-                        node7 = Content;
+                        nodeObjectName = Content;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
-                        node7 = hostname;
+                        nodeObjectName = hostname;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
 
                 //object Type
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
                         // Same precedence as who: the positional token first, then a matching
                         // label value.
-                        int index = Array.IndexOf(nod, ItmeinObjectType);
-                        node8 = nod[index + 1];
+                        int indexInObjectType = Array.IndexOf(messageTokens, ItemInObjectType);
+                        nodeObjectType = messageTokens[indexInObjectType + 1];
                     }
-                    if (ItmeinObjectType == "Users")
+                    if (ItemInObjectType == "Users")
                     {
-                        node8 = Users;
+                        nodeObjectType = Users;
                     }
-                    if (ItmeinObjectType == "Source IP")
+                    if (ItemInObjectType == "Source IP")
                     {
-                        node8 = SourceIP;
+                        nodeObjectType = SourceIP;
                     }
-                    if (ItmeinObjectType == "Computer name")
+                    if (ItemInObjectType == "Computer name")
                     {
-                        node8 = ComputerName;
+                        nodeObjectType = ComputerName;
                     }
-                    if (ItmeinObjectType == "Connection type")
+                    if (ItemInObjectType == "Connection type")
                     {
-                        node8 = ConnectionType;
+                        nodeObjectType = ConnectionType;
                     }
-                    if (ItmeinObjectType == "Accessed resources")
+                    if (ItemInObjectType == "Accessed resources")
                     {
-                        node8 = AccessedResources;
+                        nodeObjectType = AccessedResources;
                     }
-                    if (ItmeinObjectType == "Action")
+                    if (ItemInObjectType == "Action")
                     {
-                        node8 = Action;
+                        nodeObjectType = Action;
                     }
-                    if (ItmeinObjectType == "Application")
+                    if (ItemInObjectType == "Application")
                     {
-                        node8 = Application;
+                        nodeObjectType = Application;
                     }
-                    if (ItmeinObjectType == "Category")
+                    if (ItemInObjectType == "Category")
                     {
-                        node8 = Category;
+                        nodeObjectType = Category;
                     }
-                    if (ItmeinObjectType == "Content")
+                    if (ItemInObjectType == "Content")
                     {
-                        node8 = Content;
+                        nodeObjectType = Content;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
-                        node8 = hostname;
+                        nodeObjectType = hostname;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }

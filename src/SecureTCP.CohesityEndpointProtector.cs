@@ -5,7 +5,7 @@ namespace Clouds
     public partial class SecureTCP : ConnectorInterfaces.IConnector
     {
         /// <summary>
-        /// Fills node1 to node8 for one syslog line from a Cohesity device, and node9 with its
+        /// Fills nodeWho to nodeObjectType for one syslog line from a Cohesity device, and nodeSeverity with its
         /// severity. The Item* fields choose which key feeds each node. Any exception ends parsing
         /// silently, so nodes set before the failure keep their values and the rest stay empty.
         /// </summary>
@@ -15,15 +15,15 @@ namespace Clouds
             {
                 // Clear every node first so values from the previous message never carry over when
                 // a key is missing from this one.
-                node1 = "";
-                node2 = "";
-                node3 = "";
-                node4 = "";
-                node5 = "";
-                node6 = "";
-                node7 = "";
-                node8 = "";
-                node9 = "";
+                nodeWho = "";
+                nodeWhen = "";
+                nodeWhat = "";
+                nodeWhere = "";
+                nodeFrom = "";
+                nodeOperation = "";
+                nodeObjectName = "";
+                nodeObjectType = "";
+                nodeSeverity = "";
 
                 string jsonobjects = "";
                 string descobjects = "";
@@ -47,19 +47,19 @@ namespace Clouds
                     }
                     if (words[0].Contains("<"))// RFC5424 Severity calculation
                     {
-                        // For "<134>Mar", pos1 is 4, a becomes "134" and words[0] becomes "Mar".
-                        // Without a '>', pos1 is -1 and Substring throws, which selects the
+                        // For "<134>Mar", priorityEnd is 4, priority becomes "134" and words[0] becomes "Mar".
+                        // Without a '>', priorityEnd is -1 and Substring throws, which selects the
                         // fallback hostname.
-                        int pos1 = words[0].IndexOf('>', 0);
-                        string a = words[0].Substring(0, pos1);
-                        a = a.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(a));
-                        words[0] = words[0].Substring(pos1 + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        string priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
                         // A line with no priority prefix gets "Medium" as its default severity.
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                     
                     string rfc5545Check = words[0] + " " + words[1];
@@ -181,62 +181,62 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWho))
                     {
-                        int griffith = Array.IndexOf(substrings, ItemInWho);
-                        if (griffith != -1 && griffith + 2 < substrings.Length)
-                            node1 = substrings[griffith + 2];
+                        int indexInWho = Array.IndexOf(substrings, ItemInWho);
+                        if (indexInWho != -1 && indexInWho + 2 < substrings.Length)
+                            nodeWho = substrings[indexInWho + 2];
                         
                     }
                     // These fixed names replace any token lookup. Because they are checked after
                     // it, they take priority over it.
                     if(ItemInWho =="processname")
                     {
-                        node1 = audittype;
+                        nodeWho = audittype;
                     }
                     if (ItemInWho == "Description")
                     {
-                        node1 = descobjects;
+                        nodeWho = descobjects;
                     }
 
                     if (ItemInWho == "ClusterInfo")
                     {
-                        node1 = clusterobjects;
+                        nodeWho = clusterobjects;
                     }
                     if (ItemInWho == "hostname")
                     {
-                        node1 = hostname;
+                        nodeWho = hostname;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
                     // "Timestamp" first takes the first token. This is overwritten below when the
                     // key is found as a token or when the RFC header parsed.
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
-                        node2 = substrings[0];                        
+                        nodeWhen = substrings[0];                        
                     }
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int griffith2 = Array.IndexOf(substrings, IteminWhen);
-                        if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
-                            node2 = substrings[griffith2 + 2];                       
+                        int indexInWhen = Array.IndexOf(substrings, ItemInWhen);
+                        if (indexInWhen != -1 && indexInWhen + 2 < substrings.Length)
+                            nodeWhen = substrings[indexInWhen + 2];                       
                     }
                     // When the header parsed, its rebuilt time always replaces whatever value was
                     // found in the body.
                     if (Isrfc5424) // Set time to rfc5424
                     {
-                        node2 = rfc5545time;
+                        nodeWhen = rfc5545time;
                     }
 
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // This repeats the severity step for messages whose header did not parse, when
-                    // the header step set none. It only applies when IteminWhen is configured.
+                    // the header step set none. It only applies when ItemInWhen is configured.
                     if (!Isrfc5424) // message send from rfc3164
                     {
                         if (words[0].Contains("<"))// RFC5424 Severity calculation
@@ -245,213 +245,213 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int pos1 = words[0].IndexOf('>', 0);
-                            string a1 = words[0].Substring(0, pos1);
-                            a1 = a1.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(a1));
-                            words[0] = words[0].Substring(pos1 + 1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            string priority = words[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
-                        else if (node9 == "")
+                        else if (nodeSeverity == "")
                         {
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     Isrfc5424 = false;
 
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int griffith3 = Array.IndexOf(substrings, IteminWhat);
-                        if (griffith3 != -1 && griffith3 + 2 < substrings.Length)
-                            node3 = substrings[griffith3 + 2];
-                        if (node3.Contains("\""))
+                        int indexInWhat = Array.IndexOf(substrings, ItemInWhat);
+                        if (indexInWhat != -1 && indexInWhat + 2 < substrings.Length)
+                            nodeWhat = substrings[indexInWhat + 2];
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
 
 
 
-                    if (IteminWhat == "processname")
+                    if (ItemInWhat == "processname")
                     {
-                        node3 = audittype;
+                        nodeWhat = audittype;
                     }
-                    if (IteminWhat == "Description")
+                    if (ItemInWhat == "Description")
                     {
-                        node3 = descobjects;
+                        nodeWhat = descobjects;
                     }
-                    if (IteminWhat == "ClusterInfo")
+                    if (ItemInWhat == "ClusterInfo")
                     {
-                        node3 = clusterobjects;
+                        nodeWhat = clusterobjects;
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
-                        node3 = hostname;
+                        nodeWhat = hostname;
                     }
                     // This uses Contains rather than equality, so any name that includes this text
                     // selects the raw message. Only trailing CR and LF characters are removed from
                     // it.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         // Message is the unmodified input, which still has its quotes, unlike
                         // message.
-                        node3 = Message;                        
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());                       
+                        nodeWhat = Message;                        
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());                       
                     }  
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (message.Contains(IteminWhere))
+                    if (message.Contains(ItemInWhere))
                     {
-                        int griffith4 = Array.IndexOf(substrings, IteminWhere);
-                        if (griffith4 != -1 && griffith4 + 2 < substrings.Length)
-                            node4 = substrings[griffith4 + 2];                       
+                        int indexInWhere = Array.IndexOf(substrings, ItemInWhere);
+                        if (indexInWhere != -1 && indexInWhere + 2 < substrings.Length)
+                            nodeWhere = substrings[indexInWhere + 2];                       
                     }
-                    if (IteminWhere == "processname")
+                    if (ItemInWhere == "processname")
                     {
-                        node4 = audittype;
+                        nodeWhere = audittype;
                     }
-                    if(IteminWhere == "Description")
+                    if(ItemInWhere == "Description")
                     {
-                        node4 = descobjects;
-                    }
-
-                    if (IteminWhere == "ClusterInfo")
-                    {
-                        node4 = clusterobjects;
-                    }
-                    if (IteminWhere == "hostname")
-                    {
-                        node4 = hostname;
+                        nodeWhere = descobjects;
                     }
 
-                    if (node4.Contains("\""))
+                    if (ItemInWhere == "ClusterInfo")
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = clusterobjects;
+                    }
+                    if (ItemInWhere == "hostname")
+                    {
+                        nodeWhere = hostname;
+                    }
+
+                    if (nodeWhere.Contains("\""))
+                    {
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
 
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (message.Contains(IteminFrom))
+                    if (message.Contains(ItemInFrom))
                     {
-                        int griffith6 = Array.IndexOf(substrings, IteminFrom);
-                        if (griffith6 != -1 && griffith6 + 2 < substrings.Length)
-                            node5 = substrings[griffith6 + 2];
+                        int indexInFrom = Array.IndexOf(substrings, ItemInFrom);
+                        if (indexInFrom != -1 && indexInFrom + 2 < substrings.Length)
+                            nodeFrom = substrings[indexInFrom + 2];
                     }
-                    if (IteminFrom == "processname")
+                    if (ItemInFrom == "processname")
                     {
-                        node5 = audittype;
+                        nodeFrom = audittype;
                     }
-                    if (IteminFrom == "Description")
+                    if (ItemInFrom == "Description")
                     {
-                        node5 = descobjects;
+                        nodeFrom = descobjects;
                     }
 
-                    if (IteminFrom == "ClusterInfo")
+                    if (ItemInFrom == "ClusterInfo")
                     {
-                        node5 = clusterobjects;
+                        nodeFrom = clusterobjects;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
-                        node5 = hostname;
+                        nodeFrom = hostname;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (message.Contains(IteminOperation))
+                    if (message.Contains(ItemInOperation))
                     {
-                        int griffith7 = Array.IndexOf(substrings, IteminOperation);
-                        if (griffith7 != -1 && griffith7 + 2 < substrings.Length)
-                            node6 = substrings[griffith7 + 2];
+                        int indexInOperation = Array.IndexOf(substrings, ItemInOperation);
+                        if (indexInOperation != -1 && indexInOperation + 2 < substrings.Length)
+                            nodeOperation = substrings[indexInOperation + 2];
                     }
-                    if (IteminOperation == "processname")
+                    if (ItemInOperation == "processname")
                     {
-                        node6 = audittype;
+                        nodeOperation = audittype;
                     }
-                    if (IteminOperation == "Description")
+                    if (ItemInOperation == "Description")
                     {
-                        node6 = descobjects;
+                        nodeOperation = descobjects;
                     }
 
-                    if (IteminOperation == "ClusterInfo")
+                    if (ItemInOperation == "ClusterInfo")
                     {
-                        node6 = clusterobjects;
+                        nodeOperation = clusterobjects;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
-                        node6 = hostname;
+                        nodeOperation = hostname;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (message.Contains(IteminObjectName))
+                    if (message.Contains(ItemInObjectName))
                     {
-                        int griffith8 = Array.IndexOf(substrings, IteminObjectName);
-                        if (griffith8 != -1 && griffith8 + 2 < substrings.Length)
-                            node7 = substrings[griffith8 + 2];
+                        int indexInObjectName = Array.IndexOf(substrings, ItemInObjectName);
+                        if (indexInObjectName != -1 && indexInObjectName + 2 < substrings.Length)
+                            nodeObjectName = substrings[indexInObjectName + 2];
                     }
-                    if (IteminObjectName == "processname")
+                    if (ItemInObjectName == "processname")
                     {
-                        node7 = audittype;
+                        nodeObjectName = audittype;
                     }
-                    if (IteminObjectName == "Description")
+                    if (ItemInObjectName == "Description")
                     {
-                        node7 = descobjects;
+                        nodeObjectName = descobjects;
                     }
 
-                    if (IteminObjectName == "ClusterInfo")
+                    if (ItemInObjectName == "ClusterInfo")
                     {
-                        node7 = clusterobjects;
+                        nodeObjectName = clusterobjects;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
-                        node7 = hostname;
+                        nodeObjectName = hostname;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (message.Contains(ItmeinObjectType))
+                    if (message.Contains(ItemInObjectType))
                     {
-                        int griffith9 = Array.IndexOf(substrings, ItmeinObjectType);
-                        if (griffith9 != -1 && griffith9 + 2 < substrings.Length)
-                            node8 = substrings[griffith9 + 2];
+                        int indexInObjectType = Array.IndexOf(substrings, ItemInObjectType);
+                        if (indexInObjectType != -1 && indexInObjectType + 2 < substrings.Length)
+                            nodeObjectType = substrings[indexInObjectType + 2];
                     }
-                    if (ItmeinObjectType == "processname")
+                    if (ItemInObjectType == "processname")
                     {
-                        node8 = audittype;
+                        nodeObjectType = audittype;
                     }
-                    if (ItmeinObjectType == "Description")
+                    if (ItemInObjectType == "Description")
                     {
-                        node8 = descobjects;
+                        nodeObjectType = descobjects;
                     }
 
-                    if (ItmeinObjectType == "ClusterInfo")
+                    if (ItemInObjectType == "ClusterInfo")
                     {
-                        node8 = clusterobjects;
+                        nodeObjectType = clusterobjects;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
-                        node8 = hostname;
+                        nodeObjectType = hostname;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
 
@@ -470,15 +470,15 @@ namespace Clouds
         {
             try
             {
-                node1 = "";
-                node2 = "";
-                node3 = "";
-                node4 = "";
-                node5 = "";
-                node6 = "";
-                node7 = "";
-                node8 = "";
-                node9 = "";
+                nodeWho = "";
+                nodeWhen = "";
+                nodeWhat = "";
+                nodeWhere = "";
+                nodeFrom = "";
+                nodeOperation = "";
+                nodeObjectName = "";
+                nodeObjectType = "";
+                nodeSeverity = "";
 
                 string jsonobjects="";
                 bool Isrfc5424 = false;
@@ -494,15 +494,15 @@ namespace Clouds
                     }
                     if (words[0].Contains("<"))// RFC5424 Severity calculation
                     {
-                        int pos1 = words[0].IndexOf('>', 0);
-                        string a = words[0].Substring(0, pos1);
-                        a = a.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(a));
-                        words[0] = words[0].Substring(pos1 + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        string priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
 
                     string rfc5545Check = words[0] + " " + words[1];
@@ -567,49 +567,49 @@ namespace Clouds
                         // The first piece containing the label is used, and the value is the rest
                         // of that piece. For example, "[User] bob" gives "bob". If no piece
                         // matches, the index is -1, indexing throws, and parsing stops.
-                        int griffith = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWho));
-                        int pos1 = substrings[griffith].IndexOf(ItemInWho, 0);
-                        string temp = substrings[griffith].Substring(pos1 + ItemInWho.Length);
+                        int indexInWho = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWho));
+                        int pos1 = substrings[indexInWho].IndexOf(ItemInWho, 0);
+                        string temp = substrings[indexInWho].Substring(pos1 + ItemInWho.Length);
                         temp = temp.Trim();
-                        node1 = temp;
+                        nodeWho = temp;
                     }
                     // The bracketed lookup above is skipped for "hostname", which takes the header's
                     // host.
                     if (ItemInWho == "hostname")
                     {
-                        node1 = hostname;
+                        nodeWho = hostname;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
-                        node2 = substrings[0];
+                        nodeWhen = substrings[0];
                     }
                     // Unlike the other fields here, When is looked up as a whole token two places
                     // after its key, using the same rule as the Cohesity parser.
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int griffith2 = Array.IndexOf(substrings, IteminWhen);
-                        if (griffith2 != -1 && griffith2 + 2 < substrings.Length)
-                            node2 = substrings[griffith2 + 2];
+                        int indexInWhen = Array.IndexOf(substrings, ItemInWhen);
+                        if (indexInWhen != -1 && indexInWhen + 2 < substrings.Length)
+                            nodeWhen = substrings[indexInWhen + 2];
                     }
                     // A parsed header time always overrides the value found in the body.
                     if (Isrfc5424) // Set time to rfc5424
                     {
-                        node2 = rfc5545time;
+                        nodeWhen = rfc5545time;
                     }
 
-                    if (node2.Contains("\""))
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // Severity is recomputed only for headers that did not parse, when the header
-                    // step set none, and only when IteminWhen is configured.
+                    // step set none, and only when ItemInWhen is configured.
                     if (!Isrfc5424) // message send from rfc3164
                     {
                         if (words[0].Contains("<"))// RFC5424 Severity calculation
@@ -618,179 +618,179 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int pos1 = words[0].IndexOf('>', 0);
-                            string a1 = words[0].Substring(0, pos1);
-                            a1 = a1.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(a1));
-                            words[0] = words[0].Substring(pos1 + 1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            string priority = words[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
-                        else if (node9 == "")
+                        else if (nodeSeverity == "")
                         {
-                            node9 = "Medium";
+                            nodeSeverity = "Medium";
                         }
                     }
                     Isrfc5424 = false;
 
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
+                    if (ItemInWhat != "hostname" && message.Contains(ItemInWhat))
                     {
                         // The field is rewritten to its bracketed form and persists, as with
                         // ItemInWho.
-                        if (!IteminWhat.Contains("["))
+                        if (!ItemInWhat.Contains("["))
                         {
-                            IteminWhat = "[" + IteminWhat + "]";
+                            ItemInWhat = "[" + ItemInWhat + "]";
                         }
-                        int griffith3 = Array.FindIndex(substrings, 0, element => element.Contains(IteminWhat));
-                        int pos1 = substrings[griffith3].IndexOf(IteminWhat, 0);
-                        string temp = substrings[griffith3].Substring(pos1 + IteminWhat.Length);
+                        int indexInWhat = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWhat));
+                        int pos1 = substrings[indexInWhat].IndexOf(ItemInWhat, 0);
+                        string temp = substrings[indexInWhat].Substring(pos1 + ItemInWhat.Length);
                         temp = temp.Trim();
-                        node3 = temp;
-                        if (node3.Contains("\""))
+                        nodeWhat = temp;
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
 
 
 
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
-                        node3 = hostname;
+                        nodeWhat = hostname;
                     }
                     // Contains selects the raw, quote-preserving message for any name that
                     // includes this text. Trailing newline characters are trimmed.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
+                    if (ItemInWhere != "hostname" && message.Contains(ItemInWhere))
                     {
                         // The bracketed form is stored back into the field, which affects every
                         // later message.
-                        if (!IteminWhere.Contains("["))
+                        if (!ItemInWhere.Contains("["))
                         {
-                            IteminWhere = "[" + IteminWhere + "]";
+                            ItemInWhere = "[" + ItemInWhere + "]";
                         }
-                        int griffith4 = Array.FindIndex(substrings, 0, element => element.Contains(IteminWhere));
-                        int pos1 = substrings[griffith4].IndexOf(IteminWhere, 0);
-                        string temp = substrings[griffith4].Substring(pos1 + IteminWhere.Length);
+                        int indexInWhere = Array.FindIndex(substrings, 0, element => element.Contains(ItemInWhere));
+                        int pos1 = substrings[indexInWhere].IndexOf(ItemInWhere, 0);
+                        string temp = substrings[indexInWhere].Substring(pos1 + ItemInWhere.Length);
                         temp = temp.Trim();
-                        node4 = temp;
+                        nodeWhere = temp;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
-                        node4 = hostname;
+                        nodeWhere = hostname;
                     }
 
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
 
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
+                    if (ItemInFrom != "hostname" && message.Contains(ItemInFrom))
                     {
-                        if (!IteminFrom.Contains("["))
+                        if (!ItemInFrom.Contains("["))
                         {
-                            IteminFrom = "[" + IteminFrom + "]";
+                            ItemInFrom = "[" + ItemInFrom + "]";
                         }
                         // This follows the same rules as the other bracketed lookups: first
                         // matching piece, remaining text trimmed, and an exception if no piece
                         // matches.
-                        int griffith6 = Array.FindIndex(substrings, 0, element => element.Contains(IteminFrom));
-                        int pos1 = substrings[griffith6].IndexOf(IteminFrom, 0);
-                        string temp = substrings[griffith6].Substring(pos1 + IteminFrom.Length);
+                        int indexInFrom = Array.FindIndex(substrings, 0, element => element.Contains(ItemInFrom));
+                        int pos1 = substrings[indexInFrom].IndexOf(ItemInFrom, 0);
+                        string temp = substrings[indexInFrom].Substring(pos1 + ItemInFrom.Length);
                         temp = temp.Trim();
-                        node5 = temp;
+                        nodeFrom = temp;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
-                        node5 = hostname;
+                        nodeFrom = hostname;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
+                    if (ItemInOperation != "hostname" && message.Contains(ItemInOperation))
                     {
                         // The stored field keeps the brackets added here.
-                        if (!IteminOperation.Contains("["))
+                        if (!ItemInOperation.Contains("["))
                         {
-                            IteminOperation = "[" + IteminOperation + "]";
+                            ItemInOperation = "[" + ItemInOperation + "]";
                         }
-                        int griffith7 = Array.FindIndex(substrings, 0, element => element.Contains(IteminOperation));
-                        int pos1 = substrings[griffith7].IndexOf(IteminOperation, 0);
-                        string temp = substrings[griffith7].Substring(pos1 + IteminOperation.Length);
+                        int indexInOperation = Array.FindIndex(substrings, 0, element => element.Contains(ItemInOperation));
+                        int pos1 = substrings[indexInOperation].IndexOf(ItemInOperation, 0);
+                        string temp = substrings[indexInOperation].Substring(pos1 + ItemInOperation.Length);
                         temp = temp.Trim();
-                        node6 = temp;
+                        nodeOperation = temp;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
-                        node6 = hostname;
+                        nodeOperation = hostname;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
+                    if (ItemInObjectName != "hostname" && message.Contains(ItemInObjectName))
                     {
                         // The stored field keeps the brackets added here.
-                        if (!IteminObjectName.Contains("["))
+                        if (!ItemInObjectName.Contains("["))
                         {
-                            IteminObjectName = "[" + IteminObjectName + "]";
+                            ItemInObjectName = "[" + ItemInObjectName + "]";
                         }
-                        int griffith8 = Array.FindIndex(substrings, 0, element => element.Contains(IteminObjectName));
-                        int pos1 = substrings[griffith8].IndexOf(IteminObjectName, 0);
-                        string temp = substrings[griffith8].Substring(pos1 + IteminObjectName.Length);
+                        int indexInObjectName = Array.FindIndex(substrings, 0, element => element.Contains(ItemInObjectName));
+                        int pos1 = substrings[indexInObjectName].IndexOf(ItemInObjectName, 0);
+                        string temp = substrings[indexInObjectName].Substring(pos1 + ItemInObjectName.Length);
                         temp = temp.Trim();
-                        node7 = temp;
+                        nodeObjectName = temp;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
-                        node7 = hostname;
+                        nodeObjectName = hostname;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
+                    if (ItemInObjectType != "hostname" && message.Contains(ItemInObjectType))
                     {
                         // The stored field keeps the brackets added here.
-                        if (!ItmeinObjectType.Contains("["))
+                        if (!ItemInObjectType.Contains("["))
                         {
-                            ItmeinObjectType = "[" + ItmeinObjectType + "]";
+                            ItemInObjectType = "[" + ItemInObjectType + "]";
                         }
-                        int griffith9 = Array.FindIndex(substrings, 0, element => element.Contains(ItmeinObjectType));
-                        int pos1 = substrings[griffith9].IndexOf(ItmeinObjectType, 0);
-                        string temp = substrings[griffith9].Substring(pos1 + ItmeinObjectType.Length);
+                        int indexInObjectType = Array.FindIndex(substrings, 0, element => element.Contains(ItemInObjectType));
+                        int pos1 = substrings[indexInObjectType].IndexOf(ItemInObjectType, 0);
+                        string temp = substrings[indexInObjectType].Substring(pos1 + ItemInObjectType.Length);
                         temp = temp.Trim();
-                        node8 = temp;
+                        nodeObjectType = temp;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
-                        node8 = hostname;
+                        nodeObjectType = hostname;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
 

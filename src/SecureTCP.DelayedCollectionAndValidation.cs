@@ -124,7 +124,7 @@ namespace Clouds
 
                         //  request details and load to JSON body
                         Chilkat.JsonObject json = new Chilkat.JsonObject();
-                        json.AppendInt("limit", 1000);
+                        json.AppendInt("limit", nLimitRecords);
                         json.AddObjectAt(-1, "time");
                         Chilkat.JsonObject time = json.ObjectAt(json.Size - 1);
                         time.AddStringAt(-1, "start_time", strUniversalAudit_From_TimeStamp);
@@ -141,7 +141,7 @@ namespace Clouds
                         strKeyName = headerNames.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                         strKeyValue = headerValues.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                         // Names and values are matched by position after their commas are split.
-                        // If there are more names than values, indexing strValue throws.
+                        // If there are more names than values, indexing strKeyValue throws.
                         for (int i = 0; i < strKeyName.Length; i++)
                         {
                             rest.AddHeader(strKeyName[i], strKeyValue[i]);
@@ -310,7 +310,7 @@ namespace Clouds
                
                 listenSocket = new Chilkat.Socket();
 
-                Int32 iPortNumber = Convert.ToInt32(PortNumber);
+                int iPortNumber = Convert.ToInt32(PortNumber);
 
                 //Load certificate 
                 Chilkat.CertStore certificateStore = new Chilkat.CertStore();
@@ -324,7 +324,7 @@ namespace Clouds
                 }
 
                 //  Is UDP Port active? Open?
-                bool isUDPport_open = (System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners()).Any(p => p.Port == iPortNumber);
+                bool isUDPport_open = (IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners()).Any(p => p.Port == iPortNumber);
                 if (isUDPport_open)
                 {
                     ErrorString = "Given Port No is already in use.";
@@ -506,7 +506,7 @@ namespace Clouds
 
                             // The counter goes back to 0 at every multiple of 1000. The check at 999
                             // below writes the delete flag once per cycle.
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                             {
                                 m_iJSONFileCount = 0;
                             }
@@ -585,9 +585,9 @@ namespace Clouds
                                             ParseJsonOutPutMessage(item, item);
                                         }
 
-                                        // The node1 to node9 fields filled by the parser call above
+                                        // The nodeWho to nodeSeverity fields filled by the parser call above
                                         // are put together into the JSON text that gets written.
-                                        strsplunk = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                        strsplunk = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                         jsonR.Load(strsplunk);
                                         jsonR.EmitCompact = false;
@@ -643,7 +643,7 @@ namespace Clouds
 
                                                 ParseJsonOutPutMessage(output, item);
 
-                                                strsplunk = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                                strsplunk = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                                 jsonR.Load(strsplunk);
                                                 jsonR.EmitCompact = false;
@@ -669,7 +669,7 @@ namespace Clouds
                                                     File.AppendAllText(strDelFile, "Delete");
                                                 }
 
-                                                var date = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                                var date = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                                 var StringToRegistry = "Data Collection Successful on : " + date;
                                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, StringToRegistry);
                                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", date);

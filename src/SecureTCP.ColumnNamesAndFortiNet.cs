@@ -22,11 +22,11 @@ namespace Clouds
             {
                 // The name file is copied to a temporary file and read from the copy. If the copy
                 // or the read throws, the whole message yields an empty string.
-                System.IO.File.Copy(DeviceNamePath, tempdeviceName, true);
-                if (System.IO.File.Exists(tempdeviceName) == true)
+                File.Copy(DeviceNamePath, tempdeviceName, true);
+                if (File.Exists(tempdeviceName) == true)
                 {
 
-                    string[] devicename = System.IO.File.ReadAllLines(tempdeviceName);
+                    string[] devicename = File.ReadAllLines(tempdeviceName);
                     // Only the first line of the name file is used, with NUL characters removed.
                     // The result must match a device name exactly, such as "vmware" or "Dell EMC
                     // Isilon", to pick a parsing path.
@@ -34,15 +34,15 @@ namespace Clouds
                     deviceName = deviceName.Replace("\0", "");
                 }
             }
-            catch(Exception nn)
+            catch(Exception ex)
             {
                 return "";
             }
             // The temporary copy is deleted after every successful read, so the next message makes
             // a fresh copy.
-            if (System.IO.File.Exists(tempdeviceName) == true)
+            if (File.Exists(tempdeviceName) == true)
             {
-                System.IO.File.Delete(tempdeviceName);
+                File.Delete(tempdeviceName);
             }
             
             string FormattedMessage = "";
@@ -59,7 +59,7 @@ namespace Clouds
                         string[] messages = Regex.Split(message, Environment.NewLine);
                         // Trailing CR/LF characters are trimmed so the last word of the event text
                         // does not carry a line break into the record.
-                        message = message.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        message = message.TrimEnd(Environment.NewLine.ToCharArray());
                         string[] messageMulltiline = Regex.Split(message, Environment.NewLine);
                         // Only events that mention a user, a login or an unreachable target are
                         // decoded here. Other events from " vpxd " go to the dedicated parser, and
@@ -70,11 +70,11 @@ namespace Clouds
 
                                 int IndexofEventOccurrence = message.IndexOf(' ', (message.IndexOf(' ') + 1));
 
-                                string[] mSEcondHalf = { " " }; // What to seperate by 
+                                string[] spaceSeparator = { " " }; // What to seperate by 
                                 // The message is split into at most 10 space-separated pieces with
                                 // empties removed, so piece 9 holds the whole remainder. Pieces 0
                                 // to 8 are the fixed header words the record uses.
-                                String[] resultInAction = message.Split(mSEcondHalf, 10, StringSplitOptions.RemoveEmptyEntries);
+                                String[] resultInAction = message.Split(spaceSeparator, 10, StringSplitOptions.RemoveEmptyEntries);
                                 // The ninth header word, with "]" removed, is the action word. It
                                 // is written into the record without a column label.
                                 String actionWord = resultInAction[8].Replace("]", "");
@@ -88,7 +88,7 @@ namespace Clouds
                                 // Empty entries are kept, so counting back from the end (Length-1,
                                 // Length-3, Length-5) depends on the exact spacing of the event
                                 // text.
-                                string[] event3 = event2.Split(mSEcondHalf, StringSplitOptions.None);
+                                string[] event3 = event2.Split(spaceSeparator, StringSplitOptions.None);
 
 
                                 if (actionWord == "Event" && event2.Contains("logged in "))
@@ -626,7 +626,7 @@ namespace Clouds
                         }
                     
                 }
-                catch (Exception llll)
+                catch (Exception ex)
                 {
                     // On any parsing error, the fields built so far are returned as a partial
                     // record rather than an empty one.
@@ -638,25 +638,25 @@ namespace Clouds
                 try
                 {
                     
-                    string[] mS5 = { " " }; // What to seperate by 
+                    string[] spaceSeparator = { " " }; // What to seperate by 
                     // The split yields at most 4 pieces, so the fourth holds the rest of the line.
                     // The first three pieces fill columns 0 to 2 using the configured separator
                     // instead of "=".
-                    String[] Message = message.Split(mS5, 4, StringSplitOptions.None);
+                    String[] parts = message.Split(spaceSeparator, 4, StringSplitOptions.None);
 
-                    FormattedMessage = (AllColumnListItems[0] + Seperator + Message[0] + "*" + AllColumnListItems[1] + Seperator + Message[1] + "*" + AllColumnListItems[2] + Seperator + Message[2] + "*");
+                    FormattedMessage = (AllColumnListItems[0] + Seperator + parts[0] + "*" + AllColumnListItems[1] + Seperator + parts[1] + "*" + AllColumnListItems[2] + Seperator + parts[2] + "*");
 
                     // Every piece containing the separator is split and mapped from column 3
                     // onward, including the first three pieces if they contain it. A second such
                     // piece would restart at column 3.
-                    foreach (string value1 in Message)
+                    foreach (string value1 in parts)
                     {
                         if (value1.Contains(Seperator))
                         {
 
                             var columnsize = AllColumnListItems.Count;
-                            string[] mSEcondHalf1 = { Seperator }; // What to seperate by 
-                            String[] result = value1.Split(mSEcondHalf1, StringSplitOptions.None);
+                            string[] columnSeparator = { Seperator }; // What to seperate by 
+                            String[] result = value1.Split(columnSeparator, StringSplitOptions.None);
                             string ColumnName = "";
                             int k = 3;
 
@@ -695,7 +695,7 @@ namespace Clouds
                     }
                    
                 }
-                catch (Exception lll)
+                catch (Exception ex)
                 {
                     // As above, an error returns the partial record built so far.
                     return FormattedMessage;
@@ -705,7 +705,7 @@ namespace Clouds
             return FormattedMessage;
         }
         /// <summary>
-        /// Results go into the fields node1 to node9 rather than a return value: who, when, what,
+        /// Results go into the fields nodeWho to nodeSeverity rather than a return value: who, when, what,
         /// where, from, operation, object name, object type and severity. Any exception is
         /// swallowed and leaves the nodes filled up to that point.
         /// </summary>
@@ -715,7 +715,7 @@ namespace Clouds
             {
                
                 // All nodes are reset first so values from the previous message never carry over.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 var msg_str = "";
                 var user_str = "";
                 if (message.Contains("msg="))
@@ -765,148 +765,148 @@ namespace Clouds
                 // leaves the node empty.
                 if (ItemInWho!="N/A" && message.Contains(ItemInWho))
                 {
-                    int i1 = Array.IndexOf(substrings, ItemInWho);
-                    if (i1 != -1)
-                        node1 = substrings[i1 + 1];
+                    int indexInWho = Array.IndexOf(substrings, ItemInWho);
+                    if (indexInWho != -1)
+                        nodeWho = substrings[indexInWho + 1];
                     if (ItemInWho == "msg")
                     {
-                        node1 = msg_str;
+                        nodeWho = msg_str;
                     }
 
                     if (ItemInWho == "user")
                     {
-                        node1 = user_str;
+                        nodeWho = user_str;
                     }
                 }
-                // The severity in node9 is filled only when a "when" key is configured. Otherwise
+                // The severity in nodeSeverity is filled only when a "when" key is configured. Otherwise
                 // it stays empty.
-                if(IteminWhen != "N/A")
+                if(ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // "datetime" joins tokens 1 and 3 with a space instead of looking up a
                         // key.
-                        node2 = substrings[1] + " " + substrings[3];
+                        nodeWhen = substrings[1] + " " + substrings[3];
                     }
                     else
                     {
-                        int i2 = Array.IndexOf(substrings, IteminWhen);
-                        if (i2 != -1)
-                            node2 = substrings[i2 + 1];
+                        int indexInWhen = Array.IndexOf(substrings, ItemInWhen);
+                        if (indexInWhen != -1)
+                            nodeWhen = substrings[indexInWhen + 1];
                     }
                     // A leading "<n>" priority is parsed into a number for GetSeverity. For
                     // example, "<189>date=..." passes 189. int.Parse throws on a non-numeric
                     // value, which ends the parse. Without a priority, the severity is "Medium".
                     if (substrings[0].Contains("<"))
                     {
-                        int endIndex = substrings[0].IndexOf('>', 0);
-                        string result = substrings[0].Substring(0, endIndex);
-                        result=result.Remove(0, 1);
-                        int level = int.Parse(result);
-                        node9 = GetSeverity(level);
+                        int priorityEnd = substrings[0].IndexOf('>', 0);
+                        string priority = substrings[0].Substring(0, priorityEnd);
+                        priority=priority.Remove(0, 1);
+                        int level = int.Parse(priority);
+                        nodeSeverity = GetSeverity(level);
                         
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int i3 = Array.IndexOf(substrings, IteminWhat);
-                        if (i3 != -1)
-                            node3 = substrings[i3 + 1];
-                        if (IteminWhat == "msg")
+                        int indexInWhat = Array.IndexOf(substrings, ItemInWhat);
+                        if (indexInWhat != -1)
+                            nodeWhat = substrings[indexInWhat + 1];
+                        if (ItemInWhat == "msg")
                         {
-                            node3 = msg_str;
+                            nodeWhat = msg_str;
                         }
-                        if (IteminWhat == "user")
+                        if (ItemInWhat == "user")
                         {
-                            node3 = user_str;
+                            nodeWhat = user_str;
                         }
                     }
                     // "CompleteSysLogMessage" overrides any token lookup with the untouched second
                     // argument, trimmed of trailing CR/LF.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if (IteminWhere != "N/A" && message.Contains(IteminWhere))
+                if (ItemInWhere != "N/A" && message.Contains(ItemInWhere))
                 {
-                    int i4 = Array.IndexOf(substrings, IteminWhere);
-                    if (i4 != -1)
-                        node4 = substrings[i4 + 1];
-                    if (IteminWhere == "msg")
+                    int indexInWhere = Array.IndexOf(substrings, ItemInWhere);
+                    if (indexInWhere != -1)
+                        nodeWhere = substrings[indexInWhere + 1];
+                    if (ItemInWhere == "msg")
                     {
-                        node4 = msg_str;
+                        nodeWhere = msg_str;
                     }
-                    if (IteminWhere == "user")
+                    if (ItemInWhere == "user")
                     {
-                        node4 = user_str;
+                        nodeWhere = user_str;
                     }
                 }
-                if (IteminFrom != "N/A" && message.Contains(IteminFrom))
+                if (ItemInFrom != "N/A" && message.Contains(ItemInFrom))
                 {
-                    int i5 = Array.IndexOf(substrings, IteminFrom);
-                    if (i5 != -1)
-                        node5 = substrings[i5 + 1];
-                    if (IteminFrom == "msg")
+                    int indexInFrom = Array.IndexOf(substrings, ItemInFrom);
+                    if (indexInFrom != -1)
+                        nodeFrom = substrings[indexInFrom + 1];
+                    if (ItemInFrom == "msg")
                     {
-                        node5 = msg_str;
+                        nodeFrom = msg_str;
                     }
-                    if (IteminFrom == "user")
+                    if (ItemInFrom == "user")
                     {
-                        node5 = user_str;
+                        nodeFrom = user_str;
                     }
                 }
-                if (IteminOperation != "N/A" && message.Contains(IteminOperation))
+                if (ItemInOperation != "N/A" && message.Contains(ItemInOperation))
                 {
-                    int i6 = Array.IndexOf(substrings, IteminOperation);
-                    if (i6 != -1)
-                        node6 = substrings[i6 + 1];
-                    if (IteminOperation == "msg")
+                    int indexInOperation = Array.IndexOf(substrings, ItemInOperation);
+                    if (indexInOperation != -1)
+                        nodeOperation = substrings[indexInOperation + 1];
+                    if (ItemInOperation == "msg")
                     {
-                        node6 = msg_str;
+                        nodeOperation = msg_str;
                     }
-                    if (IteminOperation == "user")
+                    if (ItemInOperation == "user")
                     {
-                        node6 = user_str;
+                        nodeOperation = user_str;
                     }
                 }
-                if (IteminObjectName != "N/A" && message.Contains(IteminObjectName))
+                if (ItemInObjectName != "N/A" && message.Contains(ItemInObjectName))
                 {
-                    int i7 = Array.IndexOf(substrings, IteminObjectName);
-                    if (i7 != -1)
-                        node7 = substrings[i7 + 1];
-                    if (IteminObjectName == "msg")
+                    int indexInObjectName = Array.IndexOf(substrings, ItemInObjectName);
+                    if (indexInObjectName != -1)
+                        nodeObjectName = substrings[indexInObjectName + 1];
+                    if (ItemInObjectName == "msg")
                     {
-                        node7 = msg_str;
+                        nodeObjectName = msg_str;
                     }
-                    if (IteminObjectName == "user")
+                    if (ItemInObjectName == "user")
                     {
-                        node7 = user_str;
+                        nodeObjectName = user_str;
                     }
                 }
-                if (ItmeinObjectType != "N/A" && message.Contains(ItmeinObjectType))
+                if (ItemInObjectType != "N/A" && message.Contains(ItemInObjectType))
                 {
-                    int i8 = Array.IndexOf(substrings, ItmeinObjectType);
-                    if (i8 != -1)
-                        node8 = substrings[i8 + 1];
-                    if (ItmeinObjectType == "msg")
+                    int indexInObjectType = Array.IndexOf(substrings, ItemInObjectType);
+                    if (indexInObjectType != -1)
+                        nodeObjectType = substrings[indexInObjectType + 1];
+                    if (ItemInObjectType == "msg")
                     {
-                        node8 = msg_str;
+                        nodeObjectType = msg_str;
                     }
-                    if (ItmeinObjectType == "user")
+                    if (ItemInObjectType == "user")
                     {
-                        node8 = user_str;
+                        nodeObjectType = user_str;
                     }
                 }
             }
-            catch (Exception mm)
+            catch (Exception ex)
             {
 
             }
