@@ -219,9 +219,9 @@ namespace Clouds
                                 return success;
                             }
 
-                            bool autoReconnect = true;
+                            bool tls = true;
                             int port = 443;
-                            bool ssl = true;
+                            bool autoReconnect = true;
                             // The port is the text after the first colon. It is used only when the
                             // endpoint holds exactly one colon, so "api.host:8443" connects to
                             // api.host on 8443. Otherwise 443 is kept. A non-numeric port makes
@@ -241,7 +241,7 @@ namespace Clouds
                                     }
                                 }
                             }
-                            success = rest.Connect(host, port, autoReconnect, ssl);
+                            success = rest.Connect(host, port, tls, autoReconnect);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -679,9 +679,9 @@ namespace Clouds
                             ErrorString = "Please check the internet connection.";
                             return ErrorString;
                         }
-                        bool autoReconnect = true;
+                        bool tls = true;
                         int port = 443;
-                        bool ssl = true;
+                        bool autoReconnect = true;
                         // Same host:port rule as StartAudit: one colon means "host:port", anything else
                         // keeps port 443.
                         string host = endPoint;
@@ -699,7 +699,7 @@ namespace Clouds
                                 }
                             }
                         }
-                        success2 = rest.Connect(host, port, autoReconnect, ssl);
+                        success2 = rest.Connect(host, port, tls, autoReconnect);
                         if (success2 != true)
                         {
                             retStr = "Error: Unable to Connect to API endpoint";
@@ -894,9 +894,9 @@ namespace Clouds
                     return success;
                 }
 
-                bool autoReconnect = true;
+                bool tls = true;
                 int port = 443;
-                bool ssl = true;
+                bool autoReconnect = true;
                 // Same host:port rule as StartAudit: one colon means "host:port", anything else
                 // keeps port 443.
                 string portSearch = endPointString.Substring(endPointString.IndexOf(":") + 1);
@@ -913,7 +913,7 @@ namespace Clouds
                         }
                     }
                 }
-                success = rest.Connect(endPointString, port, autoReconnect, ssl);
+                success = rest.Connect(endPointString, port, tls, autoReconnect);
                 if (success != true)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -1006,10 +1006,10 @@ namespace Clouds
 
                     if (success == true)
                     {
-                        var autoReconnect = true;
+                        var tls = true;
                         var port = 443;
-                        var ssl = true;
-                        success = rest.Connect(endPointString, port, autoReconnect, ssl);
+                        var autoReconnect = true;
+                        success = rest.Connect(endPointString, port, tls, autoReconnect);
                         if (success == true)
                         {
                             JsonObject jsonreq = new JsonObject();

@@ -552,9 +552,9 @@ namespace Clouds
                             restHttp.SetRequestHeader(HeaderNameArr[iIndex], arrHeaderValue[iIndex]);
                         }
 
-                        bool NeedSSLStax = true;
+                        bool bTls = true;
                         int y = 443;
-                        bool IsSSL = true;
+                        bool bAutoReconnect = true;
                         // The port is taken from "host:port" as in ValidateAuthentication;
                         // otherwise 443 is used.
                         string lHost = lEndPointName;
@@ -574,7 +574,7 @@ namespace Clouds
                         // The connection is made to the endpoint's host and port with TLS. Its
                         // failure message is returned through both ErrorString and the return
                         // value.
-                        bool success1 = restObj.Connect(lHost, /*port*/y, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL);
+                        bool success1 = restObj.Connect(lHost, /*port*/y, /*tls*/bTls, /*autoReconnect*/bAutoReconnect);
                         if (!success1)
                         {
                             ErrorString = "Please check the internet connection.";
@@ -743,7 +743,7 @@ namespace Clouds
                     return bSuccess;
                 }
 
-                bool NeedSSLStax = true;
+                bool bTls = true;
                 int e = 443;
                 // The port is taken only from "host:port" with exactly one colon. For example,
                 // "api.host:8443" gives host "api.host" and port 8443. Otherwise the port stays
@@ -761,10 +761,10 @@ namespace Clouds
                         }
                     }
                 }
-                bool IsSSL = true;
+                bool bAutoReconnect = true;
                 // The reachability check connects to google.com on the parsed port, not to the
                 // endpoint. The endpoint is reached only by the request below.
-                bSuccess = restObj.Connect("google.com", /*port*/e, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL);
+                bSuccess = restObj.Connect("google.com", /*port*/e, /*tls*/bTls, /*autoReconnect*/bAutoReconnect);
                 if (!bSuccess)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -911,10 +911,10 @@ namespace Clouds
                     Chilkat.Global glob = new Chilkat.Global();
                     if (glob.UnlockBundle("YOUR_CHILKAT_UNLOCK_CODE"))
                     {
-                        bool NeedSSLStax = true;
+                        bool bTls = true;
                         int port = 443;
-                        bool IsSSL = true;
-                        if (restObj.Connect(endPointString, /*port*/port, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL))
+                        bool bAutoReconnect = true;
+                        if (restObj.Connect(endPointString, /*port*/port, /*tls*/bTls, /*autoReconnect*/bAutoReconnect))
                         {
                             Chilkat.JsonObject json = new Chilkat.JsonObject();
                             restObj.AddHeader("Content-Type", "application/json");

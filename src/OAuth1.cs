@@ -235,8 +235,8 @@ namespace Clouds
 
                             Chilkat.Rest rest = new Chilkat.Rest();
 
-                            bool bAutoReconnect = true;
-                            bool bSuccess = rest.SetAuthOAuth1(OAuth1, bAutoReconnect);
+                            bool bUseQueryParams = true;
+                            bool bSuccess = rest.SetAuthOAuth1(OAuth1, bUseQueryParams);
 
                             if (!bSuccess)
                             {
@@ -245,7 +245,7 @@ namespace Clouds
                             }
                             bool bTls = true;
                             int port = 443;
-                            bool bAutoReconnect2 = true;
+                            bool bAutoReconnect = true;
                             string[] strEndPointSplit;
                             string strHost = EndPointName;
                             string strTemp = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
@@ -262,7 +262,7 @@ namespace Clouds
                                     }
                                 }
                             }
-                            success = rest.Connect(strHost, port, bTls, bAutoReconnect2);
+                            success = rest.Connect(strHost, port, bTls, bAutoReconnect);
                             if (!success)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -628,8 +628,8 @@ namespace Clouds
 
                         Chilkat.Rest rest = new Chilkat.Rest();
 
-                        bool bAutoReconnect = true;
-                        bool bSuccess = rest.SetAuthOAuth1(OAuth1, bAutoReconnect);
+                        bool bUseQueryParams = true;
+                        bool bSuccess = rest.SetAuthOAuth1(OAuth1, bUseQueryParams);
 
                         if (!bSuccess)
                         {
@@ -638,7 +638,7 @@ namespace Clouds
                         }
                         bool bTls = true;
                         int port = 443;
-                        bool bAutoReconnect2 = true;
+                        bool bAutoReconnect = true;
                         string strHost = endPointString;
                         string strTemp = endPointString.Substring(endPointString.IndexOf(":") + 1);
                         if (endPointString.Contains(":"))
@@ -654,7 +654,7 @@ namespace Clouds
                                 }
                             }
                         }
-                        success = rest.Connect(strHost, port, bTls, bAutoReconnect2);
+                        success = rest.Connect(strHost, port, bTls, bAutoReconnect);
                         if (!success)
                         {
                             strErrorString = "Error: Unable to Connect to API endpoint";
@@ -832,8 +832,8 @@ namespace Clouds
                         }
                     }
                 }
-                bool bAutoReconnect2 = true;
-                success = rest.Connect(endPointString, port, bTls, bAutoReconnect2);
+                bool bAutoReconnect = true;
+                success = rest.Connect(endPointString, port, bTls, bAutoReconnect);
                 if (!success)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";

@@ -224,9 +224,9 @@ namespace Clouds
                                 return false;
                             }
 
-                            bool blflag = true;
-                            int pos = 443;
-                            bool successtls1 = true;
+                            bool bTls = true;
+                            int nPort = 443;
+                            bool bAutoReconnect = true;
                             string host = lEndPoint;
 
                             // strpath is the text after the first colon, or the whole endpoint
@@ -245,12 +245,12 @@ namespace Clouds
                                     host = endpointstr[0];
                                     if (endpointstr[1] == strpath)
                                     {
-                                        pos = Convert.ToInt32(endpointstr[1]);
+                                        nPort = Convert.ToInt32(endpointstr[1]);
                                     }
                                 }
                             }
 
-                            success = lcRest.Connect(host, pos, blflag, successtls1);
+                            success = lcRest.Connect(host, nPort, bTls, bAutoReconnect);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -703,9 +703,9 @@ namespace Clouds
                             return responseString;
                         }
 
-                        bool lbFlag = true;
+                        bool bTls = true;
                         int nPort = 443;
-                        bool lbTls = true;
+                        bool bAutoReconnect = true;
 
                         // Same host:port split as in StartAudit; the port is taken only when there
                         // is exactly one colon.
@@ -723,7 +723,7 @@ namespace Clouds
                                 }
                             }
                         }
-                        success = lcRest.Connect(host, nPort, lbFlag, lbTls);
+                        success = lcRest.Connect(host, nPort, bTls, bAutoReconnect);
                         if (success != true)
                         {
                             responseString = "Error: Unable to Connect to API endpoint";
@@ -931,7 +931,7 @@ namespace Clouds
             try
             {
 
-                bool lbFlag = true;
+                bool bTls = true;
                 int nPort = 443;
                 // Same host:port split as in StartAudit; the port is taken only when there is
                 // exactly one colon.
@@ -950,9 +950,9 @@ namespace Clouds
                         }
                     }
                 }
-                bool lbTls = true;
+                bool bAutoReconnect = true;
 
-                success = lcRest.Connect(endPointString, nPort, lbFlag, lbTls);
+                success = lcRest.Connect(endPointString, nPort, bTls, bAutoReconnect);
                 if (success != true)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -1046,11 +1046,11 @@ namespace Clouds
 
                     if (success)
                     {
-                        bool lbFlag = true;
+                        bool bTls = true;
                         int nPort = 443;
-                        bool lbTls = true;
+                        bool bAutoReconnect = true;
 
-                        success = lcRest.Connect(endPointString, nPort, lbFlag, lbTls);
+                        success = lcRest.Connect(endPointString, nPort, bTls, bAutoReconnect);
                         if (success)
                         {
 

@@ -192,7 +192,7 @@ namespace Clouds
 
                             bool blnTLS = true;
                             int intPort = 443;
-                            bool blnBlockingConnectDefault = true;
+                            bool blnAutoReconnect = true;
                             // strLEndPoint is everything after the first colon, or the whole
                             // string when there is no colon.
                             string strHost = lEndPoint;
@@ -217,7 +217,7 @@ namespace Clouds
                                 }
                             }
 
-                            success = rest.Connect(strHost, intPort, blnTLS, blnBlockingConnectDefault);
+                            success = rest.Connect(strHost, intPort, blnTLS, blnAutoReconnect);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -705,7 +705,7 @@ namespace Clouds
 
                         bool blnTLS = true;
                         int intPort = 443;
-                        bool blnBlockingConnectDefault = true;
+                        bool blnAutoReconnect = true;
 
                         // The port is handled as in StartAudit.
                         string strHost = strEndPoint;
@@ -722,7 +722,7 @@ namespace Clouds
                                 }
                             }
                         }
-                        success = rest.Connect(strHost, intPort, blnTLS, blnBlockingConnectDefault);
+                        success = rest.Connect(strHost, intPort, blnTLS, blnAutoReconnect);
                         if (success != true)
                         {
                             strStatus = "Error: Unable to Connect to API endpoint";
@@ -972,8 +972,8 @@ namespace Clouds
                     }
                 }
 
-                bool blnBlockingConnectDefault = true;
-                blnValidationConnection = rest.Connect(endPointString, intPort, blnTLS, blnBlockingConnectDefault);
+                bool blnAutoReconnect = true;
+                blnValidationConnection = rest.Connect(endPointString, intPort, blnTLS, blnAutoReconnect);
                 if (blnValidationConnection != true)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -1091,9 +1091,9 @@ namespace Clouds
                         //Configure the parameters
                         bool blnSsl = true;
                         int nPort = 443;
-                        bool blnBlockingConnectDefault = true;
+                        bool blnAutoReconnect = true;
 
-                        bool success = rest.Connect(endPointString, nPort, blnSsl, blnBlockingConnectDefault);
+                        bool success = rest.Connect(endPointString, nPort, blnSsl, blnAutoReconnect);
                         if (success == true)
                         {
                             //  To provide all the headers to the REST object before calling one of the request methods,

@@ -177,9 +177,9 @@ namespace Clouds
                             auth.AccessToken = AccessToken;
 
 
-                            bool Useauth_auto_accessToken = true;
+                            bool bTls = true;
                             int EndPointPort = 443;
-                            bool Usessl = true;
+                            bool bAutoReconnect = true;
                             // The text after the first colon is the candidate port. For
                             // "host:8443", modifiedEndPoint is "8443". With no colon, IndexOf
                             // gives -1, so the whole string is returned and the port stays 443.
@@ -205,7 +205,7 @@ namespace Clouds
                             }
                             // Both boolean arguments are true, so their order does not change the
                             // connection: TLS on and automatic reconnect on.
-                            success = http.Connect(strHost, EndPointPort, Useauth_auto_accessToken, Usessl);
+                            success = http.Connect(strHost, EndPointPort, bTls, bAutoReconnect);
                             if (!success)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -659,10 +659,10 @@ namespace Clouds
                         // The token is kept in the field so a later StartAudit on this instance
                         // can reuse it.
                         AccessToken = auth.AccessToken;
-                        bool Useauth_auto_accessToken = true;
+                        bool bTls = true;
                         int EndPortInt = nEndPointPort;
-                        bool Usessl = true;
-                        success = http.Connect(strHost, EndPortInt, Useauth_auto_accessToken, Usessl);
+                        bool bAutoReconnect = true;
+                        success = http.Connect(strHost, EndPortInt, bTls, bAutoReconnect);
                         if (!success)
                         {
                             ErrorString = "Please check the internet connection.";
@@ -848,9 +848,9 @@ namespace Clouds
                 Chilkat.Socket socket = new Chilkat.Socket();
                 // A TLS connection to port 443 is tried before the key file is read, so an
                 // unreachable host is reported before a bad key path.
-                bool usessl = socket.Connect(endPointString, 443, true, 5000);
+                bool authSuccess = socket.Connect(endPointString, 443, true, 5000);
 
-                if (!usessl)
+                if (!authSuccess)
                 {
                     ErrorString = "Unable to connect to cloud.";
                     WriteErrorLog("Unable to connect to cloud.");
@@ -870,14 +870,14 @@ namespace Clouds
                 auth.JsonKey = jsonFile;
                 auth.Scope = "https://www.googleapis.com/auth/cloud-platform";
                 auth.ExpireNumSeconds = 3600;
-                usessl = auth.ObtainAccessToken(socket);
-                if (!usessl)
+                authSuccess = auth.ObtainAccessToken(socket);
+                if (!authSuccess)
                 {
                     ErrorString = "Access Token not found.";
                     return false;
                 }
                 AccessToken = auth.AccessToken;
-                bool Useauth_auto_accessToken = true;
+                bool bTls = true;
                 int EndPortInt = 443;
                 // The host:port split follows the same rules as in StartAudit. It runs after the
                 // token socket, which always used 443.
@@ -896,9 +896,9 @@ namespace Clouds
                     }
                 }
 
-                bool Usessl = true;
+                bool bAutoReconnect = true;
 
-                success = http.Connect(endPointString, EndPortInt, Useauth_auto_accessToken, Usessl);
+                success = http.Connect(endPointString, EndPortInt, bTls, bAutoReconnect);
                 if (!success)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -906,7 +906,7 @@ namespace Clouds
                     return success;
                 }
                     
-                usessl = http.SetAuthGoogle(auth);
+                authSuccess = http.SetAuthGoogle(auth);
 
                 JsonObject json2 = new JsonObject();
                 // The request asks for a single record and sends no time filter. It only proves

@@ -185,9 +185,9 @@ namespace Clouds
                             m_StopNotification(ComponentName);
                             return false;
                         }
-                        bool sChilkat = true;
+                        bool bTls = true;
                         int sChilkatPort = 443;
-                        bool sChilkatSSl = true;
+                        bool bAutoReconnect = true;
                         String sChilkatHost = lEndPointName;
                         String strNonIntegerPortValue = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                         if (lEndPointName.Contains(":"))
@@ -205,7 +205,7 @@ namespace Clouds
                             }
                         }
 
-                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
+                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, bTls, bAutoReconnect);
                         if (!sChilkatUnlock)
                         {
                             ErrorString = "Error: Unable to Connect to API endpoint";
@@ -244,7 +244,7 @@ namespace Clouds
                         }
                         if (strCloudName == "Box.com")
                         {
-                            chilkatAuth.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
+                            chilkatAuth.Connect(sChilkatHost, sChilkatPort, bTls, bAutoReconnect);
                             string sBoxInfoNewSource = OutputFolderPath + "\\BoxInfo.dat";
                             string sBoxInfoNewDestination = OutputFolderPath + "\\BoxInfo_temp_1.txt";
                             System.IO.File.Copy(sBoxInfoNewSource, sBoxInfoNewDestination, true);
@@ -872,9 +872,9 @@ namespace Clouds
                             System.IO.File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
-                        bool sChilkat = true;
+                        bool bTls = true;
                         int sChilkatPort = 443;
-                        bool sChilkatSSl = true;
+                        bool bAutoReconnect = true;
                         // Host and port of "host:port", split as in StartAudit.
                         String sChilkatHost = sEndPointName;
                         if (sEndPointName.Contains(":"))
@@ -889,7 +889,7 @@ namespace Clouds
                                 }
                             }
                         }
-                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
+                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, bTls, bAutoReconnect);
 
                         if (!sChilkatUnlock)
                         {
@@ -1056,9 +1056,9 @@ namespace Clouds
                 }
                 //  Connect to the REST server with wssl(wss also ok)
 
-                bool sChilkat = true;
+                bool bTls = true;
                 int sPort = 443;
-                bool sSSL = true;
+                bool bAutoReconnect = true;
                 String strVPort = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
@@ -1073,7 +1073,7 @@ namespace Clouds
                         }
                     }
                 }
-                success = chilkat.Connect(endPointString, sPort, sChilkat, sSSL);
+                success = chilkat.Connect(endPointString, sPort, bTls, bAutoReconnect);
                 if (!success)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -1277,10 +1277,10 @@ namespace Clouds
                 bool sChilkatUnlock = chilkatGlobal.UnlockBundle("YOUR-CHILKAT-UNLOCK-CODE");
                 if (!sChilkatUnlock)
                     return returnValue;
-                bool sChilkat = true;
+                bool bTls = true;
                 int sChilkatPort = 443;
-                bool sChilkatSSl = true;
-                sChilkatUnlock = chilkat.Connect(endPointString, sChilkatPort, sChilkat, sChilkatSSl);
+                bool bAutoReconnect = true;
+                sChilkatUnlock = chilkat.Connect(endPointString, sChilkatPort, bTls, bAutoReconnect);
 
                 if (!sChilkatUnlock)
                     return returnValue;
