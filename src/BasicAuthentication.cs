@@ -230,8 +230,8 @@ namespace Clouds
                             string portSearch = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
                             if (lEndPoint.Contains(":"))
                             {
-                                string[] hostPort2 = { ":" };
-                                string[] hostPortStr = lEndPoint.Split(hostPort2, StringSplitOptions.RemoveEmptyEntries);
+                                string[] colonSeparator = { ":" };
+                                string[] hostPortStr = lEndPoint.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
                                 if (hostPortStr.Length == 2)
                                 {
                                     host = hostPortStr[0];
@@ -688,8 +688,8 @@ namespace Clouds
                         string portSearch = endPoint.Substring(endPoint.IndexOf(":") + 1);
                         if (endPoint.Contains(":"))
                         {
-                            string[] hostPort = { ":" };
-                            string[] hostPortStr = endPoint.Split(hostPort, StringSplitOptions.RemoveEmptyEntries);
+                            string[] colonSeparator = { ":" };
+                            string[] hostPortStr = endPoint.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
                             if (hostPortStr.Length == 2)
                             {
                                 host = hostPortStr[0];
@@ -902,8 +902,8 @@ namespace Clouds
                 string portSearch = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
-                    string[] hostPort = { ":" };
-                    string[] hostPortStr = endPointString.Split(hostPort, StringSplitOptions.RemoveEmptyEntries);
+                    string[] colonSeparator = { ":" };
+                    string[] hostPortStr = endPointString.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
                     if (hostPortStr.Length == 2)
                     {
                         endPointString = hostPortStr[0];

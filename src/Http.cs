@@ -553,28 +553,28 @@ namespace Clouds
                         }
 
                         bool bTls = true;
-                        int y = 443;
+                        int port = 443;
                         bool bAutoReconnect = true;
                         // The port is taken from "host:port" as in ValidateAuthentication;
                         // otherwise 443 is used.
                         string lHost = lEndPointName;
-                        string port = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                        string portText = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                         if (lEndPointName.Contains(":"))
                         {
-                            string[] port_array = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
-                            if (port_array.Length == 2)
+                            string[] hostAndPort = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (hostAndPort.Length == 2)
                             {
-                                lHost = port_array[0];
-                                if (port_array[1] == port)
+                                lHost = hostAndPort[0];
+                                if (hostAndPort[1] == portText)
                                 {
-                                    y = Convert.ToInt32(port_array[1]);
+                                    port = Convert.ToInt32(hostAndPort[1]);
                                 }
                             }
                         }
                         // The connection is made to the endpoint's host and port with TLS. Its
                         // failure message is returned through both ErrorString and the return
                         // value.
-                        bool success1 = restObj.Connect(lHost, /*port*/y, /*tls*/bTls, /*autoReconnect*/bAutoReconnect);
+                        bool success1 = restObj.Connect(lHost, /*port*/port, /*tls*/bTls, /*autoReconnect*/bAutoReconnect);
                         if (!success1)
                         {
                             ErrorString = "Please check the internet connection.";
@@ -744,27 +744,27 @@ namespace Clouds
                 }
 
                 bool bTls = true;
-                int e = 443;
+                int port = 443;
                 // The port is taken only from "host:port" with exactly one colon. For example,
                 // "api.host:8443" gives host "api.host" and port 8443. Otherwise the port stays
                 // 443, and a non-numeric port makes Convert throw.
-                string port = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
-                    string[] port_array = endPointString.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (port_array.Length == 2)
+                    string[] hostAndPort = endPointString.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (hostAndPort.Length == 2)
                     {
-                        endPointString = port_array[0];
-                        if (port_array[1] == port)
+                        endPointString = hostAndPort[0];
+                        if (hostAndPort[1] == portText)
                         {
-                            e = Convert.ToInt32(port_array[1]);
+                            port = Convert.ToInt32(hostAndPort[1]);
                         }
                     }
                 }
                 bool bAutoReconnect = true;
                 // The reachability check connects to google.com on the parsed port, not to the
                 // endpoint. The endpoint is reached only by the request below.
-                bSuccess = restObj.Connect("google.com", /*port*/e, /*tls*/bTls, /*autoReconnect*/bAutoReconnect);
+                bSuccess = restObj.Connect("google.com", /*port*/port, /*tls*/bTls, /*autoReconnect*/bAutoReconnect);
                 if (!bSuccess)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";

@@ -248,7 +248,7 @@ namespace Clouds
                             bool bAutoReconnect = true;
                             string[] strEndPointSplit;
                             string strHost = EndPointName;
-                            string strTemp = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
+                            string portText = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
                             if (EndPointName.Contains(":"))
                             {
                                 stringSeparators = new string[] { ":" };
@@ -256,7 +256,7 @@ namespace Clouds
                                 if (strEndPointSplit.Length == 2)
                                 {
                                     strHost = strEndPointSplit[0];
-                                    if (strEndPointSplit[1] == strTemp)
+                                    if (strEndPointSplit[1] == portText)
                                     {
                                         port = Convert.ToInt32(strEndPointSplit[1]);
                                     }
@@ -640,7 +640,7 @@ namespace Clouds
                         int port = 443;
                         bool bAutoReconnect = true;
                         string strHost = endPointString;
-                        string strTemp = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                        string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                         if (endPointString.Contains(":"))
                         {
                             stringSeparators = new string[] { ":" };
@@ -648,7 +648,7 @@ namespace Clouds
                             if (strEndPointSplit.Length == 2)
                             {
                                 strHost = strEndPointSplit[0];
-                                if (strEndPointSplit[1] == strTemp)
+                                if (strEndPointSplit[1] == portText)
                                 {
                                     port = Convert.ToInt32(strEndPointSplit[1]);
                                 }
@@ -818,7 +818,7 @@ namespace Clouds
             {
                 bool bTls = true;
                 int port = 443;
-                string strTemp = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
                     stringSeparators = new string[] { ":" };
@@ -826,7 +826,7 @@ namespace Clouds
                     if (strEndPointSplit.Length == 2)
                     {
                         endPointString = strEndPointSplit[0];
-                        if (strEndPointSplit[1] == strTemp)
+                        if (strEndPointSplit[1] == portText)
                         {
                             port = Convert.ToInt32(strEndPointSplit[1]);
                         }

@@ -229,11 +229,11 @@ namespace Clouds
                             bool bAutoReconnect = true;
                             string host = lEndPoint;
 
-                            // strpath is the text after the first colon, or the whole endpoint
+                            // portText is the text after the first colon, or the whole endpoint
                             // when there is none. The port is taken only when the endpoint splits
                             // into exactly host and port, e.g. "api.host:8443" gives host
                             // "api.host" and port 8443. Otherwise the default 443 is used.
-                            string strpath = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
+                            string portText = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
 
                             if (lEndPoint.Contains(":"))
                             {
@@ -243,7 +243,7 @@ namespace Clouds
                                 if (endpointstr.Length == 2)
                                 {
                                     host = endpointstr[0];
-                                    if (endpointstr[1] == strpath)
+                                    if (endpointstr[1] == portText)
                                     {
                                         nPort = Convert.ToInt32(endpointstr[1]);
                                     }
@@ -710,14 +710,14 @@ namespace Clouds
                         // Same host:port split as in StartAudit; the port is taken only when there
                         // is exactly one colon.
                         string host = lcEndPoint;
-                        string strpath = lcEndPoint.Substring(lcEndPoint.IndexOf(":") + 1);
+                        string portText = lcEndPoint.Substring(lcEndPoint.IndexOf(":") + 1);
                         if (lcEndPoint.Contains(":"))
                         {
                             string[] endpointstr = lcEndPoint.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
                             if (endpointstr.Length == 2)
                             {
                                 host = endpointstr[0];
-                                if (endpointstr[1] == strpath)
+                                if (endpointstr[1] == portText)
                                 {
                                     nPort = Convert.ToInt32(endpointstr[1]);
                                 }
@@ -935,7 +935,7 @@ namespace Clouds
                 int nPort = 443;
                 // Same host:port split as in StartAudit; the port is taken only when there is
                 // exactly one colon.
-                string strpath = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
                     string[] tokenendpoint = new string[] { ":" };
@@ -944,7 +944,7 @@ namespace Clouds
                     if (endpointstr.Length == 2)
                     {
                         endPointString = endpointstr[0];
-                        if (endpointstr[1] == strpath)
+                        if (endpointstr[1] == portText)
                         {
                             nPort = Convert.ToInt32(endpointstr[1]);
                         }

@@ -193,10 +193,10 @@ namespace Clouds
                             bool blnTLS = true;
                             int intPort = 443;
                             bool blnAutoReconnect = true;
-                            // strLEndPoint is everything after the first colon, or the whole
+                            // portText is everything after the first colon, or the whole
                             // string when there is no colon.
                             string strHost = lEndPoint;
-                            string strLEndPoint = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
+                            string portText = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
                             if (lEndPoint.Contains(":"))
                             {
                                 delimiter = new string[] { ":" };
@@ -209,7 +209,7 @@ namespace Clouds
                                 if (arrEndPoint.Length == 2)
                                 {
                                     strHost = arrEndPoint[0];
-                                    if (arrEndPoint[1] == strLEndPoint)
+                                    if (arrEndPoint[1] == portText)
                                     {
                                         intPort = Convert.ToInt32(arrEndPoint[1]);
                                     }
@@ -709,14 +709,14 @@ namespace Clouds
 
                         // The port is handled as in StartAudit.
                         string strHost = strEndPoint;
-                        string strLEndPoint = strEndPoint.Substring(strEndPoint.IndexOf(":") + 1);
+                        string portText = strEndPoint.Substring(strEndPoint.IndexOf(":") + 1);
                         if (strEndPoint.Contains(":"))
                         {
                             string[] arrEndPoint = strEndPoint.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
                             if (arrEndPoint.Length == 2)
                             {
                                 strHost = arrEndPoint[0];
-                                if (arrEndPoint[1] == strLEndPoint)
+                                if (arrEndPoint[1] == portText)
                                 {
                                     intPort = Convert.ToInt32(arrEndPoint[1]);
                                 }
@@ -953,7 +953,7 @@ namespace Clouds
 
                 // The port is handled as in StartAudit. The service and region above were already
                 // taken from the string before any port was removed.
-                string strLIEndPoint = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
 
                 if (endPointString.Contains(":"))
                 {
@@ -964,7 +964,7 @@ namespace Clouds
                     if (arrEndPoint.Length == 2)
                     {
                         endPointString = arrEndPoint[0];
-                        if (arrEndPoint[1] == strLIEndPoint)
+                        if (arrEndPoint[1] == portText)
                         {
                             intPort = Convert.ToInt32(arrEndPoint[1]);
                         }

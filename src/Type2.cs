@@ -181,25 +181,25 @@ namespace Clouds
                             int EndPointPort = 443;
                             bool bAutoReconnect = true;
                             // The text after the first colon is the candidate port. For
-                            // "host:8443", modifiedEndPoint is "8443". With no colon, IndexOf
+                            // "host:8443", portText is "8443". With no colon, IndexOf
                             // gives -1, so the whole string is returned and the port stays 443.
                             string strHost = lEndPointName;
-                            string modifiedEndPoint = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                            string portText = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                             if (lEndPointName.Contains(":"))
                             {
-                                string[] str1Array = {":"};
-                                string[] strarr1 = lEndPointName.Split(str1Array, StringSplitOptions.RemoveEmptyEntries);
+                                string[] colonSeparator = {":"};
+                                string[] hostAndPort = lEndPointName.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
                                 // The port is taken only when the split yields exactly two parts
                                 // and the second part equals the text after the first colon.
                                 // "a::8443" splits into two parts, but ":8443" differs from
                                 // "8443", so 443 is kept. A non-numeric port makes Convert.ToInt32
                                 // throw.
-                                if (strarr1.Length == 2)
+                                if (hostAndPort.Length == 2)
                                 {
-                                    strHost = strarr1[0];
-                                    if (strarr1[1] == modifiedEndPoint)
+                                    strHost = hostAndPort[0];
+                                    if (hostAndPort[1] == portText)
                                     {
-                                        EndPointPort = Convert.ToInt32(strarr1[1]);
+                                        EndPointPort = Convert.ToInt32(hostAndPort[1]);
                                     }
                                 }
                             }
@@ -626,13 +626,13 @@ namespace Clouds
                         int nEndPointPort = 443;
                         if (lEndPointName.Contains(":"))
                         {
-                            string[] strarr1 = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
-                            if (strarr1.Length == 2)
+                            string[] hostAndPort = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (hostAndPort.Length == 2)
                             {
-                                strHost = strarr1[0];
-                                if (strarr1[1] == lEndPointName.Substring(lEndPointName.IndexOf(":") + 1))
+                                strHost = hostAndPort[0];
+                                if (hostAndPort[1] == lEndPointName.Substring(lEndPointName.IndexOf(":") + 1))
                                 {
-                                    nEndPointPort = Convert.ToInt32(strarr1[1]);
+                                    nEndPointPort = Convert.ToInt32(hostAndPort[1]);
                                 }
                             }
                         }
@@ -881,17 +881,17 @@ namespace Clouds
                 int EndPortInt = 443;
                 // The host:port split follows the same rules as in StartAudit. It runs after the
                 // token socket, which always used 443.
-                string modifiedEndPoint = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
-                    string[] str1Array = { ":" };
-                    string[] strarr1 = endPointString.Split(str1Array, StringSplitOptions.RemoveEmptyEntries);
-                    if (strarr1.Length == 2)
+                    string[] colonSeparator = { ":" };
+                    string[] hostAndPort = endPointString.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
+                    if (hostAndPort.Length == 2)
                     {
-                        endPointString = strarr1[0];
-                        if (strarr1[1] == modifiedEndPoint)
+                        endPointString = hostAndPort[0];
+                        if (hostAndPort[1] == portText)
                         {
-                            EndPortInt = Convert.ToInt32(strarr1[1]);
+                            EndPortInt = Convert.ToInt32(hostAndPort[1]);
                         }
                     }
                 }

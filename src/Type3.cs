@@ -189,18 +189,18 @@ namespace Clouds
                         int sChilkatPort = 443;
                         bool bAutoReconnect = true;
                         String sChilkatHost = lEndPointName;
-                        String strNonIntegerPortValue = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                        String portText = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                         if (lEndPointName.Contains(":"))
                         {
-                            string[] sChilkatendPoint = { ":" };
-                            string[] sChilkatendPointNew = lEndPointName.Split(sChilkatendPoint, StringSplitOptions.RemoveEmptyEntries);
+                            string[] colonSeparator = { ":" };
+                            string[] hostAndPort = lEndPointName.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
 
-                            if (sChilkatendPointNew.Length == 2)
+                            if (hostAndPort.Length == 2)
                             {
-                                sChilkatHost = sChilkatendPointNew[0];
-                                if (sChilkatendPointNew[1] == strNonIntegerPortValue)
+                                sChilkatHost = hostAndPort[0];
+                                if (hostAndPort[1] == portText)
                                 {
-                                    sChilkatPort = Convert.ToInt32(sChilkatendPointNew[1]);
+                                    sChilkatPort = Convert.ToInt32(hostAndPort[1]);
                                 }
                             }
                         }
@@ -879,13 +879,13 @@ namespace Clouds
                         String sChilkatHost = sEndPointName;
                         if (sEndPointName.Contains(":"))
                         {
-                            string[] sChilkatendPointNew = sEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
-                            if (sChilkatendPointNew.Length == 2)
+                            string[] hostAndPort = sEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (hostAndPort.Length == 2)
                             {
-                                sChilkatHost = sChilkatendPointNew[0];
-                                if (sChilkatendPointNew[1] == sEndPointName.Substring(sEndPointName.IndexOf(":") + 1))
+                                sChilkatHost = hostAndPort[0];
+                                if (hostAndPort[1] == sEndPointName.Substring(sEndPointName.IndexOf(":") + 1))
                                 {
-                                    sChilkatPort = Convert.ToInt32(sChilkatendPointNew[1]);
+                                    sChilkatPort = Convert.ToInt32(hostAndPort[1]);
                                 }
                             }
                         }
@@ -1059,17 +1059,17 @@ namespace Clouds
                 bool bTls = true;
                 int sPort = 443;
                 bool bAutoReconnect = true;
-                String strVPort = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                String portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
                     string[] splitString = { ":" };
-                    string[] endPort = endPointString.Split(splitString, StringSplitOptions.RemoveEmptyEntries);
-                    if (endPort.Length == 2)
+                    string[] hostAndPort = endPointString.Split(splitString, StringSplitOptions.RemoveEmptyEntries);
+                    if (hostAndPort.Length == 2)
                     {
-                        endPointString = endPort[0];
-                        if (endPort[1] == strVPort)
+                        endPointString = hostAndPort[0];
+                        if (hostAndPort[1] == portText)
                         {
-                            sPort = Convert.ToInt32(endPort[1]);
+                            sPort = Convert.ToInt32(hostAndPort[1]);
                         }
                     }
                 }
