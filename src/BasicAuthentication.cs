@@ -262,18 +262,18 @@ namespace Clouds
 
                             // Request body: {"limit":1000,"time":{"start_time":"<resume time>"}}.
                             // ObjectAt(Size - 1) picks the "time" object that was just appended.
-                            JsonObject jsonReq2 = new JsonObject();
-                            jsonReq2.AppendInt("limit", nLimitRecords);
-                            jsonReq2.AddObjectAt(-1, "time");
-                            JsonObject jsonRequest3 = jsonReq2.ObjectAt(jsonReq2.Size - 1);
-                            jsonRequest3.AddStringAt(-1, "start_time", strstartTime);
+                            JsonObject jsonReq = new JsonObject();
+                            jsonReq.AppendInt("limit", nLimitRecords);
+                            jsonReq.AddObjectAt(-1, "time");
+                            JsonObject jsonTime = jsonReq.ObjectAt(jsonReq.Size - 1);
+                            jsonTime.AddStringAt(-1, "start_time", strstartTime);
                             // "<HeaderNameInfo>" is 16 characters and "<HeaderKeyValueInfo>" is
                             // 20. Names and values are comma lists paired by position.
                             string sHeaderNameInfo = HeaderName.Substring(16, (HeaderName.IndexOf("</HeaderNameInfo>") - 16));
                             string sHeaderKeyValue = HeaderKeyValue.Substring(20, (HeaderKeyValue.IndexOf("</HeaderKeyValueInfo>") - 20));
-                            string[] hNameKey2 = { "," };
-                            string[] sHKeyName = sHeaderNameInfo.Split(hNameKey2, StringSplitOptions.RemoveEmptyEntries);
-                            string[] sHkeyValue = sHeaderKeyValue.Split(hNameKey2, StringSplitOptions.RemoveEmptyEntries);
+                            string[] commaSeparator = { "," };
+                            string[] sHKeyName = sHeaderNameInfo.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                            string[] sHkeyValue = sHeaderKeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
                             // Each header name takes the value at the same index. More names than
                             // values throws IndexOutOfRangeException, and an empty entry removed
                             // from one list shifts the pairing.
@@ -286,13 +286,13 @@ namespace Clouds
                             // headers.
                             string sParameterName = ParameterName.Substring(19, (ParameterName.IndexOf("</ParameterNameInfo>") - 19));
                             string sParameterKeyValue = ParameterKeyValue.Substring(23, (ParameterKeyValue.IndexOf("</ParameterKeyValueInfo>") - 23));
-                            string[] sParaName2 = sParameterName.Split(hNameKey2, StringSplitOptions.RemoveEmptyEntries);
-                            string[] sParakeyValue = sParameterKeyValue.Split(hNameKey2, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < sParaName2.Length; i++)
+                            string[] sParaName = sParameterName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                            string[] sParakeyValue = sParameterKeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                            for (int i = 0; i < sParaName.Length; i++)
                             {
-                                rest.AddQueryParam(sParaName2[i], sParakeyValue[i]);
+                                rest.AddQueryParam(sParaName[i], sParakeyValue[i]);
                             }
-                            string json = rest.FullRequestString(lRequestType, lLogPath, jsonReq2.Emit());
+                            string json = rest.FullRequestString(lRequestType, lLogPath, jsonReq.Emit());
                             if (json == null)
                             {
                                 ErrorString = "Error: Null JSON Output Encountered";
@@ -422,14 +422,14 @@ namespace Clouds
                                 // space and the opening quote, so the next cut up to `",` leaves
                                 // the bare value. The last timestamp in the batch becomes the next
                                 // start_time.
-                                int i2 = json.LastIndexOf("timestamp\":");
-                                if (i2 != -1)
+                                int timestampIndex = json.LastIndexOf("timestamp\":");
+                                if (timestampIndex != -1)
                                 {
-                                    json = json.Remove(0, i2 + 13);
-                                    int j2 = json.IndexOf("\",");
-                                    if (j2 != -1)
+                                    json = json.Remove(0, timestampIndex + 13);
+                                    int quoteCommaIndex = json.IndexOf("\",");
+                                    if (quoteCommaIndex != -1)
                                     {
-                                        strstartTime = json.Remove(j2);
+                                        strstartTime = json.Remove(quoteCommaIndex);
                                         // The resume point is saved after every page, so a restart
                                         // continues from the newest event already written instead
                                         // of from the original start time.
@@ -452,20 +452,20 @@ namespace Clouds
                                 m_iJSONFileCount = 0;
                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                 File.AppendAllText(strDeleteFlagFile, "Delete");
-                                int i2 = json.LastIndexOf("timestamp\":");
-                                if (i2 == -1)
+                                int timestampIndex = json.LastIndexOf("timestamp\":");
+                                if (timestampIndex == -1)
                                 {
                                     // With no timestamp in the final page, the saved start time is
                                     // left as it was and the next cycle repeats the same window.
                                     break;
                                 }
-                                json = json.Remove(0, i2 + 13);
-                                int j2 = json.IndexOf("\",");
-                                if (j2 == -1)
+                                json = json.Remove(0, timestampIndex + 13);
+                                int quoteCommaIndex = json.IndexOf("\",");
+                                if (quoteCommaIndex == -1)
                                 {
                                     break;
                                 }
-                                strstartTime = json.Remove(j2);
+                                strstartTime = json.Remove(quoteCommaIndex);
                                 File.WriteAllText(strFilePath, strstartTime);
                                 // Leaving the inner loop ends one poll cycle. The outer do-loop
                                 // then sleeps and starts paging again from the saved timestamp.
@@ -477,10 +477,10 @@ namespace Clouds
                                 // audit after closing the current batch folder.
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
-                                    string deleteFlage123 = m_TempFolderPath + "\\DeleteFlag.txt";
-                                    if (!File.Exists(deleteFlage123))
+                                    string deleteFlage = m_TempFolderPath + "\\DeleteFlag.txt";
+                                    if (!File.Exists(deleteFlage))
                                     {
-                                        File.AppendAllText(deleteFlage123, "Delete");
+                                        File.AppendAllText(deleteFlage, "Delete");
                                     }
                                 }
                                 StopNotification(ComponentName);
@@ -650,13 +650,13 @@ namespace Clouds
 
                 headerKeyName = headerKeyName.Substring(16, (headerKeyName.IndexOf("</HeaderNameInfo>") - 16));
                 headerkeyValue = headerkeyValue.Substring(20, (headerkeyValue.IndexOf("</HeaderKeyValueInfo>") - 20));
-                string[] hNameKey1 = { "," };
-                string[] sHKeyName = headerKeyName.Split(hNameKey1, StringSplitOptions.RemoveEmptyEntries);
-                string[] sHkeyValue = headerkeyValue.Split(hNameKey1, StringSplitOptions.RemoveEmptyEntries);
+                string[] commaSeparator = { "," };
+                string[] sHKeyName = headerKeyName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                string[] sHkeyValue = headerkeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
                 parameterKeyName = parameterKeyName.Substring(19, (parameterKeyName.IndexOf("</ParameterNameInfo>") - 19));
                 parameterkeyValue = parameterkeyValue.Substring(23, (parameterkeyValue.IndexOf("</ParameterKeyValueInfo>") - 23));
-                string[] sParaName = parameterKeyName.Split(hNameKey1, StringSplitOptions.RemoveEmptyEntries);
-                string[] sParakeyValue = parameterkeyValue.Split(hNameKey1, StringSplitOptions.RemoveEmptyEntries);
+                string[] sParaName = parameterKeyName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                string[] sParakeyValue = parameterkeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
 
                 try
                 {
@@ -712,9 +712,9 @@ namespace Clouds
                         // Only start_time moves forward while paging, and end_time stays fixed.
                         queryMapRequest.AppendInt("limit", 1000);
                         queryMapRequest.AddObjectAt(-1, "time");
-                        JsonObject jsonRequest = queryMapRequest.ObjectAt(queryMapRequest.Size - 1);
-                        jsonRequest.AddStringAt(-1, "start_time", start_time);
-                        jsonRequest.AddStringAt(-1, "end_time", end_time);
+                        JsonObject jsonTime = queryMapRequest.ObjectAt(queryMapRequest.Size - 1);
+                        jsonTime.AddStringAt(-1, "start_time", start_time);
+                        jsonTime.AddStringAt(-1, "end_time", end_time);
                         for (int i = 0; i < sHKeyName.Length; i++)
                         {
                             rest.AddHeader(sHKeyName[i], sHkeyValue[i]);
@@ -778,16 +778,16 @@ namespace Clouds
                         }
                         if (json.EndsWith("\"has_more\": true}"))
                         {
-                            int i2 = json.LastIndexOf("timestamp\":");
-                            if (i2 != -1)
+                            int timestampIndex = json.LastIndexOf("timestamp\":");
+                            if (timestampIndex != -1)
                             {
-                                json = json.Remove(0, i2 + 13);
-                                int j2 = json.IndexOf("\",");
-                                if (j2 != -1)
+                                json = json.Remove(0, timestampIndex + 13);
+                                int quoteCommaIndex = json.IndexOf("\",");
+                                if (quoteCommaIndex != -1)
                                 {
                                     // The next page starts at the last timestamp of this one. The
                                     // same suffix-and-offset parsing as in StartAudit applies.
-                                    start_time = json.Remove(j2);
+                                    start_time = json.Remove(quoteCommaIndex);
                                 }
                                 else
                                 {
@@ -865,13 +865,13 @@ namespace Clouds
                 ErrorString = "Please validate the information.";
                 return false;
             }
-            string[] hNameKey = { "," };
+            string[] commaSeparator = { "," };
             // Header and parameter lists are comma separated and paired by index, as in
             // StartAudit.
-            string[] sHKeyName = headerKeyName.Split(hNameKey, StringSplitOptions.RemoveEmptyEntries);
-            string[] sHkeyValue = headerkeyValue.Split(hNameKey, StringSplitOptions.RemoveEmptyEntries);
-            string[] sParaName = parameterKeyName.Split(hNameKey, StringSplitOptions.RemoveEmptyEntries);
-            string[] sParakeyValue = parameterkeyValue.Split(hNameKey, StringSplitOptions.RemoveEmptyEntries);
+            string[] sHKeyName = headerKeyName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+            string[] sHkeyValue = headerkeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+            string[] sParaName = parameterKeyName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+            string[] sParakeyValue = parameterkeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
             Chilkat.Rest rest = new Chilkat.Rest();
             try
             {
@@ -936,10 +936,10 @@ namespace Clouds
                 string json = rest.FullRequestString(requestType, logPathString, jsonReq.Emit());
                 // UserListjson is set before the status check, so the caller receives the body
                 // even when validation then fails.
-                Type3 ConnnectorObj = new Type3();
-                if (ConnnectorObj.ValidateJSON(json))
+                Type3 parser = new Type3();
+                if (parser.ValidateJSON(json))
                 {
-                    UserListjson = ConnnectorObj.ParseJson(json);
+                    UserListjson = parser.ParseJson(json);
                 }
                 else
                 {
@@ -952,7 +952,7 @@ namespace Clouds
                 // ErrorCodeParse supplies the message for other codes.
                 if (respStatusCode != 200)
                 {
-                    ErrorString = ConnnectorObj.ErrorCodeParse(respStatusCode);
+                    ErrorString = parser.ErrorCodeParse(respStatusCode);
                     WriteErrorLog("OutPut With Error  -> " + json.ToString());
                     return false;
                 }

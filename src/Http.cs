@@ -181,9 +181,9 @@ namespace Clouds
                             // Load is not examined here.
                             lJSONResponse.Load(lHTTPResponse.BodyStr);
                             lJSONResponse.EmitCompact = false;
-                            string v = lHTTPResponse.BodyStr;
+                            string strResponse = lHTTPResponse.BodyStr;
 
-                            if (v == null)
+                            if (strResponse == null)
                             {
                                 ErrorString = "Error: Null JSON Output Encountered";
                                 DateTime dtmDataCollJSONError = DateTime.Now;
@@ -203,7 +203,7 @@ namespace Clouds
                             }
                             // HTML pages and bodies starting with "Error" are rejected before the
                             // status code is checked. Such bodies are never saved.
-                            if (v.StartsWith("Error") || v.StartsWith("<!DOCTYPE"))
+                            if (strResponse.StartsWith("Error") || strResponse.StartsWith("<!DOCTYPE"))
                             {
                                 ErrorString = "Error: Erroneous JSON Output Encountered";
                                 DateTime dtmDataCollJSONError = DateTime.Now;
@@ -256,9 +256,9 @@ namespace Clouds
                                     m_iJSONFileCount = 0;
                                 }
                             }
-                            if (!String.IsNullOrEmpty(v))
+                            if (!String.IsNullOrEmpty(strResponse))
                             {
-                                lJSONResponse.Load(v);
+                                lJSONResponse.Load(strResponse);
                                 lJSONResponse.EmitCompact = false;
 
                                 // The body is written as .txt and then renamed to .json. The .json
@@ -266,7 +266,7 @@ namespace Clouds
                                 // the rename fails, the .txt is left behind.
                                 string lstrTxtPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                 string lestrJsonPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                File.AppendAllText(lstrTxtPath, v);
+                                File.AppendAllText(lstrTxtPath, strResponse);
                                 try
                                 {
                                     if (!File.Exists(lestrJsonPath))
@@ -299,26 +299,26 @@ namespace Clouds
                             // Pagination is detected by the exact text ending the body. A
                             // different spacing before "true" or "false", or trailing whitespace,
                             // falls through to the failure path.
-                            if (v.EndsWith("\"has_more\": true}"))
+                            if (strResponse.EndsWith("\"has_more\": true}"))
                             {
-                                int lIndexOf = v.LastIndexOf("timestamp\":");
+                                int lIndexOf = strResponse.LastIndexOf("timestamp\":");
                                 if (lIndexOf != -1)
                                 {
                                     // Cuts up to the last "timestamp" key, skipping `timestamp":
-                                    // "` (13 characters), so v starts at the value. This assumes
+                                    // "` (13 characters), so strResponse starts at the value. This assumes
                                     // exactly one space after the colon. For example,
                                     // `..."timestamp": "2020-01-01T00:00:00Z", ...` leaves
                                     // `2020-01-01T00:00:00Z", ...`.
-                                    v = v.Remove(0, lIndexOf + "timestamp\": \"".Length);
+                                    strResponse = strResponse.Remove(0, lIndexOf + "timestamp\": \"".Length);
 
-                                    int lQuotesIndex = v.IndexOf(@""",");
+                                    int lQuotesIndex = strResponse.IndexOf(@""",");
                                     if (lQuotesIndex != -1)
                                     {
 
                                         // Everything before the first `",` is the timestamp. It is
                                         // persisted so that the next run resumes from the last
                                         // event seen.
-                                        strstartTime = v.Remove(lQuotesIndex);
+                                        strstartTime = strResponse.Remove(lQuotesIndex);
                                         File.WriteAllText(DPClienttimestampFilePath, strstartTime);
                                     }
                                     else
@@ -333,29 +333,29 @@ namespace Clouds
                             }
                             else
                             {
-                                if (v.EndsWith("\"has_more\": false}"))
+                                if (strResponse.EndsWith("\"has_more\": false}"))
                                 {
                                     // The final page closes the batch: the count resets, so the
                                     // next poll opens a new folder.
                                     m_iJSONFileCount = 0;
                                     string DelFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(DelFlagFile, "Delete");
-                                    int lIndexOf = v.LastIndexOf("timestamp\":");
+                                    int lIndexOf = strResponse.LastIndexOf("timestamp\":");
                                     if (lIndexOf == -1)
                                     {
                                         // The break leaves only the page loop. The outer loop then
                                         // sleeps and polls again.
                                         break;
                                     }
-                                    v = v.Remove(0, lIndexOf + "timestamp\": \"".Length);
+                                    strResponse = strResponse.Remove(0, lIndexOf + "timestamp\": \"".Length);
 
-                                    int lQuotesIndex = v.IndexOf(@""",");
+                                    int lQuotesIndex = strResponse.IndexOf(@""",");
                                     if (lQuotesIndex == -1)
                                     {
                                         break;
                                     }
 
-                                    strstartTime = v.Remove(lQuotesIndex);
+                                    strstartTime = strResponse.Remove(lQuotesIndex);
                                     File.WriteAllText(DPClienttimestampFilePath, strstartTime);
                                     break;
                                 }
@@ -454,32 +454,32 @@ namespace Clouds
         {
             string strReturn = "Success";
 
-            string sCurTimeStamp = outFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+            string strTempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
             ////Batch folder creation functionality.
-            if (!Directory.Exists(sCurTimeStamp))
+            if (!Directory.Exists(strTempFolderPath))
             {
-                Directory.CreateDirectory(sCurTimeStamp);
+                Directory.CreateDirectory(strTempFolderPath);
             }
 
-            string DelFileName = sCurTimeStamp + "\\DeleteFlag.txt";
-            string FileName = sCurTimeStamp + "\\TimeFile.txt";
+            string DelFileName = strTempFolderPath + "\\DeleteFlag.txt";
+            string FileName = strTempFolderPath + "\\TimeFile.txt";
 
             // The window runs from 70 to 10 minutes before the current UTC time. For example, at
             // 12:00Z it is 10:50Z to 11:50Z. The bounds are written to TimeFile.txt, one per line.
             DateTime dtCurrentTime = DateTime.UtcNow;
             DateTime dtStart = dtCurrentTime.AddHours(-1);
-            DateTime dtLocalDate = dtStart.AddMinutes(-10);
-            string time1 = dtLocalDate.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            DateTime dtWindowStart = dtStart.AddMinutes(-10);
+            string strStartTime = dtWindowStart.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             DateTime dtCurrentDate = DateTime.UtcNow;
-            DateTime dtLocalDateCur = dtCurrentDate.AddMinutes(-10);
-            string time2 = dtLocalDateCur.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            DateTime dtWindowEnd = dtCurrentDate.AddMinutes(-10);
+            string strEndTime = dtWindowEnd.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
 
-            File.AppendAllText(FileName, time1);
+            File.AppendAllText(FileName, strStartTime);
             File.AppendAllText(FileName, "\r\n");
-            File.AppendAllText(FileName, time2);
+            File.AppendAllText(FileName, strEndTime);
 
             try
             {
@@ -588,20 +588,20 @@ namespace Clouds
                         apiJSONObj.AppendInt("limit", nLimitRecords);
                         apiJSONObj.AddObjectAt(-1, "time");
                         Chilkat.JsonObject apiTime = apiJSONObj.ObjectAt(apiJSONObj.Size - 1);
-                        apiTime.AddStringAt(-1, "start_time", time1);
-                        apiTime.AddStringAt(-1, "end_time", time2);
+                        apiTime.AddStringAt(-1, "start_time", strStartTime);
+                        apiTime.AddStringAt(-1, "end_time", strEndTime);
                         var httpResponse = restHttp.PText(lRequestType, lLogPath, apiJSONObj.Emit(), "utf-8", "application/json", false, false);
                         apiJSONObj.Load(httpResponse.BodyStr);
                         apiJSONObj.EmitCompact = false;
-                        var v = apiJSONObj.Emit();
+                        var strResponse = apiJSONObj.Emit();
 
-                        if (v == null)
+                        if (strResponse == null)
                         {
                             strReturn = "Error: Null JSON Output Encountered";
                             File.AppendAllText(DelFileName, "Delete");
                             return strReturn;
                         }
-                        if (v.StartsWith("Error"))
+                        if (strResponse.StartsWith("Error"))
                         {
                             strReturn = "Error: Erroneous JSON Output Encountered";
                             File.AppendAllText(DelFileName, "Delete");
@@ -616,10 +616,10 @@ namespace Clouds
                             File.AppendAllText(DelFileName, "Delete");
                             return strReturn;
                         }
-                        if (!String.IsNullOrEmpty(v))
+                        if (!String.IsNullOrEmpty(strResponse))
                         {
                             JsonObject outputJSON = new JsonObject();
-                            outputJSON.Load(v);
+                            outputJSON.Load(strResponse);
                             outputJSON.EmitCompact = false;
 
                             int arrLength = outputJSON.SizeOfArray("events");
@@ -627,10 +627,10 @@ namespace Clouds
                             // "events".
                             if (arrLength > 0)
                             {
-                                string lTxtPath = sCurTimeStamp + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                string lJSONPath = sCurTimeStamp + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                string lTxtPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                string lJSONPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
 
-                                File.AppendAllText(lTxtPath, v);
+                                File.AppendAllText(lTxtPath, strResponse);
                                 try
                                 {
                                     if (!File.Exists(lJSONPath))
@@ -647,20 +647,20 @@ namespace Clouds
 
                         }
 
-                        if (v.EndsWith("\"has_more\": true}"))
+                        if (strResponse.EndsWith("\"has_more\": true}"))
                         {
-                            int lIndexOf = v.LastIndexOf("timestamp\":");
+                            int lIndexOf = strResponse.LastIndexOf("timestamp\":");
                             if (lIndexOf != -1)
                             {
-                                v = v.Remove(0, lIndexOf + "timestamp\": \"".Length);
+                                strResponse = strResponse.Remove(0, lIndexOf + "timestamp\": \"".Length);
 
-                                int lQuotesIndex = v.IndexOf(@""",");
+                                int lQuotesIndex = strResponse.IndexOf(@""",");
                                 if (lQuotesIndex != -1)
                                 {
 
-                                    // On later pages time1 is advanced and sent with the next
+                                    // On later pages strStartTime is advanced and sent with the next
                                     // request.
-                                    time1 = v.Remove(lQuotesIndex);
+                                    strStartTime = strResponse.Remove(lQuotesIndex);
                                 }
                                 else
                                 {
@@ -674,7 +674,7 @@ namespace Clouds
                         }
                         else
                         {
-                            if (v.EndsWith("\"has_more\": false}"))
+                            if (strResponse.EndsWith("\"has_more\": false}"))
                             {
                                 break;
                             }
@@ -792,10 +792,10 @@ namespace Clouds
                 apiJSONObj.EmitCompact = false;
 
                 string output = HTTPResponse.BodyStr;
-                Type3 parse = new Type3();
-                if(parse.ValidateJSON(output))
+                Type3 parser = new Type3();
+                if(parser.ValidateJSON(output))
                 {
-                    UserListjson = parse.ParseJson(output);
+                    UserListjson = parser.ParseJson(output);
                 }
                 else
                 {
@@ -807,7 +807,7 @@ namespace Clouds
                 WriteErrorLog("Response Status Code -> " + iStatusCode);
                 if (iStatusCode != 200)
                 {
-                    ErrorString = parse.ErrorCodeParse(iStatusCode);
+                    ErrorString = parser.ErrorCodeParse(iStatusCode);
                     WriteErrorLog("OutPut With Error  -> " + output.ToString());
                     return false;
                 }

@@ -397,14 +397,14 @@ namespace Clouds
                             }
                             if (resp.EndsWith("\"has_more\": true}"))
                             {
-                                int nIndex = resp.LastIndexOf("timestamp\":");
-                                if (nIndex != -1)
+                                int timestampIndex = resp.LastIndexOf("timestamp\":");
+                                if (timestampIndex != -1)
                                 {
-                                    resp = resp.Remove(0, nIndex + 13);
-                                    int nIndex2 = resp.IndexOf("\",");
-                                    if (nIndex2 != -1)
+                                    resp = resp.Remove(0, timestampIndex + 13);
+                                    int quoteCommaIndex = resp.IndexOf("\",");
+                                    if (quoteCommaIndex != -1)
                                     {
-                                        strstartTime = resp.Remove(nIndex2);
+                                        strstartTime = resp.Remove(quoteCommaIndex);
                                         System.IO.File.WriteAllText(strTimeFilePath, strstartTime);
                                     }
                                     else
@@ -422,18 +422,18 @@ namespace Clouds
                                 m_iJSONFileCount = 0;
                                 string strDeleteFlag = m_TempFolderPath + "\\DeleteFlag.txt";
                                 System.IO.File.AppendAllText(strDeleteFlag, "Delete");
-                                var nIndex = resp.LastIndexOf("timestamp\":");
-                                if (nIndex == -1)
+                                var timestampIndex = resp.LastIndexOf("timestamp\":");
+                                if (timestampIndex == -1)
                                 {
                                     break;
                                 }
-                                resp = resp.Remove(0, nIndex + 13);
-                                var nIndex2 = resp.IndexOf("\",");
-                                if (nIndex2 == -1)
+                                resp = resp.Remove(0, timestampIndex + 13);
+                                var quoteCommaIndex = resp.IndexOf("\",");
+                                if (quoteCommaIndex == -1)
                                 {
                                     break;
                                 }
-                                strstartTime = resp.Remove(nIndex2);
+                                strstartTime = resp.Remove(quoteCommaIndex);
                                 System.IO.File.WriteAllText(strTimeFilePath, strstartTime);
                                 break;
                             }
@@ -725,14 +725,14 @@ namespace Clouds
                         }
                         if (resp.EndsWith("\"has_more\": true}"))
                         {
-                            int nIndex = resp.LastIndexOf("timestamp\":");
-                            if (nIndex != -1)
+                            int timestampIndex = resp.LastIndexOf("timestamp\":");
+                            if (timestampIndex != -1)
                             {
-                                resp = resp.Remove(0, nIndex + 13);
-                                int nIndex2 = resp.IndexOf("\",");
-                                if (nIndex2 != -1)
+                                resp = resp.Remove(0, timestampIndex + 13);
+                                int quoteCommaIndex = resp.IndexOf("\",");
+                                if (quoteCommaIndex != -1)
                                 {
-                                    strstartTime = resp.Remove(nIndex2);
+                                    strstartTime = resp.Remove(quoteCommaIndex);
                                 }
                                 else
                                 {
@@ -779,7 +779,7 @@ namespace Clouds
 
             bool success = true;
             ErrorString = "Error: Unknown";
-            string strErrorString = "", json = "";
+            string strConsumerKey = "", strConsumerSecret = "";
             UserListjson = "";
             WriteErrorLog("Enter in ValidateAuthentication -> " + endPointString);
             if (authenticationString == "")
@@ -791,8 +791,8 @@ namespace Clouds
             var tokens = authenticationString.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
             if (tokens.Length == 2)
             {
-                strErrorString = tokens[0];
-                json = tokens[1];
+                strConsumerKey = tokens[0];
+                strConsumerSecret = tokens[1];
             }
             else
             {
@@ -842,8 +842,8 @@ namespace Clouds
                 }
                 Chilkat.Http http = new Chilkat.Http();
                 http.OAuth1 = true;
-                http.OAuthConsumerKey = strErrorString;
-                http.OAuthConsumerSecret = json;
+                http.OAuthConsumerKey = strConsumerKey;
+                http.OAuthConsumerSecret = strConsumerSecret;
                 http.OAuthCallback = "http://localhost";
                 http.Accept = "application/json";
                 Chilkat.HttpRequest reqPost = new Chilkat.HttpRequest();
@@ -853,10 +853,10 @@ namespace Clouds
                 jsonNext.Load(respPost.BodyStr);
                 jsonNext.EmitCompact = false;
                 string output = respPost.BodyStr;
-                Type3 err = new Type3();
-                if (err.ValidateJSON(output))
+                Type3 parser = new Type3();
+                if (parser.ValidateJSON(output))
                 {
-                    UserListjson = err.ParseJson(output);
+                    UserListjson = parser.ParseJson(output);
                 }
                 else
                 {
@@ -866,7 +866,7 @@ namespace Clouds
                 WriteErrorLog("Response Status Code -> " + statuscode.ToString());
                 if (statuscode != 200)
                 {
-                    ErrorString = err.ErrorCodeParse(statuscode);
+                    ErrorString = parser.ErrorCodeParse(statuscode);
                     WriteErrorLog("OutPut With Error  -> " + output.ToString());
                     return false;
                 }

@@ -305,12 +305,12 @@ namespace Clouds
                             string para = ParameterName.Substring(19, ParameterName.IndexOf("</ParameterNameInfo>") - 19);
                             string pvalue = ParameterKeyValue.Substring(23, ParameterKeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
 
-                            string[] psheader = para.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
+                            string[] psname = para.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
                             string[] psvalue = pvalue.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
 
-                            for (int i = 0; i < psheader.Length; i++)
+                            for (int i = 0; i < psname.Length; i++)
                             {
-                                lcRest.AddQueryParam(psheader[i], psvalue[i]);
+                                lcRest.AddQueryParam(psname[i], psvalue[i]);
                             }
 
 
@@ -361,8 +361,8 @@ namespace Clouds
                             if (statusCode >= 400)
                             {
                                 ErrorString = "Error: REST error response code encountered";
-                                DateTime n = DateTime.Now;
-                                string sdateTime = string.Format("{0}/{1}/{2} {3}:{4}:{5}", n.Year.ToString(), n.Month.ToString("00"), n.Day.ToString("00"), n.Hour.ToString("00"), n.Minute.ToString("00"), n.Second.ToString("00"));
+                                DateTime dtNow = DateTime.Now;
+                                string sdateTime = string.Format("{0}/{1}/{2} {3}:{4}:{5}", dtNow.Year.ToString(), dtNow.Month.ToString("00"), dtNow.Day.ToString("00"), dtNow.Hour.ToString("00"), dtNow.Minute.ToString("00"), dtNow.Second.ToString("00"));
                                 string sres = "Data Collection failed on : " + sdateTime + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, sres);
 
@@ -600,13 +600,13 @@ namespace Clouds
 
             string DeleteFile = outFolderPath + "\\DeleteFlag.txt";
 
-            string strStrTime = DateTime.UtcNow.AddHours((double)-1).AddMinutes((double)-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string strStartTime = DateTime.UtcNow.AddHours((double)-1).AddMinutes((double)-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             string strendTime = DateTime.UtcNow.AddMinutes((double)-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             string TimeFilePath = outFolderPath + "\\TimeFile.txt";
 
-            File.AppendAllText(TimeFilePath, strStrTime);
+            File.AppendAllText(TimeFilePath, strStartTime);
             File.AppendAllText(TimeFilePath, "\r\n");
             File.AppendAllText(TimeFilePath, strendTime);
 
@@ -686,7 +686,7 @@ namespace Clouds
                 parameterKeyName = parameterKeyName.Substring(19, parameterKeyName.IndexOf("</ParameterNameInfo>") - 19);
                 parameterkeyValue = parameterkeyValue.Substring(23, parameterkeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
 
-                string[] lcParamHeaders = parameterKeyName.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
+                string[] lcParamNames = parameterKeyName.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
                 string[] lcParamValues = parameterkeyValue.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
 
                 try
@@ -737,7 +737,7 @@ namespace Clouds
 
                         lcjson.AddObjectAt(-1, "time");
                         JsonObject json_time = lcjson.ObjectAt(lcjson.Size - 1);
-                        json_time.AddStringAt(-1, "start_time", strStrTime);
+                        json_time.AddStringAt(-1, "start_time", strStartTime);
                         json_time.AddStringAt(-1, "end_time", strendTime);
 
                         // Client credentials go out as query parameters on every page.
@@ -748,9 +748,9 @@ namespace Clouds
                         {
                             lcRest.AddHeader(lcHeaders[i], lcHeaderValues[i]);
                         }
-                        for (int i = 0; i < lcParamHeaders.Length; i++)
+                        for (int i = 0; i < lcParamNames.Length; i++)
                         {
-                            lcRest.AddQueryParam(lcParamHeaders[i], lcParamValues[i]);
+                            lcRest.AddQueryParam(lcParamNames[i], lcParamValues[i]);
                         }
 
                         string responseRequest = lcRest.FullRequestString(lsRequestType, lsLogPath, lcjson.Emit());
@@ -817,7 +817,7 @@ namespace Clouds
                                     // Only the in-memory window start advances; end_time stays
                                     // fixed, and nothing is persisted, so a failure restarts from
                                     // the original window.
-                                    strStrTime = responseRequest.Remove(indexNextValue);
+                                    strStartTime = responseRequest.Remove(indexNextValue);
                                 }
                                 else
                                 {
@@ -900,7 +900,7 @@ namespace Clouds
             string[] lcHeaderValues = headerkeyValue.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
 
 
-            string[] lcParamHeaders = parameterKeyName.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
+            string[] lcParamNames = parameterKeyName.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
             string[] lcParamValues = parameterkeyValue.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
 
             Chilkat.Global lcchilkat = new Chilkat.Global();
@@ -970,17 +970,17 @@ namespace Clouds
                 {
                     lcRest.AddHeader(lcHeaders[i], lcHeaderValues[i]);
                 }
-                for (int i = 0; i < lcParamHeaders.Length; i++)
+                for (int i = 0; i < lcParamNames.Length; i++)
                 {
-                    lcRest.AddQueryParam(lcParamHeaders[i], lcParamValues[i]);
+                    lcRest.AddQueryParam(lcParamNames[i], lcParamValues[i]);
                 }
                 string responseRequest = lcRest.FullRequestFormUrlEncoded(requestType, logPathString);
-                Type3 Validator = new Type3();
+                Type3 parser = new Type3();
                 // UserListjson is filled before the status checks, so callers get the body even
                 // when false is returned.
-                if (Validator.ValidateJSON(responseRequest))
+                if (parser.ValidateJSON(responseRequest))
                 {
-                    UserListjson = Validator.ParseJson(responseRequest);
+                    UserListjson = parser.ParseJson(responseRequest);
                 }
                 else
                 {
@@ -995,7 +995,7 @@ namespace Clouds
                 // during collection.
                 if (statusCode != 200)
                 {
-                    ErrorString = Validator.ErrorCodeParse(statusCode);
+                    ErrorString = parser.ErrorCodeParse(statusCode);
                     WriteErrorLog("OutPut With Error  -> " + responseRequest.ToString());
                     return false;
                 }

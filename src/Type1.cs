@@ -223,15 +223,15 @@ namespace Clouds
                                 ErrorString = "Error: Unable to Connect to API endpoint";
 
                                 //Write Status into Registry
-                                string strCurrentTimeTweets = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                                string strStatusAndReasonForDataCollectionFailureTweet = "Data Collection failed on : " + strCurrentTimeTweets + ".\n Reason : Unable to Connect to API endpoint";
+                                string strCurrentTimeConnectFailure = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strStatusAndReasonForDataCollectionFailureConnectFailure = "Data Collection failed on : " + strCurrentTimeConnectFailure + ".\n Reason : Unable to Connect to API endpoint";
 
-                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureTweet);
+                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureConnectFailure);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
-                                    string strFileFilePathTweet = m_TempFolderPath + "\\DeleteFlag.txt";
-                                    if (!File.Exists(strFileFilePathTweet))
-                                        File.AppendAllText(strFileFilePathTweet, "Delete");
+                                    string strFileFilePathConnectFailure = m_TempFolderPath + "\\DeleteFlag.txt";
+                                    if (!File.Exists(strFileFilePathConnectFailure))
+                                        File.AppendAllText(strFileFilePathConnectFailure, "Delete");
                                 }
                                 StopNotification(ComponentName);
                                 return false;
@@ -251,15 +251,15 @@ namespace Clouds
                             {
                                 ErrorString = "Please check the internet connection.";
                                 //set errorstring and status msg and error log in registry.
-                                string strCurrentTimeTweetsConnectionError = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                                string strStatusAndReasonForDataCollectionFailureTweetConnectionError = "Data Collection failed on : " + strCurrentTimeTweetsConnectionError + ".\n Reason : Unable to Connect to API endpoint";
+                                string strCurrentTimeConnectionError = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strStatusAndReasonForDataCollectionFailureConnectionError = "Data Collection failed on : " + strCurrentTimeConnectionError + ".\n Reason : Unable to Connect to API endpoint";
 
-                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureTweetConnectionError);
+                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureConnectionError);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
-                                    string strFileFilePathTweetConnectionError = m_TempFolderPath + "\\DeleteFlag.txt";
-                                    if (!File.Exists(strFileFilePathTweetConnectionError))
-                                        File.AppendAllText(strFileFilePathTweetConnectionError, "Delete");
+                                    string strFileFilePathConnectionError = m_TempFolderPath + "\\DeleteFlag.txt";
+                                    if (!File.Exists(strFileFilePathConnectionError))
+                                        File.AppendAllText(strFileFilePathConnectionError, "Delete");
                                 }
                                 StopNotification(ComponentName);
                                 return bAuthenticateSuccess;
@@ -270,8 +270,8 @@ namespace Clouds
                             ChilkatJson json = new ChilkatJson();
                             json.AppendInt("limit", nLimitRecords);
                             json.AddObjectAt(-1, "time");
-                            ChilkatJson json1 = json.ObjectAt(json.Size - 1);
-                            json1.AddStringAt(-1, "start_time", strstartTime);
+                            ChilkatJson jsonTime = json.ObjectAt(json.Size - 1);
+                            jsonTime.AddStringAt(-1, "start_time", strstartTime);
                             string[] arrstrRequiredKeyName = null;
                             string[] arrstrKeyValue = null;
                             string[] arrstrRequiredParameterName = null;
@@ -404,16 +404,16 @@ namespace Clouds
                                 TempOut.EmitCompact = false;
 
                                 ////Save JSON for Parser Reference
-                                string strFileJsonPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                string strFileTxtPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                 // If a .json file with this name already exists, the move is
                                 // skipped and the .txt copy is kept.
                                 string strFileJSONPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                 //Write Data Into File
-                                File.AppendAllText(strFileJsonPath, strResponseGetActivityLogJSON);
+                                File.AppendAllText(strFileTxtPath, strResponseGetActivityLogJSON);
                                 try
                                 {
                                     if (!File.Exists(strFileJSONPath))
-                                        File.Move(strFileJsonPath, strFileJSONPath);
+                                        File.Move(strFileTxtPath, strFileJSONPath);
                                 }
                                 catch (System.Exception)
                                 { }
@@ -423,8 +423,8 @@ namespace Clouds
                                 // before the rotation opens the next folder.
                                 if (m_iJSONFileCount == nLimitFiles)
                                 {
-                                    string strFileDeleteTimeFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                    File.AppendAllText(strFileDeleteTimeFilePath, "Delete");
+                                    string strFileDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
+                                    File.AppendAllText(strFileDeleteFlagPath, "Delete");
                                 }
 
                                 string strCurrentTime = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -472,8 +472,8 @@ namespace Clouds
                                 // cycle opens a fresh temp folder, and the current folder is
                                 // marked with DeleteFlag.txt.
                                 m_iJSONFileCount = 0;
-                                string strFileTimeFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                File.AppendAllText(strFileTimeFilePath, "Delete");
+                                string strFileDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
+                                File.AppendAllText(strFileDeleteFlagPath, "Delete");
 
                                 // Only the last timestamp in the page is used, so the next cycle's
                                 // start_time is the newest record's time as the server wrote it.
@@ -604,10 +604,10 @@ namespace Clouds
             string strDeleteFlagFile = strTempFolderPath + "\\DeleteFlag.txt";
             string strTimeFile = strTempFolderPath + "\\TimeFile.txt";
 
-            DateTime endTimeUTC = DateTime.UtcNow;
-            DateTime nData = endTimeUTC.AddHours(-1);
-            DateTime nData1 = nData.AddMinutes(-10);
-            string strStartTime = nData1.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            DateTime nowUTC = DateTime.UtcNow;
+            DateTime startTimeMinus1Hour = nowUTC.AddHours(-1);
+            DateTime startTimeMinus70Min = startTimeMinus1Hour.AddMinutes(-10);
+            string strStartTime = startTimeMinus70Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             DateTime endTime = DateTime.UtcNow;
             string strEndTime = endTime.AddMinutes(-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
@@ -748,10 +748,10 @@ namespace Clouds
                         ChilkatJson json = new ChilkatJson();
                         json.AppendInt("limit", nLimitRecords);
                         json.AddObjectAt(-1, "time");
-                        ChilkatJson json1 = json.ObjectAt(json.Size - 1);
+                        ChilkatJson jsonTime = json.ObjectAt(json.Size - 1);
                         // end_time stays fixed while start_time moves forward page by page.
-                        json1.AddStringAt(-1, "start_time", strStartTime);
-                        json1.AddStringAt(-1, "end_time", strEndTime);
+                        jsonTime.AddStringAt(-1, "start_time", strStartTime);
+                        jsonTime.AddStringAt(-1, "end_time", strEndTime);
                         for (int j = 0; j < arrstrRequiredKeyName.Length; j++)
                         {
                             rest.AddHeader(arrstrRequiredKeyName[j], arrstrKeyValue[j]);
@@ -806,14 +806,14 @@ namespace Clouds
                             if (size > 0)
                             {
                                 ////Save JSON for Parser Reference
-                                string strFileJsonPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                string strFileTxtPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                 string strFileJSONPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                 //Write Data Into File
-                                File.AppendAllText(strFileJsonPath, strResponseGetActivityLogJSON);
+                                File.AppendAllText(strFileTxtPath, strResponseGetActivityLogJSON);
                                 try
                                 {
                                     if (!File.Exists(strFileJSONPath))
-                                        File.Move(strFileJsonPath, strFileJSONPath);
+                                        File.Move(strFileTxtPath, strFileJSONPath);
                                 }
                                 catch (System.Exception)
                                 { }
@@ -1014,13 +1014,13 @@ namespace Clouds
                 //send request and get JSON response
                 var strResponseGetActivityLogJSON = rest.FullRequestString(requestType, logPathString, json.Emit());
 
-                Type3 Obj = new Type3();
+                Type3 parser = new Type3();
 
                 //call validation to Check json structure.
 
-                if (Obj.ValidateJSON(strResponseGetActivityLogJSON))
+                if (parser.ValidateJSON(strResponseGetActivityLogJSON))
                 {
-                    UserListjson = Obj.ParseJson(strResponseGetActivityLogJSON);
+                    UserListjson = parser.ParseJson(strResponseGetActivityLogJSON);
                 }
                 else
                 {
@@ -1032,7 +1032,7 @@ namespace Clouds
                 // Only 200 counts as success here. Other 2xx codes fail.
                 if (responseStatusCode != 200 )
                 {
-                    ErrorString = Obj.ErrorCodeParse(responseStatusCode);
+                    ErrorString = parser.ErrorCodeParse(responseStatusCode);
                     WriteErrorLog("OutPut With Error  -> " + strResponseGetActivityLogJSON.ToString());
                     return false;
                 }

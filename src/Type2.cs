@@ -77,14 +77,14 @@ namespace Clouds
             // with no separator. For example, "C:\Data\Events\Output" becomes
             // "C:\Data\EventsConnectorTimeStamp.txt". A path shorter than 7 characters throws
             // here, outside the try block.
-            string strworkDirectory = outFolderPath.Substring(0, outFolderPath.Length - 7);
-            strworkDirectory += "ConnectorTimeStamp.txt";
+            string strTimeStampFilePath = outFolderPath.Substring(0, outFolderPath.Length - 7);
+            strTimeStampFilePath += "ConnectorTimeStamp.txt";
             try
             {
-                bool bFlag = false;
-                if (File.Exists(strworkDirectory))
+                bool bTimeStampRead = false;
+                if (File.Exists(strTimeStampFilePath))
                 {
-                    strstartTime = File.ReadAllText(strworkDirectory);
+                    strstartTime = File.ReadAllText(strTimeStampFilePath);
                     // Trim returns a new string and its result is not assigned, so strstartTime
                     // keeps any surrounding whitespace. TryParse tolerates leading and trailing
                     // whitespace.
@@ -96,16 +96,16 @@ namespace Clouds
                         // form used in the request body. A local-kind value is shifted by the
                         // machine's UTC offset.
                         strstartTime = datetimeValue.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-                        bFlag = true;
+                        bTimeStampRead = true;
                     }
                 }
                 // With a missing or unparsable timestamp file, collection starts from now, so
                 // earlier events are not fetched. The new start time is persisted at once so a
                 // crash before the first page still resumes from here.
-                if (!File.Exists(strworkDirectory) || (!bFlag))
+                if (!File.Exists(strTimeStampFilePath) || (!bTimeStampRead))
                 {
                     strstartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
-                    File.WriteAllText(strworkDirectory, strstartTime);
+                    File.WriteAllText(strTimeStampFilePath, strstartTime);
                 }
                 do
                 {
@@ -229,11 +229,11 @@ namespace Clouds
                             // The request body is {"limit": 1000, "time": {"start_time":
                             // "<cursor>"}}. No end time is sent, so each page runs from the cursor
                             // up to whatever the service returns.
-                            JsonObject json2 = new JsonObject();
-                            json2.AppendInt("limit", nLimitRecords);
-                            json2.AddObjectAt(-1, "time");
-                            JsonObject time1 = json2.ObjectAt(json2.Size - 1);
-                            time1.AddStringAt(-1, "start_time", strstartTime);
+                            JsonObject jsonRequest = new JsonObject();
+                            jsonRequest.AppendInt("limit", nLimitRecords);
+                            jsonRequest.AddObjectAt(-1, "time");
+                            JsonObject jsonTime = jsonRequest.ObjectAt(jsonRequest.Size - 1);
+                            jsonTime.AddStringAt(-1, "start_time", strstartTime);
                             // Adding headers
                             string strHeaderName = HeaderName.Substring(16, HeaderName.IndexOf("</HeaderNameInfo>") - 16);
                             string strHeaderKeyValue = HeaderKeyValue.Substring(20, HeaderKeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
@@ -256,7 +256,7 @@ namespace Clouds
                                 http.AddQueryParam(ParamNameArray[iParam], ParamValueArray[iParam]);
                             }
 
-                            string strOutputJSON = http.FullRequestString(lRequestType, lLogPath, json2.Emit());
+                            string strOutputJSON = http.FullRequestString(lRequestType, lLogPath, jsonRequest.Emit());
                             if (strOutputJSON == null)
                             {
                                 ErrorString = "Error: Null JSON Output Encountered";
@@ -296,10 +296,10 @@ namespace Clouds
                             }
                             else
                             {
-                                int iresponcode = http.ResponseStatusCode;
+                                int iResponseCode = http.ResponseStatusCode;
                                 // Every status from 400 upward is a failure. 3xx and 2xx codes
                                 // fall through to file writing.
-                                if (iresponcode > 399)
+                                if (iResponseCode > 399)
                                 {
                                     ErrorString = "Error: REST error response code encountered";
                                     DateTime curTime = DateTime.Now;
@@ -345,19 +345,19 @@ namespace Clouds
                                 // .json, so a consumer scanning for .json files sees only complete
                                 // files. DateTime.Now.Ticks is read separately for each name, so
                                 // the two names can differ in their tick part.
-                                string strjsonOutPutFilePath = m_TempFolderPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".txt";
-                                string strDestFileName = m_TempFolderPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".json";
+                                string strTxtFilePath = m_TempFolderPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".txt";
+                                string strJsonFilePath = m_TempFolderPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".json";
 
-                                File.AppendAllText(strjsonOutPutFilePath, strOutputJSON);
+                                File.AppendAllText(strTxtFilePath, strOutputJSON);
 
                                 try
                                 {
                                     // If the .json name already exists, or the move throws, the
                                     // .txt copy stays in the folder and the failure is not
                                     // reported.
-                                    if (!File.Exists(strDestFileName))
+                                    if (!File.Exists(strJsonFilePath))
                                     {
-                                        File.Move(strjsonOutPutFilePath, strDestFileName);
+                                        File.Move(strTxtFilePath, strJsonFilePath);
                                     }
                                 }
                                 catch (Exception ex)
@@ -409,7 +409,7 @@ namespace Clouds
                                         // The cursor is written to disk after every page. A
                                         // restart of StartAudit then resumes from the last event
                                         // seen rather than from the current time.
-                                        File.WriteAllText(strworkDirectory, strstartTime);
+                                        File.WriteAllText(strTimeStampFilePath, strstartTime);
                                     }
                                     else
                                         break;
@@ -435,7 +435,7 @@ namespace Clouds
                                     break;
 
                                 strstartTime = strOutputJSON.Remove(iMemberindex);
-                                File.WriteAllText(strworkDirectory, strstartTime);
+                                File.WriteAllText(strTimeStampFilePath, strstartTime);
                                 break;
                             }
                             else
@@ -504,7 +504,7 @@ namespace Clouds
             }
             // The timestamp file is deleted only on a normal exit after StopAudit. The next
             // StartAudit then begins from the current time instead of the old cursor.
-            File.Delete(strworkDirectory);
+            File.Delete(strTimeStampFilePath);
             if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
             {
                 string strDeleteFlag = m_TempFolderPath + "\\" + "DeleteFlag.txt";
@@ -547,9 +547,9 @@ namespace Clouds
             // TimeFile.txt records the window: start on the first line and end on the second, in
             // the same UTC format as the request.
             string backlogDetailsFilePath = tempPath + @"\" + "TimeFile.txt";
-            string strStratTime = DateTime.UtcNow.AddHours(-1).AddMinutes(-10).ToString(@"yyyy-MM-ddTHH:mm:ssZ");
+            string strStartTime = DateTime.UtcNow.AddHours(-1).AddMinutes(-10).ToString(@"yyyy-MM-ddTHH:mm:ssZ");
             string strEndTime = DateTime.UtcNow.AddMinutes(-10).ToString(@"yyyy-MM-ddTHH:mm:ssZ");
-            File.AppendAllText(backlogDetailsFilePath, strStratTime);
+            File.AppendAllText(backlogDetailsFilePath, strStartTime);
             File.AppendAllText(backlogDetailsFilePath, "\r\n");
             File.AppendAllText(backlogDetailsFilePath, strEndTime);
 
@@ -671,14 +671,14 @@ namespace Clouds
                         }
                         success = http.SetAuthGoogle(auth);
 
-                        JsonObject json2 = new JsonObject();
-                        json2.AppendInt("limit", nLimitRecords);
-                        json2.AddObjectAt(-1, "time");
-                        JsonObject time1 = json2.ObjectAt(json2.Size - 1);
+                        JsonObject jsonRequest = new JsonObject();
+                        jsonRequest.AppendInt("limit", nLimitRecords);
+                        jsonRequest.AddObjectAt(-1, "time");
+                        JsonObject jsonTime = jsonRequest.ObjectAt(jsonRequest.Size - 1);
                         // The body carries both start_time and end_time, so paging stays within
                         // the fixed window.
-                        time1.AddStringAt(-1, "start_time", strStratTime);
-                        time1.AddStringAt(-1, "end_time", strEndTime);
+                        jsonTime.AddStringAt(-1, "start_time", strStartTime);
+                        jsonTime.AddStringAt(-1, "end_time", strEndTime);
 
                         // Adding headers
                         string strHeaderName = headerKeyName.Substring(16, headerKeyName.IndexOf("</HeaderNameInfo>") - 16);
@@ -701,7 +701,7 @@ namespace Clouds
                         {
                             http.AddQueryParam(ParamNameArray[iParam], ParamValueArray[iParam]);
                         }
-                        string strOutputJSON = http.FullRequestString(lRequestType, lLogPath, json2.Emit());
+                        string strOutputJSON = http.FullRequestString(lRequestType, lLogPath, jsonRequest.Emit());
                         if (strOutputJSON == null)
                         {
                             returnString = "Error: Null JSON Output Encountered";
@@ -739,16 +739,16 @@ namespace Clouds
                             // differ only by their tick values.
                             if (iEventsCount > 0)
                             {
-                                string strjsonOutPutFilePath = tempPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".txt";
-                                string strDestFileName = tempPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".json";
+                                string strTxtFilePath = tempPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".txt";
+                                string strJsonFilePath = tempPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".json";
 
-                                File.AppendAllText(strjsonOutPutFilePath, strOutputJSON);
+                                File.AppendAllText(strTxtFilePath, strOutputJSON);
 
                                 try
                                 {
-                                    if (!File.Exists(strDestFileName))
+                                    if (!File.Exists(strJsonFilePath))
                                     {
-                                        File.Move(strjsonOutPutFilePath, strDestFileName);
+                                        File.Move(strTxtFilePath, strJsonFilePath);
                                     }
                                 }
                                 catch (Exception ex)
@@ -767,7 +767,7 @@ namespace Clouds
                                 int iMemberindex = strOutputJSON.IndexOf("\",");
                                 if (iMemberindex != -1)
                                 {
-                                    strStratTime = strOutputJSON.Remove(iMemberindex);
+                                    strStartTime = strOutputJSON.Remove(iMemberindex);
                                 }
                                 else
                                     break;
@@ -908,10 +908,10 @@ namespace Clouds
                     
                 authSuccess = http.SetAuthGoogle(auth);
 
-                JsonObject json2 = new JsonObject();
+                JsonObject jsonRequest = new JsonObject();
                 // The request asks for a single record and sends no time filter. It only proves
                 // the credentials and path work.
-                json2.AppendInt("limit", 1);
+                jsonRequest.AppendInt("limit", 1);
                 for (int iheader = 0; iheader < HeadernameArray.Length; iheader++)
                 {
                     http.AddHeader(HeadernameArray[iheader], HeaderKeyValueArray[iheader]);
@@ -920,7 +920,7 @@ namespace Clouds
                 {
                     http.AddQueryParam(ParamNameArray[iParam], ParamValueArray[iParam]);
                 }
-                string strOutputJSON = http.FullRequestString(requestType, logPathString, json2.Emit());
+                string strOutputJSON = http.FullRequestString(requestType, logPathString, jsonRequest.Emit());
                 Type3 parser = new Type3();
                 // UserListjson gets the parsed form when the response passes Type3's check, and
                 // the raw response otherwise. It is set even when validation fails below.

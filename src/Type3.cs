@@ -255,23 +255,23 @@ namespace Clouds
                                 {
                                     if (BoxInfoReadVal[0] != "")
                                     {
-                                        string sAuthVal = BoxInfoReadVal[0];
-                                        sAuthVal = sAuthVal.Replace("\0", "");
-                                        GrantType = sAuthVal.Substring(12, sAuthVal.IndexOf("</grant_type>") - 12);
+                                        string sGrantTypeInfo = BoxInfoReadVal[0];
+                                        sGrantTypeInfo = sGrantTypeInfo.Replace("\0", "");
+                                        GrantType = sGrantTypeInfo.Substring(12, sGrantTypeInfo.IndexOf("</grant_type>") - 12);
                                         GrantType = GrantType.Trim();
                                     }
                                     if (BoxInfoReadVal[1] != "")
                                     {
-                                        string sUrlInfo = BoxInfoReadVal[1];
-                                        sUrlInfo = sUrlInfo.Replace("\0", "");
-                                        ClientID = sUrlInfo.Substring(11, sUrlInfo.IndexOf("</client_id>") - 11);
+                                        string sClientIdInfo = BoxInfoReadVal[1];
+                                        sClientIdInfo = sClientIdInfo.Replace("\0", "");
+                                        ClientID = sClientIdInfo.Substring(11, sClientIdInfo.IndexOf("</client_id>") - 11);
                                         ClientID = ClientID.Trim();
                                     }
                                     if (BoxInfoReadVal[2] != "")
                                     {
-                                        string sPortInfo = BoxInfoReadVal[2];
-                                        sPortInfo = sPortInfo.Replace("\0", "");
-                                        ClientSecret = sPortInfo.Substring(15, sPortInfo.IndexOf("</client_secret>") - 15);
+                                        string sClientSecretInfo = BoxInfoReadVal[2];
+                                        sClientSecretInfo = sClientSecretInfo.Replace("\0", "");
+                                        ClientSecret = sClientSecretInfo.Substring(15, sClientSecretInfo.IndexOf("</client_secret>") - 15);
                                         ClientSecret = ClientSecret.Trim();
                                     }
                                     if (BoxInfoReadVal[3] != "")
@@ -542,24 +542,24 @@ namespace Clouds
                         }
 
                         //Call Get default Response to chilkat Rest API
-                        String otpVal = "";
+                        String outputVal = "";
                         if (EndPointName.Contains("okta.com"))
                         {
-                            otpVal = chilkat.FullRequestNoBody(lRequestType, lLogPath);
+                            outputVal = chilkat.FullRequestNoBody(lRequestType, lLogPath);
                         }
                         else
                         {
-                            otpVal = chilkat.FullRequestString(lRequestType, lLogPath, jsonLimit.Emit());
+                            outputVal = chilkat.FullRequestString(lRequestType, lLogPath, jsonLimit.Emit());
 
                             if (chilkat.ResponseStatusCode != 200)
                             {
-                                otpVal = chilkat.FullRequestNoBody(lRequestType, lLogPath);
+                                outputVal = chilkat.FullRequestNoBody(lRequestType, lLogPath);
                             }
                         }
                         if (strCloudName == "Box.com")
                         {
-                            var otpValResult = JObject.Parse(otpVal);
-                            var MaxNextPos = (string)otpValResult.SelectToken("next_stream_position");
+                            var outputValResult = JObject.Parse(outputVal);
+                            var MaxNextPos = (string)outputValResult.SelectToken("next_stream_position");
                             string sStreamPosition = OutputFolderPath + "\\StreamPosition.dat";
                             if (File.Exists(sStreamPosition))
                             {
@@ -567,7 +567,7 @@ namespace Clouds
                             }
                             File.AppendAllText(sStreamPosition, MaxNextPos);
                         }
-                        if (otpVal == null)
+                        if (outputVal == null)
                         {
                             ErrorString = "Error: Null JSON Output Encountered";
                             string strDateTime = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -584,7 +584,7 @@ namespace Clouds
                             m_StopNotification(ComponentName);
                             return false;
                         }
-                        if (otpVal.StartsWith("Error") || otpVal.StartsWith("<!DOCTYPE"))
+                        if (outputVal.StartsWith("Error") || outputVal.StartsWith("<!DOCTYPE"))
                         {
                             ErrorString = "Error: Erroneous JSON Output Encountered";
                             string strDateTime = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -632,10 +632,10 @@ namespace Clouds
                             if ((m_iJSONFileCount % nLimitFiles) == 0)
                                 m_iJSONFileCount = 0;
                         }
-                        if (!string.IsNullOrEmpty(otpVal))
+                        if (!string.IsNullOrEmpty(outputVal))
                         {
                             Chilkat.JsonObject json = new Chilkat.JsonObject();
-                            json.Load(otpVal);
+                            json.Load(outputVal);
 
                             //  get the indented JSON version:
                             json.EmitCompact = false;
@@ -644,7 +644,7 @@ namespace Clouds
                             string output_file_path_json = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + '_' + DateTime.Now.Ticks + ".json";
 
                             //Commit Sysazo data to Temporary File
-                            System.IO.File.AppendAllText(output_file_path_txt, otpVal);
+                            System.IO.File.AppendAllText(output_file_path_txt, outputVal);
 
                             //Renaming the file with .Json extension
                             try
@@ -672,16 +672,16 @@ namespace Clouds
                             WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", strDateTime);
                         }
                         //Check for given condition to differ whether it has next page
-                        if (otpVal.EndsWith("\"has_more\": true}"))
+                        if (outputVal.EndsWith("\"has_more\": true}"))
                         {
-                            int iFirst = otpVal.LastIndexOf("timestamp\":");
+                            int iFirst = outputVal.LastIndexOf("timestamp\":");
                             if (iFirst != -1)
                             {
-                                otpVal = otpVal.Remove(0, iFirst + 13);
-                                int iEnd = otpVal.IndexOf("\",");
+                                outputVal = outputVal.Remove(0, iFirst + 13);
+                                int iEnd = outputVal.IndexOf("\",");
                                 if (iEnd != -1)
                                 {
-                                    strstartTime = otpVal.Remove(iEnd);
+                                    strstartTime = outputVal.Remove(iEnd);
                                     File.WriteAllText(FileName, strstartTime);
                                 }
                                 else
@@ -692,7 +692,7 @@ namespace Clouds
                         }
                         else
                         {
-                            if (otpVal.EndsWith("\"has_more\": false}"))
+                            if (outputVal.EndsWith("\"has_more\": false}"))
                             {
                                 //Reset the Logfile Count
                                 m_iJSONFileCount = 0;
@@ -701,14 +701,14 @@ namespace Clouds
                                 string strFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
                                 System.IO.File.AppendAllText(strFilePath, "Delete");
 
-                                int iFirst = otpVal.LastIndexOf("timestamp\":");
+                                int iFirst = outputVal.LastIndexOf("timestamp\":");
                                 if (iFirst != -1)
                                 {
-                                    otpVal = otpVal.Remove(0, iFirst + 13);
-                                    int iEnd = otpVal.IndexOf("\",");
+                                    outputVal = outputVal.Remove(0, iFirst + 13);
+                                    int iEnd = outputVal.IndexOf("\",");
                                     if (iEnd != -1)
                                     {
-                                        strstartTime = otpVal.Remove(iEnd);
+                                        strstartTime = outputVal.Remove(iEnd);
                                         File.WriteAllText(FileName, strstartTime);
                                     }
 
@@ -812,12 +812,12 @@ namespace Clouds
             string deleteFlagPath = temporaryFolder + "\\DeleteFlag.txt";
             string TimeStampPath = temporaryFolder + "\\TimeFile.txt";
             DateTime startTime = DateTime.UtcNow;
-            var nStartTime = startTime.AddHours(-1);
-            var startTimeMinus5Min = nStartTime.AddMinutes(-10);
-            string start_time = startTimeMinus5Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            var startTimeMinus1Hour = startTime.AddHours(-1);
+            var startTimeMinus70Min = startTimeMinus1Hour.AddMinutes(-10);
+            string start_time = startTimeMinus70Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
             DateTime endTime = DateTime.UtcNow;
-            var endTimeMinus5Min = endTime.AddMinutes(-10);
-            string end_time = endTimeMinus5Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            var endTimeMinus10Min = endTime.AddMinutes(-10);
+            string end_time = endTimeMinus10Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             File.AppendAllText(TimeStampPath, start_time);
             File.AppendAllText(TimeStampPath, "\r\n");
@@ -929,17 +929,17 @@ namespace Clouds
                         }
 
                         //Call Get default Response to chilkat Rest API
-                        string otpVal = "";
+                        string outputVal = "";
 
-                        otpVal = chilkat.FullRequestString(sRequestType, sLogPath, jsonLimit.Emit());
+                        outputVal = chilkat.FullRequestString(sRequestType, sLogPath, jsonLimit.Emit());
 
-                        if (otpVal == null)
+                        if (outputVal == null)
                         {
                             returnValue = "Error: Null JSON Output Encountered";
                             System.IO.File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
-                        if (otpVal.StartsWith("Error"))
+                        if (outputVal.StartsWith("Error"))
                         {
                             returnValue = "Error: Erroneous JSON Output Encountered";
                             System.IO.File.AppendAllText(deleteFlagPath, "Delete");
@@ -954,10 +954,10 @@ namespace Clouds
                             return returnValue;
                         }
 
-                        if (!string.IsNullOrEmpty(otpVal))
+                        if (!string.IsNullOrEmpty(outputVal))
                         {
                             Chilkat.JsonObject json = new Chilkat.JsonObject();
-                            json.Load(otpVal);
+                            json.Load(outputVal);
 
                             //  get the indented JSON version:
                             json.EmitCompact = false;
@@ -965,7 +965,7 @@ namespace Clouds
                             string output_file_path_txt = temporaryFolder + "\\Sysazo_" + this.m_iJSONFileCount + '_' + DateTime.Now.Ticks + ".txt";
                             string output_file_path_json = temporaryFolder + "\\Sysazo_" + m_iJSONFileCount + '_' + DateTime.Now.Ticks + ".json";
                             //Commit Sysazo data to Temporary File
-                            System.IO.File.AppendAllText(output_file_path_txt, otpVal);
+                            System.IO.File.AppendAllText(output_file_path_txt, outputVal);
 
                             try
                             {
@@ -979,16 +979,16 @@ namespace Clouds
                         }
 
                         //Check for given condition to differ whether it has next page
-                        if (otpVal.EndsWith("\"has_more\": true}"))
+                        if (outputVal.EndsWith("\"has_more\": true}"))
                         {
-                            int iFirst = otpVal.LastIndexOf("timestamp\":");
+                            int iFirst = outputVal.LastIndexOf("timestamp\":");
                             if (iFirst != -1)
                             {
-                                otpVal = otpVal.Remove(0, iFirst + 13);
-                                int iEnd = otpVal.IndexOf("\",");
+                                outputVal = outputVal.Remove(0, iFirst + 13);
+                                int iEnd = outputVal.IndexOf("\",");
                                 if (iEnd != -1)
                                 {
-                                    start_time = otpVal.Remove(iEnd);
+                                    start_time = outputVal.Remove(iEnd);
                                 }
                                 else
                                     break;
@@ -996,7 +996,7 @@ namespace Clouds
                             else
                                 break;
                         }
-                        else if (otpVal.EndsWith("\"has_more\": false}"))
+                        else if (outputVal.EndsWith("\"has_more\": false}"))
                         {
                             break;
                         }
@@ -1097,29 +1097,29 @@ namespace Clouds
                 }
 
                 //Call Get default Response to chilkat Rest API
-                string otpVal = "";
+                string outputVal = "";
                 if (endPointString.Contains("okta.com"))
                 {
-                    otpVal = chilkat.FullRequestNoBody(requestType, logPathString);
+                    outputVal = chilkat.FullRequestNoBody(requestType, logPathString);
                 }
                 else
                 {
-                    otpVal = chilkat.FullRequestString(requestType, logPathString, jsonLimit.Emit());
+                    outputVal = chilkat.FullRequestString(requestType, logPathString, jsonLimit.Emit());
 
                     if (chilkat.ResponseStatusCode != 200)
                     {
-                        otpVal = chilkat.FullRequestNoBody(requestType, logPathString);
+                        outputVal = chilkat.FullRequestNoBody(requestType, logPathString);
                     }
                 }
 
                 // JSON Validation :29/8/22
-                if (ValidateJSON(otpVal))
+                if (ValidateJSON(outputVal))
                 {
-                    UserListjson = ParseJson(otpVal);
+                    UserListjson = ParseJson(outputVal);
                 }
                 else
                 {
-                    UserListjson = otpVal;
+                    UserListjson = outputVal;
                 }
 
                 int iResponseCode = chilkat.ResponseStatusCode;
@@ -1131,25 +1131,25 @@ namespace Clouds
                 if (iResponseCode != 200)
                 {
                     ErrorString = ErrorCodeParse(iResponseCode);
-                    WriteErrorLog("OutPut With Error  -> " + otpVal.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + outputVal.ToString());
                     return false;
                 }
 
                 //Json Validation
-                if (otpVal == null || otpVal == "")
+                if (outputVal == null || outputVal == "")
                 {
                     ErrorString = "Please provide a valid input.";
                     WriteErrorLog("OutPut is Null or Empty -> ");
                     return false;
                 }
-                if (otpVal.StartsWith("Error") || otpVal.StartsWith("<!DOCTYPE") || otpVal.StartsWith("\r") || otpVal.StartsWith("\n"))
+                if (outputVal.StartsWith("Error") || outputVal.StartsWith("<!DOCTYPE") || outputVal.StartsWith("\r") || outputVal.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error -> " + otpVal.ToString());
+                    WriteErrorLog("OutPut With Error -> " + outputVal.ToString());
                     return false;
                 }
 
-                WriteErrorLog("OutPut -> " + otpVal.ToString());
+                WriteErrorLog("OutPut -> " + outputVal.ToString());
 
             }
             catch (Exception ex)
@@ -1293,13 +1293,13 @@ namespace Clouds
 
                 chilkat.AddHeader("Authorization", "Bearer " + sAuthenticationToken);
 
-                string otpResponseVal = chilkat.FullRequestString("POST", "/2/team/members/list", jsonLimit.Emit());
+                string outputResponseVal = chilkat.FullRequestString("POST", "/2/team/members/list", jsonLimit.Emit());
 
                 int iResponseCode = chilkat.ResponseStatusCode;
 
-                if (otpResponseVal != null && !otpResponseVal.StartsWith("Error") && iResponseCode == 200)
+                if (outputResponseVal != null && !outputResponseVal.StartsWith("Error") && iResponseCode == 200)
                 {
-                    returnValue = otpResponseVal;
+                    returnValue = outputResponseVal;
                 }
             }
             catch (Exception)
