@@ -20,12 +20,12 @@ namespace Clouds
         public string RefreshToken { get; set; }
 
         /// <summary>
-        /// Page size sent as "limit". It is also used as the page-count modulus for switching batch
-        /// folders.
+        /// Page size sent as "limit".
         /// </summary>
         public const int nLimitRecords = 1000;
         /// <summary>
-        /// The number of files at which a batch folder is flagged finished.
+        /// The number of page files per batch folder: at this count the folder is flagged finished
+        /// and the next page opens a new one.
         /// </summary>
         public const int nLimitFiles = 1000;
 
@@ -353,16 +353,16 @@ namespace Clouds
                                 return false;
                             }
                             // A new batch folder, named by the current tick count, is opened at
-                            // the first page and after every nLimitRecords pages, so one folder
+                            // the first page and after every nLimitFiles pages, so one folder
                             // holds at most 1000 page files.
-                            if ((m_iJSONFileCount % nLimitRecords == 0) || (m_iJSONFileCount == 0))
+                            if ((m_iJSONFileCount % nLimitFiles == 0) || (m_iJSONFileCount == 0))
                             {
                                 m_TempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks;
                                 if (!Directory.Exists(m_TempFolderPath))
                                 {
                                     Directory.CreateDirectory(m_TempFolderPath);
                                 }
-                                if ((m_iJSONFileCount % nLimitRecords == 0))
+                                if ((m_iJSONFileCount % nLimitFiles == 0))
                                 {
                                     m_iJSONFileCount = 0;
                                 }
@@ -710,7 +710,7 @@ namespace Clouds
                         JsonObject queryMapRequest = new JsonObject();
                         // Request body: {"limit":1000,"time":{"start_time":...,"end_time":...}}.
                         // Only start_time moves forward while paging, and end_time stays fixed.
-                        queryMapRequest.AppendInt("limit", 1000);
+                        queryMapRequest.AppendInt("limit", nLimitRecords);
                         queryMapRequest.AddObjectAt(-1, "time");
                         JsonObject jsonTime = queryMapRequest.ObjectAt(queryMapRequest.Size - 1);
                         jsonTime.AddStringAt(-1, "start_time", start_time);

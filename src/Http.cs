@@ -244,14 +244,14 @@ namespace Clouds
                             // A new batch folder, named by tick count, is opened when the count is
                             // a multiple of 1000, which includes the first file. The count then
                             // resets to 0, so each folder holds at most 1000 files.
-                            if (m_iJSONFileCount % 1000 == 0 || m_iJSONFileCount == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0 || m_iJSONFileCount == 0)
                             {
                                 m_TempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                 if (!Directory.Exists(m_TempFolderPath))
                                 {
                                     Directory.CreateDirectory(m_TempFolderPath);
                                 }
-                                if (m_iJSONFileCount % 1000 == 0)
+                                if (m_iJSONFileCount % nLimitFiles == 0)
                                 {
                                     m_iJSONFileCount = 0;
                                 }
@@ -282,7 +282,7 @@ namespace Clouds
                                 m_iJSONFileCount++;
                                 // Once the folder holds 1000 files it is flagged as finished; the
                                 // next page opens a new folder.
-                                if (m_iJSONFileCount == 1000)
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string DelFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(DelFlagFile, "Delete");
