@@ -1249,14 +1249,14 @@ namespace Clouds
         /// </summary>
         public void UpdateMappingXMLFile(string filePath)
         {
-            List<string> who4 = new List<string>();
-            List<string> when4 = new List<string>();
-            List<string> what4 = new List<string>();
-            List<string> where4 = new List<string>();
-            List<string> from4 = new List<string>();
-            List<string> operation4 = new List<string>();
-            List<string> objName4 = new List<string>();
-            List<string> objType4 = new List<string>();
+            List<string> whoList = new List<string>();
+            List<string> whenList = new List<string>();
+            List<string> whatList = new List<string>();
+            List<string> whereList = new List<string>();
+            List<string> fromList = new List<string>();
+            List<string> operationList = new List<string>();
+            List<string> objectNameList = new List<string>();
+            List<string> objectTypeList = new List<string>();
             string sourceFilePath = filePath + "\\CustomMapping.txt";
             using (StreamReader sr = new StreamReader(sourceFilePath))
             {
@@ -1279,7 +1279,7 @@ namespace Clouds
                         string[] who = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < who.Length; k++)
                         {
-                            who4.Add(who[k]);
+                            whoList.Add(who[k]);
                         }
                     }
                     
@@ -1290,7 +1290,7 @@ namespace Clouds
                         string[] when = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < when.Length; k++)
                         {
-                            when4.Add(when[k]);
+                            whenList.Add(when[k]);
                         }
                     }
 
@@ -1301,7 +1301,7 @@ namespace Clouds
                         string[] what = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < what.Length; k++)
                         {
-                            what4.Add(what[k]);
+                            whatList.Add(what[k]);
                         }
                     }
 
@@ -1312,7 +1312,7 @@ namespace Clouds
                         string[] where = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < where.Length; k++)
                         {
-                            where4.Add(where[k]);
+                            whereList.Add(where[k]);
                         }
                     }
 
@@ -1323,7 +1323,7 @@ namespace Clouds
                         string[] from = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < from.Length; k++)
                         {
-                            from4.Add(from[k]);
+                            fromList.Add(from[k]);
                         }
                     }
 
@@ -1334,7 +1334,7 @@ namespace Clouds
                         string[] operation = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < operation.Length; k++)
                         {
-                            operation4.Add(operation[k]);
+                            operationList.Add(operation[k]);
                         }
                     }
 
@@ -1345,7 +1345,7 @@ namespace Clouds
                         string[] objName = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < objName.Length; k++)
                         {
-                            objName4.Add(objName[k]);
+                            objectNameList.Add(objName[k]);
                         }
                     }
 
@@ -1356,7 +1356,7 @@ namespace Clouds
                         string[] objType = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < objType.Length; k++)
                         {
-                            objType4.Add(objType[k]);
+                            objectTypeList.Add(objType[k]);
                         }
                     }
                 }
@@ -1381,383 +1381,383 @@ namespace Clouds
             {
                 node.RemoveAll();
             }
-            foreach (XmlNode node1 in whenNodeList)
+            foreach (XmlNode node in whenNodeList)
             {
-                node1.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node2 in whatNodeList)
+            foreach (XmlNode node in whatNodeList)
             {
-                node2.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in whereNodeList)
+            foreach (XmlNode node in whereNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in operationNodeList)
+            foreach (XmlNode node in operationNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in fromNodeList)
+            foreach (XmlNode node in fromNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in objNameNodeList)
+            foreach (XmlNode node in objNameNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in objTypeNodeList)
+            foreach (XmlNode node in objTypeNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
 
             // After clearing, the appended FieldsSource is the only child, so the next
             // SelectSingleNode finds this new one.
-            XmlElement element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Who");
-            if (element1 != null)
+            XmlElement sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Who");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            XmlElement element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Who/FieldsSource");
-            XmlElement subele21;
-            if (element2 != null)
+            XmlElement fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Who/FieldsSource");
+            XmlElement detachedWhoSource;
+            if (fieldsSource != null)
             {
-                subele21 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele21.InnerText = "";
+                detachedWhoSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedWhoSource.InnerText = "";
             }
 
             // Each configured field becomes a FieldSource. A slash path such as "actor/email"
             // becomes two Name children, "actor" then "email", which keeps the nesting order.
-            for (int k = 0; k < who4.Count; k++)
+            for (int k = 0; k < whoList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                // element2 must have been found. A template without FieldsMapping/Who throws here
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                // fieldsSource must have been found. A template without FieldsMapping/Who throws here
                 // once any Who field is configured.
-                element2.AppendChild(subele3);
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = who4[k].ToString();
+                var val = whoList[k].ToString();
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                subele14.InnerText = val;
-                subele3.AppendChild(subele14);
+                XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                nameElement.InnerText = val;
+                fieldSource.AppendChild(nameElement);
                 }
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/When");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/When");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/When/FieldsSource");
-            XmlElement subele22;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/When/FieldsSource");
+            XmlElement detachedWhenSource;
+            if (fieldsSource != null)
             {
-                subele22 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele22.InnerText = "";
+                detachedWhenSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedWhenSource.InnerText = "";
             }
 
-            for (int k = 0; k < when4.Count; k++)
+            for (int k = 0; k < whenList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
-                var val = when4[k].ToString();
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                var val = whenList[k].ToString();
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/What");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/What");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/What/FieldsSource");
-            XmlElement subele23;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/What/FieldsSource");
+            XmlElement detachedWhatSource;
+            if (fieldsSource != null)
             {
-                subele23 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele23.InnerText = "";
+                detachedWhatSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedWhatSource.InnerText = "";
             }
 
-            for (int k = 0; k < what4.Count; k++)
+            for (int k = 0; k < whatList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = what4[k].ToString();
+                var val = whatList[k].ToString();
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Where");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Where");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Where/FieldsSource");
-            XmlElement subele24;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Where/FieldsSource");
+            XmlElement detachedWhereSource;
+            if (fieldsSource != null)
             {
-                subele24 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele24.InnerText = "";
+                detachedWhereSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedWhereSource.InnerText = "";
             }
 
-            for (int k = 0; k < where4.Count; k++)
+            for (int k = 0; k < whereList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = where4[k].ToString();
+                var val = whereList[k].ToString();
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Operation");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Operation");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
-            XmlElement subele25;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
+            XmlElement detachedOperationSource;
+            if (fieldsSource != null)
             {
-                subele25 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele25.InnerText = "";
+                detachedOperationSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedOperationSource.InnerText = "";
             }
 
-            for (int k = 0; k < operation4.Count; k++)
+            for (int k = 0; k < operationList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = operation4[k].ToString();
+                var val = operationList[k].ToString();
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele34 = xmlFieldMapping.CreateElement("Name");
-                        subele34.InnerText = value2[k1];
-                        subele3.AppendChild(subele34);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele34 = xmlFieldMapping.CreateElement("Name");
-                    subele34.InnerText = val;
-                    subele3.AppendChild(subele34);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
 
             // From is appended as a new element under FieldsMapping when the template has none;
             // a cleared From already in the template is reused.
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
-            if (element1 != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/From") == null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/From") == null)
             {
-                XmlElement subele1 = xmlFieldMapping.CreateElement("From");
-                subele1.InnerText = "";
-                element1.AppendChild(subele1);
+                XmlElement newSection = xmlFieldMapping.CreateElement("From");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/From");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/From");
+            if (sectionNode != null)
             {
-                XmlElement subele1 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele1.InnerText = "";
-                element1.AppendChild(subele1);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/From/FieldsSource");
-            XmlElement subele2;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/From/FieldsSource");
+            XmlElement detachedFromSource;
+            if (fieldsSource != null)
             {
-                subele2 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele2.InnerText = "";
+                detachedFromSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedFromSource.InnerText = "";
             }
-            for (int k = 0; k < from4.Count; k++)
+            for (int k = 0; k < fromList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
-                var val = from4[k].ToString();
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                var val = fromList[k].ToString();
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k2 = 0; k2 < value2.Length; k2++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k2 = 0; k2 < pathParts.Length; k2++)
                     {
-                        XmlElement subele34 = xmlFieldMapping.CreateElement("Name");
-                        subele34.InnerText = value2[k2];
-                        subele3.AppendChild(subele34);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k2];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                XmlElement subele31 = xmlFieldMapping.CreateElement("Name");
-                subele31.InnerText = val;
-                subele3.AppendChild(subele31);
+                XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                nameElement.InnerText = val;
+                fieldSource.AppendChild(nameElement);
                 }
             }
             // ObjectName and ObjectType follow the same append-when-missing pattern as From.
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
-            if (element1 != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName") == null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName") == null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("ObjectName");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newSection = xmlFieldMapping.CreateElement("ObjectName");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
-            XmlElement subele26;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
+            XmlElement detachedObjectNameSource;
+            if (fieldsSource != null)
             {
-                subele26 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele26.InnerText = "";
+                detachedObjectNameSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedObjectNameSource.InnerText = "";
             }
-            for (int k = 0; k < objName4.Count; k++)
+            for (int k = 0; k < objectNameList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = objName4[k].ToString();
+                var val = objectNameList[k].ToString();
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
-            if (element1 != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType") == null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType") == null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("ObjectType");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newSection = xmlFieldMapping.CreateElement("ObjectType");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
-            XmlElement subele27;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
+            XmlElement detachedObjectTypeSource;
+            if (fieldsSource != null)
             {
-                subele27 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele27.InnerText = "";
+                detachedObjectTypeSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedObjectTypeSource.InnerText = "";
             }
-            for (int k = 0; k < objType4.Count; k++)
+            for (int k = 0; k < objectTypeList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = objType4[k].ToString();
+                var val = objectTypeList[k].ToString();
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
             // The mapping file is overwritten only after every section is rebuilt. An exception

@@ -1314,318 +1314,318 @@ namespace Clouds
                 nodeobjtype.RemoveAll();
             }
 
-            XmlElement lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Who");
-            if (lnode != null)
+            XmlElement sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Who");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            XmlElement lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
-            if (lincolumn != null)
+            XmlElement fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             // Each path becomes a FieldSource with one Name per "/" segment. For example,
             // "actor/email" gives Name "actor" and Name "email". If the FieldsSource element is
             // absent, this throws when there are entries.
             for (int iIndex = 0; iIndex < wholist.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
                 string sValue = wholist[iIndex].ToString();
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/When");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/When");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < whenlist.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
                 string sValue = whenlist[iIndex].ToString();
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/What");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/What");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < whatlist.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
                 string sValue = whatlist[iIndex].ToString();
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Where");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Where");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < wherelist.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
                 string sValue = wherelist[iIndex].ToString();
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Operation");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Operation");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < operationList.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
                 string sValue = operationList[iIndex].ToString();
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
             // From, ObjectName and ObjectType are appended as new elements under FieldsMapping
             // only when the file does not have them yet; otherwise the emptied original is reused.
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
-            if (lnode != null && Doc.SelectSingleNode("FieldsMapping/From") == null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && Doc.SelectSingleNode("FieldsMapping/From") == null)
             {
-                XmlElement lElement = Doc.CreateElement("From");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newSection = Doc.CreateElement("From");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/From");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/From");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < fromList.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
                 string sValue = fromList[iIndex].ToString();
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
-            if (lnode != null && Doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && Doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
             {
-                XmlElement lElement = Doc.CreateElement("ObjectName");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newSection = Doc.CreateElement("ObjectName");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectName");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectName");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < objectNameList.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
                 string sValue = objectNameList[iIndex].ToString();
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
-            if (lnode != null && Doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && Doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
             {
-                XmlElement lElement = Doc.CreateElement("ObjectType");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newSection = Doc.CreateElement("ObjectType");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectType");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectType");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < objectTypeList.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
                 string sValue = objectTypeList[iIndex].ToString();
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
 
             }

@@ -1098,14 +1098,14 @@ namespace Clouds
         }
         public void UpdateMappingXMLFile(string filePath)
         {
-            var list1 = new List<string>();
-            var list2 = new List<string>();
-            var list3 = new List<string>();
-            var list4 = new List<string>();
-            var list5 = new List<string>();
-            var list6 = new List<string>();
-            var list7 = new List<string>();
-            var list8 = new List<string>();
+            var whoList = new List<string>();
+            var whenList = new List<string>();
+            var whatList = new List<string>();
+            var whereList = new List<string>();
+            var fromList = new List<string>();
+            var operationList = new List<string>();
+            var objectNameList = new List<string>();
+            var objectTypeList = new List<string>();
             string mappingFilePath = filePath + "\\CustomMapping.txt";
 
             using (var reader = new System.IO.StreamReader(mappingFilePath))
@@ -1120,80 +1120,80 @@ namespace Clouds
                     {
                         line = line.Replace("<Who>", "");
                         line = line.Replace("</Who>", "");
-                        var arr1 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr1.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list1.Add(arr1[counter]);
+                            whoList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<When>") == true)
                     {
                         line = line.Replace("<When>", "");
                         line = line.Replace("</When>", "");
-                        var arr2 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr2.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list2.Add(arr2[counter]);
+                            whenList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<What>") == true)
                     {
                         line = line.Replace("<What>", "");
                         line = line.Replace("</What>", "");
-                        var arr3 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr3.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list3.Add(arr3[counter]);
+                            whatList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<Where>") == true)
                     {
                         line = line.Replace("<Where>", "");
                         line = line.Replace("</Where>", "");
-                        var arr4 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr4.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list4.Add(arr4[counter]);
+                            whereList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<From>") == true)
                     {
                         line = line.Replace("<From>", "");
                         line = line.Replace("</From>", "");
-                        var arr5 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr5.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list5.Add(arr5[counter]);
+                            fromList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<Operation>") == true)
                     {
                         line = line.Replace("<Operation>", "");
                         line = line.Replace("</Operation>", "");
-                        var arr6 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr6.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list6.Add(arr6[counter]);
+                            operationList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<ObjectName>") == true)
                     {
                         line = line.Replace("<ObjectName>", "");
                         line = line.Replace("</ObjectName>", "");
-                        var arr7 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr7.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list7.Add(arr7[counter]);
+                            objectNameList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<ObjectType>") == true)
                     {
                         line = line.Replace("<ObjectType>", "");
                         line = line.Replace("</ObjectType>", "");
-                        var arr8 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr8.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list8.Add(arr8[counter]);
+                            objectTypeList.Add(values[counter]);
                         }
                     }
                 }
@@ -1205,361 +1205,361 @@ namespace Clouds
                 var filename = filePath + "Mapping.xml";
                 doc.Load(filename);
 
-                var nodelist1 = doc.GetElementsByTagName("Who");
-                var nodelist2 = doc.GetElementsByTagName("When");
-                var nodelist3 = doc.GetElementsByTagName("What");
-                var nodelist4 = doc.GetElementsByTagName("Where");
-                var nodelist5 = doc.GetElementsByTagName("Operation");
-                var nodelist6 = doc.GetElementsByTagName("From");
-                var nodelist7 = doc.GetElementsByTagName("ObjectName");
-                var nodelist8 = doc.GetElementsByTagName("ObjectType");
-                foreach (XmlNode node1 in nodelist1)
+                var whoNodes = doc.GetElementsByTagName("Who");
+                var whenNodes = doc.GetElementsByTagName("When");
+                var whatNodes = doc.GetElementsByTagName("What");
+                var whereNodes = doc.GetElementsByTagName("Where");
+                var operationNodes = doc.GetElementsByTagName("Operation");
+                var fromNodes = doc.GetElementsByTagName("From");
+                var objectNameNodes = doc.GetElementsByTagName("ObjectName");
+                var objectTypeNodes = doc.GetElementsByTagName("ObjectType");
+                foreach (XmlNode node in whoNodes)
                 {
-                    node1.RemoveAll();
+                    node.RemoveAll();
                 }
-                foreach (XmlNode node2 in nodelist2)
+                foreach (XmlNode node in whenNodes)
                 {
-                    node2.RemoveAll();
+                    node.RemoveAll();
                 }
-                foreach (XmlNode node3 in nodelist3)
+                foreach (XmlNode node in whatNodes)
                 {
-                    node3.RemoveAll();
+                    node.RemoveAll();
                 }
-                foreach (XmlNode node4 in nodelist4)
+                foreach (XmlNode node in whereNodes)
                 {
-                    node4.RemoveAll();
+                    node.RemoveAll();
                 }
-                foreach (XmlNode node5 in nodelist5)
+                foreach (XmlNode node in operationNodes)
                 {
-                    node5.RemoveAll();
+                    node.RemoveAll();
                 }
-                foreach (XmlNode node6 in nodelist6)
+                foreach (XmlNode node in fromNodes)
                 {
-                    node6.RemoveAll();
+                    node.RemoveAll();
                 }
-                foreach (XmlNode node7 in nodelist7)
+                foreach (XmlNode node in objectNameNodes)
                 {
-                    node7.RemoveAll();
+                    node.RemoveAll();
                 }
-                foreach (XmlNode node8 in nodelist8)
+                foreach (XmlNode node in objectTypeNodes)
                 {
-                    node8.RemoveAll();
+                    node.RemoveAll();
                 }
-                XmlElement root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who");
-                if (root1 != null)
+                XmlElement sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who");
+                if (sectionNode != null)
                 {
                     XmlElement item = doc.CreateElement("FieldsSource");
                     item.InnerText = "";
-                    root1.AppendChild(item);
+                    sectionNode.AppendChild(item);
                 }
-                XmlElement childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
-                if (childroot != null)
+                XmlElement fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
+                if (fieldsSource != null)
                 {
                     XmlElement item = doc.CreateElement("FieldsSource");
                     item.InnerText = "";
                 }
                 {
-                    for (int i = 0; i < list1.Count; i++)
+                    for (int i = 0; i < whoList.Count; i++)
                     {
                         XmlElement item = doc.CreateElement("FieldSource");
                         item.InnerText = "";
-                        childroot.AppendChild(item);
-                        var str = list1[i].ToString();
+                        fieldsSource.AppendChild(item);
+                        var str = whoList[i].ToString();
                         if (str.Contains("/"))
                         {
-                            var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int counter = 0; counter < arr1.Length; counter++)
+                            var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                            for (int counter = 0; counter < pathParts.Length; counter++)
                             {
-                                XmlElement item2 = doc.CreateElement("Name");
-                                item2.InnerText = arr1[counter];
-                                item.AppendChild(item2);
+                                XmlElement nameElement = doc.CreateElement("Name");
+                                nameElement.InnerText = pathParts[counter];
+                                item.AppendChild(nameElement);
                             }
                         }
                         else
                         {
-                            XmlElement item2 = doc.CreateElement("Name");
-                            item2.InnerText = str;
-                            item.AppendChild(item2);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = str;
+                            item.AppendChild(nameElement);
                         }
                     }
-                    root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/When");
-                    if (root1 != null)
+                    sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/When");
+                    if (sectionNode != null)
                     {
                         XmlElement item = doc.CreateElement("FieldsSource");
                         item.InnerText = "";
-                        root1.AppendChild(item);
+                        sectionNode.AppendChild(item);
                     }
-                    childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
-                    if (childroot != null)
+                    fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
+                    if (fieldsSource != null)
                     {
                         XmlElement item = doc.CreateElement("FieldsSource");
                         item.InnerText = "";
                     }
                     {
-                        for (int i = 0; i < list2.Count; i++)
+                        for (int i = 0; i < whenList.Count; i++)
                         {
                             XmlElement item = doc.CreateElement("FieldSource");
                             item.InnerText = "";
-                            childroot.AppendChild(item);
-                            var str = list2[i].ToString();
+                            fieldsSource.AppendChild(item);
+                            var str = whenList[i].ToString();
                             if (str.Contains("/"))
                             {
-                                var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                for (int counter = 0; counter < arr1.Length; counter++)
+                                var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                for (int counter = 0; counter < pathParts.Length; counter++)
                                 {
-                                    XmlElement item2 = doc.CreateElement("Name");
-                                    item2.InnerText = arr1[counter];
-                                    item.AppendChild(item2);
+                                    XmlElement nameElement = doc.CreateElement("Name");
+                                    nameElement.InnerText = pathParts[counter];
+                                    item.AppendChild(nameElement);
                                 }
                             }
                             else
                             {
-                                XmlElement item2 = doc.CreateElement("Name");
-                                item2.InnerText = str;
-                                item.AppendChild(item2);
+                                XmlElement nameElement = doc.CreateElement("Name");
+                                nameElement.InnerText = str;
+                                item.AppendChild(nameElement);
                             }
                         }
-                        root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/What");
-                        if (root1 != null)
+                        sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/What");
+                        if (sectionNode != null)
                         {
                             XmlElement item = doc.CreateElement("FieldsSource");
                             item.InnerText = "";
-                            root1.AppendChild(item);
+                            sectionNode.AppendChild(item);
                         }
-                        childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
-                        if (childroot != null)
+                        fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
+                        if (fieldsSource != null)
                         {
                             XmlElement item = doc.CreateElement("FieldsSource");
                             item.InnerText = "";
                         }
                         {
-                            for (int i = 0; i < list3.Count; i++)
+                            for (int i = 0; i < whatList.Count; i++)
                             {
                                 XmlElement item = doc.CreateElement("FieldSource");
                                 item.InnerText = "";
-                                childroot.AppendChild(item);
-                                var str = list3[i].ToString();
+                                fieldsSource.AppendChild(item);
+                                var str = whatList[i].ToString();
                                 if (str.Contains("/"))
                                 {
-                                    var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                    for (int counter = 0; counter < arr1.Length; counter++)
+                                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                    for (int counter = 0; counter < pathParts.Length; counter++)
                                     {
-                                        XmlElement item2 = doc.CreateElement("Name");
-                                        item2.InnerText = arr1[counter];
-                                        item.AppendChild(item2);
+                                        XmlElement nameElement = doc.CreateElement("Name");
+                                        nameElement.InnerText = pathParts[counter];
+                                        item.AppendChild(nameElement);
                                     }
                                 }
                                 else
                                 {
-                                    XmlElement item2 = doc.CreateElement("Name");
-                                    item2.InnerText = str;
-                                    item.AppendChild(item2);
+                                    XmlElement nameElement = doc.CreateElement("Name");
+                                    nameElement.InnerText = str;
+                                    item.AppendChild(nameElement);
                                 }
                             }
-                            root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where");
-                            if (root1 != null)
+                            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where");
+                            if (sectionNode != null)
                             {
                                 XmlElement item = doc.CreateElement("FieldsSource");
                                 item.InnerText = "";
-                                root1.AppendChild(item);
+                                sectionNode.AppendChild(item);
                             }
-                            childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
-                            if (childroot != null)
+                            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
+                            if (fieldsSource != null)
                             {
                                 XmlElement item = doc.CreateElement("FieldsSource");
                                 item.InnerText = "";
                             }
                             {
-                                for (int i = 0; i < list4.Count; i++)
+                                for (int i = 0; i < whereList.Count; i++)
                                 {
                                     XmlElement item = doc.CreateElement("FieldSource");
                                     item.InnerText = "";
-                                    childroot.AppendChild(item);
-                                    var str = list4[i].ToString();
+                                    fieldsSource.AppendChild(item);
+                                    var str = whereList[i].ToString();
                                     if (str.Contains("/"))
                                     {
-                                        var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                        for (int counter = 0; counter < arr1.Length; counter++)
+                                        var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                        for (int counter = 0; counter < pathParts.Length; counter++)
                                         {
-                                            XmlElement item2 = doc.CreateElement("Name");
-                                            item2.InnerText = arr1[counter];
-                                            item.AppendChild(item2);
+                                            XmlElement nameElement = doc.CreateElement("Name");
+                                            nameElement.InnerText = pathParts[counter];
+                                            item.AppendChild(nameElement);
                                         }
                                     }
                                     else
                                     {
-                                        XmlElement item2 = doc.CreateElement("Name");
-                                        item2.InnerText = str;
-                                        item.AppendChild(item2);
+                                        XmlElement nameElement = doc.CreateElement("Name");
+                                        nameElement.InnerText = str;
+                                        item.AppendChild(nameElement);
                                     }
                                 }
-                                root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation");
-                                if (root1 != null)
+                                sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation");
+                                if (sectionNode != null)
                                 {
                                     XmlElement item = doc.CreateElement("FieldsSource");
                                     item.InnerText = "";
-                                    root1.AppendChild(item);
+                                    sectionNode.AppendChild(item);
                                 }
-                                childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
-                                if (childroot != null)
+                                fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
+                                if (fieldsSource != null)
                                 {
                                     XmlElement item = doc.CreateElement("FieldsSource");
                                     item.InnerText = "";
                                 }
                                 {
-                                    for (int i = 0; i < list6.Count; i++)
+                                    for (int i = 0; i < operationList.Count; i++)
                                     {
                                         XmlElement item = doc.CreateElement("FieldSource");
                                         item.InnerText = "";
-                                        childroot.AppendChild(item);
-                                        var str = list6[i].ToString();
+                                        fieldsSource.AppendChild(item);
+                                        var str = operationList[i].ToString();
                                         if (str.Contains("/"))
                                         {
-                                            var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                            for (int counter = 0; counter < arr1.Length; counter++)
+                                            var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                            for (int counter = 0; counter < pathParts.Length; counter++)
                                             {
-                                                XmlElement item2 = doc.CreateElement("Name");
-                                                item2.InnerText = arr1[counter];
-                                                item.AppendChild(item2);
+                                                XmlElement nameElement = doc.CreateElement("Name");
+                                                nameElement.InnerText = pathParts[counter];
+                                                item.AppendChild(nameElement);
                                             }
                                         }
                                         else
                                         {
-                                            XmlElement item2 = doc.CreateElement("Name");
-                                            item2.InnerText = str;
-                                            item.AppendChild(item2);
+                                            XmlElement nameElement = doc.CreateElement("Name");
+                                            nameElement.InnerText = str;
+                                            item.AppendChild(nameElement);
                                         }
                                     }
-                                    root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                    if (root1 != null && doc.SelectSingleNode("FieldsMapping/From") == null)
+                                    sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
+                                    if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/From") == null)
                                     {
                                         XmlElement item = doc.CreateElement("From");
                                         item.InnerText = "";
-                                        root1.AppendChild(item);
+                                        sectionNode.AppendChild(item);
                                     }
-                                    root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/From");
-                                    if (root1 != null)
+                                    sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/From");
+                                    if (sectionNode != null)
                                     {
                                         XmlElement item = doc.CreateElement("FieldsSource");
                                         item.InnerText = "";
-                                        root1.AppendChild(item);
+                                        sectionNode.AppendChild(item);
                                     }
-                                    childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
-                                    if (childroot != null)
+                                    fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
+                                    if (fieldsSource != null)
                                     {
                                         XmlElement item = doc.CreateElement("FieldsSource");
                                         item.InnerText = "";
                                     }
                                     {
-                                        for (int i = 0; i < list5.Count; i++)
+                                        for (int i = 0; i < fromList.Count; i++)
                                         {
                                             XmlElement item = doc.CreateElement("FieldSource");
                                             item.InnerText = "";
-                                            childroot.AppendChild(item);
-                                            var str = list5[i].ToString();
+                                            fieldsSource.AppendChild(item);
+                                            var str = fromList[i].ToString();
                                             if (str.Contains("/"))
                                             {
-                                                var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                for (int counter = 0; counter < arr1.Length; counter++)
+                                                var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                for (int counter = 0; counter < pathParts.Length; counter++)
                                                 {
-                                                    XmlElement item2 = doc.CreateElement("Name");
-                                                    item2.InnerText = arr1[counter];
-                                                    item.AppendChild(item2);
+                                                    XmlElement nameElement = doc.CreateElement("Name");
+                                                    nameElement.InnerText = pathParts[counter];
+                                                    item.AppendChild(nameElement);
                                                 }
                                             }
                                             else
                                             {
-                                                XmlElement item2 = doc.CreateElement("Name");
-                                                item2.InnerText = str;
-                                                item.AppendChild(item2);
+                                                XmlElement nameElement = doc.CreateElement("Name");
+                                                nameElement.InnerText = str;
+                                                item.AppendChild(nameElement);
                                             }
                                         }
-                                        root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                        if (root1 != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
+                                        sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
+                                        if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
                                         {
                                             XmlElement item = doc.CreateElement("ObjectName");
                                             item.InnerText = "";
-                                            root1.AppendChild(item);
+                                            sectionNode.AppendChild(item);
                                         }
-                                        root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName");
-                                        if (root1 != null)
+                                        sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName");
+                                        if (sectionNode != null)
                                         {
                                             XmlElement item = doc.CreateElement("FieldsSource");
                                             item.InnerText = "";
-                                            root1.AppendChild(item);
+                                            sectionNode.AppendChild(item);
                                         }
-                                        childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
-                                        if (childroot != null)
+                                        fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
+                                        if (fieldsSource != null)
                                         {
                                             XmlElement item = doc.CreateElement("FieldsSource");
                                             item.InnerText = "";
                                         }
                                         {
-                                            for (int i = 0; i < list7.Count; i++)
+                                            for (int i = 0; i < objectNameList.Count; i++)
                                             {
                                                 XmlElement item = doc.CreateElement("FieldSource");
                                                 item.InnerText = "";
-                                                childroot.AppendChild(item);
-                                                var str = list7[i].ToString();
+                                                fieldsSource.AppendChild(item);
+                                                var str = objectNameList[i].ToString();
                                                 if (str.Contains("/"))
                                                 {
-                                                    var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                    for (int counter = 0; counter < arr1.Length; counter++)
+                                                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                    for (int counter = 0; counter < pathParts.Length; counter++)
                                                     {
-                                                        XmlElement item2 = doc.CreateElement("Name");
-                                                        item2.InnerText = arr1[counter];
-                                                        item.AppendChild(item2);
+                                                        XmlElement nameElement = doc.CreateElement("Name");
+                                                        nameElement.InnerText = pathParts[counter];
+                                                        item.AppendChild(nameElement);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    XmlElement item2 = doc.CreateElement("Name");
-                                                    item2.InnerText = str;
-                                                    item.AppendChild(item2);
+                                                    XmlElement nameElement = doc.CreateElement("Name");
+                                                    nameElement.InnerText = str;
+                                                    item.AppendChild(nameElement);
                                                 }
                                             }
-                                            root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                            if (root1 != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
+                                            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
+                                            if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
                                             {
                                                 XmlElement item = doc.CreateElement("ObjectType");
                                                 item.InnerText = "";
-                                                root1.AppendChild(item);
+                                                sectionNode.AppendChild(item);
                                             }
-                                            root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType");
-                                            if (root1 != null)
+                                            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType");
+                                            if (sectionNode != null)
                                             {
                                                 XmlElement item = doc.CreateElement("FieldsSource");
                                                 item.InnerText = "";
-                                                root1.AppendChild(item);
+                                                sectionNode.AppendChild(item);
                                             }
-                                            childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
-                                            if (childroot != null)
+                                            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
+                                            if (fieldsSource != null)
                                             {
                                                 XmlElement item = doc.CreateElement("FieldsSource");
                                                 item.InnerText = "";
                                             }
                                             {
-                                                for (int i = 0; i < list8.Count; i++)
+                                                for (int i = 0; i < objectTypeList.Count; i++)
                                                 {
                                                     XmlElement item = doc.CreateElement("FieldSource");
                                                     item.InnerText = "";
-                                                    childroot.AppendChild(item);
-                                                    var str = list8[i].ToString();
+                                                    fieldsSource.AppendChild(item);
+                                                    var str = objectTypeList[i].ToString();
                                                     if (str.Contains("/"))
                                                     {
-                                                        var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                        for (int counter = 0; counter < arr1.Length; counter++)
+                                                        var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                        for (int counter = 0; counter < pathParts.Length; counter++)
                                                         {
-                                                            XmlElement item2 = doc.CreateElement("Name");
-                                                            item2.InnerText = arr1[counter];
-                                                            item.AppendChild(item2);
+                                                            XmlElement nameElement = doc.CreateElement("Name");
+                                                            nameElement.InnerText = pathParts[counter];
+                                                            item.AppendChild(nameElement);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        XmlElement item2 = doc.CreateElement("Name");
-                                                        item2.InnerText = str;
-                                                        item.AppendChild(item2);
+                                                        XmlElement nameElement = doc.CreateElement("Name");
+                                                        nameElement.InnerText = str;
+                                                        item.AppendChild(nameElement);
                                                     }
                                                 }
                                                 doc.Save(filename);

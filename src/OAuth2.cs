@@ -1347,11 +1347,11 @@ namespace Clouds
             List<String> Where = new List<String>();
             List<String> From = new List<String>();
             List<String> Operation = new List<String>();
-            List<String> Object = new List<String>();
-            List<String> Domain = new List<String>();
+            List<String> ObjectName = new List<String>();
+            List<String> ObjectType = new List<String>();
 
-            string wfomFilePath = filePath + "\\CustomMapping.txt";
-            using (StreamReader sr = new StreamReader(wfomFilePath))
+            string mappingFilePath = filePath + "\\CustomMapping.txt";
+            using (StreamReader sr = new StreamReader(mappingFilePath))
             {
 
                 while (sr.Peek() >= 0)
@@ -1375,10 +1375,10 @@ namespace Clouds
                     {
                         line = line.Replace("<When>", "");
                         line = line.Replace("</When>", "");
-                        string[] getWhEN = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int i = 0; i < getWhEN.Length; i++)
+                        string[] getWhen = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < getWhen.Length; i++)
                         {
-                            When.Add(getWhEN[i]);
+                            When.Add(getWhen[i]);
                         }
                     }
                     if (line.Contains("<What>"))
@@ -1395,10 +1395,10 @@ namespace Clouds
                     {
                         line = line.Replace("<Where>", "");
                         line = line.Replace("</Where>", "");
-                        string[] getWhERE = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int i = 0; i < getWhERE.Length; i++)
+                        string[] getWhere = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < getWhere.Length; i++)
                         {
-                            Where.Add(getWhERE[i]);
+                            Where.Add(getWhere[i]);
                         }
                     }
                     if (line.Contains("<From>"))
@@ -1429,7 +1429,7 @@ namespace Clouds
                         string[] getObjNames = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < getObjNames.Length; i++)
                         {
-                            Object.Add(getObjNames[i]);
+                            ObjectName.Add(getObjNames[i]);
                         }
                     }
                     if (line.Contains("<ObjectType>"))
@@ -1439,7 +1439,7 @@ namespace Clouds
                         string[] getObjType = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < getObjType.Length; i++)
                         {
-                            Domain.Add(getObjType[i]);
+                            ObjectType.Add(getObjType[i]);
                         }
                     }
                 }
@@ -1453,47 +1453,47 @@ namespace Clouds
             string xmlFile = filePath + "Mapping.xml";
             doc.Load(xmlFile);
 
-            XmlNodeList nodeList3 = doc.GetElementsByTagName("Who");
-            XmlNodeList nodeList4 = doc.GetElementsByTagName("When");
-            XmlNodeList nodeList5 = doc.GetElementsByTagName("What");
-            XmlNodeList nodeList6 = doc.GetElementsByTagName("Where");
-            XmlNodeList nodeList7 = doc.GetElementsByTagName("Operation");
-            XmlNodeList nodeList8 = doc.GetElementsByTagName("From");
-            XmlNodeList nodeList09 = doc.GetElementsByTagName("ObjectName");
-            XmlNodeList nodeList10 = doc.GetElementsByTagName("ObjectType");
+            XmlNodeList whoNodes = doc.GetElementsByTagName("Who");
+            XmlNodeList whenNodes = doc.GetElementsByTagName("When");
+            XmlNodeList whatNodes = doc.GetElementsByTagName("What");
+            XmlNodeList whereNodes = doc.GetElementsByTagName("Where");
+            XmlNodeList operationNodes = doc.GetElementsByTagName("Operation");
+            XmlNodeList fromNodes = doc.GetElementsByTagName("From");
+            XmlNodeList objectNameNodes = doc.GetElementsByTagName("ObjectName");
+            XmlNodeList objectTypeNodes = doc.GetElementsByTagName("ObjectType");
 
-            foreach (XmlNode item in nodeList3)
+            foreach (XmlNode item in whoNodes)
             {
                 // RemoveAll clears each section's children and attributes, so the file is
                 // rewritten from CustomMapping.txt rather than merged with it.
                 item.RemoveAll();
             }
 
-            foreach (XmlNode item in nodeList4)
+            foreach (XmlNode item in whenNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList5)
+            foreach (XmlNode item in whatNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList6)
+            foreach (XmlNode item in whereNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList7)
+            foreach (XmlNode item in operationNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList8)
+            foreach (XmlNode item in fromNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList09)
+            foreach (XmlNode item in objectNameNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList10)
+            foreach (XmlNode item in objectTypeNodes)
             {
                 item.RemoveAll();
             }
@@ -1722,26 +1722,26 @@ namespace Clouds
                 element11.InnerText = "";
             }
 
-            for (var p = 0; p < From.Count; p++)
+            for (var i = 0; i < From.Count; i++)
             {
                 var element11 = doc.CreateElement("FieldSource");
                 element11.InnerText = "";
                 root2.AppendChild(element11);
-                string spname2 = From[p].ToString();
-                if (spname2.Contains("/"))
+                string source = From[i].ToString();
+                if (source.Contains("/"))
                 {
-                    string[] getspname2 = spname2.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < getspname2.Length; j++)
+                    string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < getSource.Length; j++)
                     {
                         var nameNode = doc.CreateElement("Name");
-                        nameNode.InnerText = getspname2[j];
+                        nameNode.InnerText = getSource[j];
                         element11.AppendChild(nameNode);
                     }
                 }
                 else
                 {
                     var nameNode = doc.CreateElement("Name");
-                    nameNode.InnerText = spname2;
+                    nameNode.InnerText = source;
                     element11.AppendChild(nameNode);
                 }
 
@@ -1770,12 +1770,12 @@ namespace Clouds
             }
 
 
-            for (var i = 0; i < Object.Count; i++)
+            for (var i = 0; i < ObjectName.Count; i++)
             {
                 var objElement1 = doc.CreateElement("FieldSource");
                 objElement1.InnerText = "";
                 objectRoot.AppendChild(objElement1);
-                string source = Object[i].ToString();
+                string source = ObjectName[i].ToString();
 
 
                 if (source.Contains("/"))
@@ -1818,12 +1818,12 @@ namespace Clouds
                 domainElement1.InnerText = "";
             }
 
-            for (var i = 0; i < Domain.Count; i++)
+            for (var i = 0; i < ObjectType.Count; i++)
             {
                 var domainname1 = doc.CreateElement("FieldSource");
                 domainname1.InnerText = "";
                 domainRout.AppendChild(domainname1);
-                string source = Domain[i].ToString();
+                string source = ObjectType[i].ToString();
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);

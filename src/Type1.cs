@@ -1360,9 +1360,9 @@ namespace Clouds
             List<string> lstWho = new List<string>();
             List<string> lstWhen = new List<string>();
             List<string> lstWhat = new List<string>();
-            List<string> lstWHere = new List<string>();
+            List<string> lstWhere = new List<string>();
             List<string> lstFrom = new List<string>();
-            List<string> lstOPeration = new List<string>();
+            List<string> lstOperation = new List<string>();
             List<string> lstObjectName = new List<string>();
             List<string> lstObjectType = new List<string>();
 
@@ -1417,7 +1417,7 @@ namespace Clouds
                         string[] arrlstWhere = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < arrlstWhere.Length; i++)
                         {
-                            lstWHere.Add(arrlstWhere[i]);
+                            lstWhere.Add(arrlstWhere[i]);
                         }
 
                     }
@@ -1438,7 +1438,7 @@ namespace Clouds
                         string[] arrlstOperation = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < arrlstOperation.Length; i++)
                         {
-                            lstOPeration.Add(arrlstOperation[i]);
+                            lstOperation.Add(arrlstOperation[i]);
                         }
                     }
                     if (line.Contains("<ObjectName>"))
@@ -1540,21 +1540,21 @@ namespace Clouds
                 // null and this throws.
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstWho[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstWho[i].ToString();
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1581,21 +1581,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstWhen[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstWhen[i].ToString();
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1622,21 +1622,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstWhat[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstWhat[i].ToString();
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1656,28 +1656,28 @@ namespace Clouds
                 FieldsSourceElementFirstBegin.InnerText = "";
             }
 
-            for (int i = 0; i < lstWHere.Count; i++)
+            for (int i = 0; i < lstWhere.Count; i++)
             {
                 XmlElement FieldSourceElement = doc.CreateElement("FieldSource");
                 FieldSourceElement.InnerText = "";
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstWHere[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstWhere[i].ToString();
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1697,28 +1697,28 @@ namespace Clouds
                 FieldsSourceElementFirstBegin.InnerText = "";
             }
 
-            for (int i = 0; i < lstOPeration.Count; i++)
+            for (int i = 0; i < lstOperation.Count; i++)
             {
                 XmlElement FieldSourceElement = doc.CreateElement("FieldSource");
                 FieldSourceElement.InnerText = "";
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstOPeration[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstOperation[i].ToString();
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1755,21 +1755,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstFrom[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstFrom[i].ToString();
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1804,21 +1804,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstObjectName[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstObjectName[i].ToString();
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1853,21 +1853,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstObjectType[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstObjectType[i].ToString();
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }

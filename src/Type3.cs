@@ -1484,9 +1484,9 @@ namespace Clouds
             List<string> ObjectName = new List<string>();
             List<string> ObjectType = new List<string>();
 
-            string link = filePath + "\\CustomMapping.txt";
+            string mappingFilePath = filePath + "\\CustomMapping.txt";
 
-            using (StreamReader reader = new StreamReader(link))
+            using (StreamReader reader = new StreamReader(mappingFilePath))
 
             {
                 while (reader.Peek() >= 0)
@@ -1588,23 +1588,23 @@ namespace Clouds
                 string strRulesfile = filePath + "Mapping.xml";
                 doc.Load(strRulesfile);
 
-                XmlNodeList Wh = doc.GetElementsByTagName("Who");
-                XmlNodeList Ws = doc.GetElementsByTagName("When");
-                XmlNodeList Wt = doc.GetElementsByTagName("What");
-                XmlNodeList Wre = doc.GetElementsByTagName("Where");
-                XmlNodeList Fo = doc.GetElementsByTagName("Operation");
-                XmlNodeList Fr = doc.GetElementsByTagName("From");
-                XmlNodeList onz = doc.GetElementsByTagName("ObjectName");
-                XmlNodeList ott = doc.GetElementsByTagName("ObjectType");
+                XmlNodeList whoNodes = doc.GetElementsByTagName("Who");
+                XmlNodeList whenNodes = doc.GetElementsByTagName("When");
+                XmlNodeList whatNodes = doc.GetElementsByTagName("What");
+                XmlNodeList whereNodes = doc.GetElementsByTagName("Where");
+                XmlNodeList operationNodes = doc.GetElementsByTagName("Operation");
+                XmlNodeList fromNodes = doc.GetElementsByTagName("From");
+                XmlNodeList objectNameNodes = doc.GetElementsByTagName("ObjectName");
+                XmlNodeList objectTypeNodes = doc.GetElementsByTagName("ObjectType");
 
-                foreach (XmlNode node in Wh) { node.RemoveAll(); }
-                foreach (XmlNode node in Ws) { node.RemoveAll(); }
-                foreach (XmlNode node in Wt) { node.RemoveAll(); }
-                foreach (XmlNode node in Wre) { node.RemoveAll(); }
-                foreach (XmlNode node in Fo) { node.RemoveAll(); }
-                foreach (XmlNode node in Fr) { node.RemoveAll(); }
-                foreach (XmlNode node in onz) { node.RemoveAll(); }
-                foreach (XmlNode node in ott) { node.RemoveAll(); }
+                foreach (XmlNode node in whoNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in whenNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in whatNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in whereNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in operationNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in fromNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in objectNameNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in objectTypeNodes) { node.RemoveAll(); }
 
 
 
@@ -1613,39 +1613,39 @@ namespace Clouds
                 XmlElement nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who");
                 if (nodeFromSource != null)
                 {
-                    XmlElement FieldNewSource7 = doc.CreateElement("FieldsSource");
-                    FieldNewSource7.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource7);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement root1 = doc.CreateElement("FieldsSource");
-                    root1.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < Who.Count; i++)
                 {
-                    XmlElement FieldNewSource_2 = doc.CreateElement("FieldSource");
-                    FieldNewSource_2.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource_2);
-                    string FieldRuntomeVal = Who[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = Who[i].ToString();
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewSource_2.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewSource_2.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //Who  Node Process Over
@@ -1656,37 +1656,37 @@ namespace Clouds
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement FieldNewSource77 = doc.CreateElement("FieldsSource");
-                    FieldNewSource77.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource77);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement root1A = doc.CreateElement("FieldsSource");
-                    root1A.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < When.Count; i++)
                 {
-                    XmlElement FieldNewSource_00 = doc.CreateElement("FieldSource");
-                    FieldNewSource_00.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource_00);
-                    string FieldRuntomeVal = When[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = When[i].ToString();
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource11 = doc.CreateElement("Name");
-                            FieldNewSource11.InnerText = splitvalue[j];
-                            FieldNewSource_00.AppendChild(FieldNewSource11);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
                     }
                     else
                     {
-                        XmlElement FieldNewSource11 = doc.CreateElement("Name");
-                        FieldNewSource11.InnerText = FieldRuntomeVal;
-                        FieldNewSource_00.AppendChild(FieldNewSource11);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //Time  Node Process Over
@@ -1697,39 +1697,39 @@ namespace Clouds
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement FieldNewSource88 = doc.CreateElement("FieldsSource");
-                    FieldNewSource88.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource88);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement root2A = doc.CreateElement("FieldsSource");
-                    root2A.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < What.Count; i++)
                 {
-                    XmlElement FieldNewSource_1 = doc.CreateElement("FieldSource");
-                    FieldNewSource_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource_1);
-                    string FieldRuntomeVal = What[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = What[i].ToString();
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewSource_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewSource_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //What  Node Process Over
@@ -1740,39 +1740,39 @@ namespace Clouds
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement FieldNewSource999 = doc.CreateElement("FieldsSource");
-                    FieldNewSource999.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource999);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement root3Y = doc.CreateElement("FieldsSource");
-                    root3Y.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < Where.Count; i++)
                 {
-                    XmlElement FieldNewSource2 = doc.CreateElement("FieldSource");
-                    FieldNewSource2.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource2);
-                    string FieldRuntomeVal = Where[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = Where[i].ToString();
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewSource2.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewSource2.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //Where  Node Process Over
@@ -1782,39 +1782,39 @@ namespace Clouds
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement FieldNewSource999 = doc.CreateElement("FieldsSource");
-                    FieldNewSource999.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource999);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement rootoperation = doc.CreateElement("FieldsSource");
-                    rootoperation.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < Operation.Count; i++)
                 {
-                    XmlElement FieldNewOperation_1 = doc.CreateElement("FieldSource");
-                    FieldNewOperation_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewOperation_1);
-                    string FieldRuntomeVal = Operation[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = Operation[i].ToString();
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewOperation_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewOperation_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //Operation  Node Process Over
@@ -1825,94 +1825,94 @@ namespace Clouds
                 if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/From") == null)
                 {
 
-                    XmlElement ObjectNameFrom = doc.CreateElement("From");
-                    ObjectNameFrom.InnerText = "";
-                    nodeFromSource.AppendChild(ObjectNameFrom);
+                    XmlElement newSection = doc.CreateElement("From");
+                    newSection.InnerText = "";
+                    nodeFromSource.AppendChild(newSection);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/From");
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement nFO = doc.CreateElement("FieldsSource");
-                    nFO.InnerText = "";
-                    nodeFromSource.AppendChild(nFO);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement rootFrom = doc.CreateElement("FieldsSource");
-                    rootFrom.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < From.Count; i++)
                 {
-                    XmlElement FieldNewFrom_1 = doc.CreateElement("FieldSource");
-                    FieldNewFrom_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewFrom_1);
-                    string FieldRuntomeVal = From[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = From[i].ToString();
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewFrom_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewFrom_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping");
                 if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
                 {
 
-                    XmlElement ObjectNameFrom = doc.CreateElement("ObjectName");
-                    ObjectNameFrom.InnerText = "";
-                    nodeFromSource.AppendChild(ObjectNameFrom);
+                    XmlElement newSection = doc.CreateElement("ObjectName");
+                    newSection.InnerText = "";
+                    nodeFromSource.AppendChild(newSection);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName");
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement nFO = doc.CreateElement("FieldsSource");
-                    nFO.InnerText = "";
-                    nodeFromSource.AppendChild(nFO);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement rootFrom = doc.CreateElement("FieldsSource");
-                    rootFrom.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < ObjectName.Count; i++)
                 {
-                    XmlElement FieldNewFrom_1 = doc.CreateElement("FieldSource");
-                    FieldNewFrom_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewFrom_1);
-                    string FieldRuntomeVal = ObjectName[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = ObjectName[i].ToString();
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewFrom_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewFrom_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
 
@@ -1920,47 +1920,47 @@ namespace Clouds
                 if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
                 {
 
-                    XmlElement ObjectNameFrom = doc.CreateElement("ObjectType");
-                    ObjectNameFrom.InnerText = "";
-                    nodeFromSource.AppendChild(ObjectNameFrom);
+                    XmlElement newSection = doc.CreateElement("ObjectType");
+                    newSection.InnerText = "";
+                    nodeFromSource.AppendChild(newSection);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType");
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement nFO = doc.CreateElement("FieldsSource");
-                    nFO.InnerText = "";
-                    nodeFromSource.AppendChild(nFO);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement rootFrom = doc.CreateElement("FieldsSource");
-                    rootFrom.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < ObjectType.Count; i++)
                 {
-                    XmlElement FieldNewFrom_1 = doc.CreateElement("FieldSource");
-                    FieldNewFrom_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewFrom_1);
-                    string FieldRuntomeVal = ObjectType[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = ObjectType[i].ToString();
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewFrom_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewFrom_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 doc.Save(strRulesfile);
