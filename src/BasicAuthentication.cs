@@ -967,10 +967,10 @@ namespace Clouds
                 if (json.StartsWith("Error") || json.StartsWith("<!DOCTYPE") || json.StartsWith("\r"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + json.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + json);
                     return false;
                 }
-                WriteErrorLog("OutPut -> " + json.ToString());
+                WriteErrorLog("OutPut -> " + json);
 
             }
             catch (Exception e2)
@@ -1438,7 +1438,7 @@ namespace Clouds
                 // once any Who field is configured.
                 fieldsSource.AppendChild(fieldSource);
 
-                var val = whoList[k].ToString();
+                var val = whoList[k];
                 if (val.Contains("/"))
                 {
                     string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1478,7 +1478,7 @@ namespace Clouds
                 XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                var val = whenList[k].ToString();
+                var val = whenList[k];
                 if (val.Contains("/"))
                 {
                     string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1517,7 +1517,7 @@ namespace Clouds
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
 
-                var val = whatList[k].ToString();
+                var val = whatList[k];
                 if (val.Contains("/"))
                 {
                     string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1558,7 +1558,7 @@ namespace Clouds
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
 
-                var val = whereList[k].ToString();
+                var val = whereList[k];
                 if (val.Contains("/"))
                 {
                     string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1599,7 +1599,7 @@ namespace Clouds
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
 
-                var val = operationList[k].ToString();
+                var val = operationList[k];
                 if (val.Contains("/"))
                 {
                     string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1647,7 +1647,7 @@ namespace Clouds
                 XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                var val = fromList[k].ToString();
+                var val = fromList[k];
                 if (val.Contains("/"))
                 {
                     string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1694,7 +1694,7 @@ namespace Clouds
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
 
-                var val = objectNameList[k].ToString();
+                var val = objectNameList[k];
                 if (val.Contains("/"))
                 {
                     string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1742,7 +1742,7 @@ namespace Clouds
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
 
-                var val = objectTypeList[k].ToString();
+                var val = objectTypeList[k];
                 if (val.Contains("/"))
                 {
                     string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);

@@ -822,11 +822,11 @@ namespace Clouds
                 if (output.StartsWith("Error") || output.StartsWith("<!DOCTYPE") || output.StartsWith("\r") || output.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + output.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + output);
                     return false;
                 }
 
-                WriteErrorLog("OutPut -> " + output.ToString());
+                WriteErrorLog("OutPut -> " + output);
 
             }
             catch (Exception e)
@@ -1335,7 +1335,7 @@ namespace Clouds
                 XmlElement fieldSource = Doc.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                string sValue = wholist[iIndex].ToString();
+                string sValue = wholist[iIndex];
                 if (sValue.Contains("/"))
                 {
                     string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
@@ -1371,7 +1371,7 @@ namespace Clouds
                 XmlElement fieldSource = Doc.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                string sValue = whenlist[iIndex].ToString();
+                string sValue = whenlist[iIndex];
                 if (sValue.Contains("/"))
                 {
                     string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
@@ -1407,7 +1407,7 @@ namespace Clouds
                 XmlElement fieldSource = Doc.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                string sValue = whatlist[iIndex].ToString();
+                string sValue = whatlist[iIndex];
                 if (sValue.Contains("/"))
                 {
                     string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
@@ -1443,7 +1443,7 @@ namespace Clouds
                 XmlElement fieldSource = Doc.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                string sValue = wherelist[iIndex].ToString();
+                string sValue = wherelist[iIndex];
                 if (sValue.Contains("/"))
                 {
                     string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
@@ -1479,7 +1479,7 @@ namespace Clouds
                 XmlElement fieldSource = Doc.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                string sValue = operationList[iIndex].ToString();
+                string sValue = operationList[iIndex];
                 if (sValue.Contains("/"))
                 {
                     string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
@@ -1524,7 +1524,7 @@ namespace Clouds
                 XmlElement fieldSource = Doc.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                string sValue = fromList[iIndex].ToString();
+                string sValue = fromList[iIndex];
                 if (sValue.Contains("/"))
                 {
                     string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
@@ -1567,7 +1567,7 @@ namespace Clouds
                 XmlElement fieldSource = Doc.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                string sValue = objectNameList[iIndex].ToString();
+                string sValue = objectNameList[iIndex];
                 if (sValue.Contains("/"))
                 {
                     string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
@@ -1610,7 +1610,7 @@ namespace Clouds
                 XmlElement fieldSource = Doc.CreateElement("FieldSource");
                 fieldSource.InnerText = "";
                 fieldsSource.AppendChild(fieldSource);
-                string sValue = objectTypeList[iIndex].ToString();
+                string sValue = objectTypeList[iIndex];
                 if (sValue.Contains("/"))
                 {
                     string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);

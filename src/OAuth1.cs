@@ -879,7 +879,7 @@ namespace Clouds
                 if (output.StartsWith("Error") || output.StartsWith("<!DOCTYPE") || output.StartsWith("\r") || output.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + output.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + output);
                     return false;
                 }
             }
@@ -1264,7 +1264,7 @@ namespace Clouds
                         XmlElement item = doc.CreateElement("FieldSource");
                         item.InnerText = "";
                         fieldsSource.AppendChild(item);
-                        var str = whoList[i].ToString();
+                        var str = whoList[i];
                         if (str.Contains("/"))
                         {
                             var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1301,7 +1301,7 @@ namespace Clouds
                             XmlElement item = doc.CreateElement("FieldSource");
                             item.InnerText = "";
                             fieldsSource.AppendChild(item);
-                            var str = whenList[i].ToString();
+                            var str = whenList[i];
                             if (str.Contains("/"))
                             {
                                 var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1338,7 +1338,7 @@ namespace Clouds
                                 XmlElement item = doc.CreateElement("FieldSource");
                                 item.InnerText = "";
                                 fieldsSource.AppendChild(item);
-                                var str = whatList[i].ToString();
+                                var str = whatList[i];
                                 if (str.Contains("/"))
                                 {
                                     var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1375,7 +1375,7 @@ namespace Clouds
                                     XmlElement item = doc.CreateElement("FieldSource");
                                     item.InnerText = "";
                                     fieldsSource.AppendChild(item);
-                                    var str = whereList[i].ToString();
+                                    var str = whereList[i];
                                     if (str.Contains("/"))
                                     {
                                         var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1412,7 +1412,7 @@ namespace Clouds
                                         XmlElement item = doc.CreateElement("FieldSource");
                                         item.InnerText = "";
                                         fieldsSource.AppendChild(item);
-                                        var str = operationList[i].ToString();
+                                        var str = operationList[i];
                                         if (str.Contains("/"))
                                         {
                                             var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1456,7 +1456,7 @@ namespace Clouds
                                             XmlElement item = doc.CreateElement("FieldSource");
                                             item.InnerText = "";
                                             fieldsSource.AppendChild(item);
-                                            var str = fromList[i].ToString();
+                                            var str = fromList[i];
                                             if (str.Contains("/"))
                                             {
                                                 var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1500,7 +1500,7 @@ namespace Clouds
                                                 XmlElement item = doc.CreateElement("FieldSource");
                                                 item.InnerText = "";
                                                 fieldsSource.AppendChild(item);
-                                                var str = objectNameList[i].ToString();
+                                                var str = objectNameList[i];
                                                 if (str.Contains("/"))
                                                 {
                                                     var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1544,7 +1544,7 @@ namespace Clouds
                                                     XmlElement item = doc.CreateElement("FieldSource");
                                                     item.InnerText = "";
                                                     fieldsSource.AppendChild(item);
-                                                    var str = objectTypeList[i].ToString();
+                                                    var str = objectTypeList[i];
                                                     if (str.Contains("/"))
                                                     {
                                                         var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);

@@ -1012,11 +1012,11 @@ namespace Clouds
                 else if (responseRequest.StartsWith("Error") || responseRequest.StartsWith("<!DOCTYPE") || responseRequest.StartsWith("\r") || responseRequest.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + responseRequest.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + responseRequest);
                     return false;
                 }
 
-                WriteErrorLog("OutPut -> " + responseRequest.ToString());
+                WriteErrorLog("OutPut -> " + responseRequest);
             }
             catch (Exception e)
             {
@@ -1523,7 +1523,7 @@ namespace Clouds
                 // root is null if Mapping.xml has no FieldsMapping/Who element, and this then
                 // throws once Who has entries.
                 root.AppendChild(element9);
-                string source = Who[i].ToString();
+                string source = Who[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1564,7 +1564,7 @@ namespace Clouds
                 var elementsod = doc.CreateElement("FieldSource");
                 elementsod.InnerText = "";
                 sodroot.AppendChild(elementsod);
-                string source = When[i].ToString();
+                string source = When[i];
 
                 if (source.Contains("/"))
                 {
@@ -1606,7 +1606,7 @@ namespace Clouds
                 var Sodelement = doc.CreateElement("FieldSource");
                 Sodelement.InnerText = "";
                 Sodroot.AppendChild(Sodelement);
-                string source = What[i].ToString();
+                string source = What[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1643,7 +1643,7 @@ namespace Clouds
                 var whereElement1 = doc.CreateElement("FieldSource");
                 whereElement1.InnerText = "";
                 root1.AppendChild(whereElement1);
-                string source = Where[i].ToString();
+                string source = Where[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1680,7 +1680,7 @@ namespace Clouds
                 var operationElement1 = doc.CreateElement("FieldSource");
                 operationElement1.InnerText = "";
                 rootoperation.AppendChild(operationElement1);
-                string source = Operation[i].ToString();
+                string source = Operation[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1727,7 +1727,7 @@ namespace Clouds
                 var element11 = doc.CreateElement("FieldSource");
                 element11.InnerText = "";
                 root2.AppendChild(element11);
-                string source = From[i].ToString();
+                string source = From[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1775,7 +1775,7 @@ namespace Clouds
                 var objElement1 = doc.CreateElement("FieldSource");
                 objElement1.InnerText = "";
                 objectRoot.AppendChild(objElement1);
-                string source = ObjectName[i].ToString();
+                string source = ObjectName[i];
 
 
                 if (source.Contains("/"))
@@ -1823,7 +1823,7 @@ namespace Clouds
                 var domainname1 = doc.CreateElement("FieldSource");
                 domainname1.InnerText = "";
                 domainRout.AppendChild(domainname1);
-                string source = ObjectType[i].ToString();
+                string source = ObjectType[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);

@@ -1049,11 +1049,11 @@ namespace Clouds
                     || strResponseGetActivityLogJSON.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + strResponseGetActivityLogJSON.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + strResponseGetActivityLogJSON);
                     return false;
                 }
                 
-                WriteErrorLog("OutPut -> " + strResponseGetActivityLogJSON.ToString());
+                WriteErrorLog("OutPut -> " + strResponseGetActivityLogJSON);
             }
             catch (Exception ex)
             {
@@ -1540,7 +1540,7 @@ namespace Clouds
                 // null and this throws.
                 node.AppendChild(FieldSourceElement);
 
-                string strFieldName = lstWho[i].ToString();
+                string strFieldName = lstWho[i];
                 if (strFieldName.Contains("/"))
                 {
                     string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1581,7 +1581,7 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strFieldName = lstWhen[i].ToString();
+                string strFieldName = lstWhen[i];
                 if (strFieldName.Contains("/"))
                 {
                     string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1622,7 +1622,7 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strFieldName = lstWhat[i].ToString();
+                string strFieldName = lstWhat[i];
                 if (strFieldName.Contains("/"))
                 {
                     string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1663,7 +1663,7 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strFieldName = lstWhere[i].ToString();
+                string strFieldName = lstWhere[i];
                 if (strFieldName.Contains("/"))
                 {
                     string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1704,7 +1704,7 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strFieldName = lstOperation[i].ToString();
+                string strFieldName = lstOperation[i];
                 if (strFieldName.Contains("/"))
                 {
                     string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1755,7 +1755,7 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strFieldName = lstFrom[i].ToString();
+                string strFieldName = lstFrom[i];
                 if (strFieldName.Contains("/"))
                 {
                     string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1804,7 +1804,7 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strFieldName = lstObjectName[i].ToString();
+                string strFieldName = lstObjectName[i];
                 if (strFieldName.Contains("/"))
                 {
                     string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1853,7 +1853,7 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strFieldName = lstObjectType[i].ToString();
+                string strFieldName = lstObjectType[i];
                 if (strFieldName.Contains("/"))
                 {
                     string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);

@@ -1145,11 +1145,11 @@ namespace Clouds
                 if (outputVal.StartsWith("Error") || outputVal.StartsWith("<!DOCTYPE") || outputVal.StartsWith("\r") || outputVal.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error -> " + outputVal.ToString());
+                    WriteErrorLog("OutPut With Error -> " + outputVal);
                     return false;
                 }
 
-                WriteErrorLog("OutPut -> " + outputVal.ToString());
+                WriteErrorLog("OutPut -> " + outputVal);
 
             }
             catch (Exception ex)
@@ -1628,7 +1628,7 @@ namespace Clouds
                     XmlElement fieldSource = doc.CreateElement("FieldSource");
                     fieldSource.InnerText = "";
                     nodeFromSource.AppendChild(fieldSource);
-                    string fieldPath = Who[i].ToString();
+                    string fieldPath = Who[i];
                     if (fieldPath.Contains("/"))
                     {
                         string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1671,7 +1671,7 @@ namespace Clouds
                     XmlElement fieldSource = doc.CreateElement("FieldSource");
                     fieldSource.InnerText = "";
                     nodeFromSource.AppendChild(fieldSource);
-                    string fieldPath = When[i].ToString();
+                    string fieldPath = When[i];
                     if (fieldPath.Contains("/"))
                     {
                         string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1712,7 +1712,7 @@ namespace Clouds
                     XmlElement fieldSource = doc.CreateElement("FieldSource");
                     fieldSource.InnerText = "";
                     nodeFromSource.AppendChild(fieldSource);
-                    string fieldPath = What[i].ToString();
+                    string fieldPath = What[i];
                     if (fieldPath.Contains("/"))
                     {
                         string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1755,7 +1755,7 @@ namespace Clouds
                     XmlElement fieldSource = doc.CreateElement("FieldSource");
                     fieldSource.InnerText = "";
                     nodeFromSource.AppendChild(fieldSource);
-                    string fieldPath = Where[i].ToString();
+                    string fieldPath = Where[i];
                     if (fieldPath.Contains("/"))
                     {
                         string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1797,7 +1797,7 @@ namespace Clouds
                     XmlElement fieldSource = doc.CreateElement("FieldSource");
                     fieldSource.InnerText = "";
                     nodeFromSource.AppendChild(fieldSource);
-                    string fieldPath = Operation[i].ToString();
+                    string fieldPath = Operation[i];
                     if (fieldPath.Contains("/"))
                     {
                         string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1848,7 +1848,7 @@ namespace Clouds
                     XmlElement fieldSource = doc.CreateElement("FieldSource");
                     fieldSource.InnerText = "";
                     nodeFromSource.AppendChild(fieldSource);
-                    string fieldPath = From[i].ToString();
+                    string fieldPath = From[i];
                     if (fieldPath.Contains("/"))
                     {
                         string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1895,7 +1895,7 @@ namespace Clouds
                     XmlElement fieldSource = doc.CreateElement("FieldSource");
                     fieldSource.InnerText = "";
                     nodeFromSource.AppendChild(fieldSource);
-                    string fieldPath = ObjectName[i].ToString();
+                    string fieldPath = ObjectName[i];
                     if (fieldPath.Contains("/"))
                     {
                         string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1943,7 +1943,7 @@ namespace Clouds
                     XmlElement fieldSource = doc.CreateElement("FieldSource");
                     fieldSource.InnerText = "";
                     nodeFromSource.AppendChild(fieldSource);
-                    string fieldPath = ObjectType[i].ToString();
+                    string fieldPath = ObjectType[i];
                     if (fieldPath.Contains("/"))
                     {
                         string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
