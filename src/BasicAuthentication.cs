@@ -1079,7 +1079,7 @@ namespace Clouds
         {
             // On a 64-bit OS the 32-bit view is addressed directly through Wow6432Node, so both
             // bitnesses write to the same place.
-            if (System.Environment.Is64BitOperatingSystem)
+            if (Environment.Is64BitOperatingSystem)
             {
                 RegistryKey rk1 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node", true);
 

@@ -850,24 +850,24 @@ namespace Clouds
             {
                 if (string.IsNullOrEmpty(m_LogPath))
                 {
-                    m_LogPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    m_LogPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 }
                 string logPath = m_LogPath + "\\UALogs";
 
-                if (!System.IO.Directory.Exists(logPath))
+                if (!Directory.Exists(logPath))
                 {
-                    System.IO.Directory.CreateDirectory(logPath);
+                    Directory.CreateDirectory(logPath);
                 }
 
-                System.IO.File.AppendAllText(logPath + "\\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
+                File.AppendAllText(logPath + "\\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
 
-                IEnumerable<string> txtFiles = System.IO.Directory.EnumerateFiles(logPath, "*.txt");
+                IEnumerable<string> txtFiles = Directory.EnumerateFiles(logPath, "*.txt");
                 foreach (string currentFile in txtFiles)
                 {
-                    if (System.IO.File.Exists(currentFile))
+                    if (File.Exists(currentFile))
                     {
                         if (GetFileSizeInMB(currentFile) > 1)
-                            System.IO.File.Delete(currentFile);
+                            File.Delete(currentFile);
                     }
                 }
             }
@@ -885,7 +885,7 @@ namespace Clouds
             try
             {
 
-                System.IO.FileInfo objFile1 = new System.IO.FileInfo(str_FilePath);
+                FileInfo objFile1 = new FileInfo(str_FilePath);
                 long obj_Lng1 = objFile1.Length;
 
                 dbl_returnValue = Convert.ToDouble(obj_Lng1) / 1024 / 1024;
@@ -941,18 +941,18 @@ namespace Clouds
         /// three times while it keeps timing out, 3 seconds each. An exception is reported as
         /// BadDestination.
         /// </summary>
-        public System.Net.NetworkInformation.IPStatus pingCloud(string strEndPointName)
+        public IPStatus pingCloud(string strEndPointName)
         {
             try
             {
                 string host = "google.com";
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                Ping ping = new Ping();
 
                 byte[] buffer = new byte[32];
                 int timeout = 3000; // Timeout is 3000 milliseconds
-                System.Net.NetworkInformation.PingOptions pingOptions = new System.Net.NetworkInformation.PingOptions();
+                PingOptions pingOptions = new PingOptions();
 
-                System.Net.NetworkInformation.PingReply reply = ping.Send(host, timeout, buffer, pingOptions);
+                PingReply reply = ping.Send(host, timeout, buffer, pingOptions);
                 if (reply.Status == IPStatus.TimedOut)
                 {
                     reply = ping.Send(host, timeout, buffer, pingOptions);

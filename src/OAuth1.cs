@@ -1008,7 +1008,7 @@ namespace Clouds
             JObject jsonObj = null;
             try
             {
-                jsonObj = Newtonsoft.Json.Linq.JObject.Parse(jsonStr);
+                jsonObj = JObject.Parse(jsonStr);
             }
             catch (Exception ex)
             {
@@ -1018,7 +1018,7 @@ namespace Clouds
                 try
                 {
                     var array = JsonConvert.DeserializeObject(jsonStr);
-                    var item = Newtonsoft.Json.Linq.JArray.Parse(jsonStr);
+                    var item = JArray.Parse(jsonStr);
                     jsonStr = JsonConvert.SerializeObject(new
                     {
                         Array = item

@@ -515,7 +515,7 @@ namespace Clouds
                                 return false;
                             }
 
-                            System.Threading.Thread.Sleep(1000);
+                            Thread.Sleep(1000);
                         }
                     }
                     catch (Exception e)
@@ -537,7 +537,7 @@ namespace Clouds
                     }
                     // The five-minute wait runs only after a cycle ends with has_more false; every
                     // failure path returns before reaching it.
-                    System.Threading.Thread.Sleep(300000);
+                    Thread.Sleep(300000);
                     GC.Collect();
                 }
                 while (m_bContinueAudit);
@@ -840,7 +840,7 @@ namespace Clouds
                             return responseString;
                         }
 
-                        System.Threading.Thread.Sleep(1000);
+                        Thread.Sleep(1000);
 
                     }
                 }
@@ -1091,29 +1091,29 @@ namespace Clouds
             {
                 if (string.IsNullOrEmpty(m_LogPath) == true)
                 {
-                    m_LogPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                    m_LogPath = System.IO.Path.GetDirectoryName(m_LogPath);
+                    m_LogPath = Assembly.GetExecutingAssembly().Location;
+                    m_LogPath = Path.GetDirectoryName(m_LogPath);
                 }
 
                 string errorPath = m_LogPath + "\\UALogs";
 
-                if (!System.IO.Directory.Exists(errorPath))
+                if (!Directory.Exists(errorPath))
                 {
-                    System.IO.Directory.CreateDirectory(errorPath);
+                    Directory.CreateDirectory(errorPath);
                 }
 
-                System.IO.File.AppendAllText(errorPath + "\\Log.txt", System.DateTime.Now.ToString() + "    " + Errors + System.Environment.NewLine);
+                File.AppendAllText(errorPath + "\\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
 
-                var filePaths = System.IO.Directory.EnumerateFiles(errorPath, "*.txt");
+                var filePaths = Directory.EnumerateFiles(errorPath, "*.txt");
 
                 foreach (var filePath in filePaths)
                 {
-                    if (System.IO.File.Exists(filePath))
+                    if (File.Exists(filePath))
                     {
                         double filesize = GetFileSizeInMB(filePath);
                         if (filesize > 1)
                         {
-                            System.IO.File.Delete(filePath);
+                            File.Delete(filePath);
                         }
                     }
                 }
@@ -1128,7 +1128,7 @@ namespace Clouds
             double file_size_in_MB = 0;
             try
             {
-                System.IO.FileInfo file = new System.IO.FileInfo(str_FilePath);
+                FileInfo file = new FileInfo(str_FilePath);
                 long file_size_in_B = file.Length;
                 // Bytes to MB by dividing by 1024 twice, e.g. 1,572,864 B gives 1.5 MB.
                 file_size_in_MB = file_size_in_B / 1024f / 1024f;
@@ -1143,20 +1143,20 @@ namespace Clouds
         /// The endpoint argument is ignored. Up to three 3-second attempts are made, retrying only
         /// on TimedOut, and any exception maps to BadDestination.
         /// </summary>
-        public System.Net.NetworkInformation.IPStatus pingCloud(string strEndPointName)
+        public IPStatus pingCloud(string strEndPointName)
         {
             try
             {
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                Ping ping = new Ping();
                 string PingHost = "google.com";
                 byte[] buffer = new byte[32];
                 int timeout = 3000;
-                System.Net.NetworkInformation.PingOptions pingOptions = new System.Net.NetworkInformation.PingOptions();
-                System.Net.NetworkInformation.PingReply reply = ping.Send(PingHost, timeout, buffer, pingOptions);
-                if (reply.Status == System.Net.NetworkInformation.IPStatus.TimedOut)
+                PingOptions pingOptions = new PingOptions();
+                PingReply reply = ping.Send(PingHost, timeout, buffer, pingOptions);
+                if (reply.Status == IPStatus.TimedOut)
                 {
                     reply = ping.Send(PingHost, timeout, buffer, pingOptions);
-                    if (reply.Status == System.Net.NetworkInformation.IPStatus.TimedOut)
+                    if (reply.Status == IPStatus.TimedOut)
                     {
                         reply = ping.Send(PingHost, timeout, buffer, pingOptions);
                     }
@@ -1165,7 +1165,7 @@ namespace Clouds
             }
             catch (Exception e)
             {
-                return System.Net.NetworkInformation.IPStatus.BadDestination;
+                return IPStatus.BadDestination;
             }
         }
 

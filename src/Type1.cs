@@ -16,7 +16,7 @@ using System.Net;
 
 namespace Clouds
 {
-    public class Type1 : ConnectorInterfaces.IConnector
+    public class Type1 : IConnector
     {
         public const int nLimitRecords = 1000;
         public const int nLimitFiles = 1000;
@@ -112,7 +112,7 @@ namespace Clouds
                             ErrorString = "Error: Got Null Https RequestType String";
                         }
 
-                        string strCurrentTimeNull = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string strCurrentTimeNull = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                         // The registry reason always names the authentication string, whichever
                         // field was empty.
                         string strStatusAndReasonForDataCollectionFailureNull = "Data Collection failed on : " + strCurrentTimeNull + ".\n Reason : Null Authentication String Encountered in Connector Section";
@@ -153,7 +153,7 @@ namespace Clouds
                         ErrorString = "Error: Unable to tokenize Input Authentication String";
 
                         //Write Status into Registry
-                        string strCurrentTimeTokenisationFailure = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string strCurrentTimeTokenisationFailure = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                         string strStatusAndReasonForDataCollectionFailureTokenisationFailure = "Data Collection failed on : " + strCurrentTimeTokenisationFailure + ".\n Reason : Input Authentication String Tokenization Error.";
 
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureTokenisationFailure);
@@ -223,7 +223,7 @@ namespace Clouds
                                 ErrorString = "Error: Unable to Connect to API endpoint";
 
                                 //Write Status into Registry
-                                string strCurrentTimeConnectFailure = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strCurrentTimeConnectFailure = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                 string strStatusAndReasonForDataCollectionFailureConnectFailure = "Data Collection failed on : " + strCurrentTimeConnectFailure + ".\n Reason : Unable to Connect to API endpoint";
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureConnectFailure);
@@ -251,7 +251,7 @@ namespace Clouds
                             {
                                 ErrorString = "Please check the internet connection.";
                                 //set errorstring and status msg and error log in registry.
-                                string strCurrentTimeConnectionError = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strCurrentTimeConnectionError = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                 string strStatusAndReasonForDataCollectionFailureConnectionError = "Data Collection failed on : " + strCurrentTimeConnectionError + ".\n Reason : Unable to Connect to API endpoint";
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureConnectionError);
@@ -323,7 +323,7 @@ namespace Clouds
                                 ErrorString = "Error: Null JSON Output Encountered";
 
                                 //Write Status into Registry
-                                string strCurrentTimeNullJson = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strCurrentTimeNullJson = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                 string strStatusAndReasonForDataCollectionFailureNullJson = "Data Collection failed on : " + strCurrentTimeNullJson + ".\n Reason : Null JSON Output Encountered";
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureNullJson);
@@ -344,7 +344,7 @@ namespace Clouds
                                 ErrorString = "Error: Erroneous JSON Output Encountered";
 
                                 //Write Status into Registry
-                                string strCurrentTimeErroneousJson = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strCurrentTimeErroneousJson = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                 string strStatusAndReasonForDataCollectionFailureErroneousJson = "Data Collection failed on : " + strCurrentTimeErroneousJson + ".\n Reason : Erroneous JSON Output Encountered";
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureErroneousJson);
@@ -365,8 +365,8 @@ namespace Clouds
                             if (responseStatusCode > 399)
                             {
                                 ErrorString = "Error: REST error response code encountered";
-                                DateTime svrTime = System.DateTime.Now;
-                                string resTime = System.String.Format("{0}/{1}/{2} {3}:{4}:{5}", svrTime.Year.ToString(), svrTime.Month.ToString("00"), svrTime.Day.ToString("00"), svrTime.Hour.ToString("00"), svrTime.Minute.ToString("00"), svrTime.Second.ToString("00"));
+                                DateTime svrTime = DateTime.Now;
+                                string resTime = string.Format("{0}/{1}/{2} {3}:{4}:{5}", svrTime.Year.ToString(), svrTime.Month.ToString("00"), svrTime.Day.ToString("00"), svrTime.Hour.ToString("00"), svrTime.Minute.ToString("00"), svrTime.Second.ToString("00"));
                                 //Write Status into Registry
                                 string strCurrentTimeErrorResponseStatus = resTime;
                                 string strStatusAndReasonForDataCollectionFailureErrorResponseStatus = "Data Collection failed on : " + strCurrentTimeErrorResponseStatus + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
@@ -415,7 +415,7 @@ namespace Clouds
                                     if (!File.Exists(strFileJSONPath))
                                         File.Move(strFileTxtPath, strFileJSONPath);
                                 }
-                                catch (System.Exception)
+                                catch (Exception)
                                 { }
 
                                 m_iJSONFileCount++;
@@ -427,7 +427,7 @@ namespace Clouds
                                     File.AppendAllText(strFileDeleteFlagPath, "Delete");
                                 }
 
-                                string strCurrentTime = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strCurrentTime = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                 string strStatusAndReasonForDataCollectionSuccess = "Data Collection Successful on : " + strCurrentTime;
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionSuccess);
                                 // The DP_DB value records only the time of the last successful
@@ -525,7 +525,7 @@ namespace Clouds
                     {
                         ErrorString = exx.ToString();
 
-                        string strCurrentTimeErroneousJsonError = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string strCurrentTimeErroneousJsonError = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                         string strStatusAndReasonForDataCollectionFailureErroneousJsonError = "Data Collection failed on : " + strCurrentTimeErroneousJsonError + ".\n Reason : Exception encountered in Connector Section";
 
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureErroneousJsonError);
@@ -550,7 +550,7 @@ namespace Clouds
             {
                 ErrorString = ex.ToString();
 
-                string strCurrentTimeNullExceptionEncountered = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                string strCurrentTimeNullExceptionEncountered = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                 string strStatusAndReasonForDataCollectionFailureNullExceptionEncountered = "Data Collection failed on : " + strCurrentTimeNullExceptionEncountered + ".\n Reason : Exception encountered in Connector Section";
 
                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureNullExceptionEncountered);
@@ -815,7 +815,7 @@ namespace Clouds
                                     if (!File.Exists(strFileJSONPath))
                                         File.Move(strFileTxtPath, strFileJSONPath);
                                 }
-                                catch (System.Exception)
+                                catch (Exception)
                                 { }
                             }
                         }
@@ -1891,7 +1891,7 @@ namespace Clouds
             {
                 if (string.IsNullOrEmpty(m_LogPath))
                 {
-                    m_LogPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    m_LogPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 }
 
                 string LogPath = m_LogPath +"\\UALogs";
@@ -1908,11 +1908,11 @@ namespace Clouds
 
                 foreach (var file in files)
                 {
-                    if (System.IO.File.Exists(file))
+                    if (File.Exists(file))
                     {
                         if (GetFileSizeInMB(file) > 1)
                         {
-                            System.IO.File.Delete(file);
+                            File.Delete(file);
                         }
                     }
                 }

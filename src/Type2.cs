@@ -327,9 +327,9 @@ namespace Clouds
                                 // the first page of a run it is empty, so those paths flag
                                 // nothing.
                                 m_TempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks.ToString();
-                                if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                if (!Directory.Exists(m_TempFolderPath))
                                 {
-                                    System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                    Directory.CreateDirectory(m_TempFolderPath);
                                 }
                                 if (m_iJSONFileCount % nLimitFiles == 0)
                                 {
@@ -453,7 +453,7 @@ namespace Clouds
                             }
 
                             // There is a one-second pause between pages of the same cycle.
-                            System.Threading.Thread.Sleep(1000);
+                            Thread.Sleep(1000);
 
                         }
                     }
@@ -482,7 +482,7 @@ namespace Clouds
                     // this wait, so a stop request takes effect at the end of a cycle, not during
                     // paging.
                     Thread.Sleep(300000);
-                    System.GC.Collect();
+                    GC.Collect();
                 } while (m_bContinueAudit);
             }
             catch (Exception exp)
@@ -539,9 +539,9 @@ namespace Clouds
             string returnString = "Success";
 
             string tempPath = outFolderPath + @"\" + DateTime.Now.Ticks.ToString();
-            if (!System.IO.Directory.Exists(tempPath))
+            if (!Directory.Exists(tempPath))
             {
-                System.IO.Directory.CreateDirectory(tempPath);
+                Directory.CreateDirectory(tempPath);
             }
             string deleteFileName = tempPath + @"\" + "DeleteFlag.txt";
             // TimeFile.txt records the window: start on the first line and end on the second, in
@@ -788,7 +788,7 @@ namespace Clouds
                             return returnString;
                         }
 
-                        System.Threading.Thread.Sleep(1000);
+                        Thread.Sleep(1000);
 
                     }
                 }
@@ -799,7 +799,7 @@ namespace Clouds
                     return returnString;
                 }
 
-                System.GC.Collect();
+                GC.Collect();
 
             }
             catch (Exception exp)
@@ -1018,16 +1018,16 @@ namespace Clouds
         /// strEndPointName is not used. A fixed public host is pinged with a 32-byte payload and a
         /// 3000 ms timeout.
         /// </summary>
-        public System.Net.NetworkInformation.IPStatus pingCloud(string strEndPointName)
+        public IPStatus pingCloud(string strEndPointName)
         {
             try
             {
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                Ping ping = new Ping();
                 string address = "google.com";
                 byte[] buffer = new byte[32];
                 int timeout = 3000;
-                System.Net.NetworkInformation.PingOptions pingOptions = new System.Net.NetworkInformation.PingOptions();
-                System.Net.NetworkInformation.PingReply reply = ping.Send(address, timeout, buffer, pingOptions);
+                PingOptions pingOptions = new PingOptions();
+                PingReply reply = ping.Send(address, timeout, buffer, pingOptions);
                 // Up to three attempts are made, retried only on TimedOut, so the worst case is
                 // about 9 seconds. Any other failure status is returned at once. Exceptions, such
                 // as name resolution failure, map to BadDestination.
@@ -1917,22 +1917,22 @@ namespace Clouds
             {
                 if ((string.IsNullOrEmpty(m_LogPath)))
                 {
-                    m_LogPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    m_LogPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 }
                 string logPath = (m_LogPath + @"\UALogs");
-                if (!(System.IO.Directory.Exists(logPath)))
+                if (!(Directory.Exists(logPath)))
                 {
-                    System.IO.Directory.CreateDirectory(logPath);
+                    Directory.CreateDirectory(logPath);
                 }
-                System.IO.File.AppendAllText((logPath + @"\Log.txt"), (DateTime.Now.ToString() + ("    " + (Errors + System.Environment.NewLine))));
+                File.AppendAllText((logPath + @"\Log.txt"), (DateTime.Now.ToString() + ("    " + (Errors + Environment.NewLine))));
                 // After each write, any .txt file in the log folder larger than 1 MB is deleted
                 // outright. The log starts over rather than rotating.
-                System.Collections.Generic.IEnumerable<string> fileList = System.IO.Directory.EnumerateFiles(logPath, "*.txt");
+                IEnumerable<string> fileList = Directory.EnumerateFiles(logPath, "*.txt");
                 foreach (string filePath in fileList)
                 {
-                    if (((System.IO.File.Exists(filePath) && (GetFileSizeInMB(filePath) > 1))))
+                    if (((File.Exists(filePath) && (GetFileSizeInMB(filePath) > 1))))
                     {
-                        System.IO.File.Delete(filePath);
+                        File.Delete(filePath);
                     }
                 }
             }
@@ -1950,7 +1950,7 @@ namespace Clouds
             double length = 0;
             try
             {
-                System.IO.FileInfo info = new System.IO.FileInfo(str_FilePath);
+                FileInfo info = new FileInfo(str_FilePath);
                 long length_bytes = info.Length;
                 length = (length_bytes) / (1024f) / (1024f);
             }

@@ -226,7 +226,7 @@ namespace Clouds
                         // Copy the file fromSourcePath  to temporary Session Logs folder
                         string strCloudNameSource = OutputFolderPath + "\\Cloud.dat";
                         string strCloudNameDestination = OutputFolderPath + "\\CloudName_temp_1.txt";
-                        System.IO.File.Copy(strCloudNameSource, strCloudNameDestination, true);
+                        File.Copy(strCloudNameSource, strCloudNameDestination, true);
 
                         string strCloudName = "";
                         //Read the temporary file
@@ -247,7 +247,7 @@ namespace Clouds
                             chilkatAuth.Connect(sChilkatHost, sChilkatPort, bTls, bAutoReconnect);
                             string sBoxInfoNewSource = OutputFolderPath + "\\BoxInfo.dat";
                             string sBoxInfoNewDestination = OutputFolderPath + "\\BoxInfo_temp_1.txt";
-                            System.IO.File.Copy(sBoxInfoNewSource, sBoxInfoNewDestination, true);
+                            File.Copy(sBoxInfoNewSource, sBoxInfoNewDestination, true);
                             if (File.Exists(sBoxInfoNewDestination))
                             {
                                 string[] BoxInfoReadVal = File.ReadAllLines(sBoxInfoNewDestination);
@@ -315,7 +315,7 @@ namespace Clouds
                                     {
                                         string sAceTocken = OutputFolderPath + "\\AccessTokenInfo.dat";
                                         string sAceTockendest = OutputFolderPath + "\\AccessTokenInfo_Temp_1.dat";
-                                        System.IO.File.Copy(sAceTocken, sAceTockendest, true);
+                                        File.Copy(sAceTocken, sAceTockendest, true);
                                         string sFinalText = "";
                                         if (File.Exists(sAceTockendest))
                                         {
@@ -334,7 +334,7 @@ namespace Clouds
                                     else // If AccessToken Expired, generate new AccessToken
                                     {
                                         string sRefTockenInfoDest = OutputFolderPath + "\\Refreshkey_temp_1.txt";
-                                        System.IO.File.Copy(sRefTocken, sRefTockenInfoDest, true);
+                                        File.Copy(sRefTocken, sRefTockenInfoDest, true);
                                         if (File.Exists(sRefTockenInfoDest))
                                         {
                                             string[] sRefreshKey = File.ReadAllLines(sRefTockenInfoDest);
@@ -507,7 +507,7 @@ namespace Clouds
                             {
                                 string sStreamPositonSource = OutputFolderPath + "\\StreamPosition.dat";
                                 string sStreamPositionVal = OutputFolderPath + "\\StreamPosition_Temp_1.dat";
-                                System.IO.File.Copy(sStreamPositonSource, sStreamPositionVal, true);
+                                File.Copy(sStreamPositonSource, sStreamPositionVal, true);
                                 string strAccessStPosTImeVal = "";
                                 if (File.Exists(sStreamPositionVal))
                                 {
@@ -627,8 +627,8 @@ namespace Clouds
                         {
                             m_TempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks;
 
-                            if (!System.IO.Directory.Exists(m_TempFolderPath))
-                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                            if (!Directory.Exists(m_TempFolderPath))
+                                Directory.CreateDirectory(m_TempFolderPath);
                             if ((m_iJSONFileCount % nLimitFiles) == 0)
                                 m_iJSONFileCount = 0;
                         }
@@ -644,13 +644,13 @@ namespace Clouds
                             string output_file_path_json = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + '_' + DateTime.Now.Ticks + ".json";
 
                             //Commit Sysazo data to Temporary File
-                            System.IO.File.AppendAllText(output_file_path_txt, outputVal);
+                            File.AppendAllText(output_file_path_txt, outputVal);
 
                             //Renaming the file with .Json extension
                             try
                             {
-                                if (!System.IO.File.Exists(output_file_path_json))
-                                    System.IO.File.Move(output_file_path_txt, output_file_path_json);
+                                if (!File.Exists(output_file_path_json))
+                                    File.Move(output_file_path_txt, output_file_path_json);
                             }
                             catch (Exception)
                             {
@@ -662,7 +662,7 @@ namespace Clouds
                             if (m_iJSONFileCount == nLimitFiles)
                             {
                                 string strFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                System.IO.File.AppendAllText(strFilePath, "Delete");
+                                File.AppendAllText(strFilePath, "Delete");
                             }
 
                             DateTime dt = DateTime.Now;
@@ -699,7 +699,7 @@ namespace Clouds
                                 ////Save Time Details
                                 //Save Last TimeStamp
                                 string strFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                System.IO.File.AppendAllText(strFilePath, "Delete");
+                                File.AppendAllText(strFilePath, "Delete");
 
                                 int iFirst = outputVal.LastIndexOf("timestamp\":");
                                 if (iFirst != -1)
@@ -781,7 +781,7 @@ namespace Clouds
                 return false;
             }
             //Delete the text file to create a new one
-            System.IO.File.Delete(FileName);
+            File.Delete(FileName);
             if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
             {
                 string strFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
@@ -807,8 +807,8 @@ namespace Clouds
         {
             string returnValue = "Success";
             string temporaryFolder = outFolderPath + "\\" + DateTime.Now.Ticks;
-            if (!System.IO.Directory.Exists(temporaryFolder))
-                System.IO.Directory.CreateDirectory(temporaryFolder);
+            if (!Directory.Exists(temporaryFolder))
+                Directory.CreateDirectory(temporaryFolder);
             string deleteFlagPath = temporaryFolder + "\\DeleteFlag.txt";
             string TimeStampPath = temporaryFolder + "\\TimeFile.txt";
             DateTime startTime = DateTime.UtcNow;
@@ -827,7 +827,7 @@ namespace Clouds
                 if (pingCloud(endPointString) != IPStatus.Success)
                 {
                     returnValue = "Error: Failed to ping Cloud";
-                    System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                    File.AppendAllText(deleteFlagPath, "Delete");
                     return returnValue;
                 }
 
@@ -850,7 +850,7 @@ namespace Clouds
                     {
                         ErrorString = "Error: Got Null Http Request String";
                     }
-                    System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                    File.AppendAllText(deleteFlagPath, "Delete");
                     return ErrorString;
                 }
 
@@ -894,7 +894,7 @@ namespace Clouds
                         if (!sChilkatUnlock)
                         {
                             returnValue = "Error: Unable to Connect to API endpoint";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
 
@@ -936,13 +936,13 @@ namespace Clouds
                         if (outputVal == null)
                         {
                             returnValue = "Error: Null JSON Output Encountered";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
                         if (outputVal.StartsWith("Error"))
                         {
                             returnValue = "Error: Erroneous JSON Output Encountered";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             returnValue = chilkat.LastErrorText;
                             return returnValue;
                         }
@@ -950,7 +950,7 @@ namespace Clouds
                         if (iResponseCode > 399)
                         {
                             returnValue = "Error: REST error response code encountered";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
 
@@ -965,13 +965,13 @@ namespace Clouds
                             string output_file_path_txt = temporaryFolder + "\\Sysazo_" + this.m_iJSONFileCount + '_' + DateTime.Now.Ticks + ".txt";
                             string output_file_path_json = temporaryFolder + "\\Sysazo_" + m_iJSONFileCount + '_' + DateTime.Now.Ticks + ".json";
                             //Commit Sysazo data to Temporary File
-                            System.IO.File.AppendAllText(output_file_path_txt, outputVal);
+                            File.AppendAllText(output_file_path_txt, outputVal);
 
                             try
                             {
                                 //Renaming the file with .Json extension
-                                if (!System.IO.File.Exists(output_file_path_json))
-                                    System.IO.File.Move(output_file_path_txt, output_file_path_json);
+                                if (!File.Exists(output_file_path_json))
+                                    File.Move(output_file_path_txt, output_file_path_json);
                             }
                             catch (Exception)
                             {
@@ -1003,7 +1003,7 @@ namespace Clouds
                         else
                         {
                             returnValue = "Error: unwanted Format for JSON Output string encountered";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
 
@@ -1014,7 +1014,7 @@ namespace Clouds
                 catch (Exception ex)
                 {
                     returnValue = ex.ToString();
-                    System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                    File.AppendAllText(deleteFlagPath, "Delete");
                     return returnValue;
                 }
 
@@ -1023,10 +1023,10 @@ namespace Clouds
             catch (Exception ex)
             {
                 returnValue = ex.ToString();
-                System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                File.AppendAllText(deleteFlagPath, "Delete");
                 return returnValue;
             }
-            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+            File.AppendAllText(deleteFlagPath, "Delete");
             return "Success";
         }
 
@@ -1337,10 +1337,10 @@ namespace Clouds
 
         public bool WriteStatusintoRegistry(string strComponentName, string strComponentType, string strNode, string strKeyName, string strKeyValue)
         {
-            if (System.Environment.Is64BitOperatingSystem)
+            if (Environment.Is64BitOperatingSystem)
             {
-                Microsoft.Win32.RegistryKey regKey;
-                regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\" + "Wow6432Node", true);
+                RegistryKey regKey;
+                regKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\" + "Wow6432Node", true);
                 regKey.CreateSubKey("SysazoAuditor Suite");
                 regKey = regKey.OpenSubKey("SysazoAuditor Suite", true);
                 regKey.CreateSubKey("SysazoAuditor Suite");
@@ -1357,8 +1357,8 @@ namespace Clouds
             }
             else
             {
-                Microsoft.Win32.RegistryKey regKey;
-                regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true);
+                RegistryKey regKey;
+                regKey = Registry.LocalMachine.OpenSubKey("Software", true);
                 regKey.CreateSubKey("SysazoAuditor Suite");
                 regKey = regKey.OpenSubKey("SysazoAuditor Suite", true);
                 regKey.CreateSubKey("SysazoAuditor Suite");
@@ -2111,17 +2111,17 @@ namespace Clouds
                     m_LogPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 string sFilePath = m_LogPath + "\\UALogs";
 
-                if (!System.IO.Directory.Exists(sFilePath))
-                    System.IO.Directory.CreateDirectory(sFilePath);
+                if (!Directory.Exists(sFilePath))
+                    Directory.CreateDirectory(sFilePath);
 
-                System.IO.File.AppendAllText(sFilePath + "\\Log.txt", System.DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
-                var files = System.IO.Directory.EnumerateFiles(sFilePath, "*.txt");
+                File.AppendAllText(sFilePath + "\\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
+                var files = Directory.EnumerateFiles(sFilePath, "*.txt");
                 foreach (string currentFile in files)
                 {
-                    if (System.IO.File.Exists(currentFile))
+                    if (File.Exists(currentFile))
                     {
                         if (GetFileSizeInMB(currentFile) > 1.00)
-                            System.IO.File.Delete(currentFile);
+                            File.Delete(currentFile);
                     }
                 }
             }
@@ -2136,7 +2136,7 @@ namespace Clouds
             double dblFileSize = 0.0;
             try
             {
-                System.IO.FileInfo objFI = new System.IO.FileInfo(str_FilePath);
+                FileInfo objFI = new FileInfo(str_FilePath);
                 long lngFileSize = objFI.Length;
 
                 dblFileSize = lngFileSize / 1024f / 1024f;
