@@ -600,9 +600,9 @@ namespace Clouds
 
             string DeleteFile = outFolderPath + "\\DeleteFlag.txt";
 
-            string strStartTime = DateTime.UtcNow.AddHours((double)-1).AddMinutes((double)-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string strStartTime = DateTime.UtcNow.AddHours(-1).AddMinutes(-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
 
-            string strendTime = DateTime.UtcNow.AddMinutes((double)-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string strendTime = DateTime.UtcNow.AddMinutes(-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             string TimeFilePath = outFolderPath + "\\TimeFile.txt";
 

@@ -1915,22 +1915,22 @@ namespace Clouds
         {
             try
             {
-                if ((string.IsNullOrEmpty(m_LogPath)))
+                if (string.IsNullOrEmpty(m_LogPath))
                 {
                     m_LogPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 }
-                string logPath = (m_LogPath + @"\UALogs");
-                if (!(Directory.Exists(logPath)))
+                string logPath = m_LogPath + @"\UALogs";
+                if (!Directory.Exists(logPath))
                 {
                     Directory.CreateDirectory(logPath);
                 }
-                File.AppendAllText((logPath + @"\Log.txt"), (DateTime.Now.ToString() + ("    " + (Errors + Environment.NewLine))));
+                File.AppendAllText(logPath + @"\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
                 // After each write, any .txt file in the log folder larger than 1 MB is deleted
                 // outright. The log starts over rather than rotating.
                 IEnumerable<string> fileList = Directory.EnumerateFiles(logPath, "*.txt");
                 foreach (string filePath in fileList)
                 {
-                    if (((File.Exists(filePath) && (GetFileSizeInMB(filePath) > 1))))
+                    if (File.Exists(filePath) && GetFileSizeInMB(filePath) > 1)
                     {
                         File.Delete(filePath);
                     }
@@ -1952,7 +1952,7 @@ namespace Clouds
             {
                 FileInfo info = new FileInfo(str_FilePath);
                 long length_bytes = info.Length;
-                length = (length_bytes) / (1024f) / (1024f);
+                length = length_bytes / 1024f / 1024f;
             }
             catch (Exception ex)
             {
