@@ -368,8 +368,7 @@ namespace Clouds
                                 DateTime svrTime = DateTime.Now;
                                 string resTime = string.Format("{0}/{1}/{2} {3}:{4}:{5}", svrTime.Year.ToString(), svrTime.Month.ToString("00"), svrTime.Day.ToString("00"), svrTime.Hour.ToString("00"), svrTime.Minute.ToString("00"), svrTime.Second.ToString("00"));
                                 //Write Status into Registry
-                                string strCurrentTimeErrorResponseStatus = resTime;
-                                string strStatusAndReasonForDataCollectionFailureErrorResponseStatus = "Data Collection failed on : " + strCurrentTimeErrorResponseStatus + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
+                                string strStatusAndReasonForDataCollectionFailureErrorResponseStatus = "Data Collection failed on : " + resTime + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureErrorResponseStatus);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))

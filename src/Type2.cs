@@ -660,9 +660,8 @@ namespace Clouds
                         // can reuse it.
                         AccessToken = auth.AccessToken;
                         bool bTls = true;
-                        int EndPortInt = nEndPointPort;
                         bool bAutoReconnect = true;
-                        success = http.Connect(strHost, EndPortInt, bTls, bAutoReconnect);
+                        success = http.Connect(strHost, nEndPointPort, bTls, bAutoReconnect);
                         if (!success)
                         {
                             ErrorString = "Please check the internet connection.";
@@ -994,8 +993,7 @@ namespace Clouds
                             JsonObject json = new JsonObject();
                             http.AddHeader("Content-Type", "application/json");
                             http.AddHeader("Authorization", "Bearer " + tokenValue);
-                            string path = "/2/team/members/list";
-                            string strOutputJSON = http.FullRequestString("POST", path, json.Emit());
+                            string strOutputJSON = http.FullRequestString("POST", "/2/team/members/list", json.Emit());
                             int iStatusCode = http.ResponseStatusCode;
                             if (strOutputJSON != null && strOutputJSON.StartsWith("Error") == false && iStatusCode == 200)
                             {

@@ -392,8 +392,7 @@ namespace Clouds
                                         {
                                             File.Delete(sAccTockenRemove);
                                         }
-                                        string sAcctext = sJWT;
-                                        File.AppendAllText(sAccTockenRemove, sAcctext);
+                                        File.AppendAllText(sAccTockenRemove, sJWT);
                                         lAuthenticationString = "Bearer " + sJWT;
 
                                         string sRefTockenTime = OutputFolderPath + "\\RefreshTokenTime.txt";
@@ -452,8 +451,7 @@ namespace Clouds
                                 {
                                     File.Delete(sAccTockenRemove);
                                 }
-                                string sAcctext = sJWT;
-                                File.AppendAllText(sAccTockenRemove, sAcctext);
+                                File.AppendAllText(sAccTockenRemove, sJWT);
                                 lAuthenticationString = "Bearer " + sJWT;
                                 string sRefTockenTime = OutputFolderPath + "\\RefreshTokenTime.txt";
                                 refTokenTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
