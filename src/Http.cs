@@ -55,7 +55,7 @@ namespace Clouds
             // Substring throw before the try block is entered.
             string DPClienttimestampFilePath = outFolderPath.Substring(0, outFolderPath.Length - 7);
             DPClienttimestampFilePath += "ConnectorTimeStamp.txt";
-            Boolean bIfdatetimeStampExists = false;
+            bool bIfdatetimeStampExists = false;
             try
             {
                 if (File.Exists(DPClienttimestampFilePath))
@@ -88,8 +88,8 @@ namespace Clouds
                     if (AuthenticationString == "")
                     {
                         ErrorString = "Error: Got Null Authentication String";
-                        String lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                        String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Null Authentication String Encountered in Connector Section";
+                        string lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Null Authentication String Encountered in Connector Section";
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                         if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                         {
@@ -187,8 +187,8 @@ namespace Clouds
                             {
                                 ErrorString = "Error: Null JSON Output Encountered";
                                 DateTime dtmDataCollJSONError = DateTime.Now;
-                                String lstrStatus = dtmDataCollJSONError.ToString("MM/dd/yyyy HH:mm:ss");
-                                String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Null JSON Output Encountered";
+                                string lstrStatus = dtmDataCollJSONError.ToString("MM/dd/yyyy HH:mm:ss");
+                                string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Null JSON Output Encountered";
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
@@ -207,8 +207,8 @@ namespace Clouds
                             {
                                 ErrorString = "Error: Erroneous JSON Output Encountered";
                                 DateTime dtmDataCollJSONError = DateTime.Now;
-                                String lstrStatus = dtmDataCollJSONError.ToString("MM/dd/yyyy HH:mm:ss");
-                                String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Erroneous JSON Output Encountered";
+                                string lstrStatus = dtmDataCollJSONError.ToString("MM/dd/yyyy HH:mm:ss");
+                                string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Erroneous JSON Output Encountered";
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
@@ -227,8 +227,8 @@ namespace Clouds
                             {
                                 ErrorString = "Error: REST error response code encountered";
                                 DateTime dtmDataCollAPIError = DateTime.Now;
-                                String lstrStatus = String.Format("{0}/{1}/{2} {3}:{4}:{5}", dtmDataCollAPIError.Year.ToString(), dtmDataCollAPIError.Month.ToString("00"), dtmDataCollAPIError.Day.ToString("00"), dtmDataCollAPIError.Hour.ToString("00"), dtmDataCollAPIError.Minute.ToString("00"), dtmDataCollAPIError.Second.ToString("00"));
-                                String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
+                                string lstrStatus = String.Format("{0}/{1}/{2} {3}:{4}:{5}", dtmDataCollAPIError.Year.ToString(), dtmDataCollAPIError.Month.ToString("00"), dtmDataCollAPIError.Day.ToString("00"), dtmDataCollAPIError.Hour.ToString("00"), dtmDataCollAPIError.Minute.ToString("00"), dtmDataCollAPIError.Second.ToString("00"));
+                                string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
@@ -287,8 +287,8 @@ namespace Clouds
                                     string DelFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(DelFlagFile, "Delete");
                                 }
-                                String lstrCurrentOPDate = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                                String lstrSuccessMsg = "Data Collection Successful on : " + lstrCurrentOPDate;
+                                string lstrCurrentOPDate = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string lstrSuccessMsg = "Data Collection Successful on : " + lstrCurrentOPDate;
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrSuccessMsg);
                                 // On success, two registry values are written: a status message
@@ -381,8 +381,8 @@ namespace Clouds
                     {
                         ErrorString = e.ToString();
 
-                        String lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                        String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Exception encountered in Connector Section";
+                        string lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Exception encountered in Connector Section";
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                         if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                         {
@@ -406,8 +406,8 @@ namespace Clouds
             {
                 ErrorString = e.ToString();
 
-                String lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Exception encountered in Connector Section";
+                string lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Exception encountered in Connector Section";
                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
@@ -715,7 +715,7 @@ namespace Clouds
         /// </summary>
         public bool ValidateAuthentication(string endPointString, string authenticationString, string logPathString, string requestType, string headerKeyName, string headerkeyValue, string parameterKeyName, string parameterkeyValue, out string UserListjson)
         {
-            Boolean bSuccess = true;
+            bool bSuccess = true;
             ErrorString = "Error: Unknown";
             UserListjson = "";
             WriteErrorLog("Enter in ValidateAuthentication -> " + endPointString);
@@ -1131,7 +1131,7 @@ namespace Clouds
                 }
                 else if (jObj != null && jObj.GetType() == typeof(JValue))
                 {
-                    MappingList.Add(Convert.ToString(String.Empty));
+                    MappingList.Add(string.Empty);
                 }
             }
             catch (Exception)

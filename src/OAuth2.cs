@@ -588,7 +588,7 @@ namespace Clouds
         /// bounds. Returns "Success" or an error text; the folder is flagged for deletion on every
         /// exit except bad credentials.
         /// </summary>
-        public String CollectDelayedEvents(string authenticationString, string outFolderPath, String endPointString, String logPathString, String requestType, String headerKeyName, String headerkeyValue, String parameterKeyName, String parameterkeyValue)
+        public string CollectDelayedEvents(string authenticationString, string outFolderPath, string endPointString, string logPathString, string requestType, string headerKeyName, string headerkeyValue, string parameterKeyName, string parameterkeyValue)
         {
             string responseString = "Success";
 
@@ -870,7 +870,7 @@ namespace Clouds
         /// header, parameter, path and request type inputs are used here as plain text without
         /// tags.
         /// </summary>
-        public bool ValidateAuthentication(string endPointString, String authenticationString, String logPathString, String requestType, String headerKeyName, String headerkeyValue, String parameterKeyName, String parameterkeyValue, out String UserListjson)
+        public bool ValidateAuthentication(string endPointString, string authenticationString, string logPathString, string requestType, string headerKeyName, string headerkeyValue, string parameterKeyName, string parameterkeyValue, out string UserListjson)
         {
             bool success = true;
             ErrorString = "Error: Unknown";
@@ -1341,14 +1341,14 @@ namespace Clouds
        public void UpdateMappingXMLFile(string filePath)
         {
 
-            List<String> Who = new List<String>();
-            List<String> When = new List<String>();
-            List<String> What = new List<String>();
-            List<String> Where = new List<String>();
-            List<String> From = new List<String>();
-            List<String> Operation = new List<String>();
-            List<String> ObjectName = new List<String>();
-            List<String> ObjectType = new List<String>();
+            List<string> Who = new List<string>();
+            List<string> When = new List<string>();
+            List<string> What = new List<string>();
+            List<string> Where = new List<string>();
+            List<string> From = new List<string>();
+            List<string> Operation = new List<string>();
+            List<string> ObjectName = new List<string>();
+            List<string> ObjectType = new List<string>();
 
             string mappingFilePath = filePath + "\\CustomMapping.txt";
             using (StreamReader sr = new StreamReader(mappingFilePath))
@@ -1356,7 +1356,7 @@ namespace Clouds
 
                 while (sr.Peek() >= 0)
                 {
-                    String line = sr.ReadLine();
+                    string line = sr.ReadLine();
 
                     line = line.Trim();
                     line = line.Replace('\0', ' ');

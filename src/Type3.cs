@@ -188,8 +188,8 @@ namespace Clouds
                         bool bTls = true;
                         int sChilkatPort = 443;
                         bool bAutoReconnect = true;
-                        String sChilkatHost = lEndPointName;
-                        String portText = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                        string sChilkatHost = lEndPointName;
+                        string portText = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                         if (lEndPointName.Contains(":"))
                         {
                             string[] colonSeparator = { ":" };
@@ -474,8 +474,8 @@ namespace Clouds
                         time.AddStringAt(-1, "start_time", strstartTime);
 
                         //Adding required header 
-                        String strHeaderInfo = HeaderName.Substring(16, HeaderName.IndexOf("</HeaderNameInfo>") - 16);
-                        String strHeaderValueInfo = HeaderKeyValue.Substring(20, HeaderKeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
+                        string strHeaderInfo = HeaderName.Substring(16, HeaderName.IndexOf("</HeaderNameInfo>") - 16);
+                        string strHeaderValueInfo = HeaderKeyValue.Substring(20, HeaderKeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
                         string[] separatingCharsHeader = { "," };
                         string[] strHeaderParameter = strHeaderInfo.Split(separatingCharsHeader, StringSplitOptions.RemoveEmptyEntries);
                         string[] strHeaderValueParameter = strHeaderValueInfo.Split(separatingCharsHeader, StringSplitOptions.RemoveEmptyEntries);
@@ -486,8 +486,8 @@ namespace Clouds
                         chilkat.AddHeader("Authorization", lAuthenticationString);
 
                         //Adding required Query
-                        String strQueryInfo = ParameterName.Substring(19, ParameterName.IndexOf("</ParameterNameInfo>") - 19);
-                        String strQueryValueInfo = ParameterKeyValue.Substring(23, ParameterKeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
+                        string strQueryInfo = ParameterName.Substring(19, ParameterName.IndexOf("</ParameterNameInfo>") - 19);
+                        string strQueryValueInfo = ParameterKeyValue.Substring(23, ParameterKeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
 
                         string[] strQueryParameter = strQueryInfo.Split(separatingCharsHeader, StringSplitOptions.RemoveEmptyEntries);
                         string[] strQueryValueParameter = strQueryValueInfo.Split(separatingCharsHeader, StringSplitOptions.RemoveEmptyEntries);
@@ -540,7 +540,7 @@ namespace Clouds
                         }
 
                         //Call Get default Response to chilkat Rest API
-                        String outputVal = "";
+                        string outputVal = "";
                         if (EndPointName.Contains("okta.com"))
                         {
                             outputVal = chilkat.FullRequestNoBody(lRequestType, lLogPath);
@@ -874,7 +874,7 @@ namespace Clouds
                         int sChilkatPort = 443;
                         bool bAutoReconnect = true;
                         // Host and port of "host:port", split as in StartAudit.
-                        String sChilkatHost = sEndPointName;
+                        string sChilkatHost = sEndPointName;
                         if (sEndPointName.Contains(":"))
                         {
                             string[] hostAndPort = sEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1057,7 +1057,7 @@ namespace Clouds
                 bool bTls = true;
                 int sPort = 443;
                 bool bAutoReconnect = true;
-                String portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
                     string[] splitString = { ":" };
@@ -1418,7 +1418,7 @@ namespace Clouds
 
                 if (item != null)
                 {
-                    Boolean isContinue = true;
+                    bool isContinue = true;
 
                     while (isContinue)
                     {
