@@ -1406,7 +1406,7 @@ namespace Clouds
                                                     {
                                                         // Who, When, What, Where and Operation must already
                                                         // exist directly under a FieldsMapping root. A
-                                                        // fieldsSource is appended to the first of each. If
+                                                        // FieldsSource is appended to the first of each. If
                                                         // one is missing while its list has entries, the
                                                         // loop dereferences null and throws.
                                                         XmlElement sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Who");
