@@ -1198,386 +1198,368 @@ namespace Clouds
                     }
                 }
             }
+
+            var doc = new XmlDocument();
+            filePath += "\\ParserMetaData\\";
+            var filename = filePath + "Mapping.xml";
+            doc.Load(filename);
+
+            var whoNodes = doc.GetElementsByTagName("Who");
+            var whenNodes = doc.GetElementsByTagName("When");
+            var whatNodes = doc.GetElementsByTagName("What");
+            var whereNodes = doc.GetElementsByTagName("Where");
+            var operationNodes = doc.GetElementsByTagName("Operation");
+            var fromNodes = doc.GetElementsByTagName("From");
+            var objectNameNodes = doc.GetElementsByTagName("ObjectName");
+            var objectTypeNodes = doc.GetElementsByTagName("ObjectType");
+            foreach (XmlNode node in whoNodes)
             {
-
-                var doc = new XmlDocument();
-                filePath += "\\ParserMetaData\\";
-                var filename = filePath + "Mapping.xml";
-                doc.Load(filename);
-
-                var whoNodes = doc.GetElementsByTagName("Who");
-                var whenNodes = doc.GetElementsByTagName("When");
-                var whatNodes = doc.GetElementsByTagName("What");
-                var whereNodes = doc.GetElementsByTagName("Where");
-                var operationNodes = doc.GetElementsByTagName("Operation");
-                var fromNodes = doc.GetElementsByTagName("From");
-                var objectNameNodes = doc.GetElementsByTagName("ObjectName");
-                var objectTypeNodes = doc.GetElementsByTagName("ObjectType");
-                foreach (XmlNode node in whoNodes)
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in whenNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in whatNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in whereNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in operationNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in fromNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in objectNameNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in objectTypeNodes)
+            {
+                node.RemoveAll();
+            }
+            XmlElement sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            XmlElement fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < whoList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = whoList[i];
+                if (str.Contains("/"))
                 {
-                    node.RemoveAll();
-                }
-                foreach (XmlNode node in whenNodes)
-                {
-                    node.RemoveAll();
-                }
-                foreach (XmlNode node in whatNodes)
-                {
-                    node.RemoveAll();
-                }
-                foreach (XmlNode node in whereNodes)
-                {
-                    node.RemoveAll();
-                }
-                foreach (XmlNode node in operationNodes)
-                {
-                    node.RemoveAll();
-                }
-                foreach (XmlNode node in fromNodes)
-                {
-                    node.RemoveAll();
-                }
-                foreach (XmlNode node in objectNameNodes)
-                {
-                    node.RemoveAll();
-                }
-                foreach (XmlNode node in objectTypeNodes)
-                {
-                    node.RemoveAll();
-                }
-                XmlElement sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who");
-                if (sectionNode != null)
-                {
-                    XmlElement item = doc.CreateElement("FieldsSource");
-                    item.InnerText = "";
-                    sectionNode.AppendChild(item);
-                }
-                XmlElement fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
-                if (fieldsSource != null)
-                {
-                    XmlElement item = doc.CreateElement("FieldsSource");
-                    item.InnerText = "";
-                }
-                {
-                    for (int i = 0; i < whoList.Count; i++)
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
                     {
-                        XmlElement item = doc.CreateElement("FieldSource");
-                        item.InnerText = "";
-                        fieldsSource.AppendChild(item);
-                        var str = whoList[i];
-                        if (str.Contains("/"))
-                        {
-                            var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int counter = 0; counter < pathParts.Length; counter++)
-                            {
-                                XmlElement nameElement = doc.CreateElement("Name");
-                                nameElement.InnerText = pathParts[counter];
-                                item.AppendChild(nameElement);
-                            }
-                        }
-                        else
-                        {
-                            XmlElement nameElement = doc.CreateElement("Name");
-                            nameElement.InnerText = str;
-                            item.AppendChild(nameElement);
-                        }
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
                     }
-                    sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/When");
-                    if (sectionNode != null)
-                    {
-                        XmlElement item = doc.CreateElement("FieldsSource");
-                        item.InnerText = "";
-                        sectionNode.AppendChild(item);
-                    }
-                    fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
-                    if (fieldsSource != null)
-                    {
-                        XmlElement item = doc.CreateElement("FieldsSource");
-                        item.InnerText = "";
-                    }
-                    {
-                        for (int i = 0; i < whenList.Count; i++)
-                        {
-                            XmlElement item = doc.CreateElement("FieldSource");
-                            item.InnerText = "";
-                            fieldsSource.AppendChild(item);
-                            var str = whenList[i];
-                            if (str.Contains("/"))
-                            {
-                                var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                for (int counter = 0; counter < pathParts.Length; counter++)
-                                {
-                                    XmlElement nameElement = doc.CreateElement("Name");
-                                    nameElement.InnerText = pathParts[counter];
-                                    item.AppendChild(nameElement);
-                                }
-                            }
-                            else
-                            {
-                                XmlElement nameElement = doc.CreateElement("Name");
-                                nameElement.InnerText = str;
-                                item.AppendChild(nameElement);
-                            }
-                        }
-                        sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/What");
-                        if (sectionNode != null)
-                        {
-                            XmlElement item = doc.CreateElement("FieldsSource");
-                            item.InnerText = "";
-                            sectionNode.AppendChild(item);
-                        }
-                        fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
-                        if (fieldsSource != null)
-                        {
-                            XmlElement item = doc.CreateElement("FieldsSource");
-                            item.InnerText = "";
-                        }
-                        {
-                            for (int i = 0; i < whatList.Count; i++)
-                            {
-                                XmlElement item = doc.CreateElement("FieldSource");
-                                item.InnerText = "";
-                                fieldsSource.AppendChild(item);
-                                var str = whatList[i];
-                                if (str.Contains("/"))
-                                {
-                                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                    for (int counter = 0; counter < pathParts.Length; counter++)
-                                    {
-                                        XmlElement nameElement = doc.CreateElement("Name");
-                                        nameElement.InnerText = pathParts[counter];
-                                        item.AppendChild(nameElement);
-                                    }
-                                }
-                                else
-                                {
-                                    XmlElement nameElement = doc.CreateElement("Name");
-                                    nameElement.InnerText = str;
-                                    item.AppendChild(nameElement);
-                                }
-                            }
-                            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where");
-                            if (sectionNode != null)
-                            {
-                                XmlElement item = doc.CreateElement("FieldsSource");
-                                item.InnerText = "";
-                                sectionNode.AppendChild(item);
-                            }
-                            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
-                            if (fieldsSource != null)
-                            {
-                                XmlElement item = doc.CreateElement("FieldsSource");
-                                item.InnerText = "";
-                            }
-                            {
-                                for (int i = 0; i < whereList.Count; i++)
-                                {
-                                    XmlElement item = doc.CreateElement("FieldSource");
-                                    item.InnerText = "";
-                                    fieldsSource.AppendChild(item);
-                                    var str = whereList[i];
-                                    if (str.Contains("/"))
-                                    {
-                                        var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                        for (int counter = 0; counter < pathParts.Length; counter++)
-                                        {
-                                            XmlElement nameElement = doc.CreateElement("Name");
-                                            nameElement.InnerText = pathParts[counter];
-                                            item.AppendChild(nameElement);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        XmlElement nameElement = doc.CreateElement("Name");
-                                        nameElement.InnerText = str;
-                                        item.AppendChild(nameElement);
-                                    }
-                                }
-                                sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation");
-                                if (sectionNode != null)
-                                {
-                                    XmlElement item = doc.CreateElement("FieldsSource");
-                                    item.InnerText = "";
-                                    sectionNode.AppendChild(item);
-                                }
-                                fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
-                                if (fieldsSource != null)
-                                {
-                                    XmlElement item = doc.CreateElement("FieldsSource");
-                                    item.InnerText = "";
-                                }
-                                {
-                                    for (int i = 0; i < operationList.Count; i++)
-                                    {
-                                        XmlElement item = doc.CreateElement("FieldSource");
-                                        item.InnerText = "";
-                                        fieldsSource.AppendChild(item);
-                                        var str = operationList[i];
-                                        if (str.Contains("/"))
-                                        {
-                                            var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                            for (int counter = 0; counter < pathParts.Length; counter++)
-                                            {
-                                                XmlElement nameElement = doc.CreateElement("Name");
-                                                nameElement.InnerText = pathParts[counter];
-                                                item.AppendChild(nameElement);
-                                            }
-                                        }
-                                        else
-                                        {
-                                            XmlElement nameElement = doc.CreateElement("Name");
-                                            nameElement.InnerText = str;
-                                            item.AppendChild(nameElement);
-                                        }
-                                    }
-                                    sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                    if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/From") == null)
-                                    {
-                                        XmlElement item = doc.CreateElement("From");
-                                        item.InnerText = "";
-                                        sectionNode.AppendChild(item);
-                                    }
-                                    sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/From");
-                                    if (sectionNode != null)
-                                    {
-                                        XmlElement item = doc.CreateElement("FieldsSource");
-                                        item.InnerText = "";
-                                        sectionNode.AppendChild(item);
-                                    }
-                                    fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
-                                    if (fieldsSource != null)
-                                    {
-                                        XmlElement item = doc.CreateElement("FieldsSource");
-                                        item.InnerText = "";
-                                    }
-                                    {
-                                        for (int i = 0; i < fromList.Count; i++)
-                                        {
-                                            XmlElement item = doc.CreateElement("FieldSource");
-                                            item.InnerText = "";
-                                            fieldsSource.AppendChild(item);
-                                            var str = fromList[i];
-                                            if (str.Contains("/"))
-                                            {
-                                                var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                for (int counter = 0; counter < pathParts.Length; counter++)
-                                                {
-                                                    XmlElement nameElement = doc.CreateElement("Name");
-                                                    nameElement.InnerText = pathParts[counter];
-                                                    item.AppendChild(nameElement);
-                                                }
-                                            }
-                                            else
-                                            {
-                                                XmlElement nameElement = doc.CreateElement("Name");
-                                                nameElement.InnerText = str;
-                                                item.AppendChild(nameElement);
-                                            }
-                                        }
-                                        sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                        if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
-                                        {
-                                            XmlElement item = doc.CreateElement("ObjectName");
-                                            item.InnerText = "";
-                                            sectionNode.AppendChild(item);
-                                        }
-                                        sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName");
-                                        if (sectionNode != null)
-                                        {
-                                            XmlElement item = doc.CreateElement("FieldsSource");
-                                            item.InnerText = "";
-                                            sectionNode.AppendChild(item);
-                                        }
-                                        fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
-                                        if (fieldsSource != null)
-                                        {
-                                            XmlElement item = doc.CreateElement("FieldsSource");
-                                            item.InnerText = "";
-                                        }
-                                        {
-                                            for (int i = 0; i < objectNameList.Count; i++)
-                                            {
-                                                XmlElement item = doc.CreateElement("FieldSource");
-                                                item.InnerText = "";
-                                                fieldsSource.AppendChild(item);
-                                                var str = objectNameList[i];
-                                                if (str.Contains("/"))
-                                                {
-                                                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                    for (int counter = 0; counter < pathParts.Length; counter++)
-                                                    {
-                                                        XmlElement nameElement = doc.CreateElement("Name");
-                                                        nameElement.InnerText = pathParts[counter];
-                                                        item.AppendChild(nameElement);
-                                                    }
-                                                }
-                                                else
-                                                {
-                                                    XmlElement nameElement = doc.CreateElement("Name");
-                                                    nameElement.InnerText = str;
-                                                    item.AppendChild(nameElement);
-                                                }
-                                            }
-                                            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                            if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
-                                            {
-                                                XmlElement item = doc.CreateElement("ObjectType");
-                                                item.InnerText = "";
-                                                sectionNode.AppendChild(item);
-                                            }
-                                            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType");
-                                            if (sectionNode != null)
-                                            {
-                                                XmlElement item = doc.CreateElement("FieldsSource");
-                                                item.InnerText = "";
-                                                sectionNode.AppendChild(item);
-                                            }
-                                            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
-                                            if (fieldsSource != null)
-                                            {
-                                                XmlElement item = doc.CreateElement("FieldsSource");
-                                                item.InnerText = "";
-                                            }
-                                            {
-                                                for (int i = 0; i < objectTypeList.Count; i++)
-                                                {
-                                                    XmlElement item = doc.CreateElement("FieldSource");
-                                                    item.InnerText = "";
-                                                    fieldsSource.AppendChild(item);
-                                                    var str = objectTypeList[i];
-                                                    if (str.Contains("/"))
-                                                    {
-                                                        var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                        for (int counter = 0; counter < pathParts.Length; counter++)
-                                                        {
-                                                            XmlElement nameElement = doc.CreateElement("Name");
-                                                            nameElement.InnerText = pathParts[counter];
-                                                            item.AppendChild(nameElement);
-                                                        }
-                                                    }
-                                                    else
-                                                    {
-                                                        XmlElement nameElement = doc.CreateElement("Name");
-                                                        nameElement.InnerText = str;
-                                                        item.AppendChild(nameElement);
-                                                    }
-                                                }
-                                                doc.Save(filename);
-                                            }
-
-                                        }
-
-                                    }
-
-                                }
-
-
-                            }
-
-                        }
-                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
                 }
             }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/When");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < whenList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = whenList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/What");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < whatList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = whatList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < whereList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = whereList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < operationList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = operationList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/From") == null)
+            {
+                XmlElement item = doc.CreateElement("From");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/From");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < fromList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = fromList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
+            {
+                XmlElement item = doc.CreateElement("ObjectName");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < objectNameList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = objectNameList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
+            {
+                XmlElement item = doc.CreateElement("ObjectType");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < objectTypeList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = objectTypeList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            doc.Save(filename);
+
+
+
+
+
+
         }
         #endregion
         internal static void WriteErrorLog(string Errors)

@@ -1243,666 +1243,490 @@ namespace Clouds
             List<string> objectTypeListint = new List<string>();
 
             string filePath1 = filePath + @"\CustomMapping.txt";
+            using (StreamReader SR = new StreamReader(filePath1))
             {
-                using (StreamReader SR = new StreamReader(filePath1))
+                while (SR.Peek() >= 0)
                 {
-                    while (SR.Peek() >= 0)
-                    {
-                        string str = SR.ReadLine();
-                        // NUL characters and all spaces are stripped, so "<Who>actor / email,
-                        // user</Who>" becomes the entries "actor/email" and "user". No field name
-                        // can contain a space.
-                        str = str.Trim();
-                        str = str.Replace('\0', ' ');
-                        str = str.Replace(" ", "");
+                    string str = SR.ReadLine();
+                    // NUL characters and all spaces are stripped, so "<Who>actor / email,
+                    // user</Who>" becomes the entries "actor/email" and "user". No field name
+                    // can contain a space.
+                    str = str.Trim();
+                    str = str.Replace('\0', ' ');
+                    str = str.Replace(" ", "");
 
-                        // The tags are matched by substring on each line independently. One line
-                        // can feed several lists if it holds several tags, and every occurrence of
-                        // a tag is removed.
-                        if (str.Contains("<Who>"))
+                    // The tags are matched by substring on each line independently. One line
+                    // can feed several lists if it holds several tags, and every occurrence of
+                    // a tag is removed.
+                    if (str.Contains("<Who>"))
+                    {
+                        str = str.Replace("<Who>", "");
+                        str = str.Replace("</Who>", "");
+                        string[] WhoStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < WhoStr.Length; i++)
                         {
-                            str = str.Replace("<Who>", "");
-                            str = str.Replace("</Who>", "");
-                            string[] WhoStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < WhoStr.Length; i++)
-                            {
-                                whoListint.Add(WhoStr[i]);
-                            }
+                            whoListint.Add(WhoStr[i]);
                         }
-                        if (str.Contains("<When>"))
+                    }
+                    if (str.Contains("<When>"))
+                    {
+                        str = str.Replace("<When>", "");
+                        str = str.Replace("</When>", "");
+                        string[] WhenStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < WhenStr.Length; i++)
                         {
-                            str = str.Replace("<When>", "");
-                            str = str.Replace("</When>", "");
-                            string[] WhenStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < WhenStr.Length; i++)
-                            {
-                                whenListint.Add(WhenStr[i]);
-                            }
+                            whenListint.Add(WhenStr[i]);
                         }
-                        if (str.Contains("<What>"))
+                    }
+                    if (str.Contains("<What>"))
+                    {
+                        str = str.Replace("<What>", "");
+                        str = str.Replace("</What>", "");
+                        string[] WhatStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < WhatStr.Length; i++)
                         {
-                            str = str.Replace("<What>", "");
-                            str = str.Replace("</What>", "");
-                            string[] WhatStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < WhatStr.Length; i++)
-                            {
-                                whatListint.Add(WhatStr[i]);
-                            }
+                            whatListint.Add(WhatStr[i]);
                         }
-                        if (str.Contains("<Where>"))
+                    }
+                    if (str.Contains("<Where>"))
+                    {
+                        str = str.Replace("<Where>", "");
+                        str = str.Replace("</Where>", "");
+                        string[] WhereStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < WhereStr.Length; i++)
                         {
-                            str = str.Replace("<Where>", "");
-                            str = str.Replace("</Where>", "");
-                            string[] WhereStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < WhereStr.Length; i++)
-                            {
-                                whereListint.Add(WhereStr[i]);
-                            }
+                            whereListint.Add(WhereStr[i]);
                         }
-                        if (str.Contains("<From>"))
+                    }
+                    if (str.Contains("<From>"))
+                    {
+                        str = str.Replace("<From>", "");
+                        str = str.Replace("</From>", "");
+                        string[] fromStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < fromStr.Length; i++)
                         {
-                            str = str.Replace("<From>", "");
-                            str = str.Replace("</From>", "");
-                            string[] fromStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < fromStr.Length; i++)
-                            {
-                                fromListint.Add(fromStr[i]);
-                            }
+                            fromListint.Add(fromStr[i]);
                         }
-                        if (str.Contains("<Operation>"))
+                    }
+                    if (str.Contains("<Operation>"))
+                    {
+                        str = str.Replace("<Operation>", "");
+                        str = str.Replace("</Operation>", "");
+                        string[] operationStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < operationStr.Length; i++)
                         {
-                            str = str.Replace("<Operation>", "");
-                            str = str.Replace("</Operation>", "");
-                            string[] operationStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < operationStr.Length; i++)
-                            {
-                                operationListint.Add(operationStr[i]);
-                            }
+                            operationListint.Add(operationStr[i]);
                         }
-                        if (str.Contains("<ObjectName>"))
+                    }
+                    if (str.Contains("<ObjectName>"))
+                    {
+                        str = str.Replace("<ObjectName>", "");
+                        str = str.Replace("</ObjectName>", "");
+                        string[] objectNameStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < objectNameStr.Length; i++)
                         {
-                            str = str.Replace("<ObjectName>", "");
-                            str = str.Replace("</ObjectName>", "");
-                            string[] objectNameStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < objectNameStr.Length; i++)
-                            {
-                                objectNameListint.Add(objectNameStr[i]);
-                            }
+                            objectNameListint.Add(objectNameStr[i]);
                         }
-                        if (str.Contains("<ObjectType>"))
+                    }
+                    if (str.Contains("<ObjectType>"))
+                    {
+                        str = str.Replace("<ObjectType>", "");
+                        str = str.Replace("</ObjectType>", "");
+                        string[] objTypeStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < objTypeStr.Length; i++)
                         {
-                            str = str.Replace("<ObjectType>", "");
-                            str = str.Replace("</ObjectType>", "");
-                            string[] objTypeStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < objTypeStr.Length; i++)
-                            {
-                                objectTypeListint.Add(objTypeStr[i]);
-                            }
+                            objectTypeListint.Add(objTypeStr[i]);
                         }
                     }
                 }
             }
+            XmlDocument xdoc = new XmlDocument();
+            // With no resolver, external DTDs and entities in Mapping.xml are not fetched
+            // during Load.
+            xdoc.XmlResolver = null;
+            filePath = filePath + @"\ParserMetaData\";
+            string filename = filePath + @"Mapping.xml";
+            xdoc.Load(filename);
+            XmlNodeList xnWho = xdoc.GetElementsByTagName("Who");
+            XmlNodeList xnWhen = xdoc.GetElementsByTagName("When");
+            XmlNodeList xnWhat = xdoc.GetElementsByTagName("What");
+            XmlNodeList xnWhere = xdoc.GetElementsByTagName("Where");
+            XmlNodeList xnoperation = xdoc.GetElementsByTagName("Operation");
+            XmlNodeList xnFrom = xdoc.GetElementsByTagName("From");
+            XmlNodeList xnObjectName = xdoc.GetElementsByTagName("ObjectName");
+            XmlNodeList xnObjectType = xdoc.GetElementsByTagName("ObjectType");
+            // RemoveAll clears the children and attributes of
+            // every element with these names anywhere in the
+            // document. Each category is then rebuilt from the
+            // lists.
+            foreach (XmlNode node in xnWho)
             {
-                XmlDocument xdoc = new XmlDocument();
-                // With no resolver, external DTDs and entities in Mapping.xml are not fetched
-                // during Load.
-                xdoc.XmlResolver = null;
-                filePath = filePath + @"\ParserMetaData\";
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnWhen)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnWhat)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnWhere)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnoperation)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnFrom)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnObjectName)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnObjectType)
+            {
+                node.RemoveAll();
+            }
+            // Who, When, What, Where and Operation must already
+            // exist directly under a FieldsMapping root. A
+            // FieldsSource is appended to the first of each. If
+            // one is missing while its list has entries, the
+            // loop dereferences null and throws.
+            XmlElement sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Who");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            XmlElement fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < whoListint.Count; i++)
+            {
+
+                // Each entry becomes one FieldSource. A "/" path is
+                // split into one Name per segment, in order.
+                // "actor/email" gives Name "actor" then Name
+                // "email".
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = whoListint[i];
+                if (strSplit.Contains("/"))
                 {
-                    string filename = filePath + @"Mapping.xml";
-                    xdoc.Load(filename);
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
                     {
-                        XmlNodeList xnWho = xdoc.GetElementsByTagName("Who");
-                        {
-                            XmlNodeList xnWhen = xdoc.GetElementsByTagName("When");
-                            {
-                                XmlNodeList xnWhat = xdoc.GetElementsByTagName("What");
-                                {
-                                    XmlNodeList xnWhere = xdoc.GetElementsByTagName("Where");
-                                    {
-                                        XmlNodeList xnoperation = xdoc.GetElementsByTagName("Operation");
-                                        {
-                                            XmlNodeList xnFrom = xdoc.GetElementsByTagName("From");
-                                            {
-                                                XmlNodeList xnObjectName = xdoc.GetElementsByTagName("ObjectName");
-                                                {
-                                                    XmlNodeList xnObjectType = xdoc.GetElementsByTagName("ObjectType");
-                                                    // RemoveAll clears the children and attributes of
-                                                    // every element with these names anywhere in the
-                                                    // document. Each category is then rebuilt from the
-                                                    // lists.
-                                                    foreach (XmlNode node in xnWho)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnWhen)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnWhat)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnWhere)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnoperation)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnFrom)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnObjectName)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnObjectType)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    {
-                                                        // Who, When, What, Where and Operation must already
-                                                        // exist directly under a FieldsMapping root. A
-                                                        // FieldsSource is appended to the first of each. If
-                                                        // one is missing while its list has entries, the
-                                                        // loop dereferences null and throws.
-                                                        XmlElement sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Who");
-                                                        {
-                                                            if (sectionNode != null)
-                                                            {
-                                                                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                newFieldsSource.InnerText = "";
-                                                                sectionNode.AppendChild(newFieldsSource);
-                                                            }
-                                                            {
-                                                                XmlElement fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
-                                                                {
-                                                                    if (fieldsSource != null)
-                                                                    {
-                                                                        XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                        detachedFieldsSource.InnerText = "";
-                                                                    }
-                                                                    {
-                                                                        {
-                                                                            {
-                                                                                {
-                                                                                    {
-                                                                                        {
-                                                                                            {
-                                                                                                for (int i = 0; i < whoListint.Count; i++)
-                                                                                                {
-
-                                                                                                    // Each entry becomes one FieldSource. A "/" path is
-                                                                                                    // split into one Name per segment, in order.
-                                                                                                    // "actor/email" gives Name "actor" then Name
-                                                                                                    // "email".
-                                                                                                    XmlElement fieldSource = xdoc.CreateElement("FieldSource");
-                                                                                                    fieldSource.InnerText = "";
-                                                                                                    fieldsSource.AppendChild(fieldSource);
-                                                                                                    string strSplit = whoListint[i];
-                                                                                                    if (strSplit.Contains("/"))
-                                                                                                    {
-                                                                                                        string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                        for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                        {
-                                                                                                            XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                            nameElement.InnerText = strSplitFields[j];
-                                                                                                            fieldSource.AppendChild(nameElement);
-                                                                                                        }
-                                                                                                    }
-                                                                                                    else
-                                                                                                    {
-                                                                                                        XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                        nameElement.InnerText = strSplit;
-                                                                                                        fieldSource.AppendChild(nameElement);
-                                                                                                    }
-                                                                                                }
-                                                                                                {
-                                                                                                    sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/When");
-                                                                                                    {
-                                                                                                        if (sectionNode != null)
-                                                                                                        {
-                                                                                                            XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                            newFieldsSource.InnerText = "";
-                                                                                                            sectionNode.AppendChild(newFieldsSource);
-                                                                                                        }
-                                                                                                        {
-                                                                                                            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/When/FieldsSource");
-                                                                                                            {
-                                                                                                                if (fieldsSource != null)
-                                                                                                                {
-                                                                                                                    XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                    detachedFieldsSource.InnerText = "";
-                                                                                                                }
-                                                                                                                {
-                                                                                                                    {
-                                                                                                                        {
-                                                                                                                            {
-                                                                                                                                {
-                                                                                                                                    {
-                                                                                                                                        for (int i = 0; i < whenListint.Count; i++)
-                                                                                                                                        {
-
-                                                                                                                                            XmlElement fieldSource = xdoc.CreateElement("FieldSource");
-                                                                                                                                            fieldSource.InnerText = "";
-                                                                                                                                            fieldsSource.AppendChild(fieldSource);
-                                                                                                                                            string strSplit = whenListint[i];
-                                                                                                                                            if (strSplit.Contains("/"))
-                                                                                                                                            {
-                                                                                                                                                string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                {
-                                                                                                                                                    XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                    nameElement.InnerText = strSplitFields[j];
-                                                                                                                                                    fieldSource.AppendChild(nameElement);
-                                                                                                                                                }
-                                                                                                                                            }
-                                                                                                                                            else
-                                                                                                                                            {
-                                                                                                                                                XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                nameElement.InnerText = strSplit;
-                                                                                                                                                fieldSource.AppendChild(nameElement);
-                                                                                                                                            }
-                                                                                                                                        }
-                                                                                                                                        sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/What");
-                                                                                                                                        {
-                                                                                                                                            if (sectionNode != null)
-                                                                                                                                            {
-                                                                                                                                                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                newFieldsSource.InnerText = "";
-                                                                                                                                                sectionNode.AppendChild(newFieldsSource);
-                                                                                                                                            }
-                                                                                                                                            {
-                                                                                                                                                fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/What/FieldsSource");
-                                                                                                                                                {
-                                                                                                                                                    if (fieldsSource != null)
-                                                                                                                                                    {
-                                                                                                                                                        XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                        detachedFieldsSource.InnerText = "";
-                                                                                                                                                    }
-                                                                                                                                                    {
-                                                                                                                                                        {
-                                                                                                                                                            {
-                                                                                                                                                                {
-                                                                                                                                                                    {
-                                                                                                                                                                        {
-                                                                                                                                                                            {
-                                                                                                                                                                                {
-                                                                                                                                                                                    for (int i = 0; i < whatListint.Count; i++)
-                                                                                                                                                                                    {
-
-                                                                                                                                                                                        XmlElement fieldSource = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                        fieldSource.InnerText = "";
-                                                                                                                                                                                        fieldsSource.AppendChild(fieldSource);
-                                                                                                                                                                                        string strSplit = whatListint[i];
-                                                                                                                                                                                        if (strSplit.Contains("/"))
-                                                                                                                                                                                        {
-                                                                                                                                                                                            string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                            for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                            {
-                                                                                                                                                                                                XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                nameElement.InnerText = strSplitFields[j];
-                                                                                                                                                                                                fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                            }
-                                                                                                                                                                                        }
-                                                                                                                                                                                        else
-                                                                                                                                                                                        {
-                                                                                                                                                                                            XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                            nameElement.InnerText = strSplit;
-                                                                                                                                                                                            fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                        }
-                                                                                                                                                                                    }
-                                                                                                                                                                                    sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Where");
-                                                                                                                                                                                    {
-                                                                                                                                                                                        if (sectionNode != null)
-                                                                                                                                                                                        {
-                                                                                                                                                                                            XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                            newFieldsSource.InnerText = "";
-                                                                                                                                                                                            sectionNode.AppendChild(newFieldsSource);
-                                                                                                                                                                                        }
-                                                                                                                                                                                        {
-                                                                                                                                                                                            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
-                                                                                                                                                                                            {
-                                                                                                                                                                                                if (fieldsSource != null)
-                                                                                                                                                                                                {
-                                                                                                                                                                                                    XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                    detachedFieldsSource.InnerText = "";
-                                                                                                                                                                                                }
-                                                                                                                                                                                                {
-                                                                                                                                                                                                    {
-                                                                                                                                                                                                        {
-                                                                                                                                                                                                            {
-                                                                                                                                                                                                                {
-                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                        for (int i = 0; i < whereListint.Count; i++)
-                                                                                                                                                                                                                        {
-
-                                                                                                                                                                                                                            XmlElement fieldSource = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                            fieldSource.InnerText = "";
-                                                                                                                                                                                                                            fieldsSource.AppendChild(fieldSource);
-                                                                                                                                                                                                                            string strSplit = whereListint[i];
-                                                                                                                                                                                                                            if (strSplit.Contains("/"))
-                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                    XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                    nameElement.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                    fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                            else
-                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                nameElement.InnerText = strSplit;
-                                                                                                                                                                                                                                fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                        sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Operation");
-                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                            if (sectionNode != null)
-                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                newFieldsSource.InnerText = "";
-                                                                                                                                                                                                                                sectionNode.AppendChild(newFieldsSource);
-                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
-                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                if (fieldsSource != null)
-                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                    XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                    detachedFieldsSource.InnerText = "";
-                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                        for (int i = 0; i < operationListint.Count; i++)
-                                                                                                                                                                                                                                                        {
-
-                                                                                                                                                                                                                                                            XmlElement fieldSource = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                                                            fieldSource.InnerText = "";
-                                                                                                                                                                                                                                                            fieldsSource.AppendChild(fieldSource);
-                                                                                                                                                                                                                                                            string strSplit = operationListint[i];
-                                                                                                                                                                                                                                                            if (strSplit.Contains("/"))
-                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                                                for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                    XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                    nameElement.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                                                    fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                            else
-                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                nameElement.InnerText = strSplit;
-                                                                                                                                                                                                                                                                fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                        // From, ObjectName and ObjectType get a new element
-                                                                                                                                                                                                                                                        // appended under the root when missing. SelectSingleNode
-                                                                                                                                                                                                                                                        // then fills the first element of that name,
-                                                                                                                                                                                                                                                        // which is the emptied existing one if the file
-                                                                                                                                                                                                                                                        // already had it.
-                                                                                                                                                                                                                                                        sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
-                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                            if (sectionNode != null && xdoc.SelectSingleNode("FieldsMapping/From") == null)
-                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                XmlElement newSection = xdoc.CreateElement("From");
-                                                                                                                                                                                                                                                                newSection.InnerText = "";
-                                                                                                                                                                                                                                                                sectionNode.AppendChild(newSection);
-                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/From");
-                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                if (sectionNode != null)
-                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                    XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                    newFieldsSource.InnerText = "";
-                                                                                                                                                                                                                                                                    sectionNode.AppendChild(newFieldsSource);
-                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/From/FieldsSource");
-                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                    if (fieldsSource != null)
-                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                        XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                        detachedFieldsSource.InnerText = "";
-                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                for (int i = 0; i < fromListint.Count; i++)
-                                                                                                                                                                                                                                                                                                {
-
-                                                                                                                                                                                                                                                                                                    XmlElement fieldSource = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                                                                                                    fieldSource.InnerText = "";
-                                                                                                                                                                                                                                                                                                    fieldsSource.AppendChild(fieldSource);
-                                                                                                                                                                                                                                                                                                    string strSplit = fromListint[i];
-                                                                                                                                                                                                                                                                                                    if (strSplit.Contains("/"))
-                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                        string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                                                                                        for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                            XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                            nameElement.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                                                                                            fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                    else
-                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                        XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                        nameElement.InnerText = strSplit;
-                                                                                                                                                                                                                                                                                                        fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
-                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                    if (sectionNode != null && xdoc.SelectSingleNode("FieldsMapping/ObjectName") == null)
-                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                        XmlElement newSection = xdoc.CreateElement("ObjectName");
-                                                                                                                                                                                                                                                                                                        newSection.InnerText = "";
-                                                                                                                                                                                                                                                                                                        sectionNode.AppendChild(newSection);
-                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                    sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectName");
-                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                        if (sectionNode != null)
-                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                            XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                                                            newFieldsSource.InnerText = "";
-                                                                                                                                                                                                                                                                                                            sectionNode.AppendChild(newFieldsSource);
-                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                        fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
-                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                            if (fieldsSource != null)
-                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                                                                detachedFieldsSource.InnerText = "";
-                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                    for (int i = 0; i < objectNameListint.Count; i++)
-                                                                                                                                                                                                                                                                                                                                    {
-
-                                                                                                                                                                                                                                                                                                                                        XmlElement fieldSource = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                                                                                                                                        fieldSource.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                        fieldsSource.AppendChild(fieldSource);
-                                                                                                                                                                                                                                                                                                                                        string strSplit = objectNameListint[i];
-                                                                                                                                                                                                                                                                                                                                        if (strSplit.Contains("/"))
-                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                            string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                                                                                                                            for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                                                                nameElement.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                                                                                                                                fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                        else
-                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                            XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                                                            nameElement.InnerText = strSplit;
-                                                                                                                                                                                                                                                                                                                                            fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                                    sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
-                                                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                                                        if (sectionNode != null && xdoc.SelectSingleNode("FieldsMapping/ObjectType") == null)
-                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                            XmlElement newSection = xdoc.CreateElement("ObjectType");
-                                                                                                                                                                                                                                                                                                                                            newSection.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                            sectionNode.AppendChild(newSection);
-                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                        sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectType");
-                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                            if (sectionNode != null)
-                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                                                                                                newFieldsSource.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                                sectionNode.AppendChild(newFieldsSource);
-                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
-                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                if (fieldsSource != null)
-                                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                                    XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                                                                                                    detachedFieldsSource.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                                                                                        for (int i = 0; i < objectTypeListint.Count; i++)
-                                                                                                                                                                                                                                                                                                                                                                        {
-
-                                                                                                                                                                                                                                                                                                                                                                            XmlElement fieldSource = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                                                                                                                                                                            fieldSource.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                                                            fieldsSource.AppendChild(fieldSource);
-                                                                                                                                                                                                                                                                                                                                                                            string strSplit = objectTypeListint[i];
-                                                                                                                                                                                                                                                                                                                                                                            if (strSplit.Contains("/"))
-                                                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                                                string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                                                                                                                                                                for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                                                                    XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                                                                                                    nameElement.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                                                                                                                                                                    fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                                                            else
-                                                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                                                XmlElement nameElement = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                                                                                                nameElement.InnerText = strSplit;
-                                                                                                                                                                                                                                                                                                                                                                                fieldSource.AppendChild(nameElement);
-                                                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                                                        // The file is saved once, after all eight categories
-                                                                                                                                                                                                                                                                                                                                                                        // are rebuilt. An exception part-way leaves the file
-                                                                                                                                                                                                                                                                                                                                                                        // on disk unchanged.
-                                                                                                                                                                                                                                                                                                                                                                        xdoc.Save(filename);
-
-                                                                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                }
-                                                                                                                                                                                                            }
-                                                                                                                                                                                                        }
-                                                                                                                                                                                                    }
-                                                                                                                                                                                                }
-                                                                                                                                                                                            }
-                                                                                                                                                                                        }
-                                                                                                                                                                                    }
-                                                                                                                                                                                }
-                                                                                                                                                                            }
-                                                                                                                                                                        }
-                                                                                                                                                                    }
-                                                                                                                                                                }
-                                                                                                                                                            }
-                                                                                                                                                        }
-                                                                                                                                                    }
-                                                                                                                                                }
-                                                                                                                                            }
-                                                                                                                                        }
-                                                                                                                                    }
-                                                                                                                                }
-                                                                                                                            }
-                                                                                                                        }
-                                                                                                                    }
-                                                                                                                }
-                                                                                                            }
-                                                                                                        }
-                                                                                                    }
-                                                                                                }
-                                                                                            }
-                                                                                        }
-                                                                                    }
-                                                                                }
-                                                                            }
-                                                                        }
-                                                                    }
-                                                                }
-                                                            }
-                                                        }
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
             }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/When");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/When/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < whenListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = whenListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/What");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/What/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < whatListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = whatListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Where");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < whereListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = whereListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Operation");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < operationListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = operationListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            // From, ObjectName and ObjectType get a new element
+            // appended under the root when missing. SelectSingleNode
+            // then fills the first element of that name,
+            // which is the emptied existing one if the file
+            // already had it.
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xdoc.SelectSingleNode("FieldsMapping/From") == null)
+            {
+                XmlElement newSection = xdoc.CreateElement("From");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/From");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/From/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < fromListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = fromListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xdoc.SelectSingleNode("FieldsMapping/ObjectName") == null)
+            {
+                XmlElement newSection = xdoc.CreateElement("ObjectName");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectName");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < objectNameListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = objectNameListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xdoc.SelectSingleNode("FieldsMapping/ObjectType") == null)
+            {
+                XmlElement newSection = xdoc.CreateElement("ObjectType");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectType");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < objectTypeListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = objectTypeListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            // The file is saved once, after all eight categories
+            // are rebuilt. An exception part-way leaves the file
+            // on disk unchanged.
+            xdoc.Save(filename);
+
         }
         
         /// <summary>
