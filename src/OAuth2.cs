@@ -78,12 +78,12 @@ namespace Clouds
             string lcResTimeFile = outFolderPath.Substring(0, outFolderPath.Length - 7);
             lcResTimeFile += "ConnectorTimeStamp.txt";
 
-            bool bflag;
+            bool bTimeStampRead;
             DateTime dStrTime;
 
             try
             {
-                bflag = false;
+                bTimeStampRead = false;
                 if (File.Exists(lcResTimeFile))
                 {
                     strstartTime = File.ReadAllText(lcResTimeFile);
@@ -96,10 +96,10 @@ namespace Clouds
                         // time, because the else branch below is reached only when the file is
                         // missing.
                         strstartTime = dStrTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-                        bflag = true;
+                        bTimeStampRead = true;
                     }
                 }
-                else if (!File.Exists(lcResTimeFile) || !bflag)
+                else if (!File.Exists(lcResTimeFile) || !bTimeStampRead)
                 {
                     // First run with no resume file: collection starts from now, and the file is
                     // created so later runs resume from a stored point.

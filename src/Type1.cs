@@ -53,20 +53,20 @@ namespace Clouds
             // the folder above. For example, "D:\Run\JsonOut" becomes
             // "D:\Run\ConnectorTimeStamp.txt". A path shorter than 7 characters throws, and the
             // outer catch handles it.
-            string configPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
-            configPath += "ConnectorTimeStamp.txt";
+            string timeStampFilePath = outFolderPath.Substring(0, outFolderPath.Length - 7);
+            timeStampFilePath += "ConnectorTimeStamp.txt";
 
 
-            bool bConfigFileExists = false;
+            bool bTimeStampRead = false;
             DateTime startTime;
 
             try
             {
-                if (File.Exists(configPath))
+                if (File.Exists(timeStampFilePath))
                 {
                     // The file holds the start time of the next request. It is rewritten after
                     // every page that carries a timestamp.
-                    strstartTime = File.ReadAllText(configPath);
+                    strstartTime = File.ReadAllText(timeStampFilePath);
                     strstartTime.Trim();
                     // If the text does not parse, strstartTime keeps the raw file text and it is
                     // sent unchanged as start_time.
@@ -75,13 +75,13 @@ namespace Clouds
                         // The parsed local value is converted to UTC ISO form, because the request
                         // body expects yyyy-MM-ddTHH:mm:ssZ.
                         strstartTime = startTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-                        bConfigFileExists = true;
+                        bTimeStampRead = true;
                     }
                 }
-                else if (!File.Exists(configPath) || !bConfigFileExists)
+                else if (!File.Exists(timeStampFilePath) || !bTimeStampRead)
                 {
                     strstartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
-                    File.WriteAllText(configPath, strstartTime);
+                    File.WriteAllText(timeStampFilePath, strstartTime);
                 }
              
 
@@ -457,7 +457,7 @@ namespace Clouds
                                         strstartTime = strResponseGetActivityLogJSON.Remove(intEndIndex);
                                         // Saving the page's last timestamp lets a restart resume
                                         // from this point instead of from the current time.
-                                        File.WriteAllText(configPath, strstartTime);
+                                        File.WriteAllText(timeStampFilePath, strstartTime);
                                     }
                                     else
                                         break;
@@ -498,7 +498,7 @@ namespace Clouds
                                 strstartTime = strResponseGetActivityLogJSON.Remove(intEndIndex);
                                 // Saving the last timestamp before the break means the next
                                 // five-minute cycle asks only for records from this point on.
-                                File.WriteAllText(configPath, strstartTime);
+                                File.WriteAllText(timeStampFilePath, strstartTime);
 
                                 break;
                             }
@@ -567,7 +567,7 @@ namespace Clouds
 
             // This is reached only after StopAudit. Deleting the timestamp file makes the next
             // StartAudit begin at the current time.
-            File.Delete(configPath);
+            File.Delete(timeStampFilePath);
             if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
             {
                 string strFileFilePathDefault = m_TempFolderPath + "\\DeleteFlag.txt";

@@ -117,7 +117,7 @@ namespace Clouds
 
             try
             {
-                bool sBool = false;
+                bool bTimeStampRead = false;
                 if (File.Exists(FileName))
                 {
                     //Read the DateTime from the file and set as start time
@@ -126,10 +126,10 @@ namespace Clouds
                     if (DateTime.TryParse(strstartTime, out dt))
                     {
                         strstartTime = dt.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-                        sBool = true;
+                        bTimeStampRead = true;
                     }
                 }
-                else if (!File.Exists(FileName) || sBool == false)
+                else if (!File.Exists(FileName) || bTimeStampRead == false)
                 {
                     strstartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
                     File.WriteAllText(FileName, strstartTime);
