@@ -20,12 +20,12 @@ namespace Clouds
         public string RefreshToken { get; set; }
 
         /// <summary>
-        /// Page size sent as "limit". It is also used as the page-count modulus for switching batch
-        /// folders.
+        /// Page size sent as "limit".
         /// </summary>
         public const int nLimitRecords = 1000;
         /// <summary>
-        /// The number of files at which a batch folder is flagged finished.
+        /// The number of page files per batch folder: at this count the folder is flagged finished
+        /// and the next page opens a new one.
         /// </summary>
         public const int nLimitFiles = 1000;
 
@@ -219,9 +219,9 @@ namespace Clouds
                                 return success;
                             }
 
-                            bool autoReconnect = true;
+                            bool tls = true;
                             int port = 443;
-                            bool ssl = true;
+                            bool autoReconnect = true;
                             // The port is the text after the first colon. It is used only when the
                             // endpoint holds exactly one colon, so "api.host:8443" connects to
                             // api.host on 8443. Otherwise 443 is kept. A non-numeric port makes
@@ -230,8 +230,8 @@ namespace Clouds
                             string portSearch = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
                             if (lEndPoint.Contains(":"))
                             {
-                                string[] hostPort2 = { ":" };
-                                string[] hostPortStr = lEndPoint.Split(hostPort2, StringSplitOptions.RemoveEmptyEntries);
+                                string[] colonSeparator = { ":" };
+                                string[] hostPortStr = lEndPoint.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
                                 if (hostPortStr.Length == 2)
                                 {
                                     host = hostPortStr[0];
@@ -241,7 +241,7 @@ namespace Clouds
                                     }
                                 }
                             }
-                            success = rest.Connect(host, port, autoReconnect, ssl);
+                            success = rest.Connect(host, port, tls, autoReconnect);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -262,18 +262,18 @@ namespace Clouds
 
                             // Request body: {"limit":1000,"time":{"start_time":"<resume time>"}}.
                             // ObjectAt(Size - 1) picks the "time" object that was just appended.
-                            JsonObject jsonReq2 = new JsonObject();
-                            jsonReq2.AppendInt("limit", nLimitRecords);
-                            jsonReq2.AddObjectAt(-1, "time");
-                            JsonObject jsonRequest3 = jsonReq2.ObjectAt(jsonReq2.Size - 1);
-                            jsonRequest3.AddStringAt(-1, "start_time", strstartTime);
+                            JsonObject jsonReq = new JsonObject();
+                            jsonReq.AppendInt("limit", nLimitRecords);
+                            jsonReq.AddObjectAt(-1, "time");
+                            JsonObject jsonTime = jsonReq.ObjectAt(jsonReq.Size - 1);
+                            jsonTime.AddStringAt(-1, "start_time", strstartTime);
                             // "<HeaderNameInfo>" is 16 characters and "<HeaderKeyValueInfo>" is
                             // 20. Names and values are comma lists paired by position.
                             string sHeaderNameInfo = HeaderName.Substring(16, (HeaderName.IndexOf("</HeaderNameInfo>") - 16));
                             string sHeaderKeyValue = HeaderKeyValue.Substring(20, (HeaderKeyValue.IndexOf("</HeaderKeyValueInfo>") - 20));
-                            string[] hNameKey2 = { "," };
-                            string[] sHKeyName = sHeaderNameInfo.Split(hNameKey2, StringSplitOptions.RemoveEmptyEntries);
-                            string[] sHkeyValue = sHeaderKeyValue.Split(hNameKey2, StringSplitOptions.RemoveEmptyEntries);
+                            string[] commaSeparator = { "," };
+                            string[] sHKeyName = sHeaderNameInfo.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                            string[] sHkeyValue = sHeaderKeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
                             // Each header name takes the value at the same index. More names than
                             // values throws IndexOutOfRangeException, and an empty entry removed
                             // from one list shifts the pairing.
@@ -286,13 +286,13 @@ namespace Clouds
                             // headers.
                             string sParameterName = ParameterName.Substring(19, (ParameterName.IndexOf("</ParameterNameInfo>") - 19));
                             string sParameterKeyValue = ParameterKeyValue.Substring(23, (ParameterKeyValue.IndexOf("</ParameterKeyValueInfo>") - 23));
-                            string[] sParaName2 = sParameterName.Split(hNameKey2, StringSplitOptions.RemoveEmptyEntries);
-                            string[] sParakeyValue = sParameterKeyValue.Split(hNameKey2, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < sParaName2.Length; i++)
+                            string[] sParaName = sParameterName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                            string[] sParakeyValue = sParameterKeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                            for (int i = 0; i < sParaName.Length; i++)
                             {
-                                rest.AddQueryParam(sParaName2[i], sParakeyValue[i]);
+                                rest.AddQueryParam(sParaName[i], sParakeyValue[i]);
                             }
-                            string json = rest.FullRequestString(lRequestType, lLogPath, jsonReq2.Emit());
+                            string json = rest.FullRequestString(lRequestType, lLogPath, jsonReq.Emit());
                             if (json == null)
                             {
                                 ErrorString = "Error: Null JSON Output Encountered";
@@ -353,16 +353,16 @@ namespace Clouds
                                 return false;
                             }
                             // A new batch folder, named by the current tick count, is opened at
-                            // the first page and after every nLimitRecords pages, so one folder
+                            // the first page and after every nLimitFiles pages, so one folder
                             // holds at most 1000 page files.
-                            if ((m_iJSONFileCount % nLimitRecords == 0) || (m_iJSONFileCount == 0))
+                            if ((m_iJSONFileCount % nLimitFiles == 0) || (m_iJSONFileCount == 0))
                             {
                                 m_TempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks;
                                 if (!Directory.Exists(m_TempFolderPath))
                                 {
                                     Directory.CreateDirectory(m_TempFolderPath);
                                 }
-                                if ((m_iJSONFileCount % nLimitRecords == 0))
+                                if ((m_iJSONFileCount % nLimitFiles == 0))
                                 {
                                     m_iJSONFileCount = 0;
                                 }
@@ -422,14 +422,14 @@ namespace Clouds
                                 // space and the opening quote, so the next cut up to `",` leaves
                                 // the bare value. The last timestamp in the batch becomes the next
                                 // start_time.
-                                int i2 = json.LastIndexOf("timestamp\":");
-                                if (i2 != -1)
+                                int timestampIndex = json.LastIndexOf("timestamp\":");
+                                if (timestampIndex != -1)
                                 {
-                                    json = json.Remove(0, i2 + 13);
-                                    int j2 = json.IndexOf("\",");
-                                    if (j2 != -1)
+                                    json = json.Remove(0, timestampIndex + 13);
+                                    int quoteCommaIndex = json.IndexOf("\",");
+                                    if (quoteCommaIndex != -1)
                                     {
-                                        strstartTime = json.Remove(j2);
+                                        strstartTime = json.Remove(quoteCommaIndex);
                                         // The resume point is saved after every page, so a restart
                                         // continues from the newest event already written instead
                                         // of from the original start time.
@@ -452,20 +452,20 @@ namespace Clouds
                                 m_iJSONFileCount = 0;
                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                 File.AppendAllText(strDeleteFlagFile, "Delete");
-                                int i2 = json.LastIndexOf("timestamp\":");
-                                if (i2 == -1)
+                                int timestampIndex = json.LastIndexOf("timestamp\":");
+                                if (timestampIndex == -1)
                                 {
                                     // With no timestamp in the final page, the saved start time is
                                     // left as it was and the next cycle repeats the same window.
                                     break;
                                 }
-                                json = json.Remove(0, i2 + 13);
-                                int j2 = json.IndexOf("\",");
-                                if (j2 == -1)
+                                json = json.Remove(0, timestampIndex + 13);
+                                int quoteCommaIndex = json.IndexOf("\",");
+                                if (quoteCommaIndex == -1)
                                 {
                                     break;
                                 }
-                                strstartTime = json.Remove(j2);
+                                strstartTime = json.Remove(quoteCommaIndex);
                                 File.WriteAllText(strFilePath, strstartTime);
                                 // Leaving the inner loop ends one poll cycle. The outer do-loop
                                 // then sleeps and starts paging again from the saved timestamp.
@@ -477,10 +477,10 @@ namespace Clouds
                                 // audit after closing the current batch folder.
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
-                                    string deleteFlage123 = m_TempFolderPath + "\\DeleteFlag.txt";
-                                    if (!File.Exists(deleteFlage123))
+                                    string deleteFlage = m_TempFolderPath + "\\DeleteFlag.txt";
+                                    if (!File.Exists(deleteFlage))
                                     {
-                                        File.AppendAllText(deleteFlage123, "Delete");
+                                        File.AppendAllText(deleteFlage, "Delete");
                                     }
                                 }
                                 StopNotification(ComponentName);
@@ -650,13 +650,13 @@ namespace Clouds
 
                 headerKeyName = headerKeyName.Substring(16, (headerKeyName.IndexOf("</HeaderNameInfo>") - 16));
                 headerkeyValue = headerkeyValue.Substring(20, (headerkeyValue.IndexOf("</HeaderKeyValueInfo>") - 20));
-                string[] hNameKey1 = { "," };
-                string[] sHKeyName = headerKeyName.Split(hNameKey1, StringSplitOptions.RemoveEmptyEntries);
-                string[] sHkeyValue = headerkeyValue.Split(hNameKey1, StringSplitOptions.RemoveEmptyEntries);
+                string[] commaSeparator = { "," };
+                string[] sHKeyName = headerKeyName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                string[] sHkeyValue = headerkeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
                 parameterKeyName = parameterKeyName.Substring(19, (parameterKeyName.IndexOf("</ParameterNameInfo>") - 19));
                 parameterkeyValue = parameterkeyValue.Substring(23, (parameterkeyValue.IndexOf("</ParameterKeyValueInfo>") - 23));
-                string[] sParaName = parameterKeyName.Split(hNameKey1, StringSplitOptions.RemoveEmptyEntries);
-                string[] sParakeyValue = parameterkeyValue.Split(hNameKey1, StringSplitOptions.RemoveEmptyEntries);
+                string[] sParaName = parameterKeyName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+                string[] sParakeyValue = parameterkeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
 
                 try
                 {
@@ -679,17 +679,17 @@ namespace Clouds
                             ErrorString = "Please check the internet connection.";
                             return ErrorString;
                         }
-                        bool autoReconnect = true;
+                        bool tls = true;
                         int port = 443;
-                        bool ssl = true;
+                        bool autoReconnect = true;
                         // Same host:port rule as StartAudit: one colon means "host:port", anything else
                         // keeps port 443.
                         string host = endPoint;
                         string portSearch = endPoint.Substring(endPoint.IndexOf(":") + 1);
                         if (endPoint.Contains(":"))
                         {
-                            string[] hostPort = { ":" };
-                            string[] hostPortStr = endPoint.Split(hostPort, StringSplitOptions.RemoveEmptyEntries);
+                            string[] colonSeparator = { ":" };
+                            string[] hostPortStr = endPoint.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
                             if (hostPortStr.Length == 2)
                             {
                                 host = hostPortStr[0];
@@ -699,7 +699,7 @@ namespace Clouds
                                 }
                             }
                         }
-                        success2 = rest.Connect(host, port, autoReconnect, ssl);
+                        success2 = rest.Connect(host, port, tls, autoReconnect);
                         if (success2 != true)
                         {
                             retStr = "Error: Unable to Connect to API endpoint";
@@ -710,11 +710,11 @@ namespace Clouds
                         JsonObject queryMapRequest = new JsonObject();
                         // Request body: {"limit":1000,"time":{"start_time":...,"end_time":...}}.
                         // Only start_time moves forward while paging, and end_time stays fixed.
-                        queryMapRequest.AppendInt("limit", 1000);
+                        queryMapRequest.AppendInt("limit", nLimitRecords);
                         queryMapRequest.AddObjectAt(-1, "time");
-                        JsonObject jsonRequest = queryMapRequest.ObjectAt(queryMapRequest.Size - 1);
-                        jsonRequest.AddStringAt(-1, "start_time", start_time);
-                        jsonRequest.AddStringAt(-1, "end_time", end_time);
+                        JsonObject jsonTime = queryMapRequest.ObjectAt(queryMapRequest.Size - 1);
+                        jsonTime.AddStringAt(-1, "start_time", start_time);
+                        jsonTime.AddStringAt(-1, "end_time", end_time);
                         for (int i = 0; i < sHKeyName.Length; i++)
                         {
                             rest.AddHeader(sHKeyName[i], sHkeyValue[i]);
@@ -778,16 +778,16 @@ namespace Clouds
                         }
                         if (json.EndsWith("\"has_more\": true}"))
                         {
-                            int i2 = json.LastIndexOf("timestamp\":");
-                            if (i2 != -1)
+                            int timestampIndex = json.LastIndexOf("timestamp\":");
+                            if (timestampIndex != -1)
                             {
-                                json = json.Remove(0, i2 + 13);
-                                int j2 = json.IndexOf("\",");
-                                if (j2 != -1)
+                                json = json.Remove(0, timestampIndex + 13);
+                                int quoteCommaIndex = json.IndexOf("\",");
+                                if (quoteCommaIndex != -1)
                                 {
                                     // The next page starts at the last timestamp of this one. The
                                     // same suffix-and-offset parsing as in StartAudit applies.
-                                    start_time = json.Remove(j2);
+                                    start_time = json.Remove(quoteCommaIndex);
                                 }
                                 else
                                 {
@@ -865,13 +865,13 @@ namespace Clouds
                 ErrorString = "Please validate the information.";
                 return false;
             }
-            string[] hNameKey = { "," };
+            string[] commaSeparator = { "," };
             // Header and parameter lists are comma separated and paired by index, as in
             // StartAudit.
-            string[] sHKeyName = headerKeyName.Split(hNameKey, StringSplitOptions.RemoveEmptyEntries);
-            string[] sHkeyValue = headerkeyValue.Split(hNameKey, StringSplitOptions.RemoveEmptyEntries);
-            string[] sParaName = parameterKeyName.Split(hNameKey, StringSplitOptions.RemoveEmptyEntries);
-            string[] sParakeyValue = parameterkeyValue.Split(hNameKey, StringSplitOptions.RemoveEmptyEntries);
+            string[] sHKeyName = headerKeyName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+            string[] sHkeyValue = headerkeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+            string[] sParaName = parameterKeyName.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
+            string[] sParakeyValue = parameterkeyValue.Split(commaSeparator, StringSplitOptions.RemoveEmptyEntries);
             Chilkat.Rest rest = new Chilkat.Rest();
             try
             {
@@ -894,16 +894,16 @@ namespace Clouds
                     return success;
                 }
 
-                bool autoReconnect = true;
+                bool tls = true;
                 int port = 443;
-                bool ssl = true;
+                bool autoReconnect = true;
                 // Same host:port rule as StartAudit: one colon means "host:port", anything else
                 // keeps port 443.
                 string portSearch = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
-                    string[] hostPort = { ":" };
-                    string[] hostPortStr = endPointString.Split(hostPort, StringSplitOptions.RemoveEmptyEntries);
+                    string[] colonSeparator = { ":" };
+                    string[] hostPortStr = endPointString.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
                     if (hostPortStr.Length == 2)
                     {
                         endPointString = hostPortStr[0];
@@ -913,7 +913,7 @@ namespace Clouds
                         }
                     }
                 }
-                success = rest.Connect(endPointString, port, autoReconnect, ssl);
+                success = rest.Connect(endPointString, port, tls, autoReconnect);
                 if (success != true)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -936,10 +936,10 @@ namespace Clouds
                 string json = rest.FullRequestString(requestType, logPathString, jsonReq.Emit());
                 // UserListjson is set before the status check, so the caller receives the body
                 // even when validation then fails.
-                Type3 ConnnectorObj = new Type3();
-                if (ConnnectorObj.ValidateJSON(json))
+                Type3 parser = new Type3();
+                if (parser.ValidateJSON(json))
                 {
-                    UserListjson = ConnnectorObj.ParseJson(json);
+                    UserListjson = parser.ParseJson(json);
                 }
                 else
                 {
@@ -952,7 +952,7 @@ namespace Clouds
                 // ErrorCodeParse supplies the message for other codes.
                 if (respStatusCode != 200)
                 {
-                    ErrorString = ConnnectorObj.ErrorCodeParse(respStatusCode);
+                    ErrorString = parser.ErrorCodeParse(respStatusCode);
                     WriteErrorLog("OutPut With Error  -> " + json.ToString());
                     return false;
                 }
@@ -967,10 +967,10 @@ namespace Clouds
                 if (json.StartsWith("Error") || json.StartsWith("<!DOCTYPE") || json.StartsWith("\r"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + json.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + json);
                     return false;
                 }
-                WriteErrorLog("OutPut -> " + json.ToString());
+                WriteErrorLog("OutPut -> " + json);
 
             }
             catch (Exception e2)
@@ -1006,10 +1006,10 @@ namespace Clouds
 
                     if (success == true)
                     {
-                        var autoReconnect = true;
+                        var tls = true;
                         var port = 443;
-                        var ssl = true;
-                        success = rest.Connect(endPointString, port, autoReconnect, ssl);
+                        var autoReconnect = true;
+                        success = rest.Connect(endPointString, port, tls, autoReconnect);
                         if (success == true)
                         {
                             JsonObject jsonreq = new JsonObject();
@@ -1079,7 +1079,7 @@ namespace Clouds
         {
             // On a 64-bit OS the 32-bit view is addressed directly through Wow6432Node, so both
             // bitnesses write to the same place.
-            if (System.Environment.Is64BitOperatingSystem)
+            if (Environment.Is64BitOperatingSystem)
             {
                 RegistryKey rk1 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node", true);
 
@@ -1249,14 +1249,14 @@ namespace Clouds
         /// </summary>
         public void UpdateMappingXMLFile(string filePath)
         {
-            List<string> who4 = new List<string>();
-            List<string> when4 = new List<string>();
-            List<string> what4 = new List<string>();
-            List<string> where4 = new List<string>();
-            List<string> from4 = new List<string>();
-            List<string> operation4 = new List<string>();
-            List<string> objName4 = new List<string>();
-            List<string> objType4 = new List<string>();
+            List<string> whoList = new List<string>();
+            List<string> whenList = new List<string>();
+            List<string> whatList = new List<string>();
+            List<string> whereList = new List<string>();
+            List<string> fromList = new List<string>();
+            List<string> operationList = new List<string>();
+            List<string> objectNameList = new List<string>();
+            List<string> objectTypeList = new List<string>();
             string sourceFilePath = filePath + "\\CustomMapping.txt";
             using (StreamReader sr = new StreamReader(sourceFilePath))
             {
@@ -1279,7 +1279,7 @@ namespace Clouds
                         string[] who = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < who.Length; k++)
                         {
-                            who4.Add(who[k]);
+                            whoList.Add(who[k]);
                         }
                     }
                     
@@ -1290,7 +1290,7 @@ namespace Clouds
                         string[] when = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < when.Length; k++)
                         {
-                            when4.Add(when[k]);
+                            whenList.Add(when[k]);
                         }
                     }
 
@@ -1301,7 +1301,7 @@ namespace Clouds
                         string[] what = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < what.Length; k++)
                         {
-                            what4.Add(what[k]);
+                            whatList.Add(what[k]);
                         }
                     }
 
@@ -1312,7 +1312,7 @@ namespace Clouds
                         string[] where = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < where.Length; k++)
                         {
-                            where4.Add(where[k]);
+                            whereList.Add(where[k]);
                         }
                     }
 
@@ -1323,7 +1323,7 @@ namespace Clouds
                         string[] from = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < from.Length; k++)
                         {
-                            from4.Add(from[k]);
+                            fromList.Add(from[k]);
                         }
                     }
 
@@ -1334,7 +1334,7 @@ namespace Clouds
                         string[] operation = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < operation.Length; k++)
                         {
-                            operation4.Add(operation[k]);
+                            operationList.Add(operation[k]);
                         }
                     }
 
@@ -1345,7 +1345,7 @@ namespace Clouds
                         string[] objName = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < objName.Length; k++)
                         {
-                            objName4.Add(objName[k]);
+                            objectNameList.Add(objName[k]);
                         }
                     }
 
@@ -1356,7 +1356,7 @@ namespace Clouds
                         string[] objType = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int k = 0; k < objType.Length; k++)
                         {
-                            objType4.Add(objType[k]);
+                            objectTypeList.Add(objType[k]);
                         }
                     }
                 }
@@ -1381,383 +1381,383 @@ namespace Clouds
             {
                 node.RemoveAll();
             }
-            foreach (XmlNode node1 in whenNodeList)
+            foreach (XmlNode node in whenNodeList)
             {
-                node1.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node2 in whatNodeList)
+            foreach (XmlNode node in whatNodeList)
             {
-                node2.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in whereNodeList)
+            foreach (XmlNode node in whereNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in operationNodeList)
+            foreach (XmlNode node in operationNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in fromNodeList)
+            foreach (XmlNode node in fromNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in objNameNodeList)
+            foreach (XmlNode node in objNameNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
-            foreach (XmlNode node3 in objTypeNodeList)
+            foreach (XmlNode node in objTypeNodeList)
             {
-                node3.RemoveAll();
+                node.RemoveAll();
             }
 
             // After clearing, the appended FieldsSource is the only child, so the next
             // SelectSingleNode finds this new one.
-            XmlElement element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Who");
-            if (element1 != null)
+            XmlElement sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Who");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            XmlElement element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Who/FieldsSource");
-            XmlElement subele21;
-            if (element2 != null)
+            XmlElement fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Who/FieldsSource");
+            XmlElement detachedWhoSource;
+            if (fieldsSource != null)
             {
-                subele21 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele21.InnerText = "";
+                detachedWhoSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedWhoSource.InnerText = "";
             }
 
             // Each configured field becomes a FieldSource. A slash path such as "actor/email"
             // becomes two Name children, "actor" then "email", which keeps the nesting order.
-            for (int k = 0; k < who4.Count; k++)
+            for (int k = 0; k < whoList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                // element2 must have been found. A template without FieldsMapping/Who throws here
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                // fieldsSource must have been found. A template without FieldsMapping/Who throws here
                 // once any Who field is configured.
-                element2.AppendChild(subele3);
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = who4[k].ToString();
+                var val = whoList[k];
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                subele14.InnerText = val;
-                subele3.AppendChild(subele14);
+                XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                nameElement.InnerText = val;
+                fieldSource.AppendChild(nameElement);
                 }
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/When");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/When");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/When/FieldsSource");
-            XmlElement subele22;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/When/FieldsSource");
+            XmlElement detachedWhenSource;
+            if (fieldsSource != null)
             {
-                subele22 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele22.InnerText = "";
+                detachedWhenSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedWhenSource.InnerText = "";
             }
 
-            for (int k = 0; k < when4.Count; k++)
+            for (int k = 0; k < whenList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
-                var val = when4[k].ToString();
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                var val = whenList[k];
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/What");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/What");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/What/FieldsSource");
-            XmlElement subele23;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/What/FieldsSource");
+            XmlElement detachedWhatSource;
+            if (fieldsSource != null)
             {
-                subele23 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele23.InnerText = "";
+                detachedWhatSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedWhatSource.InnerText = "";
             }
 
-            for (int k = 0; k < what4.Count; k++)
+            for (int k = 0; k < whatList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = what4[k].ToString();
+                var val = whatList[k];
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Where");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Where");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Where/FieldsSource");
-            XmlElement subele24;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Where/FieldsSource");
+            XmlElement detachedWhereSource;
+            if (fieldsSource != null)
             {
-                subele24 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele24.InnerText = "";
+                detachedWhereSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedWhereSource.InnerText = "";
             }
 
-            for (int k = 0; k < where4.Count; k++)
+            for (int k = 0; k < whereList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = where4[k].ToString();
+                var val = whereList[k];
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Operation");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Operation");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
-            XmlElement subele25;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
+            XmlElement detachedOperationSource;
+            if (fieldsSource != null)
             {
-                subele25 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele25.InnerText = "";
+                detachedOperationSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedOperationSource.InnerText = "";
             }
 
-            for (int k = 0; k < operation4.Count; k++)
+            for (int k = 0; k < operationList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = operation4[k].ToString();
+                var val = operationList[k];
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele34 = xmlFieldMapping.CreateElement("Name");
-                        subele34.InnerText = value2[k1];
-                        subele3.AppendChild(subele34);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele34 = xmlFieldMapping.CreateElement("Name");
-                    subele34.InnerText = val;
-                    subele3.AppendChild(subele34);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
 
             // From is appended as a new element under FieldsMapping when the template has none;
             // a cleared From already in the template is reused.
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
-            if (element1 != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/From") == null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/From") == null)
             {
-                XmlElement subele1 = xmlFieldMapping.CreateElement("From");
-                subele1.InnerText = "";
-                element1.AppendChild(subele1);
+                XmlElement newSection = xmlFieldMapping.CreateElement("From");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/From");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/From");
+            if (sectionNode != null)
             {
-                XmlElement subele1 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele1.InnerText = "";
-                element1.AppendChild(subele1);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/From/FieldsSource");
-            XmlElement subele2;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/From/FieldsSource");
+            XmlElement detachedFromSource;
+            if (fieldsSource != null)
             {
-                subele2 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele2.InnerText = "";
+                detachedFromSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedFromSource.InnerText = "";
             }
-            for (int k = 0; k < from4.Count; k++)
+            for (int k = 0; k < fromList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
-                var val = from4[k].ToString();
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                var val = fromList[k];
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k2 = 0; k2 < value2.Length; k2++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k2 = 0; k2 < pathParts.Length; k2++)
                     {
-                        XmlElement subele34 = xmlFieldMapping.CreateElement("Name");
-                        subele34.InnerText = value2[k2];
-                        subele3.AppendChild(subele34);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k2];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                XmlElement subele31 = xmlFieldMapping.CreateElement("Name");
-                subele31.InnerText = val;
-                subele3.AppendChild(subele31);
+                XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                nameElement.InnerText = val;
+                fieldSource.AppendChild(nameElement);
                 }
             }
             // ObjectName and ObjectType follow the same append-when-missing pattern as From.
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
-            if (element1 != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName") == null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName") == null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("ObjectName");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newSection = xmlFieldMapping.CreateElement("ObjectName");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
-            XmlElement subele26;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
+            XmlElement detachedObjectNameSource;
+            if (fieldsSource != null)
             {
-                subele26 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele26.InnerText = "";
+                detachedObjectNameSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedObjectNameSource.InnerText = "";
             }
-            for (int k = 0; k < objName4.Count; k++)
+            for (int k = 0; k < objectNameList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = objName4[k].ToString();
+                var val = objectNameList[k];
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
-            if (element1 != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType") == null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType") == null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("ObjectType");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newSection = xmlFieldMapping.CreateElement("ObjectType");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
 
-            element1 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType");
-            if (element1 != null)
+            sectionNode = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType");
+            if (sectionNode != null)
             {
-                XmlElement subele14 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele14.InnerText = "";
-                element1.AppendChild(subele14);
+                XmlElement newFieldsSource = xmlFieldMapping.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
 
-            element2 = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
-            XmlElement subele27;
-            if (element2 != null)
+            fieldsSource = (XmlElement)xmlFieldMapping.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
+            XmlElement detachedObjectTypeSource;
+            if (fieldsSource != null)
             {
-                subele27 = xmlFieldMapping.CreateElement("FieldsSource");
-                subele27.InnerText = "";
+                detachedObjectTypeSource = xmlFieldMapping.CreateElement("FieldsSource");
+                detachedObjectTypeSource.InnerText = "";
             }
-            for (int k = 0; k < objType4.Count; k++)
+            for (int k = 0; k < objectTypeList.Count; k++)
             {
-                XmlElement subele3 = xmlFieldMapping.CreateElement("FieldSource");
-                subele3.InnerText = "";
-                element2.AppendChild(subele3);
+                XmlElement fieldSource = xmlFieldMapping.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
 
-                var val = objType4[k].ToString();
+                var val = objectTypeList[k];
                 if (val.Contains("/"))
                 {
-                    string[] value2 = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int k1 = 0; k1 < value2.Length; k1++)
+                    string[] pathParts = val.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int k1 = 0; k1 < pathParts.Length; k1++)
                     {
-                        XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                        subele14.InnerText = value2[k1];
-                        subele3.AppendChild(subele14);
+                        XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                        nameElement.InnerText = pathParts[k1];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement subele14 = xmlFieldMapping.CreateElement("Name");
-                    subele14.InnerText = val;
-                    subele3.AppendChild(subele14);
+                    XmlElement nameElement = xmlFieldMapping.CreateElement("Name");
+                    nameElement.InnerText = val;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
             // The mapping file is overwritten only after every section is rebuilt. An exception

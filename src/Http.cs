@@ -55,7 +55,7 @@ namespace Clouds
             // Substring throw before the try block is entered.
             string DPClienttimestampFilePath = outFolderPath.Substring(0, outFolderPath.Length - 7);
             DPClienttimestampFilePath += "ConnectorTimeStamp.txt";
-            Boolean bIfdatetimeStampExists = false;
+            bool bIfdatetimeStampExists = false;
             try
             {
                 if (File.Exists(DPClienttimestampFilePath))
@@ -88,8 +88,8 @@ namespace Clouds
                     if (AuthenticationString == "")
                     {
                         ErrorString = "Error: Got Null Authentication String";
-                        String lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                        String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Null Authentication String Encountered in Connector Section";
+                        string lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Null Authentication String Encountered in Connector Section";
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                         if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                         {
@@ -181,14 +181,14 @@ namespace Clouds
                             // Load is not examined here.
                             lJSONResponse.Load(lHTTPResponse.BodyStr);
                             lJSONResponse.EmitCompact = false;
-                            string v = lHTTPResponse.BodyStr;
+                            string strResponse = lHTTPResponse.BodyStr;
 
-                            if (v == null)
+                            if (strResponse == null)
                             {
                                 ErrorString = "Error: Null JSON Output Encountered";
                                 DateTime dtmDataCollJSONError = DateTime.Now;
-                                String lstrStatus = dtmDataCollJSONError.ToString("MM/dd/yyyy HH:mm:ss");
-                                String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Null JSON Output Encountered";
+                                string lstrStatus = dtmDataCollJSONError.ToString("MM/dd/yyyy HH:mm:ss");
+                                string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Null JSON Output Encountered";
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
@@ -203,12 +203,12 @@ namespace Clouds
                             }
                             // HTML pages and bodies starting with "Error" are rejected before the
                             // status code is checked. Such bodies are never saved.
-                            if (v.StartsWith("Error") || v.StartsWith("<!DOCTYPE"))
+                            if (strResponse.StartsWith("Error") || strResponse.StartsWith("<!DOCTYPE"))
                             {
                                 ErrorString = "Error: Erroneous JSON Output Encountered";
                                 DateTime dtmDataCollJSONError = DateTime.Now;
-                                String lstrStatus = dtmDataCollJSONError.ToString("MM/dd/yyyy HH:mm:ss");
-                                String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Erroneous JSON Output Encountered";
+                                string lstrStatus = dtmDataCollJSONError.ToString("MM/dd/yyyy HH:mm:ss");
+                                string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Erroneous JSON Output Encountered";
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
@@ -227,8 +227,8 @@ namespace Clouds
                             {
                                 ErrorString = "Error: REST error response code encountered";
                                 DateTime dtmDataCollAPIError = DateTime.Now;
-                                String lstrStatus = String.Format("{0}/{1}/{2} {3}:{4}:{5}", dtmDataCollAPIError.Year.ToString(), dtmDataCollAPIError.Month.ToString("00"), dtmDataCollAPIError.Day.ToString("00"), dtmDataCollAPIError.Hour.ToString("00"), dtmDataCollAPIError.Minute.ToString("00"), dtmDataCollAPIError.Second.ToString("00"));
-                                String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
+                                string lstrStatus = String.Format("{0}/{1}/{2} {3}:{4}:{5}", dtmDataCollAPIError.Year.ToString(), dtmDataCollAPIError.Month.ToString("00"), dtmDataCollAPIError.Day.ToString("00"), dtmDataCollAPIError.Hour.ToString("00"), dtmDataCollAPIError.Minute.ToString("00"), dtmDataCollAPIError.Second.ToString("00"));
+                                string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
@@ -244,21 +244,21 @@ namespace Clouds
                             // A new batch folder, named by tick count, is opened when the count is
                             // a multiple of 1000, which includes the first file. The count then
                             // resets to 0, so each folder holds at most 1000 files.
-                            if (m_iJSONFileCount % 1000 == 0 || m_iJSONFileCount == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0 || m_iJSONFileCount == 0)
                             {
                                 m_TempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                 if (!Directory.Exists(m_TempFolderPath))
                                 {
                                     Directory.CreateDirectory(m_TempFolderPath);
                                 }
-                                if (m_iJSONFileCount % 1000 == 0)
+                                if (m_iJSONFileCount % nLimitFiles == 0)
                                 {
                                     m_iJSONFileCount = 0;
                                 }
                             }
-                            if (!String.IsNullOrEmpty(v))
+                            if (!String.IsNullOrEmpty(strResponse))
                             {
-                                lJSONResponse.Load(v);
+                                lJSONResponse.Load(strResponse);
                                 lJSONResponse.EmitCompact = false;
 
                                 // The body is written as .txt and then renamed to .json. The .json
@@ -266,7 +266,7 @@ namespace Clouds
                                 // the rename fails, the .txt is left behind.
                                 string lstrTxtPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                 string lestrJsonPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                File.AppendAllText(lstrTxtPath, v);
+                                File.AppendAllText(lstrTxtPath, strResponse);
                                 try
                                 {
                                     if (!File.Exists(lestrJsonPath))
@@ -282,13 +282,13 @@ namespace Clouds
                                 m_iJSONFileCount++;
                                 // Once the folder holds 1000 files it is flagged as finished; the
                                 // next page opens a new folder.
-                                if (m_iJSONFileCount == 1000)
+                                if (m_iJSONFileCount == nLimitFiles)
                                 {
                                     string DelFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(DelFlagFile, "Delete");
                                 }
-                                String lstrCurrentOPDate = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                                String lstrSuccessMsg = "Data Collection Successful on : " + lstrCurrentOPDate;
+                                string lstrCurrentOPDate = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string lstrSuccessMsg = "Data Collection Successful on : " + lstrCurrentOPDate;
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrSuccessMsg);
                                 // On success, two registry values are written: a status message
@@ -299,26 +299,26 @@ namespace Clouds
                             // Pagination is detected by the exact text ending the body. A
                             // different spacing before "true" or "false", or trailing whitespace,
                             // falls through to the failure path.
-                            if (v.EndsWith("\"has_more\": true}"))
+                            if (strResponse.EndsWith("\"has_more\": true}"))
                             {
-                                int lIndexOf = v.LastIndexOf("timestamp\":");
+                                int lIndexOf = strResponse.LastIndexOf("timestamp\":");
                                 if (lIndexOf != -1)
                                 {
                                     // Cuts up to the last "timestamp" key, skipping `timestamp":
-                                    // "` (13 characters), so v starts at the value. This assumes
+                                    // "` (13 characters), so strResponse starts at the value. This assumes
                                     // exactly one space after the colon. For example,
                                     // `..."timestamp": "2020-01-01T00:00:00Z", ...` leaves
                                     // `2020-01-01T00:00:00Z", ...`.
-                                    v = v.Remove(0, lIndexOf + "timestamp\": \"".Length);
+                                    strResponse = strResponse.Remove(0, lIndexOf + "timestamp\": \"".Length);
 
-                                    int lQuotesIndex = v.IndexOf(@""",");
+                                    int lQuotesIndex = strResponse.IndexOf(@""",");
                                     if (lQuotesIndex != -1)
                                     {
 
                                         // Everything before the first `",` is the timestamp. It is
                                         // persisted so that the next run resumes from the last
                                         // event seen.
-                                        strstartTime = v.Remove(lQuotesIndex);
+                                        strstartTime = strResponse.Remove(lQuotesIndex);
                                         File.WriteAllText(DPClienttimestampFilePath, strstartTime);
                                     }
                                     else
@@ -333,29 +333,29 @@ namespace Clouds
                             }
                             else
                             {
-                                if (v.EndsWith("\"has_more\": false}"))
+                                if (strResponse.EndsWith("\"has_more\": false}"))
                                 {
                                     // The final page closes the batch: the count resets, so the
                                     // next poll opens a new folder.
                                     m_iJSONFileCount = 0;
                                     string DelFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
                                     File.AppendAllText(DelFlagFile, "Delete");
-                                    int lIndexOf = v.LastIndexOf("timestamp\":");
+                                    int lIndexOf = strResponse.LastIndexOf("timestamp\":");
                                     if (lIndexOf == -1)
                                     {
                                         // The break leaves only the page loop. The outer loop then
                                         // sleeps and polls again.
                                         break;
                                     }
-                                    v = v.Remove(0, lIndexOf + "timestamp\": \"".Length);
+                                    strResponse = strResponse.Remove(0, lIndexOf + "timestamp\": \"".Length);
 
-                                    int lQuotesIndex = v.IndexOf(@""",");
+                                    int lQuotesIndex = strResponse.IndexOf(@""",");
                                     if (lQuotesIndex == -1)
                                     {
                                         break;
                                     }
 
-                                    strstartTime = v.Remove(lQuotesIndex);
+                                    strstartTime = strResponse.Remove(lQuotesIndex);
                                     File.WriteAllText(DPClienttimestampFilePath, strstartTime);
                                     break;
                                 }
@@ -381,8 +381,8 @@ namespace Clouds
                     {
                         ErrorString = e.ToString();
 
-                        String lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                        String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Exception encountered in Connector Section";
+                        string lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Exception encountered in Connector Section";
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                         if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                         {
@@ -406,8 +406,8 @@ namespace Clouds
             {
                 ErrorString = e.ToString();
 
-                String lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                String lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Exception encountered in Connector Section";
+                string lstrStatus = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                string lstrErrorMsg = "Data Collection failed on : " + lstrStatus + ".\n Reason : Exception encountered in Connector Section";
                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, lstrErrorMsg);
                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
@@ -454,32 +454,32 @@ namespace Clouds
         {
             string strReturn = "Success";
 
-            string sCurTimeStamp = outFolderPath + "\\" + DateTime.Now.Ticks.ToString();
+            string strTempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
             ////Batch folder creation functionality.
-            if (!Directory.Exists(sCurTimeStamp))
+            if (!Directory.Exists(strTempFolderPath))
             {
-                Directory.CreateDirectory(sCurTimeStamp);
+                Directory.CreateDirectory(strTempFolderPath);
             }
 
-            string DelFileName = sCurTimeStamp + "\\DeleteFlag.txt";
-            string FileName = sCurTimeStamp + "\\TimeFile.txt";
+            string DelFileName = strTempFolderPath + "\\DeleteFlag.txt";
+            string FileName = strTempFolderPath + "\\TimeFile.txt";
 
             // The window runs from 70 to 10 minutes before the current UTC time. For example, at
             // 12:00Z it is 10:50Z to 11:50Z. The bounds are written to TimeFile.txt, one per line.
             DateTime dtCurrentTime = DateTime.UtcNow;
             DateTime dtStart = dtCurrentTime.AddHours(-1);
-            DateTime dtLocalDate = dtStart.AddMinutes(-10);
-            string time1 = dtLocalDate.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            DateTime dtWindowStart = dtStart.AddMinutes(-10);
+            string strStartTime = dtWindowStart.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             DateTime dtCurrentDate = DateTime.UtcNow;
-            DateTime dtLocalDateCur = dtCurrentDate.AddMinutes(-10);
-            string time2 = dtLocalDateCur.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            DateTime dtWindowEnd = dtCurrentDate.AddMinutes(-10);
+            string strEndTime = dtWindowEnd.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
 
-            File.AppendAllText(FileName, time1);
+            File.AppendAllText(FileName, strStartTime);
             File.AppendAllText(FileName, "\r\n");
-            File.AppendAllText(FileName, time2);
+            File.AppendAllText(FileName, strEndTime);
 
             try
             {
@@ -552,29 +552,29 @@ namespace Clouds
                             restHttp.SetRequestHeader(HeaderNameArr[iIndex], arrHeaderValue[iIndex]);
                         }
 
-                        bool NeedSSLStax = true;
-                        int y = 443;
-                        bool IsSSL = true;
+                        bool bTls = true;
+                        int port = 443;
+                        bool bAutoReconnect = true;
                         // The port is taken from "host:port" as in ValidateAuthentication;
                         // otherwise 443 is used.
                         string lHost = lEndPointName;
-                        string port = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                        string portText = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                         if (lEndPointName.Contains(":"))
                         {
-                            string[] port_array = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
-                            if (port_array.Length == 2)
+                            string[] hostAndPort = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (hostAndPort.Length == 2)
                             {
-                                lHost = port_array[0];
-                                if (port_array[1] == port)
+                                lHost = hostAndPort[0];
+                                if (hostAndPort[1] == portText)
                                 {
-                                    y = Convert.ToInt32(port_array[1]);
+                                    port = Convert.ToInt32(hostAndPort[1]);
                                 }
                             }
                         }
                         // The connection is made to the endpoint's host and port with TLS. Its
                         // failure message is returned through both ErrorString and the return
                         // value.
-                        bool success1 = restObj.Connect(lHost, /*port*/y, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL);
+                        bool success1 = restObj.Connect(lHost, /*port*/port, /*tls*/bTls, /*autoReconnect*/bAutoReconnect);
                         if (!success1)
                         {
                             ErrorString = "Please check the internet connection.";
@@ -588,20 +588,20 @@ namespace Clouds
                         apiJSONObj.AppendInt("limit", nLimitRecords);
                         apiJSONObj.AddObjectAt(-1, "time");
                         Chilkat.JsonObject apiTime = apiJSONObj.ObjectAt(apiJSONObj.Size - 1);
-                        apiTime.AddStringAt(-1, "start_time", time1);
-                        apiTime.AddStringAt(-1, "end_time", time2);
+                        apiTime.AddStringAt(-1, "start_time", strStartTime);
+                        apiTime.AddStringAt(-1, "end_time", strEndTime);
                         var httpResponse = restHttp.PText(lRequestType, lLogPath, apiJSONObj.Emit(), "utf-8", "application/json", false, false);
                         apiJSONObj.Load(httpResponse.BodyStr);
                         apiJSONObj.EmitCompact = false;
-                        var v = apiJSONObj.Emit();
+                        var strResponse = apiJSONObj.Emit();
 
-                        if (v == null)
+                        if (strResponse == null)
                         {
                             strReturn = "Error: Null JSON Output Encountered";
                             File.AppendAllText(DelFileName, "Delete");
                             return strReturn;
                         }
-                        if (v.StartsWith("Error"))
+                        if (strResponse.StartsWith("Error"))
                         {
                             strReturn = "Error: Erroneous JSON Output Encountered";
                             File.AppendAllText(DelFileName, "Delete");
@@ -616,10 +616,10 @@ namespace Clouds
                             File.AppendAllText(DelFileName, "Delete");
                             return strReturn;
                         }
-                        if (!String.IsNullOrEmpty(v))
+                        if (!String.IsNullOrEmpty(strResponse))
                         {
                             JsonObject outputJSON = new JsonObject();
-                            outputJSON.Load(v);
+                            outputJSON.Load(strResponse);
                             outputJSON.EmitCompact = false;
 
                             int arrLength = outputJSON.SizeOfArray("events");
@@ -627,10 +627,10 @@ namespace Clouds
                             // "events".
                             if (arrLength > 0)
                             {
-                                string lTxtPath = sCurTimeStamp + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                string lJSONPath = sCurTimeStamp + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                string lTxtPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                string lJSONPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
 
-                                File.AppendAllText(lTxtPath, v);
+                                File.AppendAllText(lTxtPath, strResponse);
                                 try
                                 {
                                     if (!File.Exists(lJSONPath))
@@ -647,20 +647,20 @@ namespace Clouds
 
                         }
 
-                        if (v.EndsWith("\"has_more\": true}"))
+                        if (strResponse.EndsWith("\"has_more\": true}"))
                         {
-                            int lIndexOf = v.LastIndexOf("timestamp\":");
+                            int lIndexOf = strResponse.LastIndexOf("timestamp\":");
                             if (lIndexOf != -1)
                             {
-                                v = v.Remove(0, lIndexOf + "timestamp\": \"".Length);
+                                strResponse = strResponse.Remove(0, lIndexOf + "timestamp\": \"".Length);
 
-                                int lQuotesIndex = v.IndexOf(@""",");
+                                int lQuotesIndex = strResponse.IndexOf(@""",");
                                 if (lQuotesIndex != -1)
                                 {
 
-                                    // On later pages time1 is advanced and sent with the next
+                                    // On later pages strStartTime is advanced and sent with the next
                                     // request.
-                                    time1 = v.Remove(lQuotesIndex);
+                                    strStartTime = strResponse.Remove(lQuotesIndex);
                                 }
                                 else
                                 {
@@ -674,7 +674,7 @@ namespace Clouds
                         }
                         else
                         {
-                            if (v.EndsWith("\"has_more\": false}"))
+                            if (strResponse.EndsWith("\"has_more\": false}"))
                             {
                                 break;
                             }
@@ -715,7 +715,7 @@ namespace Clouds
         /// </summary>
         public bool ValidateAuthentication(string endPointString, string authenticationString, string logPathString, string requestType, string headerKeyName, string headerkeyValue, string parameterKeyName, string parameterkeyValue, out string UserListjson)
         {
-            Boolean bSuccess = true;
+            bool bSuccess = true;
             ErrorString = "Error: Unknown";
             UserListjson = "";
             WriteErrorLog("Enter in ValidateAuthentication -> " + endPointString);
@@ -743,28 +743,28 @@ namespace Clouds
                     return bSuccess;
                 }
 
-                bool NeedSSLStax = true;
-                int e = 443;
+                bool bTls = true;
+                int port = 443;
                 // The port is taken only from "host:port" with exactly one colon. For example,
                 // "api.host:8443" gives host "api.host" and port 8443. Otherwise the port stays
                 // 443, and a non-numeric port makes Convert throw.
-                string port = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
-                    string[] port_array = endPointString.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (port_array.Length == 2)
+                    string[] hostAndPort = endPointString.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (hostAndPort.Length == 2)
                     {
-                        endPointString = port_array[0];
-                        if (port_array[1] == port)
+                        endPointString = hostAndPort[0];
+                        if (hostAndPort[1] == portText)
                         {
-                            e = Convert.ToInt32(port_array[1]);
+                            port = Convert.ToInt32(hostAndPort[1]);
                         }
                     }
                 }
-                bool IsSSL = true;
+                bool bAutoReconnect = true;
                 // The reachability check connects to google.com on the parsed port, not to the
                 // endpoint. The endpoint is reached only by the request below.
-                bSuccess = restObj.Connect("google.com", /*port*/e, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL);
+                bSuccess = restObj.Connect("google.com", /*port*/port, /*tls*/bTls, /*autoReconnect*/bAutoReconnect);
                 if (!bSuccess)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -792,10 +792,10 @@ namespace Clouds
                 apiJSONObj.EmitCompact = false;
 
                 string output = HTTPResponse.BodyStr;
-                Type3 parse = new Type3();
-                if(parse.ValidateJSON(output))
+                Type3 parser = new Type3();
+                if(parser.ValidateJSON(output))
                 {
-                    UserListjson = parse.ParseJson(output);
+                    UserListjson = parser.ParseJson(output);
                 }
                 else
                 {
@@ -807,7 +807,7 @@ namespace Clouds
                 WriteErrorLog("Response Status Code -> " + iStatusCode);
                 if (iStatusCode != 200)
                 {
-                    ErrorString = parse.ErrorCodeParse(iStatusCode);
+                    ErrorString = parser.ErrorCodeParse(iStatusCode);
                     WriteErrorLog("OutPut With Error  -> " + output.ToString());
                     return false;
                 }
@@ -822,11 +822,11 @@ namespace Clouds
                 if (output.StartsWith("Error") || output.StartsWith("<!DOCTYPE") || output.StartsWith("\r") || output.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + output.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + output);
                     return false;
                 }
 
-                WriteErrorLog("OutPut -> " + output.ToString());
+                WriteErrorLog("OutPut -> " + output);
 
             }
             catch (Exception e)
@@ -850,24 +850,24 @@ namespace Clouds
             {
                 if (string.IsNullOrEmpty(m_LogPath))
                 {
-                    m_LogPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    m_LogPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 }
                 string logPath = m_LogPath + "\\UALogs";
 
-                if (!System.IO.Directory.Exists(logPath))
+                if (!Directory.Exists(logPath))
                 {
-                    System.IO.Directory.CreateDirectory(logPath);
+                    Directory.CreateDirectory(logPath);
                 }
 
-                System.IO.File.AppendAllText(logPath + "\\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
+                File.AppendAllText(logPath + "\\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
 
-                IEnumerable<string> txtFiles = System.IO.Directory.EnumerateFiles(logPath, "*.txt");
+                IEnumerable<string> txtFiles = Directory.EnumerateFiles(logPath, "*.txt");
                 foreach (string currentFile in txtFiles)
                 {
-                    if (System.IO.File.Exists(currentFile))
+                    if (File.Exists(currentFile))
                     {
                         if (GetFileSizeInMB(currentFile) > 1)
-                            System.IO.File.Delete(currentFile);
+                            File.Delete(currentFile);
                     }
                 }
             }
@@ -885,7 +885,7 @@ namespace Clouds
             try
             {
 
-                System.IO.FileInfo objFile1 = new System.IO.FileInfo(str_FilePath);
+                FileInfo objFile1 = new FileInfo(str_FilePath);
                 long obj_Lng1 = objFile1.Length;
 
                 dbl_returnValue = Convert.ToDouble(obj_Lng1) / 1024 / 1024;
@@ -911,10 +911,10 @@ namespace Clouds
                     Chilkat.Global glob = new Chilkat.Global();
                     if (glob.UnlockBundle("YOUR_CHILKAT_UNLOCK_CODE"))
                     {
-                        bool NeedSSLStax = true;
+                        bool bTls = true;
                         int port = 443;
-                        bool IsSSL = true;
-                        if (restObj.Connect(endPointString, /*port*/port, /*ssl*/NeedSSLStax, /*pipelined*/IsSSL))
+                        bool bAutoReconnect = true;
+                        if (restObj.Connect(endPointString, /*port*/port, /*tls*/bTls, /*autoReconnect*/bAutoReconnect))
                         {
                             Chilkat.JsonObject json = new Chilkat.JsonObject();
                             restObj.AddHeader("Content-Type", "application/json");
@@ -941,18 +941,18 @@ namespace Clouds
         /// three times while it keeps timing out, 3 seconds each. An exception is reported as
         /// BadDestination.
         /// </summary>
-        public System.Net.NetworkInformation.IPStatus pingCloud(string strEndPointName)
+        public IPStatus pingCloud(string strEndPointName)
         {
             try
             {
                 string host = "google.com";
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                Ping ping = new Ping();
 
                 byte[] buffer = new byte[32];
                 int timeout = 3000; // Timeout is 3000 milliseconds
-                System.Net.NetworkInformation.PingOptions pingOptions = new System.Net.NetworkInformation.PingOptions();
+                PingOptions pingOptions = new PingOptions();
 
-                System.Net.NetworkInformation.PingReply reply = ping.Send(host, timeout, buffer, pingOptions);
+                PingReply reply = ping.Send(host, timeout, buffer, pingOptions);
                 if (reply.Status == IPStatus.TimedOut)
                 {
                     reply = ping.Send(host, timeout, buffer, pingOptions);
@@ -1131,7 +1131,7 @@ namespace Clouds
                 }
                 else if (jObj != null && jObj.GetType() == typeof(JValue))
                 {
-                    MappingList.Add(Convert.ToString(String.Empty));
+                    MappingList.Add(string.Empty);
                 }
             }
             catch (Exception)
@@ -1314,318 +1314,318 @@ namespace Clouds
                 nodeobjtype.RemoveAll();
             }
 
-            XmlElement lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Who");
-            if (lnode != null)
+            XmlElement sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Who");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            XmlElement lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
-            if (lincolumn != null)
+            XmlElement fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             // Each path becomes a FieldSource with one Name per "/" segment. For example,
             // "actor/email" gives Name "actor" and Name "email". If the FieldsSource element is
             // absent, this throws when there are entries.
             for (int iIndex = 0; iIndex < wholist.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
-                string sValue = wholist[iIndex].ToString();
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string sValue = wholist[iIndex];
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/When");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/When");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < whenlist.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
-                string sValue = whenlist[iIndex].ToString();
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string sValue = whenlist[iIndex];
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/What");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/What");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < whatlist.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
-                string sValue = whatlist[iIndex].ToString();
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string sValue = whatlist[iIndex];
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Where");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Where");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < wherelist.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
-                string sValue = wherelist[iIndex].ToString();
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string sValue = wherelist[iIndex];
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Operation");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Operation");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < operationList.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
-                string sValue = operationList[iIndex].ToString();
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string sValue = operationList[iIndex];
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
             // From, ObjectName and ObjectType are appended as new elements under FieldsMapping
             // only when the file does not have them yet; otherwise the emptied original is reused.
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
-            if (lnode != null && Doc.SelectSingleNode("FieldsMapping/From") == null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && Doc.SelectSingleNode("FieldsMapping/From") == null)
             {
-                XmlElement lElement = Doc.CreateElement("From");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newSection = Doc.CreateElement("From");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/From");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/From");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < fromList.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
-                string sValue = fromList[iIndex].ToString();
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string sValue = fromList[iIndex];
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
-            if (lnode != null && Doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && Doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
             {
-                XmlElement lElement = Doc.CreateElement("ObjectName");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newSection = Doc.CreateElement("ObjectName");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectName");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectName");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < objectNameList.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
-                string sValue = objectNameList[iIndex].ToString();
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string sValue = objectNameList[iIndex];
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
-            if (lnode != null && Doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && Doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
             {
-                XmlElement lElement = Doc.CreateElement("ObjectType");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newSection = Doc.CreateElement("ObjectType");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
             }
-            lnode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectType");
-            if (lnode != null)
+            sectionNode = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectType");
+            if (sectionNode != null)
             {
-                XmlElement lElement = Doc.CreateElement("FieldsSource");
-                lElement.InnerText = "";
-                lnode.AppendChild(lElement);
+                XmlElement newFieldsSource = Doc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
             }
-            lincolumn = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
-            if (lincolumn != null)
+            fieldsSource = (XmlElement)Doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
+            if (fieldsSource != null)
             {
-                XmlElement lthe_elsle = Doc.CreateElement("FieldsSource");
-                lthe_elsle.InnerText = "";
+                XmlElement detachedFieldsSource = Doc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
             }
             for (int iIndex = 0; iIndex < objectTypeList.Count; iIndex++)
             {
-                XmlElement lthe_else = Doc.CreateElement("FieldSource");
-                lthe_else.InnerText = "";
-                lincolumn.AppendChild(lthe_else);
-                string sValue = objectTypeList[iIndex].ToString();
+                XmlElement fieldSource = Doc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string sValue = objectTypeList[iIndex];
                 if (sValue.Contains("/"))
                 {
-                    string[] arry = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arry.Length; j++)
+                    string[] pathParts = sValue.Split(new string[] { ("/") }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < pathParts.Length; j++)
                     {
-                        XmlElement lSourceelems = Doc.CreateElement("Name");
-                        lSourceelems.InnerText = arry[j];
-                        lthe_else.AppendChild(lSourceelems);
+                        XmlElement nameElement = Doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 else
                 {
-                    XmlElement lSourceelem = Doc.CreateElement("Name");
-                    lSourceelem.InnerText = sValue;
-                    lthe_else.AppendChild(lSourceelem);
+                    XmlElement nameElement = Doc.CreateElement("Name");
+                    nameElement.InnerText = sValue;
+                    fieldSource.AppendChild(nameElement);
                 }
 
             }

@@ -235,8 +235,8 @@ namespace Clouds
 
                             Chilkat.Rest rest = new Chilkat.Rest();
 
-                            bool bAutoReconnect = true;
-                            bool bSuccess = rest.SetAuthOAuth1(OAuth1, bAutoReconnect);
+                            bool bUseQueryParams = true;
+                            bool bSuccess = rest.SetAuthOAuth1(OAuth1, bUseQueryParams);
 
                             if (!bSuccess)
                             {
@@ -245,10 +245,10 @@ namespace Clouds
                             }
                             bool bTls = true;
                             int port = 443;
-                            bool bAutoReconnect2 = true;
+                            bool bAutoReconnect = true;
                             string[] strEndPointSplit;
                             string strHost = EndPointName;
-                            string strTemp = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
+                            string portText = EndPointName.Substring(EndPointName.IndexOf(":") + 1);
                             if (EndPointName.Contains(":"))
                             {
                                 stringSeparators = new string[] { ":" };
@@ -256,13 +256,13 @@ namespace Clouds
                                 if (strEndPointSplit.Length == 2)
                                 {
                                     strHost = strEndPointSplit[0];
-                                    if (strEndPointSplit[1] == strTemp)
+                                    if (strEndPointSplit[1] == portText)
                                     {
                                         port = Convert.ToInt32(strEndPointSplit[1]);
                                     }
                                 }
                             }
-                            success = rest.Connect(strHost, port, bTls, bAutoReconnect2);
+                            success = rest.Connect(strHost, port, bTls, bAutoReconnect);
                             if (!success)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -397,14 +397,14 @@ namespace Clouds
                             }
                             if (resp.EndsWith("\"has_more\": true}"))
                             {
-                                int nIndex = resp.LastIndexOf("timestamp\":");
-                                if (nIndex != -1)
+                                int timestampIndex = resp.LastIndexOf("timestamp\":");
+                                if (timestampIndex != -1)
                                 {
-                                    resp = resp.Remove(0, nIndex + 13);
-                                    int nIndex2 = resp.IndexOf("\",");
-                                    if (nIndex2 != -1)
+                                    resp = resp.Remove(0, timestampIndex + 13);
+                                    int quoteCommaIndex = resp.IndexOf("\",");
+                                    if (quoteCommaIndex != -1)
                                     {
-                                        strstartTime = resp.Remove(nIndex2);
+                                        strstartTime = resp.Remove(quoteCommaIndex);
                                         System.IO.File.WriteAllText(strTimeFilePath, strstartTime);
                                     }
                                     else
@@ -422,18 +422,18 @@ namespace Clouds
                                 m_iJSONFileCount = 0;
                                 string strDeleteFlag = m_TempFolderPath + "\\DeleteFlag.txt";
                                 System.IO.File.AppendAllText(strDeleteFlag, "Delete");
-                                var nIndex = resp.LastIndexOf("timestamp\":");
-                                if (nIndex == -1)
+                                var timestampIndex = resp.LastIndexOf("timestamp\":");
+                                if (timestampIndex == -1)
                                 {
                                     break;
                                 }
-                                resp = resp.Remove(0, nIndex + 13);
-                                var nIndex2 = resp.IndexOf("\",");
-                                if (nIndex2 == -1)
+                                resp = resp.Remove(0, timestampIndex + 13);
+                                var quoteCommaIndex = resp.IndexOf("\",");
+                                if (quoteCommaIndex == -1)
                                 {
                                     break;
                                 }
-                                strstartTime = resp.Remove(nIndex2);
+                                strstartTime = resp.Remove(quoteCommaIndex);
                                 System.IO.File.WriteAllText(strTimeFilePath, strstartTime);
                                 break;
                             }
@@ -628,8 +628,8 @@ namespace Clouds
 
                         Chilkat.Rest rest = new Chilkat.Rest();
 
-                        bool bAutoReconnect = true;
-                        bool bSuccess = rest.SetAuthOAuth1(OAuth1, bAutoReconnect);
+                        bool bUseQueryParams = true;
+                        bool bSuccess = rest.SetAuthOAuth1(OAuth1, bUseQueryParams);
 
                         if (!bSuccess)
                         {
@@ -638,9 +638,9 @@ namespace Clouds
                         }
                         bool bTls = true;
                         int port = 443;
-                        bool bAutoReconnect2 = true;
+                        bool bAutoReconnect = true;
                         string strHost = endPointString;
-                        string strTemp = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                        string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                         if (endPointString.Contains(":"))
                         {
                             stringSeparators = new string[] { ":" };
@@ -648,13 +648,13 @@ namespace Clouds
                             if (strEndPointSplit.Length == 2)
                             {
                                 strHost = strEndPointSplit[0];
-                                if (strEndPointSplit[1] == strTemp)
+                                if (strEndPointSplit[1] == portText)
                                 {
                                     port = Convert.ToInt32(strEndPointSplit[1]);
                                 }
                             }
                         }
-                        success = rest.Connect(strHost, port, bTls, bAutoReconnect2);
+                        success = rest.Connect(strHost, port, bTls, bAutoReconnect);
                         if (!success)
                         {
                             strErrorString = "Error: Unable to Connect to API endpoint";
@@ -725,14 +725,14 @@ namespace Clouds
                         }
                         if (resp.EndsWith("\"has_more\": true}"))
                         {
-                            int nIndex = resp.LastIndexOf("timestamp\":");
-                            if (nIndex != -1)
+                            int timestampIndex = resp.LastIndexOf("timestamp\":");
+                            if (timestampIndex != -1)
                             {
-                                resp = resp.Remove(0, nIndex + 13);
-                                int nIndex2 = resp.IndexOf("\",");
-                                if (nIndex2 != -1)
+                                resp = resp.Remove(0, timestampIndex + 13);
+                                int quoteCommaIndex = resp.IndexOf("\",");
+                                if (quoteCommaIndex != -1)
                                 {
-                                    strstartTime = resp.Remove(nIndex2);
+                                    strstartTime = resp.Remove(quoteCommaIndex);
                                 }
                                 else
                                 {
@@ -779,7 +779,7 @@ namespace Clouds
 
             bool success = true;
             ErrorString = "Error: Unknown";
-            string strErrorString = "", json = "";
+            string strConsumerKey = "", strConsumerSecret = "";
             UserListjson = "";
             WriteErrorLog("Enter in ValidateAuthentication -> " + endPointString);
             if (authenticationString == "")
@@ -791,8 +791,8 @@ namespace Clouds
             var tokens = authenticationString.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
             if (tokens.Length == 2)
             {
-                strErrorString = tokens[0];
-                json = tokens[1];
+                strConsumerKey = tokens[0];
+                strConsumerSecret = tokens[1];
             }
             else
             {
@@ -818,7 +818,7 @@ namespace Clouds
             {
                 bool bTls = true;
                 int port = 443;
-                string strTemp = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
                     stringSeparators = new string[] { ":" };
@@ -826,14 +826,14 @@ namespace Clouds
                     if (strEndPointSplit.Length == 2)
                     {
                         endPointString = strEndPointSplit[0];
-                        if (strEndPointSplit[1] == strTemp)
+                        if (strEndPointSplit[1] == portText)
                         {
                             port = Convert.ToInt32(strEndPointSplit[1]);
                         }
                     }
                 }
-                bool bAutoReconnect2 = true;
-                success = rest.Connect(endPointString, port, bTls, bAutoReconnect2);
+                bool bAutoReconnect = true;
+                success = rest.Connect(endPointString, port, bTls, bAutoReconnect);
                 if (!success)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -842,8 +842,8 @@ namespace Clouds
                 }
                 Chilkat.Http http = new Chilkat.Http();
                 http.OAuth1 = true;
-                http.OAuthConsumerKey = strErrorString;
-                http.OAuthConsumerSecret = json;
+                http.OAuthConsumerKey = strConsumerKey;
+                http.OAuthConsumerSecret = strConsumerSecret;
                 http.OAuthCallback = "http://localhost";
                 http.Accept = "application/json";
                 Chilkat.HttpRequest reqPost = new Chilkat.HttpRequest();
@@ -853,10 +853,10 @@ namespace Clouds
                 jsonNext.Load(respPost.BodyStr);
                 jsonNext.EmitCompact = false;
                 string output = respPost.BodyStr;
-                Type3 err = new Type3();
-                if (err.ValidateJSON(output))
+                Type3 parser = new Type3();
+                if (parser.ValidateJSON(output))
                 {
-                    UserListjson = err.ParseJson(output);
+                    UserListjson = parser.ParseJson(output);
                 }
                 else
                 {
@@ -866,7 +866,7 @@ namespace Clouds
                 WriteErrorLog("Response Status Code -> " + statuscode.ToString());
                 if (statuscode != 200)
                 {
-                    ErrorString = err.ErrorCodeParse(statuscode);
+                    ErrorString = parser.ErrorCodeParse(statuscode);
                     WriteErrorLog("OutPut With Error  -> " + output.ToString());
                     return false;
                 }
@@ -879,7 +879,7 @@ namespace Clouds
                 if (output.StartsWith("Error") || output.StartsWith("<!DOCTYPE") || output.StartsWith("\r") || output.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + output.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + output);
                     return false;
                 }
             }
@@ -1008,7 +1008,7 @@ namespace Clouds
             JObject jsonObj = null;
             try
             {
-                jsonObj = Newtonsoft.Json.Linq.JObject.Parse(jsonStr);
+                jsonObj = JObject.Parse(jsonStr);
             }
             catch (Exception ex)
             {
@@ -1018,7 +1018,7 @@ namespace Clouds
                 try
                 {
                     var array = JsonConvert.DeserializeObject(jsonStr);
-                    var item = Newtonsoft.Json.Linq.JArray.Parse(jsonStr);
+                    var item = JArray.Parse(jsonStr);
                     jsonStr = JsonConvert.SerializeObject(new
                     {
                         Array = item
@@ -1098,14 +1098,14 @@ namespace Clouds
         }
         public void UpdateMappingXMLFile(string filePath)
         {
-            var list1 = new List<string>();
-            var list2 = new List<string>();
-            var list3 = new List<string>();
-            var list4 = new List<string>();
-            var list5 = new List<string>();
-            var list6 = new List<string>();
-            var list7 = new List<string>();
-            var list8 = new List<string>();
+            var whoList = new List<string>();
+            var whenList = new List<string>();
+            var whatList = new List<string>();
+            var whereList = new List<string>();
+            var fromList = new List<string>();
+            var operationList = new List<string>();
+            var objectNameList = new List<string>();
+            var objectTypeList = new List<string>();
             string mappingFilePath = filePath + "\\CustomMapping.txt";
 
             using (var reader = new System.IO.StreamReader(mappingFilePath))
@@ -1120,464 +1120,446 @@ namespace Clouds
                     {
                         line = line.Replace("<Who>", "");
                         line = line.Replace("</Who>", "");
-                        var arr1 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr1.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list1.Add(arr1[counter]);
+                            whoList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<When>") == true)
                     {
                         line = line.Replace("<When>", "");
                         line = line.Replace("</When>", "");
-                        var arr2 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr2.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list2.Add(arr2[counter]);
+                            whenList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<What>") == true)
                     {
                         line = line.Replace("<What>", "");
                         line = line.Replace("</What>", "");
-                        var arr3 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr3.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list3.Add(arr3[counter]);
+                            whatList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<Where>") == true)
                     {
                         line = line.Replace("<Where>", "");
                         line = line.Replace("</Where>", "");
-                        var arr4 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr4.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list4.Add(arr4[counter]);
+                            whereList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<From>") == true)
                     {
                         line = line.Replace("<From>", "");
                         line = line.Replace("</From>", "");
-                        var arr5 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr5.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list5.Add(arr5[counter]);
+                            fromList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<Operation>") == true)
                     {
                         line = line.Replace("<Operation>", "");
                         line = line.Replace("</Operation>", "");
-                        var arr6 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr6.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list6.Add(arr6[counter]);
+                            operationList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<ObjectName>") == true)
                     {
                         line = line.Replace("<ObjectName>", "");
                         line = line.Replace("</ObjectName>", "");
-                        var arr7 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr7.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list7.Add(arr7[counter]);
+                            objectNameList.Add(values[counter]);
                         }
                     }
                     if (line.Contains("<ObjectType>") == true)
                     {
                         line = line.Replace("<ObjectType>", "");
                         line = line.Replace("</ObjectType>", "");
-                        var arr8 = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int counter = 0; counter < arr8.Length; counter++)
+                        var values = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int counter = 0; counter < values.Length; counter++)
                         {
-                            list8.Add(arr8[counter]);
+                            objectTypeList.Add(values[counter]);
                         }
                     }
                 }
             }
+
+            var doc = new XmlDocument();
+            filePath += "\\ParserMetaData\\";
+            var filename = filePath + "Mapping.xml";
+            doc.Load(filename);
+
+            var whoNodes = doc.GetElementsByTagName("Who");
+            var whenNodes = doc.GetElementsByTagName("When");
+            var whatNodes = doc.GetElementsByTagName("What");
+            var whereNodes = doc.GetElementsByTagName("Where");
+            var operationNodes = doc.GetElementsByTagName("Operation");
+            var fromNodes = doc.GetElementsByTagName("From");
+            var objectNameNodes = doc.GetElementsByTagName("ObjectName");
+            var objectTypeNodes = doc.GetElementsByTagName("ObjectType");
+            foreach (XmlNode node in whoNodes)
             {
-
-                var doc = new XmlDocument();
-                filePath += "\\ParserMetaData\\";
-                var filename = filePath + "Mapping.xml";
-                doc.Load(filename);
-
-                var nodelist1 = doc.GetElementsByTagName("Who");
-                var nodelist2 = doc.GetElementsByTagName("When");
-                var nodelist3 = doc.GetElementsByTagName("What");
-                var nodelist4 = doc.GetElementsByTagName("Where");
-                var nodelist5 = doc.GetElementsByTagName("Operation");
-                var nodelist6 = doc.GetElementsByTagName("From");
-                var nodelist7 = doc.GetElementsByTagName("ObjectName");
-                var nodelist8 = doc.GetElementsByTagName("ObjectType");
-                foreach (XmlNode node1 in nodelist1)
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in whenNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in whatNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in whereNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in operationNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in fromNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in objectNameNodes)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in objectTypeNodes)
+            {
+                node.RemoveAll();
+            }
+            XmlElement sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            XmlElement fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < whoList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = whoList[i];
+                if (str.Contains("/"))
                 {
-                    node1.RemoveAll();
-                }
-                foreach (XmlNode node2 in nodelist2)
-                {
-                    node2.RemoveAll();
-                }
-                foreach (XmlNode node3 in nodelist3)
-                {
-                    node3.RemoveAll();
-                }
-                foreach (XmlNode node4 in nodelist4)
-                {
-                    node4.RemoveAll();
-                }
-                foreach (XmlNode node5 in nodelist5)
-                {
-                    node5.RemoveAll();
-                }
-                foreach (XmlNode node6 in nodelist6)
-                {
-                    node6.RemoveAll();
-                }
-                foreach (XmlNode node7 in nodelist7)
-                {
-                    node7.RemoveAll();
-                }
-                foreach (XmlNode node8 in nodelist8)
-                {
-                    node8.RemoveAll();
-                }
-                XmlElement root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who");
-                if (root1 != null)
-                {
-                    XmlElement item = doc.CreateElement("FieldsSource");
-                    item.InnerText = "";
-                    root1.AppendChild(item);
-                }
-                XmlElement childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
-                if (childroot != null)
-                {
-                    XmlElement item = doc.CreateElement("FieldsSource");
-                    item.InnerText = "";
-                }
-                {
-                    for (int i = 0; i < list1.Count; i++)
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
                     {
-                        XmlElement item = doc.CreateElement("FieldSource");
-                        item.InnerText = "";
-                        childroot.AppendChild(item);
-                        var str = list1[i].ToString();
-                        if (str.Contains("/"))
-                        {
-                            var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int counter = 0; counter < arr1.Length; counter++)
-                            {
-                                XmlElement item2 = doc.CreateElement("Name");
-                                item2.InnerText = arr1[counter];
-                                item.AppendChild(item2);
-                            }
-                        }
-                        else
-                        {
-                            XmlElement item2 = doc.CreateElement("Name");
-                            item2.InnerText = str;
-                            item.AppendChild(item2);
-                        }
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
                     }
-                    root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/When");
-                    if (root1 != null)
-                    {
-                        XmlElement item = doc.CreateElement("FieldsSource");
-                        item.InnerText = "";
-                        root1.AppendChild(item);
-                    }
-                    childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
-                    if (childroot != null)
-                    {
-                        XmlElement item = doc.CreateElement("FieldsSource");
-                        item.InnerText = "";
-                    }
-                    {
-                        for (int i = 0; i < list2.Count; i++)
-                        {
-                            XmlElement item = doc.CreateElement("FieldSource");
-                            item.InnerText = "";
-                            childroot.AppendChild(item);
-                            var str = list2[i].ToString();
-                            if (str.Contains("/"))
-                            {
-                                var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                for (int counter = 0; counter < arr1.Length; counter++)
-                                {
-                                    XmlElement item2 = doc.CreateElement("Name");
-                                    item2.InnerText = arr1[counter];
-                                    item.AppendChild(item2);
-                                }
-                            }
-                            else
-                            {
-                                XmlElement item2 = doc.CreateElement("Name");
-                                item2.InnerText = str;
-                                item.AppendChild(item2);
-                            }
-                        }
-                        root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/What");
-                        if (root1 != null)
-                        {
-                            XmlElement item = doc.CreateElement("FieldsSource");
-                            item.InnerText = "";
-                            root1.AppendChild(item);
-                        }
-                        childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
-                        if (childroot != null)
-                        {
-                            XmlElement item = doc.CreateElement("FieldsSource");
-                            item.InnerText = "";
-                        }
-                        {
-                            for (int i = 0; i < list3.Count; i++)
-                            {
-                                XmlElement item = doc.CreateElement("FieldSource");
-                                item.InnerText = "";
-                                childroot.AppendChild(item);
-                                var str = list3[i].ToString();
-                                if (str.Contains("/"))
-                                {
-                                    var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                    for (int counter = 0; counter < arr1.Length; counter++)
-                                    {
-                                        XmlElement item2 = doc.CreateElement("Name");
-                                        item2.InnerText = arr1[counter];
-                                        item.AppendChild(item2);
-                                    }
-                                }
-                                else
-                                {
-                                    XmlElement item2 = doc.CreateElement("Name");
-                                    item2.InnerText = str;
-                                    item.AppendChild(item2);
-                                }
-                            }
-                            root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where");
-                            if (root1 != null)
-                            {
-                                XmlElement item = doc.CreateElement("FieldsSource");
-                                item.InnerText = "";
-                                root1.AppendChild(item);
-                            }
-                            childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
-                            if (childroot != null)
-                            {
-                                XmlElement item = doc.CreateElement("FieldsSource");
-                                item.InnerText = "";
-                            }
-                            {
-                                for (int i = 0; i < list4.Count; i++)
-                                {
-                                    XmlElement item = doc.CreateElement("FieldSource");
-                                    item.InnerText = "";
-                                    childroot.AppendChild(item);
-                                    var str = list4[i].ToString();
-                                    if (str.Contains("/"))
-                                    {
-                                        var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                        for (int counter = 0; counter < arr1.Length; counter++)
-                                        {
-                                            XmlElement item2 = doc.CreateElement("Name");
-                                            item2.InnerText = arr1[counter];
-                                            item.AppendChild(item2);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        XmlElement item2 = doc.CreateElement("Name");
-                                        item2.InnerText = str;
-                                        item.AppendChild(item2);
-                                    }
-                                }
-                                root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation");
-                                if (root1 != null)
-                                {
-                                    XmlElement item = doc.CreateElement("FieldsSource");
-                                    item.InnerText = "";
-                                    root1.AppendChild(item);
-                                }
-                                childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
-                                if (childroot != null)
-                                {
-                                    XmlElement item = doc.CreateElement("FieldsSource");
-                                    item.InnerText = "";
-                                }
-                                {
-                                    for (int i = 0; i < list6.Count; i++)
-                                    {
-                                        XmlElement item = doc.CreateElement("FieldSource");
-                                        item.InnerText = "";
-                                        childroot.AppendChild(item);
-                                        var str = list6[i].ToString();
-                                        if (str.Contains("/"))
-                                        {
-                                            var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                            for (int counter = 0; counter < arr1.Length; counter++)
-                                            {
-                                                XmlElement item2 = doc.CreateElement("Name");
-                                                item2.InnerText = arr1[counter];
-                                                item.AppendChild(item2);
-                                            }
-                                        }
-                                        else
-                                        {
-                                            XmlElement item2 = doc.CreateElement("Name");
-                                            item2.InnerText = str;
-                                            item.AppendChild(item2);
-                                        }
-                                    }
-                                    root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                    if (root1 != null && doc.SelectSingleNode("FieldsMapping/From") == null)
-                                    {
-                                        XmlElement item = doc.CreateElement("From");
-                                        item.InnerText = "";
-                                        root1.AppendChild(item);
-                                    }
-                                    root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/From");
-                                    if (root1 != null)
-                                    {
-                                        XmlElement item = doc.CreateElement("FieldsSource");
-                                        item.InnerText = "";
-                                        root1.AppendChild(item);
-                                    }
-                                    childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
-                                    if (childroot != null)
-                                    {
-                                        XmlElement item = doc.CreateElement("FieldsSource");
-                                        item.InnerText = "";
-                                    }
-                                    {
-                                        for (int i = 0; i < list5.Count; i++)
-                                        {
-                                            XmlElement item = doc.CreateElement("FieldSource");
-                                            item.InnerText = "";
-                                            childroot.AppendChild(item);
-                                            var str = list5[i].ToString();
-                                            if (str.Contains("/"))
-                                            {
-                                                var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                for (int counter = 0; counter < arr1.Length; counter++)
-                                                {
-                                                    XmlElement item2 = doc.CreateElement("Name");
-                                                    item2.InnerText = arr1[counter];
-                                                    item.AppendChild(item2);
-                                                }
-                                            }
-                                            else
-                                            {
-                                                XmlElement item2 = doc.CreateElement("Name");
-                                                item2.InnerText = str;
-                                                item.AppendChild(item2);
-                                            }
-                                        }
-                                        root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                        if (root1 != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
-                                        {
-                                            XmlElement item = doc.CreateElement("ObjectName");
-                                            item.InnerText = "";
-                                            root1.AppendChild(item);
-                                        }
-                                        root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName");
-                                        if (root1 != null)
-                                        {
-                                            XmlElement item = doc.CreateElement("FieldsSource");
-                                            item.InnerText = "";
-                                            root1.AppendChild(item);
-                                        }
-                                        childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
-                                        if (childroot != null)
-                                        {
-                                            XmlElement item = doc.CreateElement("FieldsSource");
-                                            item.InnerText = "";
-                                        }
-                                        {
-                                            for (int i = 0; i < list7.Count; i++)
-                                            {
-                                                XmlElement item = doc.CreateElement("FieldSource");
-                                                item.InnerText = "";
-                                                childroot.AppendChild(item);
-                                                var str = list7[i].ToString();
-                                                if (str.Contains("/"))
-                                                {
-                                                    var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                    for (int counter = 0; counter < arr1.Length; counter++)
-                                                    {
-                                                        XmlElement item2 = doc.CreateElement("Name");
-                                                        item2.InnerText = arr1[counter];
-                                                        item.AppendChild(item2);
-                                                    }
-                                                }
-                                                else
-                                                {
-                                                    XmlElement item2 = doc.CreateElement("Name");
-                                                    item2.InnerText = str;
-                                                    item.AppendChild(item2);
-                                                }
-                                            }
-                                            root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping");
-                                            if (root1 != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
-                                            {
-                                                XmlElement item = doc.CreateElement("ObjectType");
-                                                item.InnerText = "";
-                                                root1.AppendChild(item);
-                                            }
-                                            root1 = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType");
-                                            if (root1 != null)
-                                            {
-                                                XmlElement item = doc.CreateElement("FieldsSource");
-                                                item.InnerText = "";
-                                                root1.AppendChild(item);
-                                            }
-                                            childroot = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
-                                            if (childroot != null)
-                                            {
-                                                XmlElement item = doc.CreateElement("FieldsSource");
-                                                item.InnerText = "";
-                                            }
-                                            {
-                                                for (int i = 0; i < list8.Count; i++)
-                                                {
-                                                    XmlElement item = doc.CreateElement("FieldSource");
-                                                    item.InnerText = "";
-                                                    childroot.AppendChild(item);
-                                                    var str = list8[i].ToString();
-                                                    if (str.Contains("/"))
-                                                    {
-                                                        var arr1 = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                        for (int counter = 0; counter < arr1.Length; counter++)
-                                                        {
-                                                            XmlElement item2 = doc.CreateElement("Name");
-                                                            item2.InnerText = arr1[counter];
-                                                            item.AppendChild(item2);
-                                                        }
-                                                    }
-                                                    else
-                                                    {
-                                                        XmlElement item2 = doc.CreateElement("Name");
-                                                        item2.InnerText = str;
-                                                        item.AppendChild(item2);
-                                                    }
-                                                }
-                                                doc.Save(filename);
-                                            }
-
-                                        }
-
-                                    }
-
-                                }
-
-
-                            }
-
-                        }
-                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
                 }
             }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/When");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < whenList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = whenList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/What");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < whatList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = whatList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < whereList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = whereList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < operationList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = operationList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/From") == null)
+            {
+                XmlElement item = doc.CreateElement("From");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/From");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < fromList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = fromList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
+            {
+                XmlElement item = doc.CreateElement("ObjectName");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < objectNameList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = objectNameList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
+            {
+                XmlElement item = doc.CreateElement("ObjectType");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            sectionNode = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType");
+            if (sectionNode != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+                sectionNode.AppendChild(item);
+            }
+            fieldsSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement item = doc.CreateElement("FieldsSource");
+                item.InnerText = "";
+            }
+            for (int i = 0; i < objectTypeList.Count; i++)
+            {
+                XmlElement item = doc.CreateElement("FieldSource");
+                item.InnerText = "";
+                fieldsSource.AppendChild(item);
+                var str = objectTypeList[i];
+                if (str.Contains("/"))
+                {
+                    var pathParts = str.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int counter = 0; counter < pathParts.Length; counter++)
+                    {
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = pathParts[counter];
+                        item.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = doc.CreateElement("Name");
+                    nameElement.InnerText = str;
+                    item.AppendChild(nameElement);
+                }
+            }
+            doc.Save(filename);
+
+
+
+
+
+
         }
         #endregion
         internal static void WriteErrorLog(string Errors)

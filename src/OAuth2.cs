@@ -78,12 +78,12 @@ namespace Clouds
             string lcResTimeFile = outFolderPath.Substring(0, outFolderPath.Length - 7);
             lcResTimeFile += "ConnectorTimeStamp.txt";
 
-            bool bflag;
+            bool bTimeStampRead;
             DateTime dStrTime;
 
             try
             {
-                bflag = false;
+                bTimeStampRead = false;
                 if (File.Exists(lcResTimeFile))
                 {
                     strstartTime = File.ReadAllText(lcResTimeFile);
@@ -96,10 +96,10 @@ namespace Clouds
                         // time, because the else branch below is reached only when the file is
                         // missing.
                         strstartTime = dStrTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-                        bflag = true;
+                        bTimeStampRead = true;
                     }
                 }
-                else if (!File.Exists(lcResTimeFile) || !bflag)
+                else if (!File.Exists(lcResTimeFile) || !bTimeStampRead)
                 {
                     // First run with no resume file: collection starts from now, and the file is
                     // created so later runs resume from a stored point.
@@ -224,16 +224,16 @@ namespace Clouds
                                 return false;
                             }
 
-                            bool blflag = true;
-                            int pos = 443;
-                            bool successtls1 = true;
+                            bool bTls = true;
+                            int nPort = 443;
+                            bool bAutoReconnect = true;
                             string host = lEndPoint;
 
-                            // strpath is the text after the first colon, or the whole endpoint
+                            // portText is the text after the first colon, or the whole endpoint
                             // when there is none. The port is taken only when the endpoint splits
                             // into exactly host and port, e.g. "api.host:8443" gives host
                             // "api.host" and port 8443. Otherwise the default 443 is used.
-                            string strpath = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
+                            string portText = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
 
                             if (lEndPoint.Contains(":"))
                             {
@@ -243,14 +243,14 @@ namespace Clouds
                                 if (endpointstr.Length == 2)
                                 {
                                     host = endpointstr[0];
-                                    if (endpointstr[1] == strpath)
+                                    if (endpointstr[1] == portText)
                                     {
-                                        pos = Convert.ToInt32(endpointstr[1]);
+                                        nPort = Convert.ToInt32(endpointstr[1]);
                                     }
                                 }
                             }
 
-                            success = lcRest.Connect(host, pos, blflag, successtls1);
+                            success = lcRest.Connect(host, nPort, bTls, bAutoReconnect);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -305,12 +305,12 @@ namespace Clouds
                             string para = ParameterName.Substring(19, ParameterName.IndexOf("</ParameterNameInfo>") - 19);
                             string pvalue = ParameterKeyValue.Substring(23, ParameterKeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
 
-                            string[] psheader = para.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
+                            string[] psname = para.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
                             string[] psvalue = pvalue.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
 
-                            for (int i = 0; i < psheader.Length; i++)
+                            for (int i = 0; i < psname.Length; i++)
                             {
-                                lcRest.AddQueryParam(psheader[i], psvalue[i]);
+                                lcRest.AddQueryParam(psname[i], psvalue[i]);
                             }
 
 
@@ -361,8 +361,8 @@ namespace Clouds
                             if (statusCode >= 400)
                             {
                                 ErrorString = "Error: REST error response code encountered";
-                                DateTime n = DateTime.Now;
-                                string sdateTime = string.Format("{0}/{1}/{2} {3}:{4}:{5}", n.Year.ToString(), n.Month.ToString("00"), n.Day.ToString("00"), n.Hour.ToString("00"), n.Minute.ToString("00"), n.Second.ToString("00"));
+                                DateTime dtNow = DateTime.Now;
+                                string sdateTime = string.Format("{0}/{1}/{2} {3}:{4}:{5}", dtNow.Year.ToString(), dtNow.Month.ToString("00"), dtNow.Day.ToString("00"), dtNow.Hour.ToString("00"), dtNow.Minute.ToString("00"), dtNow.Second.ToString("00"));
                                 string sres = "Data Collection failed on : " + sdateTime + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, sres);
 
@@ -515,7 +515,7 @@ namespace Clouds
                                 return false;
                             }
 
-                            System.Threading.Thread.Sleep(1000);
+                            Thread.Sleep(1000);
                         }
                     }
                     catch (Exception e)
@@ -537,7 +537,7 @@ namespace Clouds
                     }
                     // The five-minute wait runs only after a cycle ends with has_more false; every
                     // failure path returns before reaching it.
-                    System.Threading.Thread.Sleep(300000);
+                    Thread.Sleep(300000);
                     GC.Collect();
                 }
                 while (m_bContinueAudit);
@@ -588,7 +588,7 @@ namespace Clouds
         /// bounds. Returns "Success" or an error text; the folder is flagged for deletion on every
         /// exit except bad credentials.
         /// </summary>
-        public String CollectDelayedEvents(string authenticationString, string outFolderPath, String endPointString, String logPathString, String requestType, String headerKeyName, String headerkeyValue, String parameterKeyName, String parameterkeyValue)
+        public string CollectDelayedEvents(string authenticationString, string outFolderPath, string endPointString, string logPathString, string requestType, string headerKeyName, string headerkeyValue, string parameterKeyName, string parameterkeyValue)
         {
             string responseString = "Success";
 
@@ -600,13 +600,13 @@ namespace Clouds
 
             string DeleteFile = outFolderPath + "\\DeleteFlag.txt";
 
-            string strStrTime = DateTime.UtcNow.AddHours((double)-1).AddMinutes((double)-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string strStartTime = DateTime.UtcNow.AddHours(-1).AddMinutes(-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
 
-            string strendTime = DateTime.UtcNow.AddMinutes((double)-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string strendTime = DateTime.UtcNow.AddMinutes(-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             string TimeFilePath = outFolderPath + "\\TimeFile.txt";
 
-            File.AppendAllText(TimeFilePath, strStrTime);
+            File.AppendAllText(TimeFilePath, strStartTime);
             File.AppendAllText(TimeFilePath, "\r\n");
             File.AppendAllText(TimeFilePath, strendTime);
 
@@ -686,7 +686,7 @@ namespace Clouds
                 parameterKeyName = parameterKeyName.Substring(19, parameterKeyName.IndexOf("</ParameterNameInfo>") - 19);
                 parameterkeyValue = parameterkeyValue.Substring(23, parameterkeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
 
-                string[] lcParamHeaders = parameterKeyName.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
+                string[] lcParamNames = parameterKeyName.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
                 string[] lcParamValues = parameterkeyValue.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
 
                 try
@@ -703,27 +703,27 @@ namespace Clouds
                             return responseString;
                         }
 
-                        bool lbFlag = true;
+                        bool bTls = true;
                         int nPort = 443;
-                        bool lbTls = true;
+                        bool bAutoReconnect = true;
 
                         // Same host:port split as in StartAudit; the port is taken only when there
                         // is exactly one colon.
                         string host = lcEndPoint;
-                        string strpath = lcEndPoint.Substring(lcEndPoint.IndexOf(":") + 1);
+                        string portText = lcEndPoint.Substring(lcEndPoint.IndexOf(":") + 1);
                         if (lcEndPoint.Contains(":"))
                         {
                             string[] endpointstr = lcEndPoint.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
                             if (endpointstr.Length == 2)
                             {
                                 host = endpointstr[0];
-                                if (endpointstr[1] == strpath)
+                                if (endpointstr[1] == portText)
                                 {
                                     nPort = Convert.ToInt32(endpointstr[1]);
                                 }
                             }
                         }
-                        success = lcRest.Connect(host, nPort, lbFlag, lbTls);
+                        success = lcRest.Connect(host, nPort, bTls, bAutoReconnect);
                         if (success != true)
                         {
                             responseString = "Error: Unable to Connect to API endpoint";
@@ -737,7 +737,7 @@ namespace Clouds
 
                         lcjson.AddObjectAt(-1, "time");
                         JsonObject json_time = lcjson.ObjectAt(lcjson.Size - 1);
-                        json_time.AddStringAt(-1, "start_time", strStrTime);
+                        json_time.AddStringAt(-1, "start_time", strStartTime);
                         json_time.AddStringAt(-1, "end_time", strendTime);
 
                         // Client credentials go out as query parameters on every page.
@@ -748,9 +748,9 @@ namespace Clouds
                         {
                             lcRest.AddHeader(lcHeaders[i], lcHeaderValues[i]);
                         }
-                        for (int i = 0; i < lcParamHeaders.Length; i++)
+                        for (int i = 0; i < lcParamNames.Length; i++)
                         {
-                            lcRest.AddQueryParam(lcParamHeaders[i], lcParamValues[i]);
+                            lcRest.AddQueryParam(lcParamNames[i], lcParamValues[i]);
                         }
 
                         string responseRequest = lcRest.FullRequestString(lsRequestType, lsLogPath, lcjson.Emit());
@@ -817,7 +817,7 @@ namespace Clouds
                                     // Only the in-memory window start advances; end_time stays
                                     // fixed, and nothing is persisted, so a failure restarts from
                                     // the original window.
-                                    strStrTime = responseRequest.Remove(indexNextValue);
+                                    strStartTime = responseRequest.Remove(indexNextValue);
                                 }
                                 else
                                 {
@@ -840,7 +840,7 @@ namespace Clouds
                             return responseString;
                         }
 
-                        System.Threading.Thread.Sleep(1000);
+                        Thread.Sleep(1000);
 
                     }
                 }
@@ -870,7 +870,7 @@ namespace Clouds
         /// header, parameter, path and request type inputs are used here as plain text without
         /// tags.
         /// </summary>
-        public bool ValidateAuthentication(string endPointString, String authenticationString, String logPathString, String requestType, String headerKeyName, String headerkeyValue, String parameterKeyName, String parameterkeyValue, out String UserListjson)
+        public bool ValidateAuthentication(string endPointString, string authenticationString, string logPathString, string requestType, string headerKeyName, string headerkeyValue, string parameterKeyName, string parameterkeyValue, out string UserListjson)
         {
             bool success = true;
             ErrorString = "Error: Unknown";
@@ -900,7 +900,7 @@ namespace Clouds
             string[] lcHeaderValues = headerkeyValue.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
 
 
-            string[] lcParamHeaders = parameterKeyName.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
+            string[] lcParamNames = parameterKeyName.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
             string[] lcParamValues = parameterkeyValue.Split(sToken, StringSplitOptions.RemoveEmptyEntries);
 
             Chilkat.Global lcchilkat = new Chilkat.Global();
@@ -931,11 +931,11 @@ namespace Clouds
             try
             {
 
-                bool lbFlag = true;
+                bool bTls = true;
                 int nPort = 443;
                 // Same host:port split as in StartAudit; the port is taken only when there is
                 // exactly one colon.
-                string strpath = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
                     string[] tokenendpoint = new string[] { ":" };
@@ -944,15 +944,15 @@ namespace Clouds
                     if (endpointstr.Length == 2)
                     {
                         endPointString = endpointstr[0];
-                        if (endpointstr[1] == strpath)
+                        if (endpointstr[1] == portText)
                         {
                             nPort = Convert.ToInt32(endpointstr[1]);
                         }
                     }
                 }
-                bool lbTls = true;
+                bool bAutoReconnect = true;
 
-                success = lcRest.Connect(endPointString, nPort, lbFlag, lbTls);
+                success = lcRest.Connect(endPointString, nPort, bTls, bAutoReconnect);
                 if (success != true)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -970,17 +970,17 @@ namespace Clouds
                 {
                     lcRest.AddHeader(lcHeaders[i], lcHeaderValues[i]);
                 }
-                for (int i = 0; i < lcParamHeaders.Length; i++)
+                for (int i = 0; i < lcParamNames.Length; i++)
                 {
-                    lcRest.AddQueryParam(lcParamHeaders[i], lcParamValues[i]);
+                    lcRest.AddQueryParam(lcParamNames[i], lcParamValues[i]);
                 }
                 string responseRequest = lcRest.FullRequestFormUrlEncoded(requestType, logPathString);
-                Type3 Validator = new Type3();
+                Type3 parser = new Type3();
                 // UserListjson is filled before the status checks, so callers get the body even
                 // when false is returned.
-                if (Validator.ValidateJSON(responseRequest))
+                if (parser.ValidateJSON(responseRequest))
                 {
-                    UserListjson = Validator.ParseJson(responseRequest);
+                    UserListjson = parser.ParseJson(responseRequest);
                 }
                 else
                 {
@@ -995,7 +995,7 @@ namespace Clouds
                 // during collection.
                 if (statusCode != 200)
                 {
-                    ErrorString = Validator.ErrorCodeParse(statusCode);
+                    ErrorString = parser.ErrorCodeParse(statusCode);
                     WriteErrorLog("OutPut With Error  -> " + responseRequest.ToString());
                     return false;
                 }
@@ -1012,11 +1012,11 @@ namespace Clouds
                 else if (responseRequest.StartsWith("Error") || responseRequest.StartsWith("<!DOCTYPE") || responseRequest.StartsWith("\r") || responseRequest.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + responseRequest.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + responseRequest);
                     return false;
                 }
 
-                WriteErrorLog("OutPut -> " + responseRequest.ToString());
+                WriteErrorLog("OutPut -> " + responseRequest);
             }
             catch (Exception e)
             {
@@ -1046,11 +1046,11 @@ namespace Clouds
 
                     if (success)
                     {
-                        bool lbFlag = true;
+                        bool bTls = true;
                         int nPort = 443;
-                        bool lbTls = true;
+                        bool bAutoReconnect = true;
 
-                        success = lcRest.Connect(endPointString, nPort, lbFlag, lbTls);
+                        success = lcRest.Connect(endPointString, nPort, bTls, bAutoReconnect);
                         if (success)
                         {
 
@@ -1091,29 +1091,29 @@ namespace Clouds
             {
                 if (string.IsNullOrEmpty(m_LogPath) == true)
                 {
-                    m_LogPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                    m_LogPath = System.IO.Path.GetDirectoryName(m_LogPath);
+                    m_LogPath = Assembly.GetExecutingAssembly().Location;
+                    m_LogPath = Path.GetDirectoryName(m_LogPath);
                 }
 
                 string errorPath = m_LogPath + "\\UALogs";
 
-                if (!System.IO.Directory.Exists(errorPath))
+                if (!Directory.Exists(errorPath))
                 {
-                    System.IO.Directory.CreateDirectory(errorPath);
+                    Directory.CreateDirectory(errorPath);
                 }
 
-                System.IO.File.AppendAllText(errorPath + "\\Log.txt", System.DateTime.Now.ToString() + "    " + Errors + System.Environment.NewLine);
+                File.AppendAllText(errorPath + "\\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
 
-                var filePaths = System.IO.Directory.EnumerateFiles(errorPath, "*.txt");
+                var filePaths = Directory.EnumerateFiles(errorPath, "*.txt");
 
                 foreach (var filePath in filePaths)
                 {
-                    if (System.IO.File.Exists(filePath))
+                    if (File.Exists(filePath))
                     {
                         double filesize = GetFileSizeInMB(filePath);
                         if (filesize > 1)
                         {
-                            System.IO.File.Delete(filePath);
+                            File.Delete(filePath);
                         }
                     }
                 }
@@ -1128,7 +1128,7 @@ namespace Clouds
             double file_size_in_MB = 0;
             try
             {
-                System.IO.FileInfo file = new System.IO.FileInfo(str_FilePath);
+                FileInfo file = new FileInfo(str_FilePath);
                 long file_size_in_B = file.Length;
                 // Bytes to MB by dividing by 1024 twice, e.g. 1,572,864 B gives 1.5 MB.
                 file_size_in_MB = file_size_in_B / 1024f / 1024f;
@@ -1143,20 +1143,20 @@ namespace Clouds
         /// The endpoint argument is ignored. Up to three 3-second attempts are made, retrying only
         /// on TimedOut, and any exception maps to BadDestination.
         /// </summary>
-        public System.Net.NetworkInformation.IPStatus pingCloud(string strEndPointName)
+        public IPStatus pingCloud(string strEndPointName)
         {
             try
             {
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                Ping ping = new Ping();
                 string PingHost = "google.com";
                 byte[] buffer = new byte[32];
                 int timeout = 3000;
-                System.Net.NetworkInformation.PingOptions pingOptions = new System.Net.NetworkInformation.PingOptions();
-                System.Net.NetworkInformation.PingReply reply = ping.Send(PingHost, timeout, buffer, pingOptions);
-                if (reply.Status == System.Net.NetworkInformation.IPStatus.TimedOut)
+                PingOptions pingOptions = new PingOptions();
+                PingReply reply = ping.Send(PingHost, timeout, buffer, pingOptions);
+                if (reply.Status == IPStatus.TimedOut)
                 {
                     reply = ping.Send(PingHost, timeout, buffer, pingOptions);
-                    if (reply.Status == System.Net.NetworkInformation.IPStatus.TimedOut)
+                    if (reply.Status == IPStatus.TimedOut)
                     {
                         reply = ping.Send(PingHost, timeout, buffer, pingOptions);
                     }
@@ -1165,7 +1165,7 @@ namespace Clouds
             }
             catch (Exception e)
             {
-                return System.Net.NetworkInformation.IPStatus.BadDestination;
+                return IPStatus.BadDestination;
             }
         }
 
@@ -1341,22 +1341,22 @@ namespace Clouds
        public void UpdateMappingXMLFile(string filePath)
         {
 
-            List<String> Who = new List<String>();
-            List<String> When = new List<String>();
-            List<String> What = new List<String>();
-            List<String> Where = new List<String>();
-            List<String> From = new List<String>();
-            List<String> Operation = new List<String>();
-            List<String> Object = new List<String>();
-            List<String> Domain = new List<String>();
+            List<string> Who = new List<string>();
+            List<string> When = new List<string>();
+            List<string> What = new List<string>();
+            List<string> Where = new List<string>();
+            List<string> From = new List<string>();
+            List<string> Operation = new List<string>();
+            List<string> ObjectName = new List<string>();
+            List<string> ObjectType = new List<string>();
 
-            string wfomFilePath = filePath + "\\CustomMapping.txt";
-            using (StreamReader sr = new StreamReader(wfomFilePath))
+            string mappingFilePath = filePath + "\\CustomMapping.txt";
+            using (StreamReader sr = new StreamReader(mappingFilePath))
             {
 
                 while (sr.Peek() >= 0)
                 {
-                    String line = sr.ReadLine();
+                    string line = sr.ReadLine();
 
                     line = line.Trim();
                     line = line.Replace('\0', ' ');
@@ -1375,10 +1375,10 @@ namespace Clouds
                     {
                         line = line.Replace("<When>", "");
                         line = line.Replace("</When>", "");
-                        string[] getWhEN = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int i = 0; i < getWhEN.Length; i++)
+                        string[] getWhen = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < getWhen.Length; i++)
                         {
-                            When.Add(getWhEN[i]);
+                            When.Add(getWhen[i]);
                         }
                     }
                     if (line.Contains("<What>"))
@@ -1395,10 +1395,10 @@ namespace Clouds
                     {
                         line = line.Replace("<Where>", "");
                         line = line.Replace("</Where>", "");
-                        string[] getWhERE = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int i = 0; i < getWhERE.Length; i++)
+                        string[] getWhere = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < getWhere.Length; i++)
                         {
-                            Where.Add(getWhERE[i]);
+                            Where.Add(getWhere[i]);
                         }
                     }
                     if (line.Contains("<From>"))
@@ -1429,7 +1429,7 @@ namespace Clouds
                         string[] getObjNames = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < getObjNames.Length; i++)
                         {
-                            Object.Add(getObjNames[i]);
+                            ObjectName.Add(getObjNames[i]);
                         }
                     }
                     if (line.Contains("<ObjectType>"))
@@ -1439,7 +1439,7 @@ namespace Clouds
                         string[] getObjType = line.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < getObjType.Length; i++)
                         {
-                            Domain.Add(getObjType[i]);
+                            ObjectType.Add(getObjType[i]);
                         }
                     }
                 }
@@ -1453,47 +1453,47 @@ namespace Clouds
             string xmlFile = filePath + "Mapping.xml";
             doc.Load(xmlFile);
 
-            XmlNodeList nodeList3 = doc.GetElementsByTagName("Who");
-            XmlNodeList nodeList4 = doc.GetElementsByTagName("When");
-            XmlNodeList nodeList5 = doc.GetElementsByTagName("What");
-            XmlNodeList nodeList6 = doc.GetElementsByTagName("Where");
-            XmlNodeList nodeList7 = doc.GetElementsByTagName("Operation");
-            XmlNodeList nodeList8 = doc.GetElementsByTagName("From");
-            XmlNodeList nodeList09 = doc.GetElementsByTagName("ObjectName");
-            XmlNodeList nodeList10 = doc.GetElementsByTagName("ObjectType");
+            XmlNodeList whoNodes = doc.GetElementsByTagName("Who");
+            XmlNodeList whenNodes = doc.GetElementsByTagName("When");
+            XmlNodeList whatNodes = doc.GetElementsByTagName("What");
+            XmlNodeList whereNodes = doc.GetElementsByTagName("Where");
+            XmlNodeList operationNodes = doc.GetElementsByTagName("Operation");
+            XmlNodeList fromNodes = doc.GetElementsByTagName("From");
+            XmlNodeList objectNameNodes = doc.GetElementsByTagName("ObjectName");
+            XmlNodeList objectTypeNodes = doc.GetElementsByTagName("ObjectType");
 
-            foreach (XmlNode item in nodeList3)
+            foreach (XmlNode item in whoNodes)
             {
                 // RemoveAll clears each section's children and attributes, so the file is
                 // rewritten from CustomMapping.txt rather than merged with it.
                 item.RemoveAll();
             }
 
-            foreach (XmlNode item in nodeList4)
+            foreach (XmlNode item in whenNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList5)
+            foreach (XmlNode item in whatNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList6)
+            foreach (XmlNode item in whereNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList7)
+            foreach (XmlNode item in operationNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList8)
+            foreach (XmlNode item in fromNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList09)
+            foreach (XmlNode item in objectNameNodes)
             {
                 item.RemoveAll();
             }
-            foreach (XmlNode item in nodeList10)
+            foreach (XmlNode item in objectTypeNodes)
             {
                 item.RemoveAll();
             }
@@ -1523,7 +1523,7 @@ namespace Clouds
                 // root is null if Mapping.xml has no FieldsMapping/Who element, and this then
                 // throws once Who has entries.
                 root.AppendChild(element9);
-                string source = Who[i].ToString();
+                string source = Who[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1564,7 +1564,7 @@ namespace Clouds
                 var elementsod = doc.CreateElement("FieldSource");
                 elementsod.InnerText = "";
                 sodroot.AppendChild(elementsod);
-                string source = When[i].ToString();
+                string source = When[i];
 
                 if (source.Contains("/"))
                 {
@@ -1606,7 +1606,7 @@ namespace Clouds
                 var Sodelement = doc.CreateElement("FieldSource");
                 Sodelement.InnerText = "";
                 Sodroot.AppendChild(Sodelement);
-                string source = What[i].ToString();
+                string source = What[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1643,7 +1643,7 @@ namespace Clouds
                 var whereElement1 = doc.CreateElement("FieldSource");
                 whereElement1.InnerText = "";
                 root1.AppendChild(whereElement1);
-                string source = Where[i].ToString();
+                string source = Where[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1680,7 +1680,7 @@ namespace Clouds
                 var operationElement1 = doc.CreateElement("FieldSource");
                 operationElement1.InnerText = "";
                 rootoperation.AppendChild(operationElement1);
-                string source = Operation[i].ToString();
+                string source = Operation[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
@@ -1722,26 +1722,26 @@ namespace Clouds
                 element11.InnerText = "";
             }
 
-            for (var p = 0; p < From.Count; p++)
+            for (var i = 0; i < From.Count; i++)
             {
                 var element11 = doc.CreateElement("FieldSource");
                 element11.InnerText = "";
                 root2.AppendChild(element11);
-                string spname2 = From[p].ToString();
-                if (spname2.Contains("/"))
+                string source = From[i];
+                if (source.Contains("/"))
                 {
-                    string[] getspname2 = spname2.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < getspname2.Length; j++)
+                    string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < getSource.Length; j++)
                     {
                         var nameNode = doc.CreateElement("Name");
-                        nameNode.InnerText = getspname2[j];
+                        nameNode.InnerText = getSource[j];
                         element11.AppendChild(nameNode);
                     }
                 }
                 else
                 {
                     var nameNode = doc.CreateElement("Name");
-                    nameNode.InnerText = spname2;
+                    nameNode.InnerText = source;
                     element11.AppendChild(nameNode);
                 }
 
@@ -1770,12 +1770,12 @@ namespace Clouds
             }
 
 
-            for (var i = 0; i < Object.Count; i++)
+            for (var i = 0; i < ObjectName.Count; i++)
             {
                 var objElement1 = doc.CreateElement("FieldSource");
                 objElement1.InnerText = "";
                 objectRoot.AppendChild(objElement1);
-                string source = Object[i].ToString();
+                string source = ObjectName[i];
 
 
                 if (source.Contains("/"))
@@ -1818,12 +1818,12 @@ namespace Clouds
                 domainElement1.InnerText = "";
             }
 
-            for (var i = 0; i < Domain.Count; i++)
+            for (var i = 0; i < ObjectType.Count; i++)
             {
                 var domainname1 = doc.CreateElement("FieldSource");
                 domainname1.InnerText = "";
                 domainRout.AppendChild(domainname1);
-                string source = Domain[i].ToString();
+                string source = ObjectType[i];
                 if (source.Contains("/"))
                 {
                     string[] getSource = source.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);

@@ -16,7 +16,7 @@ using System.Net;
 
 namespace Clouds
 {
-    public class Type1 : ConnectorInterfaces.IConnector
+    public class Type1 : IConnector
     {
         public const int nLimitRecords = 1000;
         public const int nLimitFiles = 1000;
@@ -53,20 +53,20 @@ namespace Clouds
             // the folder above. For example, "D:\Run\JsonOut" becomes
             // "D:\Run\ConnectorTimeStamp.txt". A path shorter than 7 characters throws, and the
             // outer catch handles it.
-            string configPath = outFolderPath.Substring(0, outFolderPath.Length - 7);
-            configPath += "ConnectorTimeStamp.txt";
+            string timeStampFilePath = outFolderPath.Substring(0, outFolderPath.Length - 7);
+            timeStampFilePath += "ConnectorTimeStamp.txt";
 
 
-            bool bConfigFileExists = false;
+            bool bTimeStampRead = false;
             DateTime startTime;
 
             try
             {
-                if (File.Exists(configPath))
+                if (File.Exists(timeStampFilePath))
                 {
                     // The file holds the start time of the next request. It is rewritten after
                     // every page that carries a timestamp.
-                    strstartTime = File.ReadAllText(configPath);
+                    strstartTime = File.ReadAllText(timeStampFilePath);
                     strstartTime.Trim();
                     // If the text does not parse, strstartTime keeps the raw file text and it is
                     // sent unchanged as start_time.
@@ -75,13 +75,13 @@ namespace Clouds
                         // The parsed local value is converted to UTC ISO form, because the request
                         // body expects yyyy-MM-ddTHH:mm:ssZ.
                         strstartTime = startTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-                        bConfigFileExists = true;
+                        bTimeStampRead = true;
                     }
                 }
-                else if (!File.Exists(configPath) || !bConfigFileExists)
+                else if (!File.Exists(timeStampFilePath) || !bTimeStampRead)
                 {
                     strstartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
-                    File.WriteAllText(configPath, strstartTime);
+                    File.WriteAllText(timeStampFilePath, strstartTime);
                 }
              
 
@@ -112,7 +112,7 @@ namespace Clouds
                             ErrorString = "Error: Got Null Https RequestType String";
                         }
 
-                        string strCurrentTimeNull = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string strCurrentTimeNull = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                         // The registry reason always names the authentication string, whichever
                         // field was empty.
                         string strStatusAndReasonForDataCollectionFailureNull = "Data Collection failed on : " + strCurrentTimeNull + ".\n Reason : Null Authentication String Encountered in Connector Section";
@@ -153,7 +153,7 @@ namespace Clouds
                         ErrorString = "Error: Unable to tokenize Input Authentication String";
 
                         //Write Status into Registry
-                        string strCurrentTimeTokenisationFailure = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string strCurrentTimeTokenisationFailure = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                         string strStatusAndReasonForDataCollectionFailureTokenisationFailure = "Data Collection failed on : " + strCurrentTimeTokenisationFailure + ".\n Reason : Input Authentication String Tokenization Error.";
 
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureTokenisationFailure);
@@ -192,11 +192,11 @@ namespace Clouds
 
                             bool blnTLS = true;
                             int intPort = 443;
-                            bool blnBlockingConnectDefault = true;
-                            // strLEndPoint is everything after the first colon, or the whole
+                            bool blnAutoReconnect = true;
+                            // portText is everything after the first colon, or the whole
                             // string when there is no colon.
                             string strHost = lEndPoint;
-                            string strLEndPoint = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
+                            string portText = lEndPoint.Substring(lEndPoint.IndexOf(":") + 1);
                             if (lEndPoint.Contains(":"))
                             {
                                 delimiter = new string[] { ":" };
@@ -209,7 +209,7 @@ namespace Clouds
                                 if (arrEndPoint.Length == 2)
                                 {
                                     strHost = arrEndPoint[0];
-                                    if (arrEndPoint[1] == strLEndPoint)
+                                    if (arrEndPoint[1] == portText)
                                     {
                                         intPort = Convert.ToInt32(arrEndPoint[1]);
                                     }
@@ -217,21 +217,21 @@ namespace Clouds
                                 }
                             }
 
-                            success = rest.Connect(strHost, intPort, blnTLS, blnBlockingConnectDefault);
+                            success = rest.Connect(strHost, intPort, blnTLS, blnAutoReconnect);
                             if (success != true)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
 
                                 //Write Status into Registry
-                                string strCurrentTimeTweets = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                                string strStatusAndReasonForDataCollectionFailureTweet = "Data Collection failed on : " + strCurrentTimeTweets + ".\n Reason : Unable to Connect to API endpoint";
+                                string strCurrentTimeConnectFailure = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strStatusAndReasonForDataCollectionFailureConnectFailure = "Data Collection failed on : " + strCurrentTimeConnectFailure + ".\n Reason : Unable to Connect to API endpoint";
 
-                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureTweet);
+                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureConnectFailure);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
-                                    string strFileFilePathTweet = m_TempFolderPath + "\\DeleteFlag.txt";
-                                    if (!File.Exists(strFileFilePathTweet))
-                                        File.AppendAllText(strFileFilePathTweet, "Delete");
+                                    string strFileFilePathConnectFailure = m_TempFolderPath + "\\DeleteFlag.txt";
+                                    if (!File.Exists(strFileFilePathConnectFailure))
+                                        File.AppendAllText(strFileFilePathConnectFailure, "Delete");
                                 }
                                 StopNotification(ComponentName);
                                 return false;
@@ -251,15 +251,15 @@ namespace Clouds
                             {
                                 ErrorString = "Please check the internet connection.";
                                 //set errorstring and status msg and error log in registry.
-                                string strCurrentTimeTweetsConnectionError = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                                string strStatusAndReasonForDataCollectionFailureTweetConnectionError = "Data Collection failed on : " + strCurrentTimeTweetsConnectionError + ".\n Reason : Unable to Connect to API endpoint";
+                                string strCurrentTimeConnectionError = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strStatusAndReasonForDataCollectionFailureConnectionError = "Data Collection failed on : " + strCurrentTimeConnectionError + ".\n Reason : Unable to Connect to API endpoint";
 
-                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureTweetConnectionError);
+                                WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureConnectionError);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                 {
-                                    string strFileFilePathTweetConnectionError = m_TempFolderPath + "\\DeleteFlag.txt";
-                                    if (!File.Exists(strFileFilePathTweetConnectionError))
-                                        File.AppendAllText(strFileFilePathTweetConnectionError, "Delete");
+                                    string strFileFilePathConnectionError = m_TempFolderPath + "\\DeleteFlag.txt";
+                                    if (!File.Exists(strFileFilePathConnectionError))
+                                        File.AppendAllText(strFileFilePathConnectionError, "Delete");
                                 }
                                 StopNotification(ComponentName);
                                 return bAuthenticateSuccess;
@@ -270,8 +270,8 @@ namespace Clouds
                             ChilkatJson json = new ChilkatJson();
                             json.AppendInt("limit", nLimitRecords);
                             json.AddObjectAt(-1, "time");
-                            ChilkatJson json1 = json.ObjectAt(json.Size - 1);
-                            json1.AddStringAt(-1, "start_time", strstartTime);
+                            ChilkatJson jsonTime = json.ObjectAt(json.Size - 1);
+                            jsonTime.AddStringAt(-1, "start_time", strstartTime);
                             string[] arrstrRequiredKeyName = null;
                             string[] arrstrKeyValue = null;
                             string[] arrstrRequiredParameterName = null;
@@ -323,7 +323,7 @@ namespace Clouds
                                 ErrorString = "Error: Null JSON Output Encountered";
 
                                 //Write Status into Registry
-                                string strCurrentTimeNullJson = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strCurrentTimeNullJson = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                 string strStatusAndReasonForDataCollectionFailureNullJson = "Data Collection failed on : " + strCurrentTimeNullJson + ".\n Reason : Null JSON Output Encountered";
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureNullJson);
@@ -344,7 +344,7 @@ namespace Clouds
                                 ErrorString = "Error: Erroneous JSON Output Encountered";
 
                                 //Write Status into Registry
-                                string strCurrentTimeErroneousJson = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strCurrentTimeErroneousJson = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                 string strStatusAndReasonForDataCollectionFailureErroneousJson = "Data Collection failed on : " + strCurrentTimeErroneousJson + ".\n Reason : Erroneous JSON Output Encountered";
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureErroneousJson);
@@ -365,11 +365,10 @@ namespace Clouds
                             if (responseStatusCode > 399)
                             {
                                 ErrorString = "Error: REST error response code encountered";
-                                DateTime svrTime = System.DateTime.Now;
-                                string resTime = System.String.Format("{0}/{1}/{2} {3}:{4}:{5}", svrTime.Year.ToString(), svrTime.Month.ToString("00"), svrTime.Day.ToString("00"), svrTime.Hour.ToString("00"), svrTime.Minute.ToString("00"), svrTime.Second.ToString("00"));
+                                DateTime svrTime = DateTime.Now;
+                                string resTime = string.Format("{0}/{1}/{2} {3}:{4}:{5}", svrTime.Year.ToString(), svrTime.Month.ToString("00"), svrTime.Day.ToString("00"), svrTime.Hour.ToString("00"), svrTime.Minute.ToString("00"), svrTime.Second.ToString("00"));
                                 //Write Status into Registry
-                                string strCurrentTimeErrorResponseStatus = resTime;
-                                string strStatusAndReasonForDataCollectionFailureErrorResponseStatus = "Data Collection failed on : " + strCurrentTimeErrorResponseStatus + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
+                                string strStatusAndReasonForDataCollectionFailureErrorResponseStatus = "Data Collection failed on : " + resTime + ".\n Reason : Internet Connection/Cloud is not available or user is not authorized";
 
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureErrorResponseStatus);
                                 if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
@@ -404,18 +403,18 @@ namespace Clouds
                                 TempOut.EmitCompact = false;
 
                                 ////Save JSON for Parser Reference
-                                string strFileJsonPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                string strFileTxtPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                 // If a .json file with this name already exists, the move is
                                 // skipped and the .txt copy is kept.
                                 string strFileJSONPath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                 //Write Data Into File
-                                File.AppendAllText(strFileJsonPath, strResponseGetActivityLogJSON);
+                                File.AppendAllText(strFileTxtPath, strResponseGetActivityLogJSON);
                                 try
                                 {
                                     if (!File.Exists(strFileJSONPath))
-                                        File.Move(strFileJsonPath, strFileJSONPath);
+                                        File.Move(strFileTxtPath, strFileJSONPath);
                                 }
-                                catch (System.Exception)
+                                catch (Exception)
                                 { }
 
                                 m_iJSONFileCount++;
@@ -423,11 +422,11 @@ namespace Clouds
                                 // before the rotation opens the next folder.
                                 if (m_iJSONFileCount == nLimitFiles)
                                 {
-                                    string strFileDeleteTimeFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                    File.AppendAllText(strFileDeleteTimeFilePath, "Delete");
+                                    string strFileDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
+                                    File.AppendAllText(strFileDeleteFlagPath, "Delete");
                                 }
 
-                                string strCurrentTime = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                                string strCurrentTime = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                 string strStatusAndReasonForDataCollectionSuccess = "Data Collection Successful on : " + strCurrentTime;
                                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionSuccess);
                                 // The DP_DB value records only the time of the last successful
@@ -458,7 +457,7 @@ namespace Clouds
                                         strstartTime = strResponseGetActivityLogJSON.Remove(intEndIndex);
                                         // Saving the page's last timestamp lets a restart resume
                                         // from this point instead of from the current time.
-                                        File.WriteAllText(configPath, strstartTime);
+                                        File.WriteAllText(timeStampFilePath, strstartTime);
                                     }
                                     else
                                         break;
@@ -472,8 +471,8 @@ namespace Clouds
                                 // cycle opens a fresh temp folder, and the current folder is
                                 // marked with DeleteFlag.txt.
                                 m_iJSONFileCount = 0;
-                                string strFileTimeFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                File.AppendAllText(strFileTimeFilePath, "Delete");
+                                string strFileDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
+                                File.AppendAllText(strFileDeleteFlagPath, "Delete");
 
                                 // Only the last timestamp in the page is used, so the next cycle's
                                 // start_time is the newest record's time as the server wrote it.
@@ -499,7 +498,7 @@ namespace Clouds
                                 strstartTime = strResponseGetActivityLogJSON.Remove(intEndIndex);
                                 // Saving the last timestamp before the break means the next
                                 // five-minute cycle asks only for records from this point on.
-                                File.WriteAllText(configPath, strstartTime);
+                                File.WriteAllText(timeStampFilePath, strstartTime);
 
                                 break;
                             }
@@ -525,7 +524,7 @@ namespace Clouds
                     {
                         ErrorString = exx.ToString();
 
-                        string strCurrentTimeErroneousJsonError = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                        string strCurrentTimeErroneousJsonError = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                         string strStatusAndReasonForDataCollectionFailureErroneousJsonError = "Data Collection failed on : " + strCurrentTimeErroneousJsonError + ".\n Reason : Exception encountered in Connector Section";
 
                         WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureErroneousJsonError);
@@ -550,7 +549,7 @@ namespace Clouds
             {
                 ErrorString = ex.ToString();
 
-                string strCurrentTimeNullExceptionEncountered = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                string strCurrentTimeNullExceptionEncountered = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                 string strStatusAndReasonForDataCollectionFailureNullExceptionEncountered = "Data Collection failed on : " + strCurrentTimeNullExceptionEncountered + ".\n Reason : Exception encountered in Connector Section";
 
                 WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, strStatusAndReasonForDataCollectionFailureNullExceptionEncountered);
@@ -568,7 +567,7 @@ namespace Clouds
 
             // This is reached only after StopAudit. Deleting the timestamp file makes the next
             // StartAudit begin at the current time.
-            File.Delete(configPath);
+            File.Delete(timeStampFilePath);
             if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
             {
                 string strFileFilePathDefault = m_TempFolderPath + "\\DeleteFlag.txt";
@@ -604,10 +603,10 @@ namespace Clouds
             string strDeleteFlagFile = strTempFolderPath + "\\DeleteFlag.txt";
             string strTimeFile = strTempFolderPath + "\\TimeFile.txt";
 
-            DateTime endTimeUTC = DateTime.UtcNow;
-            DateTime nData = endTimeUTC.AddHours(-1);
-            DateTime nData1 = nData.AddMinutes(-10);
-            string strStartTime = nData1.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            DateTime nowUTC = DateTime.UtcNow;
+            DateTime startTimeMinus1Hour = nowUTC.AddHours(-1);
+            DateTime startTimeMinus70Min = startTimeMinus1Hour.AddMinutes(-10);
+            string strStartTime = startTimeMinus70Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             DateTime endTime = DateTime.UtcNow;
             string strEndTime = endTime.AddMinutes(-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
@@ -705,24 +704,24 @@ namespace Clouds
 
                         bool blnTLS = true;
                         int intPort = 443;
-                        bool blnBlockingConnectDefault = true;
+                        bool blnAutoReconnect = true;
 
                         // The port is handled as in StartAudit.
                         string strHost = strEndPoint;
-                        string strLEndPoint = strEndPoint.Substring(strEndPoint.IndexOf(":") + 1);
+                        string portText = strEndPoint.Substring(strEndPoint.IndexOf(":") + 1);
                         if (strEndPoint.Contains(":"))
                         {
                             string[] arrEndPoint = strEndPoint.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
                             if (arrEndPoint.Length == 2)
                             {
                                 strHost = arrEndPoint[0];
-                                if (arrEndPoint[1] == strLEndPoint)
+                                if (arrEndPoint[1] == portText)
                                 {
                                     intPort = Convert.ToInt32(arrEndPoint[1]);
                                 }
                             }
                         }
-                        success = rest.Connect(strHost, intPort, blnTLS, blnBlockingConnectDefault);
+                        success = rest.Connect(strHost, intPort, blnTLS, blnAutoReconnect);
                         if (success != true)
                         {
                             strStatus = "Error: Unable to Connect to API endpoint";
@@ -748,10 +747,10 @@ namespace Clouds
                         ChilkatJson json = new ChilkatJson();
                         json.AppendInt("limit", nLimitRecords);
                         json.AddObjectAt(-1, "time");
-                        ChilkatJson json1 = json.ObjectAt(json.Size - 1);
+                        ChilkatJson jsonTime = json.ObjectAt(json.Size - 1);
                         // end_time stays fixed while start_time moves forward page by page.
-                        json1.AddStringAt(-1, "start_time", strStartTime);
-                        json1.AddStringAt(-1, "end_time", strEndTime);
+                        jsonTime.AddStringAt(-1, "start_time", strStartTime);
+                        jsonTime.AddStringAt(-1, "end_time", strEndTime);
                         for (int j = 0; j < arrstrRequiredKeyName.Length; j++)
                         {
                             rest.AddHeader(arrstrRequiredKeyName[j], arrstrKeyValue[j]);
@@ -806,16 +805,16 @@ namespace Clouds
                             if (size > 0)
                             {
                                 ////Save JSON for Parser Reference
-                                string strFileJsonPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                string strFileTxtPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                 string strFileJSONPath = strTempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                 //Write Data Into File
-                                File.AppendAllText(strFileJsonPath, strResponseGetActivityLogJSON);
+                                File.AppendAllText(strFileTxtPath, strResponseGetActivityLogJSON);
                                 try
                                 {
                                     if (!File.Exists(strFileJSONPath))
-                                        File.Move(strFileJsonPath, strFileJSONPath);
+                                        File.Move(strFileTxtPath, strFileJSONPath);
                                 }
-                                catch (System.Exception)
+                                catch (Exception)
                                 { }
                             }
                         }
@@ -953,7 +952,7 @@ namespace Clouds
 
                 // The port is handled as in StartAudit. The service and region above were already
                 // taken from the string before any port was removed.
-                string strLIEndPoint = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
 
                 if (endPointString.Contains(":"))
                 {
@@ -964,7 +963,7 @@ namespace Clouds
                     if (arrEndPoint.Length == 2)
                     {
                         endPointString = arrEndPoint[0];
-                        if (arrEndPoint[1] == strLIEndPoint)
+                        if (arrEndPoint[1] == portText)
                         {
                             intPort = Convert.ToInt32(arrEndPoint[1]);
                         }
@@ -972,8 +971,8 @@ namespace Clouds
                     }
                 }
 
-                bool blnBlockingConnectDefault = true;
-                blnValidationConnection = rest.Connect(endPointString, intPort, blnTLS, blnBlockingConnectDefault);
+                bool blnAutoReconnect = true;
+                blnValidationConnection = rest.Connect(endPointString, intPort, blnTLS, blnAutoReconnect);
                 if (blnValidationConnection != true)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -1014,13 +1013,13 @@ namespace Clouds
                 //send request and get JSON response
                 var strResponseGetActivityLogJSON = rest.FullRequestString(requestType, logPathString, json.Emit());
 
-                Type3 Obj = new Type3();
+                Type3 parser = new Type3();
 
                 //call validation to Check json structure.
 
-                if (Obj.ValidateJSON(strResponseGetActivityLogJSON))
+                if (parser.ValidateJSON(strResponseGetActivityLogJSON))
                 {
-                    UserListjson = Obj.ParseJson(strResponseGetActivityLogJSON);
+                    UserListjson = parser.ParseJson(strResponseGetActivityLogJSON);
                 }
                 else
                 {
@@ -1032,7 +1031,7 @@ namespace Clouds
                 // Only 200 counts as success here. Other 2xx codes fail.
                 if (responseStatusCode != 200 )
                 {
-                    ErrorString = Obj.ErrorCodeParse(responseStatusCode);
+                    ErrorString = parser.ErrorCodeParse(responseStatusCode);
                     WriteErrorLog("OutPut With Error  -> " + strResponseGetActivityLogJSON.ToString());
                     return false;
                 }
@@ -1049,11 +1048,11 @@ namespace Clouds
                     || strResponseGetActivityLogJSON.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + strResponseGetActivityLogJSON.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + strResponseGetActivityLogJSON);
                     return false;
                 }
                 
-                WriteErrorLog("OutPut -> " + strResponseGetActivityLogJSON.ToString());
+                WriteErrorLog("OutPut -> " + strResponseGetActivityLogJSON);
             }
             catch (Exception ex)
             {
@@ -1091,9 +1090,9 @@ namespace Clouds
                         //Configure the parameters
                         bool blnSsl = true;
                         int nPort = 443;
-                        bool blnBlockingConnectDefault = true;
+                        bool blnAutoReconnect = true;
 
-                        bool success = rest.Connect(endPointString, nPort, blnSsl, blnBlockingConnectDefault);
+                        bool success = rest.Connect(endPointString, nPort, blnSsl, blnAutoReconnect);
                         if (success == true)
                         {
                             //  To provide all the headers to the REST object before calling one of the request methods,
@@ -1360,9 +1359,9 @@ namespace Clouds
             List<string> lstWho = new List<string>();
             List<string> lstWhen = new List<string>();
             List<string> lstWhat = new List<string>();
-            List<string> lstWHere = new List<string>();
+            List<string> lstWhere = new List<string>();
             List<string> lstFrom = new List<string>();
-            List<string> lstOPeration = new List<string>();
+            List<string> lstOperation = new List<string>();
             List<string> lstObjectName = new List<string>();
             List<string> lstObjectType = new List<string>();
 
@@ -1417,7 +1416,7 @@ namespace Clouds
                         string[] arrlstWhere = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < arrlstWhere.Length; i++)
                         {
-                            lstWHere.Add(arrlstWhere[i]);
+                            lstWhere.Add(arrlstWhere[i]);
                         }
 
                     }
@@ -1438,7 +1437,7 @@ namespace Clouds
                         string[] arrlstOperation = line.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < arrlstOperation.Length; i++)
                         {
-                            lstOPeration.Add(arrlstOperation[i]);
+                            lstOperation.Add(arrlstOperation[i]);
                         }
                     }
                     if (line.Contains("<ObjectName>"))
@@ -1540,21 +1539,21 @@ namespace Clouds
                 // null and this throws.
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstWho[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstWho[i];
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1581,21 +1580,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstWhen[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstWhen[i];
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1622,21 +1621,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstWhat[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstWhat[i];
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1656,28 +1655,28 @@ namespace Clouds
                 FieldsSourceElementFirstBegin.InnerText = "";
             }
 
-            for (int i = 0; i < lstWHere.Count; i++)
+            for (int i = 0; i < lstWhere.Count; i++)
             {
                 XmlElement FieldSourceElement = doc.CreateElement("FieldSource");
                 FieldSourceElement.InnerText = "";
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstWHere[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstWhere[i];
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1697,28 +1696,28 @@ namespace Clouds
                 FieldsSourceElementFirstBegin.InnerText = "";
             }
 
-            for (int i = 0; i < lstOPeration.Count; i++)
+            for (int i = 0; i < lstOperation.Count; i++)
             {
                 XmlElement FieldSourceElement = doc.CreateElement("FieldSource");
                 FieldSourceElement.InnerText = "";
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstOPeration[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstOperation[i];
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1755,21 +1754,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstFrom[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstFrom[i];
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1804,21 +1803,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstObjectName[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstObjectName[i];
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1853,21 +1852,21 @@ namespace Clouds
 
                 node.AppendChild(FieldSourceElement);
 
-                string strWhoName = lstObjectType[i].ToString();
-                if (strWhoName.Contains("/"))
+                string strFieldName = lstObjectType[i];
+                if (strFieldName.Contains("/"))
                 {
-                    string[] arrStrWhoName = strWhoName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                    for (int j = 0; j < arrStrWhoName.Length; j++)
+                    string[] arrStrFieldName = strFieldName.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < arrStrFieldName.Length; j++)
                     {
                         XmlElement nameElement = doc.CreateElement("Name");
-                        nameElement.InnerText = arrStrWhoName[j];
+                        nameElement.InnerText = arrStrFieldName[j];
                         FieldSourceElement.AppendChild(nameElement);
                     }
                 }
                 else
                 {
                     XmlElement nameElement = doc.CreateElement("Name");
-                    nameElement.InnerText = strWhoName;
+                    nameElement.InnerText = strFieldName;
                     FieldSourceElement.AppendChild(nameElement);
                 }
             }
@@ -1891,7 +1890,7 @@ namespace Clouds
             {
                 if (string.IsNullOrEmpty(m_LogPath))
                 {
-                    m_LogPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    m_LogPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 }
 
                 string LogPath = m_LogPath +"\\UALogs";
@@ -1908,11 +1907,11 @@ namespace Clouds
 
                 foreach (var file in files)
                 {
-                    if (System.IO.File.Exists(file))
+                    if (File.Exists(file))
                     {
                         if (GetFileSizeInMB(file) > 1)
                         {
-                            System.IO.File.Delete(file);
+                            File.Delete(file);
                         }
                     }
                 }

@@ -77,14 +77,14 @@ namespace Clouds
             // with no separator. For example, "C:\Data\Events\Output" becomes
             // "C:\Data\EventsConnectorTimeStamp.txt". A path shorter than 7 characters throws
             // here, outside the try block.
-            string strworkDirectory = outFolderPath.Substring(0, outFolderPath.Length - 7);
-            strworkDirectory += "ConnectorTimeStamp.txt";
+            string strTimeStampFilePath = outFolderPath.Substring(0, outFolderPath.Length - 7);
+            strTimeStampFilePath += "ConnectorTimeStamp.txt";
             try
             {
-                bool bFlag = false;
-                if (File.Exists(strworkDirectory))
+                bool bTimeStampRead = false;
+                if (File.Exists(strTimeStampFilePath))
                 {
-                    strstartTime = File.ReadAllText(strworkDirectory);
+                    strstartTime = File.ReadAllText(strTimeStampFilePath);
                     // Trim returns a new string and its result is not assigned, so strstartTime
                     // keeps any surrounding whitespace. TryParse tolerates leading and trailing
                     // whitespace.
@@ -96,16 +96,16 @@ namespace Clouds
                         // form used in the request body. A local-kind value is shifted by the
                         // machine's UTC offset.
                         strstartTime = datetimeValue.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-                        bFlag = true;
+                        bTimeStampRead = true;
                     }
                 }
                 // With a missing or unparsable timestamp file, collection starts from now, so
                 // earlier events are not fetched. The new start time is persisted at once so a
                 // crash before the first page still resumes from here.
-                if (!File.Exists(strworkDirectory) || (!bFlag))
+                if (!File.Exists(strTimeStampFilePath) || (!bTimeStampRead))
                 {
                     strstartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
-                    File.WriteAllText(strworkDirectory, strstartTime);
+                    File.WriteAllText(strTimeStampFilePath, strstartTime);
                 }
                 do
                 {
@@ -177,35 +177,35 @@ namespace Clouds
                             auth.AccessToken = AccessToken;
 
 
-                            bool Useauth_auto_accessToken = true;
+                            bool bTls = true;
                             int EndPointPort = 443;
-                            bool Usessl = true;
+                            bool bAutoReconnect = true;
                             // The text after the first colon is the candidate port. For
-                            // "host:8443", modifiedEndPoint is "8443". With no colon, IndexOf
+                            // "host:8443", portText is "8443". With no colon, IndexOf
                             // gives -1, so the whole string is returned and the port stays 443.
                             string strHost = lEndPointName;
-                            string modifiedEndPoint = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                            string portText = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                             if (lEndPointName.Contains(":"))
                             {
-                                string[] str1Array = {":"};
-                                string[] strarr1 = lEndPointName.Split(str1Array, StringSplitOptions.RemoveEmptyEntries);
+                                string[] colonSeparator = {":"};
+                                string[] hostAndPort = lEndPointName.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
                                 // The port is taken only when the split yields exactly two parts
                                 // and the second part equals the text after the first colon.
                                 // "a::8443" splits into two parts, but ":8443" differs from
                                 // "8443", so 443 is kept. A non-numeric port makes Convert.ToInt32
                                 // throw.
-                                if (strarr1.Length == 2)
+                                if (hostAndPort.Length == 2)
                                 {
-                                    strHost = strarr1[0];
-                                    if (strarr1[1] == modifiedEndPoint)
+                                    strHost = hostAndPort[0];
+                                    if (hostAndPort[1] == portText)
                                     {
-                                        EndPointPort = Convert.ToInt32(strarr1[1]);
+                                        EndPointPort = Convert.ToInt32(hostAndPort[1]);
                                     }
                                 }
                             }
                             // Both boolean arguments are true, so their order does not change the
                             // connection: TLS on and automatic reconnect on.
-                            success = http.Connect(strHost, EndPointPort, Useauth_auto_accessToken, Usessl);
+                            success = http.Connect(strHost, EndPointPort, bTls, bAutoReconnect);
                             if (!success)
                             {
                                 ErrorString = "Error: Unable to Connect to API endpoint";
@@ -229,11 +229,11 @@ namespace Clouds
                             // The request body is {"limit": 1000, "time": {"start_time":
                             // "<cursor>"}}. No end time is sent, so each page runs from the cursor
                             // up to whatever the service returns.
-                            JsonObject json2 = new JsonObject();
-                            json2.AppendInt("limit", nLimitRecords);
-                            json2.AddObjectAt(-1, "time");
-                            JsonObject time1 = json2.ObjectAt(json2.Size - 1);
-                            time1.AddStringAt(-1, "start_time", strstartTime);
+                            JsonObject jsonRequest = new JsonObject();
+                            jsonRequest.AppendInt("limit", nLimitRecords);
+                            jsonRequest.AddObjectAt(-1, "time");
+                            JsonObject jsonTime = jsonRequest.ObjectAt(jsonRequest.Size - 1);
+                            jsonTime.AddStringAt(-1, "start_time", strstartTime);
                             // Adding headers
                             string strHeaderName = HeaderName.Substring(16, HeaderName.IndexOf("</HeaderNameInfo>") - 16);
                             string strHeaderKeyValue = HeaderKeyValue.Substring(20, HeaderKeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
@@ -256,7 +256,7 @@ namespace Clouds
                                 http.AddQueryParam(ParamNameArray[iParam], ParamValueArray[iParam]);
                             }
 
-                            string strOutputJSON = http.FullRequestString(lRequestType, lLogPath, json2.Emit());
+                            string strOutputJSON = http.FullRequestString(lRequestType, lLogPath, jsonRequest.Emit());
                             if (strOutputJSON == null)
                             {
                                 ErrorString = "Error: Null JSON Output Encountered";
@@ -296,10 +296,10 @@ namespace Clouds
                             }
                             else
                             {
-                                int iresponcode = http.ResponseStatusCode;
+                                int iResponseCode = http.ResponseStatusCode;
                                 // Every status from 400 upward is a failure. 3xx and 2xx codes
                                 // fall through to file writing.
-                                if (iresponcode > 399)
+                                if (iResponseCode > 399)
                                 {
                                     ErrorString = "Error: REST error response code encountered";
                                     DateTime curTime = DateTime.Now;
@@ -327,9 +327,9 @@ namespace Clouds
                                 // the first page of a run it is empty, so those paths flag
                                 // nothing.
                                 m_TempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks.ToString();
-                                if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                if (!Directory.Exists(m_TempFolderPath))
                                 {
-                                    System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                    Directory.CreateDirectory(m_TempFolderPath);
                                 }
                                 if (m_iJSONFileCount % nLimitFiles == 0)
                                 {
@@ -345,19 +345,19 @@ namespace Clouds
                                 // .json, so a consumer scanning for .json files sees only complete
                                 // files. DateTime.Now.Ticks is read separately for each name, so
                                 // the two names can differ in their tick part.
-                                string strjsonOutPutFilePath = m_TempFolderPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".txt";
-                                string strDestFileName = m_TempFolderPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".json";
+                                string strTxtFilePath = m_TempFolderPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".txt";
+                                string strJsonFilePath = m_TempFolderPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".json";
 
-                                File.AppendAllText(strjsonOutPutFilePath, strOutputJSON);
+                                File.AppendAllText(strTxtFilePath, strOutputJSON);
 
                                 try
                                 {
                                     // If the .json name already exists, or the move throws, the
                                     // .txt copy stays in the folder and the failure is not
                                     // reported.
-                                    if (!File.Exists(strDestFileName))
+                                    if (!File.Exists(strJsonFilePath))
                                     {
-                                        File.Move(strjsonOutPutFilePath, strDestFileName);
+                                        File.Move(strTxtFilePath, strJsonFilePath);
                                     }
                                 }
                                 catch (Exception ex)
@@ -409,7 +409,7 @@ namespace Clouds
                                         // The cursor is written to disk after every page. A
                                         // restart of StartAudit then resumes from the last event
                                         // seen rather than from the current time.
-                                        File.WriteAllText(strworkDirectory, strstartTime);
+                                        File.WriteAllText(strTimeStampFilePath, strstartTime);
                                     }
                                     else
                                         break;
@@ -435,7 +435,7 @@ namespace Clouds
                                     break;
 
                                 strstartTime = strOutputJSON.Remove(iMemberindex);
-                                File.WriteAllText(strworkDirectory, strstartTime);
+                                File.WriteAllText(strTimeStampFilePath, strstartTime);
                                 break;
                             }
                             else
@@ -453,7 +453,7 @@ namespace Clouds
                             }
 
                             // There is a one-second pause between pages of the same cycle.
-                            System.Threading.Thread.Sleep(1000);
+                            Thread.Sleep(1000);
 
                         }
                     }
@@ -482,7 +482,7 @@ namespace Clouds
                     // this wait, so a stop request takes effect at the end of a cycle, not during
                     // paging.
                     Thread.Sleep(300000);
-                    System.GC.Collect();
+                    GC.Collect();
                 } while (m_bContinueAudit);
             }
             catch (Exception exp)
@@ -504,7 +504,7 @@ namespace Clouds
             }
             // The timestamp file is deleted only on a normal exit after StopAudit. The next
             // StartAudit then begins from the current time instead of the old cursor.
-            File.Delete(strworkDirectory);
+            File.Delete(strTimeStampFilePath);
             if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
             {
                 string strDeleteFlag = m_TempFolderPath + "\\" + "DeleteFlag.txt";
@@ -539,17 +539,17 @@ namespace Clouds
             string returnString = "Success";
 
             string tempPath = outFolderPath + @"\" + DateTime.Now.Ticks.ToString();
-            if (!System.IO.Directory.Exists(tempPath))
+            if (!Directory.Exists(tempPath))
             {
-                System.IO.Directory.CreateDirectory(tempPath);
+                Directory.CreateDirectory(tempPath);
             }
             string deleteFileName = tempPath + @"\" + "DeleteFlag.txt";
             // TimeFile.txt records the window: start on the first line and end on the second, in
             // the same UTC format as the request.
             string backlogDetailsFilePath = tempPath + @"\" + "TimeFile.txt";
-            string strStratTime = DateTime.UtcNow.AddHours(-1).AddMinutes(-10).ToString(@"yyyy-MM-ddTHH:mm:ssZ");
+            string strStartTime = DateTime.UtcNow.AddHours(-1).AddMinutes(-10).ToString(@"yyyy-MM-ddTHH:mm:ssZ");
             string strEndTime = DateTime.UtcNow.AddMinutes(-10).ToString(@"yyyy-MM-ddTHH:mm:ssZ");
-            File.AppendAllText(backlogDetailsFilePath, strStratTime);
+            File.AppendAllText(backlogDetailsFilePath, strStartTime);
             File.AppendAllText(backlogDetailsFilePath, "\r\n");
             File.AppendAllText(backlogDetailsFilePath, strEndTime);
 
@@ -626,13 +626,13 @@ namespace Clouds
                         int nEndPointPort = 443;
                         if (lEndPointName.Contains(":"))
                         {
-                            string[] strarr1 = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
-                            if (strarr1.Length == 2)
+                            string[] hostAndPort = lEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (hostAndPort.Length == 2)
                             {
-                                strHost = strarr1[0];
-                                if (strarr1[1] == lEndPointName.Substring(lEndPointName.IndexOf(":") + 1))
+                                strHost = hostAndPort[0];
+                                if (hostAndPort[1] == lEndPointName.Substring(lEndPointName.IndexOf(":") + 1))
                                 {
-                                    nEndPointPort = Convert.ToInt32(strarr1[1]);
+                                    nEndPointPort = Convert.ToInt32(hostAndPort[1]);
                                 }
                             }
                         }
@@ -659,10 +659,9 @@ namespace Clouds
                         // The token is kept in the field so a later StartAudit on this instance
                         // can reuse it.
                         AccessToken = auth.AccessToken;
-                        bool Useauth_auto_accessToken = true;
-                        int EndPortInt = nEndPointPort;
-                        bool Usessl = true;
-                        success = http.Connect(strHost, EndPortInt, Useauth_auto_accessToken, Usessl);
+                        bool bTls = true;
+                        bool bAutoReconnect = true;
+                        success = http.Connect(strHost, nEndPointPort, bTls, bAutoReconnect);
                         if (!success)
                         {
                             ErrorString = "Please check the internet connection.";
@@ -671,14 +670,14 @@ namespace Clouds
                         }
                         success = http.SetAuthGoogle(auth);
 
-                        JsonObject json2 = new JsonObject();
-                        json2.AppendInt("limit", nLimitRecords);
-                        json2.AddObjectAt(-1, "time");
-                        JsonObject time1 = json2.ObjectAt(json2.Size - 1);
+                        JsonObject jsonRequest = new JsonObject();
+                        jsonRequest.AppendInt("limit", nLimitRecords);
+                        jsonRequest.AddObjectAt(-1, "time");
+                        JsonObject jsonTime = jsonRequest.ObjectAt(jsonRequest.Size - 1);
                         // The body carries both start_time and end_time, so paging stays within
                         // the fixed window.
-                        time1.AddStringAt(-1, "start_time", strStratTime);
-                        time1.AddStringAt(-1, "end_time", strEndTime);
+                        jsonTime.AddStringAt(-1, "start_time", strStartTime);
+                        jsonTime.AddStringAt(-1, "end_time", strEndTime);
 
                         // Adding headers
                         string strHeaderName = headerKeyName.Substring(16, headerKeyName.IndexOf("</HeaderNameInfo>") - 16);
@@ -701,7 +700,7 @@ namespace Clouds
                         {
                             http.AddQueryParam(ParamNameArray[iParam], ParamValueArray[iParam]);
                         }
-                        string strOutputJSON = http.FullRequestString(lRequestType, lLogPath, json2.Emit());
+                        string strOutputJSON = http.FullRequestString(lRequestType, lLogPath, jsonRequest.Emit());
                         if (strOutputJSON == null)
                         {
                             returnString = "Error: Null JSON Output Encountered";
@@ -739,16 +738,16 @@ namespace Clouds
                             // differ only by their tick values.
                             if (iEventsCount > 0)
                             {
-                                string strjsonOutPutFilePath = tempPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".txt";
-                                string strDestFileName = tempPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".json";
+                                string strTxtFilePath = tempPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".txt";
+                                string strJsonFilePath = tempPath + @"\Lepide_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + @".json";
 
-                                File.AppendAllText(strjsonOutPutFilePath, strOutputJSON);
+                                File.AppendAllText(strTxtFilePath, strOutputJSON);
 
                                 try
                                 {
-                                    if (!File.Exists(strDestFileName))
+                                    if (!File.Exists(strJsonFilePath))
                                     {
-                                        File.Move(strjsonOutPutFilePath, strDestFileName);
+                                        File.Move(strTxtFilePath, strJsonFilePath);
                                     }
                                 }
                                 catch (Exception ex)
@@ -767,7 +766,7 @@ namespace Clouds
                                 int iMemberindex = strOutputJSON.IndexOf("\",");
                                 if (iMemberindex != -1)
                                 {
-                                    strStratTime = strOutputJSON.Remove(iMemberindex);
+                                    strStartTime = strOutputJSON.Remove(iMemberindex);
                                 }
                                 else
                                     break;
@@ -788,7 +787,7 @@ namespace Clouds
                             return returnString;
                         }
 
-                        System.Threading.Thread.Sleep(1000);
+                        Thread.Sleep(1000);
 
                     }
                 }
@@ -799,7 +798,7 @@ namespace Clouds
                     return returnString;
                 }
 
-                System.GC.Collect();
+                GC.Collect();
 
             }
             catch (Exception exp)
@@ -848,9 +847,9 @@ namespace Clouds
                 Chilkat.Socket socket = new Chilkat.Socket();
                 // A TLS connection to port 443 is tried before the key file is read, so an
                 // unreachable host is reported before a bad key path.
-                bool usessl = socket.Connect(endPointString, 443, true, 5000);
+                bool authSuccess = socket.Connect(endPointString, 443, true, 5000);
 
-                if (!usessl)
+                if (!authSuccess)
                 {
                     ErrorString = "Unable to connect to cloud.";
                     WriteErrorLog("Unable to connect to cloud.");
@@ -870,35 +869,35 @@ namespace Clouds
                 auth.JsonKey = jsonFile;
                 auth.Scope = "https://www.googleapis.com/auth/cloud-platform";
                 auth.ExpireNumSeconds = 3600;
-                usessl = auth.ObtainAccessToken(socket);
-                if (!usessl)
+                authSuccess = auth.ObtainAccessToken(socket);
+                if (!authSuccess)
                 {
                     ErrorString = "Access Token not found.";
                     return false;
                 }
                 AccessToken = auth.AccessToken;
-                bool Useauth_auto_accessToken = true;
+                bool bTls = true;
                 int EndPortInt = 443;
                 // The host:port split follows the same rules as in StartAudit. It runs after the
                 // token socket, which always used 443.
-                string modifiedEndPoint = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
-                    string[] str1Array = { ":" };
-                    string[] strarr1 = endPointString.Split(str1Array, StringSplitOptions.RemoveEmptyEntries);
-                    if (strarr1.Length == 2)
+                    string[] colonSeparator = { ":" };
+                    string[] hostAndPort = endPointString.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
+                    if (hostAndPort.Length == 2)
                     {
-                        endPointString = strarr1[0];
-                        if (strarr1[1] == modifiedEndPoint)
+                        endPointString = hostAndPort[0];
+                        if (hostAndPort[1] == portText)
                         {
-                            EndPortInt = Convert.ToInt32(strarr1[1]);
+                            EndPortInt = Convert.ToInt32(hostAndPort[1]);
                         }
                     }
                 }
 
-                bool Usessl = true;
+                bool bAutoReconnect = true;
 
-                success = http.Connect(endPointString, EndPortInt, Useauth_auto_accessToken, Usessl);
+                success = http.Connect(endPointString, EndPortInt, bTls, bAutoReconnect);
                 if (!success)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -906,12 +905,12 @@ namespace Clouds
                     return success;
                 }
                     
-                usessl = http.SetAuthGoogle(auth);
+                authSuccess = http.SetAuthGoogle(auth);
 
-                JsonObject json2 = new JsonObject();
+                JsonObject jsonRequest = new JsonObject();
                 // The request asks for a single record and sends no time filter. It only proves
                 // the credentials and path work.
-                json2.AppendInt("limit", 1);
+                jsonRequest.AppendInt("limit", 1);
                 for (int iheader = 0; iheader < HeadernameArray.Length; iheader++)
                 {
                     http.AddHeader(HeadernameArray[iheader], HeaderKeyValueArray[iheader]);
@@ -920,7 +919,7 @@ namespace Clouds
                 {
                     http.AddQueryParam(ParamNameArray[iParam], ParamValueArray[iParam]);
                 }
-                string strOutputJSON = http.FullRequestString(requestType, logPathString, json2.Emit());
+                string strOutputJSON = http.FullRequestString(requestType, logPathString, jsonRequest.Emit());
                 Type3 parser = new Type3();
                 // UserListjson gets the parsed form when the response passes Type3's check, and
                 // the raw response otherwise. It is set even when validation fails below.
@@ -950,10 +949,10 @@ namespace Clouds
                 else if (strOutputJSON.StartsWith("Error") ||  strOutputJSON.StartsWith("<!DOCTYPE") ||  strOutputJSON.StartsWith("\r") || strOutputJSON.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error  -> " + strOutputJSON.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + strOutputJSON);
                     return false;
                 }
-                WriteErrorLog("OutPut -> " + strOutputJSON.ToString());
+                WriteErrorLog("OutPut -> " + strOutputJSON);
             }
             catch (Exception ex)
             {
@@ -994,8 +993,7 @@ namespace Clouds
                             JsonObject json = new JsonObject();
                             http.AddHeader("Content-Type", "application/json");
                             http.AddHeader("Authorization", "Bearer " + tokenValue);
-                            string path = "/2/team/members/list";
-                            string strOutputJSON = http.FullRequestString("POST", path, json.Emit());
+                            string strOutputJSON = http.FullRequestString("POST", "/2/team/members/list", json.Emit());
                             int iStatusCode = http.ResponseStatusCode;
                             if (strOutputJSON != null && strOutputJSON.StartsWith("Error") == false && iStatusCode == 200)
                             {
@@ -1018,16 +1016,16 @@ namespace Clouds
         /// strEndPointName is not used. A fixed public host is pinged with a 32-byte payload and a
         /// 3000 ms timeout.
         /// </summary>
-        public System.Net.NetworkInformation.IPStatus pingCloud(string strEndPointName)
+        public IPStatus pingCloud(string strEndPointName)
         {
             try
             {
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                Ping ping = new Ping();
                 string address = "google.com";
                 byte[] buffer = new byte[32];
                 int timeout = 3000;
-                System.Net.NetworkInformation.PingOptions pingOptions = new System.Net.NetworkInformation.PingOptions();
-                System.Net.NetworkInformation.PingReply reply = ping.Send(address, timeout, buffer, pingOptions);
+                PingOptions pingOptions = new PingOptions();
+                PingReply reply = ping.Send(address, timeout, buffer, pingOptions);
                 // Up to three attempts are made, retried only on TimedOut, so the worst case is
                 // about 9 seconds. Any other failure status is returned at once. Exceptions, such
                 // as name resolution failure, map to BadDestination.
@@ -1241,670 +1239,494 @@ namespace Clouds
             List<string> whereListint = new List<string>();
             List<string> fromListint = new List<string>();
             List<string> operationListint = new List<string>();
-            List<string> objBjectListint = new List<string>();
+            List<string> objectNameListint = new List<string>();
             List<string> objectTypeListint = new List<string>();
 
             string filePath1 = filePath + @"\CustomMapping.txt";
+            using (StreamReader SR = new StreamReader(filePath1))
             {
-                using (StreamReader SR = new StreamReader(filePath1))
+                while (SR.Peek() >= 0)
                 {
-                    while (SR.Peek() >= 0)
-                    {
-                        string str = SR.ReadLine();
-                        // NUL characters and all spaces are stripped, so "<Who>actor / email,
-                        // user</Who>" becomes the entries "actor/email" and "user". No field name
-                        // can contain a space.
-                        str = str.Trim();
-                        str = str.Replace('\0', ' ');
-                        str = str.Replace(" ", "");
+                    string str = SR.ReadLine();
+                    // NUL characters and all spaces are stripped, so "<Who>actor / email,
+                    // user</Who>" becomes the entries "actor/email" and "user". No field name
+                    // can contain a space.
+                    str = str.Trim();
+                    str = str.Replace('\0', ' ');
+                    str = str.Replace(" ", "");
 
-                        // The tags are matched by substring on each line independently. One line
-                        // can feed several lists if it holds several tags, and every occurrence of
-                        // a tag is removed.
-                        if (str.Contains("<Who>"))
+                    // The tags are matched by substring on each line independently. One line
+                    // can feed several lists if it holds several tags, and every occurrence of
+                    // a tag is removed.
+                    if (str.Contains("<Who>"))
+                    {
+                        str = str.Replace("<Who>", "");
+                        str = str.Replace("</Who>", "");
+                        string[] WhoStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < WhoStr.Length; i++)
                         {
-                            str = str.Replace("<Who>", "");
-                            str = str.Replace("</Who>", "");
-                            string[] WhoStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < WhoStr.Length; i++)
-                            {
-                                whoListint.Add(WhoStr[i]);
-                            }
+                            whoListint.Add(WhoStr[i]);
                         }
-                        if (str.Contains("<When>"))
+                    }
+                    if (str.Contains("<When>"))
+                    {
+                        str = str.Replace("<When>", "");
+                        str = str.Replace("</When>", "");
+                        string[] WhenStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < WhenStr.Length; i++)
                         {
-                            str = str.Replace("<When>", "");
-                            str = str.Replace("</When>", "");
-                            string[] WhenStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < WhenStr.Length; i++)
-                            {
-                                whenListint.Add(WhenStr[i]);
-                            }
+                            whenListint.Add(WhenStr[i]);
                         }
-                        if (str.Contains("<What>"))
+                    }
+                    if (str.Contains("<What>"))
+                    {
+                        str = str.Replace("<What>", "");
+                        str = str.Replace("</What>", "");
+                        string[] WhatStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < WhatStr.Length; i++)
                         {
-                            str = str.Replace("<What>", "");
-                            str = str.Replace("</What>", "");
-                            string[] WhatStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < WhatStr.Length; i++)
-                            {
-                                whatListint.Add(WhatStr[i]);
-                            }
+                            whatListint.Add(WhatStr[i]);
                         }
-                        if (str.Contains("<Where>"))
+                    }
+                    if (str.Contains("<Where>"))
+                    {
+                        str = str.Replace("<Where>", "");
+                        str = str.Replace("</Where>", "");
+                        string[] WhereStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < WhereStr.Length; i++)
                         {
-                            str = str.Replace("<Where>", "");
-                            str = str.Replace("</Where>", "");
-                            string[] WhereStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < WhereStr.Length; i++)
-                            {
-                                whereListint.Add(WhereStr[i]);
-                            }
+                            whereListint.Add(WhereStr[i]);
                         }
-                        if (str.Contains("<From>"))
+                    }
+                    if (str.Contains("<From>"))
+                    {
+                        str = str.Replace("<From>", "");
+                        str = str.Replace("</From>", "");
+                        string[] fromStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < fromStr.Length; i++)
                         {
-                            str = str.Replace("<From>", "");
-                            str = str.Replace("</From>", "");
-                            string[] fromStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < fromStr.Length; i++)
-                            {
-                                fromListint.Add(fromStr[i]);
-                            }
+                            fromListint.Add(fromStr[i]);
                         }
-                        if (str.Contains("<Operation>"))
+                    }
+                    if (str.Contains("<Operation>"))
+                    {
+                        str = str.Replace("<Operation>", "");
+                        str = str.Replace("</Operation>", "");
+                        string[] operationStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < operationStr.Length; i++)
                         {
-                            str = str.Replace("<Operation>", "");
-                            str = str.Replace("</Operation>", "");
-                            string[] operationStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < operationStr.Length; i++)
-                            {
-                                operationListint.Add(operationStr[i]);
-                            }
+                            operationListint.Add(operationStr[i]);
                         }
-                        if (str.Contains("<ObjectName>"))
+                    }
+                    if (str.Contains("<ObjectName>"))
+                    {
+                        str = str.Replace("<ObjectName>", "");
+                        str = str.Replace("</ObjectName>", "");
+                        string[] objectNameStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < objectNameStr.Length; i++)
                         {
-                            str = str.Replace("<ObjectName>", "");
-                            str = str.Replace("</ObjectName>", "");
-                            string[] objBjectStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < objBjectStr.Length; i++)
-                            {
-                                objBjectListint.Add(objBjectStr[i]);
-                            }
+                            objectNameListint.Add(objectNameStr[i]);
                         }
-                        if (str.Contains("<ObjectType>"))
+                    }
+                    if (str.Contains("<ObjectType>"))
+                    {
+                        str = str.Replace("<ObjectType>", "");
+                        str = str.Replace("</ObjectType>", "");
+                        string[] objTypeStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int i = 0; i < objTypeStr.Length; i++)
                         {
-                            str = str.Replace("<ObjectType>", "");
-                            str = str.Replace("</ObjectType>", "");
-                            string[] objTypeStr = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < objTypeStr.Length; i++)
-                            {
-                                objectTypeListint.Add(objTypeStr[i]);
-                            }
+                            objectTypeListint.Add(objTypeStr[i]);
                         }
                     }
                 }
             }
+            XmlDocument xdoc = new XmlDocument();
+            // With no resolver, external DTDs and entities in Mapping.xml are not fetched
+            // during Load.
+            xdoc.XmlResolver = null;
+            filePath = filePath + @"\ParserMetaData\";
+            string filename = filePath + @"Mapping.xml";
+            xdoc.Load(filename);
+            XmlNodeList xnWho = xdoc.GetElementsByTagName("Who");
+            XmlNodeList xnWhen = xdoc.GetElementsByTagName("When");
+            XmlNodeList xnWhat = xdoc.GetElementsByTagName("What");
+            XmlNodeList xnWhere = xdoc.GetElementsByTagName("Where");
+            XmlNodeList xnoperation = xdoc.GetElementsByTagName("Operation");
+            XmlNodeList xnFrom = xdoc.GetElementsByTagName("From");
+            XmlNodeList xnObjectName = xdoc.GetElementsByTagName("ObjectName");
+            XmlNodeList xnObjectType = xdoc.GetElementsByTagName("ObjectType");
+            // RemoveAll clears the children and attributes of
+            // every element with these names anywhere in the
+            // document. Each category is then rebuilt from the
+            // lists.
+            foreach (XmlNode node in xnWho)
             {
-                XmlDocument xdoc = new XmlDocument();
-                // With no resolver, external DTDs and entities in Mapping.xml are not fetched
-                // during Load.
-                xdoc.XmlResolver = null;
-                filePath = filePath + @"\ParserMetaData\";
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnWhen)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnWhat)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnWhere)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnoperation)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnFrom)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnObjectName)
+            {
+                node.RemoveAll();
+            }
+            foreach (XmlNode node in xnObjectType)
+            {
+                node.RemoveAll();
+            }
+            // Who, When, What, Where and Operation must already
+            // exist directly under a FieldsMapping root. A
+            // FieldsSource is appended to the first of each. If
+            // one is missing while its list has entries, the
+            // loop dereferences null and throws.
+            XmlElement sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Who");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            XmlElement fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < whoListint.Count; i++)
+            {
+
+                // Each entry becomes one FieldSource. A "/" path is
+                // split into one Name per segment, in order.
+                // "actor/email" gives Name "actor" then Name
+                // "email".
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = whoListint[i];
+                if (strSplit.Contains("/"))
                 {
-                    string filename = filePath + @"Mapping.xml";
-                    xdoc.Load(filename);
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
                     {
-                        XmlNodeList xn = xdoc.GetElementsByTagName("Who");
-                        {
-                            XmlNodeList xnWhen = xdoc.GetElementsByTagName("When");
-                            {
-                                XmlNodeList xnWhat = xdoc.GetElementsByTagName("What");
-                                {
-                                    XmlNodeList xnWhere = xdoc.GetElementsByTagName("Where");
-                                    {
-                                        XmlNodeList xnoperation = xdoc.GetElementsByTagName("Operation");
-                                        {
-                                            XmlNodeList xnFrom = xdoc.GetElementsByTagName("From");
-                                            {
-                                                XmlNodeList xnObjectName = xdoc.GetElementsByTagName("ObjectName");
-                                                {
-                                                    XmlNodeList xnObjectType = xdoc.GetElementsByTagName("ObjectType");
-                                                    // RemoveAll clears the children and attributes of
-                                                    // every element with these names anywhere in the
-                                                    // document. Each category is then rebuilt from the
-                                                    // lists.
-                                                    foreach (XmlNode node in xn)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnWhen)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnWhat)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnWhere)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnoperation)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnFrom)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnObjectName)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    foreach (XmlNode node in xnObjectType)
-                                                    {
-                                                        node.RemoveAll();
-                                                    }
-                                                    {
-                                                        // Who, When, What, Where and Operation must already
-                                                        // exist directly under a FieldsMapping root. A
-                                                        // FieldsSource is appended to the first of each. If
-                                                        // one is missing while its list has entries, the
-                                                        // loop dereferences null and throws.
-                                                        XmlElement oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Who");
-                                                        {
-                                                            if (oldFieldsSource != null)
-                                                            {
-                                                                XmlElement FieldsSource1 = xdoc.CreateElement("FieldsSource");
-                                                                FieldsSource1.InnerText = "";
-                                                                oldFieldsSource.AppendChild(FieldsSource1);
-                                                            }
-                                                            {
-                                                                XmlElement FieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
-                                                                {
-                                                                    if (FieldsSource != null)
-                                                                    {
-                                                                        XmlElement FieldSource1 = xdoc.CreateElement("FieldsSource");
-                                                                        FieldSource1.InnerText = "";
-                                                                    }
-                                                                    {
-                                                                        {
-                                                                            {
-                                                                                {
-                                                                                    {
-                                                                                        {
-                                                                                            {
-                                                                                                for (int i = 0; i < whoListint.Count; i++)
-                                                                                                {
-
-                                                                                                    // Each entry becomes one FieldSource. A "/" path is
-                                                                                                    // split into one Name per segment, in order.
-                                                                                                    // "actor/email" gives Name "actor" then Name
-                                                                                                    // "email".
-                                                                                                    XmlElement FieldSource1 = xdoc.CreateElement("FieldSource");
-                                                                                                    FieldSource1.InnerText = "";
-                                                                                                    FieldsSource.AppendChild(FieldSource1);
-                                                                                                    string strSplit = whoListint[i].ToString();
-                                                                                                    if (strSplit.Contains("/"))
-                                                                                                    {
-                                                                                                        string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                        for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                        {
-                                                                                                            XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                            FieldName.InnerText = strSplitFields[j];
-                                                                                                            FieldSource1.AppendChild(FieldName);
-                                                                                                        }
-                                                                                                    }
-                                                                                                    else
-                                                                                                    {
-                                                                                                        XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                        FieldName.InnerText = strSplit;
-                                                                                                        FieldSource1.AppendChild(FieldName);
-                                                                                                    }
-                                                                                                }
-                                                                                                {
-                                                                                                    oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/When");
-                                                                                                    {
-                                                                                                        if (oldFieldsSource != null)
-                                                                                                        {
-                                                                                                            XmlElement FieldsSource11 = xdoc.CreateElement("FieldsSource");
-                                                                                                            FieldsSource11.InnerText = "";
-                                                                                                            oldFieldsSource.AppendChild(FieldsSource11);
-                                                                                                        }
-                                                                                                        {
-                                                                                                            FieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/When/FieldsSource");
-                                                                                                            {
-                                                                                                                if (FieldsSource != null)
-                                                                                                                {
-                                                                                                                    XmlElement FieldSource1 = xdoc.CreateElement("FieldsSource");
-                                                                                                                    FieldSource1.InnerText = "";
-                                                                                                                }
-                                                                                                                {
-                                                                                                                    {
-                                                                                                                        {
-                                                                                                                            {
-                                                                                                                                {
-                                                                                                                                    {
-                                                                                                                                        for (int i = 0; i < whenListint.Count; i++)
-                                                                                                                                        {
-
-                                                                                                                                            XmlElement FieldSource1 = xdoc.CreateElement("FieldSource");
-                                                                                                                                            FieldSource1.InnerText = "";
-                                                                                                                                            FieldsSource.AppendChild(FieldSource1);
-                                                                                                                                            string strSplit = whenListint[i].ToString();
-                                                                                                                                            if (strSplit.Contains("/"))
-                                                                                                                                            {
-                                                                                                                                                string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                {
-                                                                                                                                                    XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                    FieldName.InnerText = strSplitFields[j];
-                                                                                                                                                    FieldSource1.AppendChild(FieldName);
-                                                                                                                                                }
-                                                                                                                                            }
-                                                                                                                                            else
-                                                                                                                                            {
-                                                                                                                                                XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                FieldName.InnerText = strSplit;
-                                                                                                                                                FieldSource1.AppendChild(FieldName);
-                                                                                                                                            }
-                                                                                                                                        }
-                                                                                                                                        oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/What");
-                                                                                                                                        {
-                                                                                                                                            if (oldFieldsSource != null)
-                                                                                                                                            {
-                                                                                                                                                XmlElement FieldsSource21 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                FieldsSource21.InnerText = "";
-                                                                                                                                                oldFieldsSource.AppendChild(FieldsSource21);
-                                                                                                                                            }
-                                                                                                                                            {
-                                                                                                                                                FieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/What/FieldsSource");
-                                                                                                                                                {
-                                                                                                                                                    if (FieldsSource != null)
-                                                                                                                                                    {
-                                                                                                                                                        XmlElement FieldSource3 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                        FieldSource3.InnerText = "";
-                                                                                                                                                    }
-                                                                                                                                                    {
-                                                                                                                                                        {
-                                                                                                                                                            {
-                                                                                                                                                                {
-                                                                                                                                                                    {
-                                                                                                                                                                        {
-                                                                                                                                                                            {
-                                                                                                                                                                                {
-                                                                                                                                                                                    for (int i = 0; i < whatListint.Count; i++)
-                                                                                                                                                                                    {
-
-                                                                                                                                                                                        XmlElement FieldSource1 = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                        FieldSource1.InnerText = "";
-                                                                                                                                                                                        FieldsSource.AppendChild(FieldSource1);
-                                                                                                                                                                                        string strSplit = whatListint[i].ToString();
-                                                                                                                                                                                        if (strSplit.Contains("/"))
-                                                                                                                                                                                        {
-                                                                                                                                                                                            string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                            for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                            {
-                                                                                                                                                                                                XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                FieldName.InnerText = strSplitFields[j];
-                                                                                                                                                                                                FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                            }
-                                                                                                                                                                                        }
-                                                                                                                                                                                        else
-                                                                                                                                                                                        {
-                                                                                                                                                                                            XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                            FieldName.InnerText = strSplit;
-                                                                                                                                                                                            FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                        }
-                                                                                                                                                                                    }
-                                                                                                                                                                                    oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Where");
-                                                                                                                                                                                    {
-                                                                                                                                                                                        if (oldFieldsSource != null)
-                                                                                                                                                                                        {
-                                                                                                                                                                                            XmlElement FieldsSource31 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                            FieldsSource31.InnerText = "";
-                                                                                                                                                                                            oldFieldsSource.AppendChild(FieldsSource31);
-                                                                                                                                                                                        }
-                                                                                                                                                                                        {
-                                                                                                                                                                                            FieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
-                                                                                                                                                                                            {
-                                                                                                                                                                                                if (FieldsSource != null)
-                                                                                                                                                                                                {
-                                                                                                                                                                                                    XmlElement FieldSource3 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                    FieldSource3.InnerText = "";
-                                                                                                                                                                                                }
-                                                                                                                                                                                                {
-                                                                                                                                                                                                    {
-                                                                                                                                                                                                        {
-                                                                                                                                                                                                            {
-                                                                                                                                                                                                                {
-                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                        for (int i = 0; i < whereListint.Count; i++)
-                                                                                                                                                                                                                        {
-
-                                                                                                                                                                                                                            XmlElement FieldSource1 = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                            FieldSource1.InnerText = "";
-                                                                                                                                                                                                                            FieldsSource.AppendChild(FieldSource1);
-                                                                                                                                                                                                                            string strSplit = whereListint[i].ToString();
-                                                                                                                                                                                                                            if (strSplit.Contains("/"))
-                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                    XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                    FieldName.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                    FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                            else
-                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                FieldName.InnerText = strSplit;
-                                                                                                                                                                                                                                FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                        oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Operation");
-                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                            if (oldFieldsSource != null)
-                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                XmlElement FieldsSource41 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                FieldsSource41.InnerText = "";
-                                                                                                                                                                                                                                oldFieldsSource.AppendChild(FieldsSource41);
-                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                            FieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
-                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                if (FieldsSource != null)
-                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                    XmlElement FieldSource4 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                    FieldSource4.InnerText = "";
-                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                        for (int i = 0; i < operationListint.Count; i++)
-                                                                                                                                                                                                                                                        {
-
-                                                                                                                                                                                                                                                            XmlElement FieldSource1 = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                                                            FieldSource1.InnerText = "";
-                                                                                                                                                                                                                                                            FieldsSource.AppendChild(FieldSource1);
-                                                                                                                                                                                                                                                            string strSplit = operationListint[i].ToString();
-                                                                                                                                                                                                                                                            if (strSplit.Contains("/"))
-                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                                                for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                    XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                    FieldName.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                                                    FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                            else
-                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                FieldName.InnerText = strSplit;
-                                                                                                                                                                                                                                                                FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                        // From, ObjectName and ObjectType get a new element
-                                                                                                                                                                                                                                                        // appended under the root when missing. SelectSingleNode
-                                                                                                                                                                                                                                                        // then fills the first element of that name,
-                                                                                                                                                                                                                                                        // which is the emptied existing one if the file
-                                                                                                                                                                                                                                                        // already had it.
-                                                                                                                                                                                                                                                        oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
-                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                            if (oldFieldsSource != null && xdoc.SelectSingleNode("FieldsMapping/From") == null)
-                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                XmlElement From1 = xdoc.CreateElement("From");
-                                                                                                                                                                                                                                                                From1.InnerText = "";
-                                                                                                                                                                                                                                                                oldFieldsSource.AppendChild(From1);
-                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                            oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/From");
-                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                if (oldFieldsSource != null)
-                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                    XmlElement FieldsSource51 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                    FieldsSource51.InnerText = "";
-                                                                                                                                                                                                                                                                    oldFieldsSource.AppendChild(FieldsSource51);
-                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                FieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/From/FieldsSource");
-                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                    if (FieldsSource != null)
-                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                        XmlElement FieldSource5 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                        FieldSource5.InnerText = "";
-                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                for (int i = 0; i < fromListint.Count; i++)
-                                                                                                                                                                                                                                                                                                {
-
-                                                                                                                                                                                                                                                                                                    XmlElement FieldSource1 = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                                                                                                    FieldSource1.InnerText = "";
-                                                                                                                                                                                                                                                                                                    FieldsSource.AppendChild(FieldSource1);
-                                                                                                                                                                                                                                                                                                    string strSplit = fromListint[i].ToString();
-                                                                                                                                                                                                                                                                                                    if (strSplit.Contains("/"))
-                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                        string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                                                                                        for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                            XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                            FieldName.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                                                                                            FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                    else
-                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                        XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                        FieldName.InnerText = strSplit;
-                                                                                                                                                                                                                                                                                                        FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
-                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                    if (oldFieldsSource != null && xdoc.SelectSingleNode("FieldsMapping/ObjectName") == null)
-                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                        XmlElement ObjectName1 = xdoc.CreateElement("ObjectName");
-                                                                                                                                                                                                                                                                                                        ObjectName1.InnerText = "";
-                                                                                                                                                                                                                                                                                                        oldFieldsSource.AppendChild(ObjectName1);
-                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                    oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectName");
-                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                        if (oldFieldsSource != null)
-                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                            XmlElement FieldsSource61 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                                                            FieldsSource61.InnerText = "";
-                                                                                                                                                                                                                                                                                                            oldFieldsSource.AppendChild(FieldsSource61);
-                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                        FieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
-                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                            if (FieldsSource != null)
-                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                XmlElement FieldSource6 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                                                                FieldSource6.InnerText = "";
-                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                    for (int i = 0; i < objBjectListint.Count; i++)
-                                                                                                                                                                                                                                                                                                                                    {
-
-                                                                                                                                                                                                                                                                                                                                        XmlElement FieldSource1 = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                                                                                                                                        FieldSource1.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                        FieldsSource.AppendChild(FieldSource1);
-                                                                                                                                                                                                                                                                                                                                        string strSplit = objBjectListint[i].ToString();
-                                                                                                                                                                                                                                                                                                                                        if (strSplit.Contains("/"))
-                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                            string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                                                                                                                            for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                                                                FieldName.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                                                                                                                                FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                        else
-                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                            XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                                                            FieldName.InnerText = strSplit;
-                                                                                                                                                                                                                                                                                                                                            FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                                    oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
-                                                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                                                        if (oldFieldsSource != null && xdoc.SelectSingleNode("FieldsMapping/ObjectType") == null)
-                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                            XmlElement ObjectType1 = xdoc.CreateElement("ObjectType");
-                                                                                                                                                                                                                                                                                                                                            ObjectType1.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                            oldFieldsSource.AppendChild(ObjectType1);
-                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                        oldFieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectType");
-                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                            if (oldFieldsSource != null)
-                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                XmlElement FieldsSource71 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                                                                                                FieldsSource71.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                                oldFieldsSource.AppendChild(FieldsSource71);
-                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                            FieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
-                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                if (FieldsSource != null)
-                                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                                    XmlElement FieldSource7 = xdoc.CreateElement("FieldsSource");
-                                                                                                                                                                                                                                                                                                                                                    FieldSource7.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                                                                        {
-                                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                                                    {
-                                                                                                                                                                                                                                                                                                                                                                        for (int i = 0; i < objectTypeListint.Count; i++)
-                                                                                                                                                                                                                                                                                                                                                                        {
-
-                                                                                                                                                                                                                                                                                                                                                                            XmlElement FieldSource1 = xdoc.CreateElement("FieldSource");
-                                                                                                                                                                                                                                                                                                                                                                            FieldSource1.InnerText = "";
-                                                                                                                                                                                                                                                                                                                                                                            FieldsSource.AppendChild(FieldSource1);
-                                                                                                                                                                                                                                                                                                                                                                            string strSplit = objectTypeListint[i].ToString();
-                                                                                                                                                                                                                                                                                                                                                                            if (strSplit.Contains("/"))
-                                                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                                                string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                                                                                                                                                                                                                                                                                                                                                                                for (int j = 0; j < strSplitFields.Length; j++)
-                                                                                                                                                                                                                                                                                                                                                                                {
-                                                                                                                                                                                                                                                                                                                                                                                    XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                                                                                                    FieldName.InnerText = strSplitFields[j];
-                                                                                                                                                                                                                                                                                                                                                                                    FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                                                            else
-                                                                                                                                                                                                                                                                                                                                                                            {
-                                                                                                                                                                                                                                                                                                                                                                                XmlElement FieldName = xdoc.CreateElement("Name");
-                                                                                                                                                                                                                                                                                                                                                                                FieldName.InnerText = strSplit;
-                                                                                                                                                                                                                                                                                                                                                                                FieldSource1.AppendChild(FieldName);
-                                                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                                                        // The file is saved once, after all eight categories
-                                                                                                                                                                                                                                                                                                                                                                        // are rebuilt. An exception part-way leaves the file
-                                                                                                                                                                                                                                                                                                                                                                        // on disk unchanged.
-                                                                                                                                                                                                                                                                                                                                                                        xdoc.Save(filename);
-
-                                                                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                                }
-                                                                                                                                                                                                                            }
-                                                                                                                                                                                                                        }
-                                                                                                                                                                                                                    }
-                                                                                                                                                                                                                }
-                                                                                                                                                                                                            }
-                                                                                                                                                                                                        }
-                                                                                                                                                                                                    }
-                                                                                                                                                                                                }
-                                                                                                                                                                                            }
-                                                                                                                                                                                        }
-                                                                                                                                                                                    }
-                                                                                                                                                                                }
-                                                                                                                                                                            }
-                                                                                                                                                                        }
-                                                                                                                                                                    }
-                                                                                                                                                                }
-                                                                                                                                                            }
-                                                                                                                                                        }
-                                                                                                                                                    }
-                                                                                                                                                }
-                                                                                                                                            }
-                                                                                                                                        }
-                                                                                                                                    }
-                                                                                                                                }
-                                                                                                                            }
-                                                                                                                        }
-                                                                                                                    }
-                                                                                                                }
-                                                                                                            }
-                                                                                                        }
-                                                                                                    }
-                                                                                                }
-                                                                                            }
-                                                                                        }
-                                                                                    }
-                                                                                }
-                                                                            }
-                                                                        }
-                                                                    }
-                                                                }
-                                                            }
-                                                        }
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
             }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/When");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/When/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < whenListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = whenListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/What");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/What/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < whatListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = whatListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Where");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < whereListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = whereListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Operation");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < operationListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = operationListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            // From, ObjectName and ObjectType get a new element
+            // appended under the root when missing. SelectSingleNode
+            // then fills the first element of that name,
+            // which is the emptied existing one if the file
+            // already had it.
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xdoc.SelectSingleNode("FieldsMapping/From") == null)
+            {
+                XmlElement newSection = xdoc.CreateElement("From");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/From");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/From/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < fromListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = fromListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xdoc.SelectSingleNode("FieldsMapping/ObjectName") == null)
+            {
+                XmlElement newSection = xdoc.CreateElement("ObjectName");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectName");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < objectNameListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = objectNameListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping");
+            if (sectionNode != null && xdoc.SelectSingleNode("FieldsMapping/ObjectType") == null)
+            {
+                XmlElement newSection = xdoc.CreateElement("ObjectType");
+                newSection.InnerText = "";
+                sectionNode.AppendChild(newSection);
+            }
+            sectionNode = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectType");
+            if (sectionNode != null)
+            {
+                XmlElement newFieldsSource = xdoc.CreateElement("FieldsSource");
+                newFieldsSource.InnerText = "";
+                sectionNode.AppendChild(newFieldsSource);
+            }
+            fieldsSource = (XmlElement)xdoc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
+            if (fieldsSource != null)
+            {
+                XmlElement detachedFieldsSource = xdoc.CreateElement("FieldsSource");
+                detachedFieldsSource.InnerText = "";
+            }
+            for (int i = 0; i < objectTypeListint.Count; i++)
+            {
+
+                XmlElement fieldSource = xdoc.CreateElement("FieldSource");
+                fieldSource.InnerText = "";
+                fieldsSource.AppendChild(fieldSource);
+                string strSplit = objectTypeListint[i];
+                if (strSplit.Contains("/"))
+                {
+                    string[] strSplitFields = strSplit.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int j = 0; j < strSplitFields.Length; j++)
+                    {
+                        XmlElement nameElement = xdoc.CreateElement("Name");
+                        nameElement.InnerText = strSplitFields[j];
+                        fieldSource.AppendChild(nameElement);
+                    }
+                }
+                else
+                {
+                    XmlElement nameElement = xdoc.CreateElement("Name");
+                    nameElement.InnerText = strSplit;
+                    fieldSource.AppendChild(nameElement);
+                }
+            }
+            // The file is saved once, after all eight categories
+            // are rebuilt. An exception part-way leaves the file
+            // on disk unchanged.
+            xdoc.Save(filename);
+
         }
         
         /// <summary>
@@ -1915,24 +1737,24 @@ namespace Clouds
         {
             try
             {
-                if ((string.IsNullOrEmpty(m_LogPath)))
+                if (string.IsNullOrEmpty(m_LogPath))
                 {
-                    m_LogPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    m_LogPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 }
-                string logPath = (m_LogPath + @"\UALogs");
-                if (!(System.IO.Directory.Exists(logPath)))
+                string logPath = m_LogPath + @"\UALogs";
+                if (!Directory.Exists(logPath))
                 {
-                    System.IO.Directory.CreateDirectory(logPath);
+                    Directory.CreateDirectory(logPath);
                 }
-                System.IO.File.AppendAllText((logPath + @"\Log.txt"), (DateTime.Now.ToString() + ("    " + (Errors + System.Environment.NewLine))));
+                File.AppendAllText(logPath + @"\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
                 // After each write, any .txt file in the log folder larger than 1 MB is deleted
                 // outright. The log starts over rather than rotating.
-                System.Collections.Generic.IEnumerable<string> fileList = System.IO.Directory.EnumerateFiles(logPath, "*.txt");
+                IEnumerable<string> fileList = Directory.EnumerateFiles(logPath, "*.txt");
                 foreach (string filePath in fileList)
                 {
-                    if (((System.IO.File.Exists(filePath) && (GetFileSizeInMB(filePath) > 1))))
+                    if (File.Exists(filePath) && GetFileSizeInMB(filePath) > 1)
                     {
-                        System.IO.File.Delete(filePath);
+                        File.Delete(filePath);
                     }
                 }
             }
@@ -1950,9 +1772,9 @@ namespace Clouds
             double length = 0;
             try
             {
-                System.IO.FileInfo info = new System.IO.FileInfo(str_FilePath);
+                FileInfo info = new FileInfo(str_FilePath);
                 long length_bytes = info.Length;
-                length = (length_bytes) / (1024f) / (1024f);
+                length = length_bytes / 1024f / 1024f;
             }
             catch (Exception ex)
             {

@@ -117,7 +117,7 @@ namespace Clouds
 
             try
             {
-                bool sBool = false;
+                bool bTimeStampRead = false;
                 if (File.Exists(FileName))
                 {
                     //Read the DateTime from the file and set as start time
@@ -126,10 +126,10 @@ namespace Clouds
                     if (DateTime.TryParse(strstartTime, out dt))
                     {
                         strstartTime = dt.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-                        sBool = true;
+                        bTimeStampRead = true;
                     }
                 }
-                else if (!File.Exists(FileName) || sBool == false)
+                else if (!File.Exists(FileName) || bTimeStampRead == false)
                 {
                     strstartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
                     File.WriteAllText(FileName, strstartTime);
@@ -185,27 +185,27 @@ namespace Clouds
                             m_StopNotification(ComponentName);
                             return false;
                         }
-                        bool sChilkat = true;
+                        bool bTls = true;
                         int sChilkatPort = 443;
-                        bool sChilkatSSl = true;
-                        String sChilkatHost = lEndPointName;
-                        String strNonIntegerPortValue = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
+                        bool bAutoReconnect = true;
+                        string sChilkatHost = lEndPointName;
+                        string portText = lEndPointName.Substring(lEndPointName.IndexOf(":") + 1);
                         if (lEndPointName.Contains(":"))
                         {
-                            string[] sChilkatendPoint = { ":" };
-                            string[] sChilkatendPointNew = lEndPointName.Split(sChilkatendPoint, StringSplitOptions.RemoveEmptyEntries);
+                            string[] colonSeparator = { ":" };
+                            string[] hostAndPort = lEndPointName.Split(colonSeparator, StringSplitOptions.RemoveEmptyEntries);
 
-                            if (sChilkatendPointNew.Length == 2)
+                            if (hostAndPort.Length == 2)
                             {
-                                sChilkatHost = sChilkatendPointNew[0];
-                                if (sChilkatendPointNew[1] == strNonIntegerPortValue)
+                                sChilkatHost = hostAndPort[0];
+                                if (hostAndPort[1] == portText)
                                 {
-                                    sChilkatPort = Convert.ToInt32(sChilkatendPointNew[1]);
+                                    sChilkatPort = Convert.ToInt32(hostAndPort[1]);
                                 }
                             }
                         }
 
-                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
+                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, bTls, bAutoReconnect);
                         if (!sChilkatUnlock)
                         {
                             ErrorString = "Error: Unable to Connect to API endpoint";
@@ -226,7 +226,7 @@ namespace Clouds
                         // Copy the file fromSourcePath  to temporary Session Logs folder
                         string strCloudNameSource = OutputFolderPath + "\\Cloud.dat";
                         string strCloudNameDestination = OutputFolderPath + "\\CloudName_temp_1.txt";
-                        System.IO.File.Copy(strCloudNameSource, strCloudNameDestination, true);
+                        File.Copy(strCloudNameSource, strCloudNameDestination, true);
 
                         string strCloudName = "";
                         //Read the temporary file
@@ -244,10 +244,10 @@ namespace Clouds
                         }
                         if (strCloudName == "Box.com")
                         {
-                            chilkatAuth.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
+                            chilkatAuth.Connect(sChilkatHost, sChilkatPort, bTls, bAutoReconnect);
                             string sBoxInfoNewSource = OutputFolderPath + "\\BoxInfo.dat";
                             string sBoxInfoNewDestination = OutputFolderPath + "\\BoxInfo_temp_1.txt";
-                            System.IO.File.Copy(sBoxInfoNewSource, sBoxInfoNewDestination, true);
+                            File.Copy(sBoxInfoNewSource, sBoxInfoNewDestination, true);
                             if (File.Exists(sBoxInfoNewDestination))
                             {
                                 string[] BoxInfoReadVal = File.ReadAllLines(sBoxInfoNewDestination);
@@ -255,23 +255,23 @@ namespace Clouds
                                 {
                                     if (BoxInfoReadVal[0] != "")
                                     {
-                                        string sAuthVal = BoxInfoReadVal[0];
-                                        sAuthVal = sAuthVal.Replace("\0", "");
-                                        GrantType = sAuthVal.Substring(12, sAuthVal.IndexOf("</grant_type>") - 12);
+                                        string sGrantTypeInfo = BoxInfoReadVal[0];
+                                        sGrantTypeInfo = sGrantTypeInfo.Replace("\0", "");
+                                        GrantType = sGrantTypeInfo.Substring(12, sGrantTypeInfo.IndexOf("</grant_type>") - 12);
                                         GrantType = GrantType.Trim();
                                     }
                                     if (BoxInfoReadVal[1] != "")
                                     {
-                                        string sUrlInfo = BoxInfoReadVal[1];
-                                        sUrlInfo = sUrlInfo.Replace("\0", "");
-                                        ClientID = sUrlInfo.Substring(11, sUrlInfo.IndexOf("</client_id>") - 11);
+                                        string sClientIdInfo = BoxInfoReadVal[1];
+                                        sClientIdInfo = sClientIdInfo.Replace("\0", "");
+                                        ClientID = sClientIdInfo.Substring(11, sClientIdInfo.IndexOf("</client_id>") - 11);
                                         ClientID = ClientID.Trim();
                                     }
                                     if (BoxInfoReadVal[2] != "")
                                     {
-                                        string sPortInfo = BoxInfoReadVal[2];
-                                        sPortInfo = sPortInfo.Replace("\0", "");
-                                        ClientSecret = sPortInfo.Substring(15, sPortInfo.IndexOf("</client_secret>") - 15);
+                                        string sClientSecretInfo = BoxInfoReadVal[2];
+                                        sClientSecretInfo = sClientSecretInfo.Replace("\0", "");
+                                        ClientSecret = sClientSecretInfo.Substring(15, sClientSecretInfo.IndexOf("</client_secret>") - 15);
                                         ClientSecret = ClientSecret.Trim();
                                     }
                                     if (BoxInfoReadVal[3] != "")
@@ -315,7 +315,7 @@ namespace Clouds
                                     {
                                         string sAceTocken = OutputFolderPath + "\\AccessTokenInfo.dat";
                                         string sAceTockendest = OutputFolderPath + "\\AccessTokenInfo_Temp_1.dat";
-                                        System.IO.File.Copy(sAceTocken, sAceTockendest, true);
+                                        File.Copy(sAceTocken, sAceTockendest, true);
                                         string sFinalText = "";
                                         if (File.Exists(sAceTockendest))
                                         {
@@ -334,7 +334,7 @@ namespace Clouds
                                     else // If AccessToken Expired, generate new AccessToken
                                     {
                                         string sRefTockenInfoDest = OutputFolderPath + "\\Refreshkey_temp_1.txt";
-                                        System.IO.File.Copy(sRefTocken, sRefTockenInfoDest, true);
+                                        File.Copy(sRefTocken, sRefTockenInfoDest, true);
                                         if (File.Exists(sRefTockenInfoDest))
                                         {
                                             string[] sRefreshKey = File.ReadAllLines(sRefTockenInfoDest);
@@ -392,8 +392,7 @@ namespace Clouds
                                         {
                                             File.Delete(sAccTockenRemove);
                                         }
-                                        string sAcctext = sJWT;
-                                        File.AppendAllText(sAccTockenRemove, sAcctext);
+                                        File.AppendAllText(sAccTockenRemove, sJWT);
                                         lAuthenticationString = "Bearer " + sJWT;
 
                                         string sRefTockenTime = OutputFolderPath + "\\RefreshTokenTime.txt";
@@ -452,8 +451,7 @@ namespace Clouds
                                 {
                                     File.Delete(sAccTockenRemove);
                                 }
-                                string sAcctext = sJWT;
-                                File.AppendAllText(sAccTockenRemove, sAcctext);
+                                File.AppendAllText(sAccTockenRemove, sJWT);
                                 lAuthenticationString = "Bearer " + sJWT;
                                 string sRefTockenTime = OutputFolderPath + "\\RefreshTokenTime.txt";
                                 refTokenTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
@@ -476,8 +474,8 @@ namespace Clouds
                         time.AddStringAt(-1, "start_time", strstartTime);
 
                         //Adding required header 
-                        String strHeaderInfo = HeaderName.Substring(16, HeaderName.IndexOf("</HeaderNameInfo>") - 16);
-                        String strHeaderValueInfo = HeaderKeyValue.Substring(20, HeaderKeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
+                        string strHeaderInfo = HeaderName.Substring(16, HeaderName.IndexOf("</HeaderNameInfo>") - 16);
+                        string strHeaderValueInfo = HeaderKeyValue.Substring(20, HeaderKeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
                         string[] separatingCharsHeader = { "," };
                         string[] strHeaderParameter = strHeaderInfo.Split(separatingCharsHeader, StringSplitOptions.RemoveEmptyEntries);
                         string[] strHeaderValueParameter = strHeaderValueInfo.Split(separatingCharsHeader, StringSplitOptions.RemoveEmptyEntries);
@@ -488,8 +486,8 @@ namespace Clouds
                         chilkat.AddHeader("Authorization", lAuthenticationString);
 
                         //Adding required Query
-                        String strQueryInfo = ParameterName.Substring(19, ParameterName.IndexOf("</ParameterNameInfo>") - 19);
-                        String strQueryValueInfo = ParameterKeyValue.Substring(23, ParameterKeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
+                        string strQueryInfo = ParameterName.Substring(19, ParameterName.IndexOf("</ParameterNameInfo>") - 19);
+                        string strQueryValueInfo = ParameterKeyValue.Substring(23, ParameterKeyValue.IndexOf("</ParameterKeyValueInfo>") - 23);
 
                         string[] strQueryParameter = strQueryInfo.Split(separatingCharsHeader, StringSplitOptions.RemoveEmptyEntries);
                         string[] strQueryValueParameter = strQueryValueInfo.Split(separatingCharsHeader, StringSplitOptions.RemoveEmptyEntries);
@@ -507,7 +505,7 @@ namespace Clouds
                             {
                                 string sStreamPositonSource = OutputFolderPath + "\\StreamPosition.dat";
                                 string sStreamPositionVal = OutputFolderPath + "\\StreamPosition_Temp_1.dat";
-                                System.IO.File.Copy(sStreamPositonSource, sStreamPositionVal, true);
+                                File.Copy(sStreamPositonSource, sStreamPositionVal, true);
                                 string strAccessStPosTImeVal = "";
                                 if (File.Exists(sStreamPositionVal))
                                 {
@@ -542,24 +540,24 @@ namespace Clouds
                         }
 
                         //Call Get default Response to chilkat Rest API
-                        String otpVal = "";
+                        string outputVal = "";
                         if (EndPointName.Contains("okta.com"))
                         {
-                            otpVal = chilkat.FullRequestNoBody(lRequestType, lLogPath);
+                            outputVal = chilkat.FullRequestNoBody(lRequestType, lLogPath);
                         }
                         else
                         {
-                            otpVal = chilkat.FullRequestString(lRequestType, lLogPath, jsonLimit.Emit());
+                            outputVal = chilkat.FullRequestString(lRequestType, lLogPath, jsonLimit.Emit());
 
                             if (chilkat.ResponseStatusCode != 200)
                             {
-                                otpVal = chilkat.FullRequestNoBody(lRequestType, lLogPath);
+                                outputVal = chilkat.FullRequestNoBody(lRequestType, lLogPath);
                             }
                         }
                         if (strCloudName == "Box.com")
                         {
-                            var otpValResult = JObject.Parse(otpVal);
-                            var MaxNextPos = (string)otpValResult.SelectToken("next_stream_position");
+                            var outputValResult = JObject.Parse(outputVal);
+                            var MaxNextPos = (string)outputValResult.SelectToken("next_stream_position");
                             string sStreamPosition = OutputFolderPath + "\\StreamPosition.dat";
                             if (File.Exists(sStreamPosition))
                             {
@@ -567,7 +565,7 @@ namespace Clouds
                             }
                             File.AppendAllText(sStreamPosition, MaxNextPos);
                         }
-                        if (otpVal == null)
+                        if (outputVal == null)
                         {
                             ErrorString = "Error: Null JSON Output Encountered";
                             string strDateTime = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -584,7 +582,7 @@ namespace Clouds
                             m_StopNotification(ComponentName);
                             return false;
                         }
-                        if (otpVal.StartsWith("Error") || otpVal.StartsWith("<!DOCTYPE"))
+                        if (outputVal.StartsWith("Error") || outputVal.StartsWith("<!DOCTYPE"))
                         {
                             ErrorString = "Error: Erroneous JSON Output Encountered";
                             string strDateTime = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -627,15 +625,15 @@ namespace Clouds
                         {
                             m_TempFolderPath = outFolderPath + "\\" + DateTime.Now.Ticks;
 
-                            if (!System.IO.Directory.Exists(m_TempFolderPath))
-                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                            if (!Directory.Exists(m_TempFolderPath))
+                                Directory.CreateDirectory(m_TempFolderPath);
                             if ((m_iJSONFileCount % nLimitFiles) == 0)
                                 m_iJSONFileCount = 0;
                         }
-                        if (!string.IsNullOrEmpty(otpVal))
+                        if (!string.IsNullOrEmpty(outputVal))
                         {
                             Chilkat.JsonObject json = new Chilkat.JsonObject();
-                            json.Load(otpVal);
+                            json.Load(outputVal);
 
                             //  get the indented JSON version:
                             json.EmitCompact = false;
@@ -644,13 +642,13 @@ namespace Clouds
                             string output_file_path_json = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + '_' + DateTime.Now.Ticks + ".json";
 
                             //Commit Sysazo data to Temporary File
-                            System.IO.File.AppendAllText(output_file_path_txt, otpVal);
+                            File.AppendAllText(output_file_path_txt, outputVal);
 
                             //Renaming the file with .Json extension
                             try
                             {
-                                if (!System.IO.File.Exists(output_file_path_json))
-                                    System.IO.File.Move(output_file_path_txt, output_file_path_json);
+                                if (!File.Exists(output_file_path_json))
+                                    File.Move(output_file_path_txt, output_file_path_json);
                             }
                             catch (Exception)
                             {
@@ -662,7 +660,7 @@ namespace Clouds
                             if (m_iJSONFileCount == nLimitFiles)
                             {
                                 string strFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                System.IO.File.AppendAllText(strFilePath, "Delete");
+                                File.AppendAllText(strFilePath, "Delete");
                             }
 
                             DateTime dt = DateTime.Now;
@@ -672,16 +670,16 @@ namespace Clouds
                             WriteStatusintoRegistry(ComponentName, CloudComponentName, "DP_DB", "DP_DB", strDateTime);
                         }
                         //Check for given condition to differ whether it has next page
-                        if (otpVal.EndsWith("\"has_more\": true}"))
+                        if (outputVal.EndsWith("\"has_more\": true}"))
                         {
-                            int iFirst = otpVal.LastIndexOf("timestamp\":");
+                            int iFirst = outputVal.LastIndexOf("timestamp\":");
                             if (iFirst != -1)
                             {
-                                otpVal = otpVal.Remove(0, iFirst + 13);
-                                int iEnd = otpVal.IndexOf("\",");
+                                outputVal = outputVal.Remove(0, iFirst + 13);
+                                int iEnd = outputVal.IndexOf("\",");
                                 if (iEnd != -1)
                                 {
-                                    strstartTime = otpVal.Remove(iEnd);
+                                    strstartTime = outputVal.Remove(iEnd);
                                     File.WriteAllText(FileName, strstartTime);
                                 }
                                 else
@@ -692,23 +690,23 @@ namespace Clouds
                         }
                         else
                         {
-                            if (otpVal.EndsWith("\"has_more\": false}"))
+                            if (outputVal.EndsWith("\"has_more\": false}"))
                             {
                                 //Reset the Logfile Count
                                 m_iJSONFileCount = 0;
                                 ////Save Time Details
                                 //Save Last TimeStamp
                                 string strFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                System.IO.File.AppendAllText(strFilePath, "Delete");
+                                File.AppendAllText(strFilePath, "Delete");
 
-                                int iFirst = otpVal.LastIndexOf("timestamp\":");
+                                int iFirst = outputVal.LastIndexOf("timestamp\":");
                                 if (iFirst != -1)
                                 {
-                                    otpVal = otpVal.Remove(0, iFirst + 13);
-                                    int iEnd = otpVal.IndexOf("\",");
+                                    outputVal = outputVal.Remove(0, iFirst + 13);
+                                    int iEnd = outputVal.IndexOf("\",");
                                     if (iEnd != -1)
                                     {
-                                        strstartTime = otpVal.Remove(iEnd);
+                                        strstartTime = outputVal.Remove(iEnd);
                                         File.WriteAllText(FileName, strstartTime);
                                     }
 
@@ -781,7 +779,7 @@ namespace Clouds
                 return false;
             }
             //Delete the text file to create a new one
-            System.IO.File.Delete(FileName);
+            File.Delete(FileName);
             if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
             {
                 string strFilePath = m_TempFolderPath + "\\DeleteFlag.txt";
@@ -807,17 +805,17 @@ namespace Clouds
         {
             string returnValue = "Success";
             string temporaryFolder = outFolderPath + "\\" + DateTime.Now.Ticks;
-            if (!System.IO.Directory.Exists(temporaryFolder))
-                System.IO.Directory.CreateDirectory(temporaryFolder);
+            if (!Directory.Exists(temporaryFolder))
+                Directory.CreateDirectory(temporaryFolder);
             string deleteFlagPath = temporaryFolder + "\\DeleteFlag.txt";
             string TimeStampPath = temporaryFolder + "\\TimeFile.txt";
             DateTime startTime = DateTime.UtcNow;
-            var nStartTime = startTime.AddHours(-1);
-            var startTimeMinus5Min = nStartTime.AddMinutes(-10);
-            string start_time = startTimeMinus5Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            var startTimeMinus1Hour = startTime.AddHours(-1);
+            var startTimeMinus70Min = startTimeMinus1Hour.AddMinutes(-10);
+            string start_time = startTimeMinus70Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
             DateTime endTime = DateTime.UtcNow;
-            var endTimeMinus5Min = endTime.AddMinutes(-10);
-            string end_time = endTimeMinus5Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            var endTimeMinus10Min = endTime.AddMinutes(-10);
+            string end_time = endTimeMinus10Min.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
             File.AppendAllText(TimeStampPath, start_time);
             File.AppendAllText(TimeStampPath, "\r\n");
@@ -827,7 +825,7 @@ namespace Clouds
                 if (pingCloud(endPointString) != IPStatus.Success)
                 {
                     returnValue = "Error: Failed to ping Cloud";
-                    System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                    File.AppendAllText(deleteFlagPath, "Delete");
                     return returnValue;
                 }
 
@@ -850,7 +848,7 @@ namespace Clouds
                     {
                         ErrorString = "Error: Got Null Http Request String";
                     }
-                    System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                    File.AppendAllText(deleteFlagPath, "Delete");
                     return ErrorString;
                 }
 
@@ -872,29 +870,29 @@ namespace Clouds
                             System.IO.File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
-                        bool sChilkat = true;
+                        bool bTls = true;
                         int sChilkatPort = 443;
-                        bool sChilkatSSl = true;
+                        bool bAutoReconnect = true;
                         // Host and port of "host:port", split as in StartAudit.
-                        String sChilkatHost = sEndPointName;
+                        string sChilkatHost = sEndPointName;
                         if (sEndPointName.Contains(":"))
                         {
-                            string[] sChilkatendPointNew = sEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
-                            if (sChilkatendPointNew.Length == 2)
+                            string[] hostAndPort = sEndPointName.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (hostAndPort.Length == 2)
                             {
-                                sChilkatHost = sChilkatendPointNew[0];
-                                if (sChilkatendPointNew[1] == sEndPointName.Substring(sEndPointName.IndexOf(":") + 1))
+                                sChilkatHost = hostAndPort[0];
+                                if (hostAndPort[1] == sEndPointName.Substring(sEndPointName.IndexOf(":") + 1))
                                 {
-                                    sChilkatPort = Convert.ToInt32(sChilkatendPointNew[1]);
+                                    sChilkatPort = Convert.ToInt32(hostAndPort[1]);
                                 }
                             }
                         }
-                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, sChilkat, sChilkatSSl);
+                        sChilkatUnlock = chilkat.Connect(sChilkatHost, sChilkatPort, bTls, bAutoReconnect);
 
                         if (!sChilkatUnlock)
                         {
                             returnValue = "Error: Unable to Connect to API endpoint";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
 
@@ -929,20 +927,20 @@ namespace Clouds
                         }
 
                         //Call Get default Response to chilkat Rest API
-                        string otpVal = "";
+                        string outputVal = "";
 
-                        otpVal = chilkat.FullRequestString(sRequestType, sLogPath, jsonLimit.Emit());
+                        outputVal = chilkat.FullRequestString(sRequestType, sLogPath, jsonLimit.Emit());
 
-                        if (otpVal == null)
+                        if (outputVal == null)
                         {
                             returnValue = "Error: Null JSON Output Encountered";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
-                        if (otpVal.StartsWith("Error"))
+                        if (outputVal.StartsWith("Error"))
                         {
                             returnValue = "Error: Erroneous JSON Output Encountered";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             returnValue = chilkat.LastErrorText;
                             return returnValue;
                         }
@@ -950,14 +948,14 @@ namespace Clouds
                         if (iResponseCode > 399)
                         {
                             returnValue = "Error: REST error response code encountered";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
 
-                        if (!string.IsNullOrEmpty(otpVal))
+                        if (!string.IsNullOrEmpty(outputVal))
                         {
                             Chilkat.JsonObject json = new Chilkat.JsonObject();
-                            json.Load(otpVal);
+                            json.Load(outputVal);
 
                             //  get the indented JSON version:
                             json.EmitCompact = false;
@@ -965,13 +963,13 @@ namespace Clouds
                             string output_file_path_txt = temporaryFolder + "\\Sysazo_" + this.m_iJSONFileCount + '_' + DateTime.Now.Ticks + ".txt";
                             string output_file_path_json = temporaryFolder + "\\Sysazo_" + m_iJSONFileCount + '_' + DateTime.Now.Ticks + ".json";
                             //Commit Sysazo data to Temporary File
-                            System.IO.File.AppendAllText(output_file_path_txt, otpVal);
+                            File.AppendAllText(output_file_path_txt, outputVal);
 
                             try
                             {
                                 //Renaming the file with .Json extension
-                                if (!System.IO.File.Exists(output_file_path_json))
-                                    System.IO.File.Move(output_file_path_txt, output_file_path_json);
+                                if (!File.Exists(output_file_path_json))
+                                    File.Move(output_file_path_txt, output_file_path_json);
                             }
                             catch (Exception)
                             {
@@ -979,16 +977,16 @@ namespace Clouds
                         }
 
                         //Check for given condition to differ whether it has next page
-                        if (otpVal.EndsWith("\"has_more\": true}"))
+                        if (outputVal.EndsWith("\"has_more\": true}"))
                         {
-                            int iFirst = otpVal.LastIndexOf("timestamp\":");
+                            int iFirst = outputVal.LastIndexOf("timestamp\":");
                             if (iFirst != -1)
                             {
-                                otpVal = otpVal.Remove(0, iFirst + 13);
-                                int iEnd = otpVal.IndexOf("\",");
+                                outputVal = outputVal.Remove(0, iFirst + 13);
+                                int iEnd = outputVal.IndexOf("\",");
                                 if (iEnd != -1)
                                 {
-                                    start_time = otpVal.Remove(iEnd);
+                                    start_time = outputVal.Remove(iEnd);
                                 }
                                 else
                                     break;
@@ -996,14 +994,14 @@ namespace Clouds
                             else
                                 break;
                         }
-                        else if (otpVal.EndsWith("\"has_more\": false}"))
+                        else if (outputVal.EndsWith("\"has_more\": false}"))
                         {
                             break;
                         }
                         else
                         {
                             returnValue = "Error: unwanted Format for JSON Output string encountered";
-                            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                            File.AppendAllText(deleteFlagPath, "Delete");
                             return returnValue;
                         }
 
@@ -1014,7 +1012,7 @@ namespace Clouds
                 catch (Exception ex)
                 {
                     returnValue = ex.ToString();
-                    System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                    File.AppendAllText(deleteFlagPath, "Delete");
                     return returnValue;
                 }
 
@@ -1023,10 +1021,10 @@ namespace Clouds
             catch (Exception ex)
             {
                 returnValue = ex.ToString();
-                System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+                File.AppendAllText(deleteFlagPath, "Delete");
                 return returnValue;
             }
-            System.IO.File.AppendAllText(deleteFlagPath, "Delete");
+            File.AppendAllText(deleteFlagPath, "Delete");
             return "Success";
         }
 
@@ -1056,24 +1054,24 @@ namespace Clouds
                 }
                 //  Connect to the REST server with wssl(wss also ok)
 
-                bool sChilkat = true;
+                bool bTls = true;
                 int sPort = 443;
-                bool sSSL = true;
-                String strVPort = endPointString.Substring(endPointString.IndexOf(":") + 1);
+                bool bAutoReconnect = true;
+                string portText = endPointString.Substring(endPointString.IndexOf(":") + 1);
                 if (endPointString.Contains(":"))
                 {
                     string[] splitString = { ":" };
-                    string[] endPort = endPointString.Split(splitString, StringSplitOptions.RemoveEmptyEntries);
-                    if (endPort.Length == 2)
+                    string[] hostAndPort = endPointString.Split(splitString, StringSplitOptions.RemoveEmptyEntries);
+                    if (hostAndPort.Length == 2)
                     {
-                        endPointString = endPort[0];
-                        if (endPort[1] == strVPort)
+                        endPointString = hostAndPort[0];
+                        if (hostAndPort[1] == portText)
                         {
-                            sPort = Convert.ToInt32(endPort[1]);
+                            sPort = Convert.ToInt32(hostAndPort[1]);
                         }
                     }
                 }
-                success = chilkat.Connect(endPointString, sPort, sChilkat, sSSL);
+                success = chilkat.Connect(endPointString, sPort, bTls, bAutoReconnect);
                 if (!success)
                 {
                     ErrorString = "Please check the internet connection/endpoint.";
@@ -1097,29 +1095,29 @@ namespace Clouds
                 }
 
                 //Call Get default Response to chilkat Rest API
-                string otpVal = "";
+                string outputVal = "";
                 if (endPointString.Contains("okta.com"))
                 {
-                    otpVal = chilkat.FullRequestNoBody(requestType, logPathString);
+                    outputVal = chilkat.FullRequestNoBody(requestType, logPathString);
                 }
                 else
                 {
-                    otpVal = chilkat.FullRequestString(requestType, logPathString, jsonLimit.Emit());
+                    outputVal = chilkat.FullRequestString(requestType, logPathString, jsonLimit.Emit());
 
                     if (chilkat.ResponseStatusCode != 200)
                     {
-                        otpVal = chilkat.FullRequestNoBody(requestType, logPathString);
+                        outputVal = chilkat.FullRequestNoBody(requestType, logPathString);
                     }
                 }
 
                 // JSON Validation :29/8/22
-                if (ValidateJSON(otpVal))
+                if (ValidateJSON(outputVal))
                 {
-                    UserListjson = ParseJson(otpVal);
+                    UserListjson = ParseJson(outputVal);
                 }
                 else
                 {
-                    UserListjson = otpVal;
+                    UserListjson = outputVal;
                 }
 
                 int iResponseCode = chilkat.ResponseStatusCode;
@@ -1131,25 +1129,25 @@ namespace Clouds
                 if (iResponseCode != 200)
                 {
                     ErrorString = ErrorCodeParse(iResponseCode);
-                    WriteErrorLog("OutPut With Error  -> " + otpVal.ToString());
+                    WriteErrorLog("OutPut With Error  -> " + outputVal.ToString());
                     return false;
                 }
 
                 //Json Validation
-                if (otpVal == null || otpVal == "")
+                if (outputVal == null || outputVal == "")
                 {
                     ErrorString = "Please provide a valid input.";
                     WriteErrorLog("OutPut is Null or Empty -> ");
                     return false;
                 }
-                if (otpVal.StartsWith("Error") || otpVal.StartsWith("<!DOCTYPE") || otpVal.StartsWith("\r") || otpVal.StartsWith("\n"))
+                if (outputVal.StartsWith("Error") || outputVal.StartsWith("<!DOCTYPE") || outputVal.StartsWith("\r") || outputVal.StartsWith("\n"))
                 {
                     ErrorString = "Please provide a valid input.";
-                    WriteErrorLog("OutPut With Error -> " + otpVal.ToString());
+                    WriteErrorLog("OutPut With Error -> " + outputVal);
                     return false;
                 }
 
-                WriteErrorLog("OutPut -> " + otpVal.ToString());
+                WriteErrorLog("OutPut -> " + outputVal);
 
             }
             catch (Exception ex)
@@ -1277,10 +1275,10 @@ namespace Clouds
                 bool sChilkatUnlock = chilkatGlobal.UnlockBundle("YOUR-CHILKAT-UNLOCK-CODE");
                 if (!sChilkatUnlock)
                     return returnValue;
-                bool sChilkat = true;
+                bool bTls = true;
                 int sChilkatPort = 443;
-                bool sChilkatSSl = true;
-                sChilkatUnlock = chilkat.Connect(endPointString, sChilkatPort, sChilkat, sChilkatSSl);
+                bool bAutoReconnect = true;
+                sChilkatUnlock = chilkat.Connect(endPointString, sChilkatPort, bTls, bAutoReconnect);
 
                 if (!sChilkatUnlock)
                     return returnValue;
@@ -1293,13 +1291,13 @@ namespace Clouds
 
                 chilkat.AddHeader("Authorization", "Bearer " + sAuthenticationToken);
 
-                string otpResponseVal = chilkat.FullRequestString("POST", "/2/team/members/list", jsonLimit.Emit());
+                string outputResponseVal = chilkat.FullRequestString("POST", "/2/team/members/list", jsonLimit.Emit());
 
                 int iResponseCode = chilkat.ResponseStatusCode;
 
-                if (otpResponseVal != null && !otpResponseVal.StartsWith("Error") && iResponseCode == 200)
+                if (outputResponseVal != null && !outputResponseVal.StartsWith("Error") && iResponseCode == 200)
                 {
-                    returnValue = otpResponseVal;
+                    returnValue = outputResponseVal;
                 }
             }
             catch (Exception)
@@ -1337,10 +1335,10 @@ namespace Clouds
 
         public bool WriteStatusintoRegistry(string strComponentName, string strComponentType, string strNode, string strKeyName, string strKeyValue)
         {
-            if (System.Environment.Is64BitOperatingSystem)
+            if (Environment.Is64BitOperatingSystem)
             {
-                Microsoft.Win32.RegistryKey regKey;
-                regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\" + "Wow6432Node", true);
+                RegistryKey regKey;
+                regKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\" + "Wow6432Node", true);
                 regKey.CreateSubKey("SysazoAuditor Suite");
                 regKey = regKey.OpenSubKey("SysazoAuditor Suite", true);
                 regKey.CreateSubKey("SysazoAuditor Suite");
@@ -1357,8 +1355,8 @@ namespace Clouds
             }
             else
             {
-                Microsoft.Win32.RegistryKey regKey;
-                regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true);
+                RegistryKey regKey;
+                regKey = Registry.LocalMachine.OpenSubKey("Software", true);
                 regKey.CreateSubKey("SysazoAuditor Suite");
                 regKey = regKey.OpenSubKey("SysazoAuditor Suite", true);
                 regKey.CreateSubKey("SysazoAuditor Suite");
@@ -1420,7 +1418,7 @@ namespace Clouds
 
                 if (item != null)
                 {
-                    Boolean isContinue = true;
+                    bool isContinue = true;
 
                     while (isContinue)
                     {
@@ -1484,9 +1482,9 @@ namespace Clouds
             List<string> ObjectName = new List<string>();
             List<string> ObjectType = new List<string>();
 
-            string link = filePath + "\\CustomMapping.txt";
+            string mappingFilePath = filePath + "\\CustomMapping.txt";
 
-            using (StreamReader reader = new StreamReader(link))
+            using (StreamReader reader = new StreamReader(mappingFilePath))
 
             {
                 while (reader.Peek() >= 0)
@@ -1588,23 +1586,23 @@ namespace Clouds
                 string strRulesfile = filePath + "Mapping.xml";
                 doc.Load(strRulesfile);
 
-                XmlNodeList Wh = doc.GetElementsByTagName("Who");
-                XmlNodeList Ws = doc.GetElementsByTagName("When");
-                XmlNodeList Wt = doc.GetElementsByTagName("What");
-                XmlNodeList Wre = doc.GetElementsByTagName("Where");
-                XmlNodeList Fo = doc.GetElementsByTagName("Operation");
-                XmlNodeList Fr = doc.GetElementsByTagName("From");
-                XmlNodeList onz = doc.GetElementsByTagName("ObjectName");
-                XmlNodeList ott = doc.GetElementsByTagName("ObjectType");
+                XmlNodeList whoNodes = doc.GetElementsByTagName("Who");
+                XmlNodeList whenNodes = doc.GetElementsByTagName("When");
+                XmlNodeList whatNodes = doc.GetElementsByTagName("What");
+                XmlNodeList whereNodes = doc.GetElementsByTagName("Where");
+                XmlNodeList operationNodes = doc.GetElementsByTagName("Operation");
+                XmlNodeList fromNodes = doc.GetElementsByTagName("From");
+                XmlNodeList objectNameNodes = doc.GetElementsByTagName("ObjectName");
+                XmlNodeList objectTypeNodes = doc.GetElementsByTagName("ObjectType");
 
-                foreach (XmlNode node in Wh) { node.RemoveAll(); }
-                foreach (XmlNode node in Ws) { node.RemoveAll(); }
-                foreach (XmlNode node in Wt) { node.RemoveAll(); }
-                foreach (XmlNode node in Wre) { node.RemoveAll(); }
-                foreach (XmlNode node in Fo) { node.RemoveAll(); }
-                foreach (XmlNode node in Fr) { node.RemoveAll(); }
-                foreach (XmlNode node in onz) { node.RemoveAll(); }
-                foreach (XmlNode node in ott) { node.RemoveAll(); }
+                foreach (XmlNode node in whoNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in whenNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in whatNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in whereNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in operationNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in fromNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in objectNameNodes) { node.RemoveAll(); }
+                foreach (XmlNode node in objectTypeNodes) { node.RemoveAll(); }
 
 
 
@@ -1613,39 +1611,39 @@ namespace Clouds
                 XmlElement nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who");
                 if (nodeFromSource != null)
                 {
-                    XmlElement FieldNewSource7 = doc.CreateElement("FieldsSource");
-                    FieldNewSource7.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource7);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Who/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement root1 = doc.CreateElement("FieldsSource");
-                    root1.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < Who.Count; i++)
                 {
-                    XmlElement FieldNewSource_2 = doc.CreateElement("FieldSource");
-                    FieldNewSource_2.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource_2);
-                    string FieldRuntomeVal = Who[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = Who[i];
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewSource_2.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewSource_2.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //Who  Node Process Over
@@ -1656,37 +1654,37 @@ namespace Clouds
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement FieldNewSource77 = doc.CreateElement("FieldsSource");
-                    FieldNewSource77.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource77);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/When/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement root1A = doc.CreateElement("FieldsSource");
-                    root1A.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < When.Count; i++)
                 {
-                    XmlElement FieldNewSource_00 = doc.CreateElement("FieldSource");
-                    FieldNewSource_00.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource_00);
-                    string FieldRuntomeVal = When[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = When[i];
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource11 = doc.CreateElement("Name");
-                            FieldNewSource11.InnerText = splitvalue[j];
-                            FieldNewSource_00.AppendChild(FieldNewSource11);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
                     }
                     else
                     {
-                        XmlElement FieldNewSource11 = doc.CreateElement("Name");
-                        FieldNewSource11.InnerText = FieldRuntomeVal;
-                        FieldNewSource_00.AppendChild(FieldNewSource11);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //Time  Node Process Over
@@ -1697,39 +1695,39 @@ namespace Clouds
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement FieldNewSource88 = doc.CreateElement("FieldsSource");
-                    FieldNewSource88.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource88);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/What/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement root2A = doc.CreateElement("FieldsSource");
-                    root2A.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < What.Count; i++)
                 {
-                    XmlElement FieldNewSource_1 = doc.CreateElement("FieldSource");
-                    FieldNewSource_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource_1);
-                    string FieldRuntomeVal = What[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = What[i];
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewSource_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewSource_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //What  Node Process Over
@@ -1740,39 +1738,39 @@ namespace Clouds
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement FieldNewSource999 = doc.CreateElement("FieldsSource");
-                    FieldNewSource999.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource999);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Where/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement root3Y = doc.CreateElement("FieldsSource");
-                    root3Y.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < Where.Count; i++)
                 {
-                    XmlElement FieldNewSource2 = doc.CreateElement("FieldSource");
-                    FieldNewSource2.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource2);
-                    string FieldRuntomeVal = Where[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = Where[i];
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewSource2.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewSource2.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //Where  Node Process Over
@@ -1782,39 +1780,39 @@ namespace Clouds
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement FieldNewSource999 = doc.CreateElement("FieldsSource");
-                    FieldNewSource999.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewSource999);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/Operation/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement rootoperation = doc.CreateElement("FieldsSource");
-                    rootoperation.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < Operation.Count; i++)
                 {
-                    XmlElement FieldNewOperation_1 = doc.CreateElement("FieldSource");
-                    FieldNewOperation_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewOperation_1);
-                    string FieldRuntomeVal = Operation[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = Operation[i];
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewOperation_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewOperation_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 //Operation  Node Process Over
@@ -1825,94 +1823,94 @@ namespace Clouds
                 if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/From") == null)
                 {
 
-                    XmlElement ObjectNameFrom = doc.CreateElement("From");
-                    ObjectNameFrom.InnerText = "";
-                    nodeFromSource.AppendChild(ObjectNameFrom);
+                    XmlElement newSection = doc.CreateElement("From");
+                    newSection.InnerText = "";
+                    nodeFromSource.AppendChild(newSection);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/From");
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement nFO = doc.CreateElement("FieldsSource");
-                    nFO.InnerText = "";
-                    nodeFromSource.AppendChild(nFO);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/From/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement rootFrom = doc.CreateElement("FieldsSource");
-                    rootFrom.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < From.Count; i++)
                 {
-                    XmlElement FieldNewFrom_1 = doc.CreateElement("FieldSource");
-                    FieldNewFrom_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewFrom_1);
-                    string FieldRuntomeVal = From[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = From[i];
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewFrom_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewFrom_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping");
                 if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/ObjectName") == null)
                 {
 
-                    XmlElement ObjectNameFrom = doc.CreateElement("ObjectName");
-                    ObjectNameFrom.InnerText = "";
-                    nodeFromSource.AppendChild(ObjectNameFrom);
+                    XmlElement newSection = doc.CreateElement("ObjectName");
+                    newSection.InnerText = "";
+                    nodeFromSource.AppendChild(newSection);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName");
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement nFO = doc.CreateElement("FieldsSource");
-                    nFO.InnerText = "";
-                    nodeFromSource.AppendChild(nFO);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectName/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement rootFrom = doc.CreateElement("FieldsSource");
-                    rootFrom.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < ObjectName.Count; i++)
                 {
-                    XmlElement FieldNewFrom_1 = doc.CreateElement("FieldSource");
-                    FieldNewFrom_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewFrom_1);
-                    string FieldRuntomeVal = ObjectName[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = ObjectName[i];
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewFrom_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewFrom_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
 
@@ -1920,47 +1918,47 @@ namespace Clouds
                 if (nodeFromSource != null && doc.SelectSingleNode("FieldsMapping/ObjectType") == null)
                 {
 
-                    XmlElement ObjectNameFrom = doc.CreateElement("ObjectType");
-                    ObjectNameFrom.InnerText = "";
-                    nodeFromSource.AppendChild(ObjectNameFrom);
+                    XmlElement newSection = doc.CreateElement("ObjectType");
+                    newSection.InnerText = "";
+                    nodeFromSource.AppendChild(newSection);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType");
                 if (nodeFromSource != null)
                 {
 
-                    XmlElement nFO = doc.CreateElement("FieldsSource");
-                    nFO.InnerText = "";
-                    nodeFromSource.AppendChild(nFO);
+                    XmlElement newFieldsSource = doc.CreateElement("FieldsSource");
+                    newFieldsSource.InnerText = "";
+                    nodeFromSource.AppendChild(newFieldsSource);
                 }
                 nodeFromSource = (XmlElement)doc.SelectSingleNode("FieldsMapping/ObjectType/FieldsSource");
                 if (nodeFromSource != null)
                 {
-                    XmlElement rootFrom = doc.CreateElement("FieldsSource");
-                    rootFrom.InnerText = "";
+                    XmlElement detachedFieldsSource = doc.CreateElement("FieldsSource");
+                    detachedFieldsSource.InnerText = "";
                 }
                 for (int i = 0; i < ObjectType.Count; i++)
                 {
-                    XmlElement FieldNewFrom_1 = doc.CreateElement("FieldSource");
-                    FieldNewFrom_1.InnerText = "";
-                    nodeFromSource.AppendChild(FieldNewFrom_1);
-                    string FieldRuntomeVal = ObjectType[i].ToString();
-                    if (FieldRuntomeVal.Contains("/"))
+                    XmlElement fieldSource = doc.CreateElement("FieldSource");
+                    fieldSource.InnerText = "";
+                    nodeFromSource.AppendChild(fieldSource);
+                    string fieldPath = ObjectType[i];
+                    if (fieldPath.Contains("/"))
                     {
-                        string[] splitvalue = FieldRuntomeVal.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j < splitvalue.Length; j++)
+                        string[] pathParts = fieldPath.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                        for (int j = 0; j < pathParts.Length; j++)
                         {
-                            XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                            FieldNewSource1.InnerText = splitvalue[j];
-                            FieldNewFrom_1.AppendChild(FieldNewSource1);
+                            XmlElement nameElement = doc.CreateElement("Name");
+                            nameElement.InnerText = pathParts[j];
+                            fieldSource.AppendChild(nameElement);
                         }
 
                     }
                     else
                     {
 
-                        XmlElement FieldNewSource1 = doc.CreateElement("Name");
-                        FieldNewSource1.InnerText = FieldRuntomeVal;
-                        FieldNewFrom_1.AppendChild(FieldNewSource1);
+                        XmlElement nameElement = doc.CreateElement("Name");
+                        nameElement.InnerText = fieldPath;
+                        fieldSource.AppendChild(nameElement);
                     }
                 }
                 doc.Save(strRulesfile);
@@ -2111,17 +2109,17 @@ namespace Clouds
                     m_LogPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 string sFilePath = m_LogPath + "\\UALogs";
 
-                if (!System.IO.Directory.Exists(sFilePath))
-                    System.IO.Directory.CreateDirectory(sFilePath);
+                if (!Directory.Exists(sFilePath))
+                    Directory.CreateDirectory(sFilePath);
 
-                System.IO.File.AppendAllText(sFilePath + "\\Log.txt", System.DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
-                var files = System.IO.Directory.EnumerateFiles(sFilePath, "*.txt");
+                File.AppendAllText(sFilePath + "\\Log.txt", DateTime.Now.ToString() + "    " + Errors + Environment.NewLine);
+                var files = Directory.EnumerateFiles(sFilePath, "*.txt");
                 foreach (string currentFile in files)
                 {
-                    if (System.IO.File.Exists(currentFile))
+                    if (File.Exists(currentFile))
                     {
                         if (GetFileSizeInMB(currentFile) > 1.00)
-                            System.IO.File.Delete(currentFile);
+                            File.Delete(currentFile);
                     }
                 }
             }
@@ -2136,7 +2134,7 @@ namespace Clouds
             double dblFileSize = 0.0;
             try
             {
-                System.IO.FileInfo objFI = new System.IO.FileInfo(str_FilePath);
+                FileInfo objFI = new FileInfo(str_FilePath);
                 long lngFileSize = objFI.Length;
 
                 dblFileSize = lngFileSize / 1024f / 1024f;
