@@ -4,7 +4,7 @@
  * This is not the Windows library: it is a small C library that the build compiles with the
  * machine's gcc into libmpr.so, libNetapi32.so and libadvapi32.so beside Clouds.dll, where Mono
  * finds them for [DllImport("mpr.dll")], ("Netapi32.dll") and ("advapi32.dll"). It answers only
- * the functions src/UDP.cs and src/UDP.9.cs declare, in the layouts those declarations read:
+ * the functions src/UDP.cs and src/UDP.IsilonUsersAndHelpers.cs declare, in the layouts those declarations read:
  *
  * - The host's user list is this machine's own accounts (getpwent); each account's SID is
  *   S-1-22-1-<uid>. Server names are not looked at.
@@ -35,7 +35,7 @@
 
 typedef uint16_t wchar16;
 
-/* NET_DISPLAY_USER as declared in UDP.9.cs (sequential, natural alignment). */
+/* NET_DISPLAY_USER as declared in UDP.IsilonUsersAndHelpers.cs (sequential, natural alignment). */
 typedef struct {
     wchar16 *usri1_name;
     wchar16 *usri1_comment;
@@ -45,7 +45,7 @@ typedef struct {
     uint32_t usri1_next_index;
 } NET_DISPLAY_USER;
 
-/* USER_INFO_23 as declared in UDP.9.cs. */
+/* USER_INFO_23 as declared in UDP.IsilonUsersAndHelpers.cs. */
 typedef struct {
     wchar16 *usri23_name;
     wchar16 *usri23_full_name;
@@ -62,7 +62,7 @@ typedef struct {
     uint32_t SubAuthority[2];
 } SID2;
 
-/* NETRESOURCE as declared in UDP.9.cs (a class, passed by reference; strings UTF-8). */
+/* NETRESOURCE as declared in UDP.IsilonUsersAndHelpers.cs (a class, passed by reference; strings UTF-8). */
 typedef struct {
     int32_t dwScope;
     int32_t dwType;
