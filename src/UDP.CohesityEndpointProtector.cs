@@ -12,7 +12,7 @@ namespace Clouds
     {
         #region custom Functions
         /// <summary>
-        /// Parses one syslog line from the backup cluster into node1..node9 (who, when, what,
+        /// Parses one syslog line from the backup cluster into nodeWho..nodeSeverity (who, when, what,
         /// where, from, operation, object name, object type, severity). "message" is parsed;
         /// "Message" is the raw text used only for CompleteSysLogMessage. Any exception is
         /// swallowed, so fields set before a failure keep their values and later ones stay "".
@@ -23,7 +23,7 @@ namespace Clouds
             {
                 // All outputs are reset first so a failed or partial parse never leaves values
                 // from the previous message.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string messageDetails = "";
                 string ClusterInformation = "";
                 string Statuscheck = "";
@@ -49,11 +49,11 @@ namespace Clouds
                     int s = words[0].IndexOf('>', 0);
                     var res = words[0].Substring(0, s);
                     res = res.Remove(0, 1);
-                    node9 = GetSeverity(int.Parse(res));
+                    nodeSeverity = GetSeverity(int.Parse(res));
                     words[0] = words[0].Substring(s + 1);
                 }
                 else
-                    node9 = "Medium";
+                    nodeSeverity = "Medium";
 
                 // Used only as a validity check. If month and day do not parse, the catch runs and
                 // timestampmodified stays false.
@@ -171,29 +171,29 @@ namespace Clouds
                     if (split.Contains(ItemInWho))
                     {
                         var x = Array.IndexOf(split, ItemInWho);
-                        node1 = split[x + 2];
+                        nodeWho = split[x + 2];
                     }
                     // The pseudo-keys processname, Description, ClusterInfo and hostname are
                     // checked after the generic lookup, so they override it.
                     if (ItemInWho == "processname")
                     {
-                        node1 = ClusterName;
+                        nodeWho = ClusterName;
                     }
                     if (ItemInWho == "Description")
                     {
-                        node1 = Statuscheck;
+                        nodeWho = Statuscheck;
                     }
                     if (ItemInWho == "ClusterInfo")
                     {
-                        node1 = ClusterInformation;
+                        nodeWho = ClusterInformation;
                     }
                     if (ItemInWho == "hostname")
                     {
-                        node1 = HostName;
+                        nodeWho = HostName;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
@@ -203,18 +203,18 @@ namespace Clouds
                     // message, or a successful header timestamp, overrides it.
                     if (IteminWhen == "Timestamp")
                     {
-                        node2 = split[0];
+                        nodeWhen = split[0];
                     }
                     if (split.Contains(IteminWhen))
                     {
                         var x = Array.IndexOf(split, IteminWhen);
-                        node2 = split[x + 2];
+                        nodeWhen = split[x + 2];
                     }
                     if (timestampmodified == true)
-                        node2 = modifiedTimestamp;
-                    if (node2.Contains("\""))
+                        nodeWhen = modifiedTimestamp;
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // When the header timestamp failed, the severity is parsed again from
                     // words[0] if the earlier attempt threw before stripping it; a severity
@@ -230,11 +230,11 @@ namespace Clouds
                         int s = words[0].IndexOf('>', 0);
                         var res = words[0].Substring(0, s);
                         res = res.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(res));
+                        nodeSeverity = GetSeverity(int.Parse(res));
                         words[0] = words[0].Substring(s + 1);
                     }
-                    else if (node9 == "")
-                        node9 = "Medium";
+                    else if (nodeSeverity == "")
+                        nodeSeverity = "Medium";
                     }
                     // This reset is local only; the flag is not read after this point.
                     timestampmodified = false;
@@ -244,35 +244,35 @@ namespace Clouds
                     if (split.Contains(IteminWhat))
                     {
                         var x = Array.IndexOf(split, IteminWhat);
-                        node3 = split[x + 2];
-                        if (node3.Contains("\""))
+                        nodeWhat = split[x + 2];
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     if (IteminWhat == "processname")
                     {
-                        node3 = ClusterName;
+                        nodeWhat = ClusterName;
                     }
                     if (IteminWhat == "Description")
                     {
-                        node3 = Statuscheck;
+                        nodeWhat = Statuscheck;
                     }
                     if (IteminWhat == "ClusterInfo")
                     {
-                        node3 = ClusterInformation;
+                        nodeWhat = ClusterInformation;
                     }
                     if (IteminWhat == "hostname")
                     {
-                        node3 = HostName;
+                        nodeWhat = HostName;
                     }
                 // Uses Contains rather than equality, so any key that includes this text outputs
                 // the raw message minus trailing newline characters. It overrides every other
-                // result for node3.
+                // result for nodeWhat.
                 if (IteminWhat.Contains("CompleteSysLogMessage"))
                 {
-                    node3 = Message;
-                    node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    nodeWhat = Message;
+                    nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (IteminWhere != "N/A")
@@ -280,27 +280,27 @@ namespace Clouds
                     if (split.Contains(IteminWhere))
                     {
                         var x = Array.IndexOf(split, IteminWhere);
-                        node4 = split[x + 2];
+                        nodeWhere = split[x + 2];
                     }
                     if (IteminWhere == "processname")
                     {
-                        node4 = ClusterName;
+                        nodeWhere = ClusterName;
                     }
                     if (IteminWhere == "Description")
                     {
-                        node4 = Statuscheck;
+                        nodeWhere = Statuscheck;
                     }
                     if (IteminWhere == "ClusterInfo")
                     {
-                        node4 = ClusterInformation;
+                        nodeWhere = ClusterInformation;
                     }
                     if (IteminWhere == "hostname")
                     {
-                        node4 = HostName;
+                        nodeWhere = HostName;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
                 if (IteminFrom != "N/A")
@@ -308,27 +308,27 @@ namespace Clouds
                     if (split.Contains(IteminFrom))
                     {
                         var x = Array.IndexOf(split, IteminFrom);
-                        node5 = split[x + 2];
+                        nodeFrom = split[x + 2];
                     }
                     if (IteminFrom == "processname")
                     {
-                        node5 = ClusterName;
+                        nodeFrom = ClusterName;
                     }
                     if (IteminFrom == "Description")
                     {
-                        node5 = Statuscheck;
+                        nodeFrom = Statuscheck;
                     }
                     if (IteminFrom == "ClusterInfo")
                     {
-                        node5 = ClusterInformation;
+                        nodeFrom = ClusterInformation;
                     }
                     if (IteminFrom == "hostname")
                     {
-                        node5 = HostName;
+                        nodeFrom = HostName;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
                 if (IteminOperation != "N/A")
@@ -336,27 +336,27 @@ namespace Clouds
                     if (split.Contains(IteminOperation))
                     {
                         var x = Array.IndexOf(split, IteminOperation);
-                        node6 = split[x + 2];
+                        nodeOperation = split[x + 2];
                     }
                     if (IteminOperation == "processname")
                     {
-                        node6 = ClusterName;
+                        nodeOperation = ClusterName;
                     }
                     if (IteminOperation == "Description")
                     {
-                        node6 = Statuscheck;
+                        nodeOperation = Statuscheck;
                     }
                     if (IteminOperation == "ClusterInfo")
                     {
-                        node6 = ClusterInformation;
+                        nodeOperation = ClusterInformation;
                     }
                     if (IteminOperation == "hostname")
                     {
-                        node6 = HostName;
+                        nodeOperation = HostName;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
                 if (IteminObjectName != "N/A")
@@ -364,27 +364,27 @@ namespace Clouds
                     if (split.Contains(IteminObjectName))
                     {
                         var x = Array.IndexOf(split, IteminObjectName);
-                        node7 = split[x + 2];
+                        nodeObjectName = split[x + 2];
                     }
                     if (IteminObjectName == "processname")
                     {
-                        node7 = ClusterName;
+                        nodeObjectName = ClusterName;
                     }
                     if (IteminObjectName == "Description")
                     {
-                        node7 = Statuscheck;
+                        nodeObjectName = Statuscheck;
                     }
                     if (IteminObjectName == "ClusterInfo")
                     {
-                        node7 = ClusterInformation;
+                        nodeObjectName = ClusterInformation;
                     }
                     if (IteminObjectName == "hostname")
                     {
-                        node7 = HostName;
+                        nodeObjectName = HostName;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
                 if (ItmeinObjectType != "N/A")
@@ -392,27 +392,27 @@ namespace Clouds
                     if (split.Contains(ItmeinObjectType))
                     {
                         var x = Array.IndexOf(split, ItmeinObjectType);
-                        node8 = split[x + 2];
+                        nodeObjectType = split[x + 2];
                     }
                     if (ItmeinObjectType == "processname")
                     {
-                        node8 = ClusterName;
+                        nodeObjectType = ClusterName;
                     }
                     if (ItmeinObjectType == "Description")
                     {
-                        node8 = Statuscheck;
+                        nodeObjectType = Statuscheck;
                     }
                     if (ItmeinObjectType == "ClusterInfo")
                     {
-                        node8 = ClusterInformation;
+                        nodeObjectType = ClusterInformation;
                     }
                     if (ItmeinObjectType == "hostname")
                     {
-                        node8 = HostName;
+                        nodeObjectType = HostName;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }
@@ -429,7 +429,7 @@ namespace Clouds
         {
             try
             {
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string timestamp = "";
                 string messageDetails = "";
                 bool timestampmodified = false;
@@ -446,11 +446,11 @@ namespace Clouds
                         int s = words[0].IndexOf('>', 0);
                         var res = words[0].Substring(0, s);
                         res = res.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(res));
+                        nodeSeverity = GetSeverity(int.Parse(res));
                         words[0] = words[0].Substring(s + 1);
                     }
                     else
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
 
                     String datetimestrin1 = words[0] + " " + words[1];
                     if (datetimestrin1.Contains("\""))
@@ -518,17 +518,17 @@ namespace Clouds
                         var index = split[x].IndexOf(ItemInWho,0);
                         var result = split[x].Substring(index+ ItemInWho.Length);
                         result = result.Trim();
-                        node1 = result;
+                        nodeWho = result;
                     }
                     // The "hostname" pseudo-key is not looked up as "[hostname]"; the check below
                     // gives it the host token.
                     if (ItemInWho == "hostname")
                     {
-                        node1 = timestamp;
+                        nodeWho = timestamp;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
@@ -536,20 +536,20 @@ namespace Clouds
                 {
                     if (IteminWhen == "Timestamp")
                     {
-                        node2 = split[0];
+                        nodeWhen = split[0];
                     }
                     // Unlike the other fields, "when" still uses the exact-token key+2 rule from
                     // the backup-cluster format, taken only when the key is a whole item.
                     if (split.Contains(IteminWhen))
                     {
                         var x = Array.IndexOf(split, IteminWhen);
-                        node2 = split[x + 2];
+                        nodeWhen = split[x + 2];
                     }
                     if (timestampmodified == true)
-                        node2 = modifiedTimestamp;
-                    if (node2.Contains("\""))
+                        nodeWhen = modifiedTimestamp;
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // Same severity re-parse as in the backup-cluster parser, for the case where
                     // the header timestamp failed.
@@ -564,11 +564,11 @@ namespace Clouds
                             int s = words[0].IndexOf('>', 0);
                             var res = words[0].Substring(0, s);
                             res = res.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(res));
+                            nodeSeverity = GetSeverity(int.Parse(res));
                             words[0] = words[0].Substring(s + 1);
                         }
-                        else if (node9 == "")
-                            node9 = "Medium";
+                        else if (nodeSeverity == "")
+                            nodeSeverity = "Medium";
                     }
                     timestampmodified = false;
                 }
@@ -582,22 +582,22 @@ namespace Clouds
                     var index= split[x].IndexOf(IteminWhat,0);
                     var result = split[x].Substring(index+ IteminWhat.Length);
                         result = result.Trim();
-                        node3 = result;
-                        if (node3.Contains("\""))
+                        nodeWhat = result;
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
                     if (IteminWhat == "hostname")
                     {
-                        node3 = timestamp;
+                        nodeWhat = timestamp;
                     }
                     // Checked after the rewrite to "[key]". Contains still matches, so the raw
                     // message overrides the parsed value.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (IteminWhere != "N/A")
@@ -610,15 +610,15 @@ namespace Clouds
                     var index= split[x].IndexOf(IteminWhere,0);
                     var result = split[x].Substring(index+ IteminWhere.Length);
                          result = result.Trim();
-                        node4 = result;
+                        nodeWhere = result;
                     }
                     if (IteminWhere == "hostname")
                     {
-                        node4 = timestamp;
+                        nodeWhere = timestamp;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
                 if (IteminFrom != "N/A")
@@ -631,15 +631,15 @@ namespace Clouds
                     var index= split[x].IndexOf(IteminFrom,0);
                     var result = split[x].Substring(index + IteminFrom.Length);
                     result = result.Trim();
-                        node5 = result;
+                        nodeFrom = result;
                     }
                     if (IteminFrom == "hostname")
                     {
-                        node5 = timestamp;
+                        nodeFrom = timestamp;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
                 if (IteminOperation != "N/A")
@@ -652,15 +652,15 @@ namespace Clouds
                     var index= split[x].IndexOf(IteminOperation,0);
                      var result = split[x].Substring(index+ IteminOperation.Length);
                         result = result.Trim();
-                        node6 = result;
+                        nodeOperation = result;
                     }
                     if (IteminOperation == "hostname")
                     {
-                        node6 = timestamp;
+                        nodeOperation = timestamp;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
                 if (IteminObjectName != "N/A")
@@ -673,15 +673,15 @@ namespace Clouds
                     var index= split[x].IndexOf(IteminObjectName,0);
                      var result = split[x].Substring(index+ IteminObjectName.Length);
                         result = result.Trim();
-                        node7 = result;
+                        nodeObjectName = result;
                     }
                     if (IteminObjectName == "hostname")
                     {
-                        node7 = timestamp;
+                        nodeObjectName = timestamp;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
                 if (ItmeinObjectType != "N/A")
@@ -694,15 +694,15 @@ namespace Clouds
                         var index= split[x].IndexOf(ItmeinObjectType,0);
                         var result = split[x].Substring(index+ ItmeinObjectType.Length);
                         result = result.Trim();
-                        node8 = result;
+                        nodeObjectType = result;
                     }
                     if (ItmeinObjectType == "hostname")
                     {
-                        node8 = timestamp;
+                        nodeObjectType = timestamp;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }

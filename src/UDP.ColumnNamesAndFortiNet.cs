@@ -501,7 +501,7 @@ namespace Clouds
             return former;
         }
         /// <summary>
-        /// Fills node1 to node9 (who, when, what, where, from, operation, object name, object type,
+        /// Fills nodeWho to nodeSeverity (who, when, what, where, from, operation, object name, object type,
         /// severity) from key/value tokens. A field whose configured key is "N/A" stays empty. An
         /// exception leaves the nodes set before it and is not reported.
         /// </summary>
@@ -510,7 +510,7 @@ namespace Clouds
             try
             {
                 // Reset first, so values from the previous message never carry over.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 String user1 = "";
                 String message1 = "";
                 if (message.Contains("msg="))
@@ -551,17 +551,17 @@ namespace Clouds
                 if (ItemInWho != "N/A" && message.Contains(ItemInWho))
                 {
                     int in1 = Array.IndexOf(a1, ItemInWho);
-                    node1 = a1[in1 + 1];
+                    nodeWho = a1[in1 + 1];
                     // For msg and user, the full extracted value replaces the single token, which
                     // may hold only the first word.
                     if (ItemInWho == "msg")
                     {
-                        node1 = message1;
+                        nodeWho = message1;
                     }
                     
                     else if (ItemInWho == "user")
                     {
-                        node1 = user1;
+                        nodeWho = user1;
                     }
                   
                 }
@@ -570,7 +570,7 @@ namespace Clouds
                     if (IteminWhen == "datetime")
                     {
                         // The date is the second and fourth tokens.
-                        node2 = a1[1] + " " + a1[3];
+                        nodeWhen = a1[1] + " " + a1[3];
                     }
                     // The syslog priority is read from the leading "<n>". For "<134>date=..." the
                     // number is 134. Severity is only set when a "when" key is configured.
@@ -580,11 +580,11 @@ namespace Clouds
                         string result = a1[0].Substring(0, intIndex);
                         result = result.Remove(0, 1);
 
-                        node9 = GetSeverity(Int32.Parse(result));
+                        nodeSeverity = GetSeverity(Int32.Parse(result));
                     }
                     else
                     {
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
                     }
                 }
                 
@@ -593,23 +593,23 @@ namespace Clouds
                     if (message.Contains(IteminWhat))
                     {
                         int in2 = Array.IndexOf(a1, IteminWhat);
-                        node3 = a1[in2 + 1];
+                        nodeWhat = a1[in2 + 1];
                         if (IteminWhat == "msg")
                         {
-                            node3 = message1;
+                            nodeWhat = message1;
                         }
                        
                        else if (IteminWhat == "user")
                         {
-                            node3 = user1;
+                            nodeWhat = user1;
                         }
                     }
                     // This is checked after the key lookup, so it overrides it. "what" then
                     // becomes the whole original line, with trailing newline characters trimmed.
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
 
                     }
                 }
@@ -617,67 +617,67 @@ namespace Clouds
                 if (IteminWhere != "N/A" && message.Contains(IteminWhere))
                 {
                    int in3 = Array.IndexOf(a1, IteminWhere);                   
-                    node4 = a1[in3 + 1];                    
+                    nodeWhere = a1[in3 + 1];                    
                     if (IteminWhere == "msg")
                     {
-                        node4 = message1;
+                        nodeWhere = message1;
                     }
                     else if (IteminWhere == "user")
                     {
-                        node4 = user1;
+                        nodeWhere = user1;
                     }
                    
                 }
                 if (IteminFrom != "N/A" && message.Contains(IteminFrom))
                 {
                     int in4 = Array.IndexOf(a1, IteminFrom);
-                    node5 = a1[in4 + 1];
+                    nodeFrom = a1[in4 + 1];
                     if (IteminFrom == "msg")
                     {
-                        node5 = message1;
+                        nodeFrom = message1;
                     }
                      else if (IteminFrom == "user")
                     {
-                        node5 = user1;
+                        nodeFrom = user1;
                     }
                 }
                 if (IteminOperation != "N/A" && message.Contains(IteminOperation))
                 {
                     int in5 = Array.IndexOf(a1, IteminOperation);
-                    node6 = a1[in5+1];
+                    nodeOperation = a1[in5+1];
                     if (IteminOperation == "msg")
                     {
-                        node6 = message1;
+                        nodeOperation = message1;
                     }
                     else if (IteminOperation == "user")
                     {
-                        node6 = user1;
+                        nodeOperation = user1;
                     }
                 }
                 if (IteminObjectName != "N/A" && message.Contains(IteminObjectName))
                 {
                     int in6 = Array.IndexOf(a1, IteminObjectName);
-                    node7 = a1[in6 + 1];
+                    nodeObjectName = a1[in6 + 1];
                     if (IteminObjectName == "msg")
                     {
-                        node7 = message1;
+                        nodeObjectName = message1;
                     }
                     else if (IteminObjectName == "user")
                     {
-                        node7 = user1;
+                        nodeObjectName = user1;
                     }
                 }
                 if (ItmeinObjectType != "N/A" && message.Contains(ItmeinObjectType))
                 {
                     int in7 = Array.IndexOf(a1, ItmeinObjectType);
-                    node8 = a1[in7 + 1];
+                    nodeObjectType = a1[in7 + 1];
                     if (ItmeinObjectType == "msg")
                     {
-                        node8 = message1;
+                        nodeObjectType = message1;
                     }
                     else if (ItmeinObjectType == "user")
                     {
-                        node8 = user1;
+                        nodeObjectType = user1;
                     }
                 }
                

@@ -88,7 +88,7 @@ namespace Clouds
                                         if (!containsWords(strOutput, arrValues))
                                         {
                                             // The line is passed as both arguments. The parser
-                                            // fills node1 to node9, which
+                                            // fills nodeWho to nodeSeverity, which
                                             // WriteColumnNameWithValues reads below.
                                             ParseJsonOutPutMessageForQNAPTurboNASDevice(strOutput, strOutput);
                                             temp = strOutput;
@@ -104,7 +104,7 @@ namespace Clouds
 
                                         if (temp != "")
                                         {
-                                            string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             //Fix For Security Issue
                                             if (!System.IO.Directory.Exists(m_TempFolderPath))
                                             {
@@ -334,7 +334,7 @@ namespace Clouds
 
                                         if (temp != "")
                                         {
-                                            string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             //Fix For Security Issue
                                             if (!System.IO.Directory.Exists(m_TempFolderPath))
                                             {
@@ -528,7 +528,7 @@ namespace Clouds
 
                                         if (temp != "")
                                         {
-                                            string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             //Fix For Security Issue
                                             if (!System.IO.Directory.Exists(m_TempFolderPath))
                                             {
@@ -720,8 +720,8 @@ namespace Clouds
             //Fetch column header into seperate method
             try
             {
-                // The messages string is built from node1 to node9 as set by the last parse.
-                string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                // The messages string is built from nodeWho to nodeSeverity as set by the last parse.
+                string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                 if (temp != "")
                 {
                     //Fix For Security Issue
@@ -823,14 +823,14 @@ namespace Clouds
         /// <param name="Message"></param>
         public void ParseJsonOutPutMessage(string message, string Message)
         {
-            // Fills node1 to node9 from a syslog line. Values are found by splitting the line and
+            // Fills nodeWho to nodeSeverity from a syslog line. Values are found by splitting the line and
             // taking the token that follows each configured label. Every failure is swallowed, so
             // whatever nodes were already set remain.
             try
             {                
                 // All nodes are cleared first so values from the previous message never carry
                 // over.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 if (MessageType == "With Column")
                 {
                     // The line is split into at most 4 parts. The first three space-separated
@@ -879,7 +879,7 @@ namespace Clouds
                         // Only a label that is a whole token is looked up. A label that is the
                         // last token throws.
                         int index = Array.IndexOf(digits, ItemInWho);
-                        node1 = digits[index + 1];
+                        nodeWho = digits[index + 1];
                     }
                     if (strDeviceName == "Dell EMC Isilon")
                     {
@@ -894,10 +894,10 @@ namespace Clouds
                                 {
                                     string nstrUserInfo1 = ln;
                                     nstrUserInfo1 = nstrUserInfo1.Replace("\0", "");
-                                    // Each line containing node1 sets the user name to the text
+                                    // Each line containing nodeWho sets the user name to the text
                                     // between the first ":" and the next ",", and the last such
                                     // line wins. A matching line with no "," after the ":" throws.
-                                    if (node1 != "" && nstrUserInfo1.Contains(node1))
+                                    if (nodeWho != "" && nstrUserInfo1.Contains(nodeWho))
                                     {
                                         string str = nstrUserInfo1;
                                         strUserName = str.Substring(str.IndexOf(":") + 1);
@@ -909,7 +909,7 @@ namespace Clouds
                         if (strUserName == "")
                         {
                             // When no match is found, GetUserInfo is called with OutPutFolderPath
-                            // and the lookup is repeated. If it still finds nothing, node1 ends up
+                            // and the lookup is repeated. If it still finds nothing, nodeWho ends up
                             // empty.
                             GetUserInfo(OutPutFolderPath);
                             if (System.IO.File.Exists(strPath1))
@@ -920,7 +920,7 @@ namespace Clouds
                                     {
                                         string nstrUserInfo = ln;
                                         nstrUserInfo = nstrUserInfo.Replace("\0", "");
-                                        if (node1 != "" && nstrUserInfo.Contains(node1))
+                                        if (nodeWho != "" && nstrUserInfo.Contains(nodeWho))
                                         {
                                             string str = nstrUserInfo;
                                             strUserName = str.Substring(str.IndexOf(":") + 1);
@@ -930,7 +930,7 @@ namespace Clouds
                                 }
                             }
                         }
-                        node1 = strUserName;
+                        nodeWho = strUserName;
                     }
                 }
 
@@ -939,21 +939,21 @@ namespace Clouds
                     if (message.Contains(IteminWhen))
                     {
                         int index = Array.IndexOf(digits, IteminWhen);
-                        node2 = digits[index + 1];
+                        nodeWhen = digits[index + 1];
                     }
                     else
-                        node2 = digits[0];
+                        nodeWhen = digits[0];
 
-                    if (node2.Contains("<"))
+                    if (nodeWhen.Contains("<"))
                     {
                         // A leading "<n>" priority is removed and mapped through GetSeverity into
-                        // node9. For example, "<134>Jan" gives Int32.Parse("134") and node2 "Jan".
+                        // nodeSeverity. For example, "<134>Jan" gives Int32.Parse("134") and nodeWhen "Jan".
                         // A "<" with no ">" after it, or a value that is not a number, throws.
-                        int iStartIndex = node2.IndexOf('>', 0);
-                        string textToReplace = node2.Substring(0, iStartIndex);
+                        int iStartIndex = nodeWhen.IndexOf('>', 0);
+                        string textToReplace = nodeWhen.Substring(0, iStartIndex);
                         textToReplace = textToReplace.Remove(0, 1);
-                        node9 = GetSeverity(Int32.Parse(textToReplace));
-                        node2 = node2.Remove(0, iStartIndex + 1);
+                        nodeSeverity = GetSeverity(Int32.Parse(textToReplace));
+                        nodeWhen = nodeWhen.Remove(0, iStartIndex + 1);
                     }
                 }
 
@@ -962,14 +962,14 @@ namespace Clouds
                     if (digits.Contains(IteminWhat))
                     {
                         int index = Array.IndexOf(digits, IteminWhat);
-                        node3 = digits[index + 1];
+                        nodeWhat = digits[index + 1];
                     }
                     if (IteminWhat.Contains("CompleteSysLogMessage"))
                     {
                         // When the What label contains "CompleteSysLogMessage", the whole original
                         // message is used, with trailing CR and LF removed.
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
@@ -978,7 +978,7 @@ namespace Clouds
                     if (digits.Contains(IteminWhere))
                     {
                         int index = Array.IndexOf(digits, IteminWhere);
-                        node4 = digits[index + 1];
+                        nodeWhere = digits[index + 1];
                     }
                 }
 
@@ -988,7 +988,7 @@ namespace Clouds
                     if (digits.Contains(IteminFrom))
                     {
                         int index = Array.IndexOf(digits, IteminFrom);
-                        node5 = digits[index + 1];
+                        nodeFrom = digits[index + 1];
                     }
                 }
 
@@ -997,16 +997,16 @@ namespace Clouds
                     if (digits.Contains(IteminOperation))
                     {
                         int index = Array.IndexOf(digits, IteminOperation);
-                        node6 = digits[index + 1];
+                        nodeOperation = digits[index + 1];
                     }
                     //Based on customer requirement, need to get CREATED event instead of OPEN
                     if (strDeviceName == "Dell EMC Isilon")
                     {
                         // For this device, an OPEN operation is reported as CREATED when the line
                         // also contains "CREATED".
-                        if (node6 == "OPEN" && message.Contains("CREATED"))
+                        if (nodeOperation == "OPEN" && message.Contains("CREATED"))
                         {
-                            node6 = "CREATED";
+                            nodeOperation = "CREATED";
                         }
                     }
 
@@ -1017,7 +1017,7 @@ namespace Clouds
                     if (digits.Contains(IteminObjectName))
                     {
                         int index = Array.IndexOf(digits, IteminObjectName);
-                        node7 = digits[index + 1];
+                        nodeObjectName = digits[index + 1];
                     }
                 }
                 if (ItmeinObjectType != "N/A")
@@ -1025,7 +1025,7 @@ namespace Clouds
                     if (digits.Contains(ItmeinObjectType))
                     {
                         int index = Array.IndexOf(digits, ItmeinObjectType);
-                        node8 = digits[index + 1];
+                        nodeObjectType = digits[index + 1];
                     }
 
                     //Based on customer requirement passing "Folder" as object type when Folder is accessed (DIR is not a proper object type)
@@ -1035,7 +1035,7 @@ namespace Clouds
                         // "Folder", even when it is not the object-type token.
                         if (message.Contains("DIR"))
                         {
-                            node8 = "Folder";
+                            nodeObjectType = "Folder";
                         }
                     }
                 }

@@ -11,10 +11,8 @@ namespace Clouds
     public partial class UDP : IConnector
     {
         /// <summary>
-        /// Fills node1..node9 from one Sophos XG line as mapped by ItemInWho..ItmeinObjectType:
-        /// node1 who, node2 when, node3 what, node4 where, node5 from, node6 operation, node7
-        /// object name, node8 object type, node9 severity. "message" is parsed; "Message" is used
-        /// only for the CompleteSysLogMessage mapping.
+        /// Fills nodeWho..nodeSeverity from one Sophos XG line as mapped by ItemInWho..ItmeinObjectType.
+        /// "message" is parsed; "Message" is used only for the CompleteSysLogMessage mapping.
         /// </summary>
         public void ParseJsonOutPutMessageForSophosXGDevice(string message, string Message)
         {
@@ -24,7 +22,7 @@ namespace Clouds
             {
                 // All nine fields are cleared first, so anything not mapped or not found comes out
                 // as "" rather than a value left over from the previous message.
-                this.node1 = this.node2 = this.node3 = this.node4 = this.node5 = this.node6 = this.node7 = this.node8 = this.node9 = "";
+                this.nodeWho = this.nodeWhen = this.nodeWhat = this.nodeWhere = this.nodeFrom = this.nodeOperation = this.nodeObjectName = this.nodeObjectType = this.nodeSeverity = "";
                 string str1 = "";
                 string str2 = "";
                 string str3 = "";
@@ -83,18 +81,18 @@ namespace Clouds
                         // The exact token is looked up here, while the guard above only checks a
                         // substring anywhere in the message.
                         int index = Array.IndexOf<string>(strArray, this.ItemInWho);
-                        this.node1 = strArray[index + 1];
+                        this.nodeWho = strArray[index + 1];
                         // Quoted keys override the token value with the value read by key, so a
                         // value with spaces is kept whole.
                         if (this.ItemInWho == "msg")
-                            this.node1 = str1;
+                            this.nodeWho = str1;
                         if (this.ItemInWho == "user")
-                            this.node1 = str2;
+                            this.nodeWho = str2;
                         if (this.ItemInWho == "log_type")
-                            this.node1 = str3;
+                            this.nodeWho = str3;
                     }
-                    if (this.node1.Contains("\""))
-                        this.node1 = this.node1.Replace("\"", "");
+                    if (this.nodeWho.Contains("\""))
+                        this.nodeWho = this.nodeWho.Replace("\"", "");
                 }
                 if (this.IteminWhen != "N/A")
                 {
@@ -102,11 +100,11 @@ namespace Clouds
                     // by a space.
                     if (this.IteminWhen == "datetime")
                     {
-                        this.node2 = strArray[3] + " " + strArray[5];
+                        this.nodeWhen = strArray[3] + " " + strArray[5];
                     }
-                    if (this.node2.Contains("\""))
-                        this.node2 = this.node2.Replace("\"", "");
-                    // Severity is worked out only inside the When block, so node9 stays "" when
+                    if (this.nodeWhen.Contains("\""))
+                        this.nodeWhen = this.nodeWhen.Replace("\"", "");
+                    // Severity is worked out only inside the When block, so nodeSeverity stays "" when
                     // When is mapped to N/A.
                     if (strArray[0].Contains("<"))
                     {
@@ -115,103 +113,103 @@ namespace Clouds
                         int num1 = strArray[0].IndexOf('>', 0);
                         string s = strArray[0].Substring(0, num1);
                         string str4 = s.Remove(0, 1);
-                        this.node9 = this.GetSeverity(int.Parse(str4));
+                        this.nodeSeverity = this.GetSeverity(int.Parse(str4));
                         // Strips the priority prefix from the first token so later lookups see the
-                        // bare token. It runs after node2 is read, which uses positions 3 and 5.
+                        // bare token. It runs after nodeWhen is read, which uses positions 3 and 5.
                         strArray[0] = strArray[0].Substring(num1 + 1);
                     }
                     else
-                        this.node9 = "Medium";
+                        this.nodeSeverity = "Medium";
                 }
                 if (this.IteminWhat != "N/A")
                 {
                     if (message.Contains(this.IteminWhat))
                     {
                         int index = Array.IndexOf<string>(strArray, this.IteminWhat);
-                        this.node3 = strArray[index + 1];
+                        this.nodeWhat = strArray[index + 1];
                         if (this.IteminWhat == "msg")
-                            this.node3 = str1;
+                            this.nodeWhat = str1;
                         if (this.IteminWhat == "user")
-                            this.node3 = str2;
+                            this.nodeWhat = str2;
                         if (this.IteminWhat == "log_type")
-                            this.node3 = str3;
-                        if (this.node3.Contains("\""))
-                            this.node3 = this.node3.Replace("\"", "");
+                            this.nodeWhat = str3;
+                        if (this.nodeWhat.Contains("\""))
+                            this.nodeWhat = this.nodeWhat.Replace("\"", "");
                     }
                     // CompleteSysLogMessage replaces any earlier What value with the whole second
                     // argument.
                     if (this.IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        this.node3 = Message;
+                        this.nodeWhat = Message;
                         // TrimEnd takes a char set, so any trailing run of CR and LF characters is
                         // removed, not just one newline sequence.
-                        this.node3 = this.node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        this.nodeWhat = this.nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (this.IteminWhere != "N/A" && message.Contains(this.IteminWhere))
                 {
                     int index = Array.IndexOf<string>(strArray, this.IteminWhere);
-                    this.node4 = strArray[index + 1];
+                    this.nodeWhere = strArray[index + 1];
                     if (this.IteminWhere == "msg")
-                        this.node4 = str1;
+                        this.nodeWhere = str1;
                     if (this.IteminWhere == "user")
-                        this.node4 = str2;
+                        this.nodeWhere = str2;
                     if (this.IteminWhere == "log_type")
-                        this.node4 = str3;
-                    if (this.node4.Contains("\""))
-                        this.node4 = this.node4.Replace("\"", "");
+                        this.nodeWhere = str3;
+                    if (this.nodeWhere.Contains("\""))
+                        this.nodeWhere = this.nodeWhere.Replace("\"", "");
                 }
                 if ((this.IteminFrom != "N/A" && message.Contains(this.IteminFrom)))
                 {
                     int index = Array.IndexOf<string>(strArray, this.IteminFrom);
-                    this.node5 = strArray[index + 1];
+                    this.nodeFrom = strArray[index + 1];
                     if (this.IteminFrom == "msg")
-                        this.node5 = str1;
+                        this.nodeFrom = str1;
                     if (this.IteminFrom == "user")
-                        this.node5 = str2;
+                        this.nodeFrom = str2;
                     if (this.IteminFrom == "log_type")
-                        this.node5 = str3;
-                    if (this.node5.Contains("\""))
-                        this.node5 = this.node5.Replace("\"", "");
+                        this.nodeFrom = str3;
+                    if (this.nodeFrom.Contains("\""))
+                        this.nodeFrom = this.nodeFrom.Replace("\"", "");
                 }
                 if ((this.IteminOperation != "N/A" && message.Contains(this.IteminOperation)))
                 {
                     int index = Array.IndexOf<string>(strArray, this.IteminOperation);
-                    this.node6 = strArray[index + 1];
+                    this.nodeOperation = strArray[index + 1];
                     if (this.IteminOperation == "msg")
-                        this.node6 = str1;
+                        this.nodeOperation = str1;
                     if (this.IteminOperation == "user")
-                        this.node6 = str2;
+                        this.nodeOperation = str2;
                     if (this.IteminOperation == "log_type")
-                        this.node6 = str3;
-                    if (this.node6.Contains("\""))
-                        this.node6 = this.node6.Replace("\"", "");
+                        this.nodeOperation = str3;
+                    if (this.nodeOperation.Contains("\""))
+                        this.nodeOperation = this.nodeOperation.Replace("\"", "");
                 }
                 if ((this.IteminObjectName != "N/A" && message.Contains(this.IteminObjectName)))
                 {
                     int index = Array.IndexOf<string>(strArray, this.IteminObjectName);
-                    this.node7 = strArray[index + 1];
+                    this.nodeObjectName = strArray[index + 1];
                     if (this.IteminObjectName == "msg")
-                        this.node7 = str1;
+                        this.nodeObjectName = str1;
                     if (this.IteminObjectName == "user")
-                        this.node7 = str2;
+                        this.nodeObjectName = str2;
                     if (this.IteminObjectName == "log_type")
-                        this.node7 = str3;
-                    if (this.node7.Contains("\""))
-                        this.node7 = this.node7.Replace("\"", "");
+                        this.nodeObjectName = str3;
+                    if (this.nodeObjectName.Contains("\""))
+                        this.nodeObjectName = this.nodeObjectName.Replace("\"", "");
                 }
                 if ((this.ItmeinObjectType != "N/A" && message.Contains(this.ItmeinObjectType)))
                 {
                     int index = Array.IndexOf<string>(strArray, this.ItmeinObjectType);
-                    this.node8 = strArray[index + 1];
+                    this.nodeObjectType = strArray[index + 1];
                     if (this.ItmeinObjectType == "msg")
-                        this.node8 = str1;
+                        this.nodeObjectType = str1;
                     if (this.ItmeinObjectType == "user")
-                        this.node8 = str2;
+                        this.nodeObjectType = str2;
                     if (this.ItmeinObjectType == "log_type")
-                        this.node8 = str3;
-                    if (this.node8.Contains("\""))
-                        this.node8 = this.node8.Replace("\"", "");
+                        this.nodeObjectType = str3;
+                    if (this.nodeObjectType.Contains("\""))
+                        this.nodeObjectType = this.nodeObjectType.Replace("\"", "");
                 }
             }
             catch (Exception ex)
@@ -229,7 +227,7 @@ namespace Clouds
             {
                 // All fields are cleared so a message that fails part way does not carry values
                 // over from the previous one.
-                this.node1 = this.node2 = this.node3 = this.node4 = this.node5 = this.node6 = this.node7 = this.node8 = this.node9 = "";
+                this.nodeWho = this.nodeWhen = this.nodeWhat = this.nodeWhere = this.nodeFrom = this.nodeOperation = this.nodeObjectName = this.nodeObjectType = this.nodeSeverity = "";
                 string str1 = "";
                 string str2 = "";
                 if (message.Contains("msg="))
@@ -269,14 +267,14 @@ namespace Clouds
                     if (message.Contains(this.ItemInWho))
                     {
                         int index = Array.IndexOf<string>(strArray, this.ItemInWho);
-                        this.node1 = strArray[index + 1];
+                        this.nodeWho = strArray[index + 1];
                         if (this.ItemInWho == "msg")
-                            this.node1 = str1;
+                            this.nodeWho = str1;
                         if (this.ItemInWho == "note")
-                            this.node1 = str2;
+                            this.nodeWho = str2;
                     }
-                    if (this.node1.Contains("\""))
-                        this.node1 = this.node1.Replace("\"", "");
+                    if (this.nodeWho.Contains("\""))
+                        this.nodeWho = this.nodeWho.Replace("\"", "");
                 }
                 if (this.IteminWhen != "N/A")
                 {
@@ -298,17 +296,17 @@ namespace Clouds
                         DateTime dateTime;
                         if (DateTime.TryParse(s, out dateTime))
                         {
-                            node2 = strArray[5] + " " + strArray[6];
+                            nodeWhen = strArray[5] + " " + strArray[6];
                         }
                         // When both candidates parse, the 6+7 pair wins because it is assigned
-                        // last. When neither parses, node2 stays "".
+                        // last. When neither parses, nodeWhen stays "".
                         if (DateTime.TryParse(s2, out dateTime))
                         {
-                            node2 = strArray[6] + " " + strArray[7];
+                            nodeWhen = strArray[6] + " " + strArray[7];
                         }
                     }
-                    if (this.node2.Contains("\""))
-                        this.node2 = this.node2.Replace("\"", "");
+                    if (this.nodeWhen.Contains("\""))
+                        this.nodeWhen = this.nodeWhen.Replace("\"", "");
                     // The priority is parsed the same way as in the Sophos parser. "<134>" gives
                     // 134 for GetSeverity, and without "<" the severity is Medium.
                     if (strArray[0].Contains("<"))
@@ -316,87 +314,87 @@ namespace Clouds
                         int num1 = strArray[0].IndexOf('>', 0);
                         string s = strArray[0].Substring(0, num1);
                         string str3 = s.Remove(0, 1);
-                        this.node9 = this.GetSeverity(int.Parse(str3));
+                        this.nodeSeverity = this.GetSeverity(int.Parse(str3));
                         strArray[0] = strArray[0].Substring(num1 + 1);
                     }
                     else
-                        this.node9 = "Medium";
+                        this.nodeSeverity = "Medium";
                 }
                 if (this.IteminWhat != "N/A")
                 {
                     if (message.Contains(this.IteminWhat))
                     {
                         int index = Array.IndexOf<string>(strArray, this.IteminWhat);
-                        this.node3 = strArray[index + 1];
+                        this.nodeWhat = strArray[index + 1];
                         if (this.IteminWhat == "msg")
-                            this.node3 = str1;
+                            this.nodeWhat = str1;
                         if (this.IteminWhat == "note")
-                            this.node3 = str2;
-                        if (this.node3.Contains("\""))
-                            this.node3 = this.node3.Replace("\"", "");
+                            this.nodeWhat = str2;
+                        if (this.nodeWhat.Contains("\""))
+                            this.nodeWhat = this.nodeWhat.Replace("\"", "");
                     }
                     // The whole raw line is used instead of a field, with trailing CR/LF
                     // characters trimmed.
                     if (this.IteminWhat.Contains("CompleteSysLogMessage"))
                     {
-                        this.node3 = Message;
-                        this.node3 = this.node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        this.nodeWhat = Message;
+                        this.nodeWhat = this.nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (this.IteminWhere != "N/A" && message.Contains(this.IteminWhere))
                 {
                     int index = Array.IndexOf<string>(strArray, this.IteminWhere);
-                    this.node4 = strArray[index + 1];
+                    this.nodeWhere = strArray[index + 1];
                     if (this.IteminWhere == "msg")
-                        this.node4 = str1;
+                        this.nodeWhere = str1;
                     if (this.IteminWhere == "note")
-                        this.node4 = str2;
-                    if (this.node4.Contains("\""))
-                        this.node4 = this.node4.Replace("\"", "");
+                        this.nodeWhere = str2;
+                    if (this.nodeWhere.Contains("\""))
+                        this.nodeWhere = this.nodeWhere.Replace("\"", "");
                 }
                 if ((this.IteminFrom != "N/A" && message.Contains(this.IteminFrom)))
                 {
                     int index = Array.IndexOf<string>(strArray, this.IteminFrom);
-                    this.node5 = strArray[index + 1];
+                    this.nodeFrom = strArray[index + 1];
                     if (this.IteminFrom == "msg")
-                        this.node5 = str1;
+                        this.nodeFrom = str1;
                     if (this.IteminFrom == "note")
-                        this.node5 = str2;
-                    if (this.node5.Contains("\""))
-                        this.node5 = this.node5.Replace("\"", "");
+                        this.nodeFrom = str2;
+                    if (this.nodeFrom.Contains("\""))
+                        this.nodeFrom = this.nodeFrom.Replace("\"", "");
                 }
                 if ((this.IteminOperation != "N/A" && message.Contains(this.IteminOperation)))
                 {
                     int index = Array.IndexOf<string>(strArray, this.IteminOperation);
-                    this.node6 = strArray[index + 1];
+                    this.nodeOperation = strArray[index + 1];
                     if (this.IteminOperation == "msg")
-                        this.node6 = str1;
+                        this.nodeOperation = str1;
                     if (this.IteminOperation == "note")
-                        this.node6 = str2;
-                    if (this.node6.Contains("\""))
-                        this.node6 = this.node6.Replace("\"", "");
+                        this.nodeOperation = str2;
+                    if (this.nodeOperation.Contains("\""))
+                        this.nodeOperation = this.nodeOperation.Replace("\"", "");
                 }
                 if ((this.IteminObjectName != "N/A" && message.Contains(this.IteminObjectName)))
                 {
                     int index = Array.IndexOf<string>(strArray, this.IteminObjectName);
-                    this.node7 = strArray[index + 1];
+                    this.nodeObjectName = strArray[index + 1];
                     if (this.IteminObjectName == "msg")
-                        this.node7 = str1;
+                        this.nodeObjectName = str1;
                     if (this.IteminObjectName == "note")
-                        this.node7 = str2;
-                    if (this.node7.Contains("\""))
-                        this.node7 = this.node7.Replace("\"", "");
+                        this.nodeObjectName = str2;
+                    if (this.nodeObjectName.Contains("\""))
+                        this.nodeObjectName = this.nodeObjectName.Replace("\"", "");
                 }
                 if ((this.ItmeinObjectType != "N/A" && message.Contains(this.ItmeinObjectType)))
                 {
                     int index = Array.IndexOf<string>(strArray, this.ItmeinObjectType);
-                    this.node8 = strArray[index + 1];
+                    this.nodeObjectType = strArray[index + 1];
                     if (this.ItmeinObjectType == "msg")
-                        this.node8 = str1;
+                        this.nodeObjectType = str1;
                     if (this.ItmeinObjectType == "note")
-                        this.node8 = str2;
-                    if (this.node8.Contains("\""))
-                        this.node8 = this.node8.Replace("\"", "");
+                        this.nodeObjectType = str2;
+                    if (this.nodeObjectType.Contains("\""))
+                        this.nodeObjectType = this.nodeObjectType.Replace("\"", "");
                 }
             }
             catch (Exception ex)
@@ -413,7 +411,7 @@ namespace Clouds
             try
             {
                 // Cleared up front so unmapped or missing fields come out as "".
-                this.node1 = this.node2 = this.node3 = this.node4 = this.node5 = this.node6 = this.node7 = this.node8 = this.node9 = "";
+                this.nodeWho = this.nodeWhen = this.nodeWhat = this.nodeWhere = this.nodeFrom = this.nodeOperation = this.nodeObjectName = this.nodeObjectType = this.nodeSeverity = "";
 
                 string ownerOfItem1 = "";
                 string sourceIpOfOwner = "";
@@ -450,11 +448,11 @@ namespace Clouds
                             string str4 = s1.Remove(0, 1);
                             // Same priority decoding as the other parsers: "<134>Jan" gives 134
                             // and leaves "Jan" in token 0.
-                            this.node9 = this.GetSeverity(int.Parse(str4));
+                            this.nodeSeverity = this.GetSeverity(int.Parse(str4));
                             strArray[0] = strArray[0].Substring(num1 + 1);
                         }
                         else
-                            this.node9 = "Medium";
+                            this.nodeSeverity = "Medium";
                         string dateAndTime = strArray[0] + " " + strArray[1];
                         if (dateAndTime.Contains("\""))
                             dateAndTime = dateAndTime.Replace("\"", "");
@@ -604,33 +602,33 @@ namespace Clouds
                             // it for known labels, because those values may hold spaces or be
                             // followed by a comma.
                             int index = Array.IndexOf<string>(strArray2, this.ItemInWho);
-                            this.node1 = strArray2[index + 1];
+                            this.nodeWho = strArray2[index + 1];
                         }
                         if (this.ItemInWho == "Users")
-                            this.node1 = ownerOfItem1;
+                            this.nodeWho = ownerOfItem1;
                         if (this.ItemInWho == "Source IP")
-                            this.node1 = sourceIpOfOwner;
+                            this.nodeWho = sourceIpOfOwner;
                         if (this.ItemInWho == "Computer name")
-                            this.node1 = sourcecomputerName;
+                            this.nodeWho = sourcecomputerName;
                         if (this.ItemInWho == "Connection type")
-                            this.node1 = connectionType;
+                            this.nodeWho = connectionType;
                         if (this.ItemInWho == "Accessed resources")
-                            this.node1 = accesedResource;
+                            this.nodeWho = accesedResource;
                         if (this.ItemInWho == "Action")
-                            this.node1 = fileAction;
+                            this.nodeWho = fileAction;
                         if (this.ItemInWho == "Application")
-                            this.node1 = fileApplication;
+                            this.nodeWho = fileApplication;
                         if (this.ItemInWho == "Category")
-                            this.node1 = activityCategory;
+                            this.nodeWho = activityCategory;
                         if (this.ItemInWho == "Content")
-                            this.node1 = content;
+                            this.nodeWho = content;
                         // "hostname" is a pseudo-field that takes the header hostname chosen
                         // above.
                         if (ItemInWho == "hostname")
-                            node1 = hostname;
+                            nodeWho = hostname;
 
-                        if (this.node1.Contains("\""))
-                            this.node1 = this.node1.Replace("\"", "");
+                        if (this.nodeWho.Contains("\""))
+                            this.nodeWho = this.nodeWho.Replace("\"", "");
                     }
 
                     if (this.IteminWhen != "N/A")
@@ -638,11 +636,11 @@ namespace Clouds
                         // Without a formatted date the raw first token is used. When the header
                         // parsed as a date, the built year-MM-day string replaces it.
                         if (this.IteminWhen == "datetime")
-                            this.node2 = strArray2[0];
+                            this.nodeWhen = strArray2[0];
                         if (datetimeFormatted)
-                            this.node2 = fileTimeAndDate;
-                        if (this.node2.Contains("\""))
-                            this.node2 = this.node2.Replace("\"", "");
+                            this.nodeWhen = fileTimeAndDate;
+                        if (this.nodeWhen.Contains("\""))
+                            this.nodeWhen = this.nodeWhen.Replace("\"", "");
 
                         // When the header was dated, severity has already been set above.
                         // Otherwise the priority is decoded from the still-prefixed first token of
@@ -654,15 +652,15 @@ namespace Clouds
                                 int num1 = strArray2[0].IndexOf('>', 0);
                                 string s = strArray2[0].Substring(0, num1);
                                 string str4 = s.Remove(0, 1);
-                                this.node9 = this.GetSeverity(int.Parse(str4));
-                                // The same prefix length is cut from node2, so a raw "<134>Jan"
-                                // becomes "Jan". This relies on node2 having been copied from that
+                                this.nodeSeverity = this.GetSeverity(int.Parse(str4));
+                                // The same prefix length is cut from nodeWhen, so a raw "<134>Jan"
+                                // becomes "Jan". This relies on nodeWhen having been copied from that
                                 // token just above.
-                                this.node2 = this.node2.Remove(0, num1 + 1);
+                                this.nodeWhen = this.nodeWhen.Remove(0, num1 + 1);
                                 strArray2[0] = strArray2[0].Substring(num1 + 1);
                             }
                             else
-                                this.node9 = "Medium";
+                                this.nodeSeverity = "Medium";
                         }
                         // Reset after use so the flag cannot affect anything that runs later.
                         datetimeFormatted = false;
@@ -673,37 +671,37 @@ namespace Clouds
                         if (message.Contains(this.IteminWhat))
                         {
                             int index = Array.IndexOf<string>(strArray2, this.IteminWhat);
-                            this.node3 = strArray2[index + 1];
+                            this.nodeWhat = strArray2[index + 1];
                         }
                         if (this.IteminWhat == "Users")
-                            this.node3 = ownerOfItem1;
+                            this.nodeWhat = ownerOfItem1;
                         if (this.IteminWhat == "Source IP")
-                            this.node3 = sourceIpOfOwner;
+                            this.nodeWhat = sourceIpOfOwner;
                         if (this.IteminWhat == "Computer name")
-                            this.node3 = sourcecomputerName;
+                            this.nodeWhat = sourcecomputerName;
                         if (this.IteminWhat == "Connection type")
-                            this.node3 = connectionType;
+                            this.nodeWhat = connectionType;
                         if (this.IteminWhat == "Accessed resources")
-                            this.node3 = accesedResource;
+                            this.nodeWhat = accesedResource;
                         if (this.IteminWhat == "Action")
-                            this.node3 = fileAction;
+                            this.nodeWhat = fileAction;
                         if (this.IteminWhat == "Application")
-                            this.node3 = fileApplication;
+                            this.nodeWhat = fileApplication;
                         if (this.IteminWhat == "Category")
-                            this.node3 = activityCategory;
+                            this.nodeWhat = activityCategory;
                         if (this.IteminWhat == "Content")
-                            this.node3 = content;
+                            this.nodeWhat = content;
                         if (IteminWhat == "hostname")
-                            node3 = hostname;
+                            nodeWhat = hostname;
 
-                        if (this.node3.Contains("\""))
-                            this.node3 = this.node3.Replace("\"", "");
+                        if (this.nodeWhat.Contains("\""))
+                            this.nodeWhat = this.nodeWhat.Replace("\"", "");
                         // This check runs after the quote stripping, so the full raw line, trimmed
                         // of trailing CR/LF, is stored with its quotes intact.
                         if (this.IteminWhat.Contains("CompleteSysLogMessage"))
                         {
-                            this.node3 = Message;
-                            this.node3 = this.node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                            this.nodeWhat = Message;
+                            this.nodeWhat = this.nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                         }
                     }
 
@@ -712,33 +710,33 @@ namespace Clouds
                         if (message.Contains(this.IteminWhere))
                         {
                             int index = Array.IndexOf<string>(strArray2, this.IteminWhere);
-                            this.node4 = strArray2[index + 1];
+                            this.nodeWhere = strArray2[index + 1];
                         }
                         if (this.IteminWhere == "Users")
-                            this.node4 = ownerOfItem1;
+                            this.nodeWhere = ownerOfItem1;
                         if (this.IteminWhere == "Source IP")
-                            this.node4 = sourceIpOfOwner;
+                            this.nodeWhere = sourceIpOfOwner;
                         if (this.IteminWhere == "Computer name")
-                            this.node4 = sourcecomputerName;
+                            this.nodeWhere = sourcecomputerName;
                         if (this.IteminWhere == "Connection type")
-                            this.node4 = connectionType;
+                            this.nodeWhere = connectionType;
                         if (this.IteminWhere == "Accessed resources")
-                            this.node4 = accesedResource;
+                            this.nodeWhere = accesedResource;
                         if (this.IteminWhere == "Action")
-                            this.node4 = fileAction;
+                            this.nodeWhere = fileAction;
                         if (this.IteminWhere == "Application")
-                            this.node4 = fileApplication;
+                            this.nodeWhere = fileApplication;
                         if (this.IteminWhere == "Category")
-                            this.node4 = activityCategory;
+                            this.nodeWhere = activityCategory;
                         if (this.IteminWhere == "Content")
-                            this.node4 = content;
+                            this.nodeWhere = content;
                         // Each of the remaining target fields follows the same override order: the
                         // token after the label first, then the comma-delimited label value, then
                         // hostname.
                         if (IteminWhere == "hostname")
-                            node4 = hostname;
-                        if (this.node4.Contains("\""))
-                            this.node4 = this.node4.Replace("\"", "");
+                            nodeWhere = hostname;
+                        if (this.nodeWhere.Contains("\""))
+                            this.nodeWhere = this.nodeWhere.Replace("\"", "");
                     }
 
                     if (this.IteminFrom != "N/A")
@@ -746,30 +744,30 @@ namespace Clouds
                         if (message.Contains(this.IteminFrom))
                         {
                             int index = Array.IndexOf<string>(strArray2, this.IteminFrom);
-                            this.node5 = strArray2[index + 1];
+                            this.nodeFrom = strArray2[index + 1];
                         }
                         if (this.IteminFrom == "Users")
-                            this.node5 = ownerOfItem1;
+                            this.nodeFrom = ownerOfItem1;
                         if (this.IteminFrom == "Source IP")
-                            this.node5 = sourceIpOfOwner;
+                            this.nodeFrom = sourceIpOfOwner;
                         if (this.IteminFrom == "Computer name")
-                            this.node5 = sourcecomputerName;
+                            this.nodeFrom = sourcecomputerName;
                         if (this.IteminFrom == "Connection type")
-                            this.node5 = connectionType;
+                            this.nodeFrom = connectionType;
                         if (this.IteminFrom == "Accessed resources")
-                            this.node5 = accesedResource;
+                            this.nodeFrom = accesedResource;
                         if (this.IteminFrom == "Action")
-                            this.node5 = fileAction;
+                            this.nodeFrom = fileAction;
                         if (this.IteminFrom == "Application")
-                            this.node5 = fileApplication;
+                            this.nodeFrom = fileApplication;
                         if (this.IteminFrom == "Category")
-                            this.node5 = activityCategory;
+                            this.nodeFrom = activityCategory;
                         if (this.IteminFrom == "Content")
-                            this.node5 = content;
+                            this.nodeFrom = content;
                         if (IteminFrom == "hostname")
-                            node5 = hostname;
-                        if (this.node5.Contains("\""))
-                            this.node5 = this.node5.Replace("\"", "");
+                            nodeFrom = hostname;
+                        if (this.nodeFrom.Contains("\""))
+                            this.nodeFrom = this.nodeFrom.Replace("\"", "");
                     }
 
                     if (this.IteminOperation != "N/A")
@@ -777,30 +775,30 @@ namespace Clouds
                         if (message.Contains(this.IteminOperation))
                         {
                             int index = Array.IndexOf<string>(strArray2, this.IteminOperation);
-                            this.node6 = strArray2[index + 1];
+                            this.nodeOperation = strArray2[index + 1];
                         }
                         if (this.IteminOperation == "Users")
-                            this.node6 = ownerOfItem1;
+                            this.nodeOperation = ownerOfItem1;
                         if (this.IteminOperation == "Source IP")
-                            this.node6 = sourceIpOfOwner;
+                            this.nodeOperation = sourceIpOfOwner;
                         if (this.IteminOperation == "Computer name")
-                            this.node6 = sourcecomputerName;
+                            this.nodeOperation = sourcecomputerName;
                         if (this.IteminOperation == "Connection type")
-                            this.node6 = connectionType;
+                            this.nodeOperation = connectionType;
                         if (this.IteminOperation == "Accessed resources")
-                            this.node6 = accesedResource;
+                            this.nodeOperation = accesedResource;
                         if (this.IteminOperation == "Action")
-                            this.node6 = fileAction;
+                            this.nodeOperation = fileAction;
                         if (this.IteminOperation == "Application")
-                            this.node6 = fileApplication;
+                            this.nodeOperation = fileApplication;
                         if (this.IteminOperation == "Category")
-                            this.node6 = activityCategory;
+                            this.nodeOperation = activityCategory;
                         if (this.IteminOperation == "Content")
-                            this.node6 = content;
+                            this.nodeOperation = content;
                         if (IteminOperation == "hostname")
-                            node6 = hostname;
-                        if (this.node6.Contains("\""))
-                            this.node6 = this.node6.Replace("\"", "");
+                            nodeOperation = hostname;
+                        if (this.nodeOperation.Contains("\""))
+                            this.nodeOperation = this.nodeOperation.Replace("\"", "");
                     }
 
                     if (this.IteminObjectName != "N/A")
@@ -808,30 +806,30 @@ namespace Clouds
                         if (message.Contains(this.IteminObjectName))
                         {
                             int index = Array.IndexOf<string>(strArray2, this.IteminObjectName);
-                            this.node7 = strArray2[index + 1];
+                            this.nodeObjectName = strArray2[index + 1];
                         }
                         if (this.IteminObjectName == "Users")
-                            this.node7 = ownerOfItem1;
+                            this.nodeObjectName = ownerOfItem1;
                         if (this.IteminObjectName == "Source IP")
-                            this.node7 = sourceIpOfOwner;
+                            this.nodeObjectName = sourceIpOfOwner;
                         if (this.IteminObjectName == "Computer name")
-                            this.node7 = sourcecomputerName;
+                            this.nodeObjectName = sourcecomputerName;
                         if (this.IteminObjectName == "Connection type")
-                            this.node7 = connectionType;
+                            this.nodeObjectName = connectionType;
                         if (this.IteminObjectName == "Accessed resources")
-                            this.node7 = accesedResource;
+                            this.nodeObjectName = accesedResource;
                         if (this.IteminObjectName == "Action")
-                            this.node7 = fileAction;
+                            this.nodeObjectName = fileAction;
                         if (this.IteminObjectName == "Application")
-                            this.node7 = fileApplication;
+                            this.nodeObjectName = fileApplication;
                         if (this.IteminObjectName == "Category")
-                            this.node7 = activityCategory;
+                            this.nodeObjectName = activityCategory;
                         if (this.IteminObjectName == "Content")
-                            this.node7 = content;
+                            this.nodeObjectName = content;
                         if (IteminObjectName == "hostname")
-                            node7 = hostname;
-                        if (this.node7.Contains("\""))
-                            this.node7 = this.node7.Replace("\"", "");
+                            nodeObjectName = hostname;
+                        if (this.nodeObjectName.Contains("\""))
+                            this.nodeObjectName = this.nodeObjectName.Replace("\"", "");
                     }
 
                     if (this.ItmeinObjectType != "N/A")
@@ -839,30 +837,30 @@ namespace Clouds
                         if (message.Contains(this.ItmeinObjectType))
                         {
                             int index = Array.IndexOf<string>(strArray2, this.ItmeinObjectType);
-                            this.node8 = strArray2[index + 1];
+                            this.nodeObjectType = strArray2[index + 1];
                         }
                         if (this.ItmeinObjectType == "Users")
-                            this.node8 = ownerOfItem1;
+                            this.nodeObjectType = ownerOfItem1;
                         if (this.ItmeinObjectType == "Source IP")
-                            this.node8 = sourceIpOfOwner;
+                            this.nodeObjectType = sourceIpOfOwner;
                         if (this.ItmeinObjectType == "Computer name")
-                            this.node8 = sourcecomputerName;
+                            this.nodeObjectType = sourcecomputerName;
                         if (this.ItmeinObjectType == "Connection type")
-                            this.node8 = connectionType;
+                            this.nodeObjectType = connectionType;
                         if (this.ItmeinObjectType == "Accessed resources")
-                            this.node8 = accesedResource;
+                            this.nodeObjectType = accesedResource;
                         if (this.ItmeinObjectType == "Action")
-                            this.node8 = fileAction;
+                            this.nodeObjectType = fileAction;
                         if (this.ItmeinObjectType == "Application")
-                            this.node8 = fileApplication;
+                            this.nodeObjectType = fileApplication;
                         if (this.ItmeinObjectType == "Category")
-                            this.node8 = activityCategory;
+                            this.nodeObjectType = activityCategory;
                         if (this.ItmeinObjectType == "Content")
-                            this.node8 = content;
+                            this.nodeObjectType = content;
                         if (ItmeinObjectType == "hostname")
-                            node8 = hostname;
-                        if (this.node8.Contains("\""))
-                            this.node8 = this.node8.Replace("\"", "");
+                            nodeObjectType = hostname;
+                        if (this.nodeObjectType.Contains("\""))
+                            this.nodeObjectType = this.nodeObjectType.Replace("\"", "");
                     }
                 }
                 catch (Exception ex)

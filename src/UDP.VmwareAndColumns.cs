@@ -46,9 +46,9 @@ namespace Clouds
 
                         SeverityValue = SeverityValue.Remove(0, 1);
 
-                        // node9 receives the severity rating as a side effect. Int32.Parse throws
+                        // nodeSeverity receives the severity rating as a side effect. Int32.Parse throws
                         // on non-digits, and the catch then drops the line.
-                        node9 = GetSeverity(Int32.Parse(SeverityValue));
+                        nodeSeverity = GetSeverity(Int32.Parse(SeverityValue));
 
                         // The priority moves from token 0 onto token 1, so column 0 gets "<14>"
                         // plus the second token. Only the space-split copy in substrings is
@@ -108,7 +108,7 @@ namespace Clouds
                     // with both "starting" and "powered on" is handled as a start/stop event.
                     if (dtevalue.Contains("stopping") || dtevalue.Contains("starting") || dtevalue.Contains("suspended") || dtevalue.Contains("resumed"))
                     {
-                        // The last word is both column 7 and node6 in this branch, not a fixed
+                        // The last word is both column 7 and nodeOperation in this branch, not a fixed
                         // action label.
                         string serverValue = dtevalueArr[dtevalueArr.Length - 1];
                         if (serverValue.Contains("]"))
@@ -118,7 +118,7 @@ namespace Clouds
 
                         columnValues = columnValues + AllColumnListItems[7] + "=" + serverValue + "*";
 
-                        node6 = dtevalueArr[dtevalueArr.Length - 1];
+                        nodeOperation = dtevalueArr[dtevalueArr.Length - 1];
 
                         // Column 8 is the text before the first " on ". Column 9 is the text between
                         // that " on " and " in ", with a leading "host" removed. Column 10 is the

@@ -101,15 +101,15 @@ namespace Clouds
         string IteminOperation;
         string IteminObjectName;
         string ItmeinObjectType;
-        string node1;
-        string node2;
-        string node3;
-        string node4;
-        string node5;
-        string node6;
-        string node7;
-        string node8;
-        string node9;
+        string nodeWho;
+        string nodeWhen;
+        string nodeWhat;
+        string nodeWhere;
+        string nodeFrom;
+        string nodeOperation;
+        string nodeObjectName;
+        string nodeObjectType;
+        string nodeSeverity;
         static UdpClient udp;
         string OutPutFolderPath;
         string OutFolderPath;
@@ -481,9 +481,9 @@ namespace Clouds
             {
                 if (custToSplunkMessage != "")
                 {
-                    // node1 to node9 are instance fields set as a side effect of the parse calls
+                    // nodeWho to nodeSeverity are instance fields set as a side effect of the parse calls
                     // above, so this must run after them and before the next datagram.
-                    String str = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                    String str = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                     if (!System.IO.Directory.Exists(m_TempFolderPath))
                     {
@@ -666,7 +666,7 @@ namespace Clouds
                                 {
                                     if (custToSplunkMessage != "")
                                     {
-                                        String str = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                        String str = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                         if (!System.IO.Directory.Exists(m_TempFolderPath))
                                         {
@@ -855,7 +855,7 @@ namespace Clouds
                                 {
                                     if (custToSplunkMessage != "")
                                     {
-                                        String str = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                        String str = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                         if (!System.IO.Directory.Exists(m_TempFolderPath))
                                         {
