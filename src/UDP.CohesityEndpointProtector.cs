@@ -197,17 +197,17 @@ namespace Clouds
                     }
 
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
                     // "Timestamp" takes the first payload token. A key match found later in the
                     // message, or a successful header timestamp, overrides it.
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
                         nodeWhen = split[0];
                     }
-                    if (split.Contains(IteminWhen))
+                    if (split.Contains(ItemInWhen))
                     {
-                        var x = Array.IndexOf(split, IteminWhen);
+                        var x = Array.IndexOf(split, ItemInWhen);
                         nodeWhen = split[x + 2];
                     }
                     if (timestampmodified == true)
@@ -239,62 +239,62 @@ namespace Clouds
                     // This reset is local only; the flag is not read after this point.
                     timestampmodified = false;
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (split.Contains(IteminWhat))
+                    if (split.Contains(ItemInWhat))
                     {
-                        var x = Array.IndexOf(split, IteminWhat);
+                        var x = Array.IndexOf(split, ItemInWhat);
                         nodeWhat = split[x + 2];
                         if (nodeWhat.Contains("\""))
                         {
                             nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
-                    if (IteminWhat == "processname")
+                    if (ItemInWhat == "processname")
                     {
                         nodeWhat = ClusterName;
                     }
-                    if (IteminWhat == "Description")
+                    if (ItemInWhat == "Description")
                     {
                         nodeWhat = Statuscheck;
                     }
-                    if (IteminWhat == "ClusterInfo")
+                    if (ItemInWhat == "ClusterInfo")
                     {
                         nodeWhat = ClusterInformation;
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
                         nodeWhat = HostName;
                     }
                 // Uses Contains rather than equality, so any key that includes this text outputs
                 // the raw message minus trailing newline characters. It overrides every other
                 // result for nodeWhat.
-                if (IteminWhat.Contains("CompleteSysLogMessage"))
+                if (ItemInWhat.Contains("CompleteSysLogMessage"))
                 {
                     nodeWhat = Message;
                     nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (split.Contains(IteminWhere))
+                    if (split.Contains(ItemInWhere))
                     {
-                        var x = Array.IndexOf(split, IteminWhere);
+                        var x = Array.IndexOf(split, ItemInWhere);
                         nodeWhere = split[x + 2];
                     }
-                    if (IteminWhere == "processname")
+                    if (ItemInWhere == "processname")
                     {
                         nodeWhere = ClusterName;
                     }
-                    if (IteminWhere == "Description")
+                    if (ItemInWhere == "Description")
                     {
                         nodeWhere = Statuscheck;
                     }
-                    if (IteminWhere == "ClusterInfo")
+                    if (ItemInWhere == "ClusterInfo")
                     {
                         nodeWhere = ClusterInformation;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
                         nodeWhere = HostName;
                     }
@@ -303,26 +303,26 @@ namespace Clouds
                         nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (split.Contains(IteminFrom))
+                    if (split.Contains(ItemInFrom))
                     {
-                        var x = Array.IndexOf(split, IteminFrom);
+                        var x = Array.IndexOf(split, ItemInFrom);
                         nodeFrom = split[x + 2];
                     }
-                    if (IteminFrom == "processname")
+                    if (ItemInFrom == "processname")
                     {
                         nodeFrom = ClusterName;
                     }
-                    if (IteminFrom == "Description")
+                    if (ItemInFrom == "Description")
                     {
                         nodeFrom = Statuscheck;
                     }
-                    if (IteminFrom == "ClusterInfo")
+                    if (ItemInFrom == "ClusterInfo")
                     {
                         nodeFrom = ClusterInformation;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
                         nodeFrom = HostName;
                     }
@@ -331,26 +331,26 @@ namespace Clouds
                         nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (split.Contains(IteminOperation))
+                    if (split.Contains(ItemInOperation))
                     {
-                        var x = Array.IndexOf(split, IteminOperation);
+                        var x = Array.IndexOf(split, ItemInOperation);
                         nodeOperation = split[x + 2];
                     }
-                    if (IteminOperation == "processname")
+                    if (ItemInOperation == "processname")
                     {
                         nodeOperation = ClusterName;
                     }
-                    if (IteminOperation == "Description")
+                    if (ItemInOperation == "Description")
                     {
                         nodeOperation = Statuscheck;
                     }
-                    if (IteminOperation == "ClusterInfo")
+                    if (ItemInOperation == "ClusterInfo")
                     {
                         nodeOperation = ClusterInformation;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
                         nodeOperation = HostName;
                     }
@@ -359,26 +359,26 @@ namespace Clouds
                         nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (split.Contains(IteminObjectName))
+                    if (split.Contains(ItemInObjectName))
                     {
-                        var x = Array.IndexOf(split, IteminObjectName);
+                        var x = Array.IndexOf(split, ItemInObjectName);
                         nodeObjectName = split[x + 2];
                     }
-                    if (IteminObjectName == "processname")
+                    if (ItemInObjectName == "processname")
                     {
                         nodeObjectName = ClusterName;
                     }
-                    if (IteminObjectName == "Description")
+                    if (ItemInObjectName == "Description")
                     {
                         nodeObjectName = Statuscheck;
                     }
-                    if (IteminObjectName == "ClusterInfo")
+                    if (ItemInObjectName == "ClusterInfo")
                     {
                         nodeObjectName = ClusterInformation;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
                         nodeObjectName = HostName;
                     }
@@ -387,26 +387,26 @@ namespace Clouds
                         nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (split.Contains(ItmeinObjectType))
+                    if (split.Contains(ItemInObjectType))
                     {
-                        var x = Array.IndexOf(split, ItmeinObjectType);
+                        var x = Array.IndexOf(split, ItemInObjectType);
                         nodeObjectType = split[x + 2];
                     }
-                    if (ItmeinObjectType == "processname")
+                    if (ItemInObjectType == "processname")
                     {
                         nodeObjectType = ClusterName;
                     }
-                    if (ItmeinObjectType == "Description")
+                    if (ItemInObjectType == "Description")
                     {
                         nodeObjectType = Statuscheck;
                     }
-                    if (ItmeinObjectType == "ClusterInfo")
+                    if (ItemInObjectType == "ClusterInfo")
                     {
                         nodeObjectType = ClusterInformation;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
                         nodeObjectType = HostName;
                     }
@@ -532,17 +532,17 @@ namespace Clouds
                     }
 
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
                         nodeWhen = split[0];
                     }
                     // Unlike the other fields, "when" still uses the exact-token key+2 rule from
                     // the backup-cluster format, taken only when the key is a whole item.
-                    if (split.Contains(IteminWhen))
+                    if (split.Contains(ItemInWhen))
                     {
-                        var x = Array.IndexOf(split, IteminWhen);
+                        var x = Array.IndexOf(split, ItemInWhen);
                         nodeWhen = split[x + 2];
                     }
                     if (timestampmodified == true)
@@ -572,15 +572,15 @@ namespace Clouds
                     }
                     timestampmodified = false;
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
+                    if (ItemInWhat != "hostname" && message.Contains(ItemInWhat))
                     {
-                    if (!IteminWhat.Contains("["))
-                        IteminWhat = "[" + IteminWhat + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminWhat));
-                    var index= split[x].IndexOf(IteminWhat,0);
-                    var result = split[x].Substring(index+ IteminWhat.Length);
+                    if (!ItemInWhat.Contains("["))
+                        ItemInWhat = "[" + ItemInWhat + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(ItemInWhat));
+                    var index= split[x].IndexOf(ItemInWhat,0);
+                    var result = split[x].Substring(index+ ItemInWhat.Length);
                         result = result.Trim();
                         nodeWhat = result;
                         if (nodeWhat.Contains("\""))
@@ -588,31 +588,31 @@ namespace Clouds
                             nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
                         nodeWhat = timestamp;
                     }
                     // Checked after the rewrite to "[key]". Contains still matches, so the raw
                     // message overrides the parsed value.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
+                    if (ItemInWhere != "hostname" && message.Contains(ItemInWhere))
                     {
-                    if (!IteminWhere.Contains("["))
-                        IteminWhere = "[" + IteminWhere + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminWhere));
-                    var index= split[x].IndexOf(IteminWhere,0);
-                    var result = split[x].Substring(index+ IteminWhere.Length);
+                    if (!ItemInWhere.Contains("["))
+                        ItemInWhere = "[" + ItemInWhere + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(ItemInWhere));
+                    var index= split[x].IndexOf(ItemInWhere,0);
+                    var result = split[x].Substring(index+ ItemInWhere.Length);
                          result = result.Trim();
                         nodeWhere = result;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
                         nodeWhere = timestamp;
                     }
@@ -621,19 +621,19 @@ namespace Clouds
                         nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
+                    if (ItemInFrom != "hostname" && message.Contains(ItemInFrom))
                     {
-                    if (!IteminFrom.Contains("["))
-                        IteminFrom = "[" + IteminFrom + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminFrom));
-                    var index= split[x].IndexOf(IteminFrom,0);
-                    var result = split[x].Substring(index + IteminFrom.Length);
+                    if (!ItemInFrom.Contains("["))
+                        ItemInFrom = "[" + ItemInFrom + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(ItemInFrom));
+                    var index= split[x].IndexOf(ItemInFrom,0);
+                    var result = split[x].Substring(index + ItemInFrom.Length);
                     result = result.Trim();
                         nodeFrom = result;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
                         nodeFrom = timestamp;
                     }
@@ -642,19 +642,19 @@ namespace Clouds
                         nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
+                    if (ItemInOperation != "hostname" && message.Contains(ItemInOperation))
                     {
-                    if (!IteminOperation.Contains("["))
-                        IteminOperation = "[" + IteminOperation + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminOperation));
-                    var index= split[x].IndexOf(IteminOperation,0);
-                     var result = split[x].Substring(index+ IteminOperation.Length);
+                    if (!ItemInOperation.Contains("["))
+                        ItemInOperation = "[" + ItemInOperation + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(ItemInOperation));
+                    var index= split[x].IndexOf(ItemInOperation,0);
+                     var result = split[x].Substring(index+ ItemInOperation.Length);
                         result = result.Trim();
                         nodeOperation = result;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
                         nodeOperation = timestamp;
                     }
@@ -663,19 +663,19 @@ namespace Clouds
                         nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
+                    if (ItemInObjectName != "hostname" && message.Contains(ItemInObjectName))
                     {
-                    if (!IteminObjectName.Contains("["))
-                        IteminObjectName = "[" + IteminObjectName + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminObjectName));
-                    var index= split[x].IndexOf(IteminObjectName,0);
-                     var result = split[x].Substring(index+ IteminObjectName.Length);
+                    if (!ItemInObjectName.Contains("["))
+                        ItemInObjectName = "[" + ItemInObjectName + "]";
+                    var x = Array.FindIndex(split, element => element.Contains(ItemInObjectName));
+                    var index= split[x].IndexOf(ItemInObjectName,0);
+                     var result = split[x].Substring(index+ ItemInObjectName.Length);
                         result = result.Trim();
                         nodeObjectName = result;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
                         nodeObjectName = timestamp;
                     }
@@ -684,19 +684,19 @@ namespace Clouds
                         nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
+                    if (ItemInObjectType != "hostname" && message.Contains(ItemInObjectType))
                     {
-                    if (!ItmeinObjectType.Contains("["))
-                        ItmeinObjectType = "[" + ItmeinObjectType + "]";
-                        var x = Array.FindIndex(split, element => element.Contains(ItmeinObjectType));
-                        var index= split[x].IndexOf(ItmeinObjectType,0);
-                        var result = split[x].Substring(index+ ItmeinObjectType.Length);
+                    if (!ItemInObjectType.Contains("["))
+                        ItemInObjectType = "[" + ItemInObjectType + "]";
+                        var x = Array.FindIndex(split, element => element.Contains(ItemInObjectType));
+                        var index= split[x].IndexOf(ItemInObjectType,0);
+                        var result = split[x].Substring(index+ ItemInObjectType.Length);
                         result = result.Trim();
                         nodeObjectType = result;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
                         nodeObjectType = timestamp;
                     }

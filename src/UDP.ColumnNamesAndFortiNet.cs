@@ -565,9 +565,9 @@ namespace Clouds
                     }
                   
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "datetime")
+                    if (ItemInWhen == "datetime")
                     {
                         // The date is the second and fourth tokens.
                         nodeWhen = a1[1] + " " + a1[3];
@@ -588,25 +588,25 @@ namespace Clouds
                     }
                 }
                 
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (message.Contains(IteminWhat))
+                    if (message.Contains(ItemInWhat))
                     {
-                        int in2 = Array.IndexOf(a1, IteminWhat);
+                        int in2 = Array.IndexOf(a1, ItemInWhat);
                         nodeWhat = a1[in2 + 1];
-                        if (IteminWhat == "msg")
+                        if (ItemInWhat == "msg")
                         {
                             nodeWhat = message1;
                         }
                        
-                       else if (IteminWhat == "user")
+                       else if (ItemInWhat == "user")
                         {
                             nodeWhat = user1;
                         }
                     }
                     // This is checked after the key lookup, so it overrides it. "what" then
                     // becomes the whole original line, with trailing newline characters trimmed.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
                         nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
@@ -614,68 +614,68 @@ namespace Clouds
                     }
                 }
                 
-                if (IteminWhere != "N/A" && message.Contains(IteminWhere))
+                if (ItemInWhere != "N/A" && message.Contains(ItemInWhere))
                 {
-                   int in3 = Array.IndexOf(a1, IteminWhere);                   
+                   int in3 = Array.IndexOf(a1, ItemInWhere);                   
                     nodeWhere = a1[in3 + 1];                    
-                    if (IteminWhere == "msg")
+                    if (ItemInWhere == "msg")
                     {
                         nodeWhere = message1;
                     }
-                    else if (IteminWhere == "user")
+                    else if (ItemInWhere == "user")
                     {
                         nodeWhere = user1;
                     }
                    
                 }
-                if (IteminFrom != "N/A" && message.Contains(IteminFrom))
+                if (ItemInFrom != "N/A" && message.Contains(ItemInFrom))
                 {
-                    int in4 = Array.IndexOf(a1, IteminFrom);
+                    int in4 = Array.IndexOf(a1, ItemInFrom);
                     nodeFrom = a1[in4 + 1];
-                    if (IteminFrom == "msg")
+                    if (ItemInFrom == "msg")
                     {
                         nodeFrom = message1;
                     }
-                     else if (IteminFrom == "user")
+                     else if (ItemInFrom == "user")
                     {
                         nodeFrom = user1;
                     }
                 }
-                if (IteminOperation != "N/A" && message.Contains(IteminOperation))
+                if (ItemInOperation != "N/A" && message.Contains(ItemInOperation))
                 {
-                    int in5 = Array.IndexOf(a1, IteminOperation);
+                    int in5 = Array.IndexOf(a1, ItemInOperation);
                     nodeOperation = a1[in5+1];
-                    if (IteminOperation == "msg")
+                    if (ItemInOperation == "msg")
                     {
                         nodeOperation = message1;
                     }
-                    else if (IteminOperation == "user")
+                    else if (ItemInOperation == "user")
                     {
                         nodeOperation = user1;
                     }
                 }
-                if (IteminObjectName != "N/A" && message.Contains(IteminObjectName))
+                if (ItemInObjectName != "N/A" && message.Contains(ItemInObjectName))
                 {
-                    int in6 = Array.IndexOf(a1, IteminObjectName);
+                    int in6 = Array.IndexOf(a1, ItemInObjectName);
                     nodeObjectName = a1[in6 + 1];
-                    if (IteminObjectName == "msg")
+                    if (ItemInObjectName == "msg")
                     {
                         nodeObjectName = message1;
                     }
-                    else if (IteminObjectName == "user")
+                    else if (ItemInObjectName == "user")
                     {
                         nodeObjectName = user1;
                     }
                 }
-                if (ItmeinObjectType != "N/A" && message.Contains(ItmeinObjectType))
+                if (ItemInObjectType != "N/A" && message.Contains(ItemInObjectType))
                 {
-                    int in7 = Array.IndexOf(a1, ItmeinObjectType);
+                    int in7 = Array.IndexOf(a1, ItemInObjectType);
                     nodeObjectType = a1[in7 + 1];
-                    if (ItmeinObjectType == "msg")
+                    if (ItemInObjectType == "msg")
                     {
                         nodeObjectType = message1;
                     }
-                    else if (ItmeinObjectType == "user")
+                    else if (ItemInObjectType == "user")
                     {
                         nodeObjectType = user1;
                     }

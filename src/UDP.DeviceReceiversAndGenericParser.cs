@@ -934,11 +934,11 @@ namespace Clouds
                     }
                 }
 
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(digits, IteminWhen);
+                        int index = Array.IndexOf(digits, ItemInWhen);
                         nodeWhen = digits[index + 1];
                     }
                     else
@@ -957,14 +957,14 @@ namespace Clouds
                     }
                 }
 
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (digits.Contains(IteminWhat))
+                    if (digits.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(digits, IteminWhat);
+                        int index = Array.IndexOf(digits, ItemInWhat);
                         nodeWhat = digits[index + 1];
                     }
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         // When the What label contains "CompleteSysLogMessage", the whole original
                         // message is used, with trailing CR and LF removed.
@@ -973,30 +973,30 @@ namespace Clouds
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (digits.Contains(IteminWhere))
+                    if (digits.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(digits, IteminWhere);
+                        int index = Array.IndexOf(digits, ItemInWhere);
                         nodeWhere = digits[index + 1];
                     }
                 }
 
 
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (digits.Contains(IteminFrom))
+                    if (digits.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(digits, IteminFrom);
+                        int index = Array.IndexOf(digits, ItemInFrom);
                         nodeFrom = digits[index + 1];
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (digits.Contains(IteminOperation))
+                    if (digits.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(digits, IteminOperation);
+                        int index = Array.IndexOf(digits, ItemInOperation);
                         nodeOperation = digits[index + 1];
                     }
                     //Based on customer requirement, need to get CREATED event instead of OPEN
@@ -1012,19 +1012,19 @@ namespace Clouds
 
                 }
 
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (digits.Contains(IteminObjectName))
+                    if (digits.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(digits, IteminObjectName);
+                        int index = Array.IndexOf(digits, ItemInObjectName);
                         nodeObjectName = digits[index + 1];
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (digits.Contains(ItmeinObjectType))
+                    if (digits.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(digits, ItmeinObjectType);
+                        int index = Array.IndexOf(digits, ItemInObjectType);
                         nodeObjectType = digits[index + 1];
                     }
 

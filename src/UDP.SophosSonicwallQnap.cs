@@ -11,7 +11,7 @@ namespace Clouds
     public partial class UDP : IConnector
     {
         /// <summary>
-        /// Fills nodeWho..nodeSeverity from one Sophos XG line as mapped by ItemInWho..ItmeinObjectType.
+        /// Fills nodeWho..nodeSeverity from one Sophos XG line as mapped by ItemInWho..ItemInObjectType.
         /// "message" is parsed; "Message" is used only for the CompleteSysLogMessage mapping.
         /// </summary>
         public void ParseJsonOutPutMessageForSophosXGDevice(string message, string Message)
@@ -94,11 +94,11 @@ namespace Clouds
                     if (this.nodeWho.Contains("\""))
                         this.nodeWho = this.nodeWho.Replace("\"", "");
                 }
-                if (this.IteminWhen != "N/A")
+                if (this.ItemInWhen != "N/A")
                 {
                     // For Sophos the timestamp is taken from fixed token positions 3 and 5, joined
                     // by a space.
-                    if (this.IteminWhen == "datetime")
+                    if (this.ItemInWhen == "datetime")
                     {
                         this.nodeWhen = strArray[3] + " " + strArray[5];
                     }
@@ -121,24 +121,24 @@ namespace Clouds
                     else
                         this.nodeSeverity = "Medium";
                 }
-                if (this.IteminWhat != "N/A")
+                if (this.ItemInWhat != "N/A")
                 {
-                    if (message.Contains(this.IteminWhat))
+                    if (message.Contains(this.ItemInWhat))
                     {
-                        int index = Array.IndexOf<string>(strArray, this.IteminWhat);
+                        int index = Array.IndexOf<string>(strArray, this.ItemInWhat);
                         this.nodeWhat = strArray[index + 1];
-                        if (this.IteminWhat == "msg")
+                        if (this.ItemInWhat == "msg")
                             this.nodeWhat = str1;
-                        if (this.IteminWhat == "user")
+                        if (this.ItemInWhat == "user")
                             this.nodeWhat = str2;
-                        if (this.IteminWhat == "log_type")
+                        if (this.ItemInWhat == "log_type")
                             this.nodeWhat = str3;
                         if (this.nodeWhat.Contains("\""))
                             this.nodeWhat = this.nodeWhat.Replace("\"", "");
                     }
                     // CompleteSysLogMessage replaces any earlier What value with the whole second
                     // argument.
-                    if (this.IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (this.ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         this.nodeWhat = Message;
                         // TrimEnd takes a char set, so any trailing run of CR and LF characters is
@@ -146,67 +146,67 @@ namespace Clouds
                         this.nodeWhat = this.nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if (this.IteminWhere != "N/A" && message.Contains(this.IteminWhere))
+                if (this.ItemInWhere != "N/A" && message.Contains(this.ItemInWhere))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.IteminWhere);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInWhere);
                     this.nodeWhere = strArray[index + 1];
-                    if (this.IteminWhere == "msg")
+                    if (this.ItemInWhere == "msg")
                         this.nodeWhere = str1;
-                    if (this.IteminWhere == "user")
+                    if (this.ItemInWhere == "user")
                         this.nodeWhere = str2;
-                    if (this.IteminWhere == "log_type")
+                    if (this.ItemInWhere == "log_type")
                         this.nodeWhere = str3;
                     if (this.nodeWhere.Contains("\""))
                         this.nodeWhere = this.nodeWhere.Replace("\"", "");
                 }
-                if ((this.IteminFrom != "N/A" && message.Contains(this.IteminFrom)))
+                if ((this.ItemInFrom != "N/A" && message.Contains(this.ItemInFrom)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.IteminFrom);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInFrom);
                     this.nodeFrom = strArray[index + 1];
-                    if (this.IteminFrom == "msg")
+                    if (this.ItemInFrom == "msg")
                         this.nodeFrom = str1;
-                    if (this.IteminFrom == "user")
+                    if (this.ItemInFrom == "user")
                         this.nodeFrom = str2;
-                    if (this.IteminFrom == "log_type")
+                    if (this.ItemInFrom == "log_type")
                         this.nodeFrom = str3;
                     if (this.nodeFrom.Contains("\""))
                         this.nodeFrom = this.nodeFrom.Replace("\"", "");
                 }
-                if ((this.IteminOperation != "N/A" && message.Contains(this.IteminOperation)))
+                if ((this.ItemInOperation != "N/A" && message.Contains(this.ItemInOperation)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.IteminOperation);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInOperation);
                     this.nodeOperation = strArray[index + 1];
-                    if (this.IteminOperation == "msg")
+                    if (this.ItemInOperation == "msg")
                         this.nodeOperation = str1;
-                    if (this.IteminOperation == "user")
+                    if (this.ItemInOperation == "user")
                         this.nodeOperation = str2;
-                    if (this.IteminOperation == "log_type")
+                    if (this.ItemInOperation == "log_type")
                         this.nodeOperation = str3;
                     if (this.nodeOperation.Contains("\""))
                         this.nodeOperation = this.nodeOperation.Replace("\"", "");
                 }
-                if ((this.IteminObjectName != "N/A" && message.Contains(this.IteminObjectName)))
+                if ((this.ItemInObjectName != "N/A" && message.Contains(this.ItemInObjectName)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.IteminObjectName);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInObjectName);
                     this.nodeObjectName = strArray[index + 1];
-                    if (this.IteminObjectName == "msg")
+                    if (this.ItemInObjectName == "msg")
                         this.nodeObjectName = str1;
-                    if (this.IteminObjectName == "user")
+                    if (this.ItemInObjectName == "user")
                         this.nodeObjectName = str2;
-                    if (this.IteminObjectName == "log_type")
+                    if (this.ItemInObjectName == "log_type")
                         this.nodeObjectName = str3;
                     if (this.nodeObjectName.Contains("\""))
                         this.nodeObjectName = this.nodeObjectName.Replace("\"", "");
                 }
-                if ((this.ItmeinObjectType != "N/A" && message.Contains(this.ItmeinObjectType)))
+                if ((this.ItemInObjectType != "N/A" && message.Contains(this.ItemInObjectType)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItmeinObjectType);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInObjectType);
                     this.nodeObjectType = strArray[index + 1];
-                    if (this.ItmeinObjectType == "msg")
+                    if (this.ItemInObjectType == "msg")
                         this.nodeObjectType = str1;
-                    if (this.ItmeinObjectType == "user")
+                    if (this.ItemInObjectType == "user")
                         this.nodeObjectType = str2;
-                    if (this.ItmeinObjectType == "log_type")
+                    if (this.ItemInObjectType == "log_type")
                         this.nodeObjectType = str3;
                     if (this.nodeObjectType.Contains("\""))
                         this.nodeObjectType = this.nodeObjectType.Replace("\"", "");
@@ -276,9 +276,9 @@ namespace Clouds
                     if (this.nodeWho.Contains("\""))
                         this.nodeWho = this.nodeWho.Replace("\"", "");
                 }
-                if (this.IteminWhen != "N/A")
+                if (this.ItemInWhen != "N/A")
                 {
-                    if (this.IteminWhen == "datetime")
+                    if (this.ItemInWhen == "datetime")
                     {
                         // Two candidate timestamps are tried, from tokens 5+6 and from tokens 6+7.
                         // The quoted text is tested, while the unquoted tokens are stored and then
@@ -320,78 +320,78 @@ namespace Clouds
                     else
                         this.nodeSeverity = "Medium";
                 }
-                if (this.IteminWhat != "N/A")
+                if (this.ItemInWhat != "N/A")
                 {
-                    if (message.Contains(this.IteminWhat))
+                    if (message.Contains(this.ItemInWhat))
                     {
-                        int index = Array.IndexOf<string>(strArray, this.IteminWhat);
+                        int index = Array.IndexOf<string>(strArray, this.ItemInWhat);
                         this.nodeWhat = strArray[index + 1];
-                        if (this.IteminWhat == "msg")
+                        if (this.ItemInWhat == "msg")
                             this.nodeWhat = str1;
-                        if (this.IteminWhat == "note")
+                        if (this.ItemInWhat == "note")
                             this.nodeWhat = str2;
                         if (this.nodeWhat.Contains("\""))
                             this.nodeWhat = this.nodeWhat.Replace("\"", "");
                     }
                     // The whole raw line is used instead of a field, with trailing CR/LF
                     // characters trimmed.
-                    if (this.IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (this.ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         this.nodeWhat = Message;
                         this.nodeWhat = this.nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if (this.IteminWhere != "N/A" && message.Contains(this.IteminWhere))
+                if (this.ItemInWhere != "N/A" && message.Contains(this.ItemInWhere))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.IteminWhere);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInWhere);
                     this.nodeWhere = strArray[index + 1];
-                    if (this.IteminWhere == "msg")
+                    if (this.ItemInWhere == "msg")
                         this.nodeWhere = str1;
-                    if (this.IteminWhere == "note")
+                    if (this.ItemInWhere == "note")
                         this.nodeWhere = str2;
                     if (this.nodeWhere.Contains("\""))
                         this.nodeWhere = this.nodeWhere.Replace("\"", "");
                 }
-                if ((this.IteminFrom != "N/A" && message.Contains(this.IteminFrom)))
+                if ((this.ItemInFrom != "N/A" && message.Contains(this.ItemInFrom)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.IteminFrom);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInFrom);
                     this.nodeFrom = strArray[index + 1];
-                    if (this.IteminFrom == "msg")
+                    if (this.ItemInFrom == "msg")
                         this.nodeFrom = str1;
-                    if (this.IteminFrom == "note")
+                    if (this.ItemInFrom == "note")
                         this.nodeFrom = str2;
                     if (this.nodeFrom.Contains("\""))
                         this.nodeFrom = this.nodeFrom.Replace("\"", "");
                 }
-                if ((this.IteminOperation != "N/A" && message.Contains(this.IteminOperation)))
+                if ((this.ItemInOperation != "N/A" && message.Contains(this.ItemInOperation)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.IteminOperation);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInOperation);
                     this.nodeOperation = strArray[index + 1];
-                    if (this.IteminOperation == "msg")
+                    if (this.ItemInOperation == "msg")
                         this.nodeOperation = str1;
-                    if (this.IteminOperation == "note")
+                    if (this.ItemInOperation == "note")
                         this.nodeOperation = str2;
                     if (this.nodeOperation.Contains("\""))
                         this.nodeOperation = this.nodeOperation.Replace("\"", "");
                 }
-                if ((this.IteminObjectName != "N/A" && message.Contains(this.IteminObjectName)))
+                if ((this.ItemInObjectName != "N/A" && message.Contains(this.ItemInObjectName)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.IteminObjectName);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInObjectName);
                     this.nodeObjectName = strArray[index + 1];
-                    if (this.IteminObjectName == "msg")
+                    if (this.ItemInObjectName == "msg")
                         this.nodeObjectName = str1;
-                    if (this.IteminObjectName == "note")
+                    if (this.ItemInObjectName == "note")
                         this.nodeObjectName = str2;
                     if (this.nodeObjectName.Contains("\""))
                         this.nodeObjectName = this.nodeObjectName.Replace("\"", "");
                 }
-                if ((this.ItmeinObjectType != "N/A" && message.Contains(this.ItmeinObjectType)))
+                if ((this.ItemInObjectType != "N/A" && message.Contains(this.ItemInObjectType)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItmeinObjectType);
+                    int index = Array.IndexOf<string>(strArray, this.ItemInObjectType);
                     this.nodeObjectType = strArray[index + 1];
-                    if (this.ItmeinObjectType == "msg")
+                    if (this.ItemInObjectType == "msg")
                         this.nodeObjectType = str1;
-                    if (this.ItmeinObjectType == "note")
+                    if (this.ItemInObjectType == "note")
                         this.nodeObjectType = str2;
                     if (this.nodeObjectType.Contains("\""))
                         this.nodeObjectType = this.nodeObjectType.Replace("\"", "");
@@ -631,11 +631,11 @@ namespace Clouds
                             this.nodeWho = this.nodeWho.Replace("\"", "");
                     }
 
-                    if (this.IteminWhen != "N/A")
+                    if (this.ItemInWhen != "N/A")
                     {
                         // Without a formatted date the raw first token is used. When the header
                         // parsed as a date, the built year-MM-day string replaces it.
-                        if (this.IteminWhen == "datetime")
+                        if (this.ItemInWhen == "datetime")
                             this.nodeWhen = strArray2[0];
                         if (datetimeFormatted)
                             this.nodeWhen = fileTimeAndDate;
@@ -666,198 +666,198 @@ namespace Clouds
                         datetimeFormatted = false;
                     }
 
-                    if (this.IteminWhat != "N/A")
+                    if (this.ItemInWhat != "N/A")
                     {
-                        if (message.Contains(this.IteminWhat))
+                        if (message.Contains(this.ItemInWhat))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.IteminWhat);
+                            int index = Array.IndexOf<string>(strArray2, this.ItemInWhat);
                             this.nodeWhat = strArray2[index + 1];
                         }
-                        if (this.IteminWhat == "Users")
+                        if (this.ItemInWhat == "Users")
                             this.nodeWhat = ownerOfItem1;
-                        if (this.IteminWhat == "Source IP")
+                        if (this.ItemInWhat == "Source IP")
                             this.nodeWhat = sourceIpOfOwner;
-                        if (this.IteminWhat == "Computer name")
+                        if (this.ItemInWhat == "Computer name")
                             this.nodeWhat = sourcecomputerName;
-                        if (this.IteminWhat == "Connection type")
+                        if (this.ItemInWhat == "Connection type")
                             this.nodeWhat = connectionType;
-                        if (this.IteminWhat == "Accessed resources")
+                        if (this.ItemInWhat == "Accessed resources")
                             this.nodeWhat = accesedResource;
-                        if (this.IteminWhat == "Action")
+                        if (this.ItemInWhat == "Action")
                             this.nodeWhat = fileAction;
-                        if (this.IteminWhat == "Application")
+                        if (this.ItemInWhat == "Application")
                             this.nodeWhat = fileApplication;
-                        if (this.IteminWhat == "Category")
+                        if (this.ItemInWhat == "Category")
                             this.nodeWhat = activityCategory;
-                        if (this.IteminWhat == "Content")
+                        if (this.ItemInWhat == "Content")
                             this.nodeWhat = content;
-                        if (IteminWhat == "hostname")
+                        if (ItemInWhat == "hostname")
                             nodeWhat = hostname;
 
                         if (this.nodeWhat.Contains("\""))
                             this.nodeWhat = this.nodeWhat.Replace("\"", "");
                         // This check runs after the quote stripping, so the full raw line, trimmed
                         // of trailing CR/LF, is stored with its quotes intact.
-                        if (this.IteminWhat.Contains("CompleteSysLogMessage"))
+                        if (this.ItemInWhat.Contains("CompleteSysLogMessage"))
                         {
                             this.nodeWhat = Message;
                             this.nodeWhat = this.nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
                         }
                     }
 
-                    if (this.IteminWhere != "N/A")
+                    if (this.ItemInWhere != "N/A")
                     {
-                        if (message.Contains(this.IteminWhere))
+                        if (message.Contains(this.ItemInWhere))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.IteminWhere);
+                            int index = Array.IndexOf<string>(strArray2, this.ItemInWhere);
                             this.nodeWhere = strArray2[index + 1];
                         }
-                        if (this.IteminWhere == "Users")
+                        if (this.ItemInWhere == "Users")
                             this.nodeWhere = ownerOfItem1;
-                        if (this.IteminWhere == "Source IP")
+                        if (this.ItemInWhere == "Source IP")
                             this.nodeWhere = sourceIpOfOwner;
-                        if (this.IteminWhere == "Computer name")
+                        if (this.ItemInWhere == "Computer name")
                             this.nodeWhere = sourcecomputerName;
-                        if (this.IteminWhere == "Connection type")
+                        if (this.ItemInWhere == "Connection type")
                             this.nodeWhere = connectionType;
-                        if (this.IteminWhere == "Accessed resources")
+                        if (this.ItemInWhere == "Accessed resources")
                             this.nodeWhere = accesedResource;
-                        if (this.IteminWhere == "Action")
+                        if (this.ItemInWhere == "Action")
                             this.nodeWhere = fileAction;
-                        if (this.IteminWhere == "Application")
+                        if (this.ItemInWhere == "Application")
                             this.nodeWhere = fileApplication;
-                        if (this.IteminWhere == "Category")
+                        if (this.ItemInWhere == "Category")
                             this.nodeWhere = activityCategory;
-                        if (this.IteminWhere == "Content")
+                        if (this.ItemInWhere == "Content")
                             this.nodeWhere = content;
                         // Each of the remaining target fields follows the same override order: the
                         // token after the label first, then the comma-delimited label value, then
                         // hostname.
-                        if (IteminWhere == "hostname")
+                        if (ItemInWhere == "hostname")
                             nodeWhere = hostname;
                         if (this.nodeWhere.Contains("\""))
                             this.nodeWhere = this.nodeWhere.Replace("\"", "");
                     }
 
-                    if (this.IteminFrom != "N/A")
+                    if (this.ItemInFrom != "N/A")
                     {
-                        if (message.Contains(this.IteminFrom))
+                        if (message.Contains(this.ItemInFrom))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.IteminFrom);
+                            int index = Array.IndexOf<string>(strArray2, this.ItemInFrom);
                             this.nodeFrom = strArray2[index + 1];
                         }
-                        if (this.IteminFrom == "Users")
+                        if (this.ItemInFrom == "Users")
                             this.nodeFrom = ownerOfItem1;
-                        if (this.IteminFrom == "Source IP")
+                        if (this.ItemInFrom == "Source IP")
                             this.nodeFrom = sourceIpOfOwner;
-                        if (this.IteminFrom == "Computer name")
+                        if (this.ItemInFrom == "Computer name")
                             this.nodeFrom = sourcecomputerName;
-                        if (this.IteminFrom == "Connection type")
+                        if (this.ItemInFrom == "Connection type")
                             this.nodeFrom = connectionType;
-                        if (this.IteminFrom == "Accessed resources")
+                        if (this.ItemInFrom == "Accessed resources")
                             this.nodeFrom = accesedResource;
-                        if (this.IteminFrom == "Action")
+                        if (this.ItemInFrom == "Action")
                             this.nodeFrom = fileAction;
-                        if (this.IteminFrom == "Application")
+                        if (this.ItemInFrom == "Application")
                             this.nodeFrom = fileApplication;
-                        if (this.IteminFrom == "Category")
+                        if (this.ItemInFrom == "Category")
                             this.nodeFrom = activityCategory;
-                        if (this.IteminFrom == "Content")
+                        if (this.ItemInFrom == "Content")
                             this.nodeFrom = content;
-                        if (IteminFrom == "hostname")
+                        if (ItemInFrom == "hostname")
                             nodeFrom = hostname;
                         if (this.nodeFrom.Contains("\""))
                             this.nodeFrom = this.nodeFrom.Replace("\"", "");
                     }
 
-                    if (this.IteminOperation != "N/A")
+                    if (this.ItemInOperation != "N/A")
                     {
-                        if (message.Contains(this.IteminOperation))
+                        if (message.Contains(this.ItemInOperation))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.IteminOperation);
+                            int index = Array.IndexOf<string>(strArray2, this.ItemInOperation);
                             this.nodeOperation = strArray2[index + 1];
                         }
-                        if (this.IteminOperation == "Users")
+                        if (this.ItemInOperation == "Users")
                             this.nodeOperation = ownerOfItem1;
-                        if (this.IteminOperation == "Source IP")
+                        if (this.ItemInOperation == "Source IP")
                             this.nodeOperation = sourceIpOfOwner;
-                        if (this.IteminOperation == "Computer name")
+                        if (this.ItemInOperation == "Computer name")
                             this.nodeOperation = sourcecomputerName;
-                        if (this.IteminOperation == "Connection type")
+                        if (this.ItemInOperation == "Connection type")
                             this.nodeOperation = connectionType;
-                        if (this.IteminOperation == "Accessed resources")
+                        if (this.ItemInOperation == "Accessed resources")
                             this.nodeOperation = accesedResource;
-                        if (this.IteminOperation == "Action")
+                        if (this.ItemInOperation == "Action")
                             this.nodeOperation = fileAction;
-                        if (this.IteminOperation == "Application")
+                        if (this.ItemInOperation == "Application")
                             this.nodeOperation = fileApplication;
-                        if (this.IteminOperation == "Category")
+                        if (this.ItemInOperation == "Category")
                             this.nodeOperation = activityCategory;
-                        if (this.IteminOperation == "Content")
+                        if (this.ItemInOperation == "Content")
                             this.nodeOperation = content;
-                        if (IteminOperation == "hostname")
+                        if (ItemInOperation == "hostname")
                             nodeOperation = hostname;
                         if (this.nodeOperation.Contains("\""))
                             this.nodeOperation = this.nodeOperation.Replace("\"", "");
                     }
 
-                    if (this.IteminObjectName != "N/A")
+                    if (this.ItemInObjectName != "N/A")
                     {
-                        if (message.Contains(this.IteminObjectName))
+                        if (message.Contains(this.ItemInObjectName))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.IteminObjectName);
+                            int index = Array.IndexOf<string>(strArray2, this.ItemInObjectName);
                             this.nodeObjectName = strArray2[index + 1];
                         }
-                        if (this.IteminObjectName == "Users")
+                        if (this.ItemInObjectName == "Users")
                             this.nodeObjectName = ownerOfItem1;
-                        if (this.IteminObjectName == "Source IP")
+                        if (this.ItemInObjectName == "Source IP")
                             this.nodeObjectName = sourceIpOfOwner;
-                        if (this.IteminObjectName == "Computer name")
+                        if (this.ItemInObjectName == "Computer name")
                             this.nodeObjectName = sourcecomputerName;
-                        if (this.IteminObjectName == "Connection type")
+                        if (this.ItemInObjectName == "Connection type")
                             this.nodeObjectName = connectionType;
-                        if (this.IteminObjectName == "Accessed resources")
+                        if (this.ItemInObjectName == "Accessed resources")
                             this.nodeObjectName = accesedResource;
-                        if (this.IteminObjectName == "Action")
+                        if (this.ItemInObjectName == "Action")
                             this.nodeObjectName = fileAction;
-                        if (this.IteminObjectName == "Application")
+                        if (this.ItemInObjectName == "Application")
                             this.nodeObjectName = fileApplication;
-                        if (this.IteminObjectName == "Category")
+                        if (this.ItemInObjectName == "Category")
                             this.nodeObjectName = activityCategory;
-                        if (this.IteminObjectName == "Content")
+                        if (this.ItemInObjectName == "Content")
                             this.nodeObjectName = content;
-                        if (IteminObjectName == "hostname")
+                        if (ItemInObjectName == "hostname")
                             nodeObjectName = hostname;
                         if (this.nodeObjectName.Contains("\""))
                             this.nodeObjectName = this.nodeObjectName.Replace("\"", "");
                     }
 
-                    if (this.ItmeinObjectType != "N/A")
+                    if (this.ItemInObjectType != "N/A")
                     {
-                        if (message.Contains(this.ItmeinObjectType))
+                        if (message.Contains(this.ItemInObjectType))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.ItmeinObjectType);
+                            int index = Array.IndexOf<string>(strArray2, this.ItemInObjectType);
                             this.nodeObjectType = strArray2[index + 1];
                         }
-                        if (this.ItmeinObjectType == "Users")
+                        if (this.ItemInObjectType == "Users")
                             this.nodeObjectType = ownerOfItem1;
-                        if (this.ItmeinObjectType == "Source IP")
+                        if (this.ItemInObjectType == "Source IP")
                             this.nodeObjectType = sourceIpOfOwner;
-                        if (this.ItmeinObjectType == "Computer name")
+                        if (this.ItemInObjectType == "Computer name")
                             this.nodeObjectType = sourcecomputerName;
-                        if (this.ItmeinObjectType == "Connection type")
+                        if (this.ItemInObjectType == "Connection type")
                             this.nodeObjectType = connectionType;
-                        if (this.ItmeinObjectType == "Accessed resources")
+                        if (this.ItemInObjectType == "Accessed resources")
                             this.nodeObjectType = accesedResource;
-                        if (this.ItmeinObjectType == "Action")
+                        if (this.ItemInObjectType == "Action")
                             this.nodeObjectType = fileAction;
-                        if (this.ItmeinObjectType == "Application")
+                        if (this.ItemInObjectType == "Application")
                             this.nodeObjectType = fileApplication;
-                        if (this.ItmeinObjectType == "Category")
+                        if (this.ItemInObjectType == "Category")
                             this.nodeObjectType = activityCategory;
-                        if (this.ItmeinObjectType == "Content")
+                        if (this.ItemInObjectType == "Content")
                             this.nodeObjectType = content;
-                        if (ItmeinObjectType == "hostname")
+                        if (ItemInObjectType == "hostname")
                             nodeObjectType = hostname;
                         if (this.nodeObjectType.Contains("\""))
                             this.nodeObjectType = this.nodeObjectType.Replace("\"", "");

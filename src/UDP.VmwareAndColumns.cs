@@ -721,13 +721,13 @@ namespace Clouds
             try
             {
                 ItemInWho = "";
-                IteminWhen = "";
-                IteminWhat = "";
-                IteminWhere = "";
-                IteminFrom = "";
-                IteminOperation = "";
-                IteminObjectName = "";
-                ItmeinObjectType = "";
+                ItemInWhen = "";
+                ItemInWhat = "";
+                ItemInWhere = "";
+                ItemInFrom = "";
+                ItemInOperation = "";
+                ItemInObjectName = "";
+                ItemInObjectType = "";
                 if (System.IO.File.Exists(sourceFileTemp))
                 {
                     string[] allLines = System.IO.File.ReadAllLines(sourceFileTemp);
@@ -751,49 +751,49 @@ namespace Clouds
                         {
                             string addline = allLines[1];
                             addline = addline.Replace("\0", "");
-                            IteminWhen = addline.Substring(6, addline.IndexOf("</When>") - 6);
+                            ItemInWhen = addline.Substring(6, addline.IndexOf("</When>") - 6);
                         }
 
                         if (allLines[2] != "")
                         {
                             string addline = allLines[2];
                             addline = addline.Replace("\0", "");
-                            IteminWhat = addline.Substring(6, addline.IndexOf("</What>") - 6);
+                            ItemInWhat = addline.Substring(6, addline.IndexOf("</What>") - 6);
                         }
 
                         if (allLines[3] != "")
                         {
                             string addline = allLines[3];
                             addline = addline.Replace("\0", "");
-                            IteminWhere = addline.Substring(7, addline.IndexOf("</Where>") - 7);
+                            ItemInWhere = addline.Substring(7, addline.IndexOf("</Where>") - 7);
                         }
 
                         if (allLines[4] != "")
                         {
                             string addline = allLines[4];
                             addline = addline.Replace("\0", "");
-                            IteminFrom = addline.Substring(6, addline.IndexOf("</From>") - 6);
+                            ItemInFrom = addline.Substring(6, addline.IndexOf("</From>") - 6);
                         }
 
                         if (allLines[5] != "")
                         {
                             string addline = allLines[5];
                             addline = addline.Replace("\0", "");
-                            IteminOperation = addline.Substring(11, addline.IndexOf("</Operation>") - 11);
+                            ItemInOperation = addline.Substring(11, addline.IndexOf("</Operation>") - 11);
                         }
 
                         if (allLines[6] != "")
                         {
                             string addline = allLines[6];
                             addline = addline.Replace("\0", "");
-                            IteminObjectName = addline.Substring(12, addline.IndexOf("</ObjectName>") - 12);
+                            ItemInObjectName = addline.Substring(12, addline.IndexOf("</ObjectName>") - 12);
                         }
 
                         if (allLines[7] != "")
                         {
                             string addline = allLines[7];
                             addline = addline.Replace("\0", "");
-                            ItmeinObjectType = addline.Substring(12, addline.IndexOf("</ObjectType>") - 12);
+                            ItemInObjectType = addline.Substring(12, addline.IndexOf("</ObjectType>") - 12);
                         }
                     }
                 }
