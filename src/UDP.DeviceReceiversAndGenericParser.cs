@@ -37,7 +37,7 @@ namespace Clouds
                         string strTempFilterPath = OutPutFolderPath + "\\LogFilter_temp.txt";
 
                         // File.Copy throws if LogFilter.dat does not exist. The outer catch then
-                        // writes the delete flag and calls ao, and the input file is not deleted,
+                        // writes the delete flag and raises StopNotification, and the input file is not deleted,
                         // so it is read again on the next run. The lines are read from the copy,
                         // not the original.
                         System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
@@ -249,9 +249,9 @@ namespace Clouds
                         }
                     }
                 }
-                // After the flag is written, ao is called with ComponentName as the error
+                // After the flag is written, StopNotification is raised with ComponentName as the error
                 // notification for this component.
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
 
@@ -446,7 +446,7 @@ namespace Clouds
                         }
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
 
@@ -638,7 +638,7 @@ namespace Clouds
                         }
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
 
@@ -712,7 +712,7 @@ namespace Clouds
                         }
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
                 // Returning here skips BeginReceive, so no further datagrams are received through
                 // this path after a parse failure.
                 return;

@@ -48,35 +48,7 @@ namespace Clouds
         public string ErrorString { get; set; }
         public string RefreshToken { get; set; }
 
-        private Action<string> ao;
-        public event Action<string> StopNotification
-        {
-            add
-            {
-                Action<string> p, s;
-                do
-                {
-                    s = ao;
-
-                    var @as = (Action<string>)Delegate.Combine(s, value);
-                    p = System.Threading.Interlocked.CompareExchange(ref ao, @as, s);
-
-                } while (p != s);
-            }
-
-            remove
-            {
-                Action<string> p, s;
-                do
-                {
-                    s = ao;
-
-                    var @as = (Action<string>)Delegate.Remove(s, value);
-                    p = System.Threading.Interlocked.CompareExchange(ref ao, @as, s);
-
-                } while (p != s);
-            }
-        }
+        public event Action<string> StopNotification;
         public string EndPointName { get; set; }
         public string LogPath { get; set; }
         public string RequestType { get; set; }
@@ -173,9 +145,9 @@ namespace Clouds
                             File.AppendAllText(tempDeleteFlagPath, "Delete");
                         }
                     }
-                    // ao is invoked without a null check, so a StopNotification subscriber must be
+                    // StopNotification is invoked without a null check, so a subscriber must be
                     // attached before StartAudit; otherwise this line throws.
-                    ao(ComponentName);
+                    StopNotification(ComponentName);
                     return false;
                 }
                 // AuthenticationString is expected to start with a 12-character opening tag and
@@ -239,7 +211,7 @@ namespace Clouds
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
                 return false;
             }
             // Deleting the timestamp file means the next start takes "now" as its start time
@@ -255,7 +227,7 @@ namespace Clouds
                     File.AppendAllText(tempDeleteFlagPath, "Delete");
                 }
             }
-            ao(ComponentName);
+            StopNotification(ComponentName);
             return true;  // Success!
         }
 
@@ -470,7 +442,7 @@ namespace Clouds
                 // The batch is flagged and subscribers are notified. Only a closed client
                 // (StopAudit) ends the receive chain here; any other failure drops this datagram
                 // and the receive is armed again below.
-                ao(ComponentName);
+                StopNotification(ComponentName);
                 if (ex is ObjectDisposedException && udp != null)
                 {
                     udp.Close();
@@ -774,7 +746,7 @@ namespace Clouds
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
         /// <summary>
@@ -961,7 +933,7 @@ namespace Clouds
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
         [DllImport("Netapi32.dll")]
