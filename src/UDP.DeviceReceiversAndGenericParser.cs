@@ -800,7 +800,7 @@ namespace Clouds
                         m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                     }
                 }
-                udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
             }
             catch (Exception ex)
             {
@@ -808,7 +808,7 @@ namespace Clouds
                 // client is closed.
                 try
                 {
-                    udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                    udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
                 }
                 catch (Exception)
                 {

@@ -811,7 +811,7 @@ namespace Clouds
         }
         public bool StopAudit()
         {
-            // Clears the continue flag, closes the receiving client as UDPReciver's own catch
+            // Clears the continue flag, closes the receiving client as UDPReceiver's own catch
             // does, which ends the receive chain, and always reports true.
             m_bContinueAudit = false;
             if (udp != null)

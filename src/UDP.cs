@@ -186,9 +186,9 @@ namespace Clouds
                         // Batch folder named by the current tick count, for example OutFolderPath
                         // + "\\637512345678901234", so each session gets its own folder.
                         m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
-                        // Starts the asynchronous receive chain; UDPReciver re-arms it after
+                        // Starts the asynchronous receive chain; UDPReceiver re-arms it after
                         // handling each datagram. The client rides along as the state.
-                        udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                        udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
                         break;
                     }
                 }
@@ -231,7 +231,7 @@ namespace Clouds
             return true;  // Success!
         }
 
-        private void UDPReciver(IAsyncResult res)
+        private void UDPReceiver(IAsyncResult res)
         {
             string strPlainText = "";
             string custToSplunkMessage = "";
@@ -552,7 +552,7 @@ namespace Clouds
                     }
                     m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                 }
-                udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
             }
             catch (Exception ex)
             {
@@ -560,7 +560,7 @@ namespace Clouds
                 // closed client (StopAudit) ends the chain.
                 try
                 {
-                    udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                    udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
                 }
                 catch (Exception)
                 {
@@ -576,7 +576,7 @@ namespace Clouds
         /// parser, writing one JSON file per kept line, then deletes the data file. Per-line errors
         /// are swallowed, so a bad line never stops the replay.
         /// </summary>
-        private void UDPReciverForSonicwall(string DeviceName)
+        private void UDPReceiverForSonicwall(string DeviceName)
         {
             string custToSplunkMessage = "";
             try
@@ -753,7 +753,7 @@ namespace Clouds
         /// Replays saved lines through the Sophos XG filter, with the same XG210/XG430/XG230 model
         /// check as live traffic, then deletes the data file.
         /// </summary>
-        private void UDPReciverForSophosXG(string DeviceName)
+        private void UDPReceiverForSophosXG(string DeviceName)
         {
             string custToSplunkMessage = "";
             try
