@@ -127,9 +127,8 @@ namespace Clouds
                         time.AddStringAt(-1, "end_time", endTime);
                         
 
-                        // CONNECT_PROMPT is 16, the length of "<HeaderNameInfo>";
-                        // "<HeaderKeyValueInfo>" is 20 characters.
-                        string headerNames = headerKeyName.Substring(CONNECT_PROMPT, headerKeyName.IndexOf("</HeaderNameInfo>") - CONNECT_PROMPT);
+                        // "<HeaderNameInfo>" is 16 characters and "<HeaderKeyValueInfo>" is 20.
+                        string headerNames = headerKeyName.Substring(16, headerKeyName.IndexOf("</HeaderNameInfo>") - 16);
                         string headerValues = headerkeyValue.Substring(20, headerkeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
                         string[] headerKeyNameInfo = { "," };
                         string[] headerKeyValueInfo = { "," };
