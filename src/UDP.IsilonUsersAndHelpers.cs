@@ -18,7 +18,7 @@ namespace Clouds
             IntPtr buffer = IntPtr.Zero;
             uint rCount = 0;
             uint hResume = 0;
-            uint nRet = 234;
+            uint nRet = ERROR_MORE_DATA;
             ArrayList userList = new ArrayList();
             ArrayList userNameList = new ArrayList();
             ArrayList userSIDList = new ArrayList();
@@ -85,7 +85,7 @@ namespace Clouds
                     }
                 }
             }
-            while (nRet == 234);
+            while (nRet == ERROR_MORE_DATA);
             {
                 string Root = "UserName:root,UserSID:S-1-22-1-0";
                 userSIDList.Add(Root);
