@@ -120,7 +120,7 @@ namespace Clouds
                             return retStatus;
                         }
                         JsonObject req = new JsonObject();
-                        req.AppendInt("limit", 1000);
+                        req.AppendInt("limit", nLimitRecords);
                         req.AddObjectAt(-1, "time");
                         JsonObject time = req.ObjectAt(req.Size - 1);
                         time.AddStringAt(-1, "start_time", startTime);

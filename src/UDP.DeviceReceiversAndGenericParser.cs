@@ -114,7 +114,7 @@ namespace Clouds
                                             // multiple of 1000. Together with the ticks in the
                                             // name, this keeps file names within a small counter
                                             // range.
-                                            if (m_iJSONFileCount % 1000 == 0)
+                                            if (m_iJSONFileCount % nLimitFiles == 0)
                                                 m_iJSONFileCount = 0;
 
                                             if (!string.IsNullOrEmpty(strOutput))
@@ -147,7 +147,7 @@ namespace Clouds
                                                     {
                                                         System.IO.Directory.CreateDirectory(m_TempFolderPath);
                                                     }
-                                                    if (m_iJSONFileCount % 1000 == 0)
+                                                    if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
                                                     txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
@@ -340,7 +340,7 @@ namespace Clouds
                                             {
                                                 System.IO.Directory.CreateDirectory(m_TempFolderPath);
                                             }
-                                            if (m_iJSONFileCount % 1000 == 0)
+                                            if (m_iJSONFileCount % nLimitFiles == 0)
                                                 m_iJSONFileCount = 0;
 
                                             if (!string.IsNullOrEmpty(strOutput))
@@ -366,7 +366,7 @@ namespace Clouds
                                                     {
                                                         System.IO.Directory.CreateDirectory(m_TempFolderPath);
                                                     }
-                                                    if (m_iJSONFileCount % 1000 == 0)
+                                                    if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
                                                     txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
@@ -534,7 +534,7 @@ namespace Clouds
                                             {
                                                 System.IO.Directory.CreateDirectory(m_TempFolderPath);
                                             }
-                                            if (m_iJSONFileCount % 1000 == 0)
+                                            if (m_iJSONFileCount % nLimitFiles == 0)
                                                 m_iJSONFileCount = 0;
 
                                             if (!string.IsNullOrEmpty(strOutput))
@@ -558,7 +558,7 @@ namespace Clouds
                                                     {
                                                         System.IO.Directory.CreateDirectory(m_TempFolderPath);
                                                     }
-                                                    if (m_iJSONFileCount % 1000 == 0)
+                                                    if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
                                                     txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
@@ -729,7 +729,7 @@ namespace Clouds
                     {
                         System.IO.Directory.CreateDirectory(m_TempFolderPath);
                     }
-                    if (m_iJSONFileCount % 1000 == 0)
+                    if (m_iJSONFileCount % nLimitFiles == 0)
                         m_iJSONFileCount = 0;
 
                     if (!string.IsNullOrEmpty(OutPut))
@@ -754,7 +754,7 @@ namespace Clouds
                             {
                                 System.IO.Directory.CreateDirectory(m_TempFolderPath);
                             }
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                                 m_iJSONFileCount = 0;
 
                             txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";

@@ -462,7 +462,7 @@ namespace Clouds
                         System.IO.Directory.CreateDirectory(m_TempFolderPath);
                     }
                     // The counter wraps at 1000, so file indexes stay within 0 to 999.
-                    if (m_iJSONFileCount % 1000 == 0)
+                    if (m_iJSONFileCount % nLimitFiles == 0)
                     {
                         m_iJSONFileCount = 0;
                     }
@@ -493,7 +493,7 @@ namespace Clouds
                             {
                                 System.IO.Directory.CreateDirectory(m_TempFolderPath);
                             }
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                             {
                                 m_iJSONFileCount = 0;
                             }
@@ -644,7 +644,7 @@ namespace Clouds
                                         {
                                             System.IO.Directory.CreateDirectory(m_TempFolderPath);
                                         }
-                                        if (m_iJSONFileCount % 1000 == 0)
+                                        if (m_iJSONFileCount % nLimitFiles == 0)
                                         {
                                             m_iJSONFileCount = 0;
                                         }
@@ -671,7 +671,7 @@ namespace Clouds
                                                 {
                                                     System.IO.Directory.CreateDirectory(m_TempFolderPath);
                                                 }
-                                                if (m_iJSONFileCount % 1000 == 0)
+                                                if (m_iJSONFileCount % nLimitFiles == 0)
                                                 {
                                                     m_iJSONFileCount = 0;
                                                 }
@@ -833,7 +833,7 @@ namespace Clouds
                                         {
                                             System.IO.Directory.CreateDirectory(m_TempFolderPath);
                                         }
-                                        if (m_iJSONFileCount % 1000 == 0)
+                                        if (m_iJSONFileCount % nLimitFiles == 0)
                                         {
                                             m_iJSONFileCount = 0;
                                         }
@@ -860,7 +860,7 @@ namespace Clouds
                                                 {
                                                     System.IO.Directory.CreateDirectory(m_TempFolderPath);
                                                 }
-                                                if (m_iJSONFileCount % 1000 == 0)
+                                                if (m_iJSONFileCount % nLimitFiles == 0)
                                                 {
                                                     m_iJSONFileCount = 0;
                                                 }
