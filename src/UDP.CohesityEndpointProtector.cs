@@ -272,7 +272,7 @@ namespace Clouds
                 if (ItemInWhat.Contains("CompleteSysLogMessage"))
                 {
                     nodeWhat = Message;
-                    nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (ItemInWhere != "N/A")
@@ -597,7 +597,7 @@ namespace Clouds
                     if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (ItemInWhere != "N/A")

@@ -62,7 +62,7 @@ namespace Clouds
                     if (message.Contains(" Event "))
                     {
                         split = Regex.Split(message, Environment.NewLine);
-                        message = message.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        message = message.TrimEnd(Environment.NewLine.ToCharArray());
                         // TrimEnd takes the newline as a set of characters, so any trailing run of
                         // '\r' and '\n' is removed, not just one exact newline.
                         split = Regex.Split(message, Environment.NewLine);
@@ -609,7 +609,7 @@ namespace Clouds
                     if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         nodeWhat = Message;
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
 
                     }
                 }

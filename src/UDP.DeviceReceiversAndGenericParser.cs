@@ -969,7 +969,7 @@ namespace Clouds
                         // When the What label contains "CompleteSysLogMessage", the whole original
                         // message is used, with trailing CR and LF removed.
                         nodeWhat = Message;
-                        nodeWhat = nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 

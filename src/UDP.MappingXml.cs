@@ -227,7 +227,7 @@ namespace Clouds {
                                     XmlElement FieldSource_Element1 = xmldoc.CreateElement("FieldSource");
                                     FieldSource_Element1.InnerText = string.Empty;
                                     FieldsSource_Element1.AppendChild(FieldSource_Element1);
-                                    string Who_String = Who[i].ToString();
+                                    string Who_String = Who[i];
                                     if (Who_String.Contains("/")) {
                                         // RemoveEmptyEntries drops empty parts. "a//b" gives two
                                         // Names, and an entry of just "/" gives a FieldSource with
@@ -276,7 +276,7 @@ namespace Clouds {
                                                 XmlElement FieldSource_Element2 = xmldoc.CreateElement("FieldSource");
                                                 FieldSource_Element2.InnerText = string.Empty;
                                                 FieldsSource_Element2.AppendChild(FieldSource_Element2);
-                                                string When_String = When[i].ToString();
+                                                string When_String = When[i];
                                                 if (When_String.Contains("/")) {
                                                     String[] WhenSplit = When_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                     for (int j = 0; j < WhenSplit.Length; j++) {
@@ -317,7 +317,7 @@ namespace Clouds {
                                                         XmlElement FieldSource_Element3 = xmldoc.CreateElement("FieldSource");
                                                         FieldSource_Element3.InnerText = string.Empty;
                                                         FieldsSource_Element3.AppendChild(FieldSource_Element3);
-                                                        string What_String = What[i].ToString();
+                                                        string What_String = What[i];
                                                         if (What_String.Contains("/")) {
                                                             String[] WhatSplit = What_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                             for (int j = 0; j < WhatSplit.Length; j++) {
@@ -359,7 +359,7 @@ namespace Clouds {
                                                                 XmlElement FieldSource_Element4 = xmldoc.CreateElement("FieldSource");
                                                                 FieldSource_Element4.InnerText = string.Empty;
                                                                 FieldsSource_Element4.AppendChild(FieldSource_Element4);
-                                                                string Where_String = Where[i].ToString();
+                                                                string Where_String = Where[i];
                                                                 if (Where_String.Contains("/")) {
                                                                     String[] WhereSplit = Where_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                     for (int j = 0; j < WhereSplit.Length; j++) {
@@ -398,7 +398,7 @@ namespace Clouds {
                                                                         XmlElement FieldSource_Element5 = xmldoc.CreateElement("FieldSource");
                                                                         FieldSource_Element5.InnerText = string.Empty;
                                                                         FieldsSource_Element5.AppendChild(FieldSource_Element5);
-                                                                        string Operation_String = Operation[i].ToString();
+                                                                        string Operation_String = Operation[i];
                                                                         if (Operation_String.Contains("/")) {
                                                                             String[] OperationSplit = Operation_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                             for (int j = 0; j < OperationSplit.Length; j++) {
@@ -449,7 +449,7 @@ namespace Clouds {
                                                                                 XmlElement FieldSource_Element6 = xmldoc.CreateElement("FieldSource");
                                                                                 FieldSource_Element6.InnerText = string.Empty;
                                                                                 FieldsSource_Element6.AppendChild(FieldSource_Element6);
-                                                                                string From_String = from[i].ToString();
+                                                                                string From_String = from[i];
                                                                                 if (From_String.Contains("/")) {
                                                                                     String[] FromSplit = From_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                                     for (int j = 0; j < FromSplit.Length; j++) {
@@ -497,7 +497,7 @@ namespace Clouds {
                                                                                         XmlElement FieldSource_Element12 = xmldoc.CreateElement("FieldSource");
                                                                                         FieldSource_Element12.InnerText = string.Empty;
                                                                                         FieldsSource_Element12.AppendChild(FieldSource_Element12);
-                                                                                        string ObjectName_String = ObjectName[i].ToString();
+                                                                                        string ObjectName_String = ObjectName[i];
                                                                                         if (ObjectName_String.Contains("/")) {
                                                                                             String[] ObjectNameSplit = ObjectName_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                                             for (int j = 0; j < ObjectNameSplit.Length; j++) {
@@ -542,7 +542,7 @@ namespace Clouds {
                                                                                                 XmlElement FieldSource_Element13 = xmldoc.CreateElement("FieldSource");
                                                                                                 FieldSource_Element13.InnerText = string.Empty;
                                                                                                 FieldsSource_Element13.AppendChild(FieldSource_Element13);
-                                                                                                string ObjectType_String = ObjectType[i].ToString();
+                                                                                                string ObjectType_String = ObjectType[i];
                                                                                                 if (ObjectType_String.Contains("/")) {
                                                                                                     String[] ObjectTypeSplit = ObjectType_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                                                     for (int j = 0; j < ObjectTypeSplit.Length; j++) {

@@ -143,7 +143,7 @@ namespace Clouds
                         this.nodeWhat = Message;
                         // TrimEnd takes a char set, so any trailing run of CR and LF characters is
                         // removed, not just one newline sequence.
-                        this.nodeWhat = this.nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        this.nodeWhat = this.nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (this.ItemInWhere != "N/A" && message.Contains(this.ItemInWhere))
@@ -338,7 +338,7 @@ namespace Clouds
                     if (this.ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         this.nodeWhat = Message;
-                        this.nodeWhat = this.nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        this.nodeWhat = this.nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
                 if (this.ItemInWhere != "N/A" && message.Contains(this.ItemInWhere))
@@ -701,7 +701,7 @@ namespace Clouds
                         if (this.ItemInWhat.Contains("CompleteSysLogMessage"))
                         {
                             this.nodeWhat = Message;
-                            this.nodeWhat = this.nodeWhat.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                            this.nodeWhat = this.nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                         }
                     }
 

@@ -27,7 +27,7 @@ namespace Clouds
             {
                 // Trailing CR/LF characters are stripped so the last word of the event text
                 // doesn't carry them into a column value.
-                message = message.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                message = message.TrimEnd(Environment.NewLine.ToCharArray());
 
                 if (message.Contains(" Event "))
                 {
