@@ -26,10 +26,10 @@ namespace Clouds
                    
                     // Reads a copy of the settings file, not the file itself. Any earlier temp
                     // copy is overwritten.
-                    System.IO.File.Copy(SourceFilePath, destFilePath, true);
-                    if (System.IO.File.Exists(destFilePath))
+                    File.Copy(SourceFilePath, destFilePath, true);
+                    if (File.Exists(destFilePath))
                     {
-                        string[] arrLine = System.IO.File.ReadAllLines(destFilePath);
+                        string[] arrLine = File.ReadAllLines(destFilePath);
                         // Only the first line names the device. An empty file makes this index
                         // throw, and the catch below then returns an empty result.
                         devicename = arrLine[0];
@@ -44,11 +44,11 @@ namespace Clouds
                     return "";
                 }
 
-                if (System.IO.File.Exists(destFilePath))
+                if (File.Exists(destFilePath))
             {
                 // The temp copy is removed on every call that gets this far, so the next call
                 // always copies the settings file again.
-                System.IO.File.Delete(destFilePath);
+                File.Delete(destFilePath);
             }
 
 

@@ -614,7 +614,7 @@ namespace Clouds
             // block for about 9 seconds. Any exception is reported as BadDestination.
             try
             {
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                Ping ping = new Ping();
                 PingOptions po = new PingOptions();
                 String host = EndPointName;
                 byte[] buffer = new byte[32];

@@ -40,10 +40,10 @@ namespace Clouds
                         // writes the delete flag and raises StopNotification, and the input file is not deleted,
                         // so it is read again on the next run. The lines are read from the copy,
                         // not the original.
-                        System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
-                        if (System.IO.File.Exists(strTempFilterPath))
+                        File.Copy(strFilterPath, strTempFilterPath, true);
+                        if (File.Exists(strTempFilterPath))
                         {
-                            string[] strArr = System.IO.File.ReadAllLines(strTempFilterPath);
+                            string[] strArr = File.ReadAllLines(strTempFilterPath);
                             // The array is resized to the number of filter lines. A blank filter
                             // line leaves an empty entry, which containsWords skips, so it never
                             // matches every message.
@@ -59,16 +59,16 @@ namespace Clouds
                             }
                         }
                         //delete temp filter file 
-                        if (System.IO.File.Exists(strTempFilterPath))
-                            System.IO.File.Delete(strTempFilterPath);
+                        if (File.Exists(strTempFilterPath))
+                            File.Delete(strTempFilterPath);
 
                         // The input file name is fixed and is appended straight onto
                         // OutPutFolderPath with no backslash. That path must therefore end in a
                         // separator, unlike the paths built with "\\".
                         string strPath = OutPutFolderPath + "Sysazo-2020-05-18.txt";
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            string[] lines = System.IO.File.ReadAllLines(strPath);
+                            string[] lines = File.ReadAllLines(strPath);
                             {
                                 foreach (string line in lines)
                                 {
@@ -106,9 +106,9 @@ namespace Clouds
                                         {
                                             string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             //Fix For Security Issue
-                                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (!Directory.Exists(m_TempFolderPath))
                                             {
-                                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                Directory.CreateDirectory(m_TempFolderPath);
                                             }
                                             // The counter goes back to 0 each time it reaches a
                                             // multiple of 1000. Together with the ticks in the
@@ -135,7 +135,7 @@ namespace Clouds
                                                     // The event is written first as .txt and renamed to
                                                     // .json afterwards. A reader that looks only for
                                                     // .json files never sees a half-written event.
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFilePath_UDP, messages);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -143,9 +143,9 @@ namespace Clouds
                                                     m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
                                                     //Fix For Security Issue
-                                                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                    if (!Directory.Exists(m_TempFolderPath))
                                                     {
-                                                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                        Directory.CreateDirectory(m_TempFolderPath);
                                                     }
                                                     if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
@@ -155,17 +155,17 @@ namespace Clouds
                                                     // This retry has no catch of its own. If it fails,
                                                     // the per-line catch swallows it and the event is
                                                     // lost.
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFilePath_UDP, messages);
                                                 }
                                                 try
                                                 {
                                                     // If the target .json already exists, or the Move
                                                     // throws, the event stays as a .txt file. The
                                                     // counter still advances.
-                                                    if (!System.IO.File.Exists(txtFilePath))
+                                                    if (!File.Exists(txtFilePath))
                                                     {
                                                         // May throw "The process cannot access the file" at following line
-                                                        System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                                        File.Move(txtFilePath_UDP, txtFilePath);
                                                     }
                                                 }
                                                 catch (Exception)
@@ -182,7 +182,7 @@ namespace Clouds
                                                     // pickup; AppendAllText adds another "Delete" to the
                                                     // flag if it is already there.
                                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                                 string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
@@ -198,16 +198,16 @@ namespace Clouds
                                         if (m_TempFolderPath != "")
                                         {
                                             //Fix For Security Issue
-                                            if (System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (Directory.Exists(m_TempFolderPath))
                                             {
                                                 // The flag is written after every line, even
                                                 // filtered ones, once the folder exists. Each folder
                                                 // is therefore marked for pickup as soon as it holds
                                                 // data, and the next line opens a new folder.
                                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                if (!System.IO.File.Exists(strDeleteFlagFile))
+                                                if (!File.Exists(strDeleteFlagFile))
                                                 {
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
@@ -225,9 +225,9 @@ namespace Clouds
                         // The input file is deleted once all lines are done, even if some lines
                         // failed. A failure before this point, in the outer catch, leaves the file
                         // in place.
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            System.IO.File.Delete(strPath);
+                            File.Delete(strPath);
                         }
                     }
 
@@ -240,12 +240,12 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                     }
                 }
@@ -283,10 +283,10 @@ namespace Clouds
 
                         // A missing LogFilter.dat throws here. The outer catch then runs and
                         // CohesitySyslog.txt is kept for the next run.
-                        System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
-                        if (System.IO.File.Exists(strTempFilterPath))
+                        File.Copy(strFilterPath, strTempFilterPath, true);
+                        if (File.Exists(strTempFilterPath))
                         {
-                            string[] strArr = System.IO.File.ReadAllLines(strTempFilterPath);
+                            string[] strArr = File.ReadAllLines(strTempFilterPath);
                             Array.Resize(ref arrValues, strArr.Length);
                             for (int i = 0; i < strArr.Length; i++)
                             {
@@ -297,15 +297,15 @@ namespace Clouds
                             }
                         }
                         //delete temp filter file 
-                        if (System.IO.File.Exists(strTempFilterPath))
-                            System.IO.File.Delete(strTempFilterPath);
+                        if (File.Exists(strTempFilterPath))
+                            File.Delete(strTempFilterPath);
 
                         // The file name is appended without a separator, so OutPutFolderPath must
                         // end in one.
                         string strPath = OutPutFolderPath + "CohesitySyslog.txt";
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            string[] lines = System.IO.File.ReadAllLines(strPath);
+                            string[] lines = File.ReadAllLines(strPath);
                             {
                                 foreach (string line in lines)
                                 {
@@ -336,9 +336,9 @@ namespace Clouds
                                         {
                                             string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             //Fix For Security Issue
-                                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (!Directory.Exists(m_TempFolderPath))
                                             {
-                                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                Directory.CreateDirectory(m_TempFolderPath);
                                             }
                                             if (m_iJSONFileCount % nLimitFiles == 0)
                                                 m_iJSONFileCount = 0;
@@ -354,7 +354,7 @@ namespace Clouds
                                                 {
                                                     // The event is written as .txt and then renamed to
                                                     // .json, so consumers never pick up a partial file.
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFilePath_UDP, messages);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -362,23 +362,23 @@ namespace Clouds
                                                     m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
                                                     //Fix For Security Issue
-                                                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                    if (!Directory.Exists(m_TempFolderPath))
                                                     {
-                                                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                        Directory.CreateDirectory(m_TempFolderPath);
                                                     }
                                                     if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
                                                     txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                                     txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFilePath_UDP, messages);
                                                 }
                                                 try
                                                 {
-                                                    if (!System.IO.File.Exists(txtFilePath))
+                                                    if (!File.Exists(txtFilePath))
                                                     {
                                                         // May throw "The process cannot access the file" at following line
-                                                        System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                                        File.Move(txtFilePath_UDP, txtFilePath);
                                                     }
                                                 }
                                                 catch (Exception)
@@ -390,7 +390,7 @@ namespace Clouds
                                                 if (m_iJSONFileCount == 999)
                                                 {
                                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                                 string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
@@ -402,12 +402,12 @@ namespace Clouds
                                         if (m_TempFolderPath != "")
                                         {
                                             //Fix For Security Issue
-                                            if (System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (Directory.Exists(m_TempFolderPath))
                                             {
                                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                if (!System.IO.File.Exists(strDeleteFlagFile))
+                                                if (!File.Exists(strDeleteFlagFile))
                                                 {
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
@@ -424,9 +424,9 @@ namespace Clouds
                         }
                         // Deleting here means each Cohesity line is handled once, unless an
                         // exception reaches the outer catch first.
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            System.IO.File.Delete(strPath);
+                            File.Delete(strPath);
                         }
                     }
                 }
@@ -437,12 +437,12 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                     }
                 }
@@ -477,10 +477,10 @@ namespace Clouds
 
                         // LogFilter.dat is required. If it is missing, nothing is parsed and the
                         // input file remains.
-                        System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
-                        if (System.IO.File.Exists(strTempFilterPath))
+                        File.Copy(strFilterPath, strTempFilterPath, true);
+                        if (File.Exists(strTempFilterPath))
                         {
-                            string[] strArr = System.IO.File.ReadAllLines(strTempFilterPath);
+                            string[] strArr = File.ReadAllLines(strTempFilterPath);
                             Array.Resize(ref arrValues, strArr.Length);
                             for (int i = 0; i < strArr.Length; i++)
                             {
@@ -491,15 +491,15 @@ namespace Clouds
                             }
                         }
                         //delete temp filter file 
-                        if (System.IO.File.Exists(strTempFilterPath))
-                            System.IO.File.Delete(strTempFilterPath);
+                        if (File.Exists(strTempFilterPath))
+                            File.Delete(strTempFilterPath);
 
                         // The name is joined to OutPutFolderPath with no "\\", so the folder path
                         // must end in a separator.
                         string strPath = OutPutFolderPath + "Sysazo-2020-06-01.txt";
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            string[] lines = System.IO.File.ReadAllLines(strPath);
+                            string[] lines = File.ReadAllLines(strPath);
                             {
                                 foreach (string line in lines)
                                 {
@@ -530,9 +530,9 @@ namespace Clouds
                                         {
                                             string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             //Fix For Security Issue
-                                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (!Directory.Exists(m_TempFolderPath))
                                             {
-                                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                Directory.CreateDirectory(m_TempFolderPath);
                                             }
                                             if (m_iJSONFileCount % nLimitFiles == 0)
                                                 m_iJSONFileCount = 0;
@@ -546,7 +546,7 @@ namespace Clouds
                                                 string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                                 try
                                                 {
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFilePath_UDP, messages);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -554,23 +554,23 @@ namespace Clouds
                                                     m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
                                                     //Fix For Security Issue
-                                                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                    if (!Directory.Exists(m_TempFolderPath))
                                                     {
-                                                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                        Directory.CreateDirectory(m_TempFolderPath);
                                                     }
                                                     if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
                                                     txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                                     txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFilePath_UDP, messages);
                                                 }
                                                 try
                                                 {
-                                                    if (!System.IO.File.Exists(txtFilePath))
+                                                    if (!File.Exists(txtFilePath))
                                                     {
                                                         // May throw "The process cannot access the file" at following line
-                                                        System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                                        File.Move(txtFilePath_UDP, txtFilePath);
                                                     }
                                                 }
                                                 catch (Exception)
@@ -582,7 +582,7 @@ namespace Clouds
                                                 if (m_iJSONFileCount == 999)
                                                 {
                                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                                 string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
@@ -594,12 +594,12 @@ namespace Clouds
                                         if (m_TempFolderPath != "")
                                         {
                                             //Fix For Security Issue
-                                            if (System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (Directory.Exists(m_TempFolderPath))
                                             {
                                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                if (!System.IO.File.Exists(strDeleteFlagFile))
+                                                if (!File.Exists(strDeleteFlagFile))
                                                 {
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
@@ -616,9 +616,9 @@ namespace Clouds
                         }
                         // The input file is removed after the loop, whatever the outcome for each
                         // line.
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            System.IO.File.Delete(strPath);
+                            File.Delete(strPath);
                         }
                     }
                 }
@@ -629,12 +629,12 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                     }
                 }
@@ -703,12 +703,12 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                     }
                 }
@@ -725,9 +725,9 @@ namespace Clouds
                 if (temp != "")
                 {
                     //Fix For Security Issue
-                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                    if (!Directory.Exists(m_TempFolderPath))
                     {
-                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                        Directory.CreateDirectory(m_TempFolderPath);
                     }
                     if (m_iJSONFileCount % nLimitFiles == 0)
                         m_iJSONFileCount = 0;
@@ -742,7 +742,7 @@ namespace Clouds
                         try
                         {
                             // The event is written as .txt, then renamed to .json below.
-                            System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                            File.AppendAllText(txtFilePath_UDP, messages);
                         }
                         catch (Exception ex)
                         {
@@ -750,23 +750,23 @@ namespace Clouds
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
                             //Fix For Security Issue
-                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                            if (!Directory.Exists(m_TempFolderPath))
                             {
-                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                Directory.CreateDirectory(m_TempFolderPath);
                             }
                             if (m_iJSONFileCount % nLimitFiles == 0)
                                 m_iJSONFileCount = 0;
 
                             txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                             txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                            System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                            File.AppendAllText(txtFilePath_UDP, messages);
                         }
                         try
                         {
-                            if (!System.IO.File.Exists(txtFilePath))
+                            if (!File.Exists(txtFilePath))
                             {
                                 // May throw "The process cannot access the file" at following line
-                                System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                File.Move(txtFilePath_UDP, txtFilePath);
                             }
                         }
                         catch (Exception ex)
@@ -778,7 +778,7 @@ namespace Clouds
                         if (m_iJSONFileCount == 999)
                         {
                             string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                         string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                         string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
@@ -790,12 +790,12 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                         m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                     }
@@ -851,18 +851,18 @@ namespace Clouds
                 string strDeviceNameTempFilePath = OutPutFolderPath + "\\DeviceName_temp1.txt";
                 // DeviceName.dat must exist, or the copy throws and all nodes stay empty. Only its
                 // first line is used, and an empty file throws.
-                System.IO.File.Copy(strDeviceNameFilePath, strDeviceNameTempFilePath, true);
+                File.Copy(strDeviceNameFilePath, strDeviceNameTempFilePath, true);
                 string strDeviceName = "";
-                if (System.IO.File.Exists(strDeviceNameTempFilePath))
+                if (File.Exists(strDeviceNameTempFilePath))
                 {
-                    string[] strArr = System.IO.File.ReadAllLines(strDeviceNameTempFilePath);
+                    string[] strArr = File.ReadAllLines(strDeviceNameTempFilePath);
                     strDeviceName = strArr[0];
                     strDeviceName = strDeviceName.Replace("\0", "");
                 }
 
                 //delete temp Device Name Temp file 
-                if (System.IO.File.Exists(strDeviceNameTempFilePath))
-                    System.IO.File.Delete(strDeviceNameTempFilePath);
+                if (File.Exists(strDeviceNameTempFilePath))
+                    File.Delete(strDeviceNameTempFilePath);
 
                 string strSpace = "";
                 if (MessageType == "With Column")
@@ -886,9 +886,9 @@ namespace Clouds
                         string strUserName = "";
                         //Get user info from user details file 
                         string strPath1 = OutPutFolderPath + "\\UserDetails.txt";
-                        if (System.IO.File.Exists(strPath1))
+                        if (File.Exists(strPath1))
                         {
-                            string[] lns = System.IO.File.ReadAllLines(strPath1);
+                            string[] lns = File.ReadAllLines(strPath1);
                             {
                                 foreach (string ln in lns)
                                 {
@@ -912,9 +912,9 @@ namespace Clouds
                             // and the lookup is repeated. If it still finds nothing, nodeWho ends up
                             // empty.
                             GetUserInfo(OutPutFolderPath);
-                            if (System.IO.File.Exists(strPath1))
+                            if (File.Exists(strPath1))
                             {
-                                string[] lns = System.IO.File.ReadAllLines(strPath1);
+                                string[] lns = File.ReadAllLines(strPath1);
                                 {
                                     foreach (string ln in lns)
                                     {

@@ -21,7 +21,7 @@ namespace Clouds
             List<String> strFieldNames = new List<string>();
             try
             {
-                dynamic obj = Newtonsoft.Json.JsonConvert.DeserializeObject((string)jsonStr);
+                dynamic obj = JsonConvert.DeserializeObject(jsonStr);
                 obj = obj.Root ?? obj.First ?? obj;
 
                 if (obj != null)

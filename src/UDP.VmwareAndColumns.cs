@@ -686,9 +686,9 @@ namespace Clouds
             try
             {
                 string sourceFile = OutPutFolderPath + "\\AllCloumnList.txt";
-                if (System.IO.File.Exists(sourceFile))
+                if (File.Exists(sourceFile))
                 {
-                    string[] allLines = System.IO.File.ReadAllLines(sourceFile);
+                    string[] allLines = File.ReadAllLines(sourceFile);
                     foreach (string line in allLines)
                     {
                         string addline = line;
@@ -716,7 +716,7 @@ namespace Clouds
 
             // The copy runs outside the try, so a missing CustomMapping.txt reaches the caller as
             // an exception. The rest reads only the temporary copy, which is deleted afterwards.
-            System.IO.File.Copy(sourceFile, sourceFileTemp, true);
+            File.Copy(sourceFile, sourceFileTemp, true);
 
             try
             {
@@ -728,9 +728,9 @@ namespace Clouds
                 ItemInOperation = "";
                 ItemInObjectName = "";
                 ItemInObjectType = "";
-                if (System.IO.File.Exists(sourceFileTemp))
+                if (File.Exists(sourceFileTemp))
                 {
-                    string[] allLines = System.IO.File.ReadAllLines(sourceFileTemp);
+                    string[] allLines = File.ReadAllLines(sourceFileTemp);
                     // The file is used only when it has exactly eight lines, in the fixed order
                     // Who, When, What, Where, From, Operation, ObjectName, ObjectType. Any other
                     // line count leaves every field empty.
@@ -799,12 +799,12 @@ namespace Clouds
                 }
                 // The delete is inside the try, so it is skipped when a line fails to parse, and
                 // the temporary copy stays until the next call overwrites it.
-                if (System.IO.File.Exists(sourceFileTemp))
+                if (File.Exists(sourceFileTemp))
                 {
-                    System.IO.File.Delete(sourceFileTemp);
+                    File.Delete(sourceFileTemp);
                 }
             }
-            catch (System.Exception)
+            catch (Exception)
             {
 
             }

@@ -137,7 +137,7 @@ namespace Clouds
                     string Date_Time_For_LastSelfAudit = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                     string Statusofaudit = "Data Collection failed on : " + Date_Time_For_LastSelfAudit + ".\n Reason : Null Port Number Encountered in Connector Section";
                     WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, Statusofaudit);
-                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                     {
                         string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                         if (!File.Exists(tempDeleteFlagPath))
@@ -203,7 +203,7 @@ namespace Clouds
             catch (Exception ex)
             {
                 ErrorString = ex.ToString();
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
@@ -219,7 +219,7 @@ namespace Clouds
             File.Delete(connectorTimeStampText);
             // Writing DeleteFlag.txt marks the batch folder as closed; every exit path writes it
             // once if it is missing.
-            if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+            if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
             {
                 string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                 if (!File.Exists(tempDeleteFlagPath))
@@ -255,18 +255,18 @@ namespace Clouds
                 // Device and filter files are read through a fresh copy, so a writer holding the
                 // originals does not block the read. If DeviceName.dat is missing, Copy throws and
                 // the catch below drops this datagram.
-                System.IO.File.Copy(DevicePath, tempPath, true);
-                if (System.IO.File.Exists(tempPath))
+                File.Copy(DevicePath, tempPath, true);
+                if (File.Exists(tempPath))
                 {
-                    var lines = System.IO.File.ReadAllLines(tempPath);
+                    var lines = File.ReadAllLines(tempPath);
                     // Only the first line names the device; NUL characters are stripped because
                     // the file may be padded with them.
                     strDeviceName = lines[0];
                     strDeviceName = strDeviceName.Replace("\0", "");
                 }
-                if (System.IO.File.Exists(tempPath))
+                if (File.Exists(tempPath))
                 {
-                    System.IO.File.Delete(tempPath);
+                    File.Delete(tempPath);
                 }
 
 
@@ -280,10 +280,10 @@ namespace Clouds
                 {
                     String path = OutPutFolderPath + "\\LogFilter.dat";
                     string tempPath1 = OutPutFolderPath + "\\LogFilter_temp.txt";
-                    System.IO.File.Copy(path, tempPath1, true);
-                    if (System.IO.File.Exists(tempPath1))
+                    File.Copy(path, tempPath1, true);
+                    if (File.Exists(tempPath1))
                     {
-                        var lines = System.IO.File.ReadAllLines(tempPath1);
+                        var lines = File.ReadAllLines(tempPath1);
                         // The array is resized to the exact line count, so an empty filter file
                         // gives an empty word list and nothing is filtered out.
                         Array.Resize(ref s, lines.Length);
@@ -295,9 +295,9 @@ namespace Clouds
                             s[i] = line;
                         }
                     }
-                    if (System.IO.File.Exists(tempPath1))
+                    if (File.Exists(tempPath1))
                     {
-                        System.IO.File.Delete(tempPath1);
+                        File.Delete(tempPath1);
                     }
                 }
                 // "With Column" parses by device-specific rules; "Without Column" below derives
@@ -431,7 +431,7 @@ namespace Clouds
             }
             catch (Exception ex)
             {
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
@@ -457,9 +457,9 @@ namespace Clouds
                     // above, so this must run after them and before the next datagram.
                     String str = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
-                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                    if (!Directory.Exists(m_TempFolderPath))
                     {
-                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                        Directory.CreateDirectory(m_TempFolderPath);
                     }
                     // The counter wraps at 1000, so file indexes stay within 0 to 999.
                     if (m_iJSONFileCount % nLimitFiles == 0)
@@ -480,7 +480,7 @@ namespace Clouds
                         string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                         try
                         {
-                            System.IO.File.AppendAllText(txtFile, str);
+                            File.AppendAllText(txtFile, str);
                         }
                         catch (Exception)
                         {
@@ -489,9 +489,9 @@ namespace Clouds
                             // the write is retried once. A second failure goes to the outer catch,
                             // which loses this event and receives on.
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
-                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                            if (!Directory.Exists(m_TempFolderPath))
                             {
-                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                Directory.CreateDirectory(m_TempFolderPath);
                             }
                             if (m_iJSONFileCount % nLimitFiles == 0)
                             {
@@ -499,16 +499,16 @@ namespace Clouds
                             }
                             txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                             jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                            System.IO.File.AppendAllText(txtFile, str);
+                            File.AppendAllText(txtFile, str);
                         }
 
                         try
                         {
                             // If a .json file with that name already exists, the .txt file is left
                             // in place rather than overwriting it.
-                            if (!System.IO.File.Exists(jsonfileName))
+                            if (!File.Exists(jsonfileName))
                             {
-                                System.IO.File.Move(txtFile, jsonfileName);
+                                File.Move(txtFile, jsonfileName);
                             }
                         }
                         catch (Exception ex)
@@ -528,7 +528,7 @@ namespace Clouds
                         if (m_iJSONFileCount == (nLimitFiles - 1))
                         {
                             string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                            System.IO.File.AppendAllText(tempDeleteFlagPath, "Delete");
+                            File.AppendAllText(tempDeleteFlagPath, "Delete");
                         }
 
                         string Date_Time_For_LastSelfAudit = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -543,7 +543,7 @@ namespace Clouds
 
                 // Because the flag is written after every datagram, each batch folder is closed
                 // after its record, and the next record opens a new tick-named folder.
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
@@ -593,10 +593,10 @@ namespace Clouds
                     {
                         String path = OutPutFolderPath + "\\LogFilter.dat";
                         string tempPath = OutPutFolderPath + "\\LogFilter_temp.txt";
-                        System.IO.File.Copy(path, tempPath, true);
-                        if (System.IO.File.Exists(tempPath))
+                        File.Copy(path, tempPath, true);
+                        if (File.Exists(tempPath))
                         {
-                            var lines = System.IO.File.ReadAllLines(tempPath);
+                            var lines = File.ReadAllLines(tempPath);
                             Array.Resize(ref s, lines.Length);
                             for (int i = 0; i < lines.Length; i++)
                             {
@@ -606,16 +606,16 @@ namespace Clouds
                                 s[i] = line;
                             }
                         }
-                        if (System.IO.File.Exists(tempPath))
+                        if (File.Exists(tempPath))
                         {
-                            System.IO.File.Delete(tempPath);
+                            File.Delete(tempPath);
                         }
                         // No separator is placed before the file name, so the file is looked for
                         // next to the output parent folder rather than inside it.
                         String DataFilePath = OutPutFolderPath + "Dell Sonic Wall.txt";
-                        if (System.IO.File.Exists(DataFilePath))
+                        if (File.Exists(DataFilePath))
                         {
-                            var remainingLines = System.IO.File.ReadAllLines(DataFilePath);
+                            var remainingLines = File.ReadAllLines(DataFilePath);
                             foreach (var item in remainingLines)
                             {
                                 var msg = item;
@@ -640,9 +640,9 @@ namespace Clouds
                                     {
                                         String str = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
-                                        if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                        if (!Directory.Exists(m_TempFolderPath))
                                         {
-                                            System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                            Directory.CreateDirectory(m_TempFolderPath);
                                         }
                                         if (m_iJSONFileCount % nLimitFiles == 0)
                                         {
@@ -662,14 +662,14 @@ namespace Clouds
 
                                             try
                                             {
-                                                System.IO.File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, str);
                                             }
                                             catch (Exception)
                                             {
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
-                                                if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                if (!Directory.Exists(m_TempFolderPath))
                                                 {
-                                                    System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                    Directory.CreateDirectory(m_TempFolderPath);
                                                 }
                                                 if (m_iJSONFileCount % nLimitFiles == 0)
                                                 {
@@ -678,14 +678,14 @@ namespace Clouds
 
                                                 txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                                 jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                System.IO.File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, str);
                                             }
 
                                             try
                                             {
-                                                if (!System.IO.File.Exists(jsonfileName))
+                                                if (!File.Exists(jsonfileName))
                                                 {
-                                                    System.IO.File.Move(txtFile, jsonfileName);
+                                                    File.Move(txtFile, jsonfileName);
                                                 }
                                             }
                                             catch (Exception ex)
@@ -696,7 +696,7 @@ namespace Clouds
                                             if (m_iJSONFileCount == (nLimitFiles - 1))
                                             {
                                                 string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                System.IO.File.AppendAllText(tempDeleteFlagPath, "Delete");
+                                                File.AppendAllText(tempDeleteFlagPath, "Delete");
                                             }
 
                                             string Date_Time_For_LastSelfAudit = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -707,7 +707,7 @@ namespace Clouds
 
                                     }
 
-                                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                     {
                                         string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                                         if (!File.Exists(tempDeleteFlagPath))
@@ -725,11 +725,11 @@ namespace Clouds
                                 }
                             }
                         }
-                        if (System.IO.File.Exists(DataFilePath))
+                        if (File.Exists(DataFilePath))
                         {
                             // The data file is deleted whether or not its lines were written
                             // successfully.
-                            System.IO.File.Delete(DataFilePath);
+                            File.Delete(DataFilePath);
                         }
                     }
                 }
@@ -738,7 +738,7 @@ namespace Clouds
             catch (Exception ex)
             {
 
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
@@ -770,10 +770,10 @@ namespace Clouds
                     {
                         String path = OutPutFolderPath + "\\LogFilter.dat";
                         string tempPath = OutPutFolderPath + "\\LogFilter_temp.txt";
-                        System.IO.File.Copy(path, tempPath, true);
-                        if (System.IO.File.Exists(tempPath))
+                        File.Copy(path, tempPath, true);
+                        if (File.Exists(tempPath))
                         {
-                            var lines = System.IO.File.ReadAllLines(tempPath);
+                            var lines = File.ReadAllLines(tempPath);
                             Array.Resize(ref s, lines.Length);
                             for (int i = 0; i < lines.Length; i++)
                             {
@@ -783,16 +783,16 @@ namespace Clouds
                                 s[i] = line;
                             }
                         }
-                        if (System.IO.File.Exists(tempPath))
+                        if (File.Exists(tempPath))
                         {
-                            System.IO.File.Delete(tempPath);
+                            File.Delete(tempPath);
                         }
                         // Fixed file name with no path separator, so it resolves beside the output
                         // parent folder.
                         String DataFilePath = OutPutFolderPath + "Sysazo-2020-05-18_1.txt";
-                        if (System.IO.File.Exists(DataFilePath))
+                        if (File.Exists(DataFilePath))
                         {
-                            var remainingLines = System.IO.File.ReadAllLines(DataFilePath);
+                            var remainingLines = File.ReadAllLines(DataFilePath);
                             foreach (var item in remainingLines)
                             {
                                 var msg = item;
@@ -829,9 +829,9 @@ namespace Clouds
                                     {
                                         String str = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
-                                        if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                        if (!Directory.Exists(m_TempFolderPath))
                                         {
-                                            System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                            Directory.CreateDirectory(m_TempFolderPath);
                                         }
                                         if (m_iJSONFileCount % nLimitFiles == 0)
                                         {
@@ -851,14 +851,14 @@ namespace Clouds
 
                                             try
                                             {
-                                                System.IO.File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, str);
                                             }
                                             catch (Exception)
                                             {
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
-                                                if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                if (!Directory.Exists(m_TempFolderPath))
                                                 {
-                                                    System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                    Directory.CreateDirectory(m_TempFolderPath);
                                                 }
                                                 if (m_iJSONFileCount % nLimitFiles == 0)
                                                 {
@@ -867,14 +867,14 @@ namespace Clouds
 
                                                 txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                                 jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                System.IO.File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, str);
                                             }
 
                                             try
                                             {
-                                                if (!System.IO.File.Exists(jsonfileName))
+                                                if (!File.Exists(jsonfileName))
                                                 {
-                                                    System.IO.File.Move(txtFile, jsonfileName);
+                                                    File.Move(txtFile, jsonfileName);
                                                 }
                                             }
                                             catch (Exception ex)
@@ -885,7 +885,7 @@ namespace Clouds
                                             if (m_iJSONFileCount == (nLimitFiles - 1))
                                             {
                                                 string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                System.IO.File.AppendAllText(tempDeleteFlagPath, "Delete");
+                                                File.AppendAllText(tempDeleteFlagPath, "Delete");
                                             }
 
                                             string Date_Time_For_LastSelfAudit = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -896,7 +896,7 @@ namespace Clouds
 
                                     }
 
-                                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                     {
                                         string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                                         if (!File.Exists(tempDeleteFlagPath))
@@ -914,9 +914,9 @@ namespace Clouds
                                 }
                             }
                         }
-                        if (System.IO.File.Exists(DataFilePath))
+                        if (File.Exists(DataFilePath))
                         {
-                            System.IO.File.Delete(DataFilePath);
+                            File.Delete(DataFilePath);
                         }
                     }
                 }
@@ -925,7 +925,7 @@ namespace Clouds
             catch (Exception ex)
             {
 
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
