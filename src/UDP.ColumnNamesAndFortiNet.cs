@@ -52,7 +52,7 @@ namespace Clouds
             }
 
 
-            string former = "";
+            string columnValues = "";
             //vmware device type
             if (devicename == "vmware")
             {
@@ -74,15 +74,15 @@ namespace Clouds
                             {
                                 string[] seperator = new string[] { " " };
                                 string[] split2;
-                                int index2 = message.IndexOf("Event");
-                                int index3 = message.IndexOf(' ', message.IndexOf(' ') + 1);
+                                int eventIndex = message.IndexOf("Event");
+                                int secondSpaceIndex = message.IndexOf(' ', message.IndexOf(' ') + 1);
                                 // The limit of 10 keeps the first nine space-separated tokens
                                 // apart and leaves the rest of the line in split2[9]. Fewer than
                                 // nine tokens makes split2[8] throw, and the message is then
                                 // dropped.
                                 split2 = message.Split(seperator, 10, StringSplitOptions.RemoveEmptyEntries);
                                 string type = split2[8].Replace("]", "");
-                                String afterEvent = message.Substring(index2);
+                                String afterEvent = message.Substring(eventIndex);
                                int afterindex2=afterEvent.IndexOf(":");
                                 // Starts two characters past the first ':' after "Event", which
                                 // skips the colon and the space after it. The result is the
@@ -100,7 +100,7 @@ namespace Clouds
                                 // split2[3] and split2[5] are left out, and split2[4] fills column
                                 // 3. split2[6], split2[7] and type are appended without a column
                                 // name, so they must already be in "name=value" form.
-                                former = AllColumnListItems[0] + "=" + split2[0]  + "*"+ AllColumnListItems[1] + "=" + split2[1] + "*" + AllColumnListItems[2] + "=" + split2[2] + "*" + AllColumnListItems[3] + "=" + split2[4] + "*" + split2[6] + "*" + split2[7] + "*" + type + "*";
+                                columnValues = AllColumnListItems[0] + "=" + split2[0]  + "*"+ AllColumnListItems[1] + "=" + split2[1] + "*" + AllColumnListItems[2] + "=" + split2[2] + "*" + AllColumnListItems[3] + "=" + split2[4] + "*" + split2[6] + "*" + split2[7] + "*" + type + "*";
 
                                 // The branches below are tried in order, and the first keyword
                                 // found wins. A description holding both "starting" and "logged
@@ -110,14 +110,14 @@ namespace Clouds
                                 {
                                     // Column 7 takes the last word of the description as the
                                     // action.
-                                    former = former + AllColumnListItems[7] + "="+ split3[split3.Length-1] + "*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "="+ split3[split3.Length-1] + "*";
                                  
                                     // The target name is the text before the first " on ".
                                     int index0 = afterEventMessage.IndexOf(" on ");
                                     String afterevent1 = afterEventMessage.Substring(0, index0);
                                     afterevent1 = afterevent1.Trim();
 
-                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
                                     int ind0 = afterEventMessage.IndexOf(" on ") + (" on ").Length;
                                     int ind1 = afterEventMessage.IndexOf(" in ");
                                     // The host is the text between that " on " and " in ", with a
@@ -130,10 +130,10 @@ namespace Clouds
                                         afterevent2 = afterevent2.Remove(0, "host".Length);
                                     }
                                     afterevent2 = afterevent2.Trim();
-                                    former = former + AllColumnListItems[9] + "=" + afterevent2 + "*";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=" + afterevent2 + "*";
 
                                     // Counted from the end: the third-last word goes to column 10.
-                                    former = former + AllColumnListItems[10] + "=" + split3[split3.Length - 3] + "*";
+                                    columnValues = columnValues + AllColumnListItems[10] + "=" + split3[split3.Length - 3] + "*";
                                 } //logged in (or) logged out
                                 else if ((afterEventMessage.Contains(" logged out ")) || (afterEventMessage.Contains("logged in")))
                                 {
@@ -142,27 +142,27 @@ namespace Clouds
                                     // in" at the very end of the text produces no action column.
                                     if (afterEventMessage.Contains(" logged out "))
                                     {
-                                        former = former + AllColumnListItems[7] + "=logged out*";
+                                        columnValues = columnValues + AllColumnListItems[7] + "=logged out*";
                                     }
                                     if (afterEventMessage.Contains(" logged in "))
                                     {
-                                        former = former + AllColumnListItems[7] + "=logged in*";
+                                        columnValues = columnValues + AllColumnListItems[7] + "=logged in*";
                                     }
 
-                                    former = former + AllColumnListItems[8] + "=" + split3[0] + " " + split3[1] + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + split3[0] + " " + split3[1] + "*";
 
                                 }//reboot
                                 else if ((afterEventMessage.Contains(" reboot ")))
                                 {
-                                    former = former + AllColumnListItems[7] + "=reboot*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=reboot*";
 
 
                                     // Takes the fifth word as the target, so it relies on a fixed
                                     // wording of reboot messages.
-                                    former = former + AllColumnListItems[8] + "=" + split3[4] + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + split3[4] + "*";
 
 
-                                    former = former + AllColumnListItems[9] + "=" + split3[split3.Length - 3] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=" + split3[split3.Length - 3] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
 
 
                                 } //shut down
@@ -170,17 +170,17 @@ namespace Clouds
                                 {
                                    if (afterEventMessage.Contains(" Failed to power off the virtual machine"))
                                     {
-                                        former = former + AllColumnListItems[7] + "=shut down*";
+                                        columnValues = columnValues + AllColumnListItems[7] + "=shut down*";
                                         // The target is everything before "cannot", and the host
                                         // is between the first "the" and " on ".
                                         int index1 = afterEventMessage.IndexOf("cannot");
                                         String afterevent1 = afterEventMessage.Substring(0, index1);
-                                        former = former + AllColumnListItems[8] + "=" +afterevent1+ "*";
+                                        columnValues = columnValues + AllColumnListItems[8] + "=" +afterevent1+ "*";
                                         int ind1 = afterEventMessage.IndexOf("the")+("the").Length;
                                         int ind2 = afterEventMessage.IndexOf(" on ");
                                         String afterEvent1 = afterEventMessage.Substring(ind1, ind2 - ind1);
                                         afterEvent1 = afterEvent1.Trim();
-                                        former = former + AllColumnListItems[9] + "=" + afterEvent1 + "*";
+                                        columnValues = columnValues + AllColumnListItems[9] + "=" + afterEvent1 + "*";
 
                                         // The host runs from the " on " found above up to " in ".
                                         int ind0 = afterEventMessage.IndexOf(" on ") + (" on ").Length;
@@ -188,42 +188,42 @@ namespace Clouds
                                         String afterEvent2 = afterEventMessage.Substring(ind0, ind - ind0);
                                         afterEvent2 = afterEvent2.Trim();
 
-                                        former = former + AllColumnListItems[10] + "=" + afterEvent2 + "*";
+                                        columnValues = columnValues + AllColumnListItems[10] + "=" + afterEvent2 + "*";
                                     }
                                     else {
-                                        former = former + AllColumnListItems[7] + "=shut down*";
+                                        columnValues = columnValues + AllColumnListItems[7] + "=shut down*";
 
 
-                                        former = former + AllColumnListItems[8] + "=" + split3[0] + " " + split3[1] + "*";
+                                        columnValues = columnValues + AllColumnListItems[8] + "=" + split3[0] + " " + split3[1] + "*";
 
 
-                                        former = former + AllColumnListItems[9] + "=" + split3[split3.Length - 3] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
+                                        columnValues = columnValues + AllColumnListItems[9] + "=" + split3[split3.Length - 3] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
 
                                     }
                                 } //Reconfigure
                                 else if ((afterEventMessage.Contains("Reconfigured")))
                                 {
-                                    former = former + AllColumnListItems[7] + "=Reconfigured*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=Reconfigured*";
 
                                     // The target is the text between "Reconfigured" and " on ",
                                     // leading space included.
                                     int index0 = afterEventMessage.IndexOf("Reconfigured") + ("Reconfigured").Length;
                                     int index1 = afterEventMessage.IndexOf(" on ");
                                     String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
-                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
 
 
-                                    former = former + AllColumnListItems[9] + "=" + split3[split3.Length - 3] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=" + split3[split3.Length - 3] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
 
                                 }//Renamed
                                 else if ((afterEventMessage.Contains("Renamed")))
                                 {
-                                    former = former + AllColumnListItems[7] + "=Renamed*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=Renamed*";
 
                                     int index0 = afterEventMessage.IndexOf("Renamed") + ("Renamed").Length;
                                     int index1 = afterEventMessage.IndexOf(" from ");
                                     String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
-                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
 
                                     // The new name runs from " to " up to " in ".
                                     index0 = afterEventMessage.IndexOf(" to ") + (" to ").Length;
@@ -231,39 +231,39 @@ namespace Clouds
                                     String afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
                                     afterevent2 = afterevent2.Trim();
 
-                                    former = former + AllColumnListItems[9] + "=" + afterevent2 + "*";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=" + afterevent2 + "*";
 
-                                    former = former + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
+                                    columnValues = columnValues + AllColumnListItems[10] + "=" + split3[split3.Length - 1] + "*";
 
                                 }
                                 // For reset
                                 else if ((afterEventMessage.Contains(" reset")))
                                 {
-                                    former = former + AllColumnListItems[7] + "=reset*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=reset*";
                                     int index0 = afterEventMessage.IndexOf(" on ");
                                     string afterevent1 =afterEventMessage.Substring(0, index0);
                                     afterevent1 = afterevent1.Trim();
-                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
 
 
                                     // The reset layout puts the host fifth and the target third
                                     // from the end.
-                                    former = former + AllColumnListItems[9] + "=" + split3[split3.Length - 5] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 3] + "*";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=" + split3[split3.Length - 5] + "*" + AllColumnListItems[10] + "=" + split3[split3.Length - 3] + "*";
 
                                 }
                                 // For device unreachable
                                 else if ((afterEventMessage.Contains(" unreachable")))
                                 {
 
-                                    former = former + AllColumnListItems[7] + "=Remote logging*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=Remote logging*";
 
 
-                                    former = former + AllColumnListItems[8] + "=" + split3[2] + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + split3[2] + "*";
 
 
                                     // Unreachable events get a fixed target and an empty column
                                     // 10, so every branch still yields columns 7 to 10.
-                                    former = former + AllColumnListItems[9] + "=unreachable*" + AllColumnListItems[10] + "=*";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=unreachable*" + AllColumnListItems[10] + "=*";
 
                                 }
                                 // For role permission
@@ -273,18 +273,18 @@ namespace Clouds
                                     int index0 = afterEventMessage.IndexOf("for");
                                     String afterevent1 = afterEventMessage.Substring(0, index0);
                                     afterevent1 = afterevent1.Trim();
-                                    former = former + AllColumnListItems[7] + "=" + afterevent1 + "*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=" + afterevent1 + "*";
 
                                     int ind0 = afterEventMessage.IndexOf("for") + ("for").Length;
                                     int ind1 = afterEventMessage.IndexOf(" on ");
                                     String afterevent2 = afterEventMessage.Substring(ind0, ind1 - ind0);
 
-                                    former = former + AllColumnListItems[8] + "=" + afterevent2 + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent2 + "*";
 
 
                                     // Column 10 is a single space here, while the unreachable
                                     // branch writes it empty.
-                                    former = former + AllColumnListItems[9] + "=role*" + AllColumnListItems[10] + "= *";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=role*" + AllColumnListItems[10] + "= *";
 
                                 }
                                 // For account
@@ -297,7 +297,7 @@ namespace Clouds
                                     int index1 = afterEventMessage.IndexOf(" on ");
                                     String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
 
-                                    former = former + AllColumnListItems[7] + "=" + afterevent1 + "*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=" + afterevent1 + "*";
 
                                     index0 = afterEventMessage.IndexOf("Account") + ("Account").Length;
                                     index1 = afterEventMessage.IndexOf(" was ");
@@ -305,9 +305,9 @@ namespace Clouds
                                     afterevent2 = afterevent2.Trim();
 
 
-                                    former = former + AllColumnListItems[8] + "=" + afterevent2 + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent2 + "*";
 
-                                    former = former + AllColumnListItems[9] + "=Account*" + AllColumnListItems[10] + "= *";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=Account*" + AllColumnListItems[10] + "= *";
 
                                 }
                                 // For RESET PASSWORD
@@ -321,41 +321,41 @@ namespace Clouds
                                     // starts after "was".
                                     afterevent1 = "Password " + afterevent1;
 
-                                    former = former + AllColumnListItems[7] + "=" + afterevent1 + "*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=" + afterevent1 + "*";
 
                                     index0 = afterEventMessage.IndexOf("account") + ("account").Length;
                                     index1 = afterEventMessage.IndexOf(" on ");
                                     String afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
                                     afterevent2 = afterevent2.Trim();
 
-                                    former = former + AllColumnListItems[8] + "=" + afterevent2 + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent2 + "*";
 
-                                    former = former + AllColumnListItems[9] + "=User*" + AllColumnListItems[10] + "= *";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=User*" + AllColumnListItems[10] + "= *";
 
                                 }
                                 // For Audit logging
                                 else if ((afterEventMessage.Contains("enabled")))
                                 {
-                                    former = former + AllColumnListItems[7] + "=enabled*";
-                                    former = former + AllColumnListItems[8] + "=" + split3[0] + "*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=enabled*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + split3[0] + "*";
 
 
-                                    former = former + AllColumnListItems[9] + "= *" + AllColumnListItems[10] + "= *";
+                                    columnValues = columnValues + AllColumnListItems[9] + "= *" + AllColumnListItems[10] + "= *";
 
                                 }
                                 // For FIREWALL SETTINGS
                                 else if ((afterEventMessage.Contains("Firewall")))
                                 {
-                                    String a = "";
-                                    string str = afterEventMessage;
+                                    String lastQuoted = "";
+                                    string firewallText = afterEventMessage;
                                     Regex rx = new Regex("'.*?'");
 
                                     MatchCollection matches;
-                                    matches = rx.Matches(str);
+                                    matches = rx.Matches(firewallText);
                                     // Only the last quoted text is kept when there are several.
                                     foreach (var mat in matches)
-                                        a = mat.ToString();
-                                    former = former + AllColumnListItems[7] + "=" + a + "*";
+                                        lastQuoted = mat.ToString();
+                                    columnValues = columnValues + AllColumnListItems[7] + "=" + lastQuoted + "*";
                                     int index0 = afterEventMessage.IndexOf(" set ");
                                     // The setting runs from " set " up to the first place the
                                     // final word occurs, so a final word that also appears earlier
@@ -365,21 +365,21 @@ namespace Clouds
                                     afterevent1 = afterevent1.Trim();
 
 
-                                    former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+                                    columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
 
-                                    former = former + AllColumnListItems[9] + "=Firewall configuration*" + AllColumnListItems[10] + "= *";
+                                    columnValues = columnValues + AllColumnListItems[9] + "=Firewall configuration*" + AllColumnListItems[10] + "= *";
 
                                 }
                                 else
                                 {
-                                    former = former + AllColumnListItems[7] + "=" + split3[0] + "*";
+                                    columnValues = columnValues + AllColumnListItems[7] + "=" + split3[0] + "*";
 
                                     // "Creating" events produce no record at all. The "Created"
                                     // event is the one that gets recorded.
                                     if (split3[0] == "Creating")
                                     {
-                                        former = "";
-                                        return former;
+                                        columnValues = "";
+                                        return columnValues;
                                     }
                                     else if (split3[0] == "Created")
                                     {
@@ -387,18 +387,18 @@ namespace Clouds
                                         int index1 = afterEventMessage.IndexOf(" on ");
                                         String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
 
-                                        former = former + AllColumnListItems[8] + "=" + afterevent1 + "*";
+                                        columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
                                     }
                                     else
                                     {
-                                        former = former + AllColumnListItems[8] + "= *";
+                                        columnValues = columnValues + AllColumnListItems[8] + "= *";
 
                                     }
-                                    former = former + AllColumnListItems[9] + "= *" + AllColumnListItems[10] + "= *";
+                                    columnValues = columnValues + AllColumnListItems[9] + "= *" + AllColumnListItems[10] + "= *";
 
                                 }
 
-                                return former;
+                                return columnValues;
                             }
                         }
 
@@ -406,7 +406,7 @@ namespace Clouds
                         // vpxd parser. All other lines give an empty result.
                         if (message.Contains(" Event ") && message.Contains(" vpxd "))
                         {
-                             former = ParseJsonOutPutMessageForvmwareDevice(message, message);
+                             columnValues = ParseJsonOutPutMessageForvmwareDevice(message, message);
                         }
                         
                         else
@@ -437,7 +437,7 @@ namespace Clouds
                     // fourth part keeps the rest of the line intact.
                     string[] split = message.Split(seperator, 4, StringSplitOptions.None);
 
-                    former = AllColumnListItems[0] + Seperator + split[0] + "*" + AllColumnListItems[1] + Seperator + split[1] + "*" + AllColumnListItems[2] + Seperator + split[2] + "*";
+                    columnValues = AllColumnListItems[0] + Seperator + split[0] + "*" + AllColumnListItems[1] + Seperator + split[1] + "*" + AllColumnListItems[2] + Seperator + split[2] + "*";
                     foreach (var s in split)
                     {
                         // Only parts containing Seperator are split further. Their pieces are
@@ -475,12 +475,12 @@ namespace Clouds
                                     }
                                     else
                                     {
-                                        former = former + colname + Seperator + split1[i] + "*";
+                                        columnValues = columnValues + colname + Seperator + split1[i] + "*";
                                     }
                                 }
                                 else
                                 {
-                                    former = former + colname + Seperator + split1[i] + "*";
+                                    columnValues = columnValues + colname + Seperator + split1[i] + "*";
                                 }
                             }
 
@@ -493,12 +493,12 @@ namespace Clouds
                 catch (Exception ex)
                 {
                     // On failure, the pairs built so far are returned, not an empty string.
-                    return former;
+                    return columnValues;
                 }
 
             }
 
-            return former;
+            return columnValues;
         }
         /// <summary>
         /// Fills nodeWho to nodeSeverity (who, when, what, where, from, operation, object name, object type,
@@ -511,8 +511,8 @@ namespace Clouds
             {
                 // Reset first, so values from the previous message never carry over.
                 nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
-                String user1 = "";
-                String message1 = "";
+                String userValue = "";
+                String msgValue = "";
                 if (message.Contains("msg="))
                 {
                     string startString = "msg=";
@@ -521,10 +521,10 @@ namespace Clouds
                     // skips the opening quote. msg="login ok" yields the text `"login ok`, and the
                     // quote is then removed, giving `login ok`.
                     int endIndex = message.IndexOf("\"", startIndex + 1);
-                    message1 = message.Substring(startIndex, endIndex - startIndex);
-                    if (message1.Contains("\""))
+                    msgValue = message.Substring(startIndex, endIndex - startIndex);
+                    if (msgValue.Contains("\""))
                     {
-                        message1 = message1.Replace("\"", "");
+                        msgValue = msgValue.Replace("\"", "");
                     }
                 }
                 if (message.Contains("user="))
@@ -532,10 +532,10 @@ namespace Clouds
                     string startString = "user=";
                     int startIndex = message.IndexOf(startString, 0) + startString.Length;
                     int endIndex = message.IndexOf("\"", startIndex + 1);
-                    user1 = message.Substring(startIndex, endIndex - startIndex);
-                    if (user1.Contains("\""))
+                    userValue = message.Substring(startIndex, endIndex - startIndex);
+                    if (userValue.Contains("\""))
                     {
-                        user1 = user1.Replace("\"", "");
+                        userValue = userValue.Replace("\"", "");
                     }
                 }
                 // Quotes are stripped only after msg and user were extracted, because those values
@@ -547,21 +547,21 @@ namespace Clouds
                 string[] arr = new string[] { " ", Seperator};
                 // Keys and values become adjacent tokens, so a field's value is the token right
                 // after its key.
-                var a1 = message.Split(arr, StringSplitOptions.RemoveEmptyEntries);
+                var tokens = message.Split(arr, StringSplitOptions.RemoveEmptyEntries);
                 if (ItemInWho != "N/A" && message.Contains(ItemInWho))
                 {
-                    int in1 = Array.IndexOf(a1, ItemInWho);
-                    nodeWho = a1[in1 + 1];
+                    int indexInWho = Array.IndexOf(tokens, ItemInWho);
+                    nodeWho = tokens[indexInWho + 1];
                     // For msg and user, the full extracted value replaces the single token, which
                     // may hold only the first word.
                     if (ItemInWho == "msg")
                     {
-                        nodeWho = message1;
+                        nodeWho = msgValue;
                     }
                     
                     else if (ItemInWho == "user")
                     {
-                        nodeWho = user1;
+                        nodeWho = userValue;
                     }
                   
                 }
@@ -570,17 +570,17 @@ namespace Clouds
                     if (ItemInWhen == "datetime")
                     {
                         // The date is the second and fourth tokens.
-                        nodeWhen = a1[1] + " " + a1[3];
+                        nodeWhen = tokens[1] + " " + tokens[3];
                     }
                     // The syslog priority is read from the leading "<n>". For "<134>date=..." the
                     // number is 134. Severity is only set when a "when" key is configured.
-                    if (a1[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
-                        int intIndex = a1[0].IndexOf('>', 0);
-                        string result = a1[0].Substring(0, intIndex);
-                        result = result.Remove(0, 1);
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
+                        string priority = tokens[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
 
-                        nodeSeverity = GetSeverity(Int32.Parse(result));
+                        nodeSeverity = GetSeverity(Int32.Parse(priority));
                     }
                     else
                     {
@@ -592,16 +592,16 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhat))
                     {
-                        int in2 = Array.IndexOf(a1, ItemInWhat);
-                        nodeWhat = a1[in2 + 1];
+                        int indexInWhat = Array.IndexOf(tokens, ItemInWhat);
+                        nodeWhat = tokens[indexInWhat + 1];
                         if (ItemInWhat == "msg")
                         {
-                            nodeWhat = message1;
+                            nodeWhat = msgValue;
                         }
                        
                        else if (ItemInWhat == "user")
                         {
-                            nodeWhat = user1;
+                            nodeWhat = userValue;
                         }
                     }
                     // This is checked after the key lookup, so it overrides it. "what" then
@@ -616,68 +616,68 @@ namespace Clouds
                 
                 if (ItemInWhere != "N/A" && message.Contains(ItemInWhere))
                 {
-                   int in3 = Array.IndexOf(a1, ItemInWhere);                   
-                    nodeWhere = a1[in3 + 1];                    
+                   int indexInWhere = Array.IndexOf(tokens, ItemInWhere);                   
+                    nodeWhere = tokens[indexInWhere + 1];                    
                     if (ItemInWhere == "msg")
                     {
-                        nodeWhere = message1;
+                        nodeWhere = msgValue;
                     }
                     else if (ItemInWhere == "user")
                     {
-                        nodeWhere = user1;
+                        nodeWhere = userValue;
                     }
                    
                 }
                 if (ItemInFrom != "N/A" && message.Contains(ItemInFrom))
                 {
-                    int in4 = Array.IndexOf(a1, ItemInFrom);
-                    nodeFrom = a1[in4 + 1];
+                    int indexInFrom = Array.IndexOf(tokens, ItemInFrom);
+                    nodeFrom = tokens[indexInFrom + 1];
                     if (ItemInFrom == "msg")
                     {
-                        nodeFrom = message1;
+                        nodeFrom = msgValue;
                     }
                      else if (ItemInFrom == "user")
                     {
-                        nodeFrom = user1;
+                        nodeFrom = userValue;
                     }
                 }
                 if (ItemInOperation != "N/A" && message.Contains(ItemInOperation))
                 {
-                    int in5 = Array.IndexOf(a1, ItemInOperation);
-                    nodeOperation = a1[in5+1];
+                    int indexInOperation = Array.IndexOf(tokens, ItemInOperation);
+                    nodeOperation = tokens[indexInOperation+1];
                     if (ItemInOperation == "msg")
                     {
-                        nodeOperation = message1;
+                        nodeOperation = msgValue;
                     }
                     else if (ItemInOperation == "user")
                     {
-                        nodeOperation = user1;
+                        nodeOperation = userValue;
                     }
                 }
                 if (ItemInObjectName != "N/A" && message.Contains(ItemInObjectName))
                 {
-                    int in6 = Array.IndexOf(a1, ItemInObjectName);
-                    nodeObjectName = a1[in6 + 1];
+                    int indexInObjectName = Array.IndexOf(tokens, ItemInObjectName);
+                    nodeObjectName = tokens[indexInObjectName + 1];
                     if (ItemInObjectName == "msg")
                     {
-                        nodeObjectName = message1;
+                        nodeObjectName = msgValue;
                     }
                     else if (ItemInObjectName == "user")
                     {
-                        nodeObjectName = user1;
+                        nodeObjectName = userValue;
                     }
                 }
                 if (ItemInObjectType != "N/A" && message.Contains(ItemInObjectType))
                 {
-                    int in7 = Array.IndexOf(a1, ItemInObjectType);
-                    nodeObjectType = a1[in7 + 1];
+                    int indexInObjectType = Array.IndexOf(tokens, ItemInObjectType);
+                    nodeObjectType = tokens[indexInObjectType + 1];
                     if (ItemInObjectType == "msg")
                     {
-                        nodeObjectType = message1;
+                        nodeObjectType = msgValue;
                     }
                     else if (ItemInObjectType == "user")
                     {
-                        nodeObjectType = user1;
+                        nodeObjectType = userValue;
                     }
                 }
                
