@@ -23,47 +23,47 @@ namespace Clouds
                 // All nine fields are cleared first, so anything not mapped or not found comes out
                 // as "" rather than a value left over from the previous message.
                 this.nodeWho = this.nodeWhen = this.nodeWhat = this.nodeWhere = this.nodeFrom = this.nodeOperation = this.nodeObjectName = this.nodeObjectType = this.nodeSeverity = "";
-                string str1 = "";
-                string str2 = "";
-                string str3 = "";
+                string msgValue = "";
+                string userValue = "";
+                string logTypeValue = "";
                 // msg, user and log_type are read by key because their quoted values can hold
                 // spaces, which the token split below would break apart.
                 if (message.Contains("msg="))
                 {
-                    string str4 = "msg=";
-                    int num1 = message.IndexOf(str4) + str4.Length;
+                    string startString = "msg=";
+                    int startIndex = message.IndexOf(startString) + startString.Length;
                     // The search starts one past the value start so it skips the opening quote.
                     // For msg="Login ok" this takes "\"Login ok", and the Replace below gives
                     // Login ok.
-                    int num2 = message.IndexOf("\"", num1 + 1);
+                    int endIndex = message.IndexOf("\"", startIndex + 1);
                     // With no closing quote IndexOf returns -1 and Substring throws, which sends
                     // control to the catch.
-                    str1 = message.Substring(num1, num2 - num1);
-                    if (str1.Contains("\""))
+                    msgValue = message.Substring(startIndex, endIndex - startIndex);
+                    if (msgValue.Contains("\""))
                     {
-                        str1 = str1.Replace("\"", "");
+                        msgValue = msgValue.Replace("\"", "");
                     }
                 }
                 if (message.Contains("user="))
                 {
-                    string str4 = "user=";
-                    int num1 = message.IndexOf(str4) + str4.Length;
-                    int num2 = message.IndexOf("\"", num1 + 1);
-                    str2 = message.Substring(num1, num2 - num1);
-                    if (str2.Contains("\""))
+                    string startString = "user=";
+                    int startIndex = message.IndexOf(startString) + startString.Length;
+                    int endIndex = message.IndexOf("\"", startIndex + 1);
+                    userValue = message.Substring(startIndex, endIndex - startIndex);
+                    if (userValue.Contains("\""))
                     {
-                        str2 = str2.Replace("\"", "");
+                        userValue = userValue.Replace("\"", "");
                     }
                 }
                 if (message.Contains("log_type="))
                 {
-                    string str4 = "log_type=";
-                    int num1 = message.IndexOf(str4) + str4.Length;
-                    int num2 = message.IndexOf("\"", num1 + 1);
-                    str3 = message.Substring(num1, num2 - num1);
-                    if (str3.Contains("\""))
+                    string startString = "log_type=";
+                    int startIndex = message.IndexOf(startString) + startString.Length;
+                    int endIndex = message.IndexOf("\"", startIndex + 1);
+                    logTypeValue = message.Substring(startIndex, endIndex - startIndex);
+                    if (logTypeValue.Contains("\""))
                     {
-                        str3 = str3.Replace("\"", "");
+                        logTypeValue = logTypeValue.Replace("\"", "");
                     }
                 }
                 // Tokens are split on spaces and on the configured Seperator. A mapped field name
@@ -73,23 +73,23 @@ namespace Clouds
           " ",
           this.Seperator
                 };
-                string[] strArray = message.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+                string[] tokens = message.Split(separator, StringSplitOptions.RemoveEmptyEntries);
                 if (this.ItemInWho != "N/A")
                 {
                     if (message.Contains(this.ItemInWho))
                     {
                         // The exact token is looked up here, while the guard above only checks a
                         // substring anywhere in the message.
-                        int index = Array.IndexOf<string>(strArray, this.ItemInWho);
-                        this.nodeWho = strArray[index + 1];
+                        int index = Array.IndexOf<string>(tokens, this.ItemInWho);
+                        this.nodeWho = tokens[index + 1];
                         // Quoted keys override the token value with the value read by key, so a
                         // value with spaces is kept whole.
                         if (this.ItemInWho == "msg")
-                            this.nodeWho = str1;
+                            this.nodeWho = msgValue;
                         if (this.ItemInWho == "user")
-                            this.nodeWho = str2;
+                            this.nodeWho = userValue;
                         if (this.ItemInWho == "log_type")
-                            this.nodeWho = str3;
+                            this.nodeWho = logTypeValue;
                     }
                     if (this.nodeWho.Contains("\""))
                         this.nodeWho = this.nodeWho.Replace("\"", "");
@@ -100,23 +100,23 @@ namespace Clouds
                     // by a space.
                     if (this.ItemInWhen == "datetime")
                     {
-                        this.nodeWhen = strArray[3] + " " + strArray[5];
+                        this.nodeWhen = tokens[3] + " " + tokens[5];
                     }
                     if (this.nodeWhen.Contains("\""))
                         this.nodeWhen = this.nodeWhen.Replace("\"", "");
                     // Severity is worked out only inside the When block, so nodeSeverity stays "" when
                     // When is mapped to N/A.
-                    if (strArray[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
                         // Example: for "<134>x", '>' is at index 4, Substring(0,4) is "<134", and
                         // Remove(0,1) leaves "134", which is passed to GetSeverity as 134.
-                        int num1 = strArray[0].IndexOf('>', 0);
-                        string s = strArray[0].Substring(0, num1);
-                        string str4 = s.Remove(0, 1);
-                        this.nodeSeverity = this.GetSeverity(int.Parse(str4));
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
+                        string bracketedPriority = tokens[0].Substring(0, priorityEnd);
+                        string priority = bracketedPriority.Remove(0, 1);
+                        this.nodeSeverity = this.GetSeverity(int.Parse(priority));
                         // Strips the priority prefix from the first token so later lookups see the
                         // bare token. It runs after nodeWhen is read, which uses positions 3 and 5.
-                        strArray[0] = strArray[0].Substring(num1 + 1);
+                        tokens[0] = tokens[0].Substring(priorityEnd + 1);
                     }
                     else
                         this.nodeSeverity = "Medium";
@@ -125,14 +125,14 @@ namespace Clouds
                 {
                     if (message.Contains(this.ItemInWhat))
                     {
-                        int index = Array.IndexOf<string>(strArray, this.ItemInWhat);
-                        this.nodeWhat = strArray[index + 1];
+                        int index = Array.IndexOf<string>(tokens, this.ItemInWhat);
+                        this.nodeWhat = tokens[index + 1];
                         if (this.ItemInWhat == "msg")
-                            this.nodeWhat = str1;
+                            this.nodeWhat = msgValue;
                         if (this.ItemInWhat == "user")
-                            this.nodeWhat = str2;
+                            this.nodeWhat = userValue;
                         if (this.ItemInWhat == "log_type")
-                            this.nodeWhat = str3;
+                            this.nodeWhat = logTypeValue;
                         if (this.nodeWhat.Contains("\""))
                             this.nodeWhat = this.nodeWhat.Replace("\"", "");
                     }
@@ -148,66 +148,66 @@ namespace Clouds
                 }
                 if (this.ItemInWhere != "N/A" && message.Contains(this.ItemInWhere))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInWhere);
-                    this.nodeWhere = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInWhere);
+                    this.nodeWhere = tokens[index + 1];
                     if (this.ItemInWhere == "msg")
-                        this.nodeWhere = str1;
+                        this.nodeWhere = msgValue;
                     if (this.ItemInWhere == "user")
-                        this.nodeWhere = str2;
+                        this.nodeWhere = userValue;
                     if (this.ItemInWhere == "log_type")
-                        this.nodeWhere = str3;
+                        this.nodeWhere = logTypeValue;
                     if (this.nodeWhere.Contains("\""))
                         this.nodeWhere = this.nodeWhere.Replace("\"", "");
                 }
                 if ((this.ItemInFrom != "N/A" && message.Contains(this.ItemInFrom)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInFrom);
-                    this.nodeFrom = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInFrom);
+                    this.nodeFrom = tokens[index + 1];
                     if (this.ItemInFrom == "msg")
-                        this.nodeFrom = str1;
+                        this.nodeFrom = msgValue;
                     if (this.ItemInFrom == "user")
-                        this.nodeFrom = str2;
+                        this.nodeFrom = userValue;
                     if (this.ItemInFrom == "log_type")
-                        this.nodeFrom = str3;
+                        this.nodeFrom = logTypeValue;
                     if (this.nodeFrom.Contains("\""))
                         this.nodeFrom = this.nodeFrom.Replace("\"", "");
                 }
                 if ((this.ItemInOperation != "N/A" && message.Contains(this.ItemInOperation)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInOperation);
-                    this.nodeOperation = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInOperation);
+                    this.nodeOperation = tokens[index + 1];
                     if (this.ItemInOperation == "msg")
-                        this.nodeOperation = str1;
+                        this.nodeOperation = msgValue;
                     if (this.ItemInOperation == "user")
-                        this.nodeOperation = str2;
+                        this.nodeOperation = userValue;
                     if (this.ItemInOperation == "log_type")
-                        this.nodeOperation = str3;
+                        this.nodeOperation = logTypeValue;
                     if (this.nodeOperation.Contains("\""))
                         this.nodeOperation = this.nodeOperation.Replace("\"", "");
                 }
                 if ((this.ItemInObjectName != "N/A" && message.Contains(this.ItemInObjectName)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInObjectName);
-                    this.nodeObjectName = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInObjectName);
+                    this.nodeObjectName = tokens[index + 1];
                     if (this.ItemInObjectName == "msg")
-                        this.nodeObjectName = str1;
+                        this.nodeObjectName = msgValue;
                     if (this.ItemInObjectName == "user")
-                        this.nodeObjectName = str2;
+                        this.nodeObjectName = userValue;
                     if (this.ItemInObjectName == "log_type")
-                        this.nodeObjectName = str3;
+                        this.nodeObjectName = logTypeValue;
                     if (this.nodeObjectName.Contains("\""))
                         this.nodeObjectName = this.nodeObjectName.Replace("\"", "");
                 }
                 if ((this.ItemInObjectType != "N/A" && message.Contains(this.ItemInObjectType)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInObjectType);
-                    this.nodeObjectType = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInObjectType);
+                    this.nodeObjectType = tokens[index + 1];
                     if (this.ItemInObjectType == "msg")
-                        this.nodeObjectType = str1;
+                        this.nodeObjectType = msgValue;
                     if (this.ItemInObjectType == "user")
-                        this.nodeObjectType = str2;
+                        this.nodeObjectType = userValue;
                     if (this.ItemInObjectType == "log_type")
-                        this.nodeObjectType = str3;
+                        this.nodeObjectType = logTypeValue;
                     if (this.nodeObjectType.Contains("\""))
                         this.nodeObjectType = this.nodeObjectType.Replace("\"", "");
                 }
@@ -228,30 +228,30 @@ namespace Clouds
                 // All fields are cleared so a message that fails part way does not carry values
                 // over from the previous one.
                 this.nodeWho = this.nodeWhen = this.nodeWhat = this.nodeWhere = this.nodeFrom = this.nodeOperation = this.nodeObjectName = this.nodeObjectType = this.nodeSeverity = "";
-                string str1 = "";
-                string str2 = "";
+                string msgValue = "";
+                string noteValue = "";
                 if (message.Contains("msg="))
                 {
-                    string str3 = "msg=";
-                    int num1 = message.IndexOf(str3) + str3.Length;
+                    string startString = "msg=";
+                    int startIndex = message.IndexOf(startString) + startString.Length;
                     // Skips the opening quote. For note="a b" this takes "\"a b", and the quote is
                     // removed below.
-                    int num2 = message.IndexOf("\"", num1 + 1);
-                    str1 = message.Substring(num1, num2 - num1);
-                    if (str1.Contains("\""))
+                    int endIndex = message.IndexOf("\"", startIndex + 1);
+                    msgValue = message.Substring(startIndex, endIndex - startIndex);
+                    if (msgValue.Contains("\""))
                     {
-                        str1 = str1.Replace("\"", "");
+                        msgValue = msgValue.Replace("\"", "");
                     }
                 }
                 if (message.Contains("note="))
                 {
-                    string str3 = "note=";
-                    int num1 = message.IndexOf(str3) + str3.Length;
-                    int num2 = message.IndexOf("\"", num1 + 1);
-                    str2 = message.Substring(num1, num2 - num1);
-                    if (str2.Contains("\""))
+                    string startString = "note=";
+                    int startIndex = message.IndexOf(startString) + startString.Length;
+                    int endIndex = message.IndexOf("\"", startIndex + 1);
+                    noteValue = message.Substring(startIndex, endIndex - startIndex);
+                    if (noteValue.Contains("\""))
                     {
-                        str2 = str2.Replace("\"", "");
+                        noteValue = noteValue.Replace("\"", "");
                     }
                 }
                 // The separator order differs from the Sophos parser, but both split on the same
@@ -261,17 +261,17 @@ namespace Clouds
                     Seperator,
                     " "
                 };
-                string[] strArray = message.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+                string[] tokens = message.Split(separator, StringSplitOptions.RemoveEmptyEntries);
                 if (this.ItemInWho != "N/A")
                 {
                     if (message.Contains(this.ItemInWho))
                     {
-                        int index = Array.IndexOf<string>(strArray, this.ItemInWho);
-                        this.nodeWho = strArray[index + 1];
+                        int index = Array.IndexOf<string>(tokens, this.ItemInWho);
+                        this.nodeWho = tokens[index + 1];
                         if (this.ItemInWho == "msg")
-                            this.nodeWho = str1;
+                            this.nodeWho = msgValue;
                         if (this.ItemInWho == "note")
-                            this.nodeWho = str2;
+                            this.nodeWho = noteValue;
                     }
                     if (this.nodeWho.Contains("\""))
                         this.nodeWho = this.nodeWho.Replace("\"", "");
@@ -283,39 +283,39 @@ namespace Clouds
                         // Two candidate timestamps are tried, from tokens 5+6 and from tokens 6+7.
                         // The quoted text is tested, while the unquoted tokens are stored and then
                         // stripped of quotes below.
-                        string s = strArray[5] + " " + strArray[6];
-                        string s2 = strArray[6] + " " + strArray[7];
-                        if (s.Contains("\""))
+                        string dateAt5 = tokens[5] + " " + tokens[6];
+                        string dateAt6 = tokens[6] + " " + tokens[7];
+                        if (dateAt5.Contains("\""))
                         {
-                            s = s.Replace("\"", "");
+                            dateAt5 = dateAt5.Replace("\"", "");
                         }
-                        if (s2.Contains("\""))
+                        if (dateAt6.Contains("\""))
                         {
-                            s2 = s2.Replace("\"", "");
+                            dateAt6 = dateAt6.Replace("\"", "");
                         }
                         DateTime dateTime;
-                        if (DateTime.TryParse(s, out dateTime))
+                        if (DateTime.TryParse(dateAt5, out dateTime))
                         {
-                            nodeWhen = strArray[5] + " " + strArray[6];
+                            nodeWhen = tokens[5] + " " + tokens[6];
                         }
                         // When both candidates parse, the 6+7 pair wins because it is assigned
                         // last. When neither parses, nodeWhen stays "".
-                        if (DateTime.TryParse(s2, out dateTime))
+                        if (DateTime.TryParse(dateAt6, out dateTime))
                         {
-                            nodeWhen = strArray[6] + " " + strArray[7];
+                            nodeWhen = tokens[6] + " " + tokens[7];
                         }
                     }
                     if (this.nodeWhen.Contains("\""))
                         this.nodeWhen = this.nodeWhen.Replace("\"", "");
                     // The priority is parsed the same way as in the Sophos parser. "<134>" gives
                     // 134 for GetSeverity, and without "<" the severity is Medium.
-                    if (strArray[0].Contains("<"))
+                    if (tokens[0].Contains("<"))
                     {
-                        int num1 = strArray[0].IndexOf('>', 0);
-                        string s = strArray[0].Substring(0, num1);
-                        string str3 = s.Remove(0, 1);
-                        this.nodeSeverity = this.GetSeverity(int.Parse(str3));
-                        strArray[0] = strArray[0].Substring(num1 + 1);
+                        int priorityEnd = tokens[0].IndexOf('>', 0);
+                        string bracketedPriority = tokens[0].Substring(0, priorityEnd);
+                        string priority = bracketedPriority.Remove(0, 1);
+                        this.nodeSeverity = this.GetSeverity(int.Parse(priority));
+                        tokens[0] = tokens[0].Substring(priorityEnd + 1);
                     }
                     else
                         this.nodeSeverity = "Medium";
@@ -324,12 +324,12 @@ namespace Clouds
                 {
                     if (message.Contains(this.ItemInWhat))
                     {
-                        int index = Array.IndexOf<string>(strArray, this.ItemInWhat);
-                        this.nodeWhat = strArray[index + 1];
+                        int index = Array.IndexOf<string>(tokens, this.ItemInWhat);
+                        this.nodeWhat = tokens[index + 1];
                         if (this.ItemInWhat == "msg")
-                            this.nodeWhat = str1;
+                            this.nodeWhat = msgValue;
                         if (this.ItemInWhat == "note")
-                            this.nodeWhat = str2;
+                            this.nodeWhat = noteValue;
                         if (this.nodeWhat.Contains("\""))
                             this.nodeWhat = this.nodeWhat.Replace("\"", "");
                     }
@@ -343,56 +343,56 @@ namespace Clouds
                 }
                 if (this.ItemInWhere != "N/A" && message.Contains(this.ItemInWhere))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInWhere);
-                    this.nodeWhere = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInWhere);
+                    this.nodeWhere = tokens[index + 1];
                     if (this.ItemInWhere == "msg")
-                        this.nodeWhere = str1;
+                        this.nodeWhere = msgValue;
                     if (this.ItemInWhere == "note")
-                        this.nodeWhere = str2;
+                        this.nodeWhere = noteValue;
                     if (this.nodeWhere.Contains("\""))
                         this.nodeWhere = this.nodeWhere.Replace("\"", "");
                 }
                 if ((this.ItemInFrom != "N/A" && message.Contains(this.ItemInFrom)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInFrom);
-                    this.nodeFrom = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInFrom);
+                    this.nodeFrom = tokens[index + 1];
                     if (this.ItemInFrom == "msg")
-                        this.nodeFrom = str1;
+                        this.nodeFrom = msgValue;
                     if (this.ItemInFrom == "note")
-                        this.nodeFrom = str2;
+                        this.nodeFrom = noteValue;
                     if (this.nodeFrom.Contains("\""))
                         this.nodeFrom = this.nodeFrom.Replace("\"", "");
                 }
                 if ((this.ItemInOperation != "N/A" && message.Contains(this.ItemInOperation)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInOperation);
-                    this.nodeOperation = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInOperation);
+                    this.nodeOperation = tokens[index + 1];
                     if (this.ItemInOperation == "msg")
-                        this.nodeOperation = str1;
+                        this.nodeOperation = msgValue;
                     if (this.ItemInOperation == "note")
-                        this.nodeOperation = str2;
+                        this.nodeOperation = noteValue;
                     if (this.nodeOperation.Contains("\""))
                         this.nodeOperation = this.nodeOperation.Replace("\"", "");
                 }
                 if ((this.ItemInObjectName != "N/A" && message.Contains(this.ItemInObjectName)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInObjectName);
-                    this.nodeObjectName = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInObjectName);
+                    this.nodeObjectName = tokens[index + 1];
                     if (this.ItemInObjectName == "msg")
-                        this.nodeObjectName = str1;
+                        this.nodeObjectName = msgValue;
                     if (this.ItemInObjectName == "note")
-                        this.nodeObjectName = str2;
+                        this.nodeObjectName = noteValue;
                     if (this.nodeObjectName.Contains("\""))
                         this.nodeObjectName = this.nodeObjectName.Replace("\"", "");
                 }
                 if ((this.ItemInObjectType != "N/A" && message.Contains(this.ItemInObjectType)))
                 {
-                    int index = Array.IndexOf<string>(strArray, this.ItemInObjectType);
-                    this.nodeObjectType = strArray[index + 1];
+                    int index = Array.IndexOf<string>(tokens, this.ItemInObjectType);
+                    this.nodeObjectType = tokens[index + 1];
                     if (this.ItemInObjectType == "msg")
-                        this.nodeObjectType = str1;
+                        this.nodeObjectType = msgValue;
                     if (this.ItemInObjectType == "note")
-                        this.nodeObjectType = str2;
+                        this.nodeObjectType = noteValue;
                     if (this.nodeObjectType.Contains("\""))
                         this.nodeObjectType = this.nodeObjectType.Replace("\"", "");
                 }
@@ -417,14 +417,14 @@ namespace Clouds
                 string sourceIpOfOwner = "";
                 string sourcecomputerName = "";
                 string connectionType = "";
-                string accesedResource = "";
+                string accessedResource = "";
                 string fileAction = "";
                 string fileApplication = "";
                 string activityCategory = "";
                 string content = "";
                 bool datetimeFormatted = false;
                 string fileTimeAndDate = "";
-                string[] strArray2;
+                string[] messageTokens;
                 string hostname = "";
 
                 // The inner try covers all parsing. The outer one only catches what escapes it, so
@@ -432,40 +432,40 @@ namespace Clouds
                 try
                 {
                     // This first split is used only for the header: severity, date and hostname.
-                    string[] strArray = message.Split(new string[1] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] tokens = message.Split(new string[1] { " " }, StringSplitOptions.RemoveEmptyEntries);
 
                     // This block decides between two header layouts. If any step throws, the line
                     // is treated as undated and the hostname is taken from token 1.
                     try
                     {
-                        if (strArray[0].Contains("\""))
-                            strArray[0] = strArray[0].Replace("\"", "");
-                        string s = strArray[0];
-                        if (strArray[0].Contains("<"))
+                        if (tokens[0].Contains("\""))
+                            tokens[0] = tokens[0].Replace("\"", "");
+                        string firstToken = tokens[0];
+                        if (tokens[0].Contains("<"))
                         {
-                            int num1 = strArray[0].IndexOf('>', 0);
-                            string s1 = s.Substring(0, num1);
-                            string str4 = s1.Remove(0, 1);
+                            int priorityEnd = tokens[0].IndexOf('>', 0);
+                            string bracketedPriority = firstToken.Substring(0, priorityEnd);
+                            string priority = bracketedPriority.Remove(0, 1);
                             // Same priority decoding as the other parsers: "<134>Jan" gives 134
                             // and leaves "Jan" in token 0.
-                            this.nodeSeverity = this.GetSeverity(int.Parse(str4));
-                            strArray[0] = strArray[0].Substring(num1 + 1);
+                            this.nodeSeverity = this.GetSeverity(int.Parse(priority));
+                            tokens[0] = tokens[0].Substring(priorityEnd + 1);
                         }
                         else
                             this.nodeSeverity = "Medium";
-                        string dateAndTime = strArray[0] + " " + strArray[1];
+                        string dateAndTime = tokens[0] + " " + tokens[1];
                         if (dateAndTime.Contains("\""))
                             dateAndTime = dateAndTime.Replace("\"", "");
                         // The result is discarded. Parse serves only as a check that tokens 0 and
                         // 1 form a date, throwing into the catch otherwise.
                         DateTime.Parse(dateAndTime);
-                        if (strArray[0].Contains("\""))
-                            strArray[0] = strArray[0].Replace("\"", "");
+                        if (tokens[0].Contains("\""))
+                            tokens[0] = tokens[0].Replace("\"", "");
                         string[] abbreviatedMonthNames = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
                         TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
                         // Title-cases the month token so it can match the abbreviated names, for
                         // example "JAN" becomes "Jan".
-                        string monthName1 = textInfo.ToTitleCase(strArray[0].ToLower());
+                        string monthName1 = textInfo.ToTitleCase(tokens[0].ToLower());
                         // The lookup uses the current culture's month names and adds 1, so "Jan"
                         // gives 1.
                         int monthIndex = Array.IndexOf<string>(abbreviatedMonthNames, monthName1) + 1;
@@ -473,28 +473,28 @@ namespace Clouds
                         string monthNumber = monthIndex.ToString("0#");
                         // This builds year-MM-day time, for example year + "-01-" + "5" + " " +
                         // "10:20:30". The day token is not padded.
-                        var date = year + "-" + monthNumber + "-" + strArray[1] + " " + strArray[2];
+                        var date = year + "-" + monthNumber + "-" + tokens[1] + " " + tokens[2];
                         fileTimeAndDate = date;
                         datetimeFormatted = true;
                         // In the dated layout tokens 0 to 2 are month, day and time, so the
                         // hostname is token 3.
-                        hostname = strArray[3];
+                        hostname = tokens[3];
                     }
                     catch (Exception ex)
                     {
                         // In the undated layout the hostname is taken as token 1.
-                        hostname = strArray[1];
+                        hostname = tokens[1];
                     }
 
                     if (message.Contains("Users:"))
                     {
-                        string str4 = "Users:";
+                        string startString = "Users:";
                         // Labelled values run from after the label up to the next comma, and are
                         // then stripped of quotes and trimmed. A label with no comma after it
                         // throws into the catch.
-                        int num1 = message.IndexOf(str4) + str4.Length;
-                        int num2 = message.IndexOf(",", num1 + 1);
-                        ownerOfItem1 = message.Substring(num1, num2 - num1);
+                        int startIndex = message.IndexOf(startString) + startString.Length;
+                        int endIndex = message.IndexOf(",", startIndex + 1);
+                        ownerOfItem1 = message.Substring(startIndex, endIndex - startIndex);
                         if (ownerOfItem1.Contains("\""))
                             ownerOfItem1 = ownerOfItem1.Replace("\"", "");
                         ownerOfItem1 = ownerOfItem1.Trim();
@@ -502,10 +502,10 @@ namespace Clouds
 
                     if (message.Contains("Source IP:"))
                     {
-                        string str4 = "Source IP:";
-                        int num1 = message.IndexOf(str4) + str4.Length;
-                        int num2 = message.IndexOf(",", num1 + 1);
-                        sourceIpOfOwner = message.Substring(num1, num2 - num1);
+                        string startString = "Source IP:";
+                        int startIndex = message.IndexOf(startString) + startString.Length;
+                        int endIndex = message.IndexOf(",", startIndex + 1);
+                        sourceIpOfOwner = message.Substring(startIndex, endIndex - startIndex);
                         if (sourceIpOfOwner.Contains("\""))
                             sourceIpOfOwner = sourceIpOfOwner.Replace("\"", "");
                         sourceIpOfOwner = sourceIpOfOwner.Trim();
@@ -513,10 +513,10 @@ namespace Clouds
 
                     if (message.Contains("Computer name:"))
                     {
-                        string str4 = "Computer name:";
-                        int num1 = message.IndexOf(str4) + str4.Length;
-                        int num2 = message.IndexOf(",", num1 + 1);
-                        sourcecomputerName = message.Substring(num1, num2 - num1);
+                        string startString = "Computer name:";
+                        int startIndex = message.IndexOf(startString) + startString.Length;
+                        int endIndex = message.IndexOf(",", startIndex + 1);
+                        sourcecomputerName = message.Substring(startIndex, endIndex - startIndex);
                         if (sourcecomputerName.Contains("\""))
                             sourcecomputerName = sourcecomputerName.Replace("\"", "");
                         sourcecomputerName = sourcecomputerName.Trim();
@@ -524,10 +524,10 @@ namespace Clouds
 
                     if (message.Contains("Connection type:"))
                     {
-                        string str4 = "Connection type:";
-                        int num1 = message.IndexOf(str4) + str4.Length;
-                        int num2 = message.IndexOf(",", num1 + 1);
-                        connectionType = message.Substring(num1, num2 - num1);
+                        string startString = "Connection type:";
+                        int startIndex = message.IndexOf(startString) + startString.Length;
+                        int endIndex = message.IndexOf(",", startIndex + 1);
+                        connectionType = message.Substring(startIndex, endIndex - startIndex);
                         if (connectionType.Contains("\""))
                             connectionType = connectionType.Replace("\"", "");
                         connectionType = connectionType.Trim();
@@ -535,22 +535,22 @@ namespace Clouds
 
                     if (message.Contains("Accessed resources:"))
                     {
-                        string str4 = "Accessed resources:";
-                        int num1 = message.IndexOf(str4) + str4.Length;
-                        int num2 = message.IndexOf(",", num1 + 1);
-                        accesedResource = message.Substring(num1, num2 - num1);
-                        if (accesedResource.Contains("\""))
-                            accesedResource = accesedResource.Replace("\"", "");
-                        accesedResource = accesedResource.Trim();
+                        string startString = "Accessed resources:";
+                        int startIndex = message.IndexOf(startString) + startString.Length;
+                        int endIndex = message.IndexOf(",", startIndex + 1);
+                        accessedResource = message.Substring(startIndex, endIndex - startIndex);
+                        if (accessedResource.Contains("\""))
+                            accessedResource = accessedResource.Replace("\"", "");
+                        accessedResource = accessedResource.Trim();
                     }
 
                     if (message.Contains("Action:"))
                     {
-                        string str4 = "Action:";
-                        int num1 = message.IndexOf(str4) + str4.Length;
+                        string startString = "Action:";
+                        int startIndex = message.IndexOf(startString) + startString.Length;
                         // Action is read to the end of the message, so it takes in everything that
                         // follows it, commas included.
-                        fileAction = message.Substring(num1, message.Length - num1);
+                        fileAction = message.Substring(startIndex, message.Length - startIndex);
                         if (fileAction.Contains("\""))
                             fileAction = fileAction.Replace("\"", "");
                         fileAction = fileAction.Trim();
@@ -558,10 +558,10 @@ namespace Clouds
 
                     if (message.Contains("Application:"))
                     {
-                        string str4 = "Application:";
-                        int num1 = message.IndexOf(str4) + str4.Length;
-                        int num2 = message.IndexOf(",", num1 + 1);
-                        fileApplication = message.Substring(num1, num2 - num1);
+                        string startString = "Application:";
+                        int startIndex = message.IndexOf(startString) + startString.Length;
+                        int endIndex = message.IndexOf(",", startIndex + 1);
+                        fileApplication = message.Substring(startIndex, endIndex - startIndex);
                         if (fileApplication.Contains("\""))
                             fileApplication = fileApplication.Replace("\"", "");
                         fileApplication = fileApplication.Trim();
@@ -569,10 +569,10 @@ namespace Clouds
 
                     if (message.Contains("Category:"))
                     {
-                        string str4 = "Category:";
-                        int num1 = message.IndexOf(str4) + str4.Length;
-                        int num2 = message.IndexOf(",", num1 + 1);
-                        activityCategory = message.Substring(num1, num2 - num1);
+                        string startString = "Category:";
+                        int startIndex = message.IndexOf(startString) + startString.Length;
+                        int endIndex = message.IndexOf(",", startIndex + 1);
+                        activityCategory = message.Substring(startIndex, endIndex - startIndex);
                         if (activityCategory.Contains("\""))
                             activityCategory = activityCategory.Replace("\"", "");
                         activityCategory = activityCategory.Trim();
@@ -580,19 +580,19 @@ namespace Clouds
 
                     if (message.Contains("Content:"))
                     {
-                        string str4 = "Content:";
-                        int num1 = message.IndexOf(str4) + str4.Length;
+                        string startString = "Content:";
+                        int startIndex = message.IndexOf(startString) + startString.Length;
                         // Like Action, Content runs to the end of the message.
-                        content = message.Substring(num1, message.Length - num1);
+                        content = message.Substring(startIndex, message.Length - startIndex);
                         if (content.Contains("\""))
                             content = content.Replace("\"", "");
                         content = content.Trim();
                     }
 
                     string[] separator = new string[1] { " " };
-                    // The message is split again because token 0 of strArray was changed by the
-                    // priority stripping above. strArray2 still has the "<n>" prefix.
-                    strArray2 = message.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+                    // The message is split again because token 0 of tokens was changed by the
+                    // priority stripping above. messageTokens still has the "<n>" prefix.
+                    messageTokens = message.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 
                     if (this.ItemInWho != "N/A")
                     {
@@ -601,8 +601,8 @@ namespace Clouds
                             // The generic token lookup runs first. The label checks below override
                             // it for known labels, because those values may hold spaces or be
                             // followed by a comma.
-                            int index = Array.IndexOf<string>(strArray2, this.ItemInWho);
-                            this.nodeWho = strArray2[index + 1];
+                            int index = Array.IndexOf<string>(messageTokens, this.ItemInWho);
+                            this.nodeWho = messageTokens[index + 1];
                         }
                         if (this.ItemInWho == "Users")
                             this.nodeWho = ownerOfItem1;
@@ -613,7 +613,7 @@ namespace Clouds
                         if (this.ItemInWho == "Connection type")
                             this.nodeWho = connectionType;
                         if (this.ItemInWho == "Accessed resources")
-                            this.nodeWho = accesedResource;
+                            this.nodeWho = accessedResource;
                         if (this.ItemInWho == "Action")
                             this.nodeWho = fileAction;
                         if (this.ItemInWho == "Application")
@@ -636,7 +636,7 @@ namespace Clouds
                         // Without a formatted date the raw first token is used. When the header
                         // parsed as a date, the built year-MM-day string replaces it.
                         if (this.ItemInWhen == "datetime")
-                            this.nodeWhen = strArray2[0];
+                            this.nodeWhen = messageTokens[0];
                         if (datetimeFormatted)
                             this.nodeWhen = fileTimeAndDate;
                         if (this.nodeWhen.Contains("\""))
@@ -644,20 +644,20 @@ namespace Clouds
 
                         // When the header was dated, severity has already been set above.
                         // Otherwise the priority is decoded from the still-prefixed first token of
-                        // strArray2.
+                        // messageTokens.
                         if (!datetimeFormatted)
                         {
-                            if (strArray2[0].Contains("<"))
+                            if (messageTokens[0].Contains("<"))
                             {
-                                int num1 = strArray2[0].IndexOf('>', 0);
-                                string s = strArray2[0].Substring(0, num1);
-                                string str4 = s.Remove(0, 1);
-                                this.nodeSeverity = this.GetSeverity(int.Parse(str4));
+                                int priorityEnd = messageTokens[0].IndexOf('>', 0);
+                                string bracketedPriority = messageTokens[0].Substring(0, priorityEnd);
+                                string priority = bracketedPriority.Remove(0, 1);
+                                this.nodeSeverity = this.GetSeverity(int.Parse(priority));
                                 // The same prefix length is cut from nodeWhen, so a raw "<134>Jan"
                                 // becomes "Jan". This relies on nodeWhen having been copied from that
                                 // token just above.
-                                this.nodeWhen = this.nodeWhen.Remove(0, num1 + 1);
-                                strArray2[0] = strArray2[0].Substring(num1 + 1);
+                                this.nodeWhen = this.nodeWhen.Remove(0, priorityEnd + 1);
+                                messageTokens[0] = messageTokens[0].Substring(priorityEnd + 1);
                             }
                             else
                                 this.nodeSeverity = "Medium";
@@ -670,8 +670,8 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInWhat))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.ItemInWhat);
-                            this.nodeWhat = strArray2[index + 1];
+                            int index = Array.IndexOf<string>(messageTokens, this.ItemInWhat);
+                            this.nodeWhat = messageTokens[index + 1];
                         }
                         if (this.ItemInWhat == "Users")
                             this.nodeWhat = ownerOfItem1;
@@ -682,7 +682,7 @@ namespace Clouds
                         if (this.ItemInWhat == "Connection type")
                             this.nodeWhat = connectionType;
                         if (this.ItemInWhat == "Accessed resources")
-                            this.nodeWhat = accesedResource;
+                            this.nodeWhat = accessedResource;
                         if (this.ItemInWhat == "Action")
                             this.nodeWhat = fileAction;
                         if (this.ItemInWhat == "Application")
@@ -709,8 +709,8 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInWhere))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.ItemInWhere);
-                            this.nodeWhere = strArray2[index + 1];
+                            int index = Array.IndexOf<string>(messageTokens, this.ItemInWhere);
+                            this.nodeWhere = messageTokens[index + 1];
                         }
                         if (this.ItemInWhere == "Users")
                             this.nodeWhere = ownerOfItem1;
@@ -721,7 +721,7 @@ namespace Clouds
                         if (this.ItemInWhere == "Connection type")
                             this.nodeWhere = connectionType;
                         if (this.ItemInWhere == "Accessed resources")
-                            this.nodeWhere = accesedResource;
+                            this.nodeWhere = accessedResource;
                         if (this.ItemInWhere == "Action")
                             this.nodeWhere = fileAction;
                         if (this.ItemInWhere == "Application")
@@ -743,8 +743,8 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInFrom))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.ItemInFrom);
-                            this.nodeFrom = strArray2[index + 1];
+                            int index = Array.IndexOf<string>(messageTokens, this.ItemInFrom);
+                            this.nodeFrom = messageTokens[index + 1];
                         }
                         if (this.ItemInFrom == "Users")
                             this.nodeFrom = ownerOfItem1;
@@ -755,7 +755,7 @@ namespace Clouds
                         if (this.ItemInFrom == "Connection type")
                             this.nodeFrom = connectionType;
                         if (this.ItemInFrom == "Accessed resources")
-                            this.nodeFrom = accesedResource;
+                            this.nodeFrom = accessedResource;
                         if (this.ItemInFrom == "Action")
                             this.nodeFrom = fileAction;
                         if (this.ItemInFrom == "Application")
@@ -774,8 +774,8 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInOperation))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.ItemInOperation);
-                            this.nodeOperation = strArray2[index + 1];
+                            int index = Array.IndexOf<string>(messageTokens, this.ItemInOperation);
+                            this.nodeOperation = messageTokens[index + 1];
                         }
                         if (this.ItemInOperation == "Users")
                             this.nodeOperation = ownerOfItem1;
@@ -786,7 +786,7 @@ namespace Clouds
                         if (this.ItemInOperation == "Connection type")
                             this.nodeOperation = connectionType;
                         if (this.ItemInOperation == "Accessed resources")
-                            this.nodeOperation = accesedResource;
+                            this.nodeOperation = accessedResource;
                         if (this.ItemInOperation == "Action")
                             this.nodeOperation = fileAction;
                         if (this.ItemInOperation == "Application")
@@ -805,8 +805,8 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInObjectName))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.ItemInObjectName);
-                            this.nodeObjectName = strArray2[index + 1];
+                            int index = Array.IndexOf<string>(messageTokens, this.ItemInObjectName);
+                            this.nodeObjectName = messageTokens[index + 1];
                         }
                         if (this.ItemInObjectName == "Users")
                             this.nodeObjectName = ownerOfItem1;
@@ -817,7 +817,7 @@ namespace Clouds
                         if (this.ItemInObjectName == "Connection type")
                             this.nodeObjectName = connectionType;
                         if (this.ItemInObjectName == "Accessed resources")
-                            this.nodeObjectName = accesedResource;
+                            this.nodeObjectName = accessedResource;
                         if (this.ItemInObjectName == "Action")
                             this.nodeObjectName = fileAction;
                         if (this.ItemInObjectName == "Application")
@@ -836,8 +836,8 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInObjectType))
                         {
-                            int index = Array.IndexOf<string>(strArray2, this.ItemInObjectType);
-                            this.nodeObjectType = strArray2[index + 1];
+                            int index = Array.IndexOf<string>(messageTokens, this.ItemInObjectType);
+                            this.nodeObjectType = messageTokens[index + 1];
                         }
                         if (this.ItemInObjectType == "Users")
                             this.nodeObjectType = ownerOfItem1;
@@ -848,7 +848,7 @@ namespace Clouds
                         if (this.ItemInObjectType == "Connection type")
                             this.nodeObjectType = connectionType;
                         if (this.ItemInObjectType == "Accessed resources")
-                            this.nodeObjectType = accesedResource;
+                            this.nodeObjectType = accessedResource;
                         if (this.ItemInObjectType == "Action")
                             this.nodeObjectType = fileAction;
                         if (this.ItemInObjectType == "Application")
