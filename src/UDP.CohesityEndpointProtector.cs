@@ -46,23 +46,23 @@ namespace Clouds
                 // defaults to "Medium".
                 if (words[0].Contains("<"))
                 {
-                    int s = words[0].IndexOf('>', 0);
-                    var res = words[0].Substring(0, s);
-                    res = res.Remove(0, 1);
-                    nodeSeverity = GetSeverity(int.Parse(res));
-                    words[0] = words[0].Substring(s + 1);
+                    int priorityEnd = words[0].IndexOf('>', 0);
+                    var priority = words[0].Substring(0, priorityEnd);
+                    priority = priority.Remove(0, 1);
+                    nodeSeverity = GetSeverity(int.Parse(priority));
+                    words[0] = words[0].Substring(priorityEnd + 1);
                 }
                 else
                     nodeSeverity = "Medium";
 
                 // Used only as a validity check. If month and day do not parse, the catch runs and
                 // timestampmodified stays false.
-                String datetimestrin1 = words[0] + " " + words[1];
-                if (datetimestrin1.Contains("\""))
+                String dateTimeText = words[0] + " " + words[1];
+                if (dateTimeText.Contains("\""))
                 {
-                    datetimestrin1 = datetimestrin1.Replace("\"", "");
+                    dateTimeText = dateTimeText.Replace("\"", "");
                 }
-                 DateTime dtDateTime = DateTime.Parse(datetimestrin1);
+                 DateTime dtDateTime = DateTime.Parse(dateTimeText);
                 if (words[0].Contains("\""))
                 {
                     words[0] = words[0].Replace("\"", "");
@@ -70,15 +70,15 @@ namespace Clouds
                 // The month lookup uses the current culture's abbreviations but title-cases with
                 // en-US. On a non-English culture the name may not match; IndexOf then returns -1
                 // and the month becomes "00".
-                string[] monthName = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
-                TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
-                string myString = myTI.ToTitleCase(words[0].ToLower());
-                int number = Array.IndexOf(monthName, myString) + 1;
-                string month = number.ToString("0#");
+                string[] abbreviatedMonthNames = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
+                string monthName = textInfo.ToTitleCase(words[0].ToLower());
+                int monthIndex = Array.IndexOf(abbreviatedMonthNames, monthName) + 1;
+                string monthNumber = monthIndex.ToString("0#");
                 // The syslog header has no year, so the configured year is prepended. For example,
                 // year 2023 with "Mar 5 10:01:02" gives "2023-03-5 10:01:02", since the day is not
                 // zero-padded.
-                modifiedTimestamp = year+ "-" + month + "-" + words[1] + " " + words[2];
+                modifiedTimestamp = year+ "-" + monthNumber + "-" + words[1] + " " + words[2];
                 timestampmodified = true;
                 HostName = words[3];
                 }
@@ -170,8 +170,8 @@ namespace Clouds
                     // only inside another token gives nothing.
                     if (split.Contains(ItemInWho))
                     {
-                        var x = Array.IndexOf(split, ItemInWho);
-                        nodeWho = split[x + 2];
+                        var indexInWho = Array.IndexOf(split, ItemInWho);
+                        nodeWho = split[indexInWho + 2];
                     }
                     // The pseudo-keys processname, Description, ClusterInfo and hostname are
                     // checked after the generic lookup, so they override it.
@@ -207,8 +207,8 @@ namespace Clouds
                     }
                     if (split.Contains(ItemInWhen))
                     {
-                        var x = Array.IndexOf(split, ItemInWhen);
-                        nodeWhen = split[x + 2];
+                        var indexInWhen = Array.IndexOf(split, ItemInWhen);
+                        nodeWhen = split[indexInWhen + 2];
                     }
                     if (timestampmodified == true)
                         nodeWhen = modifiedTimestamp;
@@ -227,11 +227,11 @@ namespace Clouds
                         {
                             words[0] = words[0].Replace("\"", "");
                         }
-                        int s = words[0].IndexOf('>', 0);
-                        var res = words[0].Substring(0, s);
-                        res = res.Remove(0, 1);
-                        nodeSeverity = GetSeverity(int.Parse(res));
-                        words[0] = words[0].Substring(s + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        var priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else if (nodeSeverity == "")
                         nodeSeverity = "Medium";
@@ -243,8 +243,8 @@ namespace Clouds
                 {
                     if (split.Contains(ItemInWhat))
                     {
-                        var x = Array.IndexOf(split, ItemInWhat);
-                        nodeWhat = split[x + 2];
+                        var indexInWhat = Array.IndexOf(split, ItemInWhat);
+                        nodeWhat = split[indexInWhat + 2];
                         if (nodeWhat.Contains("\""))
                         {
                             nodeWhat = nodeWhat.Replace("\"", "");
@@ -279,8 +279,8 @@ namespace Clouds
                 {
                     if (split.Contains(ItemInWhere))
                     {
-                        var x = Array.IndexOf(split, ItemInWhere);
-                        nodeWhere = split[x + 2];
+                        var indexInWhere = Array.IndexOf(split, ItemInWhere);
+                        nodeWhere = split[indexInWhere + 2];
                     }
                     if (ItemInWhere == "processname")
                     {
@@ -307,8 +307,8 @@ namespace Clouds
                 {
                     if (split.Contains(ItemInFrom))
                     {
-                        var x = Array.IndexOf(split, ItemInFrom);
-                        nodeFrom = split[x + 2];
+                        var indexInFrom = Array.IndexOf(split, ItemInFrom);
+                        nodeFrom = split[indexInFrom + 2];
                     }
                     if (ItemInFrom == "processname")
                     {
@@ -335,8 +335,8 @@ namespace Clouds
                 {
                     if (split.Contains(ItemInOperation))
                     {
-                        var x = Array.IndexOf(split, ItemInOperation);
-                        nodeOperation = split[x + 2];
+                        var indexInOperation = Array.IndexOf(split, ItemInOperation);
+                        nodeOperation = split[indexInOperation + 2];
                     }
                     if (ItemInOperation == "processname")
                     {
@@ -363,8 +363,8 @@ namespace Clouds
                 {
                     if (split.Contains(ItemInObjectName))
                     {
-                        var x = Array.IndexOf(split, ItemInObjectName);
-                        nodeObjectName = split[x + 2];
+                        var indexInObjectName = Array.IndexOf(split, ItemInObjectName);
+                        nodeObjectName = split[indexInObjectName + 2];
                     }
                     if (ItemInObjectName == "processname")
                     {
@@ -391,8 +391,8 @@ namespace Clouds
                 {
                     if (split.Contains(ItemInObjectType))
                     {
-                        var x = Array.IndexOf(split, ItemInObjectType);
-                        nodeObjectType = split[x + 2];
+                        var indexInObjectType = Array.IndexOf(split, ItemInObjectType);
+                        nodeObjectType = split[indexInObjectType + 2];
                     }
                     if (ItemInObjectType == "processname")
                     {
@@ -430,7 +430,7 @@ namespace Clouds
             try
             {
                 nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
-                string timestamp = "";
+                string HostName = "";
                 string messageDetails = "";
                 bool timestampmodified = false;
                 string modifiedTimestamp = "";
@@ -443,41 +443,41 @@ namespace Clouds
                     }
                     if (words[0].Contains("<"))
                     {
-                        int s = words[0].IndexOf('>', 0);
-                        var res = words[0].Substring(0, s);
-                        res = res.Remove(0, 1);
-                        nodeSeverity = GetSeverity(int.Parse(res));
-                        words[0] = words[0].Substring(s + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        var priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
                         nodeSeverity = "Medium";
 
-                    String datetimestrin1 = words[0] + " " + words[1];
-                    if (datetimestrin1.Contains("\""))
+                    String dateTimeText = words[0] + " " + words[1];
+                    if (dateTimeText.Contains("\""))
                     {
-                        datetimestrin1 = datetimestrin1.Replace("\"", "");
+                        dateTimeText = dateTimeText.Replace("\"", "");
                     }
-                    DateTime dtDateTime = DateTime.Parse(datetimestrin1);
+                    DateTime dtDateTime = DateTime.Parse(dateTimeText);
                     if (words[0].Contains("\""))
                     {
                         words[0] = words[0].Replace("\"", "");
                     }
-                    string[] monthName = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
-                    TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
-                    string myString = myTI.ToTitleCase(words[0].ToLower());
-                    int number = Array.IndexOf(monthName, myString) + 1;
-                    string month = number.ToString("0#");
-                    modifiedTimestamp = year + "-" + month + "-" + words[1] + " " + words[2];
+                    string[] abbreviatedMonthNames = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
+                    string monthName = textInfo.ToTitleCase(words[0].ToLower());
+                    int monthIndex = Array.IndexOf(abbreviatedMonthNames, monthName) + 1;
+                    string monthNumber = monthIndex.ToString("0#");
+                    modifiedTimestamp = year + "-" + monthNumber + "-" + words[1] + " " + words[2];
                     timestampmodified = true;
-                    // Despite its name, "timestamp" holds the host token (the fourth header word).
-                    // It is returned for the "hostname" pseudo-key.
-                    timestamp = words[3];
+                    // The host token is the fourth header word. It is returned for the "hostname"
+                    // pseudo-key.
+                    HostName = words[3];
                 }
                 catch (Exception e)
                 {
                     // Fallback when the header does not parse: the second token is taken as host.
                     // If that token is missing, the outer catch stops the parse.
-                    timestamp = words[1];
+                    HostName = words[1];
                 }
 
                 if (message.Contains('\"'))
@@ -513,10 +513,10 @@ namespace Clouds
                         ItemInWho = "[" + ItemInWho + "]";
                         // The first element containing "[key]" is used, and the value is the rest
                         // of that element after the key. For example, "[User] bob " gives "bob".
-                        // If no element matches, x is -1 and split[-1] throws.
-                        var x = Array.FindIndex(split, element => element.Contains(ItemInWho));
-                        var index = split[x].IndexOf(ItemInWho,0);
-                        var result = split[x].Substring(index+ ItemInWho.Length);
+                        // If no element matches, indexInWho is -1 and split[-1] throws.
+                        var indexInWho = Array.FindIndex(split, element => element.Contains(ItemInWho));
+                        var index = split[indexInWho].IndexOf(ItemInWho,0);
+                        var result = split[indexInWho].Substring(index+ ItemInWho.Length);
                         result = result.Trim();
                         nodeWho = result;
                     }
@@ -524,7 +524,7 @@ namespace Clouds
                     // gives it the host token.
                     if (ItemInWho == "hostname")
                     {
-                        nodeWho = timestamp;
+                        nodeWho = HostName;
                     }
                     if (nodeWho.Contains("\""))
                     {
@@ -542,8 +542,8 @@ namespace Clouds
                     // the backup-cluster format, taken only when the key is a whole item.
                     if (split.Contains(ItemInWhen))
                     {
-                        var x = Array.IndexOf(split, ItemInWhen);
-                        nodeWhen = split[x + 2];
+                        var indexInWhen = Array.IndexOf(split, ItemInWhen);
+                        nodeWhen = split[indexInWhen + 2];
                     }
                     if (timestampmodified == true)
                         nodeWhen = modifiedTimestamp;
@@ -561,11 +561,11 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int s = words[0].IndexOf('>', 0);
-                            var res = words[0].Substring(0, s);
-                            res = res.Remove(0, 1);
-                            nodeSeverity = GetSeverity(int.Parse(res));
-                            words[0] = words[0].Substring(s + 1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            var priority = words[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
                         else if (nodeSeverity == "")
                             nodeSeverity = "Medium";
@@ -578,9 +578,9 @@ namespace Clouds
                     {
                     if (!ItemInWhat.Contains("["))
                         ItemInWhat = "[" + ItemInWhat + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(ItemInWhat));
-                    var index= split[x].IndexOf(ItemInWhat,0);
-                    var result = split[x].Substring(index+ ItemInWhat.Length);
+                    var indexInWhat = Array.FindIndex(split, element => element.Contains(ItemInWhat));
+                    var index= split[indexInWhat].IndexOf(ItemInWhat,0);
+                    var result = split[indexInWhat].Substring(index+ ItemInWhat.Length);
                         result = result.Trim();
                         nodeWhat = result;
                         if (nodeWhat.Contains("\""))
@@ -590,7 +590,7 @@ namespace Clouds
                     }
                     if (ItemInWhat == "hostname")
                     {
-                        nodeWhat = timestamp;
+                        nodeWhat = HostName;
                     }
                     // Checked after the rewrite to "[key]". Contains still matches, so the raw
                     // message overrides the parsed value.
@@ -606,15 +606,15 @@ namespace Clouds
                     {
                     if (!ItemInWhere.Contains("["))
                         ItemInWhere = "[" + ItemInWhere + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(ItemInWhere));
-                    var index= split[x].IndexOf(ItemInWhere,0);
-                    var result = split[x].Substring(index+ ItemInWhere.Length);
+                    var indexInWhere = Array.FindIndex(split, element => element.Contains(ItemInWhere));
+                    var index= split[indexInWhere].IndexOf(ItemInWhere,0);
+                    var result = split[indexInWhere].Substring(index+ ItemInWhere.Length);
                          result = result.Trim();
                         nodeWhere = result;
                     }
                     if (ItemInWhere == "hostname")
                     {
-                        nodeWhere = timestamp;
+                        nodeWhere = HostName;
                     }
                     if (nodeWhere.Contains("\""))
                     {
@@ -627,15 +627,15 @@ namespace Clouds
                     {
                     if (!ItemInFrom.Contains("["))
                         ItemInFrom = "[" + ItemInFrom + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(ItemInFrom));
-                    var index= split[x].IndexOf(ItemInFrom,0);
-                    var result = split[x].Substring(index + ItemInFrom.Length);
+                    var indexInFrom = Array.FindIndex(split, element => element.Contains(ItemInFrom));
+                    var index= split[indexInFrom].IndexOf(ItemInFrom,0);
+                    var result = split[indexInFrom].Substring(index + ItemInFrom.Length);
                     result = result.Trim();
                         nodeFrom = result;
                     }
                     if (ItemInFrom == "hostname")
                     {
-                        nodeFrom = timestamp;
+                        nodeFrom = HostName;
                     }
                     if (nodeFrom.Contains("\""))
                     {
@@ -648,15 +648,15 @@ namespace Clouds
                     {
                     if (!ItemInOperation.Contains("["))
                         ItemInOperation = "[" + ItemInOperation + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(ItemInOperation));
-                    var index= split[x].IndexOf(ItemInOperation,0);
-                     var result = split[x].Substring(index+ ItemInOperation.Length);
+                    var indexInOperation = Array.FindIndex(split, element => element.Contains(ItemInOperation));
+                    var index= split[indexInOperation].IndexOf(ItemInOperation,0);
+                     var result = split[indexInOperation].Substring(index+ ItemInOperation.Length);
                         result = result.Trim();
                         nodeOperation = result;
                     }
                     if (ItemInOperation == "hostname")
                     {
-                        nodeOperation = timestamp;
+                        nodeOperation = HostName;
                     }
                     if (nodeOperation.Contains("\""))
                     {
@@ -669,15 +669,15 @@ namespace Clouds
                     {
                     if (!ItemInObjectName.Contains("["))
                         ItemInObjectName = "[" + ItemInObjectName + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(ItemInObjectName));
-                    var index= split[x].IndexOf(ItemInObjectName,0);
-                     var result = split[x].Substring(index+ ItemInObjectName.Length);
+                    var indexInObjectName = Array.FindIndex(split, element => element.Contains(ItemInObjectName));
+                    var index= split[indexInObjectName].IndexOf(ItemInObjectName,0);
+                     var result = split[indexInObjectName].Substring(index+ ItemInObjectName.Length);
                         result = result.Trim();
                         nodeObjectName = result;
                     }
                     if (ItemInObjectName == "hostname")
                     {
-                        nodeObjectName = timestamp;
+                        nodeObjectName = HostName;
                     }
                     if (nodeObjectName.Contains("\""))
                     {
@@ -690,15 +690,15 @@ namespace Clouds
                     {
                     if (!ItemInObjectType.Contains("["))
                         ItemInObjectType = "[" + ItemInObjectType + "]";
-                        var x = Array.FindIndex(split, element => element.Contains(ItemInObjectType));
-                        var index= split[x].IndexOf(ItemInObjectType,0);
-                        var result = split[x].Substring(index+ ItemInObjectType.Length);
+                        var indexInObjectType = Array.FindIndex(split, element => element.Contains(ItemInObjectType));
+                        var index= split[indexInObjectType].IndexOf(ItemInObjectType,0);
+                        var result = split[indexInObjectType].Substring(index+ ItemInObjectType.Length);
                         result = result.Trim();
                         nodeObjectType = result;
                     }
                     if (ItemInObjectType == "hostname")
                     {
-                        nodeObjectType = timestamp;
+                        nodeObjectType = HostName;
                     }
                     if (nodeObjectType.Contains("\""))
                     {

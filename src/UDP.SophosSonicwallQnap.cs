@@ -465,10 +465,10 @@ namespace Clouds
                         TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
                         // Title-cases the month token so it can match the abbreviated names, for
                         // example "JAN" becomes "Jan".
-                        string monthName1 = textInfo.ToTitleCase(tokens[0].ToLower());
+                        string monthName = textInfo.ToTitleCase(tokens[0].ToLower());
                         // The lookup uses the current culture's month names and adds 1, so "Jan"
                         // gives 1.
-                        int monthIndex = Array.IndexOf<string>(abbreviatedMonthNames, monthName1) + 1;
+                        int monthIndex = Array.IndexOf<string>(abbreviatedMonthNames, monthName) + 1;
                         // The "0#" format pads to two digits: 1 becomes "01" and 12 stays "12".
                         string monthNumber = monthIndex.ToString("0#");
                         // This builds year-MM-day time, for example year + "-01-" + "5" + " " +
