@@ -22,14 +22,14 @@ namespace Clouds
         private void UDPReceiverForQNAPTurboNAS(string DeviceName)
         {
             string temp = "";
-            string[] arrValues = new string[10];
+            string[] filterWords = new string[10];
             try
             {
                 GetSelectedColumnValues();
                 if (MessageType == "With Column")
                 {
                     temp = "";
-                    arrValues = new string[10];
+                    filterWords = new string[10];
                     if (DeviceName == "QNAP Turbo NAS")
                     {
                         //Read filter items 
@@ -47,7 +47,7 @@ namespace Clouds
                             // The array is resized to the number of filter lines. A blank filter
                             // line leaves an empty entry, which containsWords skips, so it never
                             // matches every message.
-                            Array.Resize(ref arrValues, strArr.Length);
+                            Array.Resize(ref filterWords, strArr.Length);
                             for (int i = 0; i < strArr.Length; i++)
                             {
                                 string line = strArr[i];
@@ -55,7 +55,7 @@ namespace Clouds
                                 line = line.Replace("\0", "");
                                 // The @ here has no effect on a variable. The entry keeps the
                                 // trimmed line with its NUL characters removed.
-                                arrValues[i] = @line;
+                                filterWords[i] = @line;
                             }
                         }
                         //delete temp filter file 
@@ -85,7 +85,7 @@ namespace Clouds
                                         // skipped, and temp is cleared so no file is written for
                                         // it. An empty line leaves temp unchanged, so the event
                                         // from the previous line is written again.
-                                        if (!containsWords(strOutput, arrValues))
+                                        if (!containsWords(strOutput, filterWords))
                                         {
                                             // The line is passed as both arguments. The parser
                                             // fills nodeWho to nodeSeverity, which
@@ -119,23 +119,23 @@ namespace Clouds
 
                                             if (!string.IsNullOrEmpty(strOutput))
                                             {
-                                                Chilkat.JsonObject json3 = new Chilkat.JsonObject();
+                                                Chilkat.JsonObject json = new Chilkat.JsonObject();
                                                 // The parsed JSON object is not used afterwards. The
                                                 // file content is the raw messages string.
-                                                json3.Load(messages);
-                                                json3.EmitCompact = false;
+                                                json.Load(messages);
+                                                json.EmitCompact = false;
                                                 // DateTime.Now is read separately for the .txt and
                                                 // the .json path, so the two tick values can differ
                                                 // by a tick. The names are linked only through the
                                                 // Move below, never by recomputing them.
-                                                string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                string txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                                 try
                                                 {
                                                     // The event is written first as .txt and renamed to
                                                     // .json afterwards. A reader that looks only for
                                                     // .json files never sees a half-written event.
-                                                    File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -150,22 +150,22 @@ namespace Clouds
                                                     if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
-                                                    txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                    txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                    txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                    jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                                     // This retry has no catch of its own. If it fails,
                                                     // the per-line catch swallows it and the event is
                                                     // lost.
-                                                    File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 try
                                                 {
                                                     // If the target .json already exists, or the Move
                                                     // throws, the event stays as a .txt file. The
                                                     // counter still advances.
-                                                    if (!File.Exists(txtFilePath))
+                                                    if (!File.Exists(jsonfileName))
                                                     {
                                                         // May throw "The process cannot access the file" at following line
-                                                        File.Move(txtFilePath_UDP, txtFilePath);
+                                                        File.Move(txtFile, jsonfileName);
                                                     }
                                                 }
                                                 catch (Exception)
@@ -267,14 +267,14 @@ namespace Clouds
         private void UDPReceiverForCohesity(string DeviceName)
         {
             string temp = "";
-            string[] arrValues = new string[10];
+            string[] filterWords = new string[10];
             try
             {
                 GetSelectedColumnValues();
                 if (MessageType == "With Column")
                 {
                     temp = "";
-                    arrValues = new string[10];
+                    filterWords = new string[10];
                     if (DeviceName == "Cohesity")
                     {
                         //Read filter items 
@@ -287,13 +287,13 @@ namespace Clouds
                         if (File.Exists(strTempFilterPath))
                         {
                             string[] strArr = File.ReadAllLines(strTempFilterPath);
-                            Array.Resize(ref arrValues, strArr.Length);
+                            Array.Resize(ref filterWords, strArr.Length);
                             for (int i = 0; i < strArr.Length; i++)
                             {
                                 string line = strArr[i];
                                 line = line.Trim();
                                 line = line.Replace("\0", "");
-                                arrValues[i] = @line;
+                                filterWords[i] = @line;
                             }
                         }
                         //delete temp filter file 
@@ -320,7 +320,7 @@ namespace Clouds
                                     {
                                         // A matching filter entry clears temp. An empty line keeps
                                         // the last value, so the previous event is written again.
-                                        if (!containsWords(strOutput, arrValues))
+                                        if (!containsWords(strOutput, filterWords))
                                         {
                                             ParseJsonOutPutMessageForCohesityDevice(strOutput, strOutput);
                                             temp = strOutput;
@@ -345,16 +345,16 @@ namespace Clouds
 
                                             if (!string.IsNullOrEmpty(strOutput))
                                             {
-                                                Chilkat.JsonObject json3 = new Chilkat.JsonObject();
-                                                json3.Load(messages);
-                                                json3.EmitCompact = false;
-                                                string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                Chilkat.JsonObject json = new Chilkat.JsonObject();
+                                                json.Load(messages);
+                                                json.EmitCompact = false;
+                                                string txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                                 try
                                                 {
                                                     // The event is written as .txt and then renamed to
                                                     // .json, so consumers never pick up a partial file.
-                                                    File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -369,16 +369,16 @@ namespace Clouds
                                                     if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
-                                                    txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                    txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                    File.AppendAllText(txtFilePath_UDP, messages);
+                                                    txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                    jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 try
                                                 {
-                                                    if (!File.Exists(txtFilePath))
+                                                    if (!File.Exists(jsonfileName))
                                                     {
                                                         // May throw "The process cannot access the file" at following line
-                                                        File.Move(txtFilePath_UDP, txtFilePath);
+                                                        File.Move(txtFile, jsonfileName);
                                                     }
                                                 }
                                                 catch (Exception)
@@ -461,14 +461,14 @@ namespace Clouds
         private void UDPReceiverForEndpointProtector(string DeviceName)
         {
             string temp = "";
-            string[] arrValues = new string[10];
+            string[] filterWords = new string[10];
             try
             {
                 GetSelectedColumnValues();
                 if (MessageType == "With Column")
                 {
                     temp = "";
-                    arrValues = new string[10];
+                    filterWords = new string[10];
                     if (DeviceName == "Endpoint Protector")
                     {
                         //Read filter items 
@@ -481,13 +481,13 @@ namespace Clouds
                         if (File.Exists(strTempFilterPath))
                         {
                             string[] strArr = File.ReadAllLines(strTempFilterPath);
-                            Array.Resize(ref arrValues, strArr.Length);
+                            Array.Resize(ref filterWords, strArr.Length);
                             for (int i = 0; i < strArr.Length; i++)
                             {
                                 string line = strArr[i];
                                 line = line.Trim();
                                 line = line.Replace("\0", "");
-                                arrValues[i] = @line;
+                                filterWords[i] = @line;
                             }
                         }
                         //delete temp filter file 
@@ -514,7 +514,7 @@ namespace Clouds
                                     {
                                         // A filtered line clears temp, so no event is written for
                                         // it.
-                                        if (!containsWords(strOutput, arrValues))
+                                        if (!containsWords(strOutput, filterWords))
                                         {
                                             ParseJsonOutPutMessageForEndpointProtectorDevice(strOutput, strOutput);
                                             temp = strOutput;
@@ -539,14 +539,14 @@ namespace Clouds
 
                                             if (!string.IsNullOrEmpty(strOutput))
                                             {
-                                                Chilkat.JsonObject json3 = new Chilkat.JsonObject();
-                                                json3.Load(messages);
-                                                json3.EmitCompact = false;
-                                                string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                Chilkat.JsonObject json = new Chilkat.JsonObject();
+                                                json.Load(messages);
+                                                json.EmitCompact = false;
+                                                string txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                                 try
                                                 {
-                                                    File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -561,16 +561,16 @@ namespace Clouds
                                                     if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
-                                                    txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                    txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                    File.AppendAllText(txtFilePath_UDP, messages);
+                                                    txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                    jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 try
                                                 {
-                                                    if (!File.Exists(txtFilePath))
+                                                    if (!File.Exists(jsonfileName))
                                                     {
                                                         // May throw "The process cannot access the file" at following line
-                                                        File.Move(txtFilePath_UDP, txtFilePath);
+                                                        File.Move(txtFile, jsonfileName);
                                                     }
                                                 }
                                                 catch (Exception)
@@ -734,15 +734,15 @@ namespace Clouds
 
                     if (!string.IsNullOrEmpty(OutPut))
                     {
-                        Chilkat.JsonObject json3 = new Chilkat.JsonObject();
-                        json3.Load(messages);
-                        json3.EmitCompact = false;
-                        string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                        string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                        Chilkat.JsonObject json = new Chilkat.JsonObject();
+                        json.Load(messages);
+                        json.EmitCompact = false;
+                        string txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                        string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                         try
                         {
                             // The event is written as .txt, then renamed to .json below.
-                            File.AppendAllText(txtFilePath_UDP, messages);
+                            File.AppendAllText(txtFile, messages);
                         }
                         catch (Exception ex)
                         {
@@ -757,16 +757,16 @@ namespace Clouds
                             if (m_iJSONFileCount % nLimitFiles == 0)
                                 m_iJSONFileCount = 0;
 
-                            txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                            txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                            File.AppendAllText(txtFilePath_UDP, messages);
+                            txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                            jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                            File.AppendAllText(txtFile, messages);
                         }
                         try
                         {
-                            if (!File.Exists(txtFilePath))
+                            if (!File.Exists(jsonfileName))
                             {
                                 // May throw "The process cannot access the file" at following line
-                                File.Move(txtFilePath_UDP, txtFilePath);
+                                File.Move(txtFile, jsonfileName);
                             }
                         }
                         catch (Exception ex)
@@ -837,14 +837,14 @@ namespace Clouds
                     // tokens are relabelled with the first three column names and Seperator, and
                     // the rest is kept as is. For example, "a b c rest" becomes "C0=a C1=b C2=c
                     // rest" when Seperator is "=". A line with fewer than three spaces throws on
-                    // rs1[2].
-                    string[] rs1 = message.Split(new char[] { ' ' }, 4);
-                    if (rs1.Length == 4)
+                    // parts[2].
+                    string[] parts = message.Split(new char[] { ' ' }, 4);
+                    if (parts.Length == 4)
                     {
-                        message = (rs1[3]);
+                        message = (parts[3]);
                     }
-                    string text1 = AllColumnListItems[0] + Seperator + rs1[0] + " " + AllColumnListItems[1] + Seperator + rs1[1] + " " + AllColumnListItems[2] + Seperator + rs1[2] + " ";
-                    message = text1 + " " + message;
+                    string labelledHeader = AllColumnListItems[0] + Seperator + parts[0] + " " + AllColumnListItems[1] + Seperator + parts[1] + " " + AllColumnListItems[2] + Seperator + parts[2] + " ";
+                    message = labelledHeader + " " + message;
                 }
                 //Get device name 
                 string strDeviceNameFilePath = OutPutFolderPath + "\\DeviceName.dat";
@@ -870,36 +870,36 @@ namespace Clouds
                     strSpace = " ";
                 }
                 else { strSpace = "*"; }
-                string[] input = new string[] { strSpace, Seperator };
-                string[] digits = message.Split(input, StringSplitOptions.RemoveEmptyEntries);
+                string[] separators = new string[] { strSpace, Seperator };
+                string[] messageTokens = message.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                 if (ItemInWho != "N/A")
                 {
-                    if (digits.Contains(ItemInWho))
+                    if (messageTokens.Contains(ItemInWho))
                     {
                         // Only a label that is a whole token is looked up. A label that is the
                         // last token throws.
-                        int index = Array.IndexOf(digits, ItemInWho);
-                        nodeWho = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWho);
+                        nodeWho = messageTokens[index + 1];
                     }
                     if (strDeviceName == "Dell EMC Isilon")
                     {
                         string strUserName = "";
                         //Get user info from user details file 
-                        string strPath1 = OutPutFolderPath + "\\UserDetails.txt";
-                        if (File.Exists(strPath1))
+                        string userDetailsPath = OutPutFolderPath + "\\UserDetails.txt";
+                        if (File.Exists(userDetailsPath))
                         {
-                            string[] lns = File.ReadAllLines(strPath1);
+                            string[] lns = File.ReadAllLines(userDetailsPath);
                             {
                                 foreach (string ln in lns)
                                 {
-                                    string nstrUserInfo1 = ln;
-                                    nstrUserInfo1 = nstrUserInfo1.Replace("\0", "");
+                                    string userLine = ln;
+                                    userLine = userLine.Replace("\0", "");
                                     // Each line containing nodeWho sets the user name to the text
                                     // between the first ":" and the next ",", and the last such
                                     // line wins. A matching line with no "," after the ":" throws.
-                                    if (nodeWho != "" && nstrUserInfo1.Contains(nodeWho))
+                                    if (nodeWho != "" && userLine.Contains(nodeWho))
                                     {
-                                        string str = nstrUserInfo1;
+                                        string str = userLine;
                                         strUserName = str.Substring(str.IndexOf(":") + 1);
                                         strUserName = strUserName.Substring(0, strUserName.IndexOf(","));
                                     }
@@ -912,17 +912,17 @@ namespace Clouds
                             // and the lookup is repeated. If it still finds nothing, nodeWho ends up
                             // empty.
                             GetUserInfo(OutPutFolderPath);
-                            if (File.Exists(strPath1))
+                            if (File.Exists(userDetailsPath))
                             {
-                                string[] lns = File.ReadAllLines(strPath1);
+                                string[] lns = File.ReadAllLines(userDetailsPath);
                                 {
                                     foreach (string ln in lns)
                                     {
-                                        string nstrUserInfo = ln;
-                                        nstrUserInfo = nstrUserInfo.Replace("\0", "");
-                                        if (nodeWho != "" && nstrUserInfo.Contains(nodeWho))
+                                        string userLine = ln;
+                                        userLine = userLine.Replace("\0", "");
+                                        if (nodeWho != "" && userLine.Contains(nodeWho))
                                         {
-                                            string str = nstrUserInfo;
+                                            string str = userLine;
                                             strUserName = str.Substring(str.IndexOf(":") + 1);
                                             strUserName = strUserName.Substring(0, strUserName.IndexOf(","));
                                         }
@@ -938,31 +938,31 @@ namespace Clouds
                 {
                     if (message.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(digits, ItemInWhen);
-                        nodeWhen = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhen);
+                        nodeWhen = messageTokens[index + 1];
                     }
                     else
-                        nodeWhen = digits[0];
+                        nodeWhen = messageTokens[0];
 
                     if (nodeWhen.Contains("<"))
                     {
                         // A leading "<n>" priority is removed and mapped through GetSeverity into
                         // nodeSeverity. For example, "<134>Jan" gives Int32.Parse("134") and nodeWhen "Jan".
                         // A "<" with no ">" after it, or a value that is not a number, throws.
-                        int iStartIndex = nodeWhen.IndexOf('>', 0);
-                        string textToReplace = nodeWhen.Substring(0, iStartIndex);
-                        textToReplace = textToReplace.Remove(0, 1);
-                        nodeSeverity = GetSeverity(Int32.Parse(textToReplace));
-                        nodeWhen = nodeWhen.Remove(0, iStartIndex + 1);
+                        int priorityEnd = nodeWhen.IndexOf('>', 0);
+                        string priority = nodeWhen.Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(Int32.Parse(priority));
+                        nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
                     }
                 }
 
                 if (ItemInWhat != "N/A")
                 {
-                    if (digits.Contains(ItemInWhat))
+                    if (messageTokens.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(digits, ItemInWhat);
-                        nodeWhat = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhat);
+                        nodeWhat = messageTokens[index + 1];
                     }
                     if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
@@ -975,29 +975,29 @@ namespace Clouds
 
                 if (ItemInWhere != "N/A")
                 {
-                    if (digits.Contains(ItemInWhere))
+                    if (messageTokens.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(digits, ItemInWhere);
-                        nodeWhere = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhere);
+                        nodeWhere = messageTokens[index + 1];
                     }
                 }
 
 
                 if (ItemInFrom != "N/A")
                 {
-                    if (digits.Contains(ItemInFrom))
+                    if (messageTokens.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(digits, ItemInFrom);
-                        nodeFrom = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInFrom);
+                        nodeFrom = messageTokens[index + 1];
                     }
                 }
 
                 if (ItemInOperation != "N/A")
                 {
-                    if (digits.Contains(ItemInOperation))
+                    if (messageTokens.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(digits, ItemInOperation);
-                        nodeOperation = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInOperation);
+                        nodeOperation = messageTokens[index + 1];
                     }
                     //Based on customer requirement, need to get CREATED event instead of OPEN
                     if (strDeviceName == "Dell EMC Isilon")
@@ -1014,18 +1014,18 @@ namespace Clouds
 
                 if (ItemInObjectName != "N/A")
                 {
-                    if (digits.Contains(ItemInObjectName))
+                    if (messageTokens.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(digits, ItemInObjectName);
-                        nodeObjectName = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectName);
+                        nodeObjectName = messageTokens[index + 1];
                     }
                 }
                 if (ItemInObjectType != "N/A")
                 {
-                    if (digits.Contains(ItemInObjectType))
+                    if (messageTokens.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(digits, ItemInObjectType);
-                        nodeObjectType = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectType);
+                        nodeObjectType = messageTokens[index + 1];
                     }
 
                     //Based on customer requirement passing "Folder" as object type when Folder is accessed (DIR is not a proper object type)

@@ -273,7 +273,7 @@ namespace Clouds
                 // Default size of 10 holds nulls; it is replaced by the filter lines only for the
                 // five devices that use LogFilter.dat. Every other device keeps the null-filled
                 // array.
-                String[] s = new String[10];
+                String[] filterWords = new String[10];
                 // Only these devices are filtered by keyword; FortiNet and unknown devices skip
                 // LogFilter.dat.
                 if (strDeviceName == "Sophos XG" || strDeviceName == "Dell Sonicwall" || strDeviceName == "QNAP Turbo NAS" || strDeviceName == "Cohesity" || strDeviceName == "Endpoint Protector")
@@ -286,13 +286,13 @@ namespace Clouds
                         var lines = File.ReadAllLines(tempPath1);
                         // The array is resized to the exact line count, so an empty filter file
                         // gives an empty word list and nothing is filtered out.
-                        Array.Resize(ref s, lines.Length);
+                        Array.Resize(ref filterWords, lines.Length);
                         for (int i = 0; i < lines.Length; i++)
                         {
                             var line = lines[i];
                             line = line.Trim();
                             line = line.Replace("\0", "");
-                            s[i] = line;
+                            filterWords[i] = line;
                         }
                     }
                     if (File.Exists(tempPath1))
@@ -324,7 +324,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 // Sophos records are kept only when they come from the XG210,
                                 // XG430 or XG230 models; other models are dropped silently.
@@ -345,7 +345,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 ParseJsonOutPutMessageForSonicwallDevice(strPlainText, strPlainText);
                                 custToSplunkMessage = strPlainText;
@@ -361,7 +361,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 ParseJsonOutPutMessageForQNAPTurboNASDevice(strPlainText, strPlainText);
                                 custToSplunkMessage = strPlainText;
@@ -377,7 +377,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 ParseJsonOutPutMessageForCohesityDevice(strPlainText, strPlainText);
                                 custToSplunkMessage = strPlainText;
@@ -393,7 +393,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 ParseJsonOutPutMessageForEndpointProtectorDevice(strPlainText, strPlainText);
                                 custToSplunkMessage = strPlainText;
@@ -455,7 +455,7 @@ namespace Clouds
                 {
                     // nodeWho to nodeSeverity are instance fields set as a side effect of the parse calls
                     // above, so this must run after them and before the next datagram.
-                    String str = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
+                    String messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                     if (!Directory.Exists(m_TempFolderPath))
                     {
@@ -471,7 +471,7 @@ namespace Clouds
                     {
 
                         Chilkat.JsonObject json = new Chilkat.JsonObject();
-                        json.Load(str);
+                        json.Load(messages);
                         json.EmitCompact = false;
                         string txtFile = "";
                         // The file is written under a .txt name and renamed to .json afterwards,
@@ -480,7 +480,7 @@ namespace Clouds
                         string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                         try
                         {
-                            File.AppendAllText(txtFile, str);
+                            File.AppendAllText(txtFile, messages);
                         }
                         catch (Exception)
                         {
@@ -499,7 +499,7 @@ namespace Clouds
                             }
                             txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                             jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                            File.AppendAllText(txtFile, str);
+                            File.AppendAllText(txtFile, messages);
                         }
 
                         try
@@ -588,7 +588,7 @@ namespace Clouds
                 if (MessageType == "With Column")
                 {
                     custToSplunkMessage = "";
-                    String[] s = new String[10];
+                    String[] filterWords = new String[10];
                     if (DeviceName == "Dell Sonicwall")
                     {
                         String path = OutPutFolderPath + "\\LogFilter.dat";
@@ -597,13 +597,13 @@ namespace Clouds
                         if (File.Exists(tempPath))
                         {
                             var lines = File.ReadAllLines(tempPath);
-                            Array.Resize(ref s, lines.Length);
+                            Array.Resize(ref filterWords, lines.Length);
                             for (int i = 0; i < lines.Length; i++)
                             {
                                 var line = lines[i];
                                 line = line.Trim();
                                 line = line.Replace("\0", "");
-                                s[i] = line;
+                                filterWords[i] = line;
                             }
                         }
                         if (File.Exists(tempPath))
@@ -625,7 +625,7 @@ namespace Clouds
                                 }
                                 // Lines matching any filter keyword are dropped; an empty line is
                                 // still passed to the parser.
-                                if (!containsWords(msg, s))
+                                if (!containsWords(msg, filterWords))
                                 {
                                     ParseJsonOutPutMessageForSonicwallDevice(msg, msg);
                                     custToSplunkMessage = msg;
@@ -638,7 +638,7 @@ namespace Clouds
                                 {
                                     if (custToSplunkMessage != "")
                                     {
-                                        String str = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
+                                        String messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                         if (!Directory.Exists(m_TempFolderPath))
                                         {
@@ -653,7 +653,7 @@ namespace Clouds
                                         {
 
                                             Chilkat.JsonObject json = new Chilkat.JsonObject();
-                                            json.Load(str);
+                                            json.Load(messages);
                                             json.EmitCompact = false;
                                             string txtFile = "";
 
@@ -662,7 +662,7 @@ namespace Clouds
 
                                             try
                                             {
-                                                File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, messages);
                                             }
                                             catch (Exception)
                                             {
@@ -678,7 +678,7 @@ namespace Clouds
 
                                                 txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                                 jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, messages);
                                             }
 
                                             try
@@ -765,7 +765,7 @@ namespace Clouds
                 if (MessageType == "With Column")
                 {
                     custToSplunkMessage = "";
-                    String[] s = new String[10];
+                    String[] filterWords = new String[10];
                     if (DeviceName == "Sophos XG")
                     {
                         String path = OutPutFolderPath + "\\LogFilter.dat";
@@ -774,13 +774,13 @@ namespace Clouds
                         if (File.Exists(tempPath))
                         {
                             var lines = File.ReadAllLines(tempPath);
-                            Array.Resize(ref s, lines.Length);
+                            Array.Resize(ref filterWords, lines.Length);
                             for (int i = 0; i < lines.Length; i++)
                             {
                                 var line = lines[i];
                                 line = line.Trim();
                                 line = line.Replace("\0", "");
-                                s[i] = line;
+                                filterWords[i] = line;
                             }
                         }
                         if (File.Exists(tempPath))
@@ -806,7 +806,7 @@ namespace Clouds
                                 // written again.
                                 if (msg != "")
                                 {
-                                    if (!containsWords(msg, s))
+                                    if (!containsWords(msg, filterWords))
                                     {
                                         if (msg.Contains("device_name=\"XG210\"") || msg.Contains("device_name=\"XG430\"") || msg.Contains("device_name=\"XG230\""))
                                         {
@@ -827,7 +827,7 @@ namespace Clouds
                                 {
                                     if (custToSplunkMessage != "")
                                     {
-                                        String str = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
+                                        String messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                         if (!Directory.Exists(m_TempFolderPath))
                                         {
@@ -842,7 +842,7 @@ namespace Clouds
                                         {
 
                                             Chilkat.JsonObject json = new Chilkat.JsonObject();
-                                            json.Load(str);
+                                            json.Load(messages);
                                             json.EmitCompact = false;
                                             string txtFile = "";
 
@@ -851,7 +851,7 @@ namespace Clouds
 
                                             try
                                             {
-                                                File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, messages);
                                             }
                                             catch (Exception)
                                             {
@@ -867,7 +867,7 @@ namespace Clouds
 
                                                 txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                                 jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, messages);
                                             }
 
                                             try
