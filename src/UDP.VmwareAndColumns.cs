@@ -36,26 +36,26 @@ namespace Clouds
                     String[] substrings = message.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
 
                     // A leading "<n>" is the syslog priority glued to the first token. Example:
-                    // "<14>2024…" gives ixDel = 3, SeverityValue "<14", and after Remove it
+                    // "<14>2024…" gives priorityEnd = 3, priority "<14", and after Remove it
                     // becomes "14".
                     if (substrings[0].Contains("<"))
                     {
-                        int ixDel = substrings[0].IndexOf('>', 0);
+                        int priorityEnd = substrings[0].IndexOf('>', 0);
 
-                        string SeverityValue = substrings[0].Substring(0, ixDel);
+                        string priority = substrings[0].Substring(0, priorityEnd);
 
-                        SeverityValue = SeverityValue.Remove(0, 1);
+                        priority = priority.Remove(0, 1);
 
                         // nodeSeverity receives the severity rating as a side effect. Int32.Parse throws
                         // on non-digits, and the catch then drops the line.
-                        nodeSeverity = GetSeverity(Int32.Parse(SeverityValue));
+                        nodeSeverity = GetSeverity(Int32.Parse(priority));
 
                         // The priority moves from token 0 onto token 1, so column 0 gets "<14>"
                         // plus the second token. Only the space-split copy in substrings is
                         // changed. substrings1 is split again from the untouched message.
-                        substrings[0] = substrings[0].Substring(ixDel + 1);
+                        substrings[0] = substrings[0].Substring(priorityEnd + 1);
 
-                        substrings[1] = "<" + SeverityValue + ">" + substrings[1];
+                        substrings[1] = "<" + priority + ">" + substrings[1];
                     }
 
                     // With a limit of 10, the first nine space-separated tokens are split off and
@@ -67,31 +67,31 @@ namespace Clouds
                     // Splitting the body on '[' and ']' into at most 15 parts puts the bracketed
                     // fields at fixed positions. Index 8 feeds column 6, index 9 is the fallback
                     // object or host name, and the last part is the free-text event description.
-                    string[] outputstringArr = substrings1[9].Split(val, 15, StringSplitOptions.RemoveEmptyEntries);
+                    string[] bracketFields = substrings1[9].Split(val, 15, StringSplitOptions.RemoveEmptyEntries);
 
                     // When field 9 is a lone space and field 10 is not, field 10 takes its place.
                     // Field 9 becomes "" only when both are blank. The code below always reads
                     // index 9 for the fallback.
-                    if (outputstringArr[9] == " " & outputstringArr[10] != " ")
+                    if (bracketFields[9] == " " & bracketFields[10] != " ")
                     {
-                        outputstringArr[9] = outputstringArr[10];
+                        bracketFields[9] = bracketFields[10];
                     }
-                    if (outputstringArr[10] == " " & outputstringArr[9] == " ")
+                    if (bracketFields[10] == " " & bracketFields[9] == " ")
                     {
-                        outputstringArr[9] = "";
+                        bracketFields[9] = "";
                     }
                     // The description is the last bracket part. Any leftover ']' is removed before
                     // it is split into words.
-                    string dtevalue = outputstringArr[outputstringArr.Length - 1];
+                    string description = bracketFields[bracketFields.Length - 1];
 
-                    if (dtevalue.Contains("]"))
+                    if (description.Contains("]"))
                     {
-                        dtevalue = dtevalue.Replace("]", "");
+                        description = description.Replace("]", "");
                     }
                     // Splitting with StringSplitOptions.None keeps empty entries where spaces are
                     // doubled. The fixed offsets from the end (Length-1, -3, -5) therefore count
                     // those empty words too.
-                    string[] dtevalueArr = dtevalue.Split(new[] { " " }, StringSplitOptions.None);
+                    string[] descriptionWords = description.Split(new[] { " " }, StringSplitOptions.None);
 
                     // Columns 0 to 3 come from the space-split header tokens and column 6 from
                     // bracket field 8. Columns 4 and 5 are never written here. Every branch below
@@ -100,17 +100,17 @@ namespace Clouds
                         AllColumnListItems[1] + "=" + substrings[2] + "*" +
                         AllColumnListItems[2] + "=" + substrings[3] + "*" +
                         AllColumnListItems[3] + "=" + substrings[4] + "*" +
-                        AllColumnListItems[6] + "=" + outputstringArr[8] + "*";
+                        AllColumnListItems[6] + "=" + bracketFields[8] + "*";
 
 
 
                     // The branches are tested in order and the first match wins. A description
                     // with both "starting" and "powered on" is handled as a start/stop event.
-                    if (dtevalue.Contains("stopping") || dtevalue.Contains("starting") || dtevalue.Contains("suspended") || dtevalue.Contains("resumed"))
+                    if (description.Contains("stopping") || description.Contains("starting") || description.Contains("suspended") || description.Contains("resumed"))
                     {
                         // The last word is both column 7 and nodeOperation in this branch, not a fixed
                         // action label.
-                        string serverValue = dtevalueArr[dtevalueArr.Length - 1];
+                        string serverValue = descriptionWords[descriptionWords.Length - 1];
                         if (serverValue.Contains("]"))
                         {
                             serverValue = serverValue.Replace("]", "");
@@ -118,22 +118,22 @@ namespace Clouds
 
                         columnValues = columnValues + AllColumnListItems[7] + "=" + serverValue + "*";
 
-                        nodeOperation = dtevalueArr[dtevalueArr.Length - 1];
+                        nodeOperation = descriptionWords[descriptionWords.Length - 1];
 
                         // Column 8 is the text before the first " on ". Column 9 is the text between
                         // that " on " and " in ", with a leading "host" removed. Column 10 is the
                         // third word from the end.
-                        int startIndex = dtevalue.IndexOf(" on ");
+                        int startIndex = description.IndexOf(" on ");
 
-                        string resultString = dtevalue.Substring(0, startIndex);
+                        string resultString = description.Substring(0, startIndex);
 
                         resultString = resultString.Trim();
 
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
-                        int startIndex1 = dtevalue.IndexOf(" on ") + " on ".Length;
-                        int endIndex1 = dtevalue.IndexOf(" in ");
-                        string resultString1 = dtevalue.Substring(startIndex1, endIndex1 - startIndex1);
+                        int startIndex1 = description.IndexOf(" on ") + " on ".Length;
+                        int endIndex1 = description.IndexOf(" in ");
+                        string resultString1 = description.Substring(startIndex1, endIndex1 - startIndex1);
                         resultString1 = resultString1.Trim();
 
                         if (resultString1.Contains("host "))
@@ -146,103 +146,103 @@ namespace Clouds
                         // for column 9. The same fallback appears in several branches below.
                         if (resultString1 == "")
                         {
-                            resultString1 = outputstringArr[9];
+                            resultString1 = bracketFields[9];
                         }
 
                         columnValues = columnValues + AllColumnListItems[9] + "=" + resultString1 + "*";
 
-                        columnValues = columnValues + AllColumnListItems[10] + "=" + dtevalueArr[dtevalueArr.Length - 3] + "*";
+                        columnValues = columnValues + AllColumnListItems[10] + "=" + descriptionWords[descriptionWords.Length - 3] + "*";
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains("Cannot login "))
+                    else if (description.Contains("Cannot login "))
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "login denied" + "*";
 
                         string resultString = "";
-                        if (dtevalue.Contains("@"))
+                        if (description.Contains("@"))
                         {
 
-                            int findpos = dtevalue.IndexOf("@");
-                            int findpos1 = dtevalue.IndexOf(":");
-                            resultString = dtevalue.Substring(findpos + 1, findpos1 - findpos - 1);
+                            int findpos = description.IndexOf("@");
+                            int findpos1 = description.IndexOf(":");
+                            resultString = description.Substring(findpos + 1, findpos1 - findpos - 1);
                         }
 
-                        columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*" + AllColumnListItems[9] + "=" + outputstringArr[9] + "*";
+                        columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*" + AllColumnListItems[9] + "=" + bracketFields[9] + "*";
                         return columnValues;
                     }
 
 
-                    else if (dtevalue.Contains(" logged out ") || dtevalue.Contains("logged in"))
+                    else if (description.Contains(" logged out ") || description.Contains("logged in"))
                     {
 
                         // The outer test accepts "logged in" without surrounding spaces, but
                         // column 7 is added only when " logged in " or " logged out " has spaces
                         // on both sides. A line can match the outer test and still get no column
                         // 7.
-                        if (dtevalue.Contains(" logged out "))
+                        if (description.Contains(" logged out "))
                         {
                             columnValues = columnValues + AllColumnListItems[7] + "=" + "logged out" + "*";
                         }
-                        if (dtevalue.Contains(" logged in "))
+                        if (description.Contains(" logged in "))
                         {
                             columnValues = columnValues + AllColumnListItems[7] + "=" + "logged in" + "*";
                         }
                         // Column 8 joins the first two words of the description.
-                        columnValues = columnValues + AllColumnListItems[8] + "=" + dtevalueArr[0] + " " + dtevalueArr[1] + "*";
+                        columnValues = columnValues + AllColumnListItems[8] + "=" + descriptionWords[0] + " " + descriptionWords[1] + "*";
                         return columnValues;
                     }
-                    else if (dtevalue.Contains(" reboot "))
+                    else if (description.Contains(" reboot "))
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "reboot" + "*";
 
-                        columnValues = columnValues + AllColumnListItems[8] + "=" + dtevalueArr[4] + "*";
-                        string value = dtevalueArr[dtevalueArr.Length - 3];
+                        columnValues = columnValues + AllColumnListItems[8] + "=" + descriptionWords[4] + "*";
+                        string value = descriptionWords[descriptionWords.Length - 3];
                         if (value == "")
                         {
-                            value = outputstringArr[9];
+                            value = bracketFields[9];
                         }
-                        columnValues = columnValues + AllColumnListItems[9] + "=" + value + "*" + AllColumnListItems[10] + "=" + dtevalueArr[dtevalueArr.Length - 1] + "*";
+                        columnValues = columnValues + AllColumnListItems[9] + "=" + value + "*" + AllColumnListItems[10] + "=" + descriptionWords[descriptionWords.Length - 1] + "*";
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains(" shut down ") || dtevalue.Contains(" powered off"))
+                    else if (description.Contains(" shut down ") || description.Contains(" powered off"))
                     {
 
                         // This check must come before the " powered off" case. A failed power-off
                         // text can contain "powered off" as well and needs its own layout.
-                        if (dtevalue.Contains(" Failed to power off the virtual machine"))
+                        if (description.Contains(" Failed to power off the virtual machine"))
                         {
                             columnValues = columnValues + AllColumnListItems[7] + "=" + "shut down" + "*";
-                            int endpos2 = dtevalue.IndexOf("cannot");
+                            int endpos2 = description.IndexOf("cannot");
 
-                            string resultString = dtevalue.Substring(0, endpos2);
+                            string resultString = description.Substring(0, endpos2);
 
                             columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
 
                             // Column 9 starts after the first "the" and column 10 after the first
                             // " on ". Both end at " in ".
-                            int startpos3 = dtevalue.IndexOf("the") + "the".Length;
-                            int endpos3 = dtevalue.IndexOf(" on ");
-                            string resultString2 = dtevalue.Substring(startpos3, endpos3 - startpos3);
+                            int startpos3 = description.IndexOf("the") + "the".Length;
+                            int endpos3 = description.IndexOf(" on ");
+                            string resultString2 = description.Substring(startpos3, endpos3 - startpos3);
                             resultString2 = resultString2.Trim();
                             if (resultString2 == "")
                             {
-                                resultString2 = outputstringArr[9];
+                                resultString2 = bracketFields[9];
                             }
                             columnValues = columnValues + AllColumnListItems[9] + "=" + resultString2 + "*";
 
-                            startpos3 = dtevalue.IndexOf(" on ") + " on ".Length;
-                            endpos3 = dtevalue.IndexOf(" in ");
-                            string resultString3 = dtevalue.Substring(startpos3, endpos3 - startpos3);
+                            startpos3 = description.IndexOf(" on ") + " on ".Length;
+                            endpos3 = description.IndexOf(" in ");
+                            string resultString3 = description.Substring(startpos3, endpos3 - startpos3);
                             resultString3 = resultString3.Trim();
 
                             columnValues = columnValues + AllColumnListItems[10] + "=" + resultString3 + "*";
 
 
                         }
-                        else if (dtevalue.Contains(" powered off"))
+                        else if (description.Contains(" powered off"))
                         {
 
 
@@ -250,20 +250,20 @@ namespace Clouds
                             int startpos = 0;
                             // Column 8 is everything before " on ", and column 9 is always bracket
                             // field 9 here.
-                            int endpos = dtevalue.IndexOf(" on ");
+                            int endpos = description.IndexOf(" on ");
 
-                            string resultString = dtevalue.Substring(startpos, endpos - startpos);
+                            string resultString = description.Substring(startpos, endpos - startpos);
                             resultString = resultString.Trim();
 
                             columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
 
-                            columnValues = columnValues + AllColumnListItems[9] + "=" + outputstringArr[9] + "*";
+                            columnValues = columnValues + AllColumnListItems[9] + "=" + bracketFields[9] + "*";
 
 
-                            startpos = dtevalue.IndexOf(" on ") + " on ".Length;
-                            endpos = dtevalue.IndexOf(" in ");
-                            string resultString1 = dtevalue.Substring(startpos, endpos - startpos);
+                            startpos = description.IndexOf(" on ") + " on ".Length;
+                            endpos = description.IndexOf(" in ");
+                            string resultString1 = description.Substring(startpos, endpos - startpos);
                             resultString1 = resultString1.Trim();
 
                             columnValues = columnValues + AllColumnListItems[10] + "=" + resultString1 + "*";
@@ -277,154 +277,154 @@ namespace Clouds
                             // A plain shut down follows the same layout as reboot and reconfigure.
                             // Column 9 is the third word from the end, with field 9 as fallback,
                             // and column 10 is the last word.
-                            columnValues = columnValues + AllColumnListItems[8] + "=" + dtevalueArr[0] + " " + dtevalueArr[1] + "*";
+                            columnValues = columnValues + AllColumnListItems[8] + "=" + descriptionWords[0] + " " + descriptionWords[1] + "*";
 
-                            string value = dtevalueArr[dtevalueArr.Length - 3];
+                            string value = descriptionWords[descriptionWords.Length - 3];
                             if (value == "")
                             {
-                                value = outputstringArr[9];
+                                value = bracketFields[9];
                             }
-                            columnValues = columnValues + AllColumnListItems[9] + "=" + value + "*" + AllColumnListItems[10] + "=" + dtevalueArr[dtevalueArr.Length - 1] + "*";
+                            columnValues = columnValues + AllColumnListItems[9] + "=" + value + "*" + AllColumnListItems[10] + "=" + descriptionWords[descriptionWords.Length - 1] + "*";
                         }
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains(" powered on"))
+                    else if (description.Contains(" powered on"))
                     {
 
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "Powered On" + "*";
                         int startpos = 0;
-                        int endpos = dtevalue.IndexOf(" on ");
+                        int endpos = description.IndexOf(" on ");
 
-                        string resultString = dtevalue.Substring(startpos, endpos - startpos);
+                        string resultString = description.Substring(startpos, endpos - startpos);
                         resultString = resultString.Trim();
 
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
 
-                        columnValues = columnValues + AllColumnListItems[9] + "=" + outputstringArr[9] + "*";
+                        columnValues = columnValues + AllColumnListItems[9] + "=" + bracketFields[9] + "*";
 
 
-                        startpos = dtevalue.IndexOf(" on ") + " on ".Length;
-                        endpos = dtevalue.IndexOf(" in ");
-                        string resultString1 = dtevalue.Substring(startpos, endpos - startpos);
+                        startpos = description.IndexOf(" on ") + " on ".Length;
+                        endpos = description.IndexOf(" in ");
+                        string resultString1 = description.Substring(startpos, endpos - startpos);
                         resultString1 = resultString1.Trim();
 
                         columnValues = columnValues + AllColumnListItems[10] + "=" + resultString1 + "*";
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains("Reconfigured"))
+                    else if (description.Contains("Reconfigured"))
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "Reconfigured" + "*";
 
                         // Column 8 keeps the text between "Reconfigured" and " on " untrimmed,
                         // including its leading space.
-                        int startpos = dtevalue.IndexOf("Reconfigured") + "Reconfigured".Length;
-                        int endpos = dtevalue.IndexOf(" on ");
-                        string resultString = dtevalue.Substring(startpos, endpos - startpos);
+                        int startpos = description.IndexOf("Reconfigured") + "Reconfigured".Length;
+                        int endpos = description.IndexOf(" on ");
+                        string resultString = description.Substring(startpos, endpos - startpos);
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
-                        string value = dtevalueArr[dtevalueArr.Length - 3];
+                        string value = descriptionWords[descriptionWords.Length - 3];
                         if (value == "")
                         {
-                            value = outputstringArr[9];
+                            value = bracketFields[9];
                         }
-                        columnValues = columnValues + AllColumnListItems[9] + "=" + value + "*" + AllColumnListItems[10] + "=" + dtevalueArr[dtevalueArr.Length - 1] + "*";
+                        columnValues = columnValues + AllColumnListItems[9] + "=" + value + "*" + AllColumnListItems[10] + "=" + descriptionWords[descriptionWords.Length - 1] + "*";
                         return columnValues;
                     }
-                    else if (dtevalue.Contains("Renamed"))
+                    else if (description.Contains("Renamed"))
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "Renamed" + "*";
 
-                        int startpos = dtevalue.IndexOf("Renamed") + "Renamed".Length;
-                        int endpos = dtevalue.IndexOf(" from ");
-                        string resultString = dtevalue.Substring(startpos, endpos - startpos);
+                        int startpos = description.IndexOf("Renamed") + "Renamed".Length;
+                        int endpos = description.IndexOf(" from ");
+                        string resultString = description.Substring(startpos, endpos - startpos);
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
                         // The new name is read from the first " to " up to " in ". Column 8 holds
                         // the text between "Renamed" and " from ".
-                        startpos = dtevalue.IndexOf(" to ") + " to ".Length;
-                        endpos = dtevalue.IndexOf(" in ");
-                        string resultString1 = dtevalue.Substring(startpos, endpos - startpos);
+                        startpos = description.IndexOf(" to ") + " to ".Length;
+                        endpos = description.IndexOf(" in ");
+                        string resultString1 = description.Substring(startpos, endpos - startpos);
                         resultString1 = resultString1.Trim();
                         if (resultString1 == "")
                         {
-                            resultString1 = outputstringArr[9];
+                            resultString1 = bracketFields[9];
                         }
 
                         columnValues = columnValues + AllColumnListItems[9] + "=" + resultString1 + "*";
 
-                        columnValues = columnValues + AllColumnListItems[10] + "=" + dtevalueArr[dtevalueArr.Length - 1] + "*";
+                        columnValues = columnValues + AllColumnListItems[10] + "=" + descriptionWords[descriptionWords.Length - 1] + "*";
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains(" reset"))
+                    else if (description.Contains(" reset"))
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "reset" + "*";
 
-                        int lastIndex = dtevalue.IndexOf(" on ");
+                        int lastIndex = description.IndexOf(" on ");
 
-                        string resultString = dtevalue.Substring(0, lastIndex);
+                        string resultString = description.Substring(0, lastIndex);
                         resultString = resultString.Trim();
 
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
                         // The reset layout is shifted by two words compared with reboot. Column 9
                         // is the fifth word from the end and column 10 the third.
-                        string value = dtevalueArr[dtevalueArr.Length - 5];
+                        string value = descriptionWords[descriptionWords.Length - 5];
                         if (value == "")
                         {
-                            value = outputstringArr[9];
+                            value = bracketFields[9];
                         }
-                        columnValues = columnValues + AllColumnListItems[9] + "=" + value + "*" + AllColumnListItems[10] + "=" + dtevalueArr[dtevalueArr.Length - 3] + "*";
+                        columnValues = columnValues + AllColumnListItems[9] + "=" + value + "*" + AllColumnListItems[10] + "=" + descriptionWords[descriptionWords.Length - 3] + "*";
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains(" unreachable"))
+                    else if (description.Contains(" unreachable"))
                     {
                         // Remote-logging outages have no object. Column 10 is written with an
                         // empty value.
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "Remote logging" + "*";
 
-                        columnValues = columnValues + AllColumnListItems[8] + "=" + dtevalueArr[2] + "*";
+                        columnValues = columnValues + AllColumnListItems[8] + "=" + descriptionWords[2] + "*";
                         columnValues = columnValues + AllColumnListItems[9] + "=" + "unreachable" + "*" + AllColumnListItems[10] + "=" + "*";
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains("Permission"))
+                    else if (description.Contains("Permission"))
                     {
                         // Column 7 is the text before the first "for", and column 8 runs from
                         // there to " on ". Column 9 is fixed to "role".
-                        int endpos2 = dtevalue.IndexOf("for");
+                        int endpos2 = description.IndexOf("for");
 
-                        string resultString2 = dtevalue.Substring(0, endpos2);
+                        string resultString2 = description.Substring(0, endpos2);
                         resultString2 = resultString2.Trim();
 
                         columnValues = columnValues + AllColumnListItems[7] + "=" + resultString2 + "*";
 
-                        endpos2 = dtevalue.IndexOf("for") + "for".Length;
-                        int endpos3 = dtevalue.IndexOf(" on ");
-                        string resultString3 = dtevalue.Substring(endpos2, endpos3 - endpos2);
+                        endpos2 = description.IndexOf("for") + "for".Length;
+                        int endpos3 = description.IndexOf(" on ");
+                        string resultString3 = description.Substring(endpos2, endpos3 - endpos2);
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString3 + "*";
 
                         columnValues = columnValues + AllColumnListItems[9] + "=" + "role" + "*" + AllColumnListItems[10] + "= " + "*";
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains("Account "))
+                    else if (description.Contains("Account "))
                     {
                         // Column 7 is the text after "was" up to " on ", so it describes what
                         // happened to the account. Column 8 is the account name between "Account"
                         // and " was ".
-                        int endpos = dtevalue.IndexOf("was") + "was".Length;
-                        int endpos1 = dtevalue.IndexOf(" on ");
-                        string resultString = dtevalue.Substring(endpos, endpos1 - endpos);
+                        int endpos = description.IndexOf("was") + "was".Length;
+                        int endpos1 = description.IndexOf(" on ");
+                        string resultString = description.Substring(endpos, endpos1 - endpos);
                         columnValues = columnValues + AllColumnListItems[7] + "=" + resultString + "*";
 
-                        endpos = dtevalue.IndexOf("Account") + "Account".Length;
-                        endpos1 = dtevalue.IndexOf(" was ");
-                        string resultString1 = dtevalue.Substring(endpos, endpos1 - endpos);
+                        endpos = description.IndexOf("Account") + "Account".Length;
+                        endpos1 = description.IndexOf(" was ");
+                        string resultString1 = description.Substring(endpos, endpos1 - endpos);
                         resultString1 = resultString1.Trim();
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString1 + "*";
 
@@ -432,19 +432,19 @@ namespace Clouds
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains("Password "))
+                    else if (description.Contains("Password "))
                     {
                         // Column 7 is "Password " plus the text between "was" and " for ". Column
                         // 8 is the text after the lowercase "account" up to " on ".
-                        int endpos = dtevalue.IndexOf("was") + "was".Length;
-                        int endpos1 = dtevalue.IndexOf(" for ");
-                        string resultString = dtevalue.Substring(endpos, endpos1 - endpos);
+                        int endpos = description.IndexOf("was") + "was".Length;
+                        int endpos1 = description.IndexOf(" for ");
+                        string resultString = description.Substring(endpos, endpos1 - endpos);
                         resultString = "Password " + resultString;
                         columnValues = columnValues + AllColumnListItems[7] + "=" + resultString + "*";
 
-                        endpos = dtevalue.IndexOf("account") + "account".Length;
-                        endpos1 = dtevalue.IndexOf(" on ");
-                        string resultString1 = dtevalue.Substring(endpos, endpos1 - endpos);
+                        endpos = description.IndexOf("account") + "account".Length;
+                        endpos1 = description.IndexOf(" on ");
+                        string resultString1 = description.Substring(endpos, endpos1 - endpos);
                         resultString1 = resultString1.Trim();
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString1 + "*";
 
@@ -452,34 +452,34 @@ namespace Clouds
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains("enabled"))
+                    else if (description.Contains("enabled"))
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "enabled" + "*";
-                        columnValues = columnValues + AllColumnListItems[8] + "=" + dtevalueArr[0] + "*";
+                        columnValues = columnValues + AllColumnListItems[8] + "=" + descriptionWords[0] + "*";
                         columnValues = columnValues + AllColumnListItems[9] + "= " + "*" + AllColumnListItems[10] + "= " + "*";
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains("Firewall"))
+                    else if (description.Contains("Firewall"))
                     {
-                        string vdtresult = "";
-                        string testfrr = dtevalue;
+                        string lastQuoted = "";
+                        string firewallText = description;
                         // The lazy pattern matches each single-quoted run separately. The loop
                         // keeps only the last match, so column 7 is the last quoted value, or ""
                         // if there is none.
                         Regex rgx1 = new Regex("'.*?'");
-                        MatchCollection matches = rgx1.Matches(testfrr);
+                        MatchCollection matches = rgx1.Matches(firewallText);
                         foreach (var match in matches)
                         {
-                            vdtresult = match.ToString();
+                            lastQuoted = match.ToString();
                         }
-                        columnValues = columnValues + AllColumnListItems[7] + "=" + vdtresult + "*";
+                        columnValues = columnValues + AllColumnListItems[7] + "=" + lastQuoted + "*";
 
                         // Column 8 runs from " set " up to the first place the last word occurs in
                         // the text.
-                        int endpos = dtevalue.IndexOf(" set ");
-                        int endpos1 = dtevalue.IndexOf(dtevalueArr[dtevalueArr.Length - 1]);
-                        string resultString = dtevalue.Substring(endpos, endpos1 - endpos);
+                        int endpos = description.IndexOf(" set ");
+                        int endpos1 = description.IndexOf(descriptionWords[descriptionWords.Length - 1]);
+                        string resultString = description.Substring(endpos, endpos1 - endpos);
                         resultString = resultString.Trim();
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString + "*";
 
@@ -487,7 +487,7 @@ namespace Clouds
                         return columnValues;
                     }
 
-                    else if (dtevalue.Contains(" Power Off "))
+                    else if (description.Contains(" Power Off "))
 
                     {
                         // The four branches from here and the final else set only column 7 and
@@ -496,40 +496,40 @@ namespace Clouds
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "Power Off" + "*";
                     }
 
-                    else if (dtevalue.Contains(" Power On "))
+                    else if (description.Contains(" Power On "))
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "Power On" + "*";
                     }
 
-                    else if (dtevalue.Contains(" powering On"))
+                    else if (description.Contains(" powering On"))
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "powering On" + "*";
                     }
-                    else if (dtevalue.Contains(" Suspend "))
+                    else if (description.Contains(" Suspend "))
                     {
                         columnValues = columnValues + AllColumnListItems[7] + "=" + "Suspend" + "*";
                     }
                     else
                     {
                         // With no known phrase, column 7 is bracket field 4.
-                        columnValues = columnValues + AllColumnListItems[7] + "=" + outputstringArr[4] + "*";
+                        columnValues = columnValues + AllColumnListItems[7] + "=" + bracketFields[4] + "*";
                     }
 
                     // A "Creating" event is discarded by returning "", even though column 7 was
                     // already built.
-                    if (dtevalueArr[0] == "Creating")
+                    if (descriptionWords[0] == "Creating")
                     {
                         columnValues = "";
                         return columnValues;
                     }
 
-                    else if (dtevalueArr[0] == "Created")
+                    else if (descriptionWords[0] == "Created")
                     {
                         // Column 8 is the text between "Created" and " on ". Any other first word
                         // gets a single space as its value.
-                        int endpos2 = dtevalue.IndexOf("Created") + "Created".Length;
-                        int endpos3 = dtevalue.IndexOf(" on ");
-                        string resultString3 = dtevalue.Substring(endpos2, endpos3 - endpos2);
+                        int endpos2 = description.IndexOf("Created") + "Created".Length;
+                        int endpos3 = description.IndexOf(" on ");
+                        string resultString3 = description.Substring(endpos2, endpos3 - endpos2);
 
                         columnValues = columnValues + AllColumnListItems[8] + "=" + resultString3 + "*";
                     }
@@ -539,7 +539,7 @@ namespace Clouds
                         columnValues = columnValues + AllColumnListItems[8] + "= " + "*";
                     }
 
-                    columnValues = columnValues + AllColumnListItems[9] + "=" + outputstringArr[9] + "*" + AllColumnListItems[10] + "= " + "*";
+                    columnValues = columnValues + AllColumnListItems[9] + "=" + bracketFields[9] + "*" + AllColumnListItems[10] + "= " + "*";
 
                     return columnValues;
                 }
