@@ -85,7 +85,7 @@ namespace Clouds
                 // "<AuthenticationToken>" is 21 characters, so for
                 // "<AuthenticationToken>abc</AuthenticationToken>" the token is "abc". A missing
                 // closing tag gives IndexOf -1, a negative length and an exception caught below.
-                string marker = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
+                string authToken = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
                 // "<EndPoint>" is 10 characters, "<LogPath>" is 9 and "<RequestType>" is 13; each
                 // Substring relies on the value opening with exactly that tag.
                 string endpoint = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
@@ -143,7 +143,7 @@ namespace Clouds
                             rest.AddHeader(headerkeyNameInfoarr[count], headerkeyValueInfoarr[count]);
                         }
 
-                        rest.AddHeader("Authorization", marker);
+                        rest.AddHeader("Authorization", authToken);
                         // "<ParameterNameInfo>" is 19 characters and "<ParameterKeyValueInfo>" is
                         // 23; these are paired by position the same way as the headers.
                         string parameterNames = parameterKeyName.Substring(19, parameterKeyName.IndexOf("</ParameterNameInfo>") - 19);
@@ -563,11 +563,11 @@ namespace Clouds
         {
             // The token is cut from its XML-style tag as in CollectDelayedEvents and sent as a
             // Bearer token. Any failure or non-200 status yields "".
-            string marker = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
+            string authToken = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
             string userListJSON = "";
             if (pingCloud(endPointString) == IPStatus.Success)
             {
-                Rest role = new Rest();
+                Rest rest = new Rest();
                 try
                 {
                     // Any string unlocks the component for the 1st 30-days.
@@ -578,15 +578,15 @@ namespace Clouds
                         var bTls = true;
                         var port = 443;
                         var bAutoReconnect = true;
-                        success = role.Connect(endPointString, port, bTls, bAutoReconnect);
+                        success = rest.Connect(endPointString, port, bTls, bAutoReconnect);
                         if (success)
                         {
                             JsonObject req = new JsonObject();
                             // Explicitly add the Authorization header with an Bearer token.
-                            role.AddHeader("Content-Type", "application/json");
-                            role.AddHeader("Authorization", "Bearer " + marker);
-                            var responseJson = role.FullRequestString("POST", @"/2/team/members/list", req.Emit());
-                            var responseStatusCode = role.ResponseStatusCode;
+                            rest.AddHeader("Content-Type", "application/json");
+                            rest.AddHeader("Authorization", "Bearer " + authToken);
+                            var responseJson = rest.FullRequestString("POST", @"/2/team/members/list", req.Emit());
+                            var responseStatusCode = rest.ResponseStatusCode;
                             if (responseJson != null && !responseJson.StartsWith("Error") && responseStatusCode == 200)
                             {
                                 userListJSON = responseJson;

@@ -23,8 +23,8 @@ namespace Clouds
             ArrayList userNameList = new ArrayList();
             ArrayList userSIDList = new ArrayList();
             NET_DISPLAY_USER nduInfo = new NET_DISPLAY_USER();
-            USER_INFO_23 derUExt = new USER_INFO_23();
-            IntPtr ptrduext = IntPtr.Zero;
+            USER_INFO_23 userInfo = new USER_INFO_23();
+            IntPtr userInfoPtr = IntPtr.Zero;
             string SidString = "";
 
             string InitFilePath = folderPath + "\\DeviceInfo.dat";
@@ -48,21 +48,21 @@ namespace Clouds
 
             addr = "\\\\" + addr;
 
-            NETRESOURCE rCipher = new NETRESOURCE();
+            NETRESOURCE netResource = new NETRESOURCE();
 
-            rCipher.dwScope = 0;
-            rCipher.dwType = ResourceType.RESOURCETYPE_ANY;
-            rCipher.dwDisplayType = ResourceDisplayType.RESOURCEDISPLAYTYPE_GENERIC;
-            rCipher.dwUsage = 0;
-            rCipher.lpLocalName = "";
-            rCipher.lpRemoteName = addr;
-            rCipher.lpComment = "";
-            rCipher.lpProvider = "";
+            netResource.dwScope = 0;
+            netResource.dwType = ResourceType.RESOURCETYPE_ANY;
+            netResource.dwDisplayType = ResourceDisplayType.RESOURCEDISPLAYTYPE_GENERIC;
+            netResource.dwUsage = 0;
+            netResource.lpLocalName = "";
+            netResource.lpRemoteName = addr;
+            netResource.lpComment = "";
+            netResource.lpProvider = "";
 
             int Error = WNetCancelConnection2(addr, 1, true);
             if (Error != 0 && Error != ERROR_NOT_CONNECTED)
                 throw new IOException("Error in connection", Error);
-            Error = WNetAddConnection2(rCipher, password, userName, 0);
+            Error = WNetAddConnection2(netResource, password, userName, 0);
             if (Error != 0)
                 throw new IOException("Error in connection", Error);
 
@@ -92,13 +92,13 @@ namespace Clouds
 
                 foreach (string users in userList)
                 {
-                    int ntstatus = NetUserGetInfo(addr, users, 23, out ptrduext);
+                    int ntstatus = NetUserGetInfo(addr, users, 23, out userInfoPtr);
                     if (ntstatus == 0)
                     {
 
-                        derUExt = (USER_INFO_23)Marshal.PtrToStructure(ptrduext, typeof(USER_INFO_23));
+                        userInfo = (USER_INFO_23)Marshal.PtrToStructure(userInfoPtr, typeof(USER_INFO_23));
 
-                        ConvertSidToStringSid(derUExt.usri23_user_sid, ref SidString);
+                        ConvertSidToStringSid(userInfo.usri23_user_sid, ref SidString);
 
                         userNameList.Add(SidString);
                         string UserNameAndUSerSID = "UserName:" + users + ",UserSID:" + SidString;

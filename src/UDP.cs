@@ -969,13 +969,13 @@ namespace Clouds
         /// </summary>
         public static int ConnectIPCWNetAddConnection3(string Hostname, string UserName, string Password)
         {
-            UDP.NETRESOURCE ress = new UDP.NETRESOURCE();
-            ress.dwType = UDP.ResourceType.RESOURCETYPE_ANY;
-            ress.lpRemoteName = @"\\" + Hostname;
+            UDP.NETRESOURCE netResource = new UDP.NETRESOURCE();
+            netResource.dwType = UDP.ResourceType.RESOURCETYPE_ANY;
+            netResource.lpRemoteName = @"\\" + Hostname;
             IntPtr ptr = IntPtr.Zero;
             string strPwdTemp = Password;
             int returnValue;
-            returnValue = WNetAddConnection3(ptr, ref ress, strPwdTemp, UserName, 0); //This connection is temporary
+            returnValue = WNetAddConnection3(ptr, ref netResource, strPwdTemp, UserName, 0); //This connection is temporary
             return returnValue;
         }
         //Import required dll functions  Netapi32.dll , mpr.dll
