@@ -57,7 +57,7 @@ namespace Clouds
 
                 // Used only as a validity check. If month and day do not parse, the catch runs and
                 // timestampmodified stays false.
-                String dateTimeText = words[0] + " " + words[1];
+                string dateTimeText = words[0] + " " + words[1];
                 if (dateTimeText.Contains("\""))
                 {
                     dateTimeText = dateTimeText.Replace("\"", "");
@@ -98,7 +98,7 @@ namespace Clouds
             }
             if (message.Contains("filesystem_audit: {"))
             {
-                String startString = "filesystem_audit: {";
+                string startString = "filesystem_audit: {";
                 int start = message.IndexOf(startString, 0) + startString.Length;
                 // Takes the text between the first "{" after the marker and the next "}". A nested
                 // object is cut at its first closing brace, and a missing "}" makes Substring
@@ -116,7 +116,7 @@ namespace Clouds
             // messageDetails and ClusterName.
             if (message.Contains("cluster_audit: {"))
             {
-                String startString = "cluster_audit: {";
+                string startString = "cluster_audit: {";
                 int start = message.IndexOf(startString, 0) + startString.Length;
                 int end = message.IndexOf("}", start + 1);
                 messageDetails = message.Substring(start, end - start);
@@ -129,7 +129,7 @@ namespace Clouds
             }
             if (message.Contains("Description :"))
             {
-                String startString = "Description :";
+                string startString = "Description :";
                 int start = message.IndexOf(startString, 0) + startString.Length;
                 // Description ends at the next comma. If there is no comma after it, end is -1 and
                 // Substring throws, which aborts all remaining fields.
@@ -144,7 +144,7 @@ namespace Clouds
             }
             if (message.Contains("ClusterInfo :"))
             {
-                String startString = "ClusterInfo :";
+                string startString = "ClusterInfo :";
                 int start = message.IndexOf(startString, 0) + startString.Length;
                 // ClusterInfo runs to the end of the message with every "}" removed, so it must be
                 // the last item in the payload.
@@ -452,7 +452,7 @@ namespace Clouds
                     else
                         nodeSeverity = "Medium";
 
-                    String dateTimeText = words[0] + " " + words[1];
+                    string dateTimeText = words[0] + " " + words[1];
                     if (dateTimeText.Contains("\""))
                     {
                         dateTimeText = dateTimeText.Replace("\"", "");
@@ -486,7 +486,7 @@ namespace Clouds
             }
                 if (message.Contains("[Log ID]"))
                 {
-                    String startString = "[Log ID]";
+                    string startString = "[Log ID]";
                     int start = message.IndexOf(startString, 0) + startString.Length;
                     // Everything after the marker is the payload. Without "[Log ID]"
                     // messageDetails stays "", split is empty, and any key lookup throws, ending

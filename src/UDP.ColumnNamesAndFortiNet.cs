@@ -82,12 +82,12 @@ namespace Clouds
                                 // dropped.
                                 split2 = message.Split(seperator, 10, StringSplitOptions.RemoveEmptyEntries);
                                 string type = split2[8].Replace("]", "");
-                                String afterEvent = message.Substring(eventIndex);
+                                string afterEvent = message.Substring(eventIndex);
                                int afterindex2=afterEvent.IndexOf(":");
                                 // Starts two characters past the first ':' after "Event", which
                                 // skips the colon and the space after it. The result is the
                                 // free-text event description.
-                                String afterEventMessage = afterEvent.Substring(afterindex2+2);
+                                string afterEventMessage = afterEvent.Substring(afterindex2+2);
                                 string[] split3 = afterEventMessage.Split(seperator, StringSplitOptions.None);
                                 if (type == "Event" && afterEventMessage.Contains("logged in "))
                                 {
@@ -114,7 +114,7 @@ namespace Clouds
                                  
                                     // The target name is the text before the first " on ".
                                     int index0 = afterEventMessage.IndexOf(" on ");
-                                    String afterevent1 = afterEventMessage.Substring(0, index0);
+                                    string afterevent1 = afterEventMessage.Substring(0, index0);
                                     afterevent1 = afterevent1.Trim();
 
                                     columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
@@ -123,7 +123,7 @@ namespace Clouds
                                     // The host is the text between that " on " and " in ", with a
                                     // leading "host" word removed. If " in " is missing, the
                                     // length is negative and the message is dropped.
-                                    String afterevent2 = afterEventMessage.Substring(ind0, ind1 - ind0);
+                                    string afterevent2 = afterEventMessage.Substring(ind0, ind1 - ind0);
                                     afterevent2 = afterevent2.Trim();
                                     if (afterevent2.Contains("host "))
                                     {
@@ -174,18 +174,18 @@ namespace Clouds
                                         // The target is everything before "cannot", and the host
                                         // is between the first "the" and " on ".
                                         int index1 = afterEventMessage.IndexOf("cannot");
-                                        String afterevent1 = afterEventMessage.Substring(0, index1);
+                                        string afterevent1 = afterEventMessage.Substring(0, index1);
                                         columnValues = columnValues + AllColumnListItems[8] + "=" +afterevent1+ "*";
                                         int ind1 = afterEventMessage.IndexOf("the")+("the").Length;
                                         int ind2 = afterEventMessage.IndexOf(" on ");
-                                        String afterEvent1 = afterEventMessage.Substring(ind1, ind2 - ind1);
+                                        string afterEvent1 = afterEventMessage.Substring(ind1, ind2 - ind1);
                                         afterEvent1 = afterEvent1.Trim();
                                         columnValues = columnValues + AllColumnListItems[9] + "=" + afterEvent1 + "*";
 
                                         // The host runs from the " on " found above up to " in ".
                                         int ind0 = afterEventMessage.IndexOf(" on ") + (" on ").Length;
                                         int ind = afterEventMessage.IndexOf(" in ");
-                                        String afterEvent2 = afterEventMessage.Substring(ind0, ind - ind0);
+                                        string afterEvent2 = afterEventMessage.Substring(ind0, ind - ind0);
                                         afterEvent2 = afterEvent2.Trim();
 
                                         columnValues = columnValues + AllColumnListItems[10] + "=" + afterEvent2 + "*";
@@ -209,7 +209,7 @@ namespace Clouds
                                     // leading space included.
                                     int index0 = afterEventMessage.IndexOf("Reconfigured") + ("Reconfigured").Length;
                                     int index1 = afterEventMessage.IndexOf(" on ");
-                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                    string afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
                                     columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
 
 
@@ -222,13 +222,13 @@ namespace Clouds
 
                                     int index0 = afterEventMessage.IndexOf("Renamed") + ("Renamed").Length;
                                     int index1 = afterEventMessage.IndexOf(" from ");
-                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                    string afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
                                     columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
 
                                     // The new name runs from " to " up to " in ".
                                     index0 = afterEventMessage.IndexOf(" to ") + (" to ").Length;
                                     index1 = afterEventMessage.IndexOf(" in ");
-                                    String afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
+                                    string afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
                                     afterevent2 = afterevent2.Trim();
 
                                     columnValues = columnValues + AllColumnListItems[9] + "=" + afterevent2 + "*";
@@ -271,13 +271,13 @@ namespace Clouds
                                 {
 
                                     int index0 = afterEventMessage.IndexOf("for");
-                                    String afterevent1 = afterEventMessage.Substring(0, index0);
+                                    string afterevent1 = afterEventMessage.Substring(0, index0);
                                     afterevent1 = afterevent1.Trim();
                                     columnValues = columnValues + AllColumnListItems[7] + "=" + afterevent1 + "*";
 
                                     int ind0 = afterEventMessage.IndexOf("for") + ("for").Length;
                                     int ind1 = afterEventMessage.IndexOf(" on ");
-                                    String afterevent2 = afterEventMessage.Substring(ind0, ind1 - ind0);
+                                    string afterevent2 = afterEventMessage.Substring(ind0, ind1 - ind0);
 
                                     columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent2 + "*";
 
@@ -295,13 +295,13 @@ namespace Clouds
                                     // then taken from "Account" up to " was ".
                                     int index0 = afterEventMessage.IndexOf("was") + ("was").Length;
                                     int index1 = afterEventMessage.IndexOf(" on ");
-                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                    string afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
 
                                     columnValues = columnValues + AllColumnListItems[7] + "=" + afterevent1 + "*";
 
                                     index0 = afterEventMessage.IndexOf("Account") + ("Account").Length;
                                     index1 = afterEventMessage.IndexOf(" was ");
-                                    String afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
+                                    string afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
                                     afterevent2 = afterevent2.Trim();
 
 
@@ -316,7 +316,7 @@ namespace Clouds
 
                                     int index0 = afterEventMessage.IndexOf("was") + ("was").Length;
                                     int index1 = afterEventMessage.IndexOf(" for ");
-                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                    string afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
                                     // The "Password " prefix is added back because the slice
                                     // starts after "was".
                                     afterevent1 = "Password " + afterevent1;
@@ -325,7 +325,7 @@ namespace Clouds
 
                                     index0 = afterEventMessage.IndexOf("account") + ("account").Length;
                                     index1 = afterEventMessage.IndexOf(" on ");
-                                    String afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
+                                    string afterevent2 = afterEventMessage.Substring(index0, index1 - index0);
                                     afterevent2 = afterevent2.Trim();
 
                                     columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent2 + "*";
@@ -346,7 +346,7 @@ namespace Clouds
                                 // For FIREWALL SETTINGS
                                 else if ((afterEventMessage.Contains("Firewall")))
                                 {
-                                    String lastQuoted = "";
+                                    string lastQuoted = "";
                                     string firewallText = afterEventMessage;
                                     Regex rx = new Regex("'.*?'");
 
@@ -361,7 +361,7 @@ namespace Clouds
                                     // final word occurs, so a final word that also appears earlier
                                     // shortens it.
                                     int index1 = afterEventMessage.IndexOf(split3[split3.Length - 1]);
-                                    String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                    string afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
                                     afterevent1 = afterevent1.Trim();
 
 
@@ -385,7 +385,7 @@ namespace Clouds
                                     {
                                         int index0 = afterEventMessage.IndexOf("Created") + ("Created").Length;
                                         int index1 = afterEventMessage.IndexOf(" on ");
-                                        String afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
+                                        string afterevent1 = afterEventMessage.Substring(index0, index1 - index0);
 
                                         columnValues = columnValues + AllColumnListItems[8] + "=" + afterevent1 + "*";
                                     }
@@ -446,12 +446,12 @@ namespace Clouds
                         if (s.Contains(Seperator))
                         {
                             var FinalMessagescount = AllColumnListItems.Count;
-                            String[] seperator1 = new[] { Seperator };
-                            String[] split1;
+                            string[] seperator1 = new[] { Seperator };
+                            string[] split1;
                             split1 = s.Split(seperator1, StringSplitOptions.None);
 
 
-                            String colname;
+                            string colname;
                             // j is the column offset. Lowering it makes the later pieces fill the
                             // column a skipped piece would have used.
                             int j = 3;
@@ -511,8 +511,8 @@ namespace Clouds
             {
                 // Reset first, so values from the previous message never carry over.
                 nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
-                String userValue = "";
-                String msgValue = "";
+                string userValue = "";
+                string msgValue = "";
                 if (message.Contains("msg="))
                 {
                     string startString = "msg=";
@@ -580,7 +580,7 @@ namespace Clouds
                         string priority = tokens[0].Substring(0, priorityEnd);
                         priority = priority.Remove(0, 1);
 
-                        nodeSeverity = GetSeverity(Int32.Parse(priority));
+                        nodeSeverity = GetSeverity(int.Parse(priority));
                     }
                     else
                     {

@@ -274,9 +274,9 @@ namespace Clouds
         /// This opens the UDP port, waits up to 10 seconds for one syslog datagram, stores it as
         /// Syslog.dat, .xml and .json, and returns the indented JSON through UserListjson.
         /// </summary>
-        public bool ValidateAuthentication(String InputType, String PortNumber, String CertificatePath, String NotApplicable1, String SyslogFolderPath, String NotApplicable3, String NotApplicable4, String NotApplicable5, out String UserListjson)
+        public bool ValidateAuthentication(string InputType, string PortNumber, string CertificatePath, string NotApplicable1, string SyslogFolderPath, string NotApplicable3, string NotApplicable4, string NotApplicable5, out string UserListjson)
         {
-            Boolean flagValue = true;
+            bool flagValue = true;
             ErrorString = "Error: Unknown";
             UserListjson = "";
             // A non-numeric port throws here, outside the try block, so it reaches the caller
@@ -286,7 +286,7 @@ namespace Clouds
             {
 
                 PortNumber = d_PortNumber.ToString();
-                Int32 Port = Convert.ToInt32(d_PortNumber);
+                int Port = Convert.ToInt32(d_PortNumber);
                 // Any active UDP listener already on the port makes this return false before
                 // binding.
                 bool isAvailable = IPGlobalProperties.GetIPGlobalProperties()
@@ -302,7 +302,7 @@ namespace Clouds
                 // The 10000 ms receive timeout makes Receive throw, and the catch reports it as a
                 // connection timeout.
                 receivingUdpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 10000);
-                Byte[] receiveBytes = receivingUdpClient.Receive(ref remoteEndpoint);
+                byte[] receiveBytes = receivingUdpClient.Receive(ref remoteEndpoint);
 
                 // The datagram is decoded as ASCII, so bytes above 127 become '?'.
                 string returnData = Encoding.ASCII.GetString(receiveBytes);
@@ -347,7 +347,7 @@ namespace Clouds
             IPEndPoint remoteEndPoint = (IPEndPoint)data;
             while (true)
             {
-                Byte[] receiveBytes = receivingUdpClient.Receive(ref remoteEndPoint);
+                byte[] receiveBytes = receivingUdpClient.Receive(ref remoteEndPoint);
                 receivedMessage = Encoding.ASCII.GetString(receiveBytes);
             }
         }
@@ -358,7 +358,7 @@ namespace Clouds
         /// The fields are taken only when the split yields exactly three parts, so an empty part or
         /// a tag inside the message leaves all three empty.
         /// </summary>
-        public String CreateJsonFile(string ReceivedMessage, string SysLogFolderPath)
+        public string CreateJsonFile(string ReceivedMessage, string SysLogFolderPath)
         {
             string HostName = "";
             string Time = "";
@@ -470,7 +470,7 @@ namespace Clouds
         /// This returns pretty-printed JSON. Input that is not a JSON object is re-indented token
         /// by token; on a read error, the output written so far is returned.
         /// </summary>
-        public string ParseJson(String jsonText)
+        public string ParseJson(string jsonText)
         {
             JToken obj = null;
 
@@ -517,7 +517,7 @@ namespace Clouds
             }
         }
 
-        public String ErrorCodeParse(int errorCode)
+        public string ErrorCodeParse(int errorCode)
         {
             string errorCodePrompt = "";
             switch (errorCode)
@@ -559,7 +559,7 @@ namespace Clouds
         /// <param name="endPointString"></param>
         /// <param name="authenticationString"></param>
         /// <returns></returns>
-        public String GetUsersDetail(String endPointString, String authenticationString)
+        public string GetUsersDetail(string endPointString, string authenticationString)
         {
             // The token is cut from its XML-style tag as in CollectDelayedEvents and sent as a
             // Bearer token. Any failure or non-200 status yields "".
@@ -616,7 +616,7 @@ namespace Clouds
             {
                 Ping ping = new Ping();
                 PingOptions po = new PingOptions();
-                String host = EndPointName;
+                string host = EndPointName;
                 byte[] buffer = new byte[32];
                 int timeout = 3000;
 

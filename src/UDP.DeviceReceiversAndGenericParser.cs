@@ -947,12 +947,12 @@ namespace Clouds
                     if (nodeWhen.Contains("<"))
                     {
                         // A leading "<n>" priority is removed and mapped through GetSeverity into
-                        // nodeSeverity. For example, "<134>Jan" gives Int32.Parse("134") and nodeWhen "Jan".
+                        // nodeSeverity. For example, "<134>Jan" gives int.Parse("134") and nodeWhen "Jan".
                         // A "<" with no ">" after it, or a value that is not a number, throws.
                         int priorityEnd = nodeWhen.IndexOf('>', 0);
                         string priority = nodeWhen.Substring(0, priorityEnd);
                         priority = priority.Remove(0, 1);
-                        nodeSeverity = GetSeverity(Int32.Parse(priority));
+                        nodeSeverity = GetSeverity(int.Parse(priority));
                         nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
                     }
                 }

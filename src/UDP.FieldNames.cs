@@ -18,7 +18,7 @@ namespace Clouds
         /// </summary>
         public  List<string> GetFieldNames(string jsonStr,string strParentField,bool bIfParent)
         {
-            List<String> strFieldNames = new List<string>();
+            List<string> strFieldNames = new List<string>();
             try
             {
                 dynamic obj = JsonConvert.DeserializeObject(jsonStr);

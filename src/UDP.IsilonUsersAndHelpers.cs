@@ -237,7 +237,7 @@ namespace Clouds
         {
             StringBuilder _Res = new StringBuilder();
 
-            foreach (KeyValuePair<String, JToken> sourcePair in source)
+            foreach (KeyValuePair<string, JToken> sourcePair in source)
             {
                 if (sourcePair.Value.Type == JTokenType.Object)
                 {

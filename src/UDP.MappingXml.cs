@@ -46,7 +46,7 @@ namespace Clouds {
                 // Peek returns -1 at end of stream, so the loop reads every line once. Lines that
                 // contain none of the tags are skipped.
                 while (reader.Peek() >= 0) {
-                    String sLine = reader.ReadLine();
+                    string sLine = reader.ReadLine();
                     sLine = sLine.Trim();
                     // NUL characters become spaces here so that the next line removes them along
                     // with real spaces.
@@ -65,7 +65,7 @@ namespace Clouds {
 
                         // RemoveEmptyEntries drops blanks, so "a,,b," gives two entries, "a" and
                         // "b". An empty tag such as "<Who></Who>" adds nothing.
-                        String[] WhoSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] WhoSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
                         for (int i = 0; i < WhoSplit.Length; i++) {
                             Who.Add(WhoSplit[i]);
@@ -75,7 +75,7 @@ namespace Clouds {
                         sLine = sLine.Replace("<When>", "");
                         sLine = sLine.Replace("</When>", "");
 
-                        String[] WhenSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] WhenSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < WhenSplit.Length; i++) {
                             When.Add(WhenSplit[i]);
                         }
@@ -84,7 +84,7 @@ namespace Clouds {
                         sLine = sLine.Replace("<What>", "");
                         sLine = sLine.Replace("</What>", "");
 
-                        String[] WhatSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] WhatSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < WhatSplit.Length; i++) {
                             What.Add(WhatSplit[i]);
                         }
@@ -93,7 +93,7 @@ namespace Clouds {
                         sLine = sLine.Replace("<Where>", "");
                         sLine = sLine.Replace("</Where>", "");
 
-                        String[] WhereSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] WhereSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < WhereSplit.Length; i++) {
                             Where.Add(WhereSplit[i]);
                         }
@@ -102,7 +102,7 @@ namespace Clouds {
                         sLine = sLine.Replace("<From>", "");
                         sLine = sLine.Replace("</From>", "");
 
-                        String[] fromSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] fromSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < fromSplit.Length; i++) {
                             from.Add(fromSplit[i]);
                         }
@@ -111,7 +111,7 @@ namespace Clouds {
                         sLine = sLine.Replace("<Operation>", "");
                         sLine = sLine.Replace("</Operation>", "");
 
-                        String[] OperationSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] OperationSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < OperationSplit.Length; i++) {
                             Operation.Add(OperationSplit[i]);
                         }
@@ -120,7 +120,7 @@ namespace Clouds {
                         sLine = sLine.Replace("<ObjectName>", "");
                         sLine = sLine.Replace("</ObjectName>", "");
 
-                        String[] ObjectNameSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] ObjectNameSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < ObjectNameSplit.Length; i++) {
                             ObjectName.Add(ObjectNameSplit[i]);
                         }
@@ -129,7 +129,7 @@ namespace Clouds {
                         sLine = sLine.Replace("<ObjectType>", "");
                         sLine = sLine.Replace("</ObjectType>", "");
 
-                        String[] ObjectTypeSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] ObjectTypeSplit = sLine.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < ObjectTypeSplit.Length; i++) {
                             ObjectType.Add(ObjectTypeSplit[i]);
                         }
@@ -232,7 +232,7 @@ namespace Clouds {
                                         // RemoveEmptyEntries drops empty parts. "a//b" gives two
                                         // Names, and an entry of just "/" gives a FieldSource with
                                         // no Name.
-                                        String[] WhoSplit = Who_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                        string[] WhoSplit = Who_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                         for (int j = 0; j < WhoSplit.Length; j++) {
                                             XmlElement Name_Element = xmldoc.CreateElement("Name");
                                             Name_Element.InnerText = WhoSplit[j];
@@ -278,7 +278,7 @@ namespace Clouds {
                                                 FieldsSource_Element2.AppendChild(FieldSource_Element2);
                                                 string When_String = When[i];
                                                 if (When_String.Contains("/")) {
-                                                    String[] WhenSplit = When_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                    string[] WhenSplit = When_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                     for (int j = 0; j < WhenSplit.Length; j++) {
                                                         XmlElement Name_Element = xmldoc.CreateElement("Name");
                                                         Name_Element.InnerText = WhenSplit[j];
@@ -319,7 +319,7 @@ namespace Clouds {
                                                         FieldsSource_Element3.AppendChild(FieldSource_Element3);
                                                         string What_String = What[i];
                                                         if (What_String.Contains("/")) {
-                                                            String[] WhatSplit = What_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                            string[] WhatSplit = What_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                             for (int j = 0; j < WhatSplit.Length; j++) {
                                                                 XmlElement Name_Element = xmldoc.CreateElement("Name");
                                                                 Name_Element.InnerText = WhatSplit[j];
@@ -361,7 +361,7 @@ namespace Clouds {
                                                                 FieldsSource_Element4.AppendChild(FieldSource_Element4);
                                                                 string Where_String = Where[i];
                                                                 if (Where_String.Contains("/")) {
-                                                                    String[] WhereSplit = Where_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                                    string[] WhereSplit = Where_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                     for (int j = 0; j < WhereSplit.Length; j++) {
                                                                         XmlElement Name_Element = xmldoc.CreateElement("Name");
                                                                         Name_Element.InnerText = WhereSplit[j];
@@ -400,7 +400,7 @@ namespace Clouds {
                                                                         FieldsSource_Element5.AppendChild(FieldSource_Element5);
                                                                         string Operation_String = Operation[i];
                                                                         if (Operation_String.Contains("/")) {
-                                                                            String[] OperationSplit = Operation_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                                            string[] OperationSplit = Operation_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                             for (int j = 0; j < OperationSplit.Length; j++) {
                                                                                 XmlElement Name_Element = xmldoc.CreateElement("Name");
                                                                                 Name_Element.InnerText = OperationSplit[j];
@@ -451,7 +451,7 @@ namespace Clouds {
                                                                                 FieldsSource_Element6.AppendChild(FieldSource_Element6);
                                                                                 string From_String = from[i];
                                                                                 if (From_String.Contains("/")) {
-                                                                                    String[] FromSplit = From_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                                                    string[] FromSplit = From_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                                     for (int j = 0; j < FromSplit.Length; j++) {
                                                                                         XmlElement Name_Element = xmldoc.CreateElement("Name");
                                                                                         Name_Element.InnerText = FromSplit[j];
@@ -499,7 +499,7 @@ namespace Clouds {
                                                                                         FieldsSource_Element12.AppendChild(FieldSource_Element12);
                                                                                         string ObjectName_String = ObjectName[i];
                                                                                         if (ObjectName_String.Contains("/")) {
-                                                                                            String[] ObjectNameSplit = ObjectName_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                                                            string[] ObjectNameSplit = ObjectName_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                                             for (int j = 0; j < ObjectNameSplit.Length; j++) {
                                                                                                 XmlElement Name_Element = xmldoc.CreateElement("Name");
                                                                                                 Name_Element.InnerText = ObjectNameSplit[j];
@@ -544,7 +544,7 @@ namespace Clouds {
                                                                                                 FieldsSource_Element13.AppendChild(FieldSource_Element13);
                                                                                                 string ObjectType_String = ObjectType[i];
                                                                                                 if (ObjectType_String.Contains("/")) {
-                                                                                                    String[] ObjectTypeSplit = ObjectType_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                                                                                    string[] ObjectTypeSplit = ObjectType_String.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                                                                                                     for (int j = 0; j < ObjectTypeSplit.Length; j++) {
                                                                                                         XmlElement Name_Element = xmldoc.CreateElement("Name");
                                                                                                         Name_Element.InnerText = ObjectTypeSplit[j];

@@ -33,7 +33,7 @@ namespace Clouds
                 {
 
                     //Create the substring
-                    String[] substrings = message.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] substrings = message.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
 
                     // A leading "<n>" is the syslog priority glued to the first token. Example:
                     // "<14>2024…" gives priorityEnd = 3, priority "<14", and after Remove it
@@ -46,9 +46,9 @@ namespace Clouds
 
                         priority = priority.Remove(0, 1);
 
-                        // nodeSeverity receives the severity rating as a side effect. Int32.Parse throws
+                        // nodeSeverity receives the severity rating as a side effect. int.Parse throws
                         // on non-digits, and the catch then drops the line.
-                        nodeSeverity = GetSeverity(Int32.Parse(priority));
+                        nodeSeverity = GetSeverity(int.Parse(priority));
 
                         // The priority moves from token 0 onto token 1, so column 0 gets "<14>"
                         // plus the second token. Only the space-split copy in substrings is
@@ -61,7 +61,7 @@ namespace Clouds
                     // With a limit of 10, the first nine space-separated tokens are split off and
                     // everything after them stays whole in substrings1[9], spaces included. That
                     // remainder is the bracketed event body.
-                    String[] substrings1 = message.Split(new[] { " " }, 10, StringSplitOptions.RemoveEmptyEntries);
+                    string[] substrings1 = message.Split(new[] { " " }, 10, StringSplitOptions.RemoveEmptyEntries);
 
                     string[] val = { "[", "]" };
                     // Splitting the body on '[' and ']' into at most 15 parts puts the bracketed

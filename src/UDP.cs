@@ -244,13 +244,13 @@ namespace Clouds
                 // Any port number is accepted here; EndReceive overwrites the endpoint with the
                 // sender's address.
                 IPEndPoint RemoteIpEndPoint = new IPEndPoint(IPAddress.Any, Convert.ToInt32(PortNumber));
-                Byte[] received = udp.EndReceive(res, ref RemoteIpEndPoint);
+                byte[] received = udp.EndReceive(res, ref RemoteIpEndPoint);
                 strPlainText = "";
                 strDeviceName = "";
                 // Datagrams are decoded as ASCII, so bytes above 0x7F become '?'.
                 strPlainText = Encoding.ASCII.GetString(received);
                 GetSelectedColumnValues();
-                String DevicePath = OutPutFolderPath + "\\DeviceName.dat";
+                string DevicePath = OutPutFolderPath + "\\DeviceName.dat";
                 string tempPath = OutPutFolderPath + "\\DeviceName_temp_2.txt";
                 // Device and filter files are read through a fresh copy, so a writer holding the
                 // originals does not block the read. If DeviceName.dat is missing, Copy throws and
@@ -273,12 +273,12 @@ namespace Clouds
                 // Default size of 10 holds nulls; it is replaced by the filter lines only for the
                 // five devices that use LogFilter.dat. Every other device keeps the null-filled
                 // array.
-                String[] filterWords = new String[10];
+                string[] filterWords = new string[10];
                 // Only these devices are filtered by keyword; FortiNet and unknown devices skip
                 // LogFilter.dat.
                 if (strDeviceName == "Sophos XG" || strDeviceName == "Dell Sonicwall" || strDeviceName == "QNAP Turbo NAS" || strDeviceName == "Cohesity" || strDeviceName == "Endpoint Protector")
                 {
-                    String path = OutPutFolderPath + "\\LogFilter.dat";
+                    string path = OutPutFolderPath + "\\LogFilter.dat";
                     string tempPath1 = OutPutFolderPath + "\\LogFilter_temp.txt";
                     File.Copy(path, tempPath1, true);
                     if (File.Exists(tempPath1))
@@ -455,7 +455,7 @@ namespace Clouds
                 {
                     // nodeWho to nodeSeverity are instance fields set as a side effect of the parse calls
                     // above, so this must run after them and before the next datagram.
-                    String messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
+                    string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                     if (!Directory.Exists(m_TempFolderPath))
                     {
@@ -588,10 +588,10 @@ namespace Clouds
                 if (MessageType == "With Column")
                 {
                     custToSplunkMessage = "";
-                    String[] filterWords = new String[10];
+                    string[] filterWords = new string[10];
                     if (DeviceName == "Dell Sonicwall")
                     {
-                        String path = OutPutFolderPath + "\\LogFilter.dat";
+                        string path = OutPutFolderPath + "\\LogFilter.dat";
                         string tempPath = OutPutFolderPath + "\\LogFilter_temp.txt";
                         File.Copy(path, tempPath, true);
                         if (File.Exists(tempPath))
@@ -612,7 +612,7 @@ namespace Clouds
                         }
                         // No separator is placed before the file name, so the file is looked for
                         // next to the output parent folder rather than inside it.
-                        String DataFilePath = OutPutFolderPath + "Dell Sonic Wall.txt";
+                        string DataFilePath = OutPutFolderPath + "Dell Sonic Wall.txt";
                         if (File.Exists(DataFilePath))
                         {
                             var remainingLines = File.ReadAllLines(DataFilePath);
@@ -638,7 +638,7 @@ namespace Clouds
                                 {
                                     if (custToSplunkMessage != "")
                                     {
-                                        String messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
+                                        string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                         if (!Directory.Exists(m_TempFolderPath))
                                         {
@@ -765,10 +765,10 @@ namespace Clouds
                 if (MessageType == "With Column")
                 {
                     custToSplunkMessage = "";
-                    String[] filterWords = new String[10];
+                    string[] filterWords = new string[10];
                     if (DeviceName == "Sophos XG")
                     {
-                        String path = OutPutFolderPath + "\\LogFilter.dat";
+                        string path = OutPutFolderPath + "\\LogFilter.dat";
                         string tempPath = OutPutFolderPath + "\\LogFilter_temp.txt";
                         File.Copy(path, tempPath, true);
                         if (File.Exists(tempPath))
@@ -789,7 +789,7 @@ namespace Clouds
                         }
                         // Fixed file name with no path separator, so it resolves beside the output
                         // parent folder.
-                        String DataFilePath = OutPutFolderPath + "Sysazo-2020-05-18_1.txt";
+                        string DataFilePath = OutPutFolderPath + "Sysazo-2020-05-18_1.txt";
                         if (File.Exists(DataFilePath))
                         {
                             var remainingLines = File.ReadAllLines(DataFilePath);
@@ -827,7 +827,7 @@ namespace Clouds
                                 {
                                     if (custToSplunkMessage != "")
                                     {
-                                        String messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
+                                        string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
                                         if (!Directory.Exists(m_TempFolderPath))
                                         {
