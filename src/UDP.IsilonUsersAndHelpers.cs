@@ -59,11 +59,11 @@ namespace Clouds
             netResource.lpComment = "";
             netResource.lpProvider = "";
 
-            int Error = WNetCancelConnection2(addr, 1, true);
-            if (Error != 0 && Error != ERROR_NOT_CONNECTED)
+            int Error = WNetCancelConnection2(addr, CONNECT_UPDATE_PROFILE, true);
+            if (Error != NO_ERROR && Error != ERROR_NOT_CONNECTED)
                 throw new IOException("Error in connection", Error);
             Error = WNetAddConnection2(netResource, password, userName, 0);
-            if (Error != 0)
+            if (Error != NO_ERROR)
                 throw new IOException("Error in connection", Error);
 
 
@@ -93,7 +93,7 @@ namespace Clouds
                 foreach (string users in userList)
                 {
                     int ntstatus = NetUserGetInfo(addr, users, 23, out userInfoPtr);
-                    if (ntstatus == 0)
+                    if (ntstatus == NERR_Success)
                     {
 
                         userInfo = (USER_INFO_23)Marshal.PtrToStructure(userInfoPtr, typeof(USER_INFO_23));
