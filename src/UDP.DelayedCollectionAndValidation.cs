@@ -286,7 +286,7 @@ namespace Clouds
             {
 
                 PortNumber = d_PortNumber.ToString();
-                int Port = Convert.ToInt32(d_PortNumber);
+                int Port = d_PortNumber;
                 // Any active UDP listener already on the port makes this return false before
                 // binding.
                 bool isAvailable = IPGlobalProperties.GetIPGlobalProperties()

@@ -111,8 +111,7 @@ namespace Clouds
                         // Example: for "<134>x", '>' is at index 4, Substring(0,4) is "<134", and
                         // Remove(0,1) leaves "134", which is passed to GetSeverity as 134.
                         int priorityEnd = tokens[0].IndexOf('>', 0);
-                        string bracketedPriority = tokens[0].Substring(0, priorityEnd);
-                        string priority = bracketedPriority.Remove(0, 1);
+                        string priority = tokens[0].Substring(0, priorityEnd).Remove(0, 1);
                         this.nodeSeverity = this.GetSeverity(int.Parse(priority));
                         // Strips the priority prefix from the first token so later lookups see the
                         // bare token. It runs after nodeWhen is read, which uses positions 3 and 5.
@@ -312,8 +311,7 @@ namespace Clouds
                     if (tokens[0].Contains("<"))
                     {
                         int priorityEnd = tokens[0].IndexOf('>', 0);
-                        string bracketedPriority = tokens[0].Substring(0, priorityEnd);
-                        string priority = bracketedPriority.Remove(0, 1);
+                        string priority = tokens[0].Substring(0, priorityEnd).Remove(0, 1);
                         this.nodeSeverity = this.GetSeverity(int.Parse(priority));
                         tokens[0] = tokens[0].Substring(priorityEnd + 1);
                     }
@@ -444,8 +442,7 @@ namespace Clouds
                         if (tokens[0].Contains("<"))
                         {
                             int priorityEnd = tokens[0].IndexOf('>', 0);
-                            string bracketedPriority = firstToken.Substring(0, priorityEnd);
-                            string priority = bracketedPriority.Remove(0, 1);
+                            string priority = firstToken.Substring(0, priorityEnd).Remove(0, 1);
                             // Same priority decoding as the other parsers: "<134>Jan" gives 134
                             // and leaves "Jan" in token 0.
                             this.nodeSeverity = this.GetSeverity(int.Parse(priority));
@@ -650,8 +647,7 @@ namespace Clouds
                             if (messageTokens[0].Contains("<"))
                             {
                                 int priorityEnd = messageTokens[0].IndexOf('>', 0);
-                                string bracketedPriority = messageTokens[0].Substring(0, priorityEnd);
-                                string priority = bracketedPriority.Remove(0, 1);
+                                string priority = messageTokens[0].Substring(0, priorityEnd).Remove(0, 1);
                                 this.nodeSeverity = this.GetSeverity(int.Parse(priority));
                                 // The same prefix length is cut from nodeWhen, so a raw "<134>Jan"
                                 // becomes "Jan". This relies on nodeWhen having been copied from that
