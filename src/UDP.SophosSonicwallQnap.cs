@@ -80,7 +80,7 @@ namespace Clouds
                     {
                         // The exact token is looked up here, while the guard above only checks a
                         // substring anywhere in the message.
-                        int index = Array.IndexOf<string>(tokens, this.ItemInWho);
+                        int index = Array.IndexOf(tokens, this.ItemInWho);
                         this.nodeWho = tokens[index + 1];
                         // Quoted keys override the token value with the value read by key, so a
                         // value with spaces is kept whole.
@@ -124,7 +124,7 @@ namespace Clouds
                 {
                     if (message.Contains(this.ItemInWhat))
                     {
-                        int index = Array.IndexOf<string>(tokens, this.ItemInWhat);
+                        int index = Array.IndexOf(tokens, this.ItemInWhat);
                         this.nodeWhat = tokens[index + 1];
                         if (this.ItemInWhat == "msg")
                             this.nodeWhat = msgValue;
@@ -147,7 +147,7 @@ namespace Clouds
                 }
                 if (this.ItemInWhere != "N/A" && message.Contains(this.ItemInWhere))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInWhere);
+                    int index = Array.IndexOf(tokens, this.ItemInWhere);
                     this.nodeWhere = tokens[index + 1];
                     if (this.ItemInWhere == "msg")
                         this.nodeWhere = msgValue;
@@ -160,7 +160,7 @@ namespace Clouds
                 }
                 if ((this.ItemInFrom != "N/A" && message.Contains(this.ItemInFrom)))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInFrom);
+                    int index = Array.IndexOf(tokens, this.ItemInFrom);
                     this.nodeFrom = tokens[index + 1];
                     if (this.ItemInFrom == "msg")
                         this.nodeFrom = msgValue;
@@ -173,7 +173,7 @@ namespace Clouds
                 }
                 if ((this.ItemInOperation != "N/A" && message.Contains(this.ItemInOperation)))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInOperation);
+                    int index = Array.IndexOf(tokens, this.ItemInOperation);
                     this.nodeOperation = tokens[index + 1];
                     if (this.ItemInOperation == "msg")
                         this.nodeOperation = msgValue;
@@ -186,7 +186,7 @@ namespace Clouds
                 }
                 if ((this.ItemInObjectName != "N/A" && message.Contains(this.ItemInObjectName)))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInObjectName);
+                    int index = Array.IndexOf(tokens, this.ItemInObjectName);
                     this.nodeObjectName = tokens[index + 1];
                     if (this.ItemInObjectName == "msg")
                         this.nodeObjectName = msgValue;
@@ -199,7 +199,7 @@ namespace Clouds
                 }
                 if ((this.ItemInObjectType != "N/A" && message.Contains(this.ItemInObjectType)))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInObjectType);
+                    int index = Array.IndexOf(tokens, this.ItemInObjectType);
                     this.nodeObjectType = tokens[index + 1];
                     if (this.ItemInObjectType == "msg")
                         this.nodeObjectType = msgValue;
@@ -265,7 +265,7 @@ namespace Clouds
                 {
                     if (message.Contains(this.ItemInWho))
                     {
-                        int index = Array.IndexOf<string>(tokens, this.ItemInWho);
+                        int index = Array.IndexOf(tokens, this.ItemInWho);
                         this.nodeWho = tokens[index + 1];
                         if (this.ItemInWho == "msg")
                             this.nodeWho = msgValue;
@@ -322,7 +322,7 @@ namespace Clouds
                 {
                     if (message.Contains(this.ItemInWhat))
                     {
-                        int index = Array.IndexOf<string>(tokens, this.ItemInWhat);
+                        int index = Array.IndexOf(tokens, this.ItemInWhat);
                         this.nodeWhat = tokens[index + 1];
                         if (this.ItemInWhat == "msg")
                             this.nodeWhat = msgValue;
@@ -341,7 +341,7 @@ namespace Clouds
                 }
                 if (this.ItemInWhere != "N/A" && message.Contains(this.ItemInWhere))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInWhere);
+                    int index = Array.IndexOf(tokens, this.ItemInWhere);
                     this.nodeWhere = tokens[index + 1];
                     if (this.ItemInWhere == "msg")
                         this.nodeWhere = msgValue;
@@ -352,7 +352,7 @@ namespace Clouds
                 }
                 if ((this.ItemInFrom != "N/A" && message.Contains(this.ItemInFrom)))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInFrom);
+                    int index = Array.IndexOf(tokens, this.ItemInFrom);
                     this.nodeFrom = tokens[index + 1];
                     if (this.ItemInFrom == "msg")
                         this.nodeFrom = msgValue;
@@ -363,7 +363,7 @@ namespace Clouds
                 }
                 if ((this.ItemInOperation != "N/A" && message.Contains(this.ItemInOperation)))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInOperation);
+                    int index = Array.IndexOf(tokens, this.ItemInOperation);
                     this.nodeOperation = tokens[index + 1];
                     if (this.ItemInOperation == "msg")
                         this.nodeOperation = msgValue;
@@ -374,7 +374,7 @@ namespace Clouds
                 }
                 if ((this.ItemInObjectName != "N/A" && message.Contains(this.ItemInObjectName)))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInObjectName);
+                    int index = Array.IndexOf(tokens, this.ItemInObjectName);
                     this.nodeObjectName = tokens[index + 1];
                     if (this.ItemInObjectName == "msg")
                         this.nodeObjectName = msgValue;
@@ -385,7 +385,7 @@ namespace Clouds
                 }
                 if ((this.ItemInObjectType != "N/A" && message.Contains(this.ItemInObjectType)))
                 {
-                    int index = Array.IndexOf<string>(tokens, this.ItemInObjectType);
+                    int index = Array.IndexOf(tokens, this.ItemInObjectType);
                     this.nodeObjectType = tokens[index + 1];
                     if (this.ItemInObjectType == "msg")
                         this.nodeObjectType = msgValue;
@@ -465,7 +465,7 @@ namespace Clouds
                         string monthName = textInfo.ToTitleCase(tokens[0].ToLower());
                         // The lookup uses the current culture's month names and adds 1, so "Jan"
                         // gives 1.
-                        int monthIndex = Array.IndexOf<string>(abbreviatedMonthNames, monthName) + 1;
+                        int monthIndex = Array.IndexOf(abbreviatedMonthNames, monthName) + 1;
                         // The "0#" format pads to two digits: 1 becomes "01" and 12 stays "12".
                         string monthNumber = monthIndex.ToString("0#");
                         // This builds year-MM-day time, for example year + "-01-" + "5" + " " +
@@ -598,7 +598,7 @@ namespace Clouds
                             // The generic token lookup runs first. The label checks below override
                             // it for known labels, because those values may hold spaces or be
                             // followed by a comma.
-                            int index = Array.IndexOf<string>(messageTokens, this.ItemInWho);
+                            int index = Array.IndexOf(messageTokens, this.ItemInWho);
                             this.nodeWho = messageTokens[index + 1];
                         }
                         if (this.ItemInWho == "Users")
@@ -666,7 +666,7 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInWhat))
                         {
-                            int index = Array.IndexOf<string>(messageTokens, this.ItemInWhat);
+                            int index = Array.IndexOf(messageTokens, this.ItemInWhat);
                             this.nodeWhat = messageTokens[index + 1];
                         }
                         if (this.ItemInWhat == "Users")
@@ -705,7 +705,7 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInWhere))
                         {
-                            int index = Array.IndexOf<string>(messageTokens, this.ItemInWhere);
+                            int index = Array.IndexOf(messageTokens, this.ItemInWhere);
                             this.nodeWhere = messageTokens[index + 1];
                         }
                         if (this.ItemInWhere == "Users")
@@ -739,7 +739,7 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInFrom))
                         {
-                            int index = Array.IndexOf<string>(messageTokens, this.ItemInFrom);
+                            int index = Array.IndexOf(messageTokens, this.ItemInFrom);
                             this.nodeFrom = messageTokens[index + 1];
                         }
                         if (this.ItemInFrom == "Users")
@@ -770,7 +770,7 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInOperation))
                         {
-                            int index = Array.IndexOf<string>(messageTokens, this.ItemInOperation);
+                            int index = Array.IndexOf(messageTokens, this.ItemInOperation);
                             this.nodeOperation = messageTokens[index + 1];
                         }
                         if (this.ItemInOperation == "Users")
@@ -801,7 +801,7 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInObjectName))
                         {
-                            int index = Array.IndexOf<string>(messageTokens, this.ItemInObjectName);
+                            int index = Array.IndexOf(messageTokens, this.ItemInObjectName);
                             this.nodeObjectName = messageTokens[index + 1];
                         }
                         if (this.ItemInObjectName == "Users")
@@ -832,7 +832,7 @@ namespace Clouds
                     {
                         if (message.Contains(this.ItemInObjectType))
                         {
-                            int index = Array.IndexOf<string>(messageTokens, this.ItemInObjectType);
+                            int index = Array.IndexOf(messageTokens, this.ItemInObjectType);
                             this.nodeObjectType = messageTokens[index + 1];
                         }
                         if (this.ItemInObjectType == "Users")

@@ -969,8 +969,8 @@ namespace Clouds
         /// </summary>
         public static int ConnectIPCWNetAddConnection3(string Hostname, string UserName, string Password)
         {
-            UDP.NETRESOURCE netResource = new UDP.NETRESOURCE();
-            netResource.dwType = UDP.ResourceType.RESOURCETYPE_ANY;
+            NETRESOURCE netResource = new NETRESOURCE();
+            netResource.dwType = ResourceType.RESOURCETYPE_ANY;
             netResource.lpRemoteName = @"\\" + Hostname;
             IntPtr ptr = IntPtr.Zero;
             string strPwdTemp = Password;
