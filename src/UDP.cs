@@ -48,35 +48,7 @@ namespace Clouds
         public string ErrorString { get; set; }
         public string RefreshToken { get; set; }
 
-        private Action<string> ao;
-        public event Action<string> StopNotification
-        {
-            add
-            {
-                Action<string> p, s;
-                do
-                {
-                    s = ao;
-
-                    var @as = (Action<string>)Delegate.Combine(s, value);
-                    p = System.Threading.Interlocked.CompareExchange(ref ao, @as, s);
-
-                } while (p != s);
-            }
-
-            remove
-            {
-                Action<string> p, s;
-                do
-                {
-                    s = ao;
-
-                    var @as = (Action<string>)Delegate.Remove(s, value);
-                    p = System.Threading.Interlocked.CompareExchange(ref ao, @as, s);
-
-                } while (p != s);
-            }
-        }
+        public event Action<string> StopNotification;
         public string EndPointName { get; set; }
         public string LogPath { get; set; }
         public string RequestType { get; set; }
@@ -94,22 +66,22 @@ namespace Clouds
         private string receivedMessage;
         string SyslogFolderPath;
         string ItemInWho;
-        string IteminWhen;
-        string IteminWhat;
-        string IteminWhere;
-        string IteminFrom;
-        string IteminOperation;
-        string IteminObjectName;
-        string ItmeinObjectType;
-        string node1;
-        string node2;
-        string node3;
-        string node4;
-        string node5;
-        string node6;
-        string node7;
-        string node8;
-        string node9;
+        string ItemInWhen;
+        string ItemInWhat;
+        string ItemInWhere;
+        string ItemInFrom;
+        string ItemInOperation;
+        string ItemInObjectName;
+        string ItemInObjectType;
+        string nodeWho;
+        string nodeWhen;
+        string nodeWhat;
+        string nodeWhere;
+        string nodeFrom;
+        string nodeOperation;
+        string nodeObjectName;
+        string nodeObjectType;
+        string nodeSeverity;
         static UdpClient udp;
         string OutPutFolderPath;
         string OutFolderPath;
@@ -165,7 +137,7 @@ namespace Clouds
                     string Date_Time_For_LastSelfAudit = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                     string Statusofaudit = "Data Collection failed on : " + Date_Time_For_LastSelfAudit + ".\n Reason : Null Port Number Encountered in Connector Section";
                     WriteStatusintoRegistry(ComponentName, CloudComponentName, "AG_COMM", ComponentName, Statusofaudit);
-                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                     {
                         string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                         if (!File.Exists(tempDeleteFlagPath))
@@ -173,9 +145,9 @@ namespace Clouds
                             File.AppendAllText(tempDeleteFlagPath, "Delete");
                         }
                     }
-                    // ao is invoked without a null check, so a StopNotification subscriber must be
+                    // StopNotification is invoked without a null check, so a subscriber must be
                     // attached before StartAudit; otherwise this line throws.
-                    ao(ComponentName);
+                    StopNotification(ComponentName);
                     return false;
                 }
                 // AuthenticationString is expected to start with a 12-character opening tag and
@@ -214,9 +186,9 @@ namespace Clouds
                         // Batch folder named by the current tick count, for example OutFolderPath
                         // + "\\637512345678901234", so each session gets its own folder.
                         m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
-                        // Starts the asynchronous receive chain; UDPReciver re-arms it after
+                        // Starts the asynchronous receive chain; UDPReceiver re-arms it after
                         // handling each datagram. The client rides along as the state.
-                        udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                        udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
                         break;
                     }
                 }
@@ -231,7 +203,7 @@ namespace Clouds
             catch (Exception ex)
             {
                 ErrorString = ex.ToString();
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
@@ -239,7 +211,7 @@ namespace Clouds
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
                 return false;
             }
             // Deleting the timestamp file means the next start takes "now" as its start time
@@ -247,7 +219,7 @@ namespace Clouds
             File.Delete(connectorTimeStampText);
             // Writing DeleteFlag.txt marks the batch folder as closed; every exit path writes it
             // once if it is missing.
-            if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+            if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
             {
                 string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                 if (!File.Exists(tempDeleteFlagPath))
@@ -255,11 +227,11 @@ namespace Clouds
                     File.AppendAllText(tempDeleteFlagPath, "Delete");
                 }
             }
-            ao(ComponentName);
+            StopNotification(ComponentName);
             return true;  // Success!
         }
 
-        private void UDPReciver(IAsyncResult res)
+        private void UDPReceiver(IAsyncResult res)
         {
             string strPlainText = "";
             string custToSplunkMessage = "";
@@ -272,60 +244,60 @@ namespace Clouds
                 // Any port number is accepted here; EndReceive overwrites the endpoint with the
                 // sender's address.
                 IPEndPoint RemoteIpEndPoint = new IPEndPoint(IPAddress.Any, Convert.ToInt32(PortNumber));
-                Byte[] received = udp.EndReceive(res, ref RemoteIpEndPoint);
+                byte[] received = udp.EndReceive(res, ref RemoteIpEndPoint);
                 strPlainText = "";
                 strDeviceName = "";
                 // Datagrams are decoded as ASCII, so bytes above 0x7F become '?'.
                 strPlainText = Encoding.ASCII.GetString(received);
                 GetSelectedColumnValues();
-                String DevicePath = OutPutFolderPath + "\\DeviceName.dat";
+                string DevicePath = OutPutFolderPath + "\\DeviceName.dat";
                 string tempPath = OutPutFolderPath + "\\DeviceName_temp_2.txt";
                 // Device and filter files are read through a fresh copy, so a writer holding the
                 // originals does not block the read. If DeviceName.dat is missing, Copy throws and
                 // the catch below drops this datagram.
-                System.IO.File.Copy(DevicePath, tempPath, true);
-                if (System.IO.File.Exists(tempPath))
+                File.Copy(DevicePath, tempPath, true);
+                if (File.Exists(tempPath))
                 {
-                    var lines = System.IO.File.ReadAllLines(tempPath);
+                    var lines = File.ReadAllLines(tempPath);
                     // Only the first line names the device; NUL characters are stripped because
                     // the file may be padded with them.
                     strDeviceName = lines[0];
                     strDeviceName = strDeviceName.Replace("\0", "");
                 }
-                if (System.IO.File.Exists(tempPath))
+                if (File.Exists(tempPath))
                 {
-                    System.IO.File.Delete(tempPath);
+                    File.Delete(tempPath);
                 }
 
 
                 // Default size of 10 holds nulls; it is replaced by the filter lines only for the
                 // five devices that use LogFilter.dat. Every other device keeps the null-filled
                 // array.
-                String[] s = new String[10];
+                string[] filterWords = new string[10];
                 // Only these devices are filtered by keyword; FortiNet and unknown devices skip
                 // LogFilter.dat.
                 if (strDeviceName == "Sophos XG" || strDeviceName == "Dell Sonicwall" || strDeviceName == "QNAP Turbo NAS" || strDeviceName == "Cohesity" || strDeviceName == "Endpoint Protector")
                 {
-                    String path = OutPutFolderPath + "\\LogFilter.dat";
+                    string path = OutPutFolderPath + "\\LogFilter.dat";
                     string tempPath1 = OutPutFolderPath + "\\LogFilter_temp.txt";
-                    System.IO.File.Copy(path, tempPath1, true);
-                    if (System.IO.File.Exists(tempPath1))
+                    File.Copy(path, tempPath1, true);
+                    if (File.Exists(tempPath1))
                     {
-                        var lines = System.IO.File.ReadAllLines(tempPath1);
+                        var lines = File.ReadAllLines(tempPath1);
                         // The array is resized to the exact line count, so an empty filter file
                         // gives an empty word list and nothing is filtered out.
-                        Array.Resize(ref s, lines.Length);
+                        Array.Resize(ref filterWords, lines.Length);
                         for (int i = 0; i < lines.Length; i++)
                         {
                             var line = lines[i];
                             line = line.Trim();
                             line = line.Replace("\0", "");
-                            s[i] = line;
+                            filterWords[i] = line;
                         }
                     }
-                    if (System.IO.File.Exists(tempPath1))
+                    if (File.Exists(tempPath1))
                     {
-                        System.IO.File.Delete(tempPath1);
+                        File.Delete(tempPath1);
                     }
                 }
                 // "With Column" parses by device-specific rules; "Without Column" below derives
@@ -352,7 +324,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 // Sophos records are kept only when they come from the XG210,
                                 // XG430 or XG230 models; other models are dropped silently.
@@ -373,7 +345,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 ParseJsonOutPutMessageForSonicwallDevice(strPlainText, strPlainText);
                                 custToSplunkMessage = strPlainText;
@@ -389,7 +361,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 ParseJsonOutPutMessageForQNAPTurboNASDevice(strPlainText, strPlainText);
                                 custToSplunkMessage = strPlainText;
@@ -405,7 +377,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 ParseJsonOutPutMessageForCohesityDevice(strPlainText, strPlainText);
                                 custToSplunkMessage = strPlainText;
@@ -421,7 +393,7 @@ namespace Clouds
                         custToSplunkMessage = "";
                         if (strPlainText != "")
                         {
-                            if (!containsWords(strPlainText, s))
+                            if (!containsWords(strPlainText, filterWords))
                             {
                                 ParseJsonOutPutMessageForEndpointProtectorDevice(strPlainText, strPlainText);
                                 custToSplunkMessage = strPlainText;
@@ -459,7 +431,7 @@ namespace Clouds
             }
             catch (Exception ex)
             {
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
@@ -470,7 +442,7 @@ namespace Clouds
                 // The batch is flagged and subscribers are notified. Only a closed client
                 // (StopAudit) ends the receive chain here; any other failure drops this datagram
                 // and the receive is armed again below.
-                ao(ComponentName);
+                StopNotification(ComponentName);
                 if (ex is ObjectDisposedException && udp != null)
                 {
                     udp.Close();
@@ -481,16 +453,16 @@ namespace Clouds
             {
                 if (custToSplunkMessage != "")
                 {
-                    // node1 to node9 are instance fields set as a side effect of the parse calls
+                    // nodeWho to nodeSeverity are instance fields set as a side effect of the parse calls
                     // above, so this must run after them and before the next datagram.
-                    String str = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                    string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
-                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                    if (!Directory.Exists(m_TempFolderPath))
                     {
-                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                        Directory.CreateDirectory(m_TempFolderPath);
                     }
                     // The counter wraps at 1000, so file indexes stay within 0 to 999.
-                    if (m_iJSONFileCount % 1000 == 0)
+                    if (m_iJSONFileCount % nLimitFiles == 0)
                     {
                         m_iJSONFileCount = 0;
                     }
@@ -499,7 +471,7 @@ namespace Clouds
                     {
 
                         Chilkat.JsonObject json = new Chilkat.JsonObject();
-                        json.Load(str);
+                        json.Load(messages);
                         json.EmitCompact = false;
                         string txtFile = "";
                         // The file is written under a .txt name and renamed to .json afterwards,
@@ -508,7 +480,7 @@ namespace Clouds
                         string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                         try
                         {
-                            System.IO.File.AppendAllText(txtFile, str);
+                            File.AppendAllText(txtFile, messages);
                         }
                         catch (Exception)
                         {
@@ -517,26 +489,26 @@ namespace Clouds
                             // the write is retried once. A second failure goes to the outer catch,
                             // which loses this event and receives on.
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
-                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                            if (!Directory.Exists(m_TempFolderPath))
                             {
-                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                Directory.CreateDirectory(m_TempFolderPath);
                             }
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                             {
                                 m_iJSONFileCount = 0;
                             }
                             txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                             jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                            System.IO.File.AppendAllText(txtFile, str);
+                            File.AppendAllText(txtFile, messages);
                         }
 
                         try
                         {
                             // If a .json file with that name already exists, the .txt file is left
                             // in place rather than overwriting it.
-                            if (!System.IO.File.Exists(jsonfileName))
+                            if (!File.Exists(jsonfileName))
                             {
-                                System.IO.File.Move(txtFile, jsonfileName);
+                                File.Move(txtFile, jsonfileName);
                             }
                         }
                         catch (Exception ex)
@@ -556,7 +528,7 @@ namespace Clouds
                         if (m_iJSONFileCount == (nLimitFiles - 1))
                         {
                             string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                            System.IO.File.AppendAllText(tempDeleteFlagPath, "Delete");
+                            File.AppendAllText(tempDeleteFlagPath, "Delete");
                         }
 
                         string Date_Time_For_LastSelfAudit = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -571,7 +543,7 @@ namespace Clouds
 
                 // Because the flag is written after every datagram, each batch folder is closed
                 // after its record, and the next record opens a new tick-named folder.
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
@@ -580,7 +552,7 @@ namespace Clouds
                     }
                     m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
                 }
-                udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
             }
             catch (Exception ex)
             {
@@ -588,7 +560,7 @@ namespace Clouds
                 // closed client (StopAudit) ends the chain.
                 try
                 {
-                    udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                    udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
                 }
                 catch (Exception)
                 {
@@ -604,7 +576,7 @@ namespace Clouds
         /// parser, writing one JSON file per kept line, then deletes the data file. Per-line errors
         /// are swallowed, so a bad line never stops the replay.
         /// </summary>
-        private void UDPReciverForSonicwall(string DeviceName)
+        private void UDPReceiverForSonicwall(string DeviceName)
         {
             string custToSplunkMessage = "";
             try
@@ -616,34 +588,34 @@ namespace Clouds
                 if (MessageType == "With Column")
                 {
                     custToSplunkMessage = "";
-                    String[] s = new String[10];
+                    string[] filterWords = new string[10];
                     if (DeviceName == "Dell Sonicwall")
                     {
-                        String path = OutPutFolderPath + "\\LogFilter.dat";
+                        string path = OutPutFolderPath + "\\LogFilter.dat";
                         string tempPath = OutPutFolderPath + "\\LogFilter_temp.txt";
-                        System.IO.File.Copy(path, tempPath, true);
-                        if (System.IO.File.Exists(tempPath))
+                        File.Copy(path, tempPath, true);
+                        if (File.Exists(tempPath))
                         {
-                            var lines = System.IO.File.ReadAllLines(tempPath);
-                            Array.Resize(ref s, lines.Length);
+                            var lines = File.ReadAllLines(tempPath);
+                            Array.Resize(ref filterWords, lines.Length);
                             for (int i = 0; i < lines.Length; i++)
                             {
                                 var line = lines[i];
                                 line = line.Trim();
                                 line = line.Replace("\0", "");
-                                s[i] = line;
+                                filterWords[i] = line;
                             }
                         }
-                        if (System.IO.File.Exists(tempPath))
+                        if (File.Exists(tempPath))
                         {
-                            System.IO.File.Delete(tempPath);
+                            File.Delete(tempPath);
                         }
                         // No separator is placed before the file name, so the file is looked for
                         // next to the output parent folder rather than inside it.
-                        String DataFilePath = OutPutFolderPath + "Dell Sonic Wall.txt";
-                        if (System.IO.File.Exists(DataFilePath))
+                        string DataFilePath = OutPutFolderPath + "Dell Sonic Wall.txt";
+                        if (File.Exists(DataFilePath))
                         {
-                            var remainingLines = System.IO.File.ReadAllLines(DataFilePath);
+                            var remainingLines = File.ReadAllLines(DataFilePath);
                             foreach (var item in remainingLines)
                             {
                                 var msg = item;
@@ -653,7 +625,7 @@ namespace Clouds
                                 }
                                 // Lines matching any filter keyword are dropped; an empty line is
                                 // still passed to the parser.
-                                if (!containsWords(msg, s))
+                                if (!containsWords(msg, filterWords))
                                 {
                                     ParseJsonOutPutMessageForSonicwallDevice(msg, msg);
                                     custToSplunkMessage = msg;
@@ -666,13 +638,13 @@ namespace Clouds
                                 {
                                     if (custToSplunkMessage != "")
                                     {
-                                        String str = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                        string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
-                                        if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                        if (!Directory.Exists(m_TempFolderPath))
                                         {
-                                            System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                            Directory.CreateDirectory(m_TempFolderPath);
                                         }
-                                        if (m_iJSONFileCount % 1000 == 0)
+                                        if (m_iJSONFileCount % nLimitFiles == 0)
                                         {
                                             m_iJSONFileCount = 0;
                                         }
@@ -681,7 +653,7 @@ namespace Clouds
                                         {
 
                                             Chilkat.JsonObject json = new Chilkat.JsonObject();
-                                            json.Load(str);
+                                            json.Load(messages);
                                             json.EmitCompact = false;
                                             string txtFile = "";
 
@@ -690,30 +662,30 @@ namespace Clouds
 
                                             try
                                             {
-                                                System.IO.File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, messages);
                                             }
                                             catch (Exception)
                                             {
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
-                                                if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                if (!Directory.Exists(m_TempFolderPath))
                                                 {
-                                                    System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                    Directory.CreateDirectory(m_TempFolderPath);
                                                 }
-                                                if (m_iJSONFileCount % 1000 == 0)
+                                                if (m_iJSONFileCount % nLimitFiles == 0)
                                                 {
                                                     m_iJSONFileCount = 0;
                                                 }
 
                                                 txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                                 jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                System.IO.File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, messages);
                                             }
 
                                             try
                                             {
-                                                if (!System.IO.File.Exists(jsonfileName))
+                                                if (!File.Exists(jsonfileName))
                                                 {
-                                                    System.IO.File.Move(txtFile, jsonfileName);
+                                                    File.Move(txtFile, jsonfileName);
                                                 }
                                             }
                                             catch (Exception ex)
@@ -724,7 +696,7 @@ namespace Clouds
                                             if (m_iJSONFileCount == (nLimitFiles - 1))
                                             {
                                                 string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                System.IO.File.AppendAllText(tempDeleteFlagPath, "Delete");
+                                                File.AppendAllText(tempDeleteFlagPath, "Delete");
                                             }
 
                                             string Date_Time_For_LastSelfAudit = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -735,7 +707,7 @@ namespace Clouds
 
                                     }
 
-                                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                     {
                                         string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                                         if (!File.Exists(tempDeleteFlagPath))
@@ -753,11 +725,11 @@ namespace Clouds
                                 }
                             }
                         }
-                        if (System.IO.File.Exists(DataFilePath))
+                        if (File.Exists(DataFilePath))
                         {
                             // The data file is deleted whether or not its lines were written
                             // successfully.
-                            System.IO.File.Delete(DataFilePath);
+                            File.Delete(DataFilePath);
                         }
                     }
                 }
@@ -766,7 +738,7 @@ namespace Clouds
             catch (Exception ex)
             {
 
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
@@ -774,14 +746,14 @@ namespace Clouds
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
         /// <summary>
         /// Replays saved lines through the Sophos XG filter, with the same XG210/XG430/XG230 model
         /// check as live traffic, then deletes the data file.
         /// </summary>
-        private void UDPReciverForSophosXG(string DeviceName)
+        private void UDPReceiverForSophosXG(string DeviceName)
         {
             string custToSplunkMessage = "";
             try
@@ -793,34 +765,34 @@ namespace Clouds
                 if (MessageType == "With Column")
                 {
                     custToSplunkMessage = "";
-                    String[] s = new String[10];
+                    string[] filterWords = new string[10];
                     if (DeviceName == "Sophos XG")
                     {
-                        String path = OutPutFolderPath + "\\LogFilter.dat";
+                        string path = OutPutFolderPath + "\\LogFilter.dat";
                         string tempPath = OutPutFolderPath + "\\LogFilter_temp.txt";
-                        System.IO.File.Copy(path, tempPath, true);
-                        if (System.IO.File.Exists(tempPath))
+                        File.Copy(path, tempPath, true);
+                        if (File.Exists(tempPath))
                         {
-                            var lines = System.IO.File.ReadAllLines(tempPath);
-                            Array.Resize(ref s, lines.Length);
+                            var lines = File.ReadAllLines(tempPath);
+                            Array.Resize(ref filterWords, lines.Length);
                             for (int i = 0; i < lines.Length; i++)
                             {
                                 var line = lines[i];
                                 line = line.Trim();
                                 line = line.Replace("\0", "");
-                                s[i] = line;
+                                filterWords[i] = line;
                             }
                         }
-                        if (System.IO.File.Exists(tempPath))
+                        if (File.Exists(tempPath))
                         {
-                            System.IO.File.Delete(tempPath);
+                            File.Delete(tempPath);
                         }
                         // Fixed file name with no path separator, so it resolves beside the output
                         // parent folder.
-                        String DataFilePath = OutPutFolderPath + "Sysazo-2020-05-18_1.txt";
-                        if (System.IO.File.Exists(DataFilePath))
+                        string DataFilePath = OutPutFolderPath + "Sysazo-2020-05-18_1.txt";
+                        if (File.Exists(DataFilePath))
                         {
-                            var remainingLines = System.IO.File.ReadAllLines(DataFilePath);
+                            var remainingLines = File.ReadAllLines(DataFilePath);
                             foreach (var item in remainingLines)
                             {
                                 var msg = item;
@@ -834,7 +806,7 @@ namespace Clouds
                                 // written again.
                                 if (msg != "")
                                 {
-                                    if (!containsWords(msg, s))
+                                    if (!containsWords(msg, filterWords))
                                     {
                                         if (msg.Contains("device_name=\"XG210\"") || msg.Contains("device_name=\"XG430\"") || msg.Contains("device_name=\"XG230\""))
                                         {
@@ -855,13 +827,13 @@ namespace Clouds
                                 {
                                     if (custToSplunkMessage != "")
                                     {
-                                        String str = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                        string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
 
-                                        if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                        if (!Directory.Exists(m_TempFolderPath))
                                         {
-                                            System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                            Directory.CreateDirectory(m_TempFolderPath);
                                         }
-                                        if (m_iJSONFileCount % 1000 == 0)
+                                        if (m_iJSONFileCount % nLimitFiles == 0)
                                         {
                                             m_iJSONFileCount = 0;
                                         }
@@ -870,7 +842,7 @@ namespace Clouds
                                         {
 
                                             Chilkat.JsonObject json = new Chilkat.JsonObject();
-                                            json.Load(str);
+                                            json.Load(messages);
                                             json.EmitCompact = false;
                                             string txtFile = "";
 
@@ -879,30 +851,30 @@ namespace Clouds
 
                                             try
                                             {
-                                                System.IO.File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, messages);
                                             }
                                             catch (Exception)
                                             {
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks;
-                                                if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                if (!Directory.Exists(m_TempFolderPath))
                                                 {
-                                                    System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                    Directory.CreateDirectory(m_TempFolderPath);
                                                 }
-                                                if (m_iJSONFileCount % 1000 == 0)
+                                                if (m_iJSONFileCount % nLimitFiles == 0)
                                                 {
                                                     m_iJSONFileCount = 0;
                                                 }
 
                                                 txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
                                                 jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                System.IO.File.AppendAllText(txtFile, str);
+                                                File.AppendAllText(txtFile, messages);
                                             }
 
                                             try
                                             {
-                                                if (!System.IO.File.Exists(jsonfileName))
+                                                if (!File.Exists(jsonfileName))
                                                 {
-                                                    System.IO.File.Move(txtFile, jsonfileName);
+                                                    File.Move(txtFile, jsonfileName);
                                                 }
                                             }
                                             catch (Exception ex)
@@ -913,7 +885,7 @@ namespace Clouds
                                             if (m_iJSONFileCount == (nLimitFiles - 1))
                                             {
                                                 string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                System.IO.File.AppendAllText(tempDeleteFlagPath, "Delete");
+                                                File.AppendAllText(tempDeleteFlagPath, "Delete");
                                             }
 
                                             string Date_Time_For_LastSelfAudit = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
@@ -924,7 +896,7 @@ namespace Clouds
 
                                     }
 
-                                    if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                                    if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                                     {
                                         string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                                         if (!File.Exists(tempDeleteFlagPath))
@@ -942,9 +914,9 @@ namespace Clouds
                                 }
                             }
                         }
-                        if (System.IO.File.Exists(DataFilePath))
+                        if (File.Exists(DataFilePath))
                         {
-                            System.IO.File.Delete(DataFilePath);
+                            File.Delete(DataFilePath);
                         }
                     }
                 }
@@ -953,7 +925,7 @@ namespace Clouds
             catch (Exception ex)
             {
 
-                if (m_TempFolderPath != "" && System.IO.Directory.Exists(m_TempFolderPath))
+                if (m_TempFolderPath != "" && Directory.Exists(m_TempFolderPath))
                 {
                     string tempDeleteFlagPath = m_TempFolderPath + "\\DeleteFlag.txt";
                     if (!File.Exists(tempDeleteFlagPath))
@@ -961,7 +933,7 @@ namespace Clouds
                         File.AppendAllText(tempDeleteFlagPath, "Delete");
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
         [DllImport("Netapi32.dll")]
@@ -997,13 +969,13 @@ namespace Clouds
         /// </summary>
         public static int ConnectIPCWNetAddConnection3(string Hostname, string UserName, string Password)
         {
-            UDP.NETRESOURCE ress = new UDP.NETRESOURCE();
-            ress.dwType = UDP.ResourceType.RESOURCETYPE_ANY;
-            ress.lpRemoteName = @"\\" + Hostname;
+            NETRESOURCE netResource = new NETRESOURCE();
+            netResource.dwType = ResourceType.RESOURCETYPE_ANY;
+            netResource.lpRemoteName = @"\\" + Hostname;
             IntPtr ptr = IntPtr.Zero;
             string strPwdTemp = Password;
             int returnValue;
-            returnValue = WNetAddConnection3(ptr, ref ress, strPwdTemp, UserName, 0); //This connection is temporary
+            returnValue = WNetAddConnection3(ptr, ref netResource, strPwdTemp, UserName, 0); //This connection is temporary
             return returnValue;
         }
         //Import required dll functions  Netapi32.dll , mpr.dll

@@ -18,13 +18,13 @@ namespace Clouds
             IntPtr buffer = IntPtr.Zero;
             uint rCount = 0;
             uint hResume = 0;
-            uint nRet = 234;
+            uint nRet = ERROR_MORE_DATA;
             ArrayList userList = new ArrayList();
             ArrayList userNameList = new ArrayList();
             ArrayList userSIDList = new ArrayList();
             NET_DISPLAY_USER nduInfo = new NET_DISPLAY_USER();
-            USER_INFO_23 derUExt = new USER_INFO_23();
-            IntPtr ptrduext = IntPtr.Zero;
+            USER_INFO_23 userInfo = new USER_INFO_23();
+            IntPtr userInfoPtr = IntPtr.Zero;
             string SidString = "";
 
             string InitFilePath = folderPath + "\\DeviceInfo.dat";
@@ -48,22 +48,22 @@ namespace Clouds
 
             addr = "\\\\" + addr;
 
-            NETRESOURCE rCipher = new NETRESOURCE();
+            NETRESOURCE netResource = new NETRESOURCE();
 
-            rCipher.dwScope = 0;
-            rCipher.dwType = ResourceType.RESOURCETYPE_ANY;
-            rCipher.dwDisplayType = ResourceDisplayType.RESOURCEDISPLAYTYPE_GENERIC;
-            rCipher.dwUsage = 0;
-            rCipher.lpLocalName = "";
-            rCipher.lpRemoteName = addr;
-            rCipher.lpComment = "";
-            rCipher.lpProvider = "";
+            netResource.dwScope = 0;
+            netResource.dwType = ResourceType.RESOURCETYPE_ANY;
+            netResource.dwDisplayType = ResourceDisplayType.RESOURCEDISPLAYTYPE_GENERIC;
+            netResource.dwUsage = 0;
+            netResource.lpLocalName = "";
+            netResource.lpRemoteName = addr;
+            netResource.lpComment = "";
+            netResource.lpProvider = "";
 
-            int Error = WNetCancelConnection2(addr, 1, true);
-            if (Error != 0 && Error != ERROR_NOT_CONNECTED)
+            int Error = WNetCancelConnection2(addr, CONNECT_UPDATE_PROFILE, true);
+            if (Error != NO_ERROR && Error != ERROR_NOT_CONNECTED)
                 throw new IOException("Error in connection", Error);
-            Error = WNetAddConnection2(rCipher, password, userName, 0);
-            if (Error != 0)
+            Error = WNetAddConnection2(netResource, password, userName, 0);
+            if (Error != NO_ERROR)
                 throw new IOException("Error in connection", Error);
 
 
@@ -85,20 +85,20 @@ namespace Clouds
                     }
                 }
             }
-            while (nRet == 234);
+            while (nRet == ERROR_MORE_DATA);
             {
                 string Root = "UserName:root,UserSID:S-1-22-1-0";
                 userSIDList.Add(Root);
 
                 foreach (string users in userList)
                 {
-                    int ntstatus = NetUserGetInfo(addr, users, 23, out ptrduext);
-                    if (ntstatus == 0)
+                    int ntstatus = NetUserGetInfo(addr, users, 23, out userInfoPtr);
+                    if (ntstatus == NERR_Success)
                     {
 
-                        derUExt = (USER_INFO_23)Marshal.PtrToStructure(ptrduext, typeof(USER_INFO_23));
+                        userInfo = (USER_INFO_23)Marshal.PtrToStructure(userInfoPtr, typeof(USER_INFO_23));
 
-                        ConvertSidToStringSid(derUExt.usri23_user_sid, ref SidString);
+                        ConvertSidToStringSid(userInfo.usri23_user_sid, ref SidString);
 
                         userNameList.Add(SidString);
                         string UserNameAndUSerSID = "UserName:" + users + ",UserSID:" + SidString;
@@ -237,7 +237,7 @@ namespace Clouds
         {
             StringBuilder _Res = new StringBuilder();
 
-            foreach (KeyValuePair<String, JToken> sourcePair in source)
+            foreach (KeyValuePair<string, JToken> sourcePair in source)
             {
                 if (sourcePair.Value.Type == JTokenType.Object)
                 {

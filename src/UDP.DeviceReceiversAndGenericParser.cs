@@ -22,14 +22,14 @@ namespace Clouds
         private void UDPReceiverForQNAPTurboNAS(string DeviceName)
         {
             string temp = "";
-            string[] arrValues = new string[10];
+            string[] filterWords = new string[10];
             try
             {
                 GetSelectedColumnValues();
                 if (MessageType == "With Column")
                 {
                     temp = "";
-                    arrValues = new string[10];
+                    filterWords = new string[10];
                     if (DeviceName == "QNAP Turbo NAS")
                     {
                         //Read filter items 
@@ -37,17 +37,17 @@ namespace Clouds
                         string strTempFilterPath = OutPutFolderPath + "\\LogFilter_temp.txt";
 
                         // File.Copy throws if LogFilter.dat does not exist. The outer catch then
-                        // writes the delete flag and calls ao, and the input file is not deleted,
+                        // writes the delete flag and raises StopNotification, and the input file is not deleted,
                         // so it is read again on the next run. The lines are read from the copy,
                         // not the original.
-                        System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
-                        if (System.IO.File.Exists(strTempFilterPath))
+                        File.Copy(strFilterPath, strTempFilterPath, true);
+                        if (File.Exists(strTempFilterPath))
                         {
-                            string[] strArr = System.IO.File.ReadAllLines(strTempFilterPath);
+                            string[] strArr = File.ReadAllLines(strTempFilterPath);
                             // The array is resized to the number of filter lines. A blank filter
                             // line leaves an empty entry, which containsWords skips, so it never
                             // matches every message.
-                            Array.Resize(ref arrValues, strArr.Length);
+                            Array.Resize(ref filterWords, strArr.Length);
                             for (int i = 0; i < strArr.Length; i++)
                             {
                                 string line = strArr[i];
@@ -55,20 +55,20 @@ namespace Clouds
                                 line = line.Replace("\0", "");
                                 // The @ here has no effect on a variable. The entry keeps the
                                 // trimmed line with its NUL characters removed.
-                                arrValues[i] = @line;
+                                filterWords[i] = @line;
                             }
                         }
                         //delete temp filter file 
-                        if (System.IO.File.Exists(strTempFilterPath))
-                            System.IO.File.Delete(strTempFilterPath);
+                        if (File.Exists(strTempFilterPath))
+                            File.Delete(strTempFilterPath);
 
                         // The input file name is fixed and is appended straight onto
                         // OutPutFolderPath with no backslash. That path must therefore end in a
                         // separator, unlike the paths built with "\\".
                         string strPath = OutPutFolderPath + "Sysazo-2020-05-18.txt";
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            string[] lines = System.IO.File.ReadAllLines(strPath);
+                            string[] lines = File.ReadAllLines(strPath);
                             {
                                 foreach (string line in lines)
                                 {
@@ -85,10 +85,10 @@ namespace Clouds
                                         // skipped, and temp is cleared so no file is written for
                                         // it. An empty line leaves temp unchanged, so the event
                                         // from the previous line is written again.
-                                        if (!containsWords(strOutput, arrValues))
+                                        if (!containsWords(strOutput, filterWords))
                                         {
                                             // The line is passed as both arguments. The parser
-                                            // fills node1 to node9, which
+                                            // fills nodeWho to nodeSeverity, which
                                             // WriteColumnNameWithValues reads below.
                                             ParseJsonOutPutMessageForQNAPTurboNASDevice(strOutput, strOutput);
                                             temp = strOutput;
@@ -104,38 +104,38 @@ namespace Clouds
 
                                         if (temp != "")
                                         {
-                                            string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             //Fix For Security Issue
-                                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (!Directory.Exists(m_TempFolderPath))
                                             {
-                                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                Directory.CreateDirectory(m_TempFolderPath);
                                             }
                                             // The counter goes back to 0 each time it reaches a
                                             // multiple of 1000. Together with the ticks in the
                                             // name, this keeps file names within a small counter
                                             // range.
-                                            if (m_iJSONFileCount % 1000 == 0)
+                                            if (m_iJSONFileCount % nLimitFiles == 0)
                                                 m_iJSONFileCount = 0;
 
                                             if (!string.IsNullOrEmpty(strOutput))
                                             {
-                                                Chilkat.JsonObject json3 = new Chilkat.JsonObject();
+                                                Chilkat.JsonObject json = new Chilkat.JsonObject();
                                                 // The parsed JSON object is not used afterwards. The
                                                 // file content is the raw messages string.
-                                                json3.Load(messages);
-                                                json3.EmitCompact = false;
+                                                json.Load(messages);
+                                                json.EmitCompact = false;
                                                 // DateTime.Now is read separately for the .txt and
                                                 // the .json path, so the two tick values can differ
                                                 // by a tick. The names are linked only through the
                                                 // Move below, never by recomputing them.
-                                                string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                string txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                                 try
                                                 {
                                                     // The event is written first as .txt and renamed to
                                                     // .json afterwards. A reader that looks only for
                                                     // .json files never sees a half-written event.
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -143,29 +143,29 @@ namespace Clouds
                                                     m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
                                                     //Fix For Security Issue
-                                                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                    if (!Directory.Exists(m_TempFolderPath))
                                                     {
-                                                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                        Directory.CreateDirectory(m_TempFolderPath);
                                                     }
-                                                    if (m_iJSONFileCount % 1000 == 0)
+                                                    if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
-                                                    txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                    txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                    txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                    jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                                     // This retry has no catch of its own. If it fails,
                                                     // the per-line catch swallows it and the event is
                                                     // lost.
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 try
                                                 {
                                                     // If the target .json already exists, or the Move
                                                     // throws, the event stays as a .txt file. The
                                                     // counter still advances.
-                                                    if (!System.IO.File.Exists(txtFilePath))
+                                                    if (!File.Exists(jsonfileName))
                                                     {
                                                         // May throw "The process cannot access the file" at following line
-                                                        System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                                        File.Move(txtFile, jsonfileName);
                                                     }
                                                 }
                                                 catch (Exception)
@@ -182,7 +182,7 @@ namespace Clouds
                                                     // pickup; AppendAllText adds another "Delete" to the
                                                     // flag if it is already there.
                                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                                 string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
@@ -198,16 +198,16 @@ namespace Clouds
                                         if (m_TempFolderPath != "")
                                         {
                                             //Fix For Security Issue
-                                            if (System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (Directory.Exists(m_TempFolderPath))
                                             {
                                                 // The flag is written after every line, even
                                                 // filtered ones, once the folder exists. Each folder
                                                 // is therefore marked for pickup as soon as it holds
                                                 // data, and the next line opens a new folder.
                                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                if (!System.IO.File.Exists(strDeleteFlagFile))
+                                                if (!File.Exists(strDeleteFlagFile))
                                                 {
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
@@ -225,9 +225,9 @@ namespace Clouds
                         // The input file is deleted once all lines are done, even if some lines
                         // failed. A failure before this point, in the outer catch, leaves the file
                         // in place.
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            System.IO.File.Delete(strPath);
+                            File.Delete(strPath);
                         }
                     }
 
@@ -240,18 +240,18 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                     }
                 }
-                // After the flag is written, ao is called with ComponentName as the error
+                // After the flag is written, StopNotification is raised with ComponentName as the error
                 // notification for this component.
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
 
@@ -267,14 +267,14 @@ namespace Clouds
         private void UDPReceiverForCohesity(string DeviceName)
         {
             string temp = "";
-            string[] arrValues = new string[10];
+            string[] filterWords = new string[10];
             try
             {
                 GetSelectedColumnValues();
                 if (MessageType == "With Column")
                 {
                     temp = "";
-                    arrValues = new string[10];
+                    filterWords = new string[10];
                     if (DeviceName == "Cohesity")
                     {
                         //Read filter items 
@@ -283,29 +283,29 @@ namespace Clouds
 
                         // A missing LogFilter.dat throws here. The outer catch then runs and
                         // CohesitySyslog.txt is kept for the next run.
-                        System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
-                        if (System.IO.File.Exists(strTempFilterPath))
+                        File.Copy(strFilterPath, strTempFilterPath, true);
+                        if (File.Exists(strTempFilterPath))
                         {
-                            string[] strArr = System.IO.File.ReadAllLines(strTempFilterPath);
-                            Array.Resize(ref arrValues, strArr.Length);
+                            string[] strArr = File.ReadAllLines(strTempFilterPath);
+                            Array.Resize(ref filterWords, strArr.Length);
                             for (int i = 0; i < strArr.Length; i++)
                             {
                                 string line = strArr[i];
                                 line = line.Trim();
                                 line = line.Replace("\0", "");
-                                arrValues[i] = @line;
+                                filterWords[i] = @line;
                             }
                         }
                         //delete temp filter file 
-                        if (System.IO.File.Exists(strTempFilterPath))
-                            System.IO.File.Delete(strTempFilterPath);
+                        if (File.Exists(strTempFilterPath))
+                            File.Delete(strTempFilterPath);
 
                         // The file name is appended without a separator, so OutPutFolderPath must
                         // end in one.
                         string strPath = OutPutFolderPath + "CohesitySyslog.txt";
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            string[] lines = System.IO.File.ReadAllLines(strPath);
+                            string[] lines = File.ReadAllLines(strPath);
                             {
                                 foreach (string line in lines)
                                 {
@@ -320,7 +320,7 @@ namespace Clouds
                                     {
                                         // A matching filter entry clears temp. An empty line keeps
                                         // the last value, so the previous event is written again.
-                                        if (!containsWords(strOutput, arrValues))
+                                        if (!containsWords(strOutput, filterWords))
                                         {
                                             ParseJsonOutPutMessageForCohesityDevice(strOutput, strOutput);
                                             temp = strOutput;
@@ -334,27 +334,27 @@ namespace Clouds
 
                                         if (temp != "")
                                         {
-                                            string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             //Fix For Security Issue
-                                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (!Directory.Exists(m_TempFolderPath))
                                             {
-                                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                Directory.CreateDirectory(m_TempFolderPath);
                                             }
-                                            if (m_iJSONFileCount % 1000 == 0)
+                                            if (m_iJSONFileCount % nLimitFiles == 0)
                                                 m_iJSONFileCount = 0;
 
                                             if (!string.IsNullOrEmpty(strOutput))
                                             {
-                                                Chilkat.JsonObject json3 = new Chilkat.JsonObject();
-                                                json3.Load(messages);
-                                                json3.EmitCompact = false;
-                                                string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                Chilkat.JsonObject json = new Chilkat.JsonObject();
+                                                json.Load(messages);
+                                                json.EmitCompact = false;
+                                                string txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                                 try
                                                 {
                                                     // The event is written as .txt and then renamed to
                                                     // .json, so consumers never pick up a partial file.
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -362,23 +362,23 @@ namespace Clouds
                                                     m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
                                                     //Fix For Security Issue
-                                                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                    if (!Directory.Exists(m_TempFolderPath))
                                                     {
-                                                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                        Directory.CreateDirectory(m_TempFolderPath);
                                                     }
-                                                    if (m_iJSONFileCount % 1000 == 0)
+                                                    if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
-                                                    txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                    txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                    jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 try
                                                 {
-                                                    if (!System.IO.File.Exists(txtFilePath))
+                                                    if (!File.Exists(jsonfileName))
                                                     {
                                                         // May throw "The process cannot access the file" at following line
-                                                        System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                                        File.Move(txtFile, jsonfileName);
                                                     }
                                                 }
                                                 catch (Exception)
@@ -390,7 +390,7 @@ namespace Clouds
                                                 if (m_iJSONFileCount == 999)
                                                 {
                                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                                 string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
@@ -402,12 +402,12 @@ namespace Clouds
                                         if (m_TempFolderPath != "")
                                         {
                                             //Fix For Security Issue
-                                            if (System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (Directory.Exists(m_TempFolderPath))
                                             {
                                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                if (!System.IO.File.Exists(strDeleteFlagFile))
+                                                if (!File.Exists(strDeleteFlagFile))
                                                 {
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
@@ -424,9 +424,9 @@ namespace Clouds
                         }
                         // Deleting here means each Cohesity line is handled once, unless an
                         // exception reaches the outer catch first.
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            System.IO.File.Delete(strPath);
+                            File.Delete(strPath);
                         }
                     }
                 }
@@ -437,16 +437,16 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
 
@@ -461,14 +461,14 @@ namespace Clouds
         private void UDPReceiverForEndpointProtector(string DeviceName)
         {
             string temp = "";
-            string[] arrValues = new string[10];
+            string[] filterWords = new string[10];
             try
             {
                 GetSelectedColumnValues();
                 if (MessageType == "With Column")
                 {
                     temp = "";
-                    arrValues = new string[10];
+                    filterWords = new string[10];
                     if (DeviceName == "Endpoint Protector")
                     {
                         //Read filter items 
@@ -477,29 +477,29 @@ namespace Clouds
 
                         // LogFilter.dat is required. If it is missing, nothing is parsed and the
                         // input file remains.
-                        System.IO.File.Copy(strFilterPath, strTempFilterPath, true);
-                        if (System.IO.File.Exists(strTempFilterPath))
+                        File.Copy(strFilterPath, strTempFilterPath, true);
+                        if (File.Exists(strTempFilterPath))
                         {
-                            string[] strArr = System.IO.File.ReadAllLines(strTempFilterPath);
-                            Array.Resize(ref arrValues, strArr.Length);
+                            string[] strArr = File.ReadAllLines(strTempFilterPath);
+                            Array.Resize(ref filterWords, strArr.Length);
                             for (int i = 0; i < strArr.Length; i++)
                             {
                                 string line = strArr[i];
                                 line = line.Trim();
                                 line = line.Replace("\0", "");
-                                arrValues[i] = @line;
+                                filterWords[i] = @line;
                             }
                         }
                         //delete temp filter file 
-                        if (System.IO.File.Exists(strTempFilterPath))
-                            System.IO.File.Delete(strTempFilterPath);
+                        if (File.Exists(strTempFilterPath))
+                            File.Delete(strTempFilterPath);
 
                         // The name is joined to OutPutFolderPath with no "\\", so the folder path
                         // must end in a separator.
                         string strPath = OutPutFolderPath + "Sysazo-2020-06-01.txt";
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            string[] lines = System.IO.File.ReadAllLines(strPath);
+                            string[] lines = File.ReadAllLines(strPath);
                             {
                                 foreach (string line in lines)
                                 {
@@ -514,7 +514,7 @@ namespace Clouds
                                     {
                                         // A filtered line clears temp, so no event is written for
                                         // it.
-                                        if (!containsWords(strOutput, arrValues))
+                                        if (!containsWords(strOutput, filterWords))
                                         {
                                             ParseJsonOutPutMessageForEndpointProtectorDevice(strOutput, strOutput);
                                             temp = strOutput;
@@ -528,25 +528,25 @@ namespace Clouds
 
                                         if (temp != "")
                                         {
-                                            string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                                            string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                                             //Fix For Security Issue
-                                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (!Directory.Exists(m_TempFolderPath))
                                             {
-                                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                Directory.CreateDirectory(m_TempFolderPath);
                                             }
-                                            if (m_iJSONFileCount % 1000 == 0)
+                                            if (m_iJSONFileCount % nLimitFiles == 0)
                                                 m_iJSONFileCount = 0;
 
                                             if (!string.IsNullOrEmpty(strOutput))
                                             {
-                                                Chilkat.JsonObject json3 = new Chilkat.JsonObject();
-                                                json3.Load(messages);
-                                                json3.EmitCompact = false;
-                                                string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                Chilkat.JsonObject json = new Chilkat.JsonObject();
+                                                json.Load(messages);
+                                                json.EmitCompact = false;
+                                                string txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                                                 try
                                                 {
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -554,23 +554,23 @@ namespace Clouds
                                                     m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
                                                     //Fix For Security Issue
-                                                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                                                    if (!Directory.Exists(m_TempFolderPath))
                                                     {
-                                                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                                        Directory.CreateDirectory(m_TempFolderPath);
                                                     }
-                                                    if (m_iJSONFileCount % 1000 == 0)
+                                                    if (m_iJSONFileCount % nLimitFiles == 0)
                                                         m_iJSONFileCount = 0;
 
-                                                    txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                                                    txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                                                    System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                                                    txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                                                    jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                                                    File.AppendAllText(txtFile, messages);
                                                 }
                                                 try
                                                 {
-                                                    if (!System.IO.File.Exists(txtFilePath))
+                                                    if (!File.Exists(jsonfileName))
                                                     {
                                                         // May throw "The process cannot access the file" at following line
-                                                        System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                                        File.Move(txtFile, jsonfileName);
                                                     }
                                                 }
                                                 catch (Exception)
@@ -582,7 +582,7 @@ namespace Clouds
                                                 if (m_iJSONFileCount == 999)
                                                 {
                                                     string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                                                 string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
@@ -594,12 +594,12 @@ namespace Clouds
                                         if (m_TempFolderPath != "")
                                         {
                                             //Fix For Security Issue
-                                            if (System.IO.Directory.Exists(m_TempFolderPath))
+                                            if (Directory.Exists(m_TempFolderPath))
                                             {
                                                 string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                                                if (!System.IO.File.Exists(strDeleteFlagFile))
+                                                if (!File.Exists(strDeleteFlagFile))
                                                 {
-                                                    System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                                                    File.AppendAllText(strDeleteFlagFile, "Delete");
                                                 }
                                                 m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                                             }
@@ -616,9 +616,9 @@ namespace Clouds
                         }
                         // The input file is removed after the loop, whatever the outcome for each
                         // line.
-                        if (System.IO.File.Exists(strPath))
+                        if (File.Exists(strPath))
                         {
-                            System.IO.File.Delete(strPath);
+                            File.Delete(strPath);
                         }
                     }
                 }
@@ -629,16 +629,16 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
             }
         }
 
@@ -703,16 +703,16 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                     }
                 }
-                ao(ComponentName);
+                StopNotification(ComponentName);
                 // Returning here skips BeginReceive, so no further datagrams are received through
                 // this path after a parse failure.
                 return;
@@ -720,29 +720,29 @@ namespace Clouds
             //Fetch column header into seperate method
             try
             {
-                // The messages string is built from node1 to node9 as set by the last parse.
-                string messages = WriteColumnNameWithValues(node1, node2, node3, node4, node5, node6, node7, node8, node9);
+                // The messages string is built from nodeWho to nodeSeverity as set by the last parse.
+                string messages = WriteColumnNameWithValues(nodeWho, nodeWhen, nodeWhat, nodeWhere, nodeFrom, nodeOperation, nodeObjectName, nodeObjectType, nodeSeverity);
                 if (temp != "")
                 {
                     //Fix For Security Issue
-                    if (!System.IO.Directory.Exists(m_TempFolderPath))
+                    if (!Directory.Exists(m_TempFolderPath))
                     {
-                        System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                        Directory.CreateDirectory(m_TempFolderPath);
                     }
-                    if (m_iJSONFileCount % 1000 == 0)
+                    if (m_iJSONFileCount % nLimitFiles == 0)
                         m_iJSONFileCount = 0;
 
                     if (!string.IsNullOrEmpty(OutPut))
                     {
-                        Chilkat.JsonObject json3 = new Chilkat.JsonObject();
-                        json3.Load(messages);
-                        json3.EmitCompact = false;
-                        string txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                        string txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                        Chilkat.JsonObject json = new Chilkat.JsonObject();
+                        json.Load(messages);
+                        json.EmitCompact = false;
+                        string txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                        string jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
                         try
                         {
                             // The event is written as .txt, then renamed to .json below.
-                            System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                            File.AppendAllText(txtFile, messages);
                         }
                         catch (Exception ex)
                         {
@@ -750,23 +750,23 @@ namespace Clouds
                             m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
 
                             //Fix For Security Issue
-                            if (!System.IO.Directory.Exists(m_TempFolderPath))
+                            if (!Directory.Exists(m_TempFolderPath))
                             {
-                                System.IO.Directory.CreateDirectory(m_TempFolderPath);
+                                Directory.CreateDirectory(m_TempFolderPath);
                             }
-                            if (m_iJSONFileCount % 1000 == 0)
+                            if (m_iJSONFileCount % nLimitFiles == 0)
                                 m_iJSONFileCount = 0;
 
-                            txtFilePath_UDP = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
-                            txtFilePath = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
-                            System.IO.File.AppendAllText(txtFilePath_UDP, messages);
+                            txtFile = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".txt";
+                            jsonfileName = m_TempFolderPath + "\\Sysazo_" + m_iJSONFileCount + "_" + DateTime.Now.Ticks + ".json";
+                            File.AppendAllText(txtFile, messages);
                         }
                         try
                         {
-                            if (!System.IO.File.Exists(txtFilePath))
+                            if (!File.Exists(jsonfileName))
                             {
                                 // May throw "The process cannot access the file" at following line
-                                System.IO.File.Move(txtFilePath_UDP, txtFilePath);
+                                File.Move(txtFile, jsonfileName);
                             }
                         }
                         catch (Exception ex)
@@ -778,7 +778,7 @@ namespace Clouds
                         if (m_iJSONFileCount == 999)
                         {
                             string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                         string messageToWriteInRegistry = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                         string messageAdditionalInfo = "Data Collection Successful on : " + messageToWriteInRegistry;
@@ -790,17 +790,17 @@ namespace Clouds
                 if (m_TempFolderPath != "")
                 {
                     //Fix For Security Issue
-                    if (System.IO.Directory.Exists(m_TempFolderPath))
+                    if (Directory.Exists(m_TempFolderPath))
                     {
                         string strDeleteFlagFile = m_TempFolderPath + "\\DeleteFlag.txt";
-                        if (!System.IO.File.Exists(strDeleteFlagFile))
+                        if (!File.Exists(strDeleteFlagFile))
                         {
-                            System.IO.File.AppendAllText(strDeleteFlagFile, "Delete");
+                            File.AppendAllText(strDeleteFlagFile, "Delete");
                         }
                         m_TempFolderPath = OutFolderPath + "\\" + DateTime.Now.Ticks.ToString();
                     }
                 }
-                udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
             }
             catch (Exception ex)
             {
@@ -808,7 +808,7 @@ namespace Clouds
                 // client is closed.
                 try
                 {
-                    udp.BeginReceive(new AsyncCallback(UDPReciver), udp);
+                    udp.BeginReceive(new AsyncCallback(UDPReceiver), udp);
                 }
                 catch (Exception)
                 {
@@ -823,46 +823,46 @@ namespace Clouds
         /// <param name="Message"></param>
         public void ParseJsonOutPutMessage(string message, string Message)
         {
-            // Fills node1 to node9 from a syslog line. Values are found by splitting the line and
+            // Fills nodeWho to nodeSeverity from a syslog line. Values are found by splitting the line and
             // taking the token that follows each configured label. Every failure is swallowed, so
             // whatever nodes were already set remain.
             try
             {                
                 // All nodes are cleared first so values from the previous message never carry
                 // over.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 if (MessageType == "With Column")
                 {
                     // The line is split into at most 4 parts. The first three space-separated
                     // tokens are relabelled with the first three column names and Seperator, and
                     // the rest is kept as is. For example, "a b c rest" becomes "C0=a C1=b C2=c
                     // rest" when Seperator is "=". A line with fewer than three spaces throws on
-                    // rs1[2].
-                    string[] rs1 = message.Split(new char[] { ' ' }, 4);
-                    if (rs1.Length == 4)
+                    // parts[2].
+                    string[] parts = message.Split(new char[] { ' ' }, 4);
+                    if (parts.Length == 4)
                     {
-                        message = (rs1[3]);
+                        message = (parts[3]);
                     }
-                    string text1 = AllColumnListItems[0] + Seperator + rs1[0] + " " + AllColumnListItems[1] + Seperator + rs1[1] + " " + AllColumnListItems[2] + Seperator + rs1[2] + " ";
-                    message = text1 + " " + message;
+                    string labelledHeader = AllColumnListItems[0] + Seperator + parts[0] + " " + AllColumnListItems[1] + Seperator + parts[1] + " " + AllColumnListItems[2] + Seperator + parts[2] + " ";
+                    message = labelledHeader + " " + message;
                 }
                 //Get device name 
                 string strDeviceNameFilePath = OutPutFolderPath + "\\DeviceName.dat";
                 string strDeviceNameTempFilePath = OutPutFolderPath + "\\DeviceName_temp1.txt";
                 // DeviceName.dat must exist, or the copy throws and all nodes stay empty. Only its
                 // first line is used, and an empty file throws.
-                System.IO.File.Copy(strDeviceNameFilePath, strDeviceNameTempFilePath, true);
+                File.Copy(strDeviceNameFilePath, strDeviceNameTempFilePath, true);
                 string strDeviceName = "";
-                if (System.IO.File.Exists(strDeviceNameTempFilePath))
+                if (File.Exists(strDeviceNameTempFilePath))
                 {
-                    string[] strArr = System.IO.File.ReadAllLines(strDeviceNameTempFilePath);
+                    string[] strArr = File.ReadAllLines(strDeviceNameTempFilePath);
                     strDeviceName = strArr[0];
                     strDeviceName = strDeviceName.Replace("\0", "");
                 }
 
                 //delete temp Device Name Temp file 
-                if (System.IO.File.Exists(strDeviceNameTempFilePath))
-                    System.IO.File.Delete(strDeviceNameTempFilePath);
+                if (File.Exists(strDeviceNameTempFilePath))
+                    File.Delete(strDeviceNameTempFilePath);
 
                 string strSpace = "";
                 if (MessageType == "With Column")
@@ -870,36 +870,36 @@ namespace Clouds
                     strSpace = " ";
                 }
                 else { strSpace = "*"; }
-                string[] input = new string[] { strSpace, Seperator };
-                string[] digits = message.Split(input, StringSplitOptions.RemoveEmptyEntries);
+                string[] separators = new string[] { strSpace, Seperator };
+                string[] messageTokens = message.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                 if (ItemInWho != "N/A")
                 {
-                    if (digits.Contains(ItemInWho))
+                    if (messageTokens.Contains(ItemInWho))
                     {
                         // Only a label that is a whole token is looked up. A label that is the
                         // last token throws.
-                        int index = Array.IndexOf(digits, ItemInWho);
-                        node1 = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWho);
+                        nodeWho = messageTokens[index + 1];
                     }
                     if (strDeviceName == "Dell EMC Isilon")
                     {
                         string strUserName = "";
                         //Get user info from user details file 
-                        string strPath1 = OutPutFolderPath + "\\UserDetails.txt";
-                        if (System.IO.File.Exists(strPath1))
+                        string userDetailsPath = OutPutFolderPath + "\\UserDetails.txt";
+                        if (File.Exists(userDetailsPath))
                         {
-                            string[] lns = System.IO.File.ReadAllLines(strPath1);
+                            string[] lns = File.ReadAllLines(userDetailsPath);
                             {
                                 foreach (string ln in lns)
                                 {
-                                    string nstrUserInfo1 = ln;
-                                    nstrUserInfo1 = nstrUserInfo1.Replace("\0", "");
-                                    // Each line containing node1 sets the user name to the text
+                                    string userLine = ln;
+                                    userLine = userLine.Replace("\0", "");
+                                    // Each line containing nodeWho sets the user name to the text
                                     // between the first ":" and the next ",", and the last such
                                     // line wins. A matching line with no "," after the ":" throws.
-                                    if (node1 != "" && nstrUserInfo1.Contains(node1))
+                                    if (nodeWho != "" && userLine.Contains(nodeWho))
                                     {
-                                        string str = nstrUserInfo1;
+                                        string str = userLine;
                                         strUserName = str.Substring(str.IndexOf(":") + 1);
                                         strUserName = strUserName.Substring(0, strUserName.IndexOf(","));
                                     }
@@ -909,20 +909,20 @@ namespace Clouds
                         if (strUserName == "")
                         {
                             // When no match is found, GetUserInfo is called with OutPutFolderPath
-                            // and the lookup is repeated. If it still finds nothing, node1 ends up
+                            // and the lookup is repeated. If it still finds nothing, nodeWho ends up
                             // empty.
                             GetUserInfo(OutPutFolderPath);
-                            if (System.IO.File.Exists(strPath1))
+                            if (File.Exists(userDetailsPath))
                             {
-                                string[] lns = System.IO.File.ReadAllLines(strPath1);
+                                string[] lns = File.ReadAllLines(userDetailsPath);
                                 {
                                     foreach (string ln in lns)
                                     {
-                                        string nstrUserInfo = ln;
-                                        nstrUserInfo = nstrUserInfo.Replace("\0", "");
-                                        if (node1 != "" && nstrUserInfo.Contains(node1))
+                                        string userLine = ln;
+                                        userLine = userLine.Replace("\0", "");
+                                        if (nodeWho != "" && userLine.Contains(nodeWho))
                                         {
-                                            string str = nstrUserInfo;
+                                            string str = userLine;
                                             strUserName = str.Substring(str.IndexOf(":") + 1);
                                             strUserName = strUserName.Substring(0, strUserName.IndexOf(","));
                                         }
@@ -930,102 +930,102 @@ namespace Clouds
                                 }
                             }
                         }
-                        node1 = strUserName;
+                        nodeWho = strUserName;
                     }
                 }
 
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (message.Contains(IteminWhen))
+                    if (message.Contains(ItemInWhen))
                     {
-                        int index = Array.IndexOf(digits, IteminWhen);
-                        node2 = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhen);
+                        nodeWhen = messageTokens[index + 1];
                     }
                     else
-                        node2 = digits[0];
+                        nodeWhen = messageTokens[0];
 
-                    if (node2.Contains("<"))
+                    if (nodeWhen.Contains("<"))
                     {
                         // A leading "<n>" priority is removed and mapped through GetSeverity into
-                        // node9. For example, "<134>Jan" gives Int32.Parse("134") and node2 "Jan".
+                        // nodeSeverity. For example, "<134>Jan" gives int.Parse("134") and nodeWhen "Jan".
                         // A "<" with no ">" after it, or a value that is not a number, throws.
-                        int iStartIndex = node2.IndexOf('>', 0);
-                        string textToReplace = node2.Substring(0, iStartIndex);
-                        textToReplace = textToReplace.Remove(0, 1);
-                        node9 = GetSeverity(Int32.Parse(textToReplace));
-                        node2 = node2.Remove(0, iStartIndex + 1);
+                        int priorityEnd = nodeWhen.IndexOf('>', 0);
+                        string priority = nodeWhen.Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        nodeWhen = nodeWhen.Remove(0, priorityEnd + 1);
                     }
                 }
 
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (digits.Contains(IteminWhat))
+                    if (messageTokens.Contains(ItemInWhat))
                     {
-                        int index = Array.IndexOf(digits, IteminWhat);
-                        node3 = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhat);
+                        nodeWhat = messageTokens[index + 1];
                     }
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
                         // When the What label contains "CompleteSysLogMessage", the whole original
                         // message is used, with trailing CR and LF removed.
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
 
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (digits.Contains(IteminWhere))
+                    if (messageTokens.Contains(ItemInWhere))
                     {
-                        int index = Array.IndexOf(digits, IteminWhere);
-                        node4 = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInWhere);
+                        nodeWhere = messageTokens[index + 1];
                     }
                 }
 
 
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (digits.Contains(IteminFrom))
+                    if (messageTokens.Contains(ItemInFrom))
                     {
-                        int index = Array.IndexOf(digits, IteminFrom);
-                        node5 = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInFrom);
+                        nodeFrom = messageTokens[index + 1];
                     }
                 }
 
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (digits.Contains(IteminOperation))
+                    if (messageTokens.Contains(ItemInOperation))
                     {
-                        int index = Array.IndexOf(digits, IteminOperation);
-                        node6 = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInOperation);
+                        nodeOperation = messageTokens[index + 1];
                     }
                     //Based on customer requirement, need to get CREATED event instead of OPEN
                     if (strDeviceName == "Dell EMC Isilon")
                     {
                         // For this device, an OPEN operation is reported as CREATED when the line
                         // also contains "CREATED".
-                        if (node6 == "OPEN" && message.Contains("CREATED"))
+                        if (nodeOperation == "OPEN" && message.Contains("CREATED"))
                         {
-                            node6 = "CREATED";
+                            nodeOperation = "CREATED";
                         }
                     }
 
                 }
 
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (digits.Contains(IteminObjectName))
+                    if (messageTokens.Contains(ItemInObjectName))
                     {
-                        int index = Array.IndexOf(digits, IteminObjectName);
-                        node7 = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectName);
+                        nodeObjectName = messageTokens[index + 1];
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (digits.Contains(ItmeinObjectType))
+                    if (messageTokens.Contains(ItemInObjectType))
                     {
-                        int index = Array.IndexOf(digits, ItmeinObjectType);
-                        node8 = digits[index + 1];
+                        int index = Array.IndexOf(messageTokens, ItemInObjectType);
+                        nodeObjectType = messageTokens[index + 1];
                     }
 
                     //Based on customer requirement passing "Folder" as object type when Folder is accessed (DIR is not a proper object type)
@@ -1035,7 +1035,7 @@ namespace Clouds
                         // "Folder", even when it is not the object-type token.
                         if (message.Contains("DIR"))
                         {
-                            node8 = "Folder";
+                            nodeObjectType = "Folder";
                         }
                     }
                 }

@@ -85,7 +85,7 @@ namespace Clouds
                 // "<AuthenticationToken>" is 21 characters, so for
                 // "<AuthenticationToken>abc</AuthenticationToken>" the token is "abc". A missing
                 // closing tag gives IndexOf -1, a negative length and an exception caught below.
-                string marker = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
+                string authToken = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
                 // "<EndPoint>" is 10 characters, "<LogPath>" is 9 and "<RequestType>" is 13; each
                 // Substring relies on the value opening with exactly that tag.
                 string endpoint = EndPointName.Substring(10, EndPointName.IndexOf("</EndPoint>") - 10);
@@ -120,16 +120,15 @@ namespace Clouds
                             return retStatus;
                         }
                         JsonObject req = new JsonObject();
-                        req.AppendInt("limit", 1000);
+                        req.AppendInt("limit", nLimitRecords);
                         req.AddObjectAt(-1, "time");
                         JsonObject time = req.ObjectAt(req.Size - 1);
                         time.AddStringAt(-1, "start_time", startTime);
                         time.AddStringAt(-1, "end_time", endTime);
                         
 
-                        // CONNECT_PROMPT is 16, the length of "<HeaderNameInfo>";
-                        // "<HeaderKeyValueInfo>" is 20 characters.
-                        string headerNames = headerKeyName.Substring(CONNECT_PROMPT, headerKeyName.IndexOf("</HeaderNameInfo>") - CONNECT_PROMPT);
+                        // "<HeaderNameInfo>" is 16 characters and "<HeaderKeyValueInfo>" is 20.
+                        string headerNames = headerKeyName.Substring(16, headerKeyName.IndexOf("</HeaderNameInfo>") - 16);
                         string headerValues = headerkeyValue.Substring(20, headerkeyValue.IndexOf("</HeaderKeyValueInfo>") - 20);
                         string[] headerKeyNameInfo = { "," };
                         string[] headerKeyValueInfo = { "," };
@@ -144,7 +143,7 @@ namespace Clouds
                             rest.AddHeader(headerkeyNameInfoarr[count], headerkeyValueInfoarr[count]);
                         }
 
-                        rest.AddHeader("Authorization", marker);
+                        rest.AddHeader("Authorization", authToken);
                         // "<ParameterNameInfo>" is 19 characters and "<ParameterKeyValueInfo>" is
                         // 23; these are paired by position the same way as the headers.
                         string parameterNames = parameterKeyName.Substring(19, parameterKeyName.IndexOf("</ParameterNameInfo>") - 19);
@@ -275,9 +274,9 @@ namespace Clouds
         /// This opens the UDP port, waits up to 10 seconds for one syslog datagram, stores it as
         /// Syslog.dat, .xml and .json, and returns the indented JSON through UserListjson.
         /// </summary>
-        public bool ValidateAuthentication(String InputType, String PortNumber, String CertificatePath, String NotApplicable1, String SyslogFolderPath, String NotApplicable3, String NotApplicable4, String NotApplicable5, out String UserListjson)
+        public bool ValidateAuthentication(string InputType, string PortNumber, string CertificatePath, string NotApplicable1, string SyslogFolderPath, string NotApplicable3, string NotApplicable4, string NotApplicable5, out string UserListjson)
         {
-            Boolean flagValue = true;
+            bool flagValue = true;
             ErrorString = "Error: Unknown";
             UserListjson = "";
             // A non-numeric port throws here, outside the try block, so it reaches the caller
@@ -287,7 +286,7 @@ namespace Clouds
             {
 
                 PortNumber = d_PortNumber.ToString();
-                Int32 Port = Convert.ToInt32(d_PortNumber);
+                int Port = d_PortNumber;
                 // Any active UDP listener already on the port makes this return false before
                 // binding.
                 bool isAvailable = IPGlobalProperties.GetIPGlobalProperties()
@@ -303,7 +302,7 @@ namespace Clouds
                 // The 10000 ms receive timeout makes Receive throw, and the catch reports it as a
                 // connection timeout.
                 receivingUdpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 10000);
-                Byte[] receiveBytes = receivingUdpClient.Receive(ref remoteEndpoint);
+                byte[] receiveBytes = receivingUdpClient.Receive(ref remoteEndpoint);
 
                 // The datagram is decoded as ASCII, so bytes above 127 become '?'.
                 string returnData = Encoding.ASCII.GetString(receiveBytes);
@@ -348,7 +347,7 @@ namespace Clouds
             IPEndPoint remoteEndPoint = (IPEndPoint)data;
             while (true)
             {
-                Byte[] receiveBytes = receivingUdpClient.Receive(ref remoteEndPoint);
+                byte[] receiveBytes = receivingUdpClient.Receive(ref remoteEndPoint);
                 receivedMessage = Encoding.ASCII.GetString(receiveBytes);
             }
         }
@@ -359,7 +358,7 @@ namespace Clouds
         /// The fields are taken only when the split yields exactly three parts, so an empty part or
         /// a tag inside the message leaves all three empty.
         /// </summary>
-        public String CreateJsonFile(string ReceivedMessage, string SysLogFolderPath)
+        public string CreateJsonFile(string ReceivedMessage, string SysLogFolderPath)
         {
             string HostName = "";
             string Time = "";
@@ -471,7 +470,7 @@ namespace Clouds
         /// This returns pretty-printed JSON. Input that is not a JSON object is re-indented token
         /// by token; on a read error, the output written so far is returned.
         /// </summary>
-        public string ParseJson(String jsonText)
+        public string ParseJson(string jsonText)
         {
             JToken obj = null;
 
@@ -518,7 +517,7 @@ namespace Clouds
             }
         }
 
-        public String ErrorCodeParse(int errorCode)
+        public string ErrorCodeParse(int errorCode)
         {
             string errorCodePrompt = "";
             switch (errorCode)
@@ -560,15 +559,15 @@ namespace Clouds
         /// <param name="endPointString"></param>
         /// <param name="authenticationString"></param>
         /// <returns></returns>
-        public String GetUsersDetail(String endPointString, String authenticationString)
+        public string GetUsersDetail(string endPointString, string authenticationString)
         {
             // The token is cut from its XML-style tag as in CollectDelayedEvents and sent as a
             // Bearer token. Any failure or non-200 status yields "".
-            string marker = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
+            string authToken = authenticationString.Substring(21, authenticationString.IndexOf("</AuthenticationToken>") - 21);
             string userListJSON = "";
             if (pingCloud(endPointString) == IPStatus.Success)
             {
-                Rest role = new Rest();
+                Rest rest = new Rest();
                 try
                 {
                     // Any string unlocks the component for the 1st 30-days.
@@ -579,15 +578,15 @@ namespace Clouds
                         var bTls = true;
                         var port = 443;
                         var bAutoReconnect = true;
-                        success = role.Connect(endPointString, port, bTls, bAutoReconnect);
+                        success = rest.Connect(endPointString, port, bTls, bAutoReconnect);
                         if (success)
                         {
                             JsonObject req = new JsonObject();
                             // Explicitly add the Authorization header with an Bearer token.
-                            role.AddHeader("Content-Type", "application/json");
-                            role.AddHeader("Authorization", "Bearer " + marker);
-                            var responseJson = role.FullRequestString("POST", @"/2/team/members/list", req.Emit());
-                            var responseStatusCode = role.ResponseStatusCode;
+                            rest.AddHeader("Content-Type", "application/json");
+                            rest.AddHeader("Authorization", "Bearer " + authToken);
+                            var responseJson = rest.FullRequestString("POST", @"/2/team/members/list", req.Emit());
+                            var responseStatusCode = rest.ResponseStatusCode;
                             if (responseJson != null && !responseJson.StartsWith("Error") && responseStatusCode == 200)
                             {
                                 userListJSON = responseJson;
@@ -615,9 +614,9 @@ namespace Clouds
             // block for about 9 seconds. Any exception is reported as BadDestination.
             try
             {
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                Ping ping = new Ping();
                 PingOptions po = new PingOptions();
-                String host = EndPointName;
+                string host = EndPointName;
                 byte[] buffer = new byte[32];
                 int timeout = 3000;
 

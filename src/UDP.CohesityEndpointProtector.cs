@@ -12,7 +12,7 @@ namespace Clouds
     {
         #region custom Functions
         /// <summary>
-        /// Parses one syslog line from the backup cluster into node1..node9 (who, when, what,
+        /// Parses one syslog line from the backup cluster into nodeWho..nodeSeverity (who, when, what,
         /// where, from, operation, object name, object type, severity). "message" is parsed;
         /// "Message" is the raw text used only for CompleteSysLogMessage. Any exception is
         /// swallowed, so fields set before a failure keep their values and later ones stay "".
@@ -23,7 +23,7 @@ namespace Clouds
             {
                 // All outputs are reset first so a failed or partial parse never leaves values
                 // from the previous message.
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
                 string messageDetails = "";
                 string ClusterInformation = "";
                 string Statuscheck = "";
@@ -46,23 +46,23 @@ namespace Clouds
                 // defaults to "Medium".
                 if (words[0].Contains("<"))
                 {
-                    int s = words[0].IndexOf('>', 0);
-                    var res = words[0].Substring(0, s);
-                    res = res.Remove(0, 1);
-                    node9 = GetSeverity(int.Parse(res));
-                    words[0] = words[0].Substring(s + 1);
+                    int priorityEnd = words[0].IndexOf('>', 0);
+                    var priority = words[0].Substring(0, priorityEnd);
+                    priority = priority.Remove(0, 1);
+                    nodeSeverity = GetSeverity(int.Parse(priority));
+                    words[0] = words[0].Substring(priorityEnd + 1);
                 }
                 else
-                    node9 = "Medium";
+                    nodeSeverity = "Medium";
 
                 // Used only as a validity check. If month and day do not parse, the catch runs and
                 // timestampmodified stays false.
-                String datetimestrin1 = words[0] + " " + words[1];
-                if (datetimestrin1.Contains("\""))
+                string dateTimeText = words[0] + " " + words[1];
+                if (dateTimeText.Contains("\""))
                 {
-                    datetimestrin1 = datetimestrin1.Replace("\"", "");
+                    dateTimeText = dateTimeText.Replace("\"", "");
                 }
-                 DateTime dtDateTime = DateTime.Parse(datetimestrin1);
+                 DateTime dtDateTime = DateTime.Parse(dateTimeText);
                 if (words[0].Contains("\""))
                 {
                     words[0] = words[0].Replace("\"", "");
@@ -70,15 +70,15 @@ namespace Clouds
                 // The month lookup uses the current culture's abbreviations but title-cases with
                 // en-US. On a non-English culture the name may not match; IndexOf then returns -1
                 // and the month becomes "00".
-                string[] monthName = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
-                TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
-                string myString = myTI.ToTitleCase(words[0].ToLower());
-                int number = Array.IndexOf(monthName, myString) + 1;
-                string month = number.ToString("0#");
+                string[] abbreviatedMonthNames = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
+                string monthName = textInfo.ToTitleCase(words[0].ToLower());
+                int monthIndex = Array.IndexOf(abbreviatedMonthNames, monthName) + 1;
+                string monthNumber = monthIndex.ToString("0#");
                 // The syslog header has no year, so the configured year is prepended. For example,
                 // year 2023 with "Mar 5 10:01:02" gives "2023-03-5 10:01:02", since the day is not
                 // zero-padded.
-                modifiedTimestamp = year+ "-" + month + "-" + words[1] + " " + words[2];
+                modifiedTimestamp = year+ "-" + monthNumber + "-" + words[1] + " " + words[2];
                 timestampmodified = true;
                 HostName = words[3];
                 }
@@ -98,7 +98,7 @@ namespace Clouds
             }
             if (message.Contains("filesystem_audit: {"))
             {
-                String startString = "filesystem_audit: {";
+                string startString = "filesystem_audit: {";
                 int start = message.IndexOf(startString, 0) + startString.Length;
                 // Takes the text between the first "{" after the marker and the next "}". A nested
                 // object is cut at its first closing brace, and a missing "}" makes Substring
@@ -116,7 +116,7 @@ namespace Clouds
             // messageDetails and ClusterName.
             if (message.Contains("cluster_audit: {"))
             {
-                String startString = "cluster_audit: {";
+                string startString = "cluster_audit: {";
                 int start = message.IndexOf(startString, 0) + startString.Length;
                 int end = message.IndexOf("}", start + 1);
                 messageDetails = message.Substring(start, end - start);
@@ -129,7 +129,7 @@ namespace Clouds
             }
             if (message.Contains("Description :"))
             {
-                String startString = "Description :";
+                string startString = "Description :";
                 int start = message.IndexOf(startString, 0) + startString.Length;
                 // Description ends at the next comma. If there is no comma after it, end is -1 and
                 // Substring throws, which aborts all remaining fields.
@@ -144,7 +144,7 @@ namespace Clouds
             }
             if (message.Contains("ClusterInfo :"))
             {
-                String startString = "ClusterInfo :";
+                string startString = "ClusterInfo :";
                 int start = message.IndexOf(startString, 0) + startString.Length;
                 // ClusterInfo runs to the end of the message with every "}" removed, so it must be
                 // the last item in the payload.
@@ -170,51 +170,51 @@ namespace Clouds
                     // only inside another token gives nothing.
                     if (split.Contains(ItemInWho))
                     {
-                        var x = Array.IndexOf(split, ItemInWho);
-                        node1 = split[x + 2];
+                        var indexInWho = Array.IndexOf(split, ItemInWho);
+                        nodeWho = split[indexInWho + 2];
                     }
                     // The pseudo-keys processname, Description, ClusterInfo and hostname are
                     // checked after the generic lookup, so they override it.
                     if (ItemInWho == "processname")
                     {
-                        node1 = ClusterName;
+                        nodeWho = ClusterName;
                     }
                     if (ItemInWho == "Description")
                     {
-                        node1 = Statuscheck;
+                        nodeWho = Statuscheck;
                     }
                     if (ItemInWho == "ClusterInfo")
                     {
-                        node1 = ClusterInformation;
+                        nodeWho = ClusterInformation;
                     }
                     if (ItemInWho == "hostname")
                     {
-                        node1 = HostName;
+                        nodeWho = HostName;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
                     // "Timestamp" takes the first payload token. A key match found later in the
                     // message, or a successful header timestamp, overrides it.
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
-                        node2 = split[0];
+                        nodeWhen = split[0];
                     }
-                    if (split.Contains(IteminWhen))
+                    if (split.Contains(ItemInWhen))
                     {
-                        var x = Array.IndexOf(split, IteminWhen);
-                        node2 = split[x + 2];
+                        var indexInWhen = Array.IndexOf(split, ItemInWhen);
+                        nodeWhen = split[indexInWhen + 2];
                     }
                     if (timestampmodified == true)
-                        node2 = modifiedTimestamp;
-                    if (node2.Contains("\""))
+                        nodeWhen = modifiedTimestamp;
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // When the header timestamp failed, the severity is parsed again from
                     // words[0] if the earlier attempt threw before stripping it; a severity
@@ -227,192 +227,192 @@ namespace Clouds
                         {
                             words[0] = words[0].Replace("\"", "");
                         }
-                        int s = words[0].IndexOf('>', 0);
-                        var res = words[0].Substring(0, s);
-                        res = res.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(res));
-                        words[0] = words[0].Substring(s + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        var priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
-                    else if (node9 == "")
-                        node9 = "Medium";
+                    else if (nodeSeverity == "")
+                        nodeSeverity = "Medium";
                     }
                     // This reset is local only; the flag is not read after this point.
                     timestampmodified = false;
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (split.Contains(IteminWhat))
+                    if (split.Contains(ItemInWhat))
                     {
-                        var x = Array.IndexOf(split, IteminWhat);
-                        node3 = split[x + 2];
-                        if (node3.Contains("\""))
+                        var indexInWhat = Array.IndexOf(split, ItemInWhat);
+                        nodeWhat = split[indexInWhat + 2];
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
-                    if (IteminWhat == "processname")
+                    if (ItemInWhat == "processname")
                     {
-                        node3 = ClusterName;
+                        nodeWhat = ClusterName;
                     }
-                    if (IteminWhat == "Description")
+                    if (ItemInWhat == "Description")
                     {
-                        node3 = Statuscheck;
+                        nodeWhat = Statuscheck;
                     }
-                    if (IteminWhat == "ClusterInfo")
+                    if (ItemInWhat == "ClusterInfo")
                     {
-                        node3 = ClusterInformation;
+                        nodeWhat = ClusterInformation;
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
-                        node3 = HostName;
+                        nodeWhat = HostName;
                     }
                 // Uses Contains rather than equality, so any key that includes this text outputs
                 // the raw message minus trailing newline characters. It overrides every other
-                // result for node3.
-                if (IteminWhat.Contains("CompleteSysLogMessage"))
+                // result for nodeWhat.
+                if (ItemInWhat.Contains("CompleteSysLogMessage"))
                 {
-                    node3 = Message;
-                    node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                    nodeWhat = Message;
+                    nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (split.Contains(IteminWhere))
+                    if (split.Contains(ItemInWhere))
                     {
-                        var x = Array.IndexOf(split, IteminWhere);
-                        node4 = split[x + 2];
+                        var indexInWhere = Array.IndexOf(split, ItemInWhere);
+                        nodeWhere = split[indexInWhere + 2];
                     }
-                    if (IteminWhere == "processname")
+                    if (ItemInWhere == "processname")
                     {
-                        node4 = ClusterName;
+                        nodeWhere = ClusterName;
                     }
-                    if (IteminWhere == "Description")
+                    if (ItemInWhere == "Description")
                     {
-                        node4 = Statuscheck;
+                        nodeWhere = Statuscheck;
                     }
-                    if (IteminWhere == "ClusterInfo")
+                    if (ItemInWhere == "ClusterInfo")
                     {
-                        node4 = ClusterInformation;
+                        nodeWhere = ClusterInformation;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
-                        node4 = HostName;
+                        nodeWhere = HostName;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (split.Contains(IteminFrom))
+                    if (split.Contains(ItemInFrom))
                     {
-                        var x = Array.IndexOf(split, IteminFrom);
-                        node5 = split[x + 2];
+                        var indexInFrom = Array.IndexOf(split, ItemInFrom);
+                        nodeFrom = split[indexInFrom + 2];
                     }
-                    if (IteminFrom == "processname")
+                    if (ItemInFrom == "processname")
                     {
-                        node5 = ClusterName;
+                        nodeFrom = ClusterName;
                     }
-                    if (IteminFrom == "Description")
+                    if (ItemInFrom == "Description")
                     {
-                        node5 = Statuscheck;
+                        nodeFrom = Statuscheck;
                     }
-                    if (IteminFrom == "ClusterInfo")
+                    if (ItemInFrom == "ClusterInfo")
                     {
-                        node5 = ClusterInformation;
+                        nodeFrom = ClusterInformation;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
-                        node5 = HostName;
+                        nodeFrom = HostName;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
-                if (IteminOperation != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (split.Contains(IteminOperation))
+                    if (split.Contains(ItemInOperation))
                     {
-                        var x = Array.IndexOf(split, IteminOperation);
-                        node6 = split[x + 2];
+                        var indexInOperation = Array.IndexOf(split, ItemInOperation);
+                        nodeOperation = split[indexInOperation + 2];
                     }
-                    if (IteminOperation == "processname")
+                    if (ItemInOperation == "processname")
                     {
-                        node6 = ClusterName;
+                        nodeOperation = ClusterName;
                     }
-                    if (IteminOperation == "Description")
+                    if (ItemInOperation == "Description")
                     {
-                        node6 = Statuscheck;
+                        nodeOperation = Statuscheck;
                     }
-                    if (IteminOperation == "ClusterInfo")
+                    if (ItemInOperation == "ClusterInfo")
                     {
-                        node6 = ClusterInformation;
+                        nodeOperation = ClusterInformation;
                     }
-                    if (IteminOperation == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
-                        node6 = HostName;
+                        nodeOperation = HostName;
                     }
-                    if (node6.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node6 = node6.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (split.Contains(IteminObjectName))
+                    if (split.Contains(ItemInObjectName))
                     {
-                        var x = Array.IndexOf(split, IteminObjectName);
-                        node7 = split[x + 2];
+                        var indexInObjectName = Array.IndexOf(split, ItemInObjectName);
+                        nodeObjectName = split[indexInObjectName + 2];
                     }
-                    if (IteminObjectName == "processname")
+                    if (ItemInObjectName == "processname")
                     {
-                        node7 = ClusterName;
+                        nodeObjectName = ClusterName;
                     }
-                    if (IteminObjectName == "Description")
+                    if (ItemInObjectName == "Description")
                     {
-                        node7 = Statuscheck;
+                        nodeObjectName = Statuscheck;
                     }
-                    if (IteminObjectName == "ClusterInfo")
+                    if (ItemInObjectName == "ClusterInfo")
                     {
-                        node7 = ClusterInformation;
+                        nodeObjectName = ClusterInformation;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
-                        node7 = HostName;
+                        nodeObjectName = HostName;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectType != "N/A")
                 {
-                    if (split.Contains(ItmeinObjectType))
+                    if (split.Contains(ItemInObjectType))
                     {
-                        var x = Array.IndexOf(split, ItmeinObjectType);
-                        node8 = split[x + 2];
+                        var indexInObjectType = Array.IndexOf(split, ItemInObjectType);
+                        nodeObjectType = split[indexInObjectType + 2];
                     }
-                    if (ItmeinObjectType == "processname")
+                    if (ItemInObjectType == "processname")
                     {
-                        node8 = ClusterName;
+                        nodeObjectType = ClusterName;
                     }
-                    if (ItmeinObjectType == "Description")
+                    if (ItemInObjectType == "Description")
                     {
-                        node8 = Statuscheck;
+                        nodeObjectType = Statuscheck;
                     }
-                    if (ItmeinObjectType == "ClusterInfo")
+                    if (ItemInObjectType == "ClusterInfo")
                     {
-                        node8 = ClusterInformation;
+                        nodeObjectType = ClusterInformation;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectType == "hostname")
                     {
-                        node8 = HostName;
+                        nodeObjectType = HostName;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectType.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }
@@ -429,8 +429,8 @@ namespace Clouds
         {
             try
             {
-                node1 = node2 = node3 = node4 = node5 = node6 = node7 = node8 = node9 = "";
-                string timestamp = "";
+                nodeWho = nodeWhen = nodeWhat = nodeWhere = nodeFrom = nodeOperation = nodeObjectName = nodeObjectType = nodeSeverity = "";
+                string HostName = "";
                 string messageDetails = "";
                 bool timestampmodified = false;
                 string modifiedTimestamp = "";
@@ -443,41 +443,41 @@ namespace Clouds
                     }
                     if (words[0].Contains("<"))
                     {
-                        int s = words[0].IndexOf('>', 0);
-                        var res = words[0].Substring(0, s);
-                        res = res.Remove(0, 1);
-                        node9 = GetSeverity(int.Parse(res));
-                        words[0] = words[0].Substring(s + 1);
+                        int priorityEnd = words[0].IndexOf('>', 0);
+                        var priority = words[0].Substring(0, priorityEnd);
+                        priority = priority.Remove(0, 1);
+                        nodeSeverity = GetSeverity(int.Parse(priority));
+                        words[0] = words[0].Substring(priorityEnd + 1);
                     }
                     else
-                        node9 = "Medium";
+                        nodeSeverity = "Medium";
 
-                    String datetimestrin1 = words[0] + " " + words[1];
-                    if (datetimestrin1.Contains("\""))
+                    string dateTimeText = words[0] + " " + words[1];
+                    if (dateTimeText.Contains("\""))
                     {
-                        datetimestrin1 = datetimestrin1.Replace("\"", "");
+                        dateTimeText = dateTimeText.Replace("\"", "");
                     }
-                    DateTime dtDateTime = DateTime.Parse(datetimestrin1);
+                    DateTime dtDateTime = DateTime.Parse(dateTimeText);
                     if (words[0].Contains("\""))
                     {
                         words[0] = words[0].Replace("\"", "");
                     }
-                    string[] monthName = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
-                    TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
-                    string myString = myTI.ToTitleCase(words[0].ToLower());
-                    int number = Array.IndexOf(monthName, myString) + 1;
-                    string month = number.ToString("0#");
-                    modifiedTimestamp = year + "-" + month + "-" + words[1] + " " + words[2];
+                    string[] abbreviatedMonthNames = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames;
+                    TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
+                    string monthName = textInfo.ToTitleCase(words[0].ToLower());
+                    int monthIndex = Array.IndexOf(abbreviatedMonthNames, monthName) + 1;
+                    string monthNumber = monthIndex.ToString("0#");
+                    modifiedTimestamp = year + "-" + monthNumber + "-" + words[1] + " " + words[2];
                     timestampmodified = true;
-                    // Despite its name, "timestamp" holds the host token (the fourth header word).
-                    // It is returned for the "hostname" pseudo-key.
-                    timestamp = words[3];
+                    // The host token is the fourth header word. It is returned for the "hostname"
+                    // pseudo-key.
+                    HostName = words[3];
                 }
                 catch (Exception e)
                 {
                     // Fallback when the header does not parse: the second token is taken as host.
                     // If that token is missing, the outer catch stops the parse.
-                    timestamp = words[1];
+                    HostName = words[1];
                 }
 
                 if (message.Contains('\"'))
@@ -486,7 +486,7 @@ namespace Clouds
             }
                 if (message.Contains("[Log ID]"))
                 {
-                    String startString = "[Log ID]";
+                    string startString = "[Log ID]";
                     int start = message.IndexOf(startString, 0) + startString.Length;
                     // Everything after the marker is the payload. Without "[Log ID]"
                     // messageDetails stays "", split is empty, and any key lookup throws, ending
@@ -513,43 +513,43 @@ namespace Clouds
                         ItemInWho = "[" + ItemInWho + "]";
                         // The first element containing "[key]" is used, and the value is the rest
                         // of that element after the key. For example, "[User] bob " gives "bob".
-                        // If no element matches, x is -1 and split[-1] throws.
-                        var x = Array.FindIndex(split, element => element.Contains(ItemInWho));
-                        var index = split[x].IndexOf(ItemInWho,0);
-                        var result = split[x].Substring(index+ ItemInWho.Length);
+                        // If no element matches, indexInWho is -1 and split[-1] throws.
+                        var indexInWho = Array.FindIndex(split, element => element.Contains(ItemInWho));
+                        var index = split[indexInWho].IndexOf(ItemInWho,0);
+                        var result = split[indexInWho].Substring(index+ ItemInWho.Length);
                         result = result.Trim();
-                        node1 = result;
+                        nodeWho = result;
                     }
                     // The "hostname" pseudo-key is not looked up as "[hostname]"; the check below
                     // gives it the host token.
                     if (ItemInWho == "hostname")
                     {
-                        node1 = timestamp;
+                        nodeWho = HostName;
                     }
-                    if (node1.Contains("\""))
+                    if (nodeWho.Contains("\""))
                     {
-                        node1 = node1.Replace("\"", "");
+                        nodeWho = nodeWho.Replace("\"", "");
                     }
 
                 }
-                if (IteminWhen != "N/A")
+                if (ItemInWhen != "N/A")
                 {
-                    if (IteminWhen == "Timestamp")
+                    if (ItemInWhen == "Timestamp")
                     {
-                        node2 = split[0];
+                        nodeWhen = split[0];
                     }
                     // Unlike the other fields, "when" still uses the exact-token key+2 rule from
                     // the backup-cluster format, taken only when the key is a whole item.
-                    if (split.Contains(IteminWhen))
+                    if (split.Contains(ItemInWhen))
                     {
-                        var x = Array.IndexOf(split, IteminWhen);
-                        node2 = split[x + 2];
+                        var indexInWhen = Array.IndexOf(split, ItemInWhen);
+                        nodeWhen = split[indexInWhen + 2];
                     }
                     if (timestampmodified == true)
-                        node2 = modifiedTimestamp;
-                    if (node2.Contains("\""))
+                        nodeWhen = modifiedTimestamp;
+                    if (nodeWhen.Contains("\""))
                     {
-                        node2 = node2.Replace("\"", "");
+                        nodeWhen = nodeWhen.Replace("\"", "");
                     }
                     // Same severity re-parse as in the backup-cluster parser, for the case where
                     // the header timestamp failed.
@@ -561,148 +561,148 @@ namespace Clouds
                             {
                                 words[0] = words[0].Replace("\"", "");
                             }
-                            int s = words[0].IndexOf('>', 0);
-                            var res = words[0].Substring(0, s);
-                            res = res.Remove(0, 1);
-                            node9 = GetSeverity(int.Parse(res));
-                            words[0] = words[0].Substring(s + 1);
+                            int priorityEnd = words[0].IndexOf('>', 0);
+                            var priority = words[0].Substring(0, priorityEnd);
+                            priority = priority.Remove(0, 1);
+                            nodeSeverity = GetSeverity(int.Parse(priority));
+                            words[0] = words[0].Substring(priorityEnd + 1);
                         }
-                        else if (node9 == "")
-                            node9 = "Medium";
+                        else if (nodeSeverity == "")
+                            nodeSeverity = "Medium";
                     }
                     timestampmodified = false;
                 }
-                if (IteminWhat != "N/A")
+                if (ItemInWhat != "N/A")
                 {
-                    if (IteminWhat != "hostname" && message.Contains(IteminWhat))
+                    if (ItemInWhat != "hostname" && message.Contains(ItemInWhat))
                     {
-                    if (!IteminWhat.Contains("["))
-                        IteminWhat = "[" + IteminWhat + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminWhat));
-                    var index= split[x].IndexOf(IteminWhat,0);
-                    var result = split[x].Substring(index+ IteminWhat.Length);
+                    if (!ItemInWhat.Contains("["))
+                        ItemInWhat = "[" + ItemInWhat + "]";
+                    var indexInWhat = Array.FindIndex(split, element => element.Contains(ItemInWhat));
+                    var index= split[indexInWhat].IndexOf(ItemInWhat,0);
+                    var result = split[indexInWhat].Substring(index+ ItemInWhat.Length);
                         result = result.Trim();
-                        node3 = result;
-                        if (node3.Contains("\""))
+                        nodeWhat = result;
+                        if (nodeWhat.Contains("\""))
                         {
-                            node3 = node3.Replace("\"", "");
+                            nodeWhat = nodeWhat.Replace("\"", "");
                         }
                     }
-                    if (IteminWhat == "hostname")
+                    if (ItemInWhat == "hostname")
                     {
-                        node3 = timestamp;
+                        nodeWhat = HostName;
                     }
                     // Checked after the rewrite to "[key]". Contains still matches, so the raw
                     // message overrides the parsed value.
-                    if (IteminWhat.Contains("CompleteSysLogMessage"))
+                    if (ItemInWhat.Contains("CompleteSysLogMessage"))
                     {
-                        node3 = Message;
-                        node3 = node3.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+                        nodeWhat = Message;
+                        nodeWhat = nodeWhat.TrimEnd(Environment.NewLine.ToCharArray());
                     }
                 }
-                if (IteminWhere != "N/A")
+                if (ItemInWhere != "N/A")
                 {
-                    if (IteminWhere != "hostname" && message.Contains(IteminWhere))
+                    if (ItemInWhere != "hostname" && message.Contains(ItemInWhere))
                     {
-                    if (!IteminWhere.Contains("["))
-                        IteminWhere = "[" + IteminWhere + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminWhere));
-                    var index= split[x].IndexOf(IteminWhere,0);
-                    var result = split[x].Substring(index+ IteminWhere.Length);
+                    if (!ItemInWhere.Contains("["))
+                        ItemInWhere = "[" + ItemInWhere + "]";
+                    var indexInWhere = Array.FindIndex(split, element => element.Contains(ItemInWhere));
+                    var index= split[indexInWhere].IndexOf(ItemInWhere,0);
+                    var result = split[indexInWhere].Substring(index+ ItemInWhere.Length);
                          result = result.Trim();
-                        node4 = result;
+                        nodeWhere = result;
                     }
-                    if (IteminWhere == "hostname")
+                    if (ItemInWhere == "hostname")
                     {
-                        node4 = timestamp;
+                        nodeWhere = HostName;
                     }
-                    if (node4.Contains("\""))
+                    if (nodeWhere.Contains("\""))
                     {
-                        node4 = node4.Replace("\"", "");
+                        nodeWhere = nodeWhere.Replace("\"", "");
                     }
                 }
-                if (IteminFrom != "N/A")
+                if (ItemInFrom != "N/A")
                 {
-                    if (IteminFrom != "hostname" && message.Contains(IteminFrom))
+                    if (ItemInFrom != "hostname" && message.Contains(ItemInFrom))
                     {
-                    if (!IteminFrom.Contains("["))
-                        IteminFrom = "[" + IteminFrom + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminFrom));
-                    var index= split[x].IndexOf(IteminFrom,0);
-                    var result = split[x].Substring(index + IteminFrom.Length);
+                    if (!ItemInFrom.Contains("["))
+                        ItemInFrom = "[" + ItemInFrom + "]";
+                    var indexInFrom = Array.FindIndex(split, element => element.Contains(ItemInFrom));
+                    var index= split[indexInFrom].IndexOf(ItemInFrom,0);
+                    var result = split[indexInFrom].Substring(index + ItemInFrom.Length);
                     result = result.Trim();
-                        node5 = result;
+                        nodeFrom = result;
                     }
-                    if (IteminFrom == "hostname")
+                    if (ItemInFrom == "hostname")
                     {
-                        node5 = timestamp;
+                        nodeFrom = HostName;
                     }
-                    if (node5.Contains("\""))
+                    if (nodeFrom.Contains("\""))
                     {
-                        node5 = node5.Replace("\"", "");
-                    }
-                }
-                if (IteminOperation != "N/A")
-                {
-                    if (IteminOperation != "hostname" && message.Contains(IteminOperation))
-                    {
-                    if (!IteminOperation.Contains("["))
-                        IteminOperation = "[" + IteminOperation + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminOperation));
-                    var index= split[x].IndexOf(IteminOperation,0);
-                     var result = split[x].Substring(index+ IteminOperation.Length);
-                        result = result.Trim();
-                        node6 = result;
-                    }
-                    if (IteminOperation == "hostname")
-                    {
-                        node6 = timestamp;
-                    }
-                    if (node6.Contains("\""))
-                    {
-                        node6 = node6.Replace("\"", "");
+                        nodeFrom = nodeFrom.Replace("\"", "");
                     }
                 }
-                if (IteminObjectName != "N/A")
+                if (ItemInOperation != "N/A")
                 {
-                    if (IteminObjectName != "hostname" && message.Contains(IteminObjectName))
+                    if (ItemInOperation != "hostname" && message.Contains(ItemInOperation))
                     {
-                    if (!IteminObjectName.Contains("["))
-                        IteminObjectName = "[" + IteminObjectName + "]";
-                    var x = Array.FindIndex(split, element => element.Contains(IteminObjectName));
-                    var index= split[x].IndexOf(IteminObjectName,0);
-                     var result = split[x].Substring(index+ IteminObjectName.Length);
+                    if (!ItemInOperation.Contains("["))
+                        ItemInOperation = "[" + ItemInOperation + "]";
+                    var indexInOperation = Array.FindIndex(split, element => element.Contains(ItemInOperation));
+                    var index= split[indexInOperation].IndexOf(ItemInOperation,0);
+                     var result = split[indexInOperation].Substring(index+ ItemInOperation.Length);
                         result = result.Trim();
-                        node7 = result;
+                        nodeOperation = result;
                     }
-                    if (IteminObjectName == "hostname")
+                    if (ItemInOperation == "hostname")
                     {
-                        node7 = timestamp;
+                        nodeOperation = HostName;
                     }
-                    if (node7.Contains("\""))
+                    if (nodeOperation.Contains("\""))
                     {
-                        node7 = node7.Replace("\"", "");
+                        nodeOperation = nodeOperation.Replace("\"", "");
                     }
                 }
-                if (ItmeinObjectType != "N/A")
+                if (ItemInObjectName != "N/A")
                 {
-                    if (ItmeinObjectType != "hostname" && message.Contains(ItmeinObjectType))
+                    if (ItemInObjectName != "hostname" && message.Contains(ItemInObjectName))
                     {
-                    if (!ItmeinObjectType.Contains("["))
-                        ItmeinObjectType = "[" + ItmeinObjectType + "]";
-                        var x = Array.FindIndex(split, element => element.Contains(ItmeinObjectType));
-                        var index= split[x].IndexOf(ItmeinObjectType,0);
-                        var result = split[x].Substring(index+ ItmeinObjectType.Length);
+                    if (!ItemInObjectName.Contains("["))
+                        ItemInObjectName = "[" + ItemInObjectName + "]";
+                    var indexInObjectName = Array.FindIndex(split, element => element.Contains(ItemInObjectName));
+                    var index= split[indexInObjectName].IndexOf(ItemInObjectName,0);
+                     var result = split[indexInObjectName].Substring(index+ ItemInObjectName.Length);
                         result = result.Trim();
-                        node8 = result;
+                        nodeObjectName = result;
                     }
-                    if (ItmeinObjectType == "hostname")
+                    if (ItemInObjectName == "hostname")
                     {
-                        node8 = timestamp;
+                        nodeObjectName = HostName;
                     }
-                    if (node8.Contains("\""))
+                    if (nodeObjectName.Contains("\""))
                     {
-                        node8 = node8.Replace("\"", "");
+                        nodeObjectName = nodeObjectName.Replace("\"", "");
+                    }
+                }
+                if (ItemInObjectType != "N/A")
+                {
+                    if (ItemInObjectType != "hostname" && message.Contains(ItemInObjectType))
+                    {
+                    if (!ItemInObjectType.Contains("["))
+                        ItemInObjectType = "[" + ItemInObjectType + "]";
+                        var indexInObjectType = Array.FindIndex(split, element => element.Contains(ItemInObjectType));
+                        var index= split[indexInObjectType].IndexOf(ItemInObjectType,0);
+                        var result = split[indexInObjectType].Substring(index+ ItemInObjectType.Length);
+                        result = result.Trim();
+                        nodeObjectType = result;
+                    }
+                    if (ItemInObjectType == "hostname")
+                    {
+                        nodeObjectType = HostName;
+                    }
+                    if (nodeObjectType.Contains("\""))
+                    {
+                        nodeObjectType = nodeObjectType.Replace("\"", "");
                     }
                 }
             }

@@ -18,10 +18,10 @@ namespace Clouds
         /// </summary>
         public  List<string> GetFieldNames(string jsonStr,string strParentField,bool bIfParent)
         {
-            List<String> strFieldNames = new List<string>();
+            List<string> strFieldNames = new List<string>();
             try
             {
-                dynamic obj = Newtonsoft.Json.JsonConvert.DeserializeObject((string)jsonStr);
+                dynamic obj = JsonConvert.DeserializeObject(jsonStr);
                 obj = obj.Root ?? obj.First ?? obj;
 
                 if (obj != null)
