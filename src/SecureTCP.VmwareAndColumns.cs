@@ -128,8 +128,7 @@ namespace Clouds
                         //<StatusID>
                         ItemOutPut += AllColumnListItems[7] + "=" + Last2Index + "*";
 
-                        // This reassigns nodeOperation, which is declared outside this method. After a
-                        // prefixed line its value is replaced by the last word of the text.
+                        // This sets the nodeOperation field, not a local, to the last word of the text.
                         nodeOperation = ItemsValues[ItemsValues.Length - 1];
 
                         //<ActionID>
